@@ -1,0 +1,15 @@
+namespace SYNOLIO.GPSMatching
+{
+    /// <summary>
+    /// Status of an item's computed range, set by PopulateGpsMatchingStatus. Only OK takes part in
+    /// matching.
+    /// </summary>
+    public enum GPSMatchingRangeStatusEnum
+    {
+        NotSet,
+        OK,
+        LessThanMinProximity,
+        AutoGpsMatchingDisabled,
+        InvalidRange
+    }
+}

@@ -1,0 +1,352 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace SYNOLIO.GPSMatching
+{
+    public static class GpsMatchingUtils
+    {
+        /// <summary>
+        /// Static and shared across calls, so neighbour lists from an earlier run stay in place for
+        /// any item id whose later scan finds no neighbours.
+        /// </summary>
+        private static Dictionary<int, IList<IGPSMatchableItem>> itemsAndNeighbours = new Dictionary<int, IList<IGPSMatchableItem>>();
+
+        /// <summary>
+        /// Ranges and distances are in metres. Every item is reset first, so items with invalid
+        /// coordinates or bad limits end with no range and status NotSet.
+        /// </summary>
+        public static void PopulateGpsMatchingRanges<T>(IList<T> itemsToPopulate, double maxRange, double minProximity) where T : IGPSMatchableItem
+        {
+            foreach (var itp in itemsToPopulate)
+            {
+                itp.GPSMatchingRange = null;
+                itp.DistanceToNeighbour = null;
+                itp.GPSMatchingRangeStatus = GPSMatchingRangeStatusEnum.NotSet;
+            }
+
+            // The limits must be positive with maxRange at least minProximity; otherwise every
+            // item keeps the reset values.
+            if (maxRange < minProximity || maxRange <= 0 || minProximity <= 0) return; 
+
+            IList<T> itemsToUseForGPSMatching= new List<T>();
+
+            foreach (var itp in itemsToPopulate)
+            {
+                if (CoordinateHelper.ValidateCoordinate(itp.Latitude, itp.Longitude))
+                {
+                    itemsToUseForGPSMatching.Add(itp);
+                }
+            }
+
+            foreach (var itp in itemsToUseForGPSMatching)
+            {
+                try
+                {
+                    var gpsMatchingRange = GetGPSMatchingRanges(itp, itemsToUseForGPSMatching, 0, maxRange, minProximity);
+                    // A failed or null calculation falls back to minProximity. Otherwise the range
+                    // is clamped to [minProximity, maxRange].
+                    itp.GPSMatchingRange = !gpsMatchingRange.HasValue || gpsMatchingRange < minProximity ? minProximity :
+                        (gpsMatchingRange > maxRange ? maxRange : gpsMatchingRange);
+                }
+                catch (Exception)
+                {
+                }
+            }
+
+            //the itemsAndNeighbours dictionary is used to determine if newly calculated gpsmatchingranges need to be considered in the calculation for already existing items in the dictionary
+            foreach (var nwr in itemsToUseForGPSMatching)
+            {
+               // Each call overwrites the DistanceToNeighbour of the shared neighbour objects, so
+               // the distances read below are always relative to nwr.
+               PopulateNeighboursDictionary(nwr, itemsToUseForGPSMatching, maxRange);
+
+                IList<IGPSMatchableItem> allNeighbours;
+                if (itemsAndNeighbours.TryGetValue(nwr.GPSMatchableItemId, out allNeighbours))
+                {
+                    if (allNeighbours.Count > 1)
+                    {
+                        foreach (var neighbourItem in allNeighbours)
+                        {
+                            {
+                                IGPSMatchableItem neighbourItemAgain = itemsToUseForGPSMatching.FirstOrDefault(itp => itp.GPSMatchableItemId == neighbourItem.GPSMatchableItemId);
+                                if (neighbourItemAgain != null)
+                                {
+                                    // The overlap is the sum of the two ranges minus their
+                                    // distance. For example, ranges 300 and 250 at 400 m overlap
+                                    // by 150.
+                                    double? gpsMatchingRangeMin =
+                                        (nwr.GPSMatchingRange + neighbourItemAgain.GPSMatchingRange) - neighbourItem.DistanceToNeighbour;
+                                    if (gpsMatchingRangeMin > 0)
+                                    {
+                                        if (neighbourItemAgain.GPSMatchingRange > minProximity && nwr.GPSMatchingRange > minProximity)
+                                        {
+                                            // When both ranges are above the minimum, each one
+                                            // gives up half the overlap. For example, an overlap
+                                            // of 150 takes 75 off each.
+                                            double? modifiedValue = gpsMatchingRangeMin / 2;
+                                            nwr.GPSMatchingRange = nwr.GPSMatchingRange > modifiedValue
+                                                ? nwr.GPSMatchingRange - modifiedValue
+                                                : nwr.GPSMatchingRange;
+                                            neighbourItemAgain.GPSMatchingRange = neighbourItemAgain.GPSMatchingRange >
+                                                                                  modifiedValue
+                                                ? neighbourItemAgain.GPSMatchingRange - modifiedValue
+                                                : neighbourItemAgain.GPSMatchingRange;
+                                        }
+                                        else if (neighbourItemAgain.GPSMatchingRange > minProximity && nwr.GPSMatchingRange <= minProximity)
+                                        {
+                                            // When only the neighbour is above the minimum, it
+                                            // gives up the whole overlap.
+                                            neighbourItemAgain.GPSMatchingRange = neighbourItemAgain.GPSMatchingRange >
+                                                                                  gpsMatchingRangeMin
+                                                ? neighbourItemAgain.GPSMatchingRange - gpsMatchingRangeMin
+                                                : neighbourItemAgain.GPSMatchingRange;
+                                        }
+                                        else if (neighbourItemAgain.GPSMatchingRange <= minProximity && nwr.GPSMatchingRange > minProximity)
+                                        {
+                                            nwr.GPSMatchingRange = nwr.GPSMatchingRange > gpsMatchingRangeMin
+                                                ? nwr.GPSMatchingRange - gpsMatchingRangeMin
+                                                : nwr.GPSMatchingRange;
+                                        }
+                                        else
+                                        {
+                                            // When neither range is above the minimum, both are
+                                            // pinned to minProximity even if they still overlap.
+                                            neighbourItemAgain.GPSMatchingRange = minProximity;
+                                            nwr.GPSMatchingRange = minProximity;
+                                        }
+
+                                        nwr.GPSMatchingRange = (nwr.GPSMatchingRange < minProximity
+                                            ? minProximity
+                                            : (nwr.GPSMatchingRange > maxRange ? maxRange : nwr.GPSMatchingRange));
+
+                                        var neighbourItemAgainAgain = itemsToUseForGPSMatching.FirstOrDefault(itp => itp.GPSMatchableItemId == neighbourItem.GPSMatchableItemId);
+                                        neighbourItemAgainAgain.GPSMatchingRange =
+                                            (neighbourItemAgain.GPSMatchingRange < minProximity
+                                                ? minProximity
+                                                : (neighbourItemAgain.GPSMatchingRange > maxRange
+                                                    ? maxRange
+                                                    : neighbourItemAgain.GPSMatchingRange));
+                                    }
+                                }
+                            }
+                        }
+                    }
+                    else if (allNeighbours.Count == 1)
+                    {
+                        // With a single neighbour, any gap between the two ranges is given to nwr,
+                        // capped at maxRange. For example, ranges 100 and 100 at 500 m leave a gap
+                        // of 300, so nwr grows to 400.
+                        var neighbourItem = allNeighbours.FirstOrDefault();
+                        if (neighbourItem != null)
+                        {
+                            IGPSMatchableItem neighbourItemAgain = itemsToUseForGPSMatching.FirstOrDefault(itp => itp.GPSMatchableItemId == neighbourItem.GPSMatchableItemId);
+                            if (neighbourItemAgain != null)
+                            {
+                                double? gpsMatchingRangeMin = (neighbourItem.DistanceToNeighbour -
+                                                                (nwr.GPSMatchingRange + neighbourItemAgain.GPSMatchingRange));
+
+                                if (gpsMatchingRangeMin > 0)
+                                {
+                                    nwr.GPSMatchingRange =
+                                        (nwr.GPSMatchingRange + gpsMatchingRangeMin > maxRange
+                                            ? maxRange
+                                            : nwr.GPSMatchingRange + gpsMatchingRangeMin);
+                                }
+                            }
+                        }
+                    }
+                }
+                // The status is set after this item's adjustment. A later item may still change
+                // this range without updating the status.
+                PopulateGpsMatchingStatus(nwr, maxRange, minProximity);
+            }
+        }
+
+        /// <summary>
+        /// The range is the distance to the nearest neighbour minus that neighbour's own range,
+        /// found recursively. When two items are each other's nearest, the recursion stops at half
+        /// their distance. Longer chains recurse deeper, and a failure is returned as null.
+        /// </summary>
+        private static double? GetGPSMatchingRanges<T>(IGPSMatchableItem itemToInvestigate, IList<T> items, int parentId, double maxRange, double minProximity) where T : IGPSMatchableItem
+        {
+            double? gpsMatchingRange;
+            try
+            {
+                PopulateNeighboursDictionary(itemToInvestigate, items, maxRange);
+
+                IList<IGPSMatchableItem> allNeighbours;
+                if (itemsAndNeighbours.TryGetValue(itemToInvestigate.GPSMatchableItemId, out allNeighbours))
+                {
+                    var neighbourItem = allNeighbours.OrderBy(x => x.DistanceToNeighbour).FirstOrDefault();
+                    if (neighbourItem != null)
+                    {
+                        if (parentId == neighbourItem.GPSMatchableItemId)
+                        {
+                            itemToInvestigate.GPSMatchingRange = (neighbourItem.DistanceToNeighbour / 2) > minProximity ? (neighbourItem.DistanceToNeighbour / 2) : minProximity;
+                        }
+                        else
+                        {
+                            // Calling .Value on a null inner result throws, and the catch below
+                            // turns that into a null result.
+                            var gpsMatchingRangeTemp = neighbourItem.DistanceToNeighbour - GetGPSMatchingRanges(neighbourItem, items, itemToInvestigate.GPSMatchableItemId, maxRange, minProximity).Value;
+                            itemToInvestigate.GPSMatchingRange = gpsMatchingRangeTemp > minProximity ? gpsMatchingRangeTemp : minProximity;
+                        }
+
+                        gpsMatchingRange = itemToInvestigate.GPSMatchingRange;
+                    }
+                    else
+                    {
+                        // An item with no neighbour in reach gets the full maxRange.
+                        itemToInvestigate.GPSMatchingRange = maxRange;
+                        gpsMatchingRange = itemToInvestigate.GPSMatchingRange;
+                    }
+                }
+                else
+                {
+                    itemToInvestigate.GPSMatchingRange = maxRange;
+                    gpsMatchingRange = itemToInvestigate.GPSMatchingRange;
+                }
+            }
+            catch (Exception)
+            {
+                gpsMatchingRange = null;
+            }
+                
+            return gpsMatchingRange;
+        }
+
+        private static void PopulateNeighboursDictionary<T>(IGPSMatchableItem itemToInvestigate, IList<T> items, double maxRange) where T : IGPSMatchableItem
+        {
+            try
+            {
+                // Items are compared by id, so two items with the same id never see each other as
+                // neighbours.
+                var itemsToInvestigateEvaluatedAgainst = items.Where(x => x.GPSMatchableItemId != itemToInvestigate.GPSMatchableItemId).ToList();
+
+                IList<IGPSMatchableItem> neighbours = new List<IGPSMatchableItem>();
+                foreach (var itemToInvestigateEvaluatedAgainst in itemsToInvestigateEvaluatedAgainst)
+                {
+                    var distance = GetDistance(itemToInvestigate.Latitude, itemToInvestigate.Longitude,
+                            itemToInvestigateEvaluatedAgainst.Latitude, itemToInvestigateEvaluatedAgainst.Longitude);
+                    if (distance != null)
+                    {
+                        // Only items closer than twice maxRange can overlap, since each range is
+                        // at most maxRange.
+                        if (distance < maxRange * 2)
+                        {
+                            itemToInvestigateEvaluatedAgainst.DistanceToNeighbour = distance.Value;
+                            neighbours.Add(itemToInvestigateEvaluatedAgainst);
+                        }
+                    }
+                }
+
+                // An empty result leaves any earlier entry for this id unchanged.
+                if (neighbours.Count <= 0) {return;}
+                if (itemsAndNeighbours.ContainsKey(itemToInvestigate.GPSMatchableItemId))
+                {
+                    itemsAndNeighbours[itemToInvestigate.GPSMatchableItemId] = neighbours;
+                }
+                else
+                {
+                    itemsAndNeighbours.Add(itemToInvestigate.GPSMatchableItemId, neighbours);
+                }
+            }
+            catch (Exception)
+            {
+                //swallow exception.  
+            }
+        }
+
+        /// <summary>
+        /// Equirectangular approximation in metres: 69.1 miles per degree, 57.3 degrees per radian,
+        /// and 1609.344 metres per mile. Returns null when either point fails validation.
+        /// </summary>
+        public static double? GetDistance(
+            double? latitudeA, 
+            double? longitudeA,
+            double? latitudeB, 
+            double? longitudeB)
+        {
+            if (CoordinateHelper.ValidateCoordinate(latitudeA, longitudeA) && CoordinateHelper.ValidateCoordinate(latitudeB, longitudeB)) 
+            {
+                return Math.Pow(
+                           Math.Pow(69.1 * ((double)latitudeA.Value - (double)latitudeB.Value), 2) +
+                           Math.Pow(69.1 * ((double)longitudeA.Value - (double)longitudeB.Value)
+                                    * Math.Cos((double)latitudeB.Value / (57.3)), 2),
+                           0.5)
+                       * 1609.344;
+            }
+
+            return null;
+        }
+
+        public static void PopulateGpsMatchingStatus<T>(T item, double maxRange, double minProximity) where T: IGPSMatchableItem
+        {
+            if (maxRange < minProximity || maxRange <= 0 || minProximity <= 0)
+            {
+                item.GPSMatchingRangeStatus = GPSMatchingRangeStatusEnum.NotSet;
+                return;
+            }
+
+            if (item.DisableAutoGPSMatching)
+            {
+                item.GPSMatchingRangeStatus = GPSMatchingRangeStatusEnum.AutoGpsMatchingDisabled;
+                return;
+            }
+
+            if (!item.GPSMatchingRange.HasValue)
+            {
+                item.GPSMatchingRangeStatus = GPSMatchingRangeStatusEnum.NotSet;
+                return;
+            }
+
+            // OK means strictly above minProximity and at most maxRange. A range clamped to
+            // exactly minProximity is therefore reported as LessThanMinProximity.
+            if (item.GPSMatchingRange > minProximity && item.GPSMatchingRange <= maxRange)
+            {
+                item.GPSMatchingRangeStatus = GPSMatchingRangeStatusEnum.OK;
+                return;
+            }
+
+            if (item.GPSMatchingRange <= minProximity)
+            {
+                item.GPSMatchingRangeStatus = GPSMatchingRangeStatusEnum.LessThanMinProximity;
+                return;
+            }
+            
+            item.GPSMatchingRangeStatus = GPSMatchingRangeStatusEnum.InvalidRange;
+        }
+
+        /// <summary>
+        /// Only items with status OK are considered. The result is default(T) when no item or more
+        /// than one item contains the position, so ambiguous positions never match.
+        /// </summary>
+        public static T MatchToItemWithinRange<T>(double latitude, double longitude, IList<T> itemsToMatchAgainst) where T : IGPSMatchableItem
+        {
+            T matchedItem = default(T);
+            List<T> matchedItems= new List<T>();
+
+            foreach (var itemToMatchAgainst in itemsToMatchAgainst.Where(x => x.GPSMatchingRange.HasValue && x.GPSMatchingRangeStatus == GPSMatchingRangeStatusEnum.OK))
+            {
+                var distance = GetDistance(latitude, longitude, itemToMatchAgainst.Latitude, itemToMatchAgainst.Longitude);
+                if (distance != null)
+                {
+                    // The boundary is inclusive: a position exactly at the range distance counts
+                    // as inside.
+                    if (distance <= itemToMatchAgainst.GPSMatchingRange)
+                    {
+                        matchedItems.Add(itemToMatchAgainst);
+                    }
+                }
+            }
+
+            if (matchedItems.Count == 1)
+            {
+                matchedItem = matchedItems[0];
+            }
+
+            return matchedItem;
+        }
+    }
+}

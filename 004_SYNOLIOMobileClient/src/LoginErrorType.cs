@@ -1,0 +1,11 @@
+namespace SYNOLIO.Mobile.Client
+{
+    /// <summary>
+    /// Values are fixed so stored or compared numbers keep their meaning.
+    /// </summary>
+    public enum LoginErrorType
+    {
+        UnSpecified = 0,
+        LoginAttemptOtherThanDriver = 1
+    }
+}

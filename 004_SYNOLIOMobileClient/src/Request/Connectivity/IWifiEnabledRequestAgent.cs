@@ -1,0 +1,7 @@
+namespace SYNOLIO.Mobile.Client.Request.Connectivity
+{
+    public interface IWifiEnabledRequestAgent : IRequestAgent<WifiEnabledRequest>
+    {
+        void IsWifiEnabled(object owner, Action<bool> callback);
+    }
+}

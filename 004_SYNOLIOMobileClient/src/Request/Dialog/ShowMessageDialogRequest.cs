@@ -1,0 +1,63 @@
+using System;
+using SYNOLIO.Broadcast;
+using SYNOLIO.Mobile.Broadcast.Notification;
+using SYNOLIO.Mobile.Client.Controller;
+using SYNOLIO.Mobile.Client.Request.Notification;
+
+namespace SYNOLIO.Mobile.Client.Request.Dialog
+{
+    public class ShowMessageDialogRequest : Request<IShowMessageDialogRequestAgent>
+    {
+        private readonly string title;
+        private readonly string message;
+        private readonly bool isError;
+        private readonly Action messageAknowledgedCallback;
+        private readonly bool isCancelable;
+
+        public ShowMessageDialogRequest(IBroadcastController broadcastController, IController owner, string title, string message, bool isError, Action messageAknowledgedCallback, bool isCancelable = true) : base(broadcastController, owner)
+        {
+            this.title = title;
+            this.message = message;
+            this.isError = isError;
+            this.messageAknowledgedCallback = messageAknowledgedCallback;
+            this.isCancelable = isCancelable;
+        }
+
+        public ShowMessageDialogRequest(IBroadcastController broadcastController, IController owner, string title, string message, bool isError) : this(broadcastController, owner, title, message, isError, null)
+        {
+        }
+
+        public override void ExecuteRequest(IShowMessageDialogRequestAgent agent)
+        {
+            try
+            {
+                // Capture any OwningView that is null, as this is a likely occurence when form transitions come
+                // into play and for holding controllers where a singleton controller is in charge of multiple pages
+
+                if (this.OwningView == null)
+                {                   
+                    // The return without calling back leaves the request tracked and the
+                    // acknowledgement callback never runs.
+                    this.Broadcast(new NotificationMessage($"Owning View is Empty atShowMessageDialogRequest", true));
+                    return;
+                }
+
+                Action callback = OnRequestExecuted;
+
+                agent.ShowMessageDialog(this.OwningView, this.title, this.message, this.isError, callback, this.isCancelable);
+            }
+            catch (Exception ex)
+            {
+                throw new Exception("Could not display message dialog.", ex);
+            }
+        }
+
+        public override void CompleteRequest()
+        {
+            if (messageAknowledgedCallback != null)
+            {
+                messageAknowledgedCallback.Invoke();
+            }
+        }
+    }
+}

@@ -1,0 +1,14 @@
+namespace SYNOLIO.Mobile.Client.Sync
+{
+    /// <summary>
+    /// Names which queue an entity is in; InboundAndOutbound covers both sides at once.
+    /// </summary>
+    public enum EntityQueue
+    {
+        Inbound,
+        Outbound,
+        Sent,
+        InboundAndOutbound,
+        OutboundError
+    }
+}

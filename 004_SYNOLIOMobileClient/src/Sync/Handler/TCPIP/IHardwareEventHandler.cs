@@ -1,0 +1,9 @@
+using SYNOLIO.Mobile.Entity;
+
+namespace SYNOLIO.Mobile.Client.Sync.Handler.TCPIP
+{
+    public interface IHardwareEventHandler
+    {
+        void ProcessReceipt(IncomingLiftRecord incomingLift);
+    }
+}

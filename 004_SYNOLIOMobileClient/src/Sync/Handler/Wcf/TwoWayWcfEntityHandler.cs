@@ -1,0 +1,23 @@
+using SYNOLIO.Broadcast;
+using SYNOLIO.Mobile.Client.Sync.Offline;
+using SYNOLIO.Mobile.Entity;
+using SYNOLIO.Security;
+
+namespace SYNOLIO.Mobile.Client.Sync.Handler.Wcf
+{
+    /// <summary>
+    /// Pairs a WCF inbound handler with a WCF outbound handler that share the same URL, device,
+    /// version, token and encryptor.
+    /// </summary>
+    public class TwoWayWcfEntityHandler<T> : TwoWayEntityHandler<T> where T : SYNOLIO.Mobile.Entity.MobileEntity, new()
+    {
+        /// <summary>
+        /// Only the inbound side receives isDownloadRequired. The outbound side always gets false
+        /// for its last flag.
+        /// </summary>
+        public TwoWayWcfEntityHandler(IBroadcastController broadcastController, ILocalDataManager localDataManager, string webServiceUrl, string device, string appVersion, AuthenticationToken authToken, bool sendOutboundItemsIndividually, IStringEncryptor encryptor, bool isDownloadRequired = true)
+            : base(broadcastController, new InboundWcfEntityHandler<T>(broadcastController, localDataManager, webServiceUrl, device, appVersion, authToken, encryptor, isDownloadRequired), new OutboundWcfEntityHandler<T>(broadcastController, localDataManager, webServiceUrl, device, appVersion, authToken, sendOutboundItemsIndividually, encryptor, false))
+        {
+        }
+    }
+}

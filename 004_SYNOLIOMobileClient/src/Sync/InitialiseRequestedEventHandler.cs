@@ -1,0 +1,4 @@
+namespace SYNOLIO.Mobile.Client.Sync
+{
+    public delegate void InitialiseRequestedEventHandler(object sender, InitialiseRequestedEventArgs e);
+}

@@ -1,0 +1,8 @@
+namespace SYNOLIO.Mobile.Client.View
+{
+    public interface ILoadingDialog
+    {
+        void ShowLoadingDialog(string message);
+        void HideLoadingDialog();
+    }
+}

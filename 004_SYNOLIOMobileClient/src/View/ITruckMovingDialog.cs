@@ -1,0 +1,8 @@
+namespace SYNOLIO.Mobile.Client.View
+{
+    public interface ITruckMovingDialog
+    {
+        void DisplayTruckMovingDialog(string message, bool isDemo);
+        void HideTruckMovingDialog();
+    }
+}

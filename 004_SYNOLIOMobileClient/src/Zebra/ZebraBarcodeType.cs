@@ -1,0 +1,6 @@
+namespace SYNOLIO.Mobile.Client.Zebra;
+
+public enum ZebraBarcodeType
+{
+    Code128,
+}

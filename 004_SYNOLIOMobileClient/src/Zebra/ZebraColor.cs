@@ -1,0 +1,7 @@
+namespace SYNOLIO.Mobile.Client.Zebra;
+
+public enum ZebraColor
+{
+    Black,
+    White,
+}

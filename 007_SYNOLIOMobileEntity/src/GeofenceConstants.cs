@@ -1,0 +1,19 @@
+namespace SYNOLIO.Mobile.Entity
+{
+    public enum GeofenceEventType
+    {
+        /// <summary>
+        /// The values are implicit and start at 0.
+        /// </summary>
+        Enter,
+        Exit,
+        Dwell
+    }
+
+    public enum GeofenceCurrentTask
+    {
+        Default,
+        Add,
+        Remove        
+    }
+}

@@ -1,0 +1,13 @@
+namespace SYNOLIO.Mobile.Entity
+{
+    public enum LiftEventConfirmationType
+    {
+        /// <summary>
+        /// The values are implicit, with Match as 0.
+        /// </summary>
+        Match,
+        UnMatch,
+        Extra,
+        Rejection
+    };
+}

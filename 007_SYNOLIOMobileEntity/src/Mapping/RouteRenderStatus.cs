@@ -1,0 +1,13 @@
+namespace SYNOLIO.Mobile.Entity.Mapping
+{
+    public enum RouteRenderStatus
+    {
+        /// <summary>
+        /// None is 0, the status before rendering starts.
+        /// </summary>
+        None,
+        RenderInProgress,
+        RenderFinished,
+        RenderFailed
+    }
+}

@@ -1,0 +1,11 @@
+namespace SYNOLIO.Mobile.Entity.Mapping
+{
+    public enum TurnByTurnMapProvider
+    {
+        /// <summary>
+        /// Google is 0 and is the default provider.
+        /// </summary>
+        Google,
+        HERE
+    }
+}

@@ -1,0 +1,12 @@
+namespace SYNOLIO.Mobile.Entity
+{
+    public enum MatchTypeEnum
+    {
+        /// <summary>
+        /// Manual is 0 and is the default.
+        /// </summary>
+        Manual,
+        GPS,
+        Tag
+    };
+}

@@ -1,0 +1,12 @@
+namespace SYNOLIO.Mobile.Entity
+{
+    public enum SettingStatus
+    {
+        /// <summary>
+        /// Editable is 0 and is the default status.
+        /// </summary>
+        Editable,
+        Hidden,
+        ReadOnly
+    }
+}

@@ -1,0 +1,13 @@
+namespace SYNOLIO.Mobile.Entity
+{
+    public enum SiteKind
+    {
+        /// <summary>
+        /// The values are implicit, with CompanyOutlet as 0.
+        /// </summary>
+        CompanyOutlet,
+        RefuelDepot,
+        DisposalSite,
+        CustomerSite
+    }
+}

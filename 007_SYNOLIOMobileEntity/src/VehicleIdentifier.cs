@@ -1,0 +1,11 @@
+namespace SYNOLIO.Mobile.Entity
+{
+    public enum VehicleIdentifier
+    {
+        /// <summary>
+        /// VehicleCode is 0 and is the default.
+        /// </summary>
+        VehicleCode,
+        RegistrationNumber
+    }
+}

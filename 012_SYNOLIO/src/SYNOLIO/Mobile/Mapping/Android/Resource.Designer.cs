@@ -1,0 +1,6 @@
+namespace SYNOLIO.Mobile.Mapping.Android
+{
+    public class Resource : global::_Microsoft.Android.Resource.Designer.Resource
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace WebPortalComponent
+{
+    /// <summary>
+    /// Empty type with no members.
+    /// </summary>
+    public class LogonInfo
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace WebPortalComponent.MessageBoxHandler
+{
+    public class PromptResult
+    {
+        public bool Handled { get; internal set; }
+    }
+}

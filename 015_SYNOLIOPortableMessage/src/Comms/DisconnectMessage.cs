@@ -1,0 +1,5 @@
+namespace SYNOLIO.Portable.Message.Comms
+{
+    public class DisconnectMessage : Message, ICommsMessage 
+    { }
+}

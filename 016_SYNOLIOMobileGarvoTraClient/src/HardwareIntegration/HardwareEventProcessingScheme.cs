@@ -1,0 +1,14 @@
+using SYNOLIO.Mobile.GarvoTra.Entity.RFID;
+
+namespace SYNOLIO.Mobile.GarvoTra.Client.HardwareIntegration
+{
+    /// <summary>
+    /// The context in which hardware lift events are processed.
+    /// </summary>
+    public enum HardwareEventProcessingScheme
+    {
+        Unattached,
+        Route,
+        Schedule
+    }
+}

@@ -1,0 +1,11 @@
+namespace SYNOLIO.Mobile.Client.View
+{
+    /// <summary>
+    /// Shows a loading dialog until HideLoadingDialog is called.
+    /// </summary>
+    public interface ILoadingDialog
+    {
+        void ShowLoadingDialog(string message);
+        void HideLoadingDialog();
+    }
+}

@@ -1,0 +1,16 @@
+using SYNOLIO.Mobile.GarvoTra.Entity;
+using SYNOLIO.Mobile.Client.Util;
+
+namespace SYNOLIO.Mobile.GarvoTra.Client.View
+{
+    /// <summary>
+    /// Which panes the phone layout shows.
+    /// </summary>
+    public enum PhoneLayoutEnum
+    {
+        None,
+        Jobs,
+        JobsAndMap,
+        Map
+    }
+}

@@ -1,0 +1,12 @@
+namespace SYNOLIO.Mobile.GarvoTra.Client.View
+{
+    /// <summary>
+    /// Size of the sort icon; NoAction shows no sort action.
+    /// </summary>
+    public enum SortIconType
+    {
+        NoAction, 
+        SmallSort, 
+        BigSort
+    }
+}

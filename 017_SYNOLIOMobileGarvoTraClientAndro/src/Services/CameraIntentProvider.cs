@@ -1,0 +1,28 @@
+using Android.Content;
+using Android.Content.PM;
+using Android.Provider;
+
+using SYNOLIO.Mobile.GarvoTra.Client.Services.Abstract;
+using SYNOLIO.Mobile.Core.IoC;
+
+using AndroidX.AppCompat.App;
+
+using AndroidUri = Android.Net.Uri;
+
+namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Services;
+
+/// <summary>
+/// Resolve can return null, so callers must check before use.
+/// </summary>
+public interface ICameraIntentProviderFactory
+{
+    ICameraIntentProvider? Resolve(AppCompatActivity activity);
+}
+public interface ICameraIntentProvider
+{
+    bool IsAvailable(AppCompatActivity activity);
+    /// <summary>
+    /// The intent can be null; outputPath names the file the capture targets.
+    /// </summary>
+    Intent? CreateCaptureIntent(AppCompatActivity activity, string outputPath);
+}

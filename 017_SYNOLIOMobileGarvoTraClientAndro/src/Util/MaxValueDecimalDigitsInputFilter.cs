@@ -1,0 +1,105 @@
+using Android.Text;
+using Java.Lang;
+using Java.Util;
+using String = Java.Lang.String;
+
+namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Util
+{
+  internal class MaxValueDecimalDigitsInputFilter : Java.Lang.Object, IInputFilter
+  {
+    private readonly int maxValue, minValue, decimalPlaces;
+
+    public MaxValueDecimalDigitsInputFilter(int minValue, int maxValue, int decimalPlaces)
+    {
+      this.minValue = minValue;
+      this.maxValue = maxValue;
+      this.decimalPlaces = decimalPlaces;
+    }
+
+    /// <summary>
+    /// Returning null keeps the edit; an empty string rejects the typed text.
+    /// </summary>
+    public Java.Lang.ICharSequence FilterFormatted(Java.Lang.ICharSequence source, int start, int end, ISpanned dest, int dstart, int dend)
+    {
+      
+      decimal value = 0;
+      string data = string.Empty;
+      // when deleting by swiping right to remove the number, or pressing delete to remove the number.
+      if (source.ToString().Equals(""))
+      {
+       
+        if (dest.ToString() != string.Empty)
+        {
+          // Deletion: this removes every copy of the deleted character, not only the one at
+          // dstart, before the range check.
+          data = dest.ToString().Replace(dest.CharAt(dstart).ToString(), source.ToString());
+          if (decimal.TryParse(data, System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.GetCultureInfo("en-US"), out value))
+          {
+
+            if (isInRange(minValue, maxValue, value))
+            {
+              return null;
+            }
+            else
+            {
+              // Out-of-range deletes put "." in place of the removed text.
+              return new Java.Lang.String(".");
+            }
+          }
+        }
+
+
+      }
+      else// when entering the number.
+      {
+        // Builds the text as it would be after the insert, so the whole value is checked.
+        data = dest.ToString().Insert(dstart, source.ToString());
+        if (decimal.TryParse(data, System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.GetCultureInfo("en-US"), out value) && isInRange(minValue, maxValue, value))
+        {
+          // The text is parsed as en-US, so only "." counts as the decimal point.
+          int decimalPlace = data.IndexOf(".");
+          int length = data.Length;
+          if (decimalPlace >= 0)
+          {
+            // If the user enters ".". then remove it so the user can only enter a whole number as the decimal is not allowed.
+            if (source.Equals("."))
+            {
+              return new Java.Lang.String(string.Empty);
+            }
+
+            // if the typed position is before the decimal place, then it's fine.
+            if (dend < decimalPlace)
+            {
+              return null;
+            }
+
+            // If the number of characters typed is greater than the length of where the decimal - decimalPlace + 1 (the char after the decimal), then remove it.
+            if ((length - decimalPlace) > decimalPlaces + 1)
+            {
+              return new Java.Lang.String(string.Empty);
+            }
+          }
+
+          // If the above conditions pass, then allow the user to type the character.
+          return null;
+        }
+      }
+    
+
+
+
+      // default case, reject the typed characters.
+      return new Java.Lang.String(string.Empty);
+    }
+
+    /// <summary>
+    /// When max is not above min, every value is out of range.
+    /// </summary>
+    private bool isInRange(int min, int max, decimal value)
+    {
+      return max > min && (value >= min && value <= max);
+    }
+
+  }
+
+}

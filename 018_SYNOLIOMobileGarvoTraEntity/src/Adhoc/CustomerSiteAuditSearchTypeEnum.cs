@@ -1,0 +1,20 @@
+namespace SYNOLIO.Mobile.GarvoTra.Entity.Adhoc
+{
+    /// <summary>
+    /// Chooses which field of the search criteria is used; zero, the default, means a customer
+    /// search.
+    /// </summary>
+    public enum CustomerSiteAuditSearchTypeEnum
+    {
+        Customer = 0,
+        Tag = 1,
+        SerialNumber = 2,
+        GPS = 3,
+        /// <summary>
+        /// These two values select preloaded street data or a standard sync rather than a lookup on
+        /// one field.
+        /// </summary>
+        PreloadedStreets = 4,
+        StandardSync = 5
+    }
+}

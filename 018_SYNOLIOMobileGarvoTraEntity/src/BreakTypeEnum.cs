@@ -1,0 +1,28 @@
+namespace SYNOLIO.Mobile.GarvoTra.Entity
+{
+    /// <summary>
+    /// The type of break. 
+    /// </summary>
+    public enum BreakTypeEnum
+    {
+        /// <summary>
+        /// Indicates that the type is a driver break.
+        /// </summary>
+        DriverBreak = 1,
+
+        /// <summary>
+        /// Indicates that the type is a waiting break.
+        /// </summary>
+        WaitingBreak = 2,
+
+        /// <summary>
+        /// Indicates that the type is a meal break.
+        /// </summary>
+        MealBreak = 3,
+
+        /// <summary>
+        /// Indicates that the type is ad-hoc.
+        /// </summary>
+        AdhocBreak = 4
+    }
+}

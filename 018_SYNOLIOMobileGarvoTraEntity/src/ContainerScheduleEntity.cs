@@ -1,0 +1,7 @@
+namespace SYNOLIO.Mobile.GarvoTra.Entity
+{
+    public class ContainerScheduleEntity : ScheduleEntity
+    {
+
+    }
+}

@@ -1,0 +1,19 @@
+namespace SYNOLIO.Mobile.GarvoTra.Entity
+{
+    /// <summary>
+    /// Indicates the source for a Job Group
+    /// </summary>
+    public enum JobGroupType : int
+    {
+        /// <summary>
+        /// The
+        /// group
+        /// is
+        /// for
+        /// a
+        /// Brokerage
+        /// item
+        /// </summary>
+        Brokerage = 1
+    }
+}

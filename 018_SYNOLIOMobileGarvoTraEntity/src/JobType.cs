@@ -1,0 +1,73 @@
+namespace SYNOLIO.Mobile.GarvoTra.Entity
+{
+    /// <summary>
+    /// Indicates the type of job.
+    /// </summary>
+    public enum JobType : int
+    {
+        /// <summary>
+        /// Indicates that the job type is unspecified.
+        /// </summary>
+        Unspecified = 0,
+
+        /// <summary>
+        /// Indicates that the job type is a delivery.
+        /// </summary>
+        Delivery = 1,
+
+        /// <summary>
+        /// Indicates that the job type is a removal.
+        /// </summary>
+        Removal = 2,
+
+        /// <summary>
+        /// Indicates that the job type is an exchange.
+        /// </summary>
+        Exchange = 3,
+
+        /// <summary>
+        /// Indicates that the job type is a repair.
+        /// </summary>
+        Repair = 4,
+
+        /// <summary>
+        /// Indicates that the job type is an installation.
+        /// </summary>
+        Installation = 5,
+
+        /// <summary>
+        /// Indicates that the job type is a collection.
+        /// </summary>
+        Collection = 6,
+
+        /// <summary>
+        /// Indicates that the job type is a flexible pre priced work item.
+        /// </summary>
+        FlexiblePrePriced = 7,
+
+        /// <summary>
+        /// Indicates that the job type represents a scan.
+        /// </summary>
+        Scan = 8,
+
+        /// <summary>
+        /// Indicates that the job type is a nested job.
+        /// </summary>
+        Nested = 9,
+
+        /// <summary>
+        /// Indicates that the job type is a transfer job.
+        /// </summary>
+        Transfer = 10,
+
+        /// <summary>
+        /// Indicates that the job type is a material sale.
+        /// </summary>
+        MaterialSale = 11,
+
+        /// <summary>
+        /// Added at the end so the integer values already in use keep their meaning.
+        /// </summary>
+        GateArrival = 12,
+    }
+}

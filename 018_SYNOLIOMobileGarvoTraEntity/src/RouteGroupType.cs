@@ -1,0 +1,17 @@
+namespace SYNOLIO.Mobile.GarvoTra.Entity
+{
+    /// <summary>
+    /// Indicates the parent source of a <code>RouteGroupEntity</code>.
+    /// </summary>
+    public enum RouteGroupType : int
+    {
+        /// <summary>
+        /// The group is for a route.
+        /// </summary>
+        Route = 0,
+        /// <summary>
+        /// The group is for a schedule.
+        /// </summary>
+        Schedule = 1
+    }
+}
