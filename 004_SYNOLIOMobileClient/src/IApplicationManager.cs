@@ -7,33 +7,22 @@ using SYNOLIO.Mobile.Client.Broadcast;
 using SYNOLIO.Mobile.Client.Configuration;
 using SYNOLIO.Mobile.Client.Controller;
 using SYNOLIO.Mobile.Client.DeviceInformation;
-using SYNOLIO.Mobile.Client.Errors;
 using SYNOLIO.Mobile.Client.HardwareIntegration;
 using SYNOLIO.Mobile.Client.Images;
 using SYNOLIO.Mobile.Client.IO;
 using SYNOLIO.Mobile.Client.Log;
-using SYNOLIO.Mobile.Client.Log.LogProvider;
 using SYNOLIO.Mobile.Client.Persistance;
 using SYNOLIO.Mobile.Client.Persistance.Encryption;
 using SYNOLIO.Mobile.Client.RTSP;
 using SYNOLIO.Mobile.Client.Request;
-using SYNOLIO.Mobile.Client.Request.Completion;
 using SYNOLIO.Mobile.Client.Request.Location;
-using SYNOLIO.Mobile.Client.Response;
 using SYNOLIO.Mobile.Client.Sync;
 using SYNOLIO.Mobile.Client.Sync.Handler;
-using SYNOLIO.Mobile.Client.Sync.Handler.Files;
-using SYNOLIO.Mobile.Client.Sync.Resolution;
-using SYNOLIO.Mobile.Client.Toaster;
 using SYNOLIO.Mobile.Client.Update;
 using SYNOLIO.Mobile.Entity;
 using SYNOLIO.Mobile.Hardware.Services.Integration.Client.Messaging.v1;
-using SYNOLIO.Mobile.Resources;
 using SYNOLIO.Security;
 using SYNOLIO.Mobile.Client.Persistance.Backup;
-using SYNOLIO.Mobile.Client.Services;
-using SYNOLIO.Mobile.Client.Controllers.HardwareIntegration.Agents;
-using GeofenceEventHandler = SYNOLIO.Mobile.Client.Sync.Handler.GeofenceEventHandler;
 using FileManager = SYNOLIO.Mobile.Client.IO.FileManager;
 using StatusAwareMobileEntity = SYNOLIO.Mobile.Entity.StatusAwareMobileEntity;
 
@@ -54,7 +43,7 @@ namespace SYNOLIO.Mobile.Client
         /// </summary>
         int? ReloadRouteId { get; set; }
         bool ConfigurationInitialised { get; }
-        string DemoName { get; }
+        string DemoName { get; set; }
         string DeviceName { get; }
         string DeviceFriendlyName { get; set; }
         string DeviceFriendlyNameFilePath { get; }
@@ -87,7 +76,7 @@ namespace SYNOLIO.Mobile.Client
         event EventHandler<StopListTriggeredEvent> HWServicesStopListTriggeredEventReceived;
         event EventHandler ServerSynchronisationStopped;
 
-        bool IsDemo { get; }
+        bool IsDemo { get; set; }
         bool IsHardwareServicesConfigured { get; }
         /// <summary>
         /// Lets the login screen tell a network failure apart from rejected credentials.
@@ -134,7 +123,7 @@ namespace SYNOLIO.Mobile.Client
 
         void ForceSyncForNewGuid(string guid);
 
-        void Logout(IController callingController);
+        void Logout(IController callingController = null);
 
         /// <summary>
         /// Takes the password already encrypted; passing plain text here would store or compare the
@@ -190,5 +179,8 @@ namespace SYNOLIO.Mobile.Client
         /// </summary>
         void StartStopListSync();
         void StopStopListSync();
+
+        LoginStatus LoginWithPin(string username, string password, string pin, ref string errorMessage);
+        IDataAccess GetDataAccess();
     }
 }

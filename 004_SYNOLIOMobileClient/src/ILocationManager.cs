@@ -2,8 +2,6 @@ using SYNOLIO.Mobile.Client.Controller;
 using SYNOLIO.Mobile.Client.Request;
 using SYNOLIO.Mobile.Client.Request.Location;
 using SYNOLIO.Mobile.Entity;
-using Plugin.BLE;
-using Plugin.BLE.Abstractions.EventArgs;
 
 namespace SYNOLIO.Mobile.Client
 {

@@ -12,7 +12,17 @@ namespace SYNOLIO.Mobile.Client
         DEFAULT,
         SUCCESS,
         WARNING,
-        ERROR
+        ERROR,
+        None = DEFAULT,
+        Info = DEFAULT,
+        INFO = DEFAULT,
+        Standard = DEFAULT,
+        Information = DEFAULT,
+        Informing = DEFAULT,
+        Success = SUCCESS,
+        Warning = WARNING,
+        Error = ERROR,
+        Failure = ERROR
     }
     /// <summary>
     /// Values start at 1, so a zero duration is not a defined member.
@@ -21,5 +31,9 @@ namespace SYNOLIO.Mobile.Client
     {
         SHORT = 1,
         LONG = 2,
+        Short = SHORT,
+        LENGTH_SHORT = SHORT,
+        Medium = LONG,
+        Long = LONG,
     }
 }

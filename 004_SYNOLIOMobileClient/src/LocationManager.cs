@@ -133,9 +133,9 @@ namespace SYNOLIO.Mobile.Client
         /// Returns whatever a callback assigned before the outer Broadcast returned, and null if
         /// none did. If this call started the service, it stops it again after reading.
         /// </summary>
-        public static Location GetLocationOneTime(IController callingController, bool waitForValidLocation = false)
+        public static Request.Location.Location GetLocationOneTime(IController callingController, bool waitForValidLocation = false, bool includeLocationBreadcrumb = false)
         {
-            Location returnLocation = null;
+            Request.Location.Location returnLocation = null;
 
             callingController.Broadcast(new IsLocationServiceRunningMessage(callingController, delegate (bool isStarted)
             {
@@ -147,7 +147,7 @@ namespace SYNOLIO.Mobile.Client
                     {
                         if (startedSuccessfully)
                         {
-                            callingController.Broadcast(new GetCurrentLocationMessage(callingController, waitForValidLocation, delegate (Location foundLocation)
+                            callingController.Broadcast(new GetCurrentLocationMessage(callingController, waitForValidLocation, delegate (Request.Location.Location foundLocation)
                             {
                                 returnLocation = foundLocation;
 
@@ -164,7 +164,7 @@ namespace SYNOLIO.Mobile.Client
                 {
                     // If the service was already running it is left running, and
                     // waitForValidLocation is not passed on.
-                    callingController.Broadcast(new GetCurrentLocationMessage(callingController, false, delegate (Location foundLocation)
+                    callingController.Broadcast(new GetCurrentLocationMessage(callingController, false, delegate (Request.Location.Location foundLocation)
                     {
                         returnLocation = foundLocation;
                     }));
@@ -208,7 +208,7 @@ namespace SYNOLIO.Mobile.Client
         {
             while (!killThread)
             {
-                owner.Broadcast(new GetCurrentLocationMessage(owner, false, delegate (Location location)
+                owner.Broadcast(new GetCurrentLocationMessage(owner, false, delegate (Request.Location.Location location)
                 {
                     if (location != null)
                     {

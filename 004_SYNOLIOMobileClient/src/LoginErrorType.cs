@@ -5,7 +5,9 @@ namespace SYNOLIO.Mobile.Client
     /// </summary>
     public enum LoginErrorType
     {
+        None = -1,
         UnSpecified = 0,
-        LoginAttemptOtherThanDriver = 1
+        LoginAttemptOtherThanDriver = 1,
+        WrongLoginAttemptLogin = LoginAttemptOtherThanDriver
     }
 }

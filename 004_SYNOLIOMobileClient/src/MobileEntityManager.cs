@@ -1,6 +1,5 @@
 using SYNOLIO.Broadcast;
 using SYNOLIO.Mobile.Broadcast.Notification;
-using SYNOLIO.Mobile.Client.Entities;
 using SYNOLIO.Mobile.Client.Sync;
 using SYNOLIO.Mobile.Client.Sync.Handler;
 using SYNOLIO.Mobile.Client.Utils;

@@ -1,3 +1,4 @@
+using System.IO;
 using SYNOLIO.Broadcast;
 using SYNOLIO.Mobile.Broadcast.Notification;
 

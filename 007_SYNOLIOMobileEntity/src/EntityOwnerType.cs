@@ -12,6 +12,21 @@ namespace SYNOLIO.Mobile.Entity
         VehicleCheck = 5,
         Vehicle = 6,
         RouteJob = 7,
-        ScheduleGroup = 8
+        ScheduleGroup = 8,
+        CollectionRoute = 9,
+        LiftRoute = 10,
+        VehicleRoute = 11,
+        RouteCollection = 12,
+        RouteMaintenance = 13,
+        WashRoute = 14,
+        Tank = 15,
+        Resource = 16,
+        EntityGroup = 17,
+        Asset = 18,
+        StartedStartTrip = 19,
+        Job = 20,
+        ROUTE = Route,
+        VEHICLE = Vehicle,
+        RouteJobEntity = RouteJob
     };
 }

@@ -8,6 +8,9 @@ namespace SYNOLIO.Mobile.Entity
         Default,
         Disconnected,
         Connected,
-        ConnectedWithIssues
+        ConnectedWithIssues,
+        Connecting,
+        Error,
+        ConnectedWithError = ConnectedWithIssues
     }
 }

@@ -7,6 +7,10 @@ namespace SYNOLIO.Mobile.Entity
         /// </summary>
         Manual,
         GPS,
-        Tag
+        Tag,
+        Automatic,
+        AllocationOnly,
+        Gps = GPS,
+        Matched = Manual
     };
 }

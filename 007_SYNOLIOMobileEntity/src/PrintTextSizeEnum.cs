@@ -7,6 +7,11 @@ namespace SYNOLIO.Mobile.Entity
         /// </summary>
         SMALL,
         MEDIUM,
-        LARGE
+        LARGE,
+        SmallBold,
+        LargeBold,
+        Size30px,
+        Small = SMALL,
+        Medium = MEDIUM
     }
 }

@@ -11,5 +11,10 @@ namespace SYNOLIO.Mobile.Entity
         Unavailable,
         Optional,
         Mandatory,
+        Required = Mandatory,
+        NotRequired = Optional,
+        NotAvailable = Unavailable,
+        Hidden = Unavailable,
+        HideControl = Unavailable,
     }
 }

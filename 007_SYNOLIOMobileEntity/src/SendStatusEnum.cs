@@ -43,6 +43,13 @@ namespace SYNOLIO.Mobile.Entity
         /// <summary>
         /// This value is 12 rather than 9 because the numbers match the server codes.
         /// </summary>
-        CancelDeletedRequestOffice = 12
+        CancelDeletedRequestOffice = 12,
+        Unknown = Unspecified,
+        Downloaded = Pending,
+        Completed = Complete,
+        DownloadedDeletedRecord = CancelRequestOffice,
+        Cancelled = CancelConfirmed,
+        DownloadedUpdatedRecord = ForcedResend,
+        Delete = CancelDeletedRequestOffice
     }
 }

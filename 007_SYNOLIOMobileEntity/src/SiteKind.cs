@@ -8,6 +8,11 @@ namespace SYNOLIO.Mobile.Entity
         CompanyOutlet,
         RefuelDepot,
         DisposalSite,
-        CustomerSite
+        CustomerSite,
+        WorkItem,
+        Customer = CustomerSite,
+        Refuel = RefuelDepot,
+        Supplier = DisposalSite,
+        LandfillSite = DisposalSite
     }
 }

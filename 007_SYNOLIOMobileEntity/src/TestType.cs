@@ -9,7 +9,19 @@ namespace SYNOLIO.Mobile.Entity
         INFO,
         FAIL,
         WARN,
-        PASS
+        PASS,
+        Undefined = UNKNOWN,
+        Pending = UNKNOWN,
+        Information = INFO,
+        Fail = FAIL,
+        Failed = FAIL,
+        Error = FAIL,
+        Critical = FAIL,
+        Warn = WARN,
+        Warning = WARN,
+        Pass = PASS,
+        Success = PASS,
+        Allow = PASS
     }
 
     public enum TestTypeEnum
@@ -20,7 +32,13 @@ namespace SYNOLIO.Mobile.Entity
         /// <summary>
         /// FeatureEnabled is 3. The numbers are explicit, so they must not be renumbered.
         /// </summary>
-        FeatureEnabled = 3
+        FeatureEnabled = 3,
+        All = OnDevice,
+        MobileSettings = MobileDiagnostic,
+        Webservice = MobileDiagnostic,
+        ERPService = ERPDiagnostic,
+        ERPServer = ERPDiagnostic,
+        EnabledFeatures = FeatureEnabled
     }
 
 }

@@ -6,6 +6,8 @@ namespace SYNOLIO.Mobile.Entity
         /// VehicleCode is 0 and is the default.
         /// </summary>
         VehicleCode,
-        RegistrationNumber
+        RegistrationNumber,
+        RegistrationNo = RegistrationNumber,
+        REGISTRATION_NO = RegistrationNumber
     }
 }

@@ -11,6 +11,8 @@ using SYNOLIO.Mobile.Hardware.Services.Interface;
 
 namespace SYNOLIO.Mobile.Hardware.Services.Integration.Client.Messaging.v1
 {
+    using Log = SYNOLIO.Portable.Message.Log;
+
     /// <summary>
     /// Base for clients that send signed envelopes of type TEnvelope through a single messenger.
     /// Derived classes supply the messenger through SetMessenger and expose typed operations built
@@ -242,7 +244,7 @@ namespace SYNOLIO.Mobile.Hardware.Services.Integration.Client.Messaging.v1
 
             // Published records that arrive while this request is pending are raised on the thread
             // pool. A slow RecordPublished subscriber therefore cannot block the messenger's
-            // receipt thread.
+            // receipt thread. The response to this request ends the wait.
             EventHandler<MessageReceiptEventArgs> receiptHandler = (object s, MessageReceiptEventArgs e) =>
             {
                 if (e.Receipt.Message is PublishedRecordMessage)
@@ -262,6 +264,19 @@ namespace SYNOLIO.Mobile.Hardware.Services.Integration.Client.Messaging.v1
                             if (t.IsFaulted)
                                 SYNOLIO.Portable.Message.Log.Exception(t.Exception, $"Exception thrown by {nameof(RecordPublished)} event handler.");
                         });
+                }
+                else if (e.Receipt.Message is TResponse responseMessage && responseMessage.RequestId == request.RequestId)
+                {
+                    // The response carries the RequestId of the request it answers.
+                    try
+                    {
+                        response = responseMessage;
+                        waitForResponse.Set();
+                    }
+                    catch (ObjectDisposedException)
+                    {
+                        // ignore
+                    }
                 }
             };
 
@@ -405,8 +420,8 @@ namespace SYNOLIO.Mobile.Hardware.Services.Integration.Client.Messaging.v1
             if (wasDisconnected)
                 throw new Exception("Connection was lost before response received.");
 
-            // A wake-up without a fault or disconnect is still treated as a timeout unless
-            // `response` holds a value.
+            // A wake-up without a fault or disconnect is treated as a timeout unless the response
+            // arrived.
             if (!responded || response == null)
                 throw new TimeoutException($"Failed to get a response within {nameof(RequestTimeout)}");
 

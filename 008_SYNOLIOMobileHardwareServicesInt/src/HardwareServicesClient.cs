@@ -1,5 +1,4 @@
 using SYNOLIO.Mobile.Hardware.Services.Integration.Messaging.Messages.v1;
-using SYNOLIO.Mobile.Hardware.Services.Integration.Messaging.Messages.v1.AcknowledgeReceipt;
 using SYNOLIO.Mobile.Hardware.Services.Interface;
 using SYNOLIO.Portable.Message.Envelope;
 using Newtonsoft.Json;

@@ -28,7 +28,12 @@ namespace SYNOLIO.Mobile.Hardware.Services.Integration.Client.Messaging.v1
         /// <summary>
         /// The subscription denotes receipt of stop list update events within the External hardware
         /// </summary>
-        StoplistUpdated
+        StoplistUpdated,
+
+        IncomingLiftRecord = NewLifts,
+        IncomingStatusUpdate = StatusUpdates,
+        IncomingTriggeredEvent = HardwareTriggeredEvents,
+        StoplistUpdate = StoplistUpdated
 
     }
 }

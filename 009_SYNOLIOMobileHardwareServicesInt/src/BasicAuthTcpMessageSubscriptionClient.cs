@@ -1,6 +1,6 @@
 using System;
 using SYNOLIO.Mobile.Hardware.Services.Integration.Messaging.Messages.v1;
-using SYNOLIO.Message.Comms.Subscription;
+using SYNOLIO.Portable.Message.Comms.Subscription.Messages;
 using SYNOLIO.Portable.Message;
 using SYNOLIO.Portable.Message.Comms;
 using SYNOLIO.Portable.Message.Comms.Subscription;

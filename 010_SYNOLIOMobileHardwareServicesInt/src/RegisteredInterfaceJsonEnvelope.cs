@@ -6,11 +6,12 @@ using SYNOLIO.Mobile.Hardware.Services.Interface;
 using SYNOLIO.Portable.Message.Envelope;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
-using Log = SYNOLIO.Portable.Message.Log;
 using IMessage = SYNOLIO.Portable.Message.IMessage;
 
 namespace SYNOLIO.Mobile.Hardware.Services.Integration.Messaging.Messages.v1
 {
+    using Log = SYNOLIO.Portable.Message.Log;
+
     /// <summary>
     /// JSON envelope whose serializer writes interface type names for registered concrete types
     /// and, when reading, builds the mapped concrete classes.

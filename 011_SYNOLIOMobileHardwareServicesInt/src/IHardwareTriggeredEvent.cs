@@ -14,7 +14,9 @@ namespace SYNOLIO.Mobile.Hardware.Services.Interface
         Off,
         Flexible,
         GeoFenceIn,
-        GeoFenceOut
+        GeoFenceOut,
+        ZeroWeightCONSECUTIVELift = ZeroWeightCount,
+        NoRFIDCONSECUTIVETagLift = NoRFIDReadCount
     }
 
     /// <summary>

@@ -17,7 +17,7 @@ namespace SYNOLIO.Portable.Message
         event EventHandler<MessageChannelFaultEventArgs> ChannelFaulted;
         void OpenChannel(IMessageChannel channel);
         void CloseChannel(string channelName);
-        void CloseAllChannels(bool throwExceptions);
+        void CloseAllChannels(bool throwExceptions = true);
         void Send<TEnvelope>(
             string channelName,
             IMessage message

@@ -1,54 +1,25 @@
 #nullable disable
 
 using SYNOLIO.Broadcast;
-using SYNOLIO.Data.Entity;
 using SYNOLIO.Mobile.Client;
 using SYNOLIO.Mobile.Client.Broadcast.Dialog;
 using SYNOLIO.Mobile.Client.Broadcast.Entity;
-using SYNOLIO.Mobile.Client.Extensions;
 using SYNOLIO.Mobile.Client.Request.Dialog;
 using SYNOLIO.Mobile.GarvoTra.Client.Collection.Route;
 using SYNOLIO.Mobile.GarvoTra.Client.Controller;
-using SYNOLIO.Mobile.GarvoTra.Client.Exceptions;
-using SYNOLIO.Mobile.GarvoTra.Client.Request.Document;
 using SYNOLIO.Mobile.GarvoTra.Client.Util;
 using SYNOLIO.Mobile.GarvoTra.Entity;
-using SYNOLIO.Mobile.GarvoTra.Entity.Broadcast;
 using SYNOLIO.Mobile.Entity;
 using SYNOLIO.Mobile.Entity.Util;
-using SYNOLIO.Mobile.Enum;
 using SYNOLIO.Mobile.Hardware;
-using SYNOLIO.Mobile.Logging;
-using SYNOLIO.Mobile.Util;
-using SYNOLIO.Mobile.Client.Broadcast.Status;
 using SYNOLIO.Mobile.Client.Broadcast.Controller;
-using SYNOLIO.Mobile.GarvoTra.Client.Broadcast.Route;
 using System.Collections;
 using Newtonsoft.Json;
-using SYNOLIO.Mobile.GarvoTra.Client.Broadcast.Hardware;
-using SYNOLIO.Mobile.Collection;
-using SYNOLIO.Mobile.Client.Broadcast.Async;
-using SYNOLIO.Mobile.Client.Broadcast.Status.Entity;
-using SYNOLIO.Mobile.GarvoTra.Client.Response.Document;
 using SYNOLIO.Mobile.GarvoTra.Client.Resources;
-using ContactSitesEntity = SYNOLIO.Mobile.GarvoTra.Entity.ContactSitesEntity;
-using DocumentEntity = SYNOLIO.Mobile.GarvoTra.Entity.DocumentEntity;
-using IDocumentEntity = SYNOLIO.Mobile.GarvoTra.Entity.IDocumentEntity;
-using Location = SYNOLIO.Mobile.Entity.Location;
-using SYNOLIO.Mobile.GarvoTra.Client.Util.Event;
-using SYNOLIO.Mobile.GarvoTra.Client.Broadcast.Task;
-using SYNOLIO.Mobile.GarvoTra.Client.Constants;
-using SYNOLIO.Mobile.GarvoTra.Entity.Broadcast.Event;
 using SYNOLIO.Mobile.Client.Controller;
 using SYNOLIO.Mobile.Client.Request;
-using SYNOLIO.Mobile.Client.Response;
 using SYNOLIO.Mobile.Client.View;
 using SYNOLIO.Mobile.GarvoTra.Client.View;
-using SYNOLIO.Mobile.GarvoTra.Logging;
-using ILogEntry = SYNOLIO.Mobile.Logging.ILogEntry;
-using SYNOLIO.Mobile.GarvoTra.Client.Request.Audit;
-using SYNOLIO.Mobile.Client.Broadcast.Audit;
-using SYNOLIO.Mobile.GarvoTra.Entity.Broadcast.Audit;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client
 {
@@ -206,7 +177,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
             {
                 // A route group with no reason, or reason id 0, only closes the open groups; any
                 // other reason rejects every open visit and job first.
-                if (routeGroup.IsRouteGroup && (reason == null || reason.ReasonId == 0))
+                if (routeGroup.IsRouteGroup() && (reason == null || reason.ReasonId == 0))
                 {
                     DoRouteGroupRejection(reason);
                     return;
@@ -224,9 +195,10 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
             }
 
             // The update runs whenever the signature screen closes, whether or not a signature was
-            // taken.
+            // taken. A captured signature is kept on the group.
             Broadcast(new ShowControllerMessage<SignatureCaptureController>(this, onClosed: delegate (object sender, ControllerClosedEventArgs e)
             {
+                if (e?.ControllerResult is byte[] sigCapBytes) routeGroup.Signature = sigCapBytes;
                 UpdateRouteItems();
             }));
         }

@@ -1,17 +1,12 @@
 using SYNOLIO.Broadcast;
-using SYNOLIO.Mobile.GarvoTra.Client.Broadcast.Collection.Route;
 using SYNOLIO.Mobile.GarvoTra.Client.Collection.Route;
-using SYNOLIO.Mobile.GarvoTra.Client.Exception;
 using SYNOLIO.Mobile.GarvoTra.Client.HardwareIntegration;
 using SYNOLIO.Mobile.GarvoTra.Client.JobSearch;
-using SYNOLIO.Mobile.GarvoTra.Client.Presenter;
 using SYNOLIO.Mobile.GarvoTra.Client.Resources;
 using SYNOLIO.Mobile.GarvoTra.Client.Sync;
 using SYNOLIO.Mobile.GarvoTra.Client.Util;
 using SYNOLIO.Mobile.GarvoTra.Client.View;
 using SYNOLIO.Mobile.GarvoTra.Entity;
-using SYNOLIO.Mobile.GarvoTra.Server.Client.ServiceContract;
-using SYNOLIO.Mobile.GarvoTra.Server.Client.ServiceContract.Collection.Route;
 using SYNOLIO.Mobile.Broadcast.Notification;
 using SYNOLIO.Mobile.Client;
 using SYNOLIO.Mobile.Client.Broadcast.Controller;
@@ -21,23 +16,13 @@ using SYNOLIO.Mobile.Client.Configuration;
 using SYNOLIO.Mobile.Client.Controller;
 using SYNOLIO.Mobile.Client.IO;
 using SYNOLIO.Mobile.Client.Request.Dialog;
-using SYNOLIO.Mobile.Client.Validation;
-using SYNOLIO.Mobile.Core;
 using SYNOLIO.Mobile.Entity;
-using SYNOLIO.Mobile.Hardware.Services.Interface.AGV;
-using SYNOLIO.Mobile.Hardware.Services.Interface.AU;
-using SYNOLIO.Mobile.Hardware.Services.Interface.BU;
-using SYNOLIO.Mobile.Hardware.Services.Interface.TruckScanner;
-using SYNOLIO.Mobile.Hardware.Services.Interface.Weigh;
-using SYNOLIO.Mobile.RFID.Services.Interface;
-using SYNOLIO.Mobile.Server.WCF.ServiceReference.Core.Entity;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using SYNOLIO.Mobile.GarvoTra.Client.CSData;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client
 {

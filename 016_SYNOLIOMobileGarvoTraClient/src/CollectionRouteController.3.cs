@@ -1,23 +1,14 @@
-using SYNOLIO.Broadcast.Interaction;
-using SYNOLIO.Data.Helpers;
 using SYNOLIO.Mobile.GarvoTra.Client.Util;
 using SYNOLIO.Mobile.GarvoTra.Client.View;
 using SYNOLIO.Mobile.GarvoTra.Entity;
-using SYNOLIO.Mobile.GarvoTra.Entity.Helper;
 using SYNOLIO.Mobile.Broadcast.Notification;
 using SYNOLIO.Mobile.Client;
 using SYNOLIO.Mobile.Client.Broadcast.Entity;
-using SYNOLIO.Mobile.Client.Broadcast.Interaction;
 using SYNOLIO.Mobile.Client.Controller;
-using SYNOLIO.Mobile.Client.Service.Impl;
-using SYNOLIO.Mobile.Client.Util;
 using SYNOLIO.Mobile.Client.View;
 using SYNOLIO.Mobile.Entity;
 using SYNOLIO.Mobile.Entity.Util;
 using GalaSoft.MvvmLight.Messaging;
-using Microsoft.Maui.Devices.Sensors;
-using Microsoft.Maui.Dispatching;
-using Microsoft.Maui.Storage;
 using Microsoft.VisualBasic;
 using System;
 using System.Collections.Generic;
@@ -26,7 +17,6 @@ using System.Linq;
 using System.Net.Mail;
 using System.Threading;
 using System.Threading.Tasks;
-using CollectionRouteViewModel = SYNOLIO.Mobile.GarvoTra.Client.Collection.Route.CollectionRouteViewModel;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client
 {

@@ -1,5 +1,4 @@
 using SYNOLIO.GPSMatching;
-using SYNOLIO.Mobile.GarvoTra.Client.Broadcast.General;
 using SYNOLIO.Mobile.GarvoTra.Client.LocalPersistence;
 using SYNOLIO.Mobile.GarvoTra.Client.Util;
 using SYNOLIO.Mobile.GarvoTra.Client.View;

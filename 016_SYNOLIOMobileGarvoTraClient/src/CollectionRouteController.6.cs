@@ -1,37 +1,25 @@
-using SYNOLIO.Mobile.GarvoTra.Client.Debug.Simulator;
-using SYNOLIO.Mobile.GarvoTra.Client.View.MapProvider.Geofence;
-using SYNOLIO.Mobile.GarvoTra.Client.View.MapProvider.Marker;
 using SYNOLIO.Mobile.Entity.Mapping;
 using System.Collections.Concurrent;
 using SYNOLIO.Mobile.GarvoTra.Client.Extensions;
-using SYNOLIO.Mobile.GarvoTra.Client.Processors;
 using SYNOLIO.Mobile.GarvoTra.Client.Util;
 using SYNOLIO.Mobile.Client.GPS;
 using SYNOLIO.Mobile.Client.IO;
-using SYNOLIO.Mobile.Client.Validation;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client
 {
     using SYNOLIO.Mobile.GarvoTra.Client.Collection.Route;
     using SYNOLIO.Mobile.GarvoTra.Client.Collection.Route.Items;
     using SYNOLIO.Mobile.GarvoTra.Client.Collection.Route.Vehicle;
-    using SYNOLIO.Mobile.GarvoTra.Client.GPS;
     using SYNOLIO.Mobile.GarvoTra.Client.Resources;
     using SYNOLIO.Mobile.GarvoTra.Client.Util;
     using SYNOLIO.Mobile.GarvoTra.Client.View;
-    using SYNOLIO.Mobile.GarvoTra.Client.View.MapProvider;
     using SYNOLIO.Mobile.GarvoTra.Entity;
     using SYNOLIO.Mobile.Client.Broadcast;
     using SYNOLIO.Mobile.Client.Broadcast.Dialog;
     using SYNOLIO.Mobile.Client.Broadcast.Entity;
     using SYNOLIO.Mobile.Client.Broadcast.IO;
-    using SYNOLIO.Mobile.Client.Core.Configuration;
-    using SYNOLIO.Mobile.Client.Extensions;
     using SYNOLIO.Mobile.Client.Request.Dialog;
-    using SYNOLIO.Mobile.Client.ResourceValidator;
     using SYNOLIO.Mobile.Entity;
-    using SYNOLIO.Mobile.Entity.Configuration;
-    using SYNOLIO.Mobile.Utility.Tracing;
     using System;
     using System.Collections.Generic;
     using System.Linq;

@@ -1,40 +1,17 @@
-using SYNOLIO.Data.Entities;
-using SYNOLIO.Mobile.GarvoTra.Client.Broadcast.LoadOnDock;
 using SYNOLIO.Mobile.GarvoTra.Client.Collection.Route;
-using SYNOLIO.Mobile.GarvoTra.Client.Hardware.Router;
 using SYNOLIO.Mobile.GarvoTra.Client.Resources;
 using SYNOLIO.Mobile.GarvoTra.Client.Settings;
-using SYNOLIO.Mobile.GarvoTra.Client.ShiftInformation.LoadOnDock;
 using SYNOLIO.Mobile.GarvoTra.Client.Util;
 using SYNOLIO.Mobile.GarvoTra.Client.View;
-using SYNOLIO.Mobile.GarvoTra.Client.ViewModel.Route;
-using SYNOLIO.Mobile.GarvoTra.Client.ViewModel.Route.Element;
-using SYNOLIO.Mobile.GarvoTra.Core.Manager;
 using SYNOLIO.Mobile.GarvoTra.Entity;
-using SYNOLIO.Mobile.GarvoTra.Entity.Util;
-using SYNOLIO.Mobile.GarvoTra.Server.Entity.Route.Summary;
-using SYNOLIO.Mobile.GarvoTra.Server.Wcf.ServiceContract.Core.LoadOnDock;
-using SYNOLIO.Mobile.GarvoTra.Server.Wcf.ServiceContract.Core.Route;
-using SYNOLIO.Mobile.GarvoTra.Server.Wcf.ServiceReference.Core.LoadOnDock;
-using SYNOLIO.Mobile.GarvoTra.Server.Wcf.ServiceReference.Core.Route;
-using SYNOLIO.Mobile.GarvoTra.Server.Wcf.ServiceReference.Core.Workflow;
 using SYNOLIO.Mobile.Client;
 using SYNOLIO.Mobile.Client.Broadcast.Controller;
 using SYNOLIO.Mobile.Client.Broadcast.Dialog;
 using SYNOLIO.Mobile.Client.Broadcast.Entity;
-using SYNOLIO.Mobile.Client.Broadcast.Fragment;
-using SYNOLIO.Mobile.Client.Broadcast.Media;
-using SYNOLIO.Mobile.Client.Broadcast.Selector.Business;
-using SYNOLIO.Mobile.Client.Collection.MultiSelect;
-using SYNOLIO.Mobile.Client.Collection.Utility;
 using SYNOLIO.Mobile.Client.Controller;
 using SYNOLIO.Mobile.Client.Request.Dialog;
-using SYNOLIO.Mobile.Client.Request.Settings;
-using SYNOLIO.Mobile.Client.Util;
-using SYNOLIO.Mobile.Configuration.Route;
 using SYNOLIO.Mobile.Entity;
 using SYNOLIO.Mobile.Entity.Util;
-using SYNOLIO.Mobile.Server.Wcf.ServiceReference.Entity;
 using Autofac;
 using Microsoft.Extensions.DependencyInjection;
 using System;
@@ -297,12 +274,26 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
                 case WorkItemType.Visit:
                     var routeVisitCallout = routeItem as RouteVisitEntity;
                     routeVisitCallout.CompletedTimestamp = DateTime.UtcNow;
-                    Broadcast(new SaveEntityMessage<RouteVisitEntity>(routeVisitCallout, () => { }));
+                    Broadcast(new SaveEntityMessage<RouteVisitEntity>(routeVisitCallout, () =>
+                    {
+                        // The visit is removed from the local list before the reject is broadcast.
+                        ModifyWorkItems(workItems => workItems.RemoveAll(x => x.WorkItemType.Equals(WorkItemType.RouteVisit) && x.WorkItemId.Equals(routeVisitCallout.RouteVisitId)));
+                        Broadcast(new RejectEntityMessage<RouteVisitEntity>(routeVisitCallout, async () =>
+                        {
+                            await SendWorkItemsToViewAsync();
+                            SetSelectNextWorkItem();
+                        }));
+                    }));
                     break;
 
                 case WorkItemType.Haul:
                     var routeJobCallout = routeItem as RouteJobEntity;
-                    Broadcast(new SaveEntityMessage<RouteJobEntity>(routeJobCallout, () => { }));
+                    Broadcast(new SaveEntityMessage<RouteJobEntity>(routeJobCallout, () =>
+                    {
+                        // Unlike a rejected visit, a rejected job only refreshes the view.
+                        ModifyWorkItems(workItems => workItems.RemoveAll(x => x.WorkItemType.Equals(WorkItemType.RouteJob) && x.WorkItemId.Equals(routeJobCallout.RouteJobId)));
+                        Broadcast(new RejectEntityMessage<RouteJobEntity>(routeJobCallout, async () => await SendWorkItemsToViewAsync()));
+                    }));
                     break;
             }
         }
@@ -469,6 +460,167 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
             // selection is cleared.
             this.SelectedWorkItem = routeGroup is not null ? this.PresentedWorkItems.FirstOrDefault() : null;
             this.View.ConfigureWorkItemActionBar();
+        }
+
+        private async void AcceptCallouts(List<IRouteItemEntity> callouts, int calloutCount, int? parentGroupId)
+        {
+            foreach (var callout in callouts)
+            {
+                callout.IsCalloutAccepted = true;
+                UpdateActionedInformation(callout);
+
+                switch (callout.WorkItemType)
+                {
+                    case WorkItemType.RouteVisit:
+                        Broadcast(new SaveEntityMessage<RouteVisitEntity>((RouteVisitEntity)callout, () => { }));
+                        break;
+
+                    case WorkItemType.RouteJob:
+                        Broadcast(new SaveEntityMessage<RouteJobEntity>((RouteJobEntity)callout, () => { }));
+                        break;
+                }
+
+                // An accepted callout moves from the group's callout count to its pending count
+                // while the group is still open.
+                var parentGroup = callout.RouteGroupId is null ? null : Route.RouteGroups.FirstOrDefault(x => x.RouteGroupId.Equals(callout.RouteGroupId.Value));
+                if (parentGroup is not null && !parentGroup.IsComplete)
+                {
+                    parentGroup.PendingCalloutItems--;
+                    parentGroup.PendingItems++;
+                }
+            }
+
+            SaveRoute();
+
+            // Callouts still waiting keep the list as it is; accepting the last ones moves the
+            // driver on to the group or the Pending tab.
+            await CheckForQueuedItemCountAndDoRespectiveOperation(parentGroupId, calloutCount - callouts.Count + 1);
+        }
+
+        private void OnRejectCalloutGroupItems(int routeGroupId)
+        {
+            var callouts = GetWorkItems(workItems => workItems.GetCallouts())?
+                .Where(c => c.RouteGroupId.HasValue && c.RouteGroupId.Value == routeGroupId).ToList();
+
+            if (callouts is null || !callouts.Any())
+            {
+                return;
+            }
+
+            // As for a single callout, no selector is shown when no rejection reasons exist.
+            if (!CalloutRejections.RejectionReasons.Any())
+            {
+                callouts.ForEach(c => OnRejectCallout(c.WorkItemId, c.WorkItemType));
+                return;
+            }
+
+            ShowReasonSelector(reason =>
+            {
+                if (reason is not null)
+                {
+                    callouts.ForEach(c => OnRejectCallout(c.WorkItemId, c.WorkItemType, reason.ReasonId));
+                }
+            }, ReasonCategoryEnum.Rejection);
+        }
+
+        private void OnRejectGroupItems()
+        {
+            if (SelectedWorkItem is RouteGroupEntity routeGroup)
+            {
+                OnShowRejectRouteGroupReasonSelector(routeGroup.RouteGroupId);
+            }
+        }
+
+        private void OnAskToCompleteRouteGroup()
+        {
+            OnAskToCompleteRouteGroup(SelectedWorkItem as RouteGroupEntity);
+        }
+
+        private void OnAskToCompleteRouteGroup(RouteGroupEntity routeGroup)
+        {
+            if (routeGroup is null)
+            {
+                return;
+            }
+
+            Broadcast(new ShowChoiceDialogMessage(this, strings.FinishTrip_Title,
+                routeGroup.IsTrip() ? strings.AreYouSure_CompleteTrip : strings.AreYouSure_CompleteGroup, false,
+                new Action<DialogChoice>(async choice =>
+                {
+                    if (choice == DialogChoice.Yes)
+                    {
+                        await OnCompleteRouteGroup(routeGroup.RouteGroupId);
+                    }
+                }), true));
+        }
+
+        private async Task OnCompleteRouteGroup(int routeGroupId)
+        {
+            var routeGroup = GetWorkItems(workItems => workItems.FindRouteItemById<RouteGroupEntity>(routeGroupId, WorkItemType.RouteGroup));
+
+            if (routeGroup is null)
+            {
+                return;
+            }
+
+            // Items still open in the group are rejected through the group reason selector, which
+            // also closes the group.
+            if (routeGroup.PendingItems > 0)
+            {
+                OnShowRejectRouteGroupReasonSelector(routeGroupId);
+                return;
+            }
+
+            routeGroup.IsComplete = true;
+            routeGroup.IsStarted = false;
+            IsAnyTripStarted(null);
+
+            foreach (var rg in Route.RouteGroups.Where(rg => rg.RouteGroupId == routeGroupId))
+            {
+                rg.IsComplete = true;
+            }
+
+            SaveRoute(delegate ()
+            {
+                ModifyWorkItems(workItems => workItems.RemoveAll(x => x.WorkItemType.Equals(routeGroup.WorkItemType) && x.WorkItemId.Equals(routeGroupId)));
+            });
+
+            if (ActiveRouteGroupId == routeGroupId)
+            {
+                OnOpenRouteGroup(null);
+                return;
+            }
+
+            await SendWorkItemsToViewAsync();
+            SetSelectNextWorkItem();
+        }
+
+        private void OnStartPhotoCapture(bool isCapturing)
+        {
+            // The proximity thread is held while the camera is open, as for a modal dialog.
+            if (isCapturing)
+            {
+                OnStartModalDialog();
+            }
+            else
+            {
+                OnEndModalDialog();
+            }
+        }
+
+        private void OnCreateManualLiftEvent(int routeVisitId)
+        {
+            var routeVisit = GetWorkItems(workItems => workItems.FindRouteItemById<RouteVisitEntity>(routeVisitId, WorkItemType.RouteVisit));
+
+            // Manual lifts belong to a visit, so nothing opens without one.
+            if (routeVisit == null)
+            {
+                Toaster.ShowToast(strings.SelectRouteVisit, IToastDuration.Long, IToastType.Warning);
+                return;
+            }
+
+            Broadcast(new ShowControllerMessage<ManualLiftEventController>(this, new Dictionary<string, object> { { "RouteVisit", routeVisit } }, false,
+                (s, e) => ReloadWorkItems(async () => await SendWorkItemsToViewAsync())));
         }
     }
 }

@@ -1,9 +1,7 @@
 using SYNOLIO.Broadcast;
-using SYNOLIO.Mobile.GarvoTra.Client.Broadcast.Container;
 using SYNOLIO.Mobile.GarvoTra.Client.Resources;
 using SYNOLIO.Mobile.GarvoTra.Client.View;
 using SYNOLIO.Mobile.GarvoTra.Entity;
-using SYNOLIO.Mobile.GarvoTra.Entity.Order;
 using SYNOLIO.Mobile.Client;
 using SYNOLIO.Mobile.Client.Broadcast.Entity;
 using System;

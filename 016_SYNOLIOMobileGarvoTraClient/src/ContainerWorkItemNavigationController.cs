@@ -2,15 +2,11 @@ using SYNOLIO.Broadcast;
 using SYNOLIO.Mobile.GarvoTra.Client.View;
 using SYNOLIO.Mobile.GarvoTra.Client.Settings;
 using SYNOLIO.Mobile.GarvoTra.Entity;
-using SYNOLIO.Mobile.GarvoTra.Entity.Enum;
 using SYNOLIO.Mobile.Entity.Mapping;
-using SYNOLIO.Mobile.GarvoTra.Entity.Order;
 using SYNOLIO.Mobile.Client;
 using SYNOLIO.Mobile.Client.Broadcast.Dialog;
 using SYNOLIO.Mobile.Client.Configuration;
-using SYNOLIO.Mobile.Client.Services;
 using System;
-using SYNOLIO.Mobile.Client.Broadcast.Geography;
 using SYNOLIO.Mobile.Client.Request.Location;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client

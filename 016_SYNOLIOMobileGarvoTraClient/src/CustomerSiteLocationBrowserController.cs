@@ -4,32 +4,16 @@ using System.Linq;
 using SYNOLIO.Broadcast;
 using SYNOLIO.Location.Geography;
 using SYNOLIO.Mobile.Client.Broadcast.Entity;
-using SYNOLIO.Mobile.GarvoTra.Client.Controller.Request.Container;
-using SYNOLIO.Mobile.GarvoTra.Client.Controller.Request.CustomerSite;
-using SYNOLIO.Mobile.GarvoTra.Client.Controller.Request.Order;
-using SYNOLIO.Mobile.GarvoTra.Client.Controller.Request.User;
 using SYNOLIO.Mobile.GarvoTra.Client.Resources;
 using SYNOLIO.Mobile.GarvoTra.Client.Util;
 using SYNOLIO.Mobile.GarvoTra.Client.View;
 using SYNOLIO.Mobile.GarvoTra.Entity;
-using SYNOLIO.Mobile.GarvoTra.Entity.Container;
-using SYNOLIO.Mobile.GarvoTra.Entity.Mapping;
-using SYNOLIO.Mobile.GarvoTra.Entity.Order;
-using SYNOLIO.Mobile.GarvoTra.Entity.Payment;
 using SYNOLIO.Mobile.Client;
-using SYNOLIO.Mobile.Client.Broadcast.Container;
 using SYNOLIO.Mobile.Client.Broadcast.Controller;
 using SYNOLIO.Mobile.Client.Broadcast.Dialog;
-using SYNOLIO.Mobile.Client.Broadcast.Integration;
 using SYNOLIO.Mobile.Client.Broadcast.Location;
-using SYNOLIO.Mobile.Client.Broadcast.Settings;
-using SYNOLIO.Mobile.Client.Broadcast.User;
 using SYNOLIO.Mobile.Client.Controller;
-using SYNOLIO.Mobile.Client.Controller.Request.Json;
-using SYNOLIO.Mobile.Client.Controller.Request.Json.v1;
-using SYNOLIO.Mobile.Client.Enum;
 using SYNOLIO.Mobile.Client.Request.Location;
-using SYNOLIO.Mobile.Entity.Core;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client
 {

@@ -4,16 +4,10 @@ using SYNOLIO.Mobile.Client;
 using SYNOLIO.Mobile.Client.Broadcast;
 using SYNOLIO.Mobile.Client.Controller;
 using SYNOLIO.Mobile.Client.IO;
-using SYNOLIO.Mobile.GarvoTra.Client.Devices.Bluetooth;
-using SYNOLIO.Mobile.GarvoTra.Client.Hardware.Printing;
-using SYNOLIO.Mobile.GarvoTra.Client.Models;
 using SYNOLIO.Mobile.GarvoTra.Client.Services;
 using SYNOLIO.Mobile.GarvoTra.Client.Settings;
 using SYNOLIO.Mobile.GarvoTra.Client.View;
 using SYNOLIO.Mobile.GarvoTra.Client.Weighing;
-using SYNOLIO.Mobile.GarvoTra.Server.Wcf.ServiceContract.Core;
-using SYNOLIO.Mobile.GarvoTra.Server.Wcf.ServiceContract.DS;
-using SYNOLIO.Mobile.IO;
 using GalaSoft.MvvmLight.Command;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client

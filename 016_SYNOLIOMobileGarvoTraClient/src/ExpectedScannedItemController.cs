@@ -1,6 +1,5 @@
 using SYNOLIO.Broadcast;
 using SYNOLIO.Mobile.Client;
-using SYNOLIO.Mobile.Client.SystemHelpers;
 using System;
 using System.Collections.Generic;
 using System.Linq;

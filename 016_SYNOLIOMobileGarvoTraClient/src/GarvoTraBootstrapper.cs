@@ -1,25 +1,13 @@
 using SYNOLIO.Broadcast;
 using SYNOLIO.Mobile.GarvoTra.Client.Controller;
 using SYNOLIO.Mobile.GarvoTra.Client.HardwareIntegration.Handlers;
-using SYNOLIO.Mobile.GarvoTra.Client.ParallelTaskService.Interface;
-using SYNOLIO.Mobile.GarvoTra.Client.Persistance;
 using SYNOLIO.Mobile.GarvoTra.Client.Resources;
-using SYNOLIO.Mobile.GarvoTra.Client.Security;
 using SYNOLIO.Mobile.GarvoTra.Client.Services;
 using SYNOLIO.Mobile.GarvoTra.Client.Settings;
 using SYNOLIO.Mobile.GarvoTra.Client.Storage;
 using SYNOLIO.Mobile.GarvoTra.Client.Sync;
-using SYNOLIO.Mobile.GarvoTra.Client.Sync.CollectionJobs;
-using SYNOLIO.Mobile.GarvoTra.Client.Sync.CollectionRoutes;
-using SYNOLIO.Mobile.GarvoTra.Client.Sync.ContainerJobs;
-using SYNOLIO.Mobile.GarvoTra.Client.Sync.DisposalTrips;
-using SYNOLIO.Mobile.GarvoTra.Client.Sync.Handler;
-using SYNOLIO.Mobile.GarvoTra.Client.Sync.Handler.Wcf;
 using SYNOLIO.Mobile.GarvoTra.Client.Util;
-using SYNOLIO.Mobile.GarvoTra.Client.WebServices;
 using SYNOLIO.Mobile.GarvoTra.Entity;
-using SYNOLIO.Mobile.GarvoTra.Entity.HelperLogin;
-using SYNOLIO.Mobile.GarvoTra.Server.Wcf.ServiceReference.Core.WcfBasicHttp;
 using SYNOLIO.Mobile.Broadcast.Notification;
 using SYNOLIO.Mobile.Client;
 using SYNOLIO.Mobile.Client.Broadcast.Notification;
@@ -44,14 +32,12 @@ using SYNOLIO.Mobile.Entity;
 using SYNOLIO.Mobile.Log;
 using SYNOLIO.Mobile.Security.Encryption;
 using SYNOLIO.Security;
-using Core.WcfBasicHttp;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Reflection;
 using System.Threading.Tasks;
-using WcfContracts = SYNOLIO.Mobile.GarvoTra.Server.Wcf.ServiceContract.Core.WcfBasicHttp;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client
 {

@@ -5,7 +5,6 @@ using SYNOLIO.Mobile.Client.Controller;
 using SYNOLIO.Mobile.Client.Resources;
 using SYNOLIO.Mobile.Client.View;
 using SYNOLIO.Mobile.Entity;
-using SYNOLIO.Mobile.Entity.Core;
 using System;
 using System.ComponentModel;
 

@@ -1,11 +1,8 @@
 using SYNOLIO.Broadcast;
 using SYNOLIO.Mobile.Client.Configuration;
 using SYNOLIO.Mobile.Client.Controller;
-using SYNOLIO.Mobile.Client.Settings;
-using SYNOLIO.Mobile.Client.Tracing;
 using SYNOLIO.Mobile.Client.View;
 using SYNOLIO.Mobile.Entity;
-using SYNOLIO.Mobile.Server.Wcf.ServiceReference.Core;
 using System;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client

@@ -9,7 +9,6 @@ using SYNOLIO.Mobile.Client.Broadcast;
 using SYNOLIO.Mobile.Client.Broadcast.Controller;
 using SYNOLIO.Mobile.Client.Broadcast.Entity;
 using SYNOLIO.Mobile.Client.Controller;
-using SYNOLIO.Mobile.Client.Util;
 using SYNOLIO.Mobile.GarvoTra.Client.Settings;
 using SYNOLIO.Mobile.GarvoTra.Client.Services;
 using SYNOLIO.Mobile.GarvoTra.Client.Resources;

@@ -1,7 +1,6 @@
 using SYNOLIO.Broadcast;
 using SYNOLIO.Mobile.Client;
 using SYNOLIO.Mobile.Client.Configuration;
-using SYNOLIO.Mobile.Configuration;
 using System;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client

@@ -7,7 +7,6 @@ using SYNOLIO.Mobile.GarvoTra.Client.Resources;
 using SYNOLIO.Mobile.GarvoTra.Client.View;
 using SYNOLIO.Mobile.GarvoTra.Entity;
 using SYNOLIO.Mobile.Client;
-using SYNOLIO.Mobile.Client.Messages;
 using FluentValidation;
 using SYNOLIO.Mobile.GarvoTra.Client.Models;
 

@@ -1,12 +1,7 @@
 using SYNOLIO.Broadcast;
 using SYNOLIO.Mobile.Client.Controller;
 using SYNOLIO.Mobile.Client.IO;
-using SYNOLIO.Mobile.GarvoTra.Client.Hardware;
-using SYNOLIO.Mobile.GarvoTra.Client.Hardware.Logging;
-using SYNOLIO.Mobile.GarvoTra.Client.Hardware.Printing;
-using SYNOLIO.Mobile.GarvoTra.Client.Messages;
 using SYNOLIO.Mobile.GarvoTra.Client.Resources;
-using SYNOLIO.Mobile.GarvoTra.Client.Rounting;
 using SYNOLIO.Mobile.GarvoTra.Client.Settings;
 using SYNOLIO.Mobile.GarvoTra.Client.View;
 using SYNOLIO.Mobile.GarvoTra.Entity;

@@ -10,7 +10,6 @@ using SYNOLIO.Mobile.Client.Request.Image;
 using SYNOLIO.Mobile.Broadcast.Notification;
 using SYNOLIO.Mobile.Client.Broadcast.Dialog;
 using SYNOLIO.Mobile.Client.Broadcast.IO;
-using SYNOLIO.Mobile.Client.ViewModel;
 using System;
 using System.IO;
 using SYNOLIO.Mobile.Entity;

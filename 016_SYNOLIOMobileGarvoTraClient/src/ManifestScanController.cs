@@ -7,7 +7,6 @@ using SYNOLIO.Mobile.Client.Broadcast.Dialog;
 using SYNOLIO.Mobile.Client.Broadcast.Entity;
 using SYNOLIO.Mobile.Client.Request;
 using SYNOLIO.Mobile.Client.Request.Dialog;
-using SYNOLIO.Mobile.Controller;
 using System;
 using System.Collections.Generic;
 using System.Linq;

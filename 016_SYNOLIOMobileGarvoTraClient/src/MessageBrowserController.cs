@@ -1,5 +1,4 @@
 using SYNOLIO.Broadcast;
-using SYNOLIO.Mobile.GarvoTra.Client.Broadcast;
 using SYNOLIO.Mobile.GarvoTra.Client.Resources;
 using SYNOLIO.Mobile.GarvoTra.Client.View;
 using SYNOLIO.Mobile.GarvoTra.Entity;

@@ -1,7 +1,4 @@
 using SYNOLIO.Broadcast;
-using SYNOLIO.Mobile.GarvoTra.Client.Broadcast.Operator;
-using SYNOLIO.Mobile.GarvoTra.Client.Broadcast.Vehicle;
-using SYNOLIO.Mobile.GarvoTra.Client.Request;
 using SYNOLIO.Mobile.GarvoTra.Client.Resources;
 using SYNOLIO.Mobile.GarvoTra.Client.Util;
 using SYNOLIO.Mobile.GarvoTra.Client.View;
@@ -9,8 +6,6 @@ using SYNOLIO.Mobile.GarvoTra.Entity;
 using SYNOLIO.Mobile.Client;
 using SYNOLIO.Mobile.Client.Broadcast.Dialog;
 using SYNOLIO.Mobile.Client.Broadcast.Entity;
-using SYNOLIO.Mobile.Client.Broadcast.Server;
-using SYNOLIO.Mobile.Client.Settings;
 using System;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client

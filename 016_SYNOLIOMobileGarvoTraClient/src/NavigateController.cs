@@ -1,4 +1,3 @@
-using SYNOLIO.Mobile.GarvoTra.Client.Broadcast.View;
 using SYNOLIO.Mobile.GarvoTra.Client.Resources;
 using SYNOLIO.Mobile.GarvoTra.Client.View;
 using SYNOLIO.Mobile.GarvoTra.Entity;
@@ -8,7 +7,6 @@ using SYNOLIO.Mobile.Client.Broadcast.Dialog;
 using SYNOLIO.Mobile.Client.Broadcast.Map;
 using SYNOLIO.Mobile.Client.Controller;
 using SYNOLIO.Mobile.Client.Request.Location;
-using SYNOLIO.Mobile.Client.Settings;
 using SYNOLIO.Mobile.Entity;
 using System;
 using SYNOLIO.Location.Geography;

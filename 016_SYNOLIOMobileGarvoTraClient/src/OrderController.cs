@@ -1,16 +1,11 @@
 using SYNOLIO.Broadcast;
-using SYNOLIO.Mobile.GarvoTra.Client.Broadcast.Job;
-using SYNOLIO.Mobile.GarvoTra.Client.Broadcast.Orders;
-using SYNOLIO.Mobile.GarvoTra.Client.Broadcast.Services;
 using SYNOLIO.Mobile.GarvoTra.Client.Resources;
 using SYNOLIO.Mobile.GarvoTra.Client.View;
 using SYNOLIO.Mobile.GarvoTra.Entity;
 using SYNOLIO.Mobile.Client;
 using SYNOLIO.Mobile.Client.Broadcast.Dialog;
 using SYNOLIO.Mobile.Client.Broadcast.Entity;
-using SYNOLIO.Mobile.Client.Exceptions;
 using SYNOLIO.Mobile.Client.Request.Dialog;
-using SYNOLIO.Mobile.Navigation;
 using System;
 using System.Collections.Generic;
 using System.Linq;

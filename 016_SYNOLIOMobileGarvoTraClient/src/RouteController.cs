@@ -4,8 +4,6 @@ using System.Linq;
 using SYNOLIO.Broadcast;
 using SYNOLIO.Location.Geography;
 using SYNOLIO.Mobile.GarvoTra.Client.Breaks;
-using SYNOLIO.Mobile.GarvoTra.Client.Broadcast.Route;
-using SYNOLIO.Mobile.GarvoTra.Client.Controller.Setup.Route;
 using SYNOLIO.Mobile.GarvoTra.Client.View;
 using SYNOLIO.Mobile.GarvoTra.Entity;
 using SYNOLIO.Mobile.Client;

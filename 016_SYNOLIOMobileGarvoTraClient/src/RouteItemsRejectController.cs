@@ -1,32 +1,18 @@
 using System;
 using SYNOLIO.Broadcast;
-using SYNOLIO.Misc;
-using SYNOLIO.Mobile.GarvoTra.Client.Broadcast.Responses;
 using SYNOLIO.Mobile.GarvoTra.Client.Util;
 using SYNOLIO.Mobile.Client;
 using SYNOLIO.Mobile.GarvoTra.Client;
-using SYNOLIO.Mobile.GarvoTra.Client.Broadcast.Login;
 using SYNOLIO.Mobile.Client.Broadcast.Entity;
-using SYNOLIO.Mobile.Client.Broadcast.Status;
-using SYNOLIO.Mobile.GarvoTra.Client.Hardware;
 using SYNOLIO.Mobile.GarvoTra.Client.Resources;
-using SYNOLIO.Mobile.Client.Broadcast.General;
-using SYNOLIO.Mobile.Client.Broadcast.Watcher;
 using SYNOLIO.Mobile.GarvoTra.Client.View;
-using SYNOLIO.Mobile.Client.Extensions;
 using SYNOLIO.Mobile.GarvoTra.Entity;
-using NavigationArguments = SYNOLIO.Mobile.GarvoTra.Client.Navigation.NavigationArguments;
 using System.Collections.Generic;
-using SYNOLIO.Mobile.GarvoTra.Client.Broadcast.Dialog;
 using SYNOLIO.Mobile.Client.Broadcast.Dialog;
 using SYNOLIO.Mobile.Client.Request.Dialog;
 using System.Linq;
 using SYNOLIO.Mobile.Client.Controller;
-using SYNOLIO.Mobile.Client.Controller.Mapbox;
 using SYNOLIO.Mobile.GarvoTra.Client.Controller;
-using SYNOLIO.Mobile.GarvoTra.Client.Broadcast.Settings;
-using SYNOLIO.Mobile.Client.Controller.Map;
-using SYNOLIO.Mobile.Client.MapServices;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using SYNOLIO.Broadcast;
-using SYNOLIO.Mobile.GarvoTra.Client.Broadcast.Responses;
 using SYNOLIO.Mobile.GarvoTra.Client.Controller;
 using SYNOLIO.Mobile.GarvoTra.Client.Services;
 using SYNOLIO.Mobile.GarvoTra.Client.View;
@@ -10,7 +9,6 @@ using SYNOLIO.Mobile.Client;
 using SYNOLIO.Mobile.Client.Broadcast.Dialog;
 using SYNOLIO.Mobile.Client.IO;
 using SYNOLIO.Mobile.Client.Request.Dialog;
-using NavigationArguments = SYNOLIO.Mobile.GarvoTra.Client.Navigation.NavigationArguments;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client
 {

@@ -6,7 +6,6 @@ using System.Text.RegularExpressions;
 using Autofac;
 
 using SYNOLIO.Broadcast;
-using SYNOLIO.Mobile.Applications;
 using SYNOLIO.Mobile.Client;
 using SYNOLIO.Mobile.Client.Broadcast.Entity;
 using SYNOLIO.Mobile.Client.Configuration;

@@ -3,7 +3,6 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
     using SYNOLIO.Broadcast;
     using SYNOLIO.Mobile.GarvoTra.Client.View;
     using SYNOLIO.Mobile.Client;
-    using SYNOLIO.Mobile.Controller;
 
     /// <summary>
     /// Controls interaction between View and Model

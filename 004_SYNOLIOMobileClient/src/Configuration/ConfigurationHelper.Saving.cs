@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Xml.Linq;
+using SYNOLIO.Mobile.Entity;
 
 namespace SYNOLIO.Mobile.Client.Configuration
 {

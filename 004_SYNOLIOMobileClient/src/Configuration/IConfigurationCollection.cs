@@ -43,6 +43,7 @@ namespace SYNOLIO.Mobile.Client.Configuration
         /// Stored in the configuration collection, so it is kept along with other settings.
         /// </summary>
         string HardwareIntegrationServerUserPassword { get; set; }
+        string SettingsPassword { get; set; }
         int HardwareIntegrationProcessingFrequencyInSeconds { get; set; }
         /// <summary>
         /// Unit is seconds, unlike the millisecond timeouts above.

@@ -6,12 +6,9 @@ namespace SYNOLIO.Mobile.Client.HardwareIntegration
     using System.Net.NetworkInformation;
     using System.Text;
     using SYNOLIO.Broadcast;
-    using SYNOLIO.Mobile.GarvoTra.Client.Util;
-    using SYNOLIO.Mobile.GarvoTraApp;
     using SYNOLIO.Mobile.Broadcast.Notification;
     using SYNOLIO.Mobile.Client.Configuration;
     using SYNOLIO.Mobile.Client.Sync.Handler.TCPIP;
-    using SYNOLIO.Mobile.Containers;
     using SYNOLIO.Mobile.Entity;
     using SYNOLIO.Mobile.Hardware.Services.Integration.Client;
     using SYNOLIO.Mobile.Hardware.Services.Integration.Client.Messaging.v1;
@@ -572,7 +569,7 @@ namespace SYNOLIO.Mobile.Client.HardwareIntegration
                             var statusEvent = new HardwareStatusEventEntity()
                             {
                                 ExportReference = update.ExportReference,
-                                HardwareStatus = update.HardwareStatus,
+                                HardwareStatus = new HardwareStatus(update.HardwareStatus),
                                 InstallationGuid = update.InstallationGuid,
                                 Timestamp = update.Timestamp,
                                 StatusEventId = 0,

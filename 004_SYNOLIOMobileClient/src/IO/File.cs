@@ -1,4 +1,3 @@
-using SYNOLIO.Mobile.Mobile.XplatUtils;
 
 namespace SYNOLIO.Mobile.Client.IO
 {

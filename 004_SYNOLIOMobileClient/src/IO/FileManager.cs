@@ -218,10 +218,10 @@ namespace SYNOLIO.Mobile.Client.IO
         protected string ExternalFilesDirectory { get; set; }
 
         public FileManager(IBroadcastController broadcastController,
-            string workingDirectory, string externalFilesDirectory) : base(broadcastController)
+            string workingDirectory, string persistentStoragePath) : base(broadcastController)
         {
             this.WorkingDirectory = workingDirectory;
-            this.ExternalFilesDirectory = externalFilesDirectory;
+            this.ExternalFilesDirectory = persistentStoragePath;
             this.LocalData = new LocalDataStore(this);
 
         }
@@ -231,7 +231,7 @@ namespace SYNOLIO.Mobile.Client.IO
             return this.Load(template, logErrorIfNoDirectoryFound: true);
         }
 
-        public IList<T> Load<T>(T template, bool logErrorIfNoDirectoryFound) where T : File, new()
+        public IList<T> Load<T>(T template, bool logErrorIfNoDirectoryFound = true) where T : File, new()
         {
             List<T> retVal = new List<T>();
 
@@ -565,7 +565,7 @@ namespace SYNOLIO.Mobile.Client.IO
 
         #region Async
 
-        public Task<IList<T>> LoadAsync<T>(T template, bool logErrorIfNoDirectoryFound) where T : File, new()
+        public Task<IList<T>> LoadAsync<T>(T template, bool logErrorIfNoDirectoryFound = true) where T : File, new()
         {
             return Task.Run(() => this.Load(template, logErrorIfNoDirectoryFound));
         }

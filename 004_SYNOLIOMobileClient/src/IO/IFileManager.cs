@@ -14,8 +14,8 @@ namespace SYNOLIO.Mobile.Client.IO
         /// <summary>
         /// logErrorIfNoDirectoryFound controls whether a missing directory is logged.
         /// </summary>
-        IList<T> Load<T>(T template, bool logErrorIfNoDirectoryFound) where T : File, new();
-        Task<IList<T>> LoadAsync<T>(T template, bool logErrorIfNoDirectoryFound) where T : File, new();
+        IList<T> Load<T>(T template, bool logErrorIfNoDirectoryFound = true) where T : File, new();
+        Task<IList<T>> LoadAsync<T>(T template, bool logErrorIfNoDirectoryFound = true) where T : File, new();
         File Save(File template);
         T Save<T>(T template) where T : File, new();
         void Delete(File template);

@@ -28,7 +28,7 @@ namespace SYNOLIO.Mobile.Client.IO
 		public static void DirectoryCopy(IFileSystem io, string sourceDirName, string destDirName, bool copySubDirs, string[] excludeSubDirs, bool allowOverwrite = false)
 		{
 			// the source dir... broken down.
-			var dir = io.DirectoryInfo.FromDirectoryName(sourceDirName);
+			var dir = io.DirectoryInfo.New(sourceDirName);
 			// Subdirectories are listed before the existence check, so a missing source may fail
 			// here rather than with the message below.
 			var dirs = dir.GetDirectories();

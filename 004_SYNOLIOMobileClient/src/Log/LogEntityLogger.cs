@@ -56,6 +56,10 @@ namespace SYNOLIO.Mobile.Client.Log
         {
         }
 
+        public void LogMessage(string message, string threadId)
+        {
+        }
+
         public void LogError(string error, Dictionary<string, string> extraInfo = null)
         {
             // Local time is used in the text, unlike the UTC timestamps used for backups.

@@ -121,14 +121,14 @@ namespace SYNOLIO.Mobile.Client.Persistance
         /// Sqllite manager
         /// </summary>
         /// <param name="broadcastController">Broadcast controller</param>
-        /// <param name="storage">Storage of sqlite database</param>
-        /// <param name="userId">Current user</param>
-        /// <param name="appVersion">Current version of the application</param>
-        public SQLiteLocalDataManager(IBroadcastController broadcastController, ISQLiteStorage storage, string userId, string appVersion) : base(broadcastController)
+        /// <param name="dbStorage">Storage of sqlite database</param>
+        /// <param name="username">Current user</param>
+        /// <param name="applicationVersion">Current version of the application</param>
+        public SQLiteLocalDataManager(IBroadcastController broadcastController, ISQLiteStorage dbStorage, string username, string applicationVersion) : base(broadcastController)
         {
-            this.userId = userId;
-            this.appVersion = appVersion;
-            this.storage = storage;
+            this.userId = username;
+            this.appVersion = applicationVersion;
+            this.storage = dbStorage;
 
             // inject to storage if not null
             if (this.stringEncryptor != null)

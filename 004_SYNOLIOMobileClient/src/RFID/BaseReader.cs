@@ -46,7 +46,7 @@ namespace SYNOLIO.Mobile.Client.RFID
         /// truncation and decimal. When the FDX path throws, for example on input shorter than
         /// three characters, processing falls through to the normal path.
         /// </summary>
-        public string ReformatTag(string manDataReceivedString, bool ignoreFirstFourCharacters)
+        public string ReformatTag(string manDataReceivedString, bool ignoreFirstFourCharacters = false)
         {
 
             // Apply normalization only for derived classes that enable it

@@ -317,10 +317,10 @@ namespace SYNOLIO.Mobile.Client.ServiceRef {
         {
             Endpoint.Address = new System.ServiceModel.EndpointAddress(webServiceUrl);
 
-            Endpoint.Binding.CloseTimeout = TimeSpan.FromMicroseconds(requestTimeout);
-            Endpoint.Binding.ReceiveTimeout = TimeSpan.FromMicroseconds(requestTimeout);
-            Endpoint.Binding.OpenTimeout = TimeSpan.FromMicroseconds(requestTimeout);
-            Endpoint.Binding.SendTimeout = TimeSpan.FromMicroseconds(requestTimeout);
+            Endpoint.Binding.CloseTimeout = TimeSpan.FromMilliseconds(requestTimeout);
+            Endpoint.Binding.ReceiveTimeout = TimeSpan.FromMilliseconds(requestTimeout);
+            Endpoint.Binding.OpenTimeout = TimeSpan.FromMilliseconds(requestTimeout);
+            Endpoint.Binding.SendTimeout = TimeSpan.FromMilliseconds(requestTimeout);
         }
     }
 }

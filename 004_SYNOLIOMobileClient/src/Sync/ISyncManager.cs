@@ -1,4 +1,5 @@
 using SYNOLIO.Mobile.Client.Sync.Handler;
+using SYNOLIO.Mobile.Entity;
 
 namespace SYNOLIO.Mobile.Client.Sync
 {

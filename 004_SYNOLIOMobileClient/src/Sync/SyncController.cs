@@ -1,10 +1,7 @@
 using SYNOLIO.Broadcast;
 using SYNOLIO.Mobile.Broadcast.Notification;
-using SYNOLIO.Mobile.Client.Hardware.Services.Interface;
-using SYNOLIO.Mobile.Client.Logging.Compression;
 using SYNOLIO.Mobile.Client.Sync.Handler;
 using SYNOLIO.Mobile.Entity;
-using SYNOLIO.Mobile.Entity.Core;
 using CommonServiceLocator;
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,6 @@
 using System;
 using SYNOLIO.Broadcast;
 using SYNOLIO.Mobile.GarvoTra.Client.Breaks.View;
-using SYNOLIO.Mobile.GarvoTra.Client.Entity;
 using SYNOLIO.Mobile.GarvoTra.Client.Util;
 using SYNOLIO.Mobile.GarvoTra.Entity;
 using SYNOLIO.Mobile.Client;

@@ -4,7 +4,6 @@ using SYNOLIO.Mobile.Client.Broadcast.Controller;
 using SYNOLIO.Mobile.Client.Controller;
 using SYNOLIO.Mobile.Entity;
 using SYNOLIO.Mobile.GarvoTra.Entity;
-using SYNOLIO.Mobile.GarvoTra.Entity.Schedule;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Breaks
 {

@@ -1,4 +1,3 @@
-using SYNOLIO.Mobile.GarvoTra.Entity.RFID;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.HardwareIntegration
 {

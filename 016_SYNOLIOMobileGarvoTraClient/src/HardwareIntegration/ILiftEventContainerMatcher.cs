@@ -1,4 +1,3 @@
-using SYNOLIO.Mobile.Client.HandHeld.Impinj;
 using SYNOLIO.Mobile.GarvoTra.Entity;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.HardwareIntegration

@@ -4,7 +4,6 @@ using OpenTelemetry;
 using OpenTelemetry.Metrics;
 using OpenTelemetry.Resources;
 using OpenTelemetry.Exporter;
-using SYNOLIO.Mobile.Client.Logs;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.HardwareIntegration
 {

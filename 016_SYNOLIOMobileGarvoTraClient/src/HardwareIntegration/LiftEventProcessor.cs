@@ -8,7 +8,6 @@ using SYNOLIO.Mobile.Broadcast.Notification;
 using SYNOLIO.Mobile.Client;
 using SYNOLIO.Mobile.Client.Broadcast.Entity;
 using SYNOLIO.Mobile.Entity;
-using SYNOLIO.Mobile.Entity.Exceptions;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

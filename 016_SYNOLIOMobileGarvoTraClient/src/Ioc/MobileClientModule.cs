@@ -3,7 +3,6 @@ using SYNOLIO.Mobile.GarvoTra.Client.Services;
 using SYNOLIO.Mobile.GarvoTra.Client.Settings;
 using SYNOLIO.Mobile.GarvoTra.Client.Util;
 using SYNOLIO.Mobile.GarvoTra.Client.HardwareSettings;
-using SYNOLIO.Mobile.GarvoTra.Entity.Configs;
 using SYNOLIO.Mobile.Client;
 using SYNOLIO.Mobile.Client.Controller;
 using Autofac;

@@ -5,7 +5,6 @@ using System.IO;
 using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
-using Microsoft.Maui.ApplicationModel;
 using SYNOLIO.Mobile.GarvoTra.Client.HardwareIntegration;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Log;

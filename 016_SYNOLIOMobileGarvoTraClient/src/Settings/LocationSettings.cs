@@ -1,4 +1,3 @@
-using SYNOLIO.Mobile.Entity.Core;
 using SYNOLIO.Mobile.Entity.Mapping;
 using System;
 

@@ -21,7 +21,7 @@ namespace SYNOLIO.Mobile.Client.Broadcast.Controller
 		public EventHandler<ControllerShownEventArgs> ControllerShown { get; private set; }
 		public EventHandler<ControllerClosedEventArgs> ControllerClosed { get; private set; }
 
-		public ShowControllerMessage(IController owner, Type controllerTypeToOpen, IDictionary<string, object> args, bool closeCallingController, EventHandler<ControllerShownEventArgs> controllerShown, EventHandler<ControllerClosedEventArgs> controllerClosed)
+		public ShowControllerMessage(IController owner, Type controllerTypeToOpen, IDictionary<string, object> args = null, bool closeCallingController = false, EventHandler<ControllerShownEventArgs> controllerShown = null, EventHandler<ControllerClosedEventArgs> controllerClosed = null, bool showModal = false, bool silenceUI = false)
 		{
 			// Ensure we have args
 			args = args ?? new Dictionary<string, object>();
@@ -40,6 +40,10 @@ namespace SYNOLIO.Mobile.Client.Broadcast.Controller
 			this.ControllerShown = controllerShown;
 			this.ControllerClosed = controllerClosed;
 		}
+
+		public ShowControllerMessage(IController owner, Type controllerTypeToOpen, IDictionary<string, object> args, EventHandler<ControllerClosedEventArgs> closeHandler) : this(owner, controllerTypeToOpen, args, false, null, closeHandler)
+		{
+		}
 	}
 
 	/// <summary>
@@ -51,7 +55,23 @@ namespace SYNOLIO.Mobile.Client.Broadcast.Controller
 		{
 		}
 
-		public ShowControllerMessage(IController owner, IDictionary<string, object> args, bool closeCallingController, EventHandler<ControllerShownEventArgs> controllerShown) : base(owner, typeof(T), args, closeCallingController, controllerShown, null)
+		public ShowControllerMessage(IController owner, IDictionary<string, object> additionalData = null, bool closeCallingController = false, EventHandler<ControllerShownEventArgs> onShownHandler = null, EventHandler<ControllerClosedEventArgs> onClosedHandler = null, bool skipOperatorIdDialogCheck = false) : base(owner, typeof(T), additionalData, closeCallingController, onShownHandler, onClosedHandler)
+		{
+		}
+
+		public ShowControllerMessage(IController owner, IDictionary<string, object> args) : base(owner, typeof(T), args, false, null, null)
+		{
+		}
+
+		public ShowControllerMessage(IController owner, IDictionary<string, object> args = null, EventHandler<ControllerClosedEventArgs> onClosed = null) : base(owner, typeof(T), args, false, null, onClosed)
+		{
+		}
+
+		public ShowControllerMessage(IController owner, IDictionary<string, object> args, EventHandler<ControllerClosedEventArgs> closeHandler, bool closeCallingController = false) : base(owner, typeof(T), args, closeCallingController, null, closeHandler)
+		{
+		}
+
+		public ShowControllerMessage(IController owner, IDictionary<string, object> args, EventHandler<ControllerShownEventArgs> shownCallback, EventHandler<ControllerClosedEventArgs> closedCallback) : base(owner, typeof(T), args, false, shownCallback, closedCallback)
 		{
 		}
 

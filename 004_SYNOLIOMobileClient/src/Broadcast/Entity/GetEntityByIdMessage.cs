@@ -2,7 +2,6 @@ using SYNOLIO.Broadcast;
 using SYNOLIO.Mobile.Broadcast.Notification;
 using SYNOLIO.Mobile.Client.Controller;
 using SYNOLIO.Mobile.Entity;
-using SYNOLIO.Mobile.Extensions;
 using System;
 using System.Reflection;
 using System.Xml.Serialization;

@@ -1,6 +1,5 @@
 using SYNOLIO.Broadcast;
 using SYNOLIO.Mobile.Entity;
-using SYNOLIO.Mobile.Extensions;
 using System;
 
 namespace SYNOLIO.Mobile.Client.Broadcast.Entity

@@ -1,7 +1,6 @@
 using SYNOLIO.Broadcast;
 using SYNOLIO.Mobile.Broadcast.Notification;
 using SYNOLIO.Mobile.Entity;
-using SYNOLIO.Mobile.Extensions;
 using System;
 using System.Reflection;
 

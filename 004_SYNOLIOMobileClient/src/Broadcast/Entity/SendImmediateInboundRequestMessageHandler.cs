@@ -26,7 +26,7 @@ namespace SYNOLIO.Mobile.Client.Broadcast.Entity
 
                 // Rebinds the base SendImmediateInboundRequestMessage to a SendImmediateInboundRequestMessage<T> where T is the type of the mobile entity property;
                 message = Activator.CreateInstance(typeof(SendImmediateInboundRequestMessage<>).MakeGenericType(entityType),
-                    new object[] { message.Entity, message.Callback }) as SendImmediateInboundRequestMessage;
+                    new object[] { message.Entity, message.Owner, message.InboundRequestParameters, message.PersistRequestParams, message.Callback }) as SendImmediateInboundRequestMessage;
             }
 
             this.GetType().GetMethod("SendImmediateInboundRequest", BindingFlags.NonPublic | BindingFlags.Instance).

@@ -26,7 +26,7 @@ namespace SYNOLIO.Mobile.Client.Broadcast.Entity
 
                 // Rebinds the base SendImmediateOutboundRequestMessage to a SendImmediateOutboundRequestMessage<T> where T is the type of the mobile entity property;
                 message = Activator.CreateInstance(typeof(SendImmediateOutboundRequestMessage<>).MakeGenericType(entityType),
-                    new object[] { message.Entity, message.Callback }) as SendImmediateOutboundRequestMessage;
+                    new object[] { message.Entity, message.Owner, message.Callback }) as SendImmediateOutboundRequestMessage;
             }
 
             // Dispatch uses the entity's runtime type, matching the typed message's argument.

@@ -12,21 +12,21 @@ namespace SYNOLIO.Mobile.Client.Broadcast.Location
     {
         public IController Owner { get; private set; }
         public bool OnlyCallbackValidLocations { get; private set; }
-        public Action<Request.Location.Location> OnLocationChanged { get; private set; }
+        public Action<SYNOLIO.Mobile.Client.Request.Location.Location> OnLocationChanged { get; private set; }
         public Action OnAttached { get; private set; }
 
 
         /// <summary>
         /// Defaults to passing on only valid locations.
         /// </summary>
-        public AttachLocationListenerMessage(IController owner, Action<Request.Location.Location> onLocationChanged, Action onAttached) : this(owner, true, onLocationChanged, onAttached)
+        public AttachLocationListenerMessage(IController owner, Action<SYNOLIO.Mobile.Client.Request.Location.Location> onLocationChanged, Action onAttached) : this(owner, true, onLocationChanged, onAttached)
         {
         }
 
         /// <summary>
         /// With false, the location callback may also receive locations that are not valid.
         /// </summary>
-        public AttachLocationListenerMessage(IController owner, bool onlyCallbackValidLocations, Action<Request.Location.Location> onLocationChanged, Action onAttached)
+        public AttachLocationListenerMessage(IController owner, bool onlyCallbackValidLocations, Action<SYNOLIO.Mobile.Client.Request.Location.Location> onLocationChanged, Action onAttached)
         {
             Owner = owner;
             OnlyCallbackValidLocations = onlyCallbackValidLocations;

@@ -12,7 +12,7 @@ namespace SYNOLIO.Mobile.Client.Broadcast.Location
     {
         public IController Owner { get; private set; }
         public bool OnlyCallbackValidLocations { get; private set; }
-        public Action<Request.Location.Location> OnLocationChanged { get; private set; }
+        public Action<SYNOLIO.Mobile.Client.Request.Location.Location> OnLocationChanged { get; private set; }
         public Action OnDetached { get; private set; }
 
 
@@ -20,7 +20,7 @@ namespace SYNOLIO.Mobile.Client.Broadcast.Location
         /// The same owner and location callback given at attach time identify which listener to
         /// remove.
         /// </summary>
-        public DetachLocationListenerMessage(IController owner, Action<Request.Location.Location> onLocationChanged, Action onDetached)
+        public DetachLocationListenerMessage(IController owner, Action<SYNOLIO.Mobile.Client.Request.Location.Location> onLocationChanged, Action onDetached)
         {
             Owner = owner;
             OnLocationChanged = onLocationChanged;

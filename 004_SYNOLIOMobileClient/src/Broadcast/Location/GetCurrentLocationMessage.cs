@@ -12,14 +12,14 @@ namespace SYNOLIO.Mobile.Client.Broadcast.Location
     {
         public IController Owner { get; private set; }
         public bool WaitForValidLocation { get; private set; }
-        public Action<Request.Location.Location> LocationDetermined { get; private set; }
+        public Action<SYNOLIO.Mobile.Client.Request.Location.Location> LocationDetermined { get; private set; }
 
 
         /// <summary>
         /// WaitForValidLocation keeps its default false, so the first location found may be passed
         /// back even if not valid.
         /// </summary>
-        public GetCurrentLocationMessage(IController owner, Action<Request.Location.Location> locationDetermined)
+        public GetCurrentLocationMessage(IController owner, Action<SYNOLIO.Mobile.Client.Request.Location.Location> locationDetermined)
         {
             Owner = owner;
             LocationDetermined = locationDetermined;
@@ -28,7 +28,7 @@ namespace SYNOLIO.Mobile.Client.Broadcast.Location
         /// <summary>
         /// With true, the request is told to wait for a valid location before calling back.
         /// </summary>
-        public GetCurrentLocationMessage(IController owner, bool waitForValidLocation, Action<Request.Location.Location> locationDetermined)
+        public GetCurrentLocationMessage(IController owner, bool waitForValidLocation, Action<SYNOLIO.Mobile.Client.Request.Location.Location> locationDetermined)
         {
             Owner = owner;
             WaitForValidLocation = waitForValidLocation;

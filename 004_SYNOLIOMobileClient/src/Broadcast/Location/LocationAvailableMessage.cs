@@ -1,7 +1,6 @@
 using SYNOLIO.Broadcast;
 using SYNOLIO.Mobile.Client.Controller;
 using SYNOLIO.Mobile.Entity;
-using SYNOLIO.Mobile.Server.Contract;
 using System;
 
 namespace SYNOLIO.Mobile.Client.Broadcast.Location

@@ -1,3 +1,5 @@
+using SYNOLIO.Mobile.Entity;
+
 namespace SYNOLIO.Mobile.Client.Request.Bluetooth
 {
     public interface IGetPairedDevicesRequestAgent : IRequestAgent<GetPairedDevicesRequest>

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using SYNOLIO.Broadcast;
 using SYNOLIO.Mobile.Broadcast.Notification;
-using SYNOLIO.Mobile.Client.Broadcast.Logging;
 using SYNOLIO.Mobile.Client.Controller;
 
 namespace SYNOLIO.Mobile.Client.Request.Controller

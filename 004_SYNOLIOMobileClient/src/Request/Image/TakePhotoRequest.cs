@@ -17,7 +17,15 @@ namespace SYNOLIO.Mobile.Client.Request.Image
         {
             Low,
             Normal,
-            High
+            High,
+            VeryLow = Low,
+            Lowest = Low,
+            None = Normal,
+            Default = Normal,
+            Standard = Normal,
+            Compromise = Normal,
+            OptimiseForStandardUse = Normal,
+            Extreme = High
         }
 
         Action<PhotoFile> standardCallback = null;

@@ -1,5 +1,4 @@
 using SYNOLIO.Mobile.Entity;
-using SYNOLIO.Mobile.Client.ServiceRef;
 
 namespace SYNOLIO.Mobile.Client.Request.Location
 {

@@ -34,7 +34,7 @@ namespace SYNOLIO.Mobile.Client.Sync.Handler
         /// </summary>
         public bool IsImmediateSyncRequest { get; set; }
 
-        public RequestInboundEventArgs(string requestParameters, bool isImmediateSyncRequest = false)
+        public RequestInboundEventArgs(string requestParameters = null, bool isImmediateSyncRequest = false)
 		{
             RequestParameters = requestParameters;
             IsImmediateSyncRequest = isImmediateSyncRequest;
@@ -56,5 +56,11 @@ namespace SYNOLIO.Mobile.Client.Sync.Handler
 			Entity = entity;
             IsImmediateRequest = isImmediateRequest;
         }
+
+		// A request for a given entity is immediate; the sync cycle passes null.
+		public RequestOutboundEventArgs(T entity)
+			: this(entity, entity != null)
+		{
+		}
 	}
 }

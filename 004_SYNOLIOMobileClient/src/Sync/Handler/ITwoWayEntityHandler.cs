@@ -1,3 +1,5 @@
+using SYNOLIO.Mobile.Entity;
+
 namespace SYNOLIO.Mobile.Client.Sync.Handler
 {
     /// <summary>

@@ -1,7 +1,6 @@
 using SYNOLIO.Broadcast;
 using SYNOLIO.Mobile.Broadcast.Notification;
 using SYNOLIO.Mobile.Client.Sync.Offline;
-using SYNOLIO.Mobile.Client.Sync.Setting;
 using SYNOLIO.Mobile.Entity;
 using System;
 using System.Collections.Generic;

@@ -2,7 +2,6 @@ using SYNOLIO.Mobile.Broadcast.Notification;
 using SYNOLIO.Mobile.Client.Persistance;
 using SYNOLIO.Mobile.Client.Resources;
 using SYNOLIO.Mobile.Client.Sync.Offline;
-using SYNOLIO.Mobile.Configuration;
 using SYNOLIO.Mobile.Entity;
 using Newtonsoft.Json;
 using System;
@@ -43,7 +42,7 @@ namespace SYNOLIO.Mobile.Client.Sync.Handler
 
         protected abstract IList<T> PushItemsAtOnce(Queue<T> itemsToSend);
 
-        protected OutboundEntityHandler(Broadcast.IBroadcastController broadcastController, Offline.ILocalDataManager localDataManager, Boolean sendOutboundItemsIndividually)
+        protected OutboundEntityHandler(SYNOLIO.Broadcast.IBroadcastController broadcastController, Offline.ILocalDataManager localDataManager, Boolean sendOutboundItemsIndividually)
         : base(broadcastController, localDataManager, true)
         {
             this.sendOutboundItemsIndividually = sendOutboundItemsIndividually;
@@ -73,6 +72,59 @@ namespace SYNOLIO.Mobile.Client.Sync.Handler
             catch (Exception exception)
             {
                 Broadcast(new NotificationMessage(exception, "OnOutboundQueueSent"));
+            }
+        }
+
+        // Sends the items due for sending, individually or in one call, and moves those the server
+        // took to the sent queue. Scheduled requests wait on the shared gate first; immediate ones
+        // rethrow a failure.
+        public void OnRequestToSendOutbound(object sender, RequestOutboundEventArgs<MobileEntity> e)
+        {
+            if (IsWorkingOffline)
+            {
+                return;
+            }
+
+            lock (this)
+            {
+                try
+                {
+                    if (!e.IsImmediateRequest)
+                    {
+                        ManualResetEvent.WaitOne();
+                    }
+
+                    MoveUnsentItemsExceedingResendLimitToErrorQueue();
+
+                    Queue<T> itemsToSend;
+                    lock (readLock)
+                    {
+                        itemsToSend = GetItemsToSend();
+                    }
+
+                    if (itemsToSend.Count == 0)
+                    {
+                        return;
+                    }
+
+                    var sentItems = sendOutboundItemsIndividually ? PushItemsOneAtATime(itemsToSend) : PushItemsAtOnce(itemsToSend);
+
+                    lock (readLock)
+                    {
+                        foreach (var item in sentItems)
+                            MoveFromOutboundToSent(item);
+                    }
+
+                    if (sentItems.Count > 0)
+                        OnOutboundQueueSent(this, new QueueEventArgs<T>(sentItems));
+                }
+                catch (Exception exception)
+                {
+                    Broadcast(new NotificationMessage(exception, nameof(OnRequestToSendOutbound)));
+
+                    if (e.IsImmediateRequest)
+                        throw;
+                }
             }
         }
 

@@ -7,9 +7,9 @@ using SYNOLIO.Mobile.Client.Resources;
 
 namespace SYNOLIO.Mobile.Client.Sync.Handler
 {
-    public class StatusAwareTwoWayEntityHandler<T>:TwoWayEntityHandler<T>, IStatusAwareTwoWayEntityHandler<T> where T : StatusAwareMobileEntity, new()
+    public class StatusAwareTwoWayEntityHandler<T>:TwoWayEntityHandler<T>, IStatusAwareTwoWayEntityHandler<T>, IStatusAwareTwoWayEntityHandler where T : StatusAwareMobileEntity, new()
     {
-        public StatusAwareTwoWayEntityHandler(Broadcast.IBroadcastController broadcastController, IInboundEntityHandler<T> inboundHandler, IOutboundEntityHandler<T> outboundHandler)
+        public StatusAwareTwoWayEntityHandler(SYNOLIO.Broadcast.IBroadcastController broadcastController, IInboundEntityHandler<T> inboundHandler, IOutboundEntityHandler<T> outboundHandler)
             :base(broadcastController, inboundHandler, outboundHandler)
         {
 

@@ -32,13 +32,13 @@ namespace SYNOLIO.Mobile.Client.Sync.Offline
             /// </summary>
             private Dictionary<(string, string), int> nextIdCache = new();
 
-            public LocalDataManager(IBroadcastController broadcastController, string persistPath) : base(broadcastController)
+            public LocalDataManager(IBroadcastController broadcastController, string persistentStorageRoot) : base(broadcastController)
             {
-                if (string.IsNullOrEmpty(persistPath))
+                if (string.IsNullOrEmpty(persistentStorageRoot))
                 {
                     throw new InitialisationException("LocalDataManager Persist storage path has not been defined.");
                 }
-                this.persistPath = persistPath;
+                this.persistPath = persistentStorageRoot;
 
                 if (!Directory.Exists(this.persistPath))
                 {

@@ -1,8 +1,6 @@
 using System;
 using SYNOLIO.Mobile.Client;
 using SYNOLIO.Mobile.Client.ServiceRef;
-using SYNOLIO.Mobile.Server.WebApi.Operation.Login.Contract;
-using SYNOLIO.Mobile.Server.Wcf.ServiceContract.Core;
 using SYNOLIO.Security;
 
 namespace SYNOLIO.Mobile.Client.Sync.WebService

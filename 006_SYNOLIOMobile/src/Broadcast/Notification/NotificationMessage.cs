@@ -27,10 +27,17 @@ namespace SYNOLIO.Mobile.Broadcast.Notification
         /// </summary>
         /// <param name="message">The message.</param>
         /// <param name="extraInfo">extra key value info</param>
-        public NotificationMessage(string message, Dictionary<string, string> extraInfo = null)
+        /// <param name="additionalProperties">extra key value info, used when extraInfo is not given</param>
+        public NotificationMessage(string message, Dictionary<string, string> extraInfo = null, bool forcedSync = false, bool isTrackable = false, bool isLocalisedMessage = false, bool isFatalMessage = false, Dictionary<string, string> additionalProperties = null)
         {
             this.Message = message;
-            this.ExtraInfo = extraInfo;
+            this.ExtraInfo = extraInfo ?? additionalProperties;
+            this.ForcedSync = forcedSync;
+            this.IsTrackable = isTrackable;
+            this.IsLocalisedMessage = isLocalisedMessage;
+            this.IsFatalMessage = isFatalMessage;
+            // A fatal message is an error.
+            this.IsError = isFatalMessage;
             // Only this constructor records ThreadId; the others leave it null unless it is set
             // later.
             this.ThreadId = System.Environment.CurrentManagedThreadId.ToString();
@@ -68,13 +75,13 @@ namespace SYNOLIO.Mobile.Broadcast.Notification
         /// </summary>
         /// <param name="exception">The exception.</param>
         /// <param name="caller">The caller.</param>
-        /// <param name="extraInfo">extra key value info</param>
-        public NotificationMessage( Exception exception,[CallerMemberName] string caller = null, Dictionary<string, string> extraInfo = null)
+        /// <param name="exceptionData">extra key value info</param>
+        public NotificationMessage( Exception exception,[CallerMemberName] string caller = null, Dictionary<string, string> exceptionData = null)
         {
             this.Caller = caller;
             this.Exception = exception;
             this.IsError = true;
-            this.ExtraInfo = extraInfo;
+            this.ExtraInfo = exceptionData;
         }
 
         /// <summary>
@@ -100,6 +107,14 @@ namespace SYNOLIO.Mobile.Broadcast.Notification
         public string ThreadId { get; set; }
 
         public Dictionary<string, string> ExtraInfo { get; private set; }
+
+        public bool ForcedSync { get; private set; }
+
+        public bool IsTrackable { get; private set; }
+
+        public bool IsLocalisedMessage { get; private set; }
+
+        public bool IsFatalMessage { get; private set; }
 
         /// <summary>
         /// A read-only view of the live list; it reflects attachments added later.

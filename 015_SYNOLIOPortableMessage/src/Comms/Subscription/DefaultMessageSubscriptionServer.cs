@@ -1,4 +1,5 @@
 using System;
+using SYNOLIO.Portable.Message.Comms.Subscription.Messages;
 using SYNOLIO.Portable.Message.Envelope;
 
 namespace SYNOLIO.Portable.Message.Comms.Subscription

@@ -11,12 +11,14 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Collection.Route
         Exclusions,
         Queued,
         Map,
-        Camera
+        Camera,
+        SmartBin
     }
 
     public enum SelectedSubTab
     {
         Default,
+        None = Default,
         Map,
         Camera
     }
@@ -27,6 +29,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Collection.Route
     public enum CollectionMode
     {
         ReadOnly,
-        Active
+        Active,
+        NotStart = ReadOnly,
+        Start = Active
     }
 }

@@ -1,6 +1,5 @@
 using SYNOLIO.Broadcast;
 using SYNOLIO.Mobile.GarvoTra.Client.AdhocSearch;
-using SYNOLIO.Mobile.GarvoTra.Client.Broadcast.Entity;
 using SYNOLIO.Mobile.GarvoTra.Client.Container;
 using SYNOLIO.Mobile.GarvoTra.Client.Resources;
 using SYNOLIO.Mobile.GarvoTra.Entity;

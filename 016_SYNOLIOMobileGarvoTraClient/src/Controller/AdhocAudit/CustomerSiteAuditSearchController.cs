@@ -19,7 +19,6 @@ using SYNOLIO.Mobile.Client.RFID;
 using SYNOLIO.Mobile.Client.RFID.ArmReader;
 using SYNOLIO.Mobile.Client.RFID.HIDReader;
 using SYNOLIO.Mobile.Client.RFID.TSLReader;
-using SYNOLIO.Mobile.Entity.Interface;
 using SYNOLIO.Mobile.Entity.Mapping;
 using System;
 using System.Collections.Generic;

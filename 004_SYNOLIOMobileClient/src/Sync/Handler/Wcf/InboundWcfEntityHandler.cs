@@ -26,18 +26,20 @@ namespace SYNOLIO.Mobile.Client.Sync.Handler.Wcf
         private readonly string webServiceUrl;
 
         public InboundWcfEntityHandler(IBroadcastController broadcastController,
-            ILocalDataManager localDataManager,
-            string webServiceUrl,
-            string device,
-            string appVersion,
+            ILocalDataManager dataManager,
+            string serverAddress,
+            string deviceName,
+            string applicationVersion,
             AuthenticationToken authToken,
-            IStringEncryptor encryptor,
-            bool isDownloadRequired = true)
-            : base(broadcastController, localDataManager, isDownloadRequired)
+            IStringEncryptor stringEncrypter,
+            bool isDownloadRequired = true,
+            bool useFileCache = false,
+            bool isResendOnPingCompleteSupported = false)
+            : base(broadcastController, dataManager, isDownloadRequired)
         {
-            this.webServiceUrl = webServiceUrl;
-            this.device = device;
-            this.appVersion = appVersion;
+            this.webServiceUrl = serverAddress;
+            this.device = deviceName;
+            this.appVersion = applicationVersion;
             this.authToken = authToken;
         }
 

@@ -24,17 +24,17 @@ namespace SYNOLIO.Mobile.Client.Sync.Handler.Wcf
         private readonly string webServiceUrl;
 
         public MaintainedInboundWcfEntityHandler(IBroadcastController broadcastController,
-            ILocalDataManager localDataManager,
-            string webServiceUrl,
-            string device,
-            string appVersion,
+            ILocalDataManager dataManager,
+            string serverAddress,
+            string deviceName,
+            string applicationVersion,
             AuthenticationToken authToken,
-            IStringEncryptor encryptor)
-            : base(broadcastController, localDataManager)
+            IStringEncryptor stringEncrypter)
+            : base(broadcastController, dataManager)
         {
-            this.webServiceUrl = webServiceUrl;
-            this.device = device;
-            this.appVersion = appVersion;
+            this.webServiceUrl = serverAddress;
+            this.device = deviceName;
+            this.appVersion = applicationVersion;
             this.authToken = authToken;
         }
 

@@ -27,13 +27,13 @@ namespace SYNOLIO.Mobile.Client.Sync.Handler.Wcf
         /// When logFailedRecordInLogs is set, the serialised payload is attached to errors once the
         /// entity reaches the configured resend limit.
         /// </summary>
-        public OutboundWcfEntityHandler(IBroadcastController broadcastController, ILocalDataManager localDataManager, string webServiceUrl,
-            string device, string appVersion, AuthenticationToken authToken, bool sendOutboundItemsIndividually, IStringEncryptor encryptor, bool logFailedRecordInLogs = false)
-            : base(broadcastController, localDataManager, sendOutboundItemsIndividually)
+        public OutboundWcfEntityHandler(IBroadcastController broadcastController, ILocalDataManager dataManager, string serverAddress,
+            string deviceName, string applicationVersion, AuthenticationToken authToken, bool sendSeparately, IStringEncryptor stringEncrypter, bool logFailedRecordInLogs = false, bool useFileCache = false)
+            : base(broadcastController, dataManager, sendSeparately)
         {
-            this.webServiceUrl = webServiceUrl;
-            this.device = device;
-            this.appVersion = appVersion;
+            this.webServiceUrl = serverAddress;
+            this.device = deviceName;
+            this.appVersion = applicationVersion;
             this.authToken = authToken;
             this.logFailedRecordInLogs = logFailedRecordInLogs;
         }

@@ -11,8 +11,8 @@ namespace SYNOLIO.Mobile.Client.Sync.Handler.Wcf
     /// </summary>
     public class StatusAwareTwoWayWcfEntityHandler<T> : StatusAwareTwoWayEntityHandler<T> where T : SYNOLIO.Mobile.Entity.StatusAwareMobileEntity, new()
     {
-        public StatusAwareTwoWayWcfEntityHandler(IBroadcastController broadcastController, ILocalDataManager localDataManager, string webServiceUrl, string device, string appVersion, AuthenticationToken authToken, bool sendOutboundItemsIndividually, IStringEncryptor encryptor)
-            : base(broadcastController, new InboundWcfEntityHandler<T>(broadcastController, localDataManager, webServiceUrl, device, appVersion, authToken, encryptor, true), new OutboundWcfEntityHandler<T>(broadcastController, localDataManager, webServiceUrl, device, appVersion, authToken, sendOutboundItemsIndividually, encryptor, false))
+        public StatusAwareTwoWayWcfEntityHandler(IBroadcastController broadcastController, ILocalDataManager dataManager, string serverAddress, string deviceName, string applicationVersion, AuthenticationToken authToken, bool sendSeparately, IStringEncryptor stringEncrypter)
+            : base(broadcastController, new InboundWcfEntityHandler<T>(broadcastController, dataManager, serverAddress, deviceName, applicationVersion, authToken, stringEncrypter, true), new OutboundWcfEntityHandler<T>(broadcastController, dataManager, serverAddress, deviceName, applicationVersion, authToken, sendSeparately, stringEncrypter, false))
         {
         }
 

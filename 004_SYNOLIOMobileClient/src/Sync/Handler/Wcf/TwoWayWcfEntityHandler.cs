@@ -15,8 +15,8 @@ namespace SYNOLIO.Mobile.Client.Sync.Handler.Wcf
         /// Only the inbound side receives isDownloadRequired. The outbound side always gets false
         /// for its last flag.
         /// </summary>
-        public TwoWayWcfEntityHandler(IBroadcastController broadcastController, ILocalDataManager localDataManager, string webServiceUrl, string device, string appVersion, AuthenticationToken authToken, bool sendOutboundItemsIndividually, IStringEncryptor encryptor, bool isDownloadRequired = true)
-            : base(broadcastController, new InboundWcfEntityHandler<T>(broadcastController, localDataManager, webServiceUrl, device, appVersion, authToken, encryptor, isDownloadRequired), new OutboundWcfEntityHandler<T>(broadcastController, localDataManager, webServiceUrl, device, appVersion, authToken, sendOutboundItemsIndividually, encryptor, false))
+        public TwoWayWcfEntityHandler(IBroadcastController broadcastController, ILocalDataManager dataManager, string serverAddress, string deviceName, string applicationVersion, AuthenticationToken authToken, bool sendSeparately, IStringEncryptor stringEncrypter, bool isDownloadRequired = true, bool useFileCache = false)
+            : base(broadcastController, new InboundWcfEntityHandler<T>(broadcastController, dataManager, serverAddress, deviceName, applicationVersion, authToken, stringEncrypter, isDownloadRequired), new OutboundWcfEntityHandler<T>(broadcastController, dataManager, serverAddress, deviceName, applicationVersion, authToken, sendSeparately, stringEncrypter, false))
         {
         }
     }

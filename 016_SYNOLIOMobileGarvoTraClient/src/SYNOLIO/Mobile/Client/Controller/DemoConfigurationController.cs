@@ -8,7 +8,6 @@ using SYNOLIO.Mobile.Client.Broadcast.Controller;
 using SYNOLIO.Mobile.Client.Broadcast.Dialog;
 using SYNOLIO.Mobile.Client.Resources;
 using SYNOLIO.Mobile.Client.View;
-using GarvoTra.Entity.Core.Enumerations;
 using Microsoft.Maui.Storage;
 
 namespace SYNOLIO.Mobile.Client.Controller

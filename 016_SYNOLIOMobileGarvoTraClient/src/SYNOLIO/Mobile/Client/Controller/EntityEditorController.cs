@@ -1,5 +1,4 @@
 using System;
-using SYNOLIO.Mobile.Client.Device.IO;
 using SYNOLIO.Mobile.Client.View;
 using SYNOLIO.Mobile.Entity;
 

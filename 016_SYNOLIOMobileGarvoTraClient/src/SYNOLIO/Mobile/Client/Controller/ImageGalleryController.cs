@@ -1,5 +1,4 @@
 using SYNOLIO.Mobile.Client.Broadcast.IO;
-using SYNOLIO.Mobile.Client.Device.IO;
 using SYNOLIO.Mobile.Client.Resources;
 using SYNOLIO.Mobile.Client.View;
 using SYNOLIO.Mobile.Entity;

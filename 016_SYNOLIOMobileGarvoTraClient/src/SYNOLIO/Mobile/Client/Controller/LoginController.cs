@@ -2,9 +2,6 @@ using SYNOLIO.Broadcast;
 using SYNOLIO.Mobile.Client.Broadcast;
 using SYNOLIO.Mobile.Client.Sync;
 using SYNOLIO.Mobile.Client.View;
-using SYNOLIO.Mobile.Entity.Core;
-using GarvoTra.Entity.Core;
-using GarvoTra.Server.Wcf.ServiceContract.Core;
 
 namespace SYNOLIO.Mobile.Client.Controller;
 

@@ -2,8 +2,6 @@ using SYNOLIO.Broadcast;
 using SYNOLIO.Mobile.Client.Broadcast.Bluetooth;
 using SYNOLIO.Mobile.Client.Broadcast.Controller;
 using SYNOLIO.Mobile.Client.Configuration;
-using SYNOLIO.Mobile.Client.Extensions;
-using SYNOLIO.Mobile.Client.IoC;
 using SYNOLIO.Mobile.Client.View;
 using SYNOLIO.Mobile.Entity;
 using System;

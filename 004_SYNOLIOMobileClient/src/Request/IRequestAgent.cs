@@ -1,0 +1,6 @@
+namespace SYNOLIO.Mobile.Client.Request
+{
+    public interface IRequestAgent
+    {
+    }
+}

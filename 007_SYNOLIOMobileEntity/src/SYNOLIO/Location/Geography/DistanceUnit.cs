@@ -1,0 +1,8 @@
+namespace SYNOLIO.Location.Geography
+{
+    public enum DistanceUnit
+    {
+        Mile,
+        Kilometer
+    }
+}

@@ -1,0 +1,22 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using SYNOLIO.Broadcast;
+using SYNOLIO.Mobile.Client;
+using SYNOLIO.Mobile.Client.View;
+using SYNOLIO.Mobile.GarvoTra.Client.JobSearch;
+using SYNOLIO.Mobile.GarvoTra.Entity;
+
+namespace SYNOLIO.Mobile.GarvoTra.Client.Android.JobSearch
+{
+    public interface IJobSearchView : IView
+    {
+        void SetSearchHintText(int minimumLength);
+        void SetSearchText(string text);
+        Action<IWorkItemEntity> SelectedItemChanged { get; set; }
+        Action<string> SearchTextChanged { get; set; }
+        Action Cancel { get; set; }
+        void SetItems(List<IWorkItemEntity> items);
+    }
+}

@@ -1,0 +1,34 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using SYNOLIO.Broadcast;
+using SYNOLIO.Mobile.Broadcast.Notification;
+using SYNOLIO.Mobile.Client;
+using SYNOLIO.Mobile.Client.Broadcast.Bluetooth;
+using SYNOLIO.Mobile.Client.Broadcast.Controller;
+using SYNOLIO.Mobile.Client.Broadcast.Dialog;
+using SYNOLIO.Mobile.Client.Broadcast.Entity;
+using SYNOLIO.Mobile.GarvoTra.Client.Resources;
+using SYNOLIO.Mobile.GarvoTra.Client.View;
+using SYNOLIO.Mobile.GarvoTra.Entity;
+
+namespace SYNOLIO.Mobile.GarvoTra.Client.Manifest.View
+{
+    public interface IManifestJobEditorView : IJobEditorView
+    {
+        Action BarcodeScanning { get; set; }
+        Action<ManifestLabelEntity> ResetScannedLabel { get; set; }
+        Action<ManifestLabelEntity> LabelClicked { get; set; }
+        Action<ManifestLabelEntity> EditLabel { get; set; }
+        Action<ManifestLabelEntity> DeleteLabel { get; set; }
+        Action PrintLabels { get; set; }
+        Action<string, bool> BarcodeScanComplete { get; set; }
+        void ActivateManifestPage();
+        void SetIsManifestRequired(bool isManifestRequired);
+        void StartBarcodeScanner();
+        void ScrollToLabel(ManifestLabelEntity label);
+        void SetManifestLabelSummary(int totalScanned, int totalLabels, IList<Tuple<string, int, int>> profileTotals);
+        void SetScannedManifestLabels(IList<ManifestLabelEntity> manifestLabels);
+    }
+}

@@ -1,0 +1,26 @@
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using SYNOLIO.Broadcast;
+using SYNOLIO.Mobile.Broadcast.Notification;
+using SYNOLIO.Mobile.Client;
+using SYNOLIO.Mobile.Client.Broadcast;
+using SYNOLIO.Mobile.GarvoTra.Client.Services;
+using SYNOLIO.Mobile.GarvoTra.Client.Settings;
+using SYNOLIO.Mobile.GarvoTra.Client.Util;
+using SYNOLIO.Mobile.GarvoTra.Entity;
+
+namespace SYNOLIO.Mobile.GarvoTra.Client.RouteJob.View
+{
+    public interface IRouteJobDropView : IRouteJobView
+    {
+        Action<string> DeliveredTagChanged { get; set; }
+        Action<string> DeliveredSerialNumberChanged { get; set; }
+        Action<string> DeliveredContainerNotesChanged { get; set; }
+        Action<ContainerTypeEntity> DeliveredContainerTypeChanged { get; set; }
+        void SetDeliveredTag(string tag);
+        void SetDeliveredTagHint(string formattedTag);
+        void SetDeliveredSerialNumber(string serialNumber);
+        void SetDeliveredSerialValidation(bool isValid);
+    }
+}

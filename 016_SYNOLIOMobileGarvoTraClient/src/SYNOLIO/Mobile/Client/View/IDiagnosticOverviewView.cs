@@ -1,0 +1,18 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using SYNOLIO.Mobile.Client.Sync;
+
+namespace SYNOLIO.Mobile.Client.View
+{
+    public interface IDiagnosticOverviewView : IView
+    {
+        Action<OpenEntityBrowserOption> OpenEntityBrowser { get; set; }
+        void SetActiveCount(int count);
+        void SetOutboundPendingCount(int count);
+        void SetOutboundRetryingCount(int count);
+        void SetOutboundSentCount(int count);
+        void SetOutboundBlockedCount(int count);
+    }
+}

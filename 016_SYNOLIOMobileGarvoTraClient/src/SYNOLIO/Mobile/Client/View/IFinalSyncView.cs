@@ -1,0 +1,6 @@
+namespace SYNOLIO.Mobile.Client.View
+{
+    public interface IFinalSyncView : IView
+    {
+    }
+}

@@ -1,0 +1,22 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using SYNOLIO.Broadcast;
+using SYNOLIO.Mobile.Broadcast.Notification;
+using SYNOLIO.Mobile.GarvoTra.Client.Resources;
+
+namespace SYNOLIO.Mobile.Client.View
+{
+    public interface ISignatureCaptureView : IView
+    {
+        Action Save { get; set; }
+        Action CloseView { get; set; }
+        void SetTitle(string title);
+        void SetSigningForDetails(List<string> signingForDetails);
+        void SetColours(MobileColour foreground, MobileColour background);
+        void SetTermsAndConditions(string content);
+        PointF[] SignaturePoints { get; }
+        byte[] GetSignatureBitmap();
+    }
+}

@@ -1,0 +1,30 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using SYNOLIO.Broadcast;
+using SYNOLIO.Mobile.Client;
+using SYNOLIO.Mobile.Client.Broadcast.Controller;
+using SYNOLIO.Mobile.Client.Broadcast.Entity;
+using SYNOLIO.Mobile.Client.View;
+using SYNOLIO.Mobile.Entity;
+using SYNOLIO.Mobile.GarvoTra.Client.HardwareIntegration;
+using SYNOLIO.Mobile.GarvoTra.Client.Resources;
+using SYNOLIO.Mobile.GarvoTra.Client.Services;
+using SYNOLIO.Mobile.GarvoTra.Entity;
+using SYNOLIO.Mobile.GarvoTra.Entity.LocalPersistence;
+
+namespace SYNOLIO.Mobile.GarvoTra.Client.View
+{
+    public interface ILiftEventViewerView : IView
+    {
+        void ShowManualLiftButton(bool showButton);
+        void SetTitle(string title);
+        Action ShowNextLiftEvent { get; set; }
+        Action ShowPreviousLiftEvent { get; set; }
+        Action CreateManualLiftEvent { get; set; }
+        Action<LiftEventEntity, LiftEventItemMatchEntity> UnLinkLiftEvent { get; set; }
+        Action<LiftEventEntity, LiftEventItemMatchEntity> LinkLiftEvent { get; set; }
+        void SetLiftEvent(LiftEventEntity liftEvent, RouteVisitEntity matchedRouteVisit, int liftPosition, int totalCount, bool liftDistributionEnabled);
+    }
+}

@@ -1,0 +1,30 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using SYNOLIO.Broadcast;
+using SYNOLIO.Mobile.Client;
+using SYNOLIO.Mobile.Client.Broadcast.Dialog;
+using SYNOLIO.Mobile.Client.Broadcast.Entity;
+using SYNOLIO.Mobile.Client.Request;
+using SYNOLIO.Mobile.Client.Request.Dialog;
+using SYNOLIO.Mobile.Client.View;
+using SYNOLIO.Mobile.GarvoTra.Client.Resources;
+using SYNOLIO.Mobile.GarvoTra.Entity;
+
+namespace SYNOLIO.Mobile.GarvoTra.Client.View
+{
+    public interface IManifestScanView : IView
+    {
+        Action Cancel { get; set; }
+        Action BarcodeScanned { get; set; }
+        Action SaveAndClose { get; set; }
+        Action SaveAndReset { get; set; }
+        void SetMaterialProfiles(IList<CustomerSiteManifestMaterialProfileEntity> profiles);
+        void SetMaterialProfile(CustomerSiteManifestMaterialProfileEntity profile);
+        void SetBarcode(string barcode);
+        CustomerSiteManifestMaterialProfileEntity GetMaterialProfile();
+        string GetBarcode();
+        void ShowSaveSuccess(string labelId);
+    }
+}

@@ -1,0 +1,37 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using SYNOLIO.Broadcast;
+using SYNOLIO.Mobile.Client;
+using SYNOLIO.Mobile.Client.Broadcast.Dialog;
+using SYNOLIO.Mobile.Client.Broadcast.Entity;
+using SYNOLIO.Mobile.Client.Request.Dialog;
+using SYNOLIO.Mobile.Client.View;
+using SYNOLIO.Mobile.GarvoTra.Client.Resources;
+using SYNOLIO.Mobile.GarvoTra.Entity;
+
+namespace SYNOLIO.Mobile.GarvoTra.Client.View
+{
+    public interface IOrderView : IView
+    {
+        Action ServiceAgreementChanged { get; set; }
+        Action ServiceChanged { get; set; }
+        Action Save { get; set; }
+        Action Cancel { get; set; }
+        void SetCustomerSite(CustomerSiteLocationEntity customerSite);
+        void SetProcessFrom(DateTime? processFrom);
+        void SetSelectedServiceAgreement(ServiceAgreementEntity selectedServiceAgreement);
+        void SetSelectedService(ServiceEntity selectedService);
+        void SetSelectedJobPrices(IList<ServiceAgreementPriceEntity> selectedJobPrices);
+        void SetNotes(string notes);
+        DateTime? GetProcessFrom();
+        string GetNotes();
+        ServiceAgreementEntity GetSelectedServiceAgreement();
+        ServiceEntity GetSelectedService();
+        IList<ServiceAgreementPriceEntity> GetSelectedJobPrices();
+        void SetServiceAgreements(IList<ServiceAgreementEntity> serviceAgreements);
+        void SetServices(IList<ServiceEntity> services);
+        void SetJobPrices(IList<ServiceAgreementPriceEntity> jobPrices);
+    }
+}

@@ -1,0 +1,6 @@
+namespace SYNOLIO.Mobile.GarvoTra.Client.View
+{
+    public interface IRouteMessageBrowserView : IMessageBrowserView
+    {
+    }
+}

@@ -1,0 +1,109 @@
+// Stand-in of ZXing.Net.Mobile (ZXing.Mobile): no camera; a scan returns the text the host has put in NextScanText.
+using System;
+using System.Threading;
+using System.Threading.Tasks;
+using Android.OS;
+using Android.Runtime;
+using Android.Views;
+
+namespace ZXing.Mobile
+{
+    public class MobileBarcodeScanningOptions
+    {
+        public int DelayBetweenContinuousScans { get; set; } = 1000;
+
+        public int DelayBetweenAnalyzingFrames { get; set; } = 150;
+
+        public bool? TryHarder { get; set; }
+
+        public bool UseFrontCameraIfAvailable { get; set; }
+    }
+
+    public class MobileBarcodeScanner
+    {
+        // The text the next scan reads, as typed at the host; taken (and cleared) by the scan.
+        public static string NextScanText
+        {
+            get => Volatile.Read(ref nextScanText);
+            set => Volatile.Write(ref nextScanText, value);
+        }
+
+        public static void Initialize(Android.App.Application application) { }
+
+        public static void Uninitialize(Android.App.Application application) { }
+
+        internal static Result TakeScan()
+        {
+            var text = Interlocked.Exchange(ref nextScanText, null);
+            return text == null ? null : new Result(text, null, null, BarcodeFormat.QR_CODE);
+        }
+
+        private static string nextScanText;
+
+        public Task<Result> Scan() => Scan(new MobileBarcodeScanningOptions());
+
+        // Nothing to scan means the person backed out: the result is null, as on a device.
+        public Task<Result> Scan(MobileBarcodeScanningOptions options) => Task.FromResult(TakeScan());
+    }
+
+    public class ZXingScannerFragment : AndroidX.Fragment.App.Fragment
+    {
+        private Timer timer;
+        private Action<Result> handler;
+        private MobileBarcodeScanningOptions options;
+        private DateTime lastResult = DateTime.MinValue;
+        private volatile bool paused;
+
+        public ZXingScannerFragment() { }
+
+        protected ZXingScannerFragment(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+
+        public bool HasTorch => false;
+
+        public bool IsTorchOn { get; private set; }
+
+        public bool IsAnalyzing => timer != null && !paused;
+
+        public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
+            => new Android.Widget.FrameLayout(inflater.Context);
+
+        public void Torch(bool on) => IsTorchOn = on && HasTorch;
+
+        public void AutoFocus() { }
+
+        // Results come on a worker thread, as from the camera's analysis thread.
+        public void StartScanning(Action<Result> scanResultHandler, MobileBarcodeScanningOptions options = null)
+        {
+            handler = scanResultHandler;
+            this.options = options ?? new MobileBarcodeScanningOptions();
+            paused = false;
+            timer?.Dispose();
+            timer = new Timer(_ => Analyze(), null, this.options.DelayBetweenAnalyzingFrames, this.options.DelayBetweenAnalyzingFrames);
+        }
+
+        public void StopScanning()
+        {
+            timer?.Dispose();
+            timer = null;
+        }
+
+        public void PauseAnalysis() => paused = true;
+
+        public void ResumeAnalysis() => paused = false;
+
+        private void Analyze()
+        {
+            if (paused || (DateTime.UtcNow - lastResult).TotalMilliseconds < options.DelayBetweenContinuousScans)
+            {
+                return;
+            }
+
+            var result = MobileBarcodeScanner.TakeScan();
+            if (result != null)
+            {
+                lastResult = DateTime.UtcNow;
+                handler?.Invoke(result);
+            }
+        }
+    }
+}
