@@ -1,8 +1,6 @@
 namespace SYNOLIO.Mobile.Server.WebApi.ServiceContract
 {
-    /// <summary>
-    /// Marks an interface as a Web API service contract.
-    /// </summary>
+    // Marks an interface as a Web API service contract.
     public interface IServiceContract
     {
     }

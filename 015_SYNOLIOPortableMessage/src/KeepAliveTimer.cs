@@ -3,11 +3,9 @@ using System.Threading;
 
 namespace SYNOLIO.Portable.Message
 {
-    /// <summary>
-    /// Two timers for a channel's keep alive. While started, KeepAliveTimedout is raised every
-    /// keep alive timeout (time to ping), and KeepAliveAcknowledgementTimedout once the
-    /// acknowledgement timeout passes without a Restart (the peer has gone quiet).
-    /// </summary>
+    // Two timers for a channel's keep alive. While started, KeepAliveTimedout is raised every
+    // keep alive timeout (time to ping), and KeepAliveAcknowledgementTimedout once the
+    // acknowledgement timeout passes without a Restart (the peer has gone quiet).
     public class KeepAliveTimer : IDisposable
     {
         public event EventHandler KeepAliveTimedout;
@@ -54,9 +52,7 @@ namespace SYNOLIO.Portable.Message
             }
         }
 
-        /// <summary>
-        /// Starts both timers again from zero, if they are running.
-        /// </summary>
+        // Starts both timers again from zero, if they are running.
         public void Restart()
         {
             lock (_lock)

@@ -2,10 +2,8 @@ using System;
 
 namespace SYNOLIO.Portable.Message
 {
-    /// <summary>
-    /// The messaging library's log. Entries go to <see cref="Writer"/>; with no writer set they are
-    /// dropped. Arguments are formatted into the message only when some are given.
-    /// </summary>
+    // The messaging library's log. Entries go to <see cref="Writer"/>; with no writer set they are
+    // dropped. Arguments are formatted into the message only when some are given.
     public static class Log
     {
         public static ILogWriter Writer { get; set; }

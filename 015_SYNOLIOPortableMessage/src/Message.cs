@@ -2,9 +2,7 @@ using System;
 
 namespace SYNOLIO.Portable.Message
 {
-    /// <summary>
-    /// Base of all messages: carries the transaction id and the ack flag that the transactions set.
-    /// </summary>
+    // Base of all messages: carries the transaction id and the ack flag that the transactions set.
     public abstract class Message : IMessage
     {
         public Guid? TransactionId { get; set; }

@@ -1,8 +1,6 @@
 namespace SYNOLIO.Portable.Message
 {
-    /// <summary>
-    /// A receipt that the message validator rejected, with the validation result.
-    /// </summary>
+    // A receipt that the message validator rejected, with the validation result.
     public class MessageReceiptRejectedEventArgs : MessageReceiptEventArgs
     {
         public MessageReceiptRejectedEventArgs(IMessageReceipt receipt, IMessageValidationResult validationResult)

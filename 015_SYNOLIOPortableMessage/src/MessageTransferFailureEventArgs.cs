@@ -2,9 +2,7 @@ using System;
 
 namespace SYNOLIO.Portable.Message
 {
-    /// <summary>
-    /// Describes a message transfer that failed, with the exception that caused it.
-    /// </summary>
+    // Describes a message transfer that failed, with the exception that caused it.
     public class MessageTransferFailureEventArgs : MessageTransferEventArgs
     {
         public MessageTransferFailureEventArgs(IMessage message, IMessageChannel channel, Type envelopeType, Exception fault)

@@ -312,7 +312,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
 					{
 						// Runs on a separate thread so the entity callback is not held up while
 						// each route is completed.
-						new Thread(delegate
+						new Thread(delegate ()
 						{
 							foreach (CollectionRouteEntity item in from r in routes
 								where r.RouteId != Route.RouteId && r.StartRouteTime.HasValue && !r.IsCompleted

@@ -266,8 +266,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
             // route directly.
             SystemConfiguration = await systemConfigurationProvider.GetConfigurationAsync();
             routeActor = !IsHelperMode && SystemConfiguration.EnableVehicleChecks
-                             ? new VehicleChecksRouteActor(StartVehicleCheck, EndVehicleCheck)
-                             : new DefaultRouteActor(() => SaveAndPostStartTime(), () => SaveAndCompleteRoute());
+                             ? new VehicleChecksRouteActor(StartVehicleCheck, EndVehicleCheck, CompleteIncompleteItems)
+                             : new DefaultRouteActor(() => SaveAndPostStartTime(), () => SaveAndCompleteRoute(), CompleteIncompleteItems);
 
             // Tracking is switched on only after the route actor exists, so location-driven work
             // starts with the route fully prepared.

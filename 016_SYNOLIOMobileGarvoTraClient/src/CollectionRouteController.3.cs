@@ -2,6 +2,7 @@ using SYNOLIO.Mobile.GarvoTra.Client.Util;
 using SYNOLIO.Mobile.GarvoTra.Client.View;
 using SYNOLIO.Mobile.GarvoTra.Entity;
 using SYNOLIO.Mobile.Broadcast.Notification;
+using NotificationMessage = SYNOLIO.Mobile.Broadcast.Notification.NotificationMessage;
 using SYNOLIO.Mobile.Client;
 using SYNOLIO.Mobile.Client.Broadcast.Entity;
 using SYNOLIO.Mobile.Client.Controller;

@@ -143,6 +143,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
                     ModifyWorkItems((async workItems =>
                     {
                         workItems.Clear();
+                        workItems.IsStatusChangeEnabled = Route.TimeTracking != TimeTrackingLevel.None;
 
                         // Route groups are split off first so each trip can be judged against the
                         // final list of kept jobs. newRouteGroups stays a deferred query over the
@@ -465,6 +466,14 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
             {
                 ShowReasonSelector(onReasonSelected, ReasonCategoryEnum.Job);
             }
+        }
+
+        private void CompleteIncompleteItems(CompleteRouteAndIncompleteItemsRequest request)
+        {
+            var incompleteRouteItems = GetWorkItems(workItems => workItems
+                .GetIncompleteItems<IRouteItemEntity>().OfType<IRouteItemEntity>().ToList());
+            DoRouteItemCompletion(incompleteRouteItems, request.ReasonSet);
+            SaveAndPostCompletedAndRejectedItems(null, request.SaveAndPostImmediately);
         }
 
         /// <summary>

@@ -115,12 +115,13 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
                         {
                             Broadcast(new ShowControllerMessage<SignatureCaptureController>(this, null, false, null, (sender, eventArgs) =>
                             {
-                                if (sender is SignatureCaptureController { ModalResult: ModalResult.OK })
+                                if (eventArgs.ControllerResult is byte[] sigCapBytes)
                                 {
                                     // In this branch the signature flow replaces the shredding
                                     // dialog and the UpdateRouteItem call used in the else branch.
-                                    // On OK this handler only gathers an optional photo and then
-                                    // blocks until the photo step has continued or been cancelled.
+                                    // With a signature this handler gathers an optional photo, blocks
+                                    // until the photo step has continued or been cancelled, and then
+                                    // stores and saves the signature.
                                     var waitFor = new WaitForPhotoCapture(); ;
 
                                     if (routeVisitEntity.IsPhotoCaptureRequired && routeVisitEntity.IsPhotoCaptured == false)
@@ -151,7 +152,36 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
                                     // This blocks the signature callback's thread until the photo
                                     // dialog reports back. When no photo is needed, Continue has
                                     // already been called and Wait returns at once.
-                                    waitFor.Wait();
+                                    if (!waitFor.Wait()) return;
+
+                                    routeVisitEntity.Signature = sigCapBytes;
+                                    Broadcast(new NotificationMessage($"#DriverActivity: {GetType()}.{nameof(CompleteRouteItem)} method called: #RouteVisit: {workItemId} Signature Added: {sigCapBytes.Length}"));
+
+                                    // The work item list is changed only in the save callback, so the list never
+                                    // shows a signature that has not been saved.
+                                    Broadcast(new SaveEntityMessage<RouteVisitEntity>(routeVisitEntity, async () =>
+                                    {
+                                        ModifyWorkItems(workItems =>
+                                        {
+                                            foreach (var routeVisit in workItems.OfType<RouteVisitEntity>().Where(x => x.RouteVisitId.Equals(routeVisitEntity.RouteVisitId)))
+                                            {
+                                                routeVisit.Signature = routeVisitEntity.Signature;
+                                            }
+                                        });
+
+                                        if (routeVisitEntity.IsSignatureCaptured)
+                                        {
+                                            if (showShreddingPopupIfApplicable && routeVisitEntity.RejectReasonId == null)
+                                            {
+                                                await ShowShreddingDialog(routeVisitEntity);
+                                            }
+                                            UpdateRouteItem(routeVisitEntity, false);
+                                        }
+                                    }));
+                                }
+                                else
+                                {
+                                    Broadcast(new NotificationMessage($"#DriverActivity: {GetType()}.{nameof(CompleteRouteItem)} SignatureCaptureController closed: #RouteVisit: {workItemId} No signature provided"));
                                 }
                             }));
                         }
@@ -461,7 +491,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
             }
         }
 
-        public void RejectRouteItem(IWorkItemEntity workItemEntity, bool isWithDefault, int? rejectReasonId)
+        public void RejectRouteItem(IWorkItemEntity workItemEntity, bool isWithDefault = true, int? rejectReasonId = null)
         {
             if (workItemEntity is IRouteItemEntity routeItemEntity)
             {
@@ -488,7 +518,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
                         // CompleteConfirmation compares RouteVisitId with RouteVisitId.
                         if (liftEvents.Any(p => p.RouteVisitId == routeItemEntity.GetId()))
                         {
-                            View.ShowError(Network.ErrorMessageType.RouteVisitManuallyRejectedMessage);
+                            View.ShowWarningDialog(strings.CannotMarkLiftAsCompleteThenReject);
                         }
                         else
                         {
@@ -508,6 +538,18 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
 
                 // Save waiting time on reject
                 SaveWaitingTimeOnReject(routeItemEntity);
+            }
+        }
+
+        private void Reject(IRouteItemEntity routeItemEntity, ReasonEntity reason)
+        {
+            // A null reason or a negative ReasonId is ignored and leaves the item unchanged. Zero
+            // is accepted.
+            if (reason != null && reason.ReasonId >= 0)
+            {
+                routeItemEntity.RejectReasonId = reason.ReasonId;
+                routeItemEntity.RejectReasonDescription = reason.Description;
+                UpdateRouteItem(routeItemEntity, false);
             }
         }
         #endregion

@@ -30,6 +30,7 @@ using GalaSoft.MvvmLight.Command;
 using FluentValidation;
 using SYNOLIO.Location;
 using SYNOLIO.Mobile.Broadcast.Notification;
+using NotificationMessage = SYNOLIO.Mobile.Broadcast.Notification.NotificationMessage;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client;
 

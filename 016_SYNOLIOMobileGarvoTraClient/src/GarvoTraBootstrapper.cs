@@ -35,6 +35,7 @@ using SYNOLIO.Security;
 using System;
 using System.Collections.Generic;
 using System.IO;
+using File = System.IO.File;
 using System.Net;
 using System.Reflection;
 using System.Threading.Tasks;
@@ -113,7 +114,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
         /// <summary>
         /// Indicates whether the hardware service configuration is setup
         /// </summary>
-        public bool IsHardwareServicesConfigured => GarvoTraConfigurationCollection.Instance.IsHardwareIntegrationEnabled && GarvoTraConfigurationCollection.Instance.HardwareServicesLocation != GarvoTraConfigurationCollection.HardwareIntegrationServiceLocation.NotSet;
+        public bool IsHardwareServicesConfigured => GarvoTraConfigurationCollection.Instance.IsHardwareIntegrationEnabled && GarvoTraConfigurationCollection.Instance.HardwareServicesLocation != HardwareServicesLocationEnum.NotSet;
 
         /// <summary>
         /// Gets the location that this client is running from

@@ -832,6 +832,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
 
         public string HardwareIntegrationServerDomainName { get; set; }
         public string HardwareIntegrationServerUserPassword { get; set; }
+        public string SettingsPassword { get; set; }
         /// <summary>
         /// Frequency to fetch integration data from server data to pile, in seconds
         /// </summary>

@@ -18,7 +18,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
     public class GarvoTraLoginController : LoginController<IGarvoTraLoginView>
     {
         
-        public GarvoTraLoginController(IBroadcastController broadcastController, IToaster toaster, ISettingsService settingsService, IHereMapsInstaller hereMapsInstaller, IUserService userService, IAsyncBroadcaster asyncBroadcaster, ICloudBackupService cloudBackupService) : base(broadcastController, toaster, (SYNOLIO.Mobile.Client.Services.ISettingsService)settingsService, hereMapsInstaller, userService, asyncBroadcaster, cloudBackupService)
+        public GarvoTraLoginController(IBroadcastController broadcastController, IToaster toaster, ISettingsService settingsService, IHereMapsInstaller hereMapsInstaller, IUserService userService, IAsyncBroadcaster asyncBroadcaster, ICloudBackupService cloudBackupService) : base(broadcastController, toaster, settingsService, hereMapsInstaller, userService, asyncBroadcaster, cloudBackupService)
         {
         }
         public override void AttachView(IGarvoTraLoginView viewType)

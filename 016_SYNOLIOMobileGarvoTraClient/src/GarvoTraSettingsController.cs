@@ -7,6 +7,7 @@ using SYNOLIO.Mobile.Client.View;
 using SYNOLIO.Mobile.Entity;
 using System;
 using System.ComponentModel;
+using ConfigurationSettings = SYNOLIO.Mobile.GarvoTra.Client.GarvoTraConfigurationCollection;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client
 {
@@ -184,11 +185,11 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
                         setting.Name = SYNOLIO.Mobile.GarvoTra.Client.Resources.strings.CollectionRouteProximityHighlightDistanceMeters;
                         setting.Description = SYNOLIO.Mobile.GarvoTra.Client.Resources.strings.CollectionRouteProximityHighlightDistanceMeters_Description;
                         break;
-                    case nameof(ConfigurationSettings.CollectionRouteSimulateRouteEnabled):
+                    case "CollectionRouteSimulateRouteEnabled":
                         setting.Name = SYNOLIO.Mobile.GarvoTra.Client.Resources.strings.CollectionRouteSimulateRouteEnabled;
                         setting.Description = SYNOLIO.Mobile.GarvoTra.Client.Resources.strings.CollectionRouteSimulateRouteEnabled_Description;
                         break;
-                    case nameof(ConfigurationSettings.CollectionRoutePathBetweenPointsEnabled):
+                    case nameof(ConfigurationSettings.CollectionRoutePathBetweenMapsPointsEnabled):
                         setting.Name = SYNOLIO.Mobile.GarvoTra.Client.Resources.strings.CollectionRoutePathBetweenPointsEnabled;
                         setting.Description = SYNOLIO.Mobile.GarvoTra.Client.Resources.strings.CollectionRoutePathBetweenPointsEnabled_Description;
                         break;
@@ -499,7 +500,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
                         setting.Name = SYNOLIO.Mobile.GarvoTra.Client.Resources.strings.WarnMaxQuantityGpsMatch;
                         setting.Description = SYNOLIO.Mobile.GarvoTra.Client.Resources.strings.WarnMaxQuantityGpsMatch_Description;
                         break;
-                    case nameof(ConfigurationSettings.IsWifiDvrEnabled):
+                    case "IsWifiDvrEnabled":
                         setting.Name = SYNOLIO.Mobile.GarvoTra.Client.Resources.strings.IsWifiDvrEnabled;
                         setting.Description = SYNOLIO.Mobile.GarvoTra.Client.Resources.strings.IsWifiDvrEnabled_Description;
                         break;

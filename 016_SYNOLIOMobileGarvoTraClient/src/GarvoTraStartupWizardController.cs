@@ -1,4 +1,5 @@
 using SYNOLIO.Broadcast;
+using SYNOLIO.Mobile.Client;
 using SYNOLIO.Mobile.Client.Configuration;
 using SYNOLIO.Mobile.Client.Controller;
 using SYNOLIO.Mobile.Client.View;

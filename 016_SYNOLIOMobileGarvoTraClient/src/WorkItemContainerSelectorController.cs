@@ -1496,9 +1496,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
 
         public async Task SetVehicle(VehicleEntity vehicle)
         {
-            applicationManager.LoggedInVehicle = vehicle;
-            await vehicleService.SetLoggedInVehicle(vehicle);
-            UpdateRoutes();
+            await vehicleService.SetLoggedInVehicle(asyncBroadcaster, applicationManager, vehicle);
+            await RefreshData();
         }
 
         private void DeleteOldRouteItems()

@@ -44,6 +44,8 @@ namespace SYNOLIO.Mobile.Client.Configuration
         /// </summary>
         string HardwareIntegrationServerUserPassword { get; set; }
         string SettingsPassword { get; set; }
+        string BluetoothPrinterDevice { get; set; }
+        string BluetoothPrinterDeviceAddress { get; set; }
         int HardwareIntegrationProcessingFrequencyInSeconds { get; set; }
         /// <summary>
         /// Unit is seconds, unlike the millisecond timeouts above.

@@ -11,6 +11,10 @@ namespace SYNOLIO.Mobile.Client.Update
         UpdateDownloadInProgress,
         UpdateDownloadPaused,
         UpdateDownloadError,
-        UpdateDownloaded
+        UpdateDownloaded,
+        DownloadedInstallInProgress,
+        Downloading = UpdateDownloadInProgress,
+        DownloadPaused = UpdateDownloadPaused,
+        DownloadComplete = UpdateDownloaded
     }
 }

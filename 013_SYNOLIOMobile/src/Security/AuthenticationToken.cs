@@ -2,10 +2,8 @@ using System.Runtime.Serialization;
 
 namespace SYNOLIO.Security
 {
-    /// <summary>
-    /// The credentials sent with every service operation: the user name and the password as the
-    /// given encryptor encrypted it. The server reads the password back with the same encryptor.
-    /// </summary>
+    // The credentials sent with every service operation: the user name and the password as the
+    // given encryptor encrypted it. The server reads the password back with the same encryptor.
     [DataContract]
     public class AuthenticationToken
     {

@@ -1,8 +1,6 @@
 namespace SYNOLIO.Security
 {
-    /// <summary>
-    /// Encrypts a string to a transportable string and back.
-    /// </summary>
+    // Encrypts a string to a transportable string and back.
     public interface IStringEncryptor
     {
         string Encrypt(string plainText);

@@ -4,11 +4,9 @@ using System.Text;
 
 namespace SYNOLIO.Security
 {
-    /// <summary>
-    /// AES-256 (CBC, PKCS7) with a key held in this class, so every instance on the client and on
-    /// the server reads what another wrote. The output is Base64 of a fresh random IV followed by
-    /// the cipher text.
-    /// </summary>
+    // AES-256 (CBC, PKCS7) with a key held in this class, so every instance on the client and on
+    // the server reads what another wrote. The output is Base64 of a fresh random IV followed by
+    // the cipher text.
     public class StringEncryptor : IStringEncryptor
     {
         private static readonly byte[] Key =

@@ -2,10 +2,8 @@ using System;
 
 namespace SYNOLIO.Portable.Message.Envelope
 {
-    /// <summary>
-    /// Acknowledges receipt of a message. It carries the transaction id of the message it
-    /// acknowledges and echoes that message's signature, if it had one.
-    /// </summary>
+    // Acknowledges receipt of a message. It carries the transaction id of the message it
+    // acknowledges and echoes that message's signature, if it had one.
     public class AckMessage : Message, Comms.ICommsMessage
     {
         public AckMessage()

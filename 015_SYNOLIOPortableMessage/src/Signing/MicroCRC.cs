@@ -1,9 +1,7 @@
 namespace SYNOLIO.Portable.Message.Signing
 {
-    /// <summary>
-    /// A small table-free CRC-16/CCITT (polynomial 0x1021) over a byte array, continuing from the
-    /// given starting value.
-    /// </summary>
+    // A small table-free CRC-16/CCITT (polynomial 0x1021) over a byte array, continuing from the
+    // given starting value.
     public static class MicroCRC
     {
         public static ushort ComputeCRC(byte[] data, ushort crc)

@@ -677,7 +677,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.HardwareIntegration
 					liftEvent.SiteOrderItemId = associatedContainer.SiteOrderItemId;
 					liftEvent.ContainerId = associatedContainer.ContainerId;
 					// Update Mapping information for the lift event
-					this.MapEventToContainer(liftEvent, associatedContainer);
+					MapEventToContainer(liftEvent, associatedContainer);
 					matchOk = true;
 				}
 			}
@@ -707,7 +707,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.HardwareIntegration
 					liftEvent.ContainerId = item.ContainerId;
 
 					// Update Mapping information for the lift event
-					this.MapEventToContainer(liftEvent, item);
+					MapEventToContainer(liftEvent, item);
 					matchOk = true;
 				}
 			}

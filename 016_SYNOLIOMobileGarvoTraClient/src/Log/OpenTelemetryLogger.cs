@@ -140,6 +140,11 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Log
             }
         }
 
+        public void LogMessage(string message, string threadId)
+        {
+            LogMessage(message);
+        }
+
         public void LogMessage(string message)
         {
             logger?.LogInformation(message, null, null);

@@ -1190,5 +1190,738 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Resources {
                 return ResourceManager.GetString("CollectionRoute_Callout_UnacceptedCalloutsAwaitingResponse", resourceCulture);
             }
         }
+        
+        public static string ContainerJobSigningForDetails_ChargesHeading {
+            get {
+                return ResourceManager.GetString("ContainerJobSigningForDetails_ChargesHeading", resourceCulture);
+            }
+        }
+        
+        public static string ContainerJobSigningForDetails_PartsHeading {
+            get {
+                return ResourceManager.GetString("ContainerJobSigningForDetails_PartsHeading", resourceCulture);
+            }
+        }
+        
+        public static string ContainerJobSigningForDetails_PaymentDetailsHeading {
+            get {
+                return ResourceManager.GetString("ContainerJobSigningForDetails_PaymentDetailsHeading", resourceCulture);
+            }
+        }
+        
+        public static string ContainerJobSigningForDetails_PaymentDetails_BalanceLabel {
+            get {
+                return ResourceManager.GetString("ContainerJobSigningForDetails_PaymentDetails_BalanceLabel", resourceCulture);
+            }
+        }
+        
+        public static string ContainerJobSigningForDetails_PaymentDetails_CashLabel {
+            get {
+                return ResourceManager.GetString("ContainerJobSigningForDetails_PaymentDetails_CashLabel", resourceCulture);
+            }
+        }
+        
+        public static string ContainerJobSigningForDetails_PaymentDetails_ChequeOneLabel {
+            get {
+                return ResourceManager.GetString("ContainerJobSigningForDetails_PaymentDetails_ChequeOneLabel", resourceCulture);
+            }
+        }
+        
+        public static string ContainerJobSigningForDetails_PaymentDetails_ChequeTwoLabel {
+            get {
+                return ResourceManager.GetString("ContainerJobSigningForDetails_PaymentDetails_ChequeTwoLabel", resourceCulture);
+            }
+        }
+        
+        public static string ContainerJobSigningForDetails_PaymentDetails_TotalChargeLabel {
+            get {
+                return ResourceManager.GetString("ContainerJobSigningForDetails_PaymentDetails_TotalChargeLabel", resourceCulture);
+            }
+        }
+        
+        public static string ContainerJobSigningForDetails_PaymentDetails_TotalReceivedLabel {
+            get {
+                return ResourceManager.GetString("ContainerJobSigningForDetails_PaymentDetails_TotalReceivedLabel", resourceCulture);
+            }
+        }
+        
+        public static string ContainerTagOrSerialRequired {
+            get {
+                return ResourceManager.GetString("ContainerTagOrSerialRequired", resourceCulture);
+            }
+        }
+        
+        public static string ContainerTypeServiceTypeFiltersEnabled {
+            get {
+                return ResourceManager.GetString("ContainerTypeServiceTypeFiltersEnabled", resourceCulture);
+            }
+        }
+        
+        public static string ContainerTypeServiceTypeFiltersEnabled_Description {
+            get {
+                return ResourceManager.GetString("ContainerTypeServiceTypeFiltersEnabled_Description", resourceCulture);
+            }
+        }
+        
+        public static string ContainerZeroSize {
+            get {
+                return ResourceManager.GetString("ContainerZeroSize", resourceCulture);
+            }
+        }
+        
+        public static string ConvertTagToDecimal {
+            get {
+                return ResourceManager.GetString("ConvertTagToDecimal", resourceCulture);
+            }
+        }
+        
+        public static string ConvertTagToDecimal_Description {
+            get {
+                return ResourceManager.GetString("ConvertTagToDecimal_Description", resourceCulture);
+            }
+        }
+        
+        public static string CouldNotConnect {
+            get {
+                return ResourceManager.GetString("CouldNotConnect", resourceCulture);
+            }
+        }
+        
+        public static string CouldNotFindRouteVisit {
+            get {
+                return ResourceManager.GetString("CouldNotFindRouteVisit", resourceCulture);
+            }
+        }
+        
+        public static string CouldNotUnlinkEvent {
+            get {
+                return ResourceManager.GetString("CouldNotUnlinkEvent", resourceCulture);
+            }
+        }
+        
+        public static string CreateOrder_Label {
+            get {
+                return ResourceManager.GetString("CreateOrder_Label", resourceCulture);
+            }
+        }
+        
+        public static string CubicMetre {
+            get {
+                return ResourceManager.GetString("CubicMetre", resourceCulture);
+            }
+        }
+        
+        public static string CubicMetre_Code {
+            get {
+                return ResourceManager.GetString("CubicMetre_Code", resourceCulture);
+            }
+        }
+        
+        public static string CubicYard {
+            get {
+                return ResourceManager.GetString("CubicYard", resourceCulture);
+            }
+        }
+        
+        public static string CubicYard_Code {
+            get {
+                return ResourceManager.GetString("CubicYard_Code", resourceCulture);
+            }
+        }
+        
+        public static string CustomerSignature {
+            get {
+                return ResourceManager.GetString("CustomerSignature", resourceCulture);
+            }
+        }
+        
+        public static string CustomerSite {
+            get {
+                return ResourceManager.GetString("CustomerSite", resourceCulture);
+            }
+        }
+        
+        public static string DaysBeforeExpiry {
+            get {
+                return ResourceManager.GetString("DaysBeforeExpiry", resourceCulture);
+            }
+        }
+        
+        public static string DaysBeforeExpiry_Description {
+            get {
+                return ResourceManager.GetString("DaysBeforeExpiry_Description", resourceCulture);
+            }
+        }
+        
+        public static string DefaultAddressBookSearchProximityRadius {
+            get {
+                return ResourceManager.GetString("DefaultAddressBookSearchProximityRadius", resourceCulture);
+            }
+        }
+        
+        public static string DefaultAddressBookSearchProximityRadius_Description {
+            get {
+                return ResourceManager.GetString("DefaultAddressBookSearchProximityRadius_Description", resourceCulture);
+            }
+        }
+        
+        public static string DefaultCamera {
+            get {
+                return ResourceManager.GetString("DefaultCamera", resourceCulture);
+            }
+        }
+        
+        public static string DefaultCamera_Description {
+            get {
+                return ResourceManager.GetString("DefaultCamera_Description", resourceCulture);
+            }
+        }
+        
+        public static string DefaultSelectedTab {
+            get {
+                return ResourceManager.GetString("DefaultSelectedTab", resourceCulture);
+            }
+        }
+        
+        public static string DefaultSelectedTab_Description {
+            get {
+                return ResourceManager.GetString("DefaultSelectedTab_Description", resourceCulture);
+            }
+        }
+        
+        public static string DefaultSentQueueArchiveInDays {
+            get {
+                return ResourceManager.GetString("DefaultSentQueueArchiveInDays", resourceCulture);
+            }
+        }
+        
+        public static string DefaultSentQueueArchiveInDays_Description {
+            get {
+                return ResourceManager.GetString("DefaultSentQueueArchiveInDays_Description", resourceCulture);
+            }
+        }
+        
+        public static string Delivery {
+            get {
+                return ResourceManager.GetString("Delivery", resourceCulture);
+            }
+        }
+        
+        public static string DestinationId {
+            get {
+                return ResourceManager.GetString("DestinationId", resourceCulture);
+            }
+        }
+        
+        public static string DestinationId_Description {
+            get {
+                return ResourceManager.GetString("DestinationId_Description", resourceCulture);
+            }
+        }
+        
+        public static string DeviceWorkStatusOnSiteProximityInMeters {
+            get {
+                return ResourceManager.GetString("DeviceWorkStatusOnSiteProximityInMeters", resourceCulture);
+            }
+        }
+        
+        public static string DeviceWorkStatusOnSiteProximityInMeters_Description {
+            get {
+                return ResourceManager.GetString("DeviceWorkStatusOnSiteProximityInMeters_Description", resourceCulture);
+            }
+        }
+        
+        public static string DeviceWorkStatusProximityPolling {
+            get {
+                return ResourceManager.GetString("DeviceWorkStatusProximityPolling", resourceCulture);
+            }
+        }
+        
+        public static string DeviceWorkStatusProximityPolling_Description {
+            get {
+                return ResourceManager.GetString("DeviceWorkStatusProximityPolling_Description", resourceCulture);
+            }
+        }
+        
+        public static string DisposalEventView_Dialog_OwnCompanyOutletWarning {
+            get {
+                return ResourceManager.GetString("DisposalEventView_Dialog_OwnCompanyOutletWarning", resourceCulture);
+            }
+        }
+        
+        public static string DisposalEventView_Dialog_OwnCompanyOutletWarningTitle {
+            get {
+                return ResourceManager.GetString("DisposalEventView_Dialog_OwnCompanyOutletWarningTitle", resourceCulture);
+            }
+        }
+        
+        public static string DisposalSiteNotDefault {
+            get {
+                return ResourceManager.GetString("DisposalSiteNotDefault", resourceCulture);
+            }
+        }
+        
+        public static string DisposalSiteZero {
+            get {
+                return ResourceManager.GetString("DisposalSiteZero", resourceCulture);
+            }
+        }
+        
+        public static string DisposalTripEventDefaultTimeSpan {
+            get {
+                return ResourceManager.GetString("DisposalTripEventDefaultTimeSpan", resourceCulture);
+            }
+        }
+        
+        public static string DisposalTripEventDefaultTimeSpan_Description {
+            get {
+                return ResourceManager.GetString("DisposalTripEventDefaultTimeSpan_Description", resourceCulture);
+            }
+        }
+        
+        public static string Disposal_Internal_Site_Back_Warning {
+            get {
+                return ResourceManager.GetString("Disposal_Internal_Site_Back_Warning", resourceCulture);
+            }
+        }
+        
+        public static string DocumentNotAvailable {
+            get {
+                return ResourceManager.GetString("DocumentNotAvailable", resourceCulture);
+            }
+        }
+        
+        public static string DownloadIsBrokerageOnlyServiceContainerTypes {
+            get {
+                return ResourceManager.GetString("DownloadIsBrokerageOnlyServiceContainerTypes", resourceCulture);
+            }
+        }
+        
+        public static string DownloadIsBrokerageOnlyServiceContainerTypes_Description {
+            get {
+                return ResourceManager.GetString("DownloadIsBrokerageOnlyServiceContainerTypes_Description", resourceCulture);
+            }
+        }
+        
+        public static string DownloadIsCollectionServiceContainerTypes {
+            get {
+                return ResourceManager.GetString("DownloadIsCollectionServiceContainerTypes", resourceCulture);
+            }
+        }
+        
+        public static string DownloadIsCollectionServiceContainerTypes_Description {
+            get {
+                return ResourceManager.GetString("DownloadIsCollectionServiceContainerTypes_Description", resourceCulture);
+            }
+        }
+        
+        public static string DownloadIsManagementServiceContainerTypes {
+            get {
+                return ResourceManager.GetString("DownloadIsManagementServiceContainerTypes", resourceCulture);
+            }
+        }
+        
+        public static string DownloadIsManagementServiceContainerTypes_Description {
+            get {
+                return ResourceManager.GetString("DownloadIsManagementServiceContainerTypes_Description", resourceCulture);
+            }
+        }
+        
+        public static string DownloadIsMaterialOutServiceContainerTypes {
+            get {
+                return ResourceManager.GetString("DownloadIsMaterialOutServiceContainerTypes", resourceCulture);
+            }
+        }
+        
+        public static string DownloadIsMaterialOutServiceContainerTypes_Description {
+            get {
+                return ResourceManager.GetString("DownloadIsMaterialOutServiceContainerTypes_Description", resourceCulture);
+            }
+        }
+        
+        public static string DownloadIsRouteWeighingServiceContainerTypes {
+            get {
+                return ResourceManager.GetString("DownloadIsRouteWeighingServiceContainerTypes", resourceCulture);
+            }
+        }
+        
+        public static string DownloadIsRouteWeighingServiceContainerTypes_Description {
+            get {
+                return ResourceManager.GetString("DownloadIsRouteWeighingServiceContainerTypes_Description", resourceCulture);
+            }
+        }
+        
+        public static string DownloadIsScheduledServiceContainerTypes {
+            get {
+                return ResourceManager.GetString("DownloadIsScheduledServiceContainerTypes", resourceCulture);
+            }
+        }
+        
+        public static string SearchFailed {
+            get {
+                return ResourceManager.GetString("SearchFailed", resourceCulture);
+            }
+        }
+        
+        public static string SearchFailedMessage {
+            get {
+                return ResourceManager.GetString("SearchFailedMessage", resourceCulture);
+            }
+        }
+        
+        public static string SearchFailedMessageNoLocation {
+            get {
+                return ResourceManager.GetString("SearchFailedMessageNoLocation", resourceCulture);
+            }
+        }
+        
+        public static string SelectADevice {
+            get {
+                return ResourceManager.GetString("SelectADevice", resourceCulture);
+            }
+        }
+        
+        public static string SelectReason {
+            get {
+                return ResourceManager.GetString("SelectReason", resourceCulture);
+            }
+        }
+        
+        public static string SelectRouteVisit {
+            get {
+                return ResourceManager.GetString("SelectRouteVisit", resourceCulture);
+            }
+        }
+        
+        public static string ServiceDescriptionSummary {
+            get {
+                return ResourceManager.GetString("ServiceDescriptionSummary", resourceCulture);
+            }
+        }
+        
+        public static string SessionExpired {
+            get {
+                return ResourceManager.GetString("SessionExpired", resourceCulture);
+            }
+        }
+        
+        public static string SessionExpired_Logout {
+            get {
+                return ResourceManager.GetString("SessionExpired_Logout", resourceCulture);
+            }
+        }
+        
+        public static string ShowLiftsOnMap {
+            get {
+                return ResourceManager.GetString("ShowLiftsOnMap", resourceCulture);
+            }
+        }
+        
+        public static string ShowLiftsOnMap_Description {
+            get {
+                return ResourceManager.GetString("ShowLiftsOnMap_Description", resourceCulture);
+            }
+        }
+        
+        public static string SignatureRequired_Text {
+            get {
+                return ResourceManager.GetString("SignatureRequired_Text", resourceCulture);
+            }
+        }
+        
+        public static string SignatureRequired_Title_Customer {
+            get {
+                return ResourceManager.GetString("SignatureRequired_Title_Customer", resourceCulture);
+            }
+        }
+        
+        public static string SignatureRequired_Title_Driver {
+            get {
+                return ResourceManager.GetString("SignatureRequired_Title_Driver", resourceCulture);
+            }
+        }
+        
+        public static string SignatureUsedForWTN {
+            get {
+                return ResourceManager.GetString("SignatureUsedForWTN", resourceCulture);
+            }
+        }
+        
+        public static string SiteScanCodeTooBig {
+            get {
+                return ResourceManager.GetString("SiteScanCodeTooBig", resourceCulture);
+            }
+        }
+        
+        public static string SomePartsNotCompatible_RemoveParts {
+            get {
+                return ResourceManager.GetString("SomePartsNotCompatible_RemoveParts", resourceCulture);
+            }
+        }
+        
+        public static string StartTrip_Description_Confirmation {
+            get {
+                return ResourceManager.GetString("StartTrip_Description_Confirmation", resourceCulture);
+            }
+        }
+        
+        public static string StartTrip_NoDescription_Confirmation {
+            get {
+                return ResourceManager.GetString("StartTrip_NoDescription_Confirmation", resourceCulture);
+            }
+        }
+        
+        public static string StartTrip_Title {
+            get {
+                return ResourceManager.GetString("StartTrip_Title", resourceCulture);
+            }
+        }
+        
+        public static string StoreCustomerSiteLocationsInSingleFile {
+            get {
+                return ResourceManager.GetString("StoreCustomerSiteLocationsInSingleFile", resourceCulture);
+            }
+        }
+        
+        public static string StoreCustomerSiteLocationsInSingleFile_Description {
+            get {
+                return ResourceManager.GetString("StoreCustomerSiteLocationsInSingleFile_Description", resourceCulture);
+            }
+        }
+        
+        public static string StoreRouteRouteSegmentsInSingleFile {
+            get {
+                return ResourceManager.GetString("StoreRouteRouteSegmentsInSingleFile", resourceCulture);
+            }
+        }
+        
+        public static string StoreRouteRouteSegmentsInSingleFile_Description {
+            get {
+                return ResourceManager.GetString("StoreRouteRouteSegmentsInSingleFile_Description", resourceCulture);
+            }
+        }
+        
+        public static string StoreRouteSegmentsInSingleFile {
+            get {
+                return ResourceManager.GetString("StoreRouteSegmentsInSingleFile", resourceCulture);
+            }
+        }
+        
+        public static string StoreRouteSegmentsInSingleFile_Description {
+            get {
+                return ResourceManager.GetString("StoreRouteSegmentsInSingleFile_Description", resourceCulture);
+            }
+        }
+        
+        public static string StoreRouteVisitsInSingleFile {
+            get {
+                return ResourceManager.GetString("StoreRouteVisitsInSingleFile", resourceCulture);
+            }
+        }
+        
+        public static string StoreRouteVisitsInSingleFile_Description {
+            get {
+                return ResourceManager.GetString("StoreRouteVisitsInSingleFile_Description", resourceCulture);
+            }
+        }
+        
+        public static string StreetSweeepingRouteSegmentsEnabled {
+            get {
+                return ResourceManager.GetString("StreetSweeepingRouteSegmentsEnabled", resourceCulture);
+            }
+        }
+        
+        public static string StreetSweeepingRouteSegmentsEnabled_Description {
+            get {
+                return ResourceManager.GetString("StreetSweeepingRouteSegmentsEnabled_Description", resourceCulture);
+            }
+        }
+        
+        public static string StripLeading00 {
+            get {
+                return ResourceManager.GetString("StripLeading00", resourceCulture);
+            }
+        }
+        
+        public static string StripLeading00_Description {
+            get {
+                return ResourceManager.GetString("StripLeading00_Description", resourceCulture);
+            }
+        }
+        
+        public static string SubmitJobs {
+            get {
+                return ResourceManager.GetString("SubmitJobs", resourceCulture);
+            }
+        }
+        
+        public static string Subtotal {
+            get {
+                return ResourceManager.GetString("Subtotal", resourceCulture);
+            }
+        }
+        
+        public static string Success {
+            get {
+                return ResourceManager.GetString("Success", resourceCulture);
+            }
+        }
+        
+        public static string Surcharges {
+            get {
+                return ResourceManager.GetString("Surcharges", resourceCulture);
+            }
+        }
+        
+        public static string Tare {
+            get {
+                return ResourceManager.GetString("Tare", resourceCulture);
+            }
+        }
+        
+        public static string Taxes {
+            get {
+                return ResourceManager.GetString("Taxes", resourceCulture);
+            }
+        }
+        
+        public static string TermsAndConditionsNotAvailable {
+            get {
+                return ResourceManager.GetString("TermsAndConditionsNotAvailable", resourceCulture);
+            }
+        }
+        
+        public static string TicketNumber {
+            get {
+                return ResourceManager.GetString("TicketNumber", resourceCulture);
+            }
+        }
+        
+        public static string Time {
+            get {
+                return ResourceManager.GetString("Time", resourceCulture);
+            }
+        }
+        
+        public static string Ton {
+            get {
+                return ResourceManager.GetString("Ton", resourceCulture);
+            }
+        }
+        
+        public static string Ton_Code {
+            get {
+                return ResourceManager.GetString("Ton_Code", resourceCulture);
+            }
+        }
+        
+        public static string Tonne {
+            get {
+                return ResourceManager.GetString("Tonne", resourceCulture);
+            }
+        }
+        
+        public static string Tonne_Code {
+            get {
+                return ResourceManager.GetString("Tonne_Code", resourceCulture);
+            }
+        }
+        
+        public static string Total {
+            get {
+                return ResourceManager.GetString("Total", resourceCulture);
+            }
+        }
+        
+        public static string TotalCharges {
+            get {
+                return ResourceManager.GetString("TotalCharges", resourceCulture);
+            }
+        }
+        
+        public static string TravelTimeEventDefaultTimeSpan {
+            get {
+                return ResourceManager.GetString("TravelTimeEventDefaultTimeSpan", resourceCulture);
+            }
+        }
+        
+        public static string TravelTimeEventDefaultTimeSpan_Description {
+            get {
+                return ResourceManager.GetString("TravelTimeEventDefaultTimeSpan_Description", resourceCulture);
+            }
+        }
+        
+        public static string TruncateTagToLength {
+            get {
+                return ResourceManager.GetString("TruncateTagToLength", resourceCulture);
+            }
+        }
+        
+        public static string TruncateTagToLength_Description {
+            get {
+                return ResourceManager.GetString("TruncateTagToLength_Description", resourceCulture);
+            }
+        }
+        
+        public static string UnexpectedEventTypeSelected {
+            get {
+                return ResourceManager.GetString("UnexpectedEventTypeSelected", resourceCulture);
+            }
+        }
+        
+        public static string Units {
+            get {
+                return ResourceManager.GetString("Units", resourceCulture);
+            }
+        }
+        
+        public static string UnmatchedLiftsError {
+            get {
+                return ResourceManager.GetString("UnmatchedLiftsError", resourceCulture);
+            }
+        }
+        
+        public static string UnmatchedTab {
+            get {
+                return ResourceManager.GetString("UnmatchedTab", resourceCulture);
+            }
+        }
+        
+        public static string UploadBackupAlreadyInProgress {
+            get {
+                return ResourceManager.GetString("UploadBackupAlreadyInProgress", resourceCulture);
+            }
+        }
+        
+        public static string UploadBackupUploadCommencing {
+            get {
+                return ResourceManager.GetString("UploadBackupUploadCommencing", resourceCulture);
+            }
+        }
+        
+        public static string UploadFailed {
+            get {
+                return ResourceManager.GetString("UploadFailed", resourceCulture);
+            }
+        }
+        
+        public static string UseBackButton {
+            get {
+                return ResourceManager.GetString("UseBackButton", resourceCulture);
+            }
+        }
+        
+        public static string UtcTimestamp {
+            get {
+                return ResourceManager.GetString("UtcTimestamp", resourceCulture);
+            }
+        }
+        
+        public static string VehicleChecksMustbeCompleted {
+            get {
+                return ResourceManager.GetString("VehicleChecksMustbeCompleted", resourceCulture);
+            }
+        }
+
     }
 }

@@ -1,3 +1,4 @@
+using SYNOLIO.Mobile.GarvoTra.Client.Models;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -7,7 +8,6 @@ using System.Threading.Tasks;
 using SYNOLIO.Broadcast;
 using SYNOLIO.Location.Geography;
 using SYNOLIO.Mobile.GarvoTra.Client.Extensions;
-using SYNOLIO.Mobile.GarvoTra.Client.Models;
 using SYNOLIO.Mobile.GarvoTra.Client.RouteJob.View;
 using SYNOLIO.Mobile.GarvoTra.Client.Services;
 using SYNOLIO.Mobile.GarvoTra.Client.Settings;

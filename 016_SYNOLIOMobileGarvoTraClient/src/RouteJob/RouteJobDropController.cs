@@ -1,5 +1,5 @@
-using SYNOLIO.Broadcast;
 using SYNOLIO.Mobile.GarvoTra.Client.Models;
+using SYNOLIO.Broadcast;
 using SYNOLIO.Mobile.GarvoTra.Client.RouteJob.View;
 using SYNOLIO.Mobile.GarvoTra.Client.Services;
 using SYNOLIO.Mobile.GarvoTra.Client.Settings;

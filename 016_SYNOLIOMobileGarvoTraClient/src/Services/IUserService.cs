@@ -1,5 +1,5 @@
-using System.Threading.Tasks;
 using SYNOLIO.Mobile.GarvoTra.Client.Models;
+using System.Threading.Tasks;
 using SYNOLIO.Mobile.GarvoTra.Entity;
 using SYNOLIO.Mobile.Client;
 using SYNOLIO.Security;

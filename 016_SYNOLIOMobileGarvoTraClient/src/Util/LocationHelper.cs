@@ -2,7 +2,7 @@ using SYNOLIO.Mobile.Entity;
 using SYNOLIO.Mobile.Entity.EnumTypes;
 using System;
 using SYNOLIO.Location;
-using static SYNOLIO.Location.Geography;
+using SYNOLIO.Location.Geography;
 using System.Linq;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Util

@@ -1,10 +1,3 @@
-using System;
-using System.Collections.Generic;
-using System.Linq;
-using System.Threading.Tasks;
-using SYNOLIO.Broadcast;
-using SYNOLIO.Mobile.Client;
-using SYNOLIO.Mobile.Client.Broadcast.Entity;
 using SYNOLIO.Mobile.Client.View;
 using SYNOLIO.Mobile.GarvoTra.Entity;
 

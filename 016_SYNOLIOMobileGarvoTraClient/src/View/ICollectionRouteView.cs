@@ -1,74 +1,20 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using System.ComponentModel;
-using System.Linq;
-using System.Threading.Tasks;
-using GalaSoft.MvvmLight;
-using GalaSoft.MvvmLight.Command;
-using GarvoTra.Server.Wcf.ServiceReference;
-using SYNOLIO.Broadcast;
-using SYNOLIO.GPSMatching;
-using SYNOLIO.Location;
-using SYNOLIO.Mobile.Broadcast;
-using SYNOLIO.Mobile.Broadcast.Notification;
-using SYNOLIO.Mobile.Client;
 using SYNOLIO.Mobile.Client.Broadcast;
-using SYNOLIO.Mobile.Client.Broadcast.Controller;
-using SYNOLIO.Mobile.Client.Broadcast.Dialog;
-using SYNOLIO.Mobile.Client.Broadcast.Entity;
-using SYNOLIO.Mobile.Client.Broadcast.IO;
-using SYNOLIO.Mobile.Client.Broadcast.Map;
-using SYNOLIO.Mobile.Client.Broadcast.Notification;
-using SYNOLIO.Mobile.Client.Configuration;
-using SYNOLIO.Mobile.Client.Controller;
-using SYNOLIO.Mobile.Client.GPS;
-using SYNOLIO.Mobile.Client.HardwareIntegration;
-using SYNOLIO.Mobile.Client.IO;
-using SYNOLIO.Mobile.Client.Request.Dialog;
-using SYNOLIO.Mobile.Client.Request.Location;
-using SYNOLIO.Mobile.Client.Request.Map;
-using SYNOLIO.Mobile.Client.Sync;
 using SYNOLIO.Mobile.Client.View;
 using SYNOLIO.Mobile.Entity;
 using SYNOLIO.Mobile.Entity.Mapping;
-using SYNOLIO.Mobile.Entity.Util;
-using SYNOLIO.Mobile.GarvoTra.Client;
-using SYNOLIO.Mobile.GarvoTra.Client.Breaks;
-using SYNOLIO.Mobile.GarvoTra.Client.Collection;
 using SYNOLIO.Mobile.GarvoTra.Client.Collection.Route;
-using SYNOLIO.Mobile.GarvoTra.Client.Collection.Route.Items;
-using SYNOLIO.Mobile.GarvoTra.Client.Collection.Route.Rejection;
-using SYNOLIO.Mobile.GarvoTra.Client.Collection.Route.Statistics;
-using SYNOLIO.Mobile.GarvoTra.Client.Collection.Route.Vehicle;
-using SYNOLIO.Mobile.GarvoTra.Client.Command;
-using SYNOLIO.Mobile.GarvoTra.Client.ContainerPickList;
-using SYNOLIO.Mobile.GarvoTra.Client.Controller;
-using SYNOLIO.Mobile.GarvoTra.Client.Events;
-using SYNOLIO.Mobile.GarvoTra.Client.Extensions;
 using SYNOLIO.Mobile.GarvoTra.Client.HardwareIntegration;
 using SYNOLIO.Mobile.GarvoTra.Client.HardwareIntegration.Controllers;
-using SYNOLIO.Mobile.GarvoTra.Client.JobSearch;
-using SYNOLIO.Mobile.GarvoTra.Client.LocalPersistence;
-using SYNOLIO.Mobile.GarvoTra.Client.Resources;
-using SYNOLIO.Mobile.GarvoTra.Client.Services;
 using SYNOLIO.Mobile.GarvoTra.Client.Settings;
-using SYNOLIO.Mobile.GarvoTra.Client.Sync;
-using SYNOLIO.Mobile.GarvoTra.Client.UnitOfMeasure;
-using SYNOLIO.Mobile.GarvoTra.Client.Util;
 using SYNOLIO.Mobile.GarvoTra.Entity;
 using SYNOLIO.Mobile.GarvoTra.Entity.LocalPersistence;
-using SYNOLIO.Mobile.Hardware;
-using SYNOLIO.Mobile.Hardware.Services.Interface;
-using SYNOLIO.Mobile.Security;
-using SYNOLIO.Security;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.View
 {
     public interface ICollectionRouteView : IView
     {
-        void UpdateSortIcon(SortIconType noAction);
+        new Action Close { get; set; }
+        void UpdateSortIcon(SortIconType sortIconType);
         void SaveWasteTransferEventConfiguration(bool savingValue);
         void ShowWarningDialog();
         Task<bool> ShowWarningDialog(string message);
@@ -119,8 +65,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.View
         Action Logout { get; set; }
         Action StartBreak { get; set; }
         Action<int> ShowRejectRouteGroupReasonSelector { get; set; }
-        void StartModalDialog();
-        void EndModalDialog();
+        Action StartModalDialog { get; set; }
+        Action EndModalDialog { get; set; }
         Action<int> AcceptRouteCalloutGroup { get; set; }
         Action ShowRejectCalloutReasonSelector { get; set; }
         Action<IRouteItemEntity> SaveRouteNotes { get; set; }
@@ -221,6 +167,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.View
         void ShowDisposalRequiredDialog();
         bool HasClosestWorkItemsChanged();
         void Add(MappedLift lift);
+        void Remove(MappedLift lift);
         void DetermineNavigateOptions(IWorkItemEntity workItemEntity);
     }
 }

@@ -1,43 +1,11 @@
-using System;
-using System.Collections.Generic;
-using System.Linq;
-using System.Threading.Tasks;
-using SYNOLIO.Broadcast;
-using SYNOLIO.Mobile.Broadcast.Notification;
-using SYNOLIO.Mobile.Client;
-using SYNOLIO.Mobile.Client.Broadcast;
-using SYNOLIO.Mobile.Client.Broadcast.Controller;
-using SYNOLIO.Mobile.Client.Broadcast.Dialog;
-using SYNOLIO.Mobile.Client.Broadcast.Entity;
-using SYNOLIO.Mobile.Client.Broadcast.IO;
-using SYNOLIO.Mobile.Client.Broadcast.Image;
-using SYNOLIO.Mobile.Client.Controller;
 using SYNOLIO.Mobile.Client.IO;
-using SYNOLIO.Mobile.Client.Request.Image;
-using SYNOLIO.Mobile.Client.View;
-using SYNOLIO.Mobile.Entity;
-using SYNOLIO.Mobile.GarvoTra.Client;
-using SYNOLIO.Mobile.GarvoTra.Client.Events;
-using SYNOLIO.Mobile.GarvoTra.Client.Extensions;
-using SYNOLIO.Mobile.GarvoTra.Client.LocalPersistence;
-using SYNOLIO.Mobile.GarvoTra.Client.Resources;
-using SYNOLIO.Mobile.GarvoTra.Client.Services;
-using SYNOLIO.Mobile.GarvoTra.Client.Settings;
-using SYNOLIO.Mobile.GarvoTra.Client.UnitOfMeasure;
-using SYNOLIO.Mobile.GarvoTra.Client.Util;
-using SYNOLIO.Mobile.GarvoTra.Client.Validators;
 using SYNOLIO.Mobile.GarvoTra.Entity;
 using SYNOLIO.Mobile.GarvoTra.Entity.LocalPersistence;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.View
 {
-    public interface IDisposalTripView : IView
+    public interface IDisposalTripView : ITimedEventView
     {
-        Action Save { get; set; }
-        Action Cancel { get; set; }
-        Action SetStartTimeNow { get; set; }
-        Action SetEndTimeNow { get; set; }
-        Action Reset { get; set; }
         Action<DisposalSupplierSiteEntity> SiteSelected { get; set; }
         Action<MaterialEntity> MaterialSelected { get; set; }
         Action<ReasonEntity> NoSignatureReasonSelected { get; set; }

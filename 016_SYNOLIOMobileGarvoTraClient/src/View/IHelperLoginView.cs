@@ -1,12 +1,5 @@
-using System;
-using System.Collections.Generic;
-using System.Threading.Tasks;
-using SYNOLIO.Broadcast;
-using SYNOLIO.Mobile.Client;
-using SYNOLIO.Mobile.Client.Broadcast.Controller;
+using SYNOLIO.Mobile.GarvoTra.Client.Models;
 using SYNOLIO.Mobile.Client.View;
-using SYNOLIO.Mobile.GarvoTra.Client.Controller;
-using SYNOLIO.Mobile.GarvoTra.Client.Services;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.View
 {

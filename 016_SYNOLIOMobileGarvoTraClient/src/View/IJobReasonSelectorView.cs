@@ -1,20 +1,4 @@
-using System;
-using System.Collections.Generic;
-using System.Threading.Tasks;
-using SYNOLIO.Broadcast;
-using SYNOLIO.Mobile.Broadcast.Notification;
-using SYNOLIO.Mobile.Client;
-using SYNOLIO.Mobile.Client.Broadcast.Dialog;
-using SYNOLIO.Mobile.Client.Broadcast.IO;
-using SYNOLIO.Mobile.Client.Broadcast.Image;
-using SYNOLIO.Mobile.Client.Controller;
 using SYNOLIO.Mobile.Client.IO;
-using SYNOLIO.Mobile.Client.Images;
-using SYNOLIO.Mobile.Client.Request.Dialog;
-using SYNOLIO.Mobile.Client.Request.Image;
-using SYNOLIO.Mobile.Entity;
-using SYNOLIO.Mobile.GarvoTra.Client.Controller;
-using SYNOLIO.Mobile.GarvoTra.Client.Resources;
 using SYNOLIO.Mobile.GarvoTra.Entity;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.View

@@ -1,12 +1,4 @@
-using System;
-using System.Collections.Generic;
-using System.Threading.Tasks;
-using SYNOLIO.Broadcast;
-using SYNOLIO.Mobile.Broadcast.Notification;
-using SYNOLIO.Mobile.Client;
-using SYNOLIO.Mobile.Client.Broadcast;
 using SYNOLIO.Mobile.Client.View;
-using SYNOLIO.Mobile.GarvoTra.Client.Util;
 using SYNOLIO.Mobile.GarvoTra.Entity;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.View

@@ -1,25 +1,9 @@
-using System;
-using System.Collections.Generic;
-using System.Linq;
-using System.Threading.Tasks;
-using SYNOLIO.Broadcast;
-using SYNOLIO.Mobile.Client;
-using SYNOLIO.Mobile.Client.Broadcast.Dialog;
-using SYNOLIO.Mobile.Client.Broadcast.Entity;
-using SYNOLIO.Mobile.Client.View;
-using SYNOLIO.Mobile.GarvoTra.Client.Resources;
-using SYNOLIO.Mobile.GarvoTra.Client.Util;
 using SYNOLIO.Mobile.GarvoTra.Entity;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.View
 {
-    public interface IMiscTimeSinkView : IView
+    public interface IMiscTimeSinkView : ITimedEventView
     {
-        Action Save { get; set; }
-        Action Cancel { get; set; }
-        Action SetStartTimeNow { get; set; }
-        Action SetEndTimeNow { get; set; }
-        Action Reset { get; set; }
         void SetMiscTimeSink(MiscTimeSinkEntity timeSink);
     }
 }

@@ -1,26 +1,12 @@
-using System;
-using System.Collections.Generic;
-using System.Linq;
-using System.Threading.Tasks;
-using SYNOLIO.Broadcast;
 using SYNOLIO.Location.Geography;
-using SYNOLIO.Mobile.Client;
-using SYNOLIO.Mobile.Client.Broadcast.Controller;
-using SYNOLIO.Mobile.Client.Broadcast.Dialog;
-using SYNOLIO.Mobile.Client.Broadcast.Entity;
-using SYNOLIO.Mobile.Client.Broadcast.Sync;
-using SYNOLIO.Mobile.Client.Request.Location;
 using SYNOLIO.Mobile.Client.View;
-using SYNOLIO.Mobile.Entity;
-using SYNOLIO.Mobile.Entity.Mapping;
-using SYNOLIO.Mobile.GarvoTra.Client;
-using SYNOLIO.Mobile.GarvoTra.Client.Breaks;
 using SYNOLIO.Mobile.GarvoTra.Entity;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.View
 {
     public interface IRouteView : IView
     {
+        new Action Close { get; set; }
         Action CompleteRoute { get; set; }
         Action Logout { get; set; }
         Action StartBreak { get; set; }

@@ -1,7 +1,3 @@
-using System;
-using System.Collections.Generic;
-using System.Linq;
-using System.Threading.Tasks;
 using SYNOLIO.Mobile.Client.View;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.View

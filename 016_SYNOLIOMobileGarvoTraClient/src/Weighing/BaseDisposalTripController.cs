@@ -628,7 +628,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Weighing
 
         private void ShowErrorMessage(string message)
         {
-            _ = asyncBroadcaster.BroadcastAndForget(
+            asyncBroadcaster.BroadcastAndForget(
                     new ShowMessageDialogMessage(this, strings.Error, $"{strings.Error_PleaseResolveTheFollowing}\r\n{message}", true));
         }
 

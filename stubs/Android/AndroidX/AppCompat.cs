@@ -182,4 +182,75 @@ namespace AndroidX.AppCompat.App
             public void Select() => bar.SelectTab(this);
         }
     }
+
+    // Shown like the platform alert dialog, whose buttons and message it shares.
+    public class AlertDialog : global::Android.App.AlertDialog
+    {
+        protected AlertDialog(Context context) : base(context) { }
+
+        protected AlertDialog(Context context, int themeResId) : base(context, themeResId) { }
+
+        public new class Builder : Java.Lang.Object
+        {
+            private readonly Context context;
+            private readonly int theme;
+            private readonly List<Action<AlertDialog>> steps = new List<Action<AlertDialog>>();
+
+            public Builder(Context context) : this(context, 0) { }
+
+            public Builder(Context context, int themeResId)
+            {
+                this.context = context;
+                theme = themeResId;
+            }
+
+            public Context Context => context;
+
+            public Builder SetTitle(string title) => With(d => d.SetTitle(title));
+
+            public Builder SetTitle(int titleId) => SetTitle(context.GetString(titleId));
+
+            public Builder SetMessage(string message) => With(d => d.SetMessage(message));
+
+            public Builder SetMessage(int messageId) => SetMessage(context.GetString(messageId));
+
+            public Builder SetIcon(int iconId) => With(d => d.SetIcon(iconId));
+
+            public Builder SetView(global::Android.Views.View view) => With(d => d.SetView(view));
+
+            public Builder SetCancelable(bool cancelable) => With(d => d.SetCancelable(cancelable));
+
+            public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) => With(d => d.SetButton((int)DialogButtonType.Positive, text, handler));
+
+            public Builder SetPositiveButton(int textId, EventHandler<DialogClickEventArgs> handler) => SetPositiveButton(context.GetString(textId), handler);
+
+            public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) => With(d => d.SetButton((int)DialogButtonType.Negative, text, handler));
+
+            public Builder SetNegativeButton(int textId, EventHandler<DialogClickEventArgs> handler) => SetNegativeButton(context.GetString(textId), handler);
+
+            public Builder SetNeutralButton(string text, EventHandler<DialogClickEventArgs> handler) => With(d => d.SetButton((int)DialogButtonType.Neutral, text, handler));
+
+            public Builder SetNeutralButton(int textId, EventHandler<DialogClickEventArgs> handler) => SetNeutralButton(context.GetString(textId), handler);
+
+            public AlertDialog Create()
+            {
+                var dialog = new AlertDialog(context, theme);
+                steps.ForEach(step => step(dialog));
+                return dialog;
+            }
+
+            public AlertDialog Show()
+            {
+                var dialog = Create();
+                dialog.Show();
+                return dialog;
+            }
+
+            private Builder With(Action<AlertDialog> step)
+            {
+                steps.Add(step);
+                return this;
+            }
+        }
+    }
 }

@@ -48,7 +48,7 @@ namespace AndroidX.Fragment.App
 
         public FragmentManager ParentFragmentManager => manager;
 
-        public FragmentManager ChildFragmentManager => childManager ??= new FragmentManager(null, this);
+        public FragmentManager ChildFragmentManager => childManager ??= new FragmentManager(null, this) { State = state };
 
         public bool IsAdded => manager != null && !IsRemoving;
 
@@ -265,7 +265,7 @@ namespace AndroidX.Fragment.App
 
         internal FragmentActivity Activity => host ?? Parent?.Activity;
 
-        internal int State { get; private set; }
+        internal int State { get; set; }
 
         public IList<Fragment> Fragments => fragments.Where(f => !f.detached).ToList();
 
@@ -552,7 +552,7 @@ namespace AndroidX.Fragment.App
         }
     }
 
-    public class DialogFragment : Fragment, IDialogInterfaceOnCancelListener, IDialogInterfaceOnDismissListener
+    public class DialogFragment : Fragment
     {
         public const int StyleNormal = 0;
         public const int StyleNoTitle = 1;
@@ -653,8 +653,9 @@ namespace AndroidX.Fragment.App
 
             Dialog = OnCreateDialog(null);
             Dialog.SetCancelable(cancelable);
-            Dialog.SetOnCancelListener(this);
-            Dialog.SetOnDismissListener(this);
+            var dialog = Dialog;
+            dialog.CancelEvent += (s, e) => OnCancel(dialog);
+            dialog.DismissEvent += (s, e) => OnDismiss(dialog);
             View = OnCreateView(LayoutInflater.From(Dialog.Context), null, null);
             if (View != null)
             {
@@ -686,10 +687,6 @@ namespace AndroidX.Fragment.App
 
             View = null;
         }
-
-        void IDialogInterfaceOnCancelListener.OnCancel(IDialogInterface dialog) => OnCancel(dialog);
-
-        void IDialogInterfaceOnDismissListener.OnDismiss(IDialogInterface dialog) => OnDismiss(dialog);
     }
 
     // Makes the views of <fragment> elements in layouts: support fragments are added to the

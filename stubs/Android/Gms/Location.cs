@@ -6,10 +6,8 @@ using System.Runtime.CompilerServices;
 using System.Threading;
 using Android.App;
 using Android.Content;
-using Android.Gms.Tasks;
 using Android.OS;
 using Android.StandIn;
-using Location = Android.Locations.Location;
 
 namespace Android.Gms.Common
 {
@@ -55,6 +53,9 @@ namespace Android.Gms.Tasks
 
 namespace Android.Gms.Location
 {
+    using Location = global::Android.Locations.Location;
+    using Task = global::Android.Gms.Tasks.Task;
+
     public class LocationRequest : Java.Lang.Object
     {
         public const int PriorityHighAccuracy = 100;

@@ -55,9 +55,9 @@ namespace SYNOLIO.Mobile.Client.Broadcast.Entity
             }
         }
 
-        public DeleteEntityMessage(T entity, Action callback, bool deleteFromOutBound = false): base(entity, null, callback)
+        public DeleteEntityMessage(T entity, Action onDeleted, bool deleteFromOutBound = false): base(entity, null, onDeleted)
         {
-            this.Callback = callback;
+            this.Callback = onDeleted;
             DeleteFromOutBound = deleteFromOutBound;
         }
 

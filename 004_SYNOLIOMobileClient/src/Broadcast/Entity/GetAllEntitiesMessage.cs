@@ -67,6 +67,10 @@ namespace SYNOLIO.Mobile.Client.Broadcast.Entity
             this.Callback = callback;
         }
 
+        public GetAllEntitiesMessage(bool must, Action<IList<T>> associatedAction) : this(must, associatedAction, null)
+        {
+        }
+
         /// <summary>
         /// Only this form lets the caller choose the queue.
         /// </summary>

@@ -27,7 +27,7 @@ namespace SYNOLIO.Mobile.Client.Broadcast.Entity
     {
         public new T Entity => (T)base.Entity;
 
-        public PostCopyEntityMessage(T entity, Action callback) : base(entity, callback)
+        public PostCopyEntityMessage(T entity, Action callback = null) : base(entity, callback)
         {
         }
     }

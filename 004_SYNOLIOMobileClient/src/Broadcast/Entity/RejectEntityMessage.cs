@@ -27,7 +27,7 @@ namespace SYNOLIO.Mobile.Client.Broadcast.Entity
     {
         public new T Entity => (T)base.Entity;
 
-        public RejectEntityMessage(T entity, Action callback) : base(entity, callback)
+        public RejectEntityMessage(T entity, Action callback = null) : base(entity, callback)
         {
         }
     }

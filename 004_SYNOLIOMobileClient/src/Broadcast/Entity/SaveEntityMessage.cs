@@ -18,7 +18,7 @@ namespace SYNOLIO.Mobile.Client.Broadcast.Entity
         /// </summary>
         public Action<string> OnErrorCallback { get; private set; }
 
-        public SaveEntityMessage(IMobileEntity entity, Action callback, Action<string> onErrorCallback = null)
+        public SaveEntityMessage(IMobileEntity entity, Action callback = null, Action<string> onErrorCallback = null)
         {
             this.Entity = entity;
             this.Callback = callback;
@@ -33,7 +33,7 @@ namespace SYNOLIO.Mobile.Client.Broadcast.Entity
     {
         public new T Entity => (T)base.Entity;
 
-        public SaveEntityMessage(T entity, Action callback, Action<string> onErrorCallback = null) : base(entity, callback, onErrorCallback)
+        public SaveEntityMessage(T entity, Action callback = null, Action<string> onErrorCallback = null) : base(entity, callback, onErrorCallback)
         {
         }
     }

@@ -36,7 +36,7 @@ namespace SYNOLIO.Mobile.Client.Broadcast.Entity
     {
         public new T Entity => (T)base.Entity;
 
-        public SetInboundRequestParametersMessage(T entity, IController owner, string inboundRequestParameters, Action callback) : base(entity, owner, inboundRequestParameters, callback)
+        public SetInboundRequestParametersMessage(T entity, IController owner, string inboundRequestParameters = null, Action callback = null) : base(entity, owner, inboundRequestParameters, callback)
         {
         }
     }

@@ -15,7 +15,7 @@ namespace SYNOLIO.Mobile.Client.Broadcast.IO
         public string FileExtension { get; private set; }
 
 
-        public DeleteDataMessage(string key, Action callback)
+        public DeleteDataMessage(string key, Action callback = null)
         {
             Key = key;
             Callback = callback;

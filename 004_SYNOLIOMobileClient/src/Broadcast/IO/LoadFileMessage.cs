@@ -50,7 +50,7 @@ namespace SYNOLIO.Mobile.Client.Broadcast.IO
         /// FileType is taken from T, which keeps the handler's generic call and the message cast in
         /// line.
         /// </summary>
-        public LoadFileMessage(T template, Action<IList<T>> callback, bool logErrorIfNoDirectoryFound = true) : base(typeof(T), template, null, logErrorIfNoDirectoryFound)
+        public LoadFileMessage(T template, Action<IList<T>> callback = null, bool logErrorIfNoDirectoryFound = true) : base(typeof(T), template, null, logErrorIfNoDirectoryFound)
         {
             Callback = callback;
         }

@@ -23,7 +23,7 @@ namespace SYNOLIO.Mobile.Client.Broadcast.Map
         /// <summary>
         /// Owner type and id are stored, though the handler reads only the owner and the options.
         /// </summary>
-        public TurnByTurnNavigationMessage(IController owner, Type ownerType, int ownerId, NavigationRequestOptions navigationRequestOptions, Action requestFulfiled)
+        public TurnByTurnNavigationMessage(IController owner, Type ownerType, int ownerId, NavigationRequestOptions navigationRequestOptions, Action requestFulfiled = null)
         {
             Owner = owner;
             OwnerType = ownerType;

@@ -9,6 +9,10 @@ namespace SYNOLIO.Mobile.Client.Persistance.Encryption
         Encrypted,
         Raw,
         NonExisting,
-        BothVersionsExistsError
+        BothVersionsExistsError,
+        SchemaOutOfDate,
+        TablesEncrypted = Encrypted,
+        TablesDecrypted = Raw,
+        UserNotFound = NonExisting
     }
 }

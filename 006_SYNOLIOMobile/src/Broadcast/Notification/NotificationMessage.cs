@@ -22,15 +22,27 @@ namespace SYNOLIO.Mobile.Broadcast.Notification
         /// </summary>
         private List<string> attachments = new List<string>();
 
+        // The two short forms keep ("text") and ("text", null) bound to a constructor without
+        // optional parameters, as they were before the flags were added.
+        public NotificationMessage(string message)
+            : this(message, null, false)
+        {
+        }
+
+        public NotificationMessage(string message, Dictionary<string, string> extraInfo)
+            : this(message, extraInfo, false)
+        {
+        }
+
         /// <summary>
         /// Initializes a new instance of the <see cref="NotificationMessage"/> class.
         /// </summary>
         /// <param name="message">The message.</param>
         /// <param name="extraInfo">extra key value info</param>
-        /// <param name="additionalProperties">extra key value info, used when extraInfo is not given</param>
         public NotificationMessage(string message, Dictionary<string, string> extraInfo = null, bool forcedSync = false, bool isTrackable = false, bool isLocalisedMessage = false, bool isFatalMessage = false, Dictionary<string, string> additionalProperties = null)
         {
             this.Message = message;
+            // additionalProperties is another name for extraInfo.
             this.ExtraInfo = extraInfo ?? additionalProperties;
             this.ForcedSync = forcedSync;
             this.IsTrackable = isTrackable;

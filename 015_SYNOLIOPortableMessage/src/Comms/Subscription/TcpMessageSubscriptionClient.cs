@@ -6,11 +6,9 @@ using SYNOLIO.Portable.Message.Envelope;
 
 namespace SYNOLIO.Portable.Message.Comms.Subscription
 {
-    /// <summary>
-    /// Subscription client over TCP: one connection to serverName:serverPort carries a single
-    /// message channel. With an auto reconnect period, a failed connect or a lost connection is
-    /// retried after that period until it succeeds or Disconnect is called.
-    /// </summary>
+    // Subscription client over TCP: one connection to serverName:serverPort carries a single
+    // message channel. With an auto reconnect period, a failed connect or a lost connection is
+    // retried after that period until it succeeds or Disconnect is called.
     public class TcpMessageSubscriptionClient : MessageClient, IMessageSubscriptionClient
     {
         private readonly string _serverName;
@@ -66,10 +64,8 @@ namespace SYNOLIO.Portable.Message.Comms.Subscription
             Subscribe<TEnvelope>(topic, null);
         }
 
-        /// <summary>
-        /// subscriptionConfirmed runs when the server acknowledges the subscribe message, which it
-        /// does only once the subscription is made.
-        /// </summary>
+        // subscriptionConfirmed runs when the server acknowledges the subscribe message, which it
+        // does only once the subscription is made.
         public void Subscribe<TEnvelope>(string topic, EventHandler<MessageTransferEventArgs> subscriptionConfirmed) where TEnvelope : IEnvelope
         {
             Send<TEnvelope>(new MessageClientSendArgs(CreateSubscribeMessage(topic), subscriptionConfirmed));
@@ -115,9 +111,7 @@ namespace SYNOLIO.Portable.Message.Comms.Subscription
                 tcpClient.Dispose();
         }
 
-        /// <summary>
-        /// A connection lost for any reason other than Disconnect is retried.
-        /// </summary>
+        // A connection lost for any reason other than Disconnect is retried.
         protected override void OnDisconnected(object sender, EventArgs e)
         {
             base.OnDisconnected(sender, e);

@@ -14,6 +14,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Collection.Route
         {
         }
 
+        public bool IsStatusChangeEnabled { get; set; }
+
         public bool HasIncompleteItems
         {
             get { return this.Any(x => x.IsComplete == false); }
@@ -45,6 +47,10 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Collection.Route
             ((List<IWorkItemEntity>)Items).RemoveAll(match);
             NotifyCollectionChanged();
         }
+
+        public IEnumerable<RouteVisitEntity> RouteVisits => this.OfType<RouteVisitEntity>();
+
+        public IEnumerable<RouteJobEntity> RouteJobs => this.OfType<RouteJobEntity>();
 
         public List<IRouteItemEntity> GetCallouts()
         {

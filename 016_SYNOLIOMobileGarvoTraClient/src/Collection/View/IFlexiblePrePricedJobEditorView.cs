@@ -1,12 +1,3 @@
-using System;
-using System.Collections.Generic;
-using System.Linq;
-using System.Threading.Tasks;
-using SYNOLIO.Broadcast;
-using SYNOLIO.Mobile.Client;
-using SYNOLIO.Mobile.Client.Broadcast.Entity;
-using SYNOLIO.Mobile.GarvoTra.Client.Collection;
-using SYNOLIO.Mobile.GarvoTra.Client.View;
 using SYNOLIO.Mobile.GarvoTra.Entity;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Collection.View
@@ -15,5 +6,9 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Collection.View
     {
         Action<int> RemoveCombination { get; set; }
         Action<JobContainerTypeMaterialCombination> UpdateCombination { get; set; }
+        void SetFlexiblePrePricedContainerTypes(List<ContainerTypeEntity> flexiblePrePricedContainerTypes);
+        void SetFlexiblePrePricedMaterials(List<MaterialEntity> flexiblePrePricedMaterials);
+        void SetExtraCombinations(List<JobContainerTypeMaterialCombination> extraCombinations);
+        void SetCombinations(List<JobContainerTypeMaterialCombination> combinations);
     }
 }

@@ -1,26 +1,5 @@
-using System;
-using System.Collections.Generic;
-using System.Linq;
-using System.Threading.Tasks;
-using SYNOLIO.Broadcast;
-using SYNOLIO.Mobile.Broadcast.Notification;
-using SYNOLIO.Mobile.Client;
-using SYNOLIO.Mobile.Client.Broadcast.Bluetooth;
-using SYNOLIO.Mobile.Client.Broadcast.Dialog;
-using SYNOLIO.Mobile.Client.Broadcast.Entity;
-using SYNOLIO.Mobile.Client.Broadcast.IO;
-using SYNOLIO.Mobile.Client.Controller;
-using SYNOLIO.Mobile.Client.IO;
-using SYNOLIO.Mobile.Client.RFID;
-using SYNOLIO.Mobile.Client.RFID.ArmReader;
-using SYNOLIO.Mobile.Client.RFID.TSLReader;
-using SYNOLIO.Mobile.Entity;
-using SYNOLIO.Mobile.GarvoTra.Client.AdhocSearch;
-using SYNOLIO.Mobile.GarvoTra.Client.Resources;
-using SYNOLIO.Mobile.GarvoTra.Client.Util;
 using SYNOLIO.Mobile.GarvoTra.Client.View;
 using SYNOLIO.Mobile.GarvoTra.Entity;
-using SYNOLIO.Mobile.GarvoTra.Entity.Adhoc;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Container.View
 {

@@ -1,19 +1,10 @@
-using System;
-using System.Collections.Generic;
-using System.Linq;
-using System.Threading.Tasks;
-using SYNOLIO.Broadcast;
-using SYNOLIO.Mobile.Client;
-using SYNOLIO.Mobile.Client.Broadcast.Dialog;
-using SYNOLIO.Mobile.Client.Broadcast.Entity;
-using SYNOLIO.Mobile.GarvoTra.Client.Util;
 using SYNOLIO.Mobile.GarvoTra.Entity;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Container.View
 {
     public interface IExchangeContainerJobEditorView : IContainerJobEditorView
     {
-        System.Action Reclassify { get; set; }
+        Action Reclassify { get; set; }
         bool IsWizardOnRemoveScanPage();
         void SetRemovedTag(string tag);
         bool IsWizardOnDeliverScanPage();

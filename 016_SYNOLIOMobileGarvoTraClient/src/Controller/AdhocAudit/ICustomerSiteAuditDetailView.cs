@@ -1,15 +1,4 @@
-using System;
-using System.Collections.Generic;
-using System.Linq;
-using System.Threading.Tasks;
-using SYNOLIO.Broadcast;
-using SYNOLIO.Mobile.Client;
-using SYNOLIO.Mobile.Client.Broadcast.Controller;
-using SYNOLIO.Mobile.Client.Broadcast.Dialog;
 using SYNOLIO.Mobile.Client.View;
-using SYNOLIO.Mobile.GarvoTra.Client.AdhocSearch;
-using SYNOLIO.Mobile.GarvoTra.Client.Container;
-using SYNOLIO.Mobile.GarvoTra.Client.Resources;
 using SYNOLIO.Mobile.GarvoTra.Entity;
 using SYNOLIO.Mobile.GarvoTra.Entity.Adhoc;
 

@@ -1,13 +1,3 @@
-using System;
-using System.Collections.Generic;
-using System.Threading.Tasks;
-using SYNOLIO.Broadcast;
-using SYNOLIO.Mobile.Broadcast.Notification;
-using SYNOLIO.Mobile.Client;
-using SYNOLIO.Mobile.Client.Broadcast;
-using SYNOLIO.Mobile.GarvoTra.Client.Services;
-using SYNOLIO.Mobile.GarvoTra.Client.Settings;
-using SYNOLIO.Mobile.GarvoTra.Client.Util;
 using SYNOLIO.Mobile.GarvoTra.Entity;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.RouteJob.View

@@ -1,17 +1,13 @@
-using System;
-using System.Collections.Generic;
-using System.Threading.Tasks;
-using SYNOLIO.Mobile.GarvoTra.Client.View;
 using SYNOLIO.Mobile.GarvoTra.Entity;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.RouteJob.View
 {
     public interface IRouteJobRemovalView : IRouteJobView
     {
-        System.Action<string> RemovedTagChanged { get; set; }
-        System.Action<string> RemovedSerialNumberChanged { get; set; }
-        System.Action<string> RemovedContainerNotesChanged { get; set; }
-        System.Action<ContainerTypeEntity> RemovedContainerTypeChanged { get; set; }
+        Action<string> RemovedTagChanged { get; set; }
+        Action<string> RemovedSerialNumberChanged { get; set; }
+        Action<string> RemovedContainerNotesChanged { get; set; }
+        Action<ContainerTypeEntity> RemovedContainerTypeChanged { get; set; }
         void SetRemovedTag(string tag);
         void SetRemovedTagHint(string formattedTag);
         void SetRemovedSerialNumber(string serialNumber);

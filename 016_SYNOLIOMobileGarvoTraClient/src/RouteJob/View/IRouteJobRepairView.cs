@@ -1,10 +1,4 @@
-using System;
-using System.Collections.Generic;
-using System.Threading.Tasks;
-using SYNOLIO.Mobile.Client.Broadcast.Entity;
 using SYNOLIO.Mobile.Entity;
-using SYNOLIO.Mobile.GarvoTra.Client.View;
-using SYNOLIO.Mobile.GarvoTra.Entity;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.RouteJob.View
 {

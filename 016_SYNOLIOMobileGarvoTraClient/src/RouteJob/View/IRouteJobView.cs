@@ -1,35 +1,10 @@
-using System;
-using System.Collections.Generic;
-using System.Linq;
-using System.Threading.Tasks;
 using GalaSoft.MvvmLight.Command;
-using SYNOLIO.Broadcast;
-using SYNOLIO.Location.Geography;
-using SYNOLIO.Mobile.Broadcast.Notification;
-using SYNOLIO.Mobile.Client;
-using SYNOLIO.Mobile.Client.Broadcast;
-using SYNOLIO.Mobile.Client.Broadcast.Bluetooth;
-using SYNOLIO.Mobile.Client.Broadcast.Controller;
-using SYNOLIO.Mobile.Client.Broadcast.Dialog;
-using SYNOLIO.Mobile.Client.Broadcast.Entity;
-using SYNOLIO.Mobile.Client.Broadcast.IO;
-using SYNOLIO.Mobile.Client.Controller;
-using SYNOLIO.Mobile.Client.GPS;
 using SYNOLIO.Mobile.Client.IO;
-using SYNOLIO.Mobile.Client.RFID;
-using SYNOLIO.Mobile.Client.RFID.ArmReader;
-using SYNOLIO.Mobile.Client.RFID.HIDReader;
-using SYNOLIO.Mobile.Client.RFID.TSLReader;
 using SYNOLIO.Mobile.Client.View;
 using SYNOLIO.Mobile.Entity;
-using SYNOLIO.Mobile.Entity.Mapping;
-using SYNOLIO.Mobile.GarvoTra.Client.Extensions;
 using SYNOLIO.Mobile.GarvoTra.Client.Services;
 using SYNOLIO.Mobile.GarvoTra.Client.Settings;
-using SYNOLIO.Mobile.GarvoTra.Client.Sync;
-using SYNOLIO.Mobile.GarvoTra.Client.Util;
 using SYNOLIO.Mobile.GarvoTra.Entity;
-using SYNOLIO.Mobile.GarvoTra.Entity.Extensions;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.RouteJob.View
 {

@@ -50,3 +50,18 @@ namespace Android.Util
         public static int Error(string tag, string msg, Exception tr) => Write("E", tag, msg + Environment.NewLine + tr);
     }
 }
+
+namespace Android.Util
+{
+    public class SparseBooleanArray : Java.Lang.Object
+    {
+        private readonly System.Collections.Generic.SortedDictionary<int, bool> values = new System.Collections.Generic.SortedDictionary<int, bool>();
+
+        public int Size() => values.Count;
+        public int KeyAt(int index) => System.Linq.Enumerable.ElementAt(values.Keys, index);
+        public bool ValueAt(int index) => System.Linq.Enumerable.ElementAt(values.Values, index);
+        public bool Get(int key) => values.TryGetValue(key, out var v) && v;
+        public void Put(int key, bool value) => values[key] = value;
+        public void Clear() => values.Clear();
+    }
+}

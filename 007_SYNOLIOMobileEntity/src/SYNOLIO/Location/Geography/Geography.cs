@@ -2,17 +2,13 @@ using System;
 
 namespace SYNOLIO.Location.Geography
 {
-    /// <summary>
-    /// Great-circle distances (haversine) and mile/kilometre conversions.
-    /// </summary>
+    // Great-circle distances (haversine) and mile/kilometre conversions.
     public static class Geography
     {
         private const double KilometersPerMile = 1.609344;
         private const double EarthRadiusInKilometers = 6371.0088;
 
-        /// <summary>
-        /// The distance between two positions, in miles unless another unit is given.
-        /// </summary>
+        // The distance between two positions, in miles unless another unit is given.
         public static double GetDistance(Position from, Position to, DistanceUnit unit = DistanceUnit.Mile)
         {
             var lat1 = ToRadians(from.Latitude);

@@ -1,8 +1,6 @@
 namespace SYNOLIO.Location.Geography
 {
-    /// <summary>
-    /// A point on the earth in decimal degrees.
-    /// </summary>
+    // A point on the earth in decimal degrees.
     public class Position
     {
         public Position(double latitude, double longitude)

@@ -7,7 +7,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Collection.Route.Vehicle
     /// </summary>
     public class DefaultRouteActor:RouteActorBase
     {
-        public DefaultRouteActor(Action startRouteAction, Action completeRouteAction) : base(startRouteAction, completeRouteAction)
+        public DefaultRouteActor(Action startRouteAction, Action completeRouteAction, Action<CompleteRouteAndIncompleteItemsRequest> completeIncompleteItemsAction = null) : base(startRouteAction, completeRouteAction, completeIncompleteItemsAction)
         {
         }
     }

@@ -7,5 +7,6 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Collection.Route.Vehicle
     {
         void StartRoute();
         void CompleteRoute();
+        void CompleteRouteAndIncompleteItems(CompleteRouteAndIncompleteItemsRequest request);
     }
 }

@@ -9,10 +9,12 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Collection.Route.Vehicle
     {
         private readonly Action startRouteAction;
         private readonly Action completeRouteAction;
-        protected RouteActorBase(Action startRouteAction, Action completeRouteAction)
+        private readonly Action<CompleteRouteAndIncompleteItemsRequest> completeIncompleteItemsAction;
+        protected RouteActorBase(Action startRouteAction, Action completeRouteAction, Action<CompleteRouteAndIncompleteItemsRequest> completeIncompleteItemsAction = null)
         {
             this.startRouteAction = startRouteAction;
             this.completeRouteAction = completeRouteAction;
+            this.completeIncompleteItemsAction = completeIncompleteItemsAction;
         }
 
         public void StartRoute()
@@ -22,6 +24,12 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Collection.Route.Vehicle
 
         public void CompleteRoute()
         {
+            completeRouteAction.Invoke();
+        }
+
+        public void CompleteRouteAndIncompleteItems(CompleteRouteAndIncompleteItemsRequest request)
+        {
+            completeIncompleteItemsAction.Invoke(request);
             completeRouteAction.Invoke();
         }
     }

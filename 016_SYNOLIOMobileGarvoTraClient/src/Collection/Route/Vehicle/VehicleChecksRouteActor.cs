@@ -7,7 +7,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Collection.Route.Vehicle
     /// </summary>
     public class VehicleChecksRouteActor:RouteActorBase
     {
-        public VehicleChecksRouteActor(Action startVehicleCheck,Action endVehicleCheck):base(startVehicleCheck,endVehicleCheck)
+        public VehicleChecksRouteActor(Action startVehicleCheck,Action endVehicleCheck, Action<CompleteRouteAndIncompleteItemsRequest> completeIncompleteItems = null):base(startVehicleCheck,endVehicleCheck, completeIncompleteItems)
         {
         }
     }

@@ -39,12 +39,12 @@ namespace SYNOLIO.Mobile.Client.Controller
 
         protected string SelectedDemoName { get; set; }
 
-        public DemoConfigurationController(Broadcast.IBroadcastController broadcastController, IToaster toaster)
+        public DemoConfigurationController(SYNOLIO.Broadcast.IBroadcastController broadcastController, IToaster toaster)
             : this(FileSystem.Current, broadcastController, toaster)
         {
         }
 
-        public DemoConfigurationController(IFileSystem io, Broadcast.IBroadcastController broadcastController, IToaster toaster)
+        public DemoConfigurationController(IFileSystem io, SYNOLIO.Broadcast.IBroadcastController broadcastController, IToaster toaster)
             : base(broadcastController, toaster)
         {
             this.Io = io;

@@ -31,7 +31,7 @@ namespace SYNOLIO.Mobile.Client.Controller
 
         public Func<IMobileEntity, bool> EntityFilter { get; set; }
 
-        public EntityQueueBrowserController(Broadcast.IBroadcastController broadcastController, IToaster toaster)
+        public EntityQueueBrowserController(SYNOLIO.Broadcast.IBroadcastController broadcastController, IToaster toaster)
             : base(broadcastController, toaster)
         {
         }

@@ -8,6 +8,7 @@ using SYNOLIO.Mobile.Client.Broadcast.Controller;
 using SYNOLIO.Mobile.Client.Broadcast.Dialog;
 using SYNOLIO.Mobile.Client.Broadcast.IO;
 using SYNOLIO.Mobile.Client.Broadcast.Location;
+using SYNOLIO.Mobile.Client.Broadcast.Notification;
 using SYNOLIO.Mobile.Client.Broadcast.Update;
 using SYNOLIO.Mobile.Client.Request.Dialog;
 using SYNOLIO.Mobile.Client.Resources;
@@ -42,6 +43,8 @@ namespace SYNOLIO.Mobile.Client.Controller
         private int loginAttempts;
         private readonly ProgressNotificationMessageHandler progressMessageHandler;
         private readonly ClientUpdateStateMessageHandler clientUpdateStateHandler;
+
+        protected SYNOLIO.Mobile.Client.Configuration.IConfigurationCollection Configuration => ApplicationManager.Instance.GetConfiguration();
 
         /// <summary>
         /// True while ToggleUserInteraction(false) is in effect. OnActivated uses it to restore the

@@ -19,6 +19,8 @@ namespace SYNOLIO.Mobile.Client.Controller
 
         public string TermsAndConditions { get; set; }
 
+        public ModalResult ModalResult { get; private set; }
+
         public SignatureCaptureController(IBroadcastController broadcastController, IToaster toaster) : base(broadcastController, toaster)
         {
 
@@ -50,6 +52,7 @@ namespace SYNOLIO.Mobile.Client.Controller
             if (this.View.SignaturePoints.Length > 50)
             {
                 CloseResult = this.View.GetSignatureBitmap();
+                ModalResult = ModalResult.OK;
                 // True only when the bitmap is a non-empty byte array; this flag is reported in
                 // the driver-activity notification.
                 var isValidSingautre = CloseResult is byte[] samples && samples.Length > 0;

@@ -59,6 +59,22 @@ namespace SYNOLIO.Mobile.Client.Controller
             this.configurationHelper = configurationHelper ?? new SettingConfigurationHelper();
         }
 
+        public override void AttachView(T view)
+        {
+            base.AttachView(view);
+            view.Save = this.OnSave;
+
+            // The page flags must be set before the view builds its pages; with no page required
+            // the view calls Save at once.
+            if (this.isFirstAttach)
+            {
+                this.isFirstAttach = false;
+                this.OriginalConfigurationData = new ConfigurationCollection(ApplicationManager.Instance.GetConfiguration());
+                this.ConfigurationData = new ConfigurationCollection(ApplicationManager.Instance.GetConfiguration());
+                this.IsWizardRequired();
+            }
+        }
+
         /// <summary>
         /// Called when [activated].
         /// </summary>

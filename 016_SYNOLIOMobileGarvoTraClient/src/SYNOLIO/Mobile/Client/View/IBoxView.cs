@@ -2,5 +2,6 @@ namespace SYNOLIO.Mobile.Client.View
 {
     public interface IBoxView : IView
     {
+        void SetEntries(IList<MailboxEntry> entries);
     }
 }

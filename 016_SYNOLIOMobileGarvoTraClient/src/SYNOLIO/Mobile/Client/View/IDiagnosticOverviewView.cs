@@ -1,9 +1,3 @@
-using System;
-using System.Collections.Generic;
-using System.Linq;
-using System.Threading.Tasks;
-using SYNOLIO.Mobile.Client.Sync;
-
 namespace SYNOLIO.Mobile.Client.View
 {
     public interface IDiagnosticOverviewView : IView

@@ -1,11 +1,3 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Linq;
-using System.Threading.Tasks;
-using SYNOLIO.Mobile.Client;
-using SYNOLIO.Mobile.Entity;
-
 namespace SYNOLIO.Mobile.Client.View
 {
     public interface IEntityEditorView : IView

@@ -1,14 +1,3 @@
-using System;
-using System.Collections.Generic;
-using System.Linq;
-using System.Threading.Tasks;
-using SYNOLIO.Mobile.Client;
-using SYNOLIO.Mobile.Client.Broadcast.Controller;
-using SYNOLIO.Mobile.Client.Broadcast.Entity;
-using SYNOLIO.Mobile.Client.Resources;
-using SYNOLIO.Mobile.Client.Sync;
-using SYNOLIO.Mobile.Entity;
-
 namespace SYNOLIO.Mobile.Client.View
 {
     public interface IEntityQueueBrowserView : IView

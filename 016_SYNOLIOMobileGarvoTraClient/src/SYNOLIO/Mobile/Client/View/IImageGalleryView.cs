@@ -1,11 +1,4 @@
-using System;
-using System.Collections.Generic;
-using System.Linq;
-using System.Threading.Tasks;
-using SYNOLIO.Mobile.Client.Broadcast.IO;
 using SYNOLIO.Mobile.Client.IO;
-using SYNOLIO.Mobile.Client.Resources;
-using SYNOLIO.Mobile.Entity;
 
 namespace SYNOLIO.Mobile.Client.View
 {

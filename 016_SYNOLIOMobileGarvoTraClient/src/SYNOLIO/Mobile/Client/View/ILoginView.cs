@@ -1,25 +1,3 @@
-using System;
-using System.Collections.Generic;
-using System.Threading.Tasks;
-using SYNOLIO.Broadcast;
-using SYNOLIO.Mobile.Broadcast;
-using SYNOLIO.Mobile.Broadcast.Notification;
-using SYNOLIO.Mobile.Client;
-using SYNOLIO.Mobile.Client.Broadcast;
-using SYNOLIO.Mobile.Client.Broadcast.Controller;
-using SYNOLIO.Mobile.Client.Broadcast.Dialog;
-using SYNOLIO.Mobile.Client.Broadcast.IO;
-using SYNOLIO.Mobile.Client.Broadcast.Location;
-using SYNOLIO.Mobile.Client.Broadcast.Update;
-using SYNOLIO.Mobile.Client.Request.Dialog;
-using SYNOLIO.Mobile.Client.Resources;
-using SYNOLIO.Mobile.Client.Sync;
-using SYNOLIO.Mobile.Client.Update;
-using SYNOLIO.Mobile.Entity;
-using SYNOLIO.Mobile.GarvoTra.Client.Services;
-using SYNOLIO.Mobile.GarvoTra.Entity.LocalPersistence;
-using SYNOLIO.Security;
-
 namespace SYNOLIO.Mobile.Client.View
 {
     public interface ILoginView : IView

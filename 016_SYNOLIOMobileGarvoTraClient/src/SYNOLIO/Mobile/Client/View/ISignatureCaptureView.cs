@@ -1,10 +1,4 @@
-using System;
-using System.Collections.Generic;
-using System.Linq;
-using System.Threading.Tasks;
-using SYNOLIO.Broadcast;
-using SYNOLIO.Mobile.Broadcast.Notification;
-using SYNOLIO.Mobile.GarvoTra.Client.Resources;
+using System.Drawing;
 
 namespace SYNOLIO.Mobile.Client.View
 {

@@ -1,0 +1,9 @@
+namespace WebPortalComponent
+{
+    public interface ILocationOverride
+    {
+        Location LastLocation { get; }
+
+        event LocationOverrideEventHandler OnLocationChanged;
+    }
+}

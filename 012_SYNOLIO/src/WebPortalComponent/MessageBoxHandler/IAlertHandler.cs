@@ -1,0 +1,7 @@
+namespace WebPortalComponent
+{
+    public interface IAlertHandler
+    {
+        bool OnAlert(string url, string message);
+    }
+}

@@ -1,0 +1,7 @@
+namespace WebPortalComponent
+{
+    public interface IConfirmHandler
+    {
+        MessageBoxHandler.ConfirmResult OnConfirm(string url, string message);
+    }
+}

@@ -1,0 +1,8 @@
+namespace SYNOLIO.Mobile.Client.Controller
+{
+    public enum ModalResult
+    {
+        None,
+        OK
+    }
+}

@@ -1,0 +1,8 @@
+using SYNOLIO.Mobile.Client.View;
+
+namespace SYNOLIO.Mobile.GarvoTra.Client.View
+{
+    public interface ILiftEventManualMatchView : IView
+    {
+    }
+}
