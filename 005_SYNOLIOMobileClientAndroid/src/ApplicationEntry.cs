@@ -6,14 +6,12 @@ using Android.OS;
 using Android.Runtime;
 using Android.Widget;
 using SYNOLIO.Mobile.Client.Sync.Handler;
-using SYNOLIO.Mobile.Common;
 using System;
 using System.Security.Cryptography.X509Certificates;
 using System.Net;
 using System.Net.Security;
 using System.Threading.Tasks;
 using System.Linq;
-using SYNOLIO.Mobile.Common.Exceptions.Communication;
 
 namespace SYNOLIO.Mobile.Client.Android
 {

@@ -378,7 +378,10 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
             /// TSL Rfid units.
             /// </summary>
             TSL,
-            HID
+            HID,
+            None,
+            Bluetooth,
+            ArmRFID
         }
         /// <summary>
         /// Until assigned, this holds 0, which is SerialOver6000, the first member.

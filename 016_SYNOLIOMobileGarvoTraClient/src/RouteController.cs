@@ -99,7 +99,7 @@ public class RouteController : GarvoTraBaseController<IRouteView>
                 // set right after; reopening a started route posts nothing.
                 var travelToWorkRangeMobileEntity = new TravelTimeEntity
                 {
-                    OwnerType = EntityOwnerType.VehicleRoute,
+                    OwnerType = (int)EntityOwnerType.VehicleRoute,
                     OwnerId = Route.RouteId,
                     IsTravelToWork = true,
                     StartTimestamp = DateTime.Now,
@@ -190,7 +190,7 @@ public class RouteController : GarvoTraBaseController<IRouteView>
             Client.Resources.strings.Complete, Client.Resources.strings.AreYouSure, false,
             choice =>
             {
-                if (choice == Request.Dialog.DialogChoice.Yes)
+                if (choice == SYNOLIO.Mobile.Client.Request.Dialog.DialogChoice.Yes)
                 {
                     // The travel-time post and the close run only after the completion message
                     // calls back, so a route that fails to complete stays open.
@@ -199,7 +199,7 @@ public class RouteController : GarvoTraBaseController<IRouteView>
                         // Complete any travel to work ranges that have not yet been completed
                         var travelToWorkRangeMobileEntity = new TravelTimeEntity
                         {
-                            OwnerType = EntityOwnerType.VehicleRoute,
+                            OwnerType = (int)EntityOwnerType.VehicleRoute,
                             OwnerId = Route.RouteId,
                             IsTravelToWork = false,
                             EndTimestamp = DateTime.Now,

@@ -9,6 +9,10 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
     {
         Error,
         Ok,
-        ExpectedQuantityReached
+        ExpectedQuantityReached,
+        OkNeedMore = Ok,
+        ScanUnexpectedItem = Error,
+        ScanSuccess = Ok,
+        JobCompletion = ExpectedQuantityReached
     }
 }

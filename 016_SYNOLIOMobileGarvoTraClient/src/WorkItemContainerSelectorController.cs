@@ -38,6 +38,7 @@ using SYNOLIO.Mobile.Client.Request.Dialog;
 using SYNOLIO.Mobile.Security;
 using SYNOLIO.Mobile.GarvoTra.Entity.LocalPersistence;
 using NotificationMessage = SYNOLIO.Mobile.Broadcast.Notification.NotificationMessage;
+using BluetoothDeviceType = SYNOLIO.Mobile.GarvoTra.Client.GarvoTraConfigurationCollection.BluetoothRFIDDeviceTypes;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client
 {
@@ -290,7 +291,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
                 ConfigureRtspStream(SelectedVehicle);
             }
 
-            if (GarvoTraConfigurationCollection.Instance.BluetoothRFIDDeviceType ==
+            if ((int)GarvoTraConfigurationCollection.Instance.BluetoothRFIDDeviceType ==
                 BluetoothDeviceType.ArmRFID.GetHashCode())
             {
                 BluetoothLESerialPort.Instance.SetBroadcaster(this);

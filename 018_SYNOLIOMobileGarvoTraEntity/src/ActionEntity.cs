@@ -16,7 +16,17 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
             Repair,
             Installation,
             FlexiblePrePriced,
-            Transfer
+            Transfer,
+            Collection = 8,
+            BusinessSpecific = 9,
+            DeliveryAndCollection = 10,
+            ExchangeExisting = 11,
+            Reclassify = 12,
+            Tip = 13,
+            TransferAssetNo = 14,
+            Removal = Remove,
+            Delivery = Drop,
+            Collect = Collection
         }
 
         public int ActionId { get; set; }

@@ -20,5 +20,15 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
         Installation = 5,
         FlexiblePrePriced = 6,
         Transfer = 7,
+        Collection = 8,
+        DeliveryAndCollection = 9,
+        ExchangeExisting = 10,
+        RemoveExisting = 11,
+        RepairExisting = 12,
+        TransferAssetNo = 13,
+        Removal = Remove,
+        Delivery = Drop,
+        Install = Installation,
+        FlexiblePrePricedCollection = FlexiblePrePriced
     }
 }

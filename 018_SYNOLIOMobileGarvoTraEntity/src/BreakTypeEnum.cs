@@ -23,6 +23,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
         /// <summary>
         /// Indicates that the type is ad-hoc.
         /// </summary>
-        AdhocBreak = 4
+        AdhocBreak = 4,
+        ShortMeal = 5,
+        Break = DriverBreak
     }
 }

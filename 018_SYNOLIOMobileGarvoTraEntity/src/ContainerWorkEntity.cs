@@ -74,7 +74,17 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
             Collection,
             Delivery,
             Removal,
-            Repair
+            Repair,
+            Exchange = 5,
+            Inbound = 6,
+            Return = 7,
+            Tip = 8,
+            Collect = Collection,
+            Deliver = Delivery,
+            DeliveryContainerWork = Delivery,
+            RemovalContainerWork = Removal,
+            RemovedContainer = Removal,
+            RepairedContainer = Repair
         }
 
         /// <summary>

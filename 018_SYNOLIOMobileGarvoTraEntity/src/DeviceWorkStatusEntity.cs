@@ -19,7 +19,9 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
             OnRoute = 4, // Departed customer site
             OnSite = 5, // Arrived at customer site
             Disposal = 6, // Arrived at disposal site
-            Completed = 7  // Disposal is complete
+            Completed = 7, // Disposal is complete
+            CompletedDisposal = 8,
+            InProgress = 9
         }
 
         public override bool Persist()

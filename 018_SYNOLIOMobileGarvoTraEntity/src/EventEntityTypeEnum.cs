@@ -124,6 +124,35 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
         /// New values are appended at the end; renumbering would change the meaning of events
         /// already stored or sent as integers.
         /// </summary>
-        WaitingTime = 28
+        WaitingTime = 28,
+        JOB_COMPLETED_NOT_CLOSED = 29,
+        JobAccepted = 30,
+        JobAssigned = 31,
+        JobDropoff = 32,
+        JobEnrouteToDepot = 33,
+        JobEnrouteToDropoffSite = 34,
+        JobEnrouteToPickupSite = 35,
+        JobPickup = 36,
+        ProximityBegin = 37,
+        ProximityEnd = 38,
+        RouteCompleted = 39,
+        RouteGroupEnd = 40,
+        RouteRejected = 41,
+        RouteStart = 42,
+        StartTrip = 43,
+        StopListHandler = 44,
+        WaitingTimeEnd = 45,
+        Completed = Complete,
+        Rejected = Reject,
+        Rejection = Reject,
+        NoMachedLifts = NoMatchedLiftCount,
+        NoRFIDLifts = NoRFIDReadCount,
+        ZeroWeightCountLifts = ZeroWeightCount,
+        UserLogin = Login,
+        JOB_STARTED = Start,
+        JOB_PAUSED = Pause,
+        Unknown = Unspecified,
+        StoplistUpdate = StopListUpdateStatus,
+        RouteStarted = RouteStart
     }
 }

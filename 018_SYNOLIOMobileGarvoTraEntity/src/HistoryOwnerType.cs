@@ -8,6 +8,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
     {
         Route = 1,
         CollectionSchedule = 2,
-        ContainerSchedule = 3
+        ContainerSchedule = 3,
+        CollectionRoute = Route
     }
 }

@@ -187,7 +187,7 @@ public class JobAccessTimeEntity : MobileEntity, INotifyPropertyChanged, IEncryp
         return true;
     }
     
-    public void Encrypt(Client.Persistance.Encryption.ISensitiveDataStringEncryptor encryptor)
+    public void Encrypt(ISensitiveDataStringEncryptor encryptor)
     {
         // Reads the current AccessContact, so call this after the last change to the contact and
         // before storing, or the stored copy is stale.

@@ -7,7 +7,6 @@ using SYNOLIO.GPSMatching;
 using SYNOLIO.Mobile.Client.Persistance.Encryption;
 using SYNOLIO.Mobile.Entity;
 using SYNOLIO.Mobile.Entity.Util;
-using SYNOLIO.Mobile.Util;
 using Newtonsoft.Json;
 
 namespace SYNOLIO.Mobile.GarvoTra.Entity

@@ -14,6 +14,10 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
         /// Brokerage
         /// item
         /// </summary>
-        Brokerage = 1
+        Brokerage = 1,
+        ManualWeight = 2,
+        RunGroupForPickUp = 3,
+        Transfer = 4,
+        Trip = 5
     }
 }

@@ -69,5 +69,19 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
         /// Added at the end so the integer values already in use keep their meaning.
         /// </summary>
         GateArrival = 12,
+        BrokerageTransfer = 13,
+        Buy = 14,
+        Charge = 15,
+        CollectionDuringVisit = 16,
+        ConOut = 17,
+        ContainerEmpty = 18,
+        ContainerReturn = 19,
+        Out = 20,
+        TruckloadOfBuy = 21,
+        TruckloadOfNothing = 22,
+        Tyre = 23,
+        Drop = Delivery,
+        ContainerDelivery = Delivery,
+        ScannedItem = Scan
     }
 }

@@ -24,5 +24,6 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
         /// The item is Container work: delivery, collection, combination
         /// </summary>
         ContainerWork = 3,
+        ContainerWorkItem = ContainerWork
     }
 }

@@ -11,5 +11,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
         Collect = 0,
         Uncollected = 1,
         Delivery = 2,
+        Booked = 3,
+        Collected = Collect
     }
 }

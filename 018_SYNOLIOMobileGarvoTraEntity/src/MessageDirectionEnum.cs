@@ -17,5 +17,10 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
         /// The mobile has sent the message to the office.
         /// </summary>
         MobileToOffice = 2,
+        FromForge = 3,
+        OutMemory = 4,
+        FromDispatcher = OfficeToMobile,
+        Incoming = OfficeToMobile,
+        Outbound = MobileToOffice
     }
 }

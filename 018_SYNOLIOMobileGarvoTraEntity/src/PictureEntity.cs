@@ -1,6 +1,7 @@
 namespace SYNOLIO.Mobile.GarvoTra.Entity
 {
     using System;
+    using SYNOLIO.Mobile.Entity;
 
     /// <summary>
     /// Photo record synced under the system parent. Persist is false, so it is not stored locally.

@@ -18,6 +18,12 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
         /// <summary>
         /// The source is the driver.
         /// </summary>
-        Driver = 2
+        Driver = 2,
+        Camera = 3,
+        Manual = 4,
+        Mobile = 5,
+        CustomerSignature = Customer,
+        DriverSignature = Driver,
+        MobileCamera = Camera
     }
 }

@@ -44,6 +44,11 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
         /// <summary>
         /// Keep this the last member; new picture types go after it with the next number.
         /// </summary>
-        Anpr = 8
+        Anpr = 8,
+    DriverSignature = 9,
+    ResourceDisposalCustomerSignature = 10,
+    UploadPicture = 11,
+    VehicleCheckImage = 12,
+    Picture = Photo
 }
 }

@@ -37,6 +37,18 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
         /// <summary>
         /// New categories go after this value so existing numbers stay the same.
         /// </summary>
-        LiftQuantityChange = 11
+        LiftQuantityChange = 11,
+        ContainerWorkItem = 12,
+        Reject = 13,
+        Rejection = 14,
+        RouteJobTask = 15,
+        None = UnknownCategory,
+        NoSignature = SignatureNotCaptured,
+        NoWeightReasons = WeightNotRecorded,
+        RouteCalloutRejection = CalloutRejection,
+        RouteGroupRejection = RouteGroupReject,
+        RouteItemRejection = RouteVisitRejection,
+        Job = JobRejection,
+        ScheduleGroupRejection = ScheduleRejection
     }
 }

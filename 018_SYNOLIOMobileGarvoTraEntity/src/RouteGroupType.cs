@@ -12,6 +12,14 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
         /// <summary>
         /// The group is for a schedule.
         /// </summary>
-        Schedule = 1
+        Schedule = 1,
+        Cycle = 2,
+        Distance = 3,
+        Load = 4,
+        RunGroup = 5,
+        Standard = 6,
+        Timebased = 7,
+        Trip = 8,
+        RouteGroup = Route
     }
 }

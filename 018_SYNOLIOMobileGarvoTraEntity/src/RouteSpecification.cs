@@ -12,6 +12,17 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
         /// <summary>
         /// Indicates that the specification refers to a regular / custom route.
         /// </summary>
-        Route = 1
+        Route = 1,
+        ClosedLoop = 2,
+        Lift = 3,
+        Metrix = 4,
+        Multiple = 5,
+        NonRoundTrip = 6,
+        PickupDelivery = 7,
+        RefuseCollection = 8,
+        RouteAndResourceRoute = 9,
+        Single = 10,
+        Tank = 11,
+        Wash = 12
     }
 }

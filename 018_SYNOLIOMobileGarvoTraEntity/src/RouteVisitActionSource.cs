@@ -16,6 +16,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
         /// <summary>
         /// The source is the helper.
         /// </summary>
-        Helper = 2
+        Helper = 2,
+        NonCustomerPortal = 3,
+        OperatorApp = 4
     }
 }

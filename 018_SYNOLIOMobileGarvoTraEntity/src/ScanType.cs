@@ -18,6 +18,9 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
         /// <summary>
         /// Typed in manually by using the keypad/keyboard.
         /// </summary>
-        Manual = 2
+        Manual = 2,
+        Generated = 3,
+        Mayleft = 4,
+        Barcode = Scan
     }
 }

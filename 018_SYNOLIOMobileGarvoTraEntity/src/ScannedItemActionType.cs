@@ -10,6 +10,9 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
         /// </summary>
         Collected = 0,
         Delivery = 1,
-        LeftOnSite = 2
+        LeftOnSite = 2,
+        Pick = 3,
+        PrePriced = 4,
+        Step = 5
     }
 }

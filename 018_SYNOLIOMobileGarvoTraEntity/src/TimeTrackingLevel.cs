@@ -16,6 +16,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
         /// <summary>
         /// Full tracking takes place.
         /// </summary>
-        Full = 2
+        Full = 2,
+        None = Off
     }
 }

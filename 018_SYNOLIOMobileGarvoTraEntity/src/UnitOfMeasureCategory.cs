@@ -24,6 +24,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
         /// <summary>
         /// Unit category.
         /// </summary>
-        Unit = 4
+        Unit = 4,
+        Piece = Unit
     }
 }

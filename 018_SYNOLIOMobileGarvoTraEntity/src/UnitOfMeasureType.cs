@@ -68,6 +68,9 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
         /// <summary>
         /// The unit of measure is a metric tonne.
         /// </summary>
-        Tonne = 15
+        Tonne = 15,
+        KILOGRAM = Kilogram,
+        LITRE = Litre,
+        Undefined = None
     }
 }

@@ -17,5 +17,6 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
         /// Indicates that the user is a helper.
         /// </summary>
         Helper = 2,
+        User = 3
     }
 }

@@ -91,14 +91,26 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
         {
             Unknown = 0,
             Route = 1,
-            Schedule = 2
+            Schedule = 2,
+            Run = 3,
+            SiteInspection = 4,
+            ROUTE = Route
         }
 
         public enum VehicleCheckType
         {
             UNKNOWN = 0,
             Start = 1,
-            End = 2
+            End = 2,
+            Operational = 3,
+            Unknown = UNKNOWN,
+            StartOfShift = Start,
+            EndOfShift = End,
+            PreStart = Start,
+            Pre = Start,
+            PRE_DEPARTURE = Start,
+            PostFinish = End,
+            Post = End
         }
 
         public override int GetId()

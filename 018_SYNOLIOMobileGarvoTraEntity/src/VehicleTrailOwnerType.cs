@@ -16,6 +16,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
         /// <summary>
         /// Schedule.
         /// </summary>
-        Schedule = 2
+        Schedule = 2,
+        Resource = 3,
+        Undefined = Unspecified
     }
 }

@@ -36,7 +36,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
             Unspecified = 0,
             Accept = 1,
             Reject = 2,
-            Open = 3
+            Open = 3,
+            Complete = 4
         }
 
         public enum IconName

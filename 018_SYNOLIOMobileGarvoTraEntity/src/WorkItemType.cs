@@ -24,5 +24,15 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
         /// The work item is a route job.
         /// </summary>
         RouteJob = 3,
+        Route = 4,
+        Trip = 5,
+        Haul = 6,
+        Suggestion = 7,
+        Container = 8,
+        Visit = RouteVisit,
+        Job = RouteJob,
+        CollectionRouteVisit = RouteVisit,
+        CollectionVisit = RouteVisit,
+        CollectionJob = RouteJob
     }
 }

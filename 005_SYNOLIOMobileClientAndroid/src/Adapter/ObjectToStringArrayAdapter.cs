@@ -6,6 +6,7 @@ using System.Collections.Generic;
 
 namespace SYNOLIO.Mobile.Client.Android.Adapter
 {
+    using View = global::Android.Views.View;
     /// <summary>
     /// This array adapter is used to convert object into string for display in the dialog.
     /// E.g List&lt;User&gt; => [ValueDisplayText1, ValueDisplayText2, ValueDisplayText3, ValueDisplayText4].

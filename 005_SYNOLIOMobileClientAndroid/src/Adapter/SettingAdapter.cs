@@ -12,6 +12,7 @@ using Resource = _Microsoft.Android.Resource.Designer.Resource;
 
 namespace SYNOLIO.Mobile.Client.Android.Adapter
 {
+    using View = global::Android.Views.View;
     /// <summary>
     /// The setting adapter a grouped expandable list view adapter
     /// </summary>

@@ -3,13 +3,13 @@ using Android.Widget;
 
 using Android.App;
 using Android.Views;
-using SYNOLIO.Mobile.Client.Broadcast.Orders;
 using SYNOLIO.Mobile.Client.Sync;
 using SYNOLIO.Mobile.Entity;
 using System.Collections.Generic;
 
 namespace SYNOLIO.Mobile.Client.Android.Adapter
 {
+    using View = global::Android.Views.View;
     /// <summary>
     /// SimpleListItem2Adapter
     /// Adapter for dialog simple list item with 2 rows in each item.

@@ -2,8 +2,6 @@ using Android.App;
 using Android.Content;
 using Android.OS;
 
-using SYNOLIO.Mobile.Client.Misc;
-using SYNOLIO.Mobile.Client.Notification;
 
 namespace SYNOLIO.Mobile.Client.Android.BroadcastReceiver
 {

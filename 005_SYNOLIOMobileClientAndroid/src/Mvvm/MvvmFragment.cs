@@ -6,6 +6,7 @@ using System.Collections.Generic;
 
 namespace SYNOLIO.Mobile.Client.Android.Mvvm
 {
+    using Fragment = global::AndroidX.Fragment.App.Fragment;
     /// <summary>
     /// Panel that borrows its view model from the hosting MvvmActionBarActivity.
     /// </summary>

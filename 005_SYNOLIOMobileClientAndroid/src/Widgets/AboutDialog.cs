@@ -4,10 +4,10 @@ using Android.App;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
-using SYNOLIO.Mobile.Client.Session;
 using SYNOLIO.Mobile.Entity;
 
 namespace SYNOLIO.Mobile.Client.Android.Widgets;
+using View = global::Android.Views.View;
 /// <summary>
 /// Displays app and device details read from a bundle that is saved with the fragment, and closes
 /// only through its single button.

@@ -5,6 +5,7 @@ using System;
 
 namespace SYNOLIO.Mobile.Client.Android.Widgets
 {
+    using Fragment = global::AndroidX.Fragment.App.Fragment;
     /// <summary>
     /// All page state lives in Arguments, so it survives fragment recreation. Arguments must be set
     /// before any property here is used.

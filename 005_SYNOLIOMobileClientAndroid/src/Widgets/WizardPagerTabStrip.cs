@@ -88,10 +88,10 @@ namespace SYNOLIO.Mobile.Client.Android.Widgets
                             // Without it the app feels broken & unusable ;)
                             Thread.Sleep(5);
 
-                            ((RootView.Context as global::Android.App.Activity).RunOnUiThread(() =>
+                            (RootView.Context as global::Android.App.Activity).RunOnUiThread(() =>
                             {
                                 WizardPager.SetCurrentItem(previousPagePosition, false);
-                            }));
+                            });
                         });
 
                         return;

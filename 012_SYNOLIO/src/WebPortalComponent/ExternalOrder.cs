@@ -1,5 +1,4 @@
 using SYNOLIO.Mobile.Entity.Mapping;
-using SYNOLIO.Mobile.Core.Common.Messaging;
 
 namespace WebPortalComponent
 {

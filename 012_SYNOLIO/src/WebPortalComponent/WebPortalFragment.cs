@@ -1,16 +1,15 @@
-using Android.Media.Metrics;
 using Android.OS;
 using Android.Views;
 using Android.Webkit;
 using AndroidX.Activity;
 using AndroidX.Fragment.App;
 using AndroidX.Lifecycle;
-using SYNOLIO.Mobile.Core;
 using SYNOLIO.Mobile.Mapping.Android.GuidedNavigation;
 using Java.Interop;
 using Newtonsoft.Json;
 namespace WebPortalComponent
 {
+    using Fragment = global::AndroidX.Fragment.App.Fragment;
     /// <summary>
     /// Fragment that hosts the web map view. Map commands reach it through the Gateway.
     /// </summary>

@@ -2,15 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using SYNOLIO.Broadcast;
-using SYNOLIO.Mobile.GarvoTra.Broadcast;
 using SYNOLIO.Mobile.Client.Broadcast.Entity;
-using SYNOLIO.Mobile.GarvoTra.Client.Broadcast.Job;
-using SYNOLIO.Mobile.GarvoTra.Client.Broadcast.Material;
 using SYNOLIO.Mobile.GarvoTra.Client.Container.View;
 using SYNOLIO.Mobile.GarvoTra.Client.Util;
 using SYNOLIO.Mobile.GarvoTra.Entity;
-using SYNOLIO.Mobile.GarvoTra.Log;
-using SYNOLIO.Mobile.GarvoTra.Token;
 using SYNOLIO.Mobile.Client;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Container

@@ -5,13 +5,9 @@ using SYNOLIO.Broadcast;
 using SYNOLIO.Mobile.GarvoTra.Client.Container.View;
 using SYNOLIO.Mobile.GarvoTra.Client.Util;
 using SYNOLIO.Mobile.GarvoTra.Entity;
-using SYNOLIO.Mobile.GarvoTra.Validation;
 using SYNOLIO.Mobile.Client;
-using SYNOLIO.Mobile.Client.Broadcast.Container;
 using SYNOLIO.Mobile.Client.Broadcast.Dialog;
 using SYNOLIO.Mobile.Client.Broadcast.Entity;
-using SYNOLIO.Mobile.Client.Broadcast.View;
-using SYNOLIO.Mobile.Validation;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Container{
 	public class ExchangeContainerJobEditorController : ContainerJobEditorController<IExchangeContainerJobEditorView>{

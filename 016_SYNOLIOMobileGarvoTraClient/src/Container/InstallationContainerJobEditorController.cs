@@ -1,16 +1,15 @@
 using SYNOLIO.Broadcast;
 using SYNOLIO.Mobile.GarvoTra.Client.Container.View;
 using SYNOLIO.Mobile.GarvoTra.Client.Resources;
-using SYNOLIO.Mobile.GarvoTra.Client.SubControllers;
 using SYNOLIO.Mobile.GarvoTra.Client.Util;
 using SYNOLIO.Mobile.GarvoTra.Entity;
 using SYNOLIO.Mobile.Client;
 using SYNOLIO.Mobile.Client.Broadcast.Bluetooth;
 using SYNOLIO.Mobile.Client.Broadcast.Controller;
+using SYNOLIO.Mobile.Client.Broadcast.Entity;
 using SYNOLIO.Mobile.Client.Broadcast.Dialog;
 using SYNOLIO.Mobile.Client.Controller;
 using SYNOLIO.Mobile.Client.Request.Dialog;
-using SYNOLIO.Mobile.Client.Util;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -22,6 +21,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Container
     {
         private bool isPrinting;
         protected List<JobChargeEntity> Charges { get; private set; }
+        protected List<SupplierSiteEntity> Sites { get; private set; }
 
         private PaymentDetails paymentDetails { get; set; }
         private bool isPrintingEnabled { get; set; }
@@ -29,6 +29,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Container
         public InstallationContainerJobEditorController(IBroadcastController broadcastController, ITagReadHelper tagReadHelper, IToaster toaster) : base(broadcastController, tagReadHelper, toaster)
 {
 			Charges = new List<JobChargeEntity>();
+			Sites = new List<SupplierSiteEntity>();
 		}
 
 		public override void AttachView(IInstallationContainerJobEditorView viewType)
@@ -59,6 +60,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Container
                 // Charges apply to ContainerJob.JobCharges.
                 Charges = ContainerJob.JobCharges;
             }
+            Broadcast(new GetAllEntitiesMessage<SupplierSiteEntity>(sites => Sites = sites.ToList()));
         }
 
         protected override void OnActivated(object sender, EventArgs e)

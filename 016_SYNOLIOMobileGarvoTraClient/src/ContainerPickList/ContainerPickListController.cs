@@ -2,12 +2,9 @@ using System.Collections.Generic;
 using System.Linq;
 using SYNOLIO.Broadcast;
 using SYNOLIO.Mobile.GarvoTra.Client.ContainerPickList.View;
-using SYNOLIO.Mobile.GarvoTra.Client.Entity;
-using SYNOLIO.Mobile.GarvoTra.Client.Broadcast.Entity;
 using SYNOLIO.Mobile.GarvoTra.Client.Controller;
 using SYNOLIO.Mobile.Client;
 using SYNOLIO.Mobile.Client.Broadcast.Entity;
-using SYNOLIO.Mobile.Client.Events;
 using SYNOLIO.Mobile.GarvoTra.Entity;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.ContainerPickList

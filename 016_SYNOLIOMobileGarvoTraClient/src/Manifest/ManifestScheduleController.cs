@@ -5,7 +5,6 @@ using SYNOLIO.Mobile.GarvoTra.Entity;
 using SYNOLIO.Mobile.Client;
 using SYNOLIO.Mobile.Client.Broadcast.Controller;
 using SYNOLIO.Mobile.Client.Controller;
-using SYNOLIO.Mobile.Client.Workflow;
 
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Manifest;

@@ -107,7 +107,7 @@ public class RouteJobDropController : RouteJobController<IRouteJobDropView>
         /// Returns no location unless the job tracks assets by serial or tag, so ActualLocation is
         /// cleared to null otherwise.
         /// </summary>
-        private Location? SetLocation()
+        private Entity.Location? SetLocation()
         {
             if (RouteJob.IsAssetTrackingUsingSerialOrTagEnabled)
             {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using SYNOLIO.Broadcast;
-using SYNOLIO.Mobile.GarvoTra.Client.RouteJob.Broadcast.Payload.Obtain;
 using SYNOLIO.Mobile.GarvoTra.Client.RouteJob.View;
 using SYNOLIO.Mobile.GarvoTra.Client.Services;
 using SYNOLIO.Mobile.GarvoTra.Client.Settings;
@@ -14,7 +13,6 @@ using SYNOLIO.Mobile.Client.Broadcast;
 using SYNOLIO.Mobile.Client.Broadcast.Controller;
 using SYNOLIO.Mobile.Client.Broadcast.Entity;
 using SYNOLIO.Mobile.Client.Controller;
-using SYNOLIO.Mobile.Client.Workflow;
 using SYNOLIO.Mobile.Entity;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.RouteJob
@@ -505,7 +503,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.RouteJob
             selectedServiceItem.CompletedTimestamp = DateTime.Now;
             if (LocationManager.HasValidLocation())
             {
-                selectedServiceItem.ActualLocation = new Location
+                selectedServiceItem.ActualLocation = new Entity.Location
                 {
                     Latitude = LocationManager.GetCurrentLocation().Location.Latitude,
                     Longitude = LocationManager.GetCurrentLocation().Location.Longitude,

@@ -18,7 +18,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.RouteJob
             SYNOLIO.Mobile.Client.IApplicationManager applicationManager,
             Services.IMobileConfiguration mobileConfiguration,
             Services.IBluetoothConfiguration bluetoothConfiguration,
-            Util.ITagReadHelper tagReadHelper,
+            Client.Util.ITagReadHelper tagReadHelper,
             SYNOLIO.Mobile.Client.Broadcast.IAsyncBroadcaster asyncBroadcaster,
             Settings.ISystemConfigurationProvider systemConfigurationProvider,
             SYNOLIO.Mobile.Client.IToaster toaster,

@@ -1,5 +1,4 @@
-using SYNOLIO.Mobile.Client.Services.Interfaces;
-
+using System.IO;
 namespace SYNOLIO.Mobile.GarvoTra.Client.Services;
 
 public class HttpClientImplementation : IHttpClient

@@ -1,6 +1,5 @@
 using System.Threading.Tasks;
 using SYNOLIO.Mobile.Entity;
-using SYNOLIO.Mobile.Server.Wcf.ServiceContract.ServiceClient;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Services
 {

@@ -1,7 +1,6 @@
 using SYNOLIO.Broadcast;
 using SYNOLIO.Mobile.GarvoTra.Client.Util;
 using SYNOLIO.Mobile.GarvoTra.Entity;
-using SYNOLIO.Mobile.GarvoTra.Immutable;
 using SYNOLIO.Mobile.Broadcast.Notification;
 using SYNOLIO.Mobile.Client;
 using SYNOLIO.Mobile.Client.Broadcast.Entity;

@@ -7,10 +7,8 @@ using Microsoft.Maui.Storage;
 using System.Text.Json;
 using SYNOLIO.Broadcast;
 using SYNOLIO.Mobile.Broadcast.Notification;
-using SYNOLIO.Mobile.Entity.Exceptions;
-using SYNOLIO.Mobile.Conversion;
 using SYNOLIO.Mobile.Entity.Util;
-using LogLevel = SYNOLIO.Mobile.Entity.LogLevel;
+using System.IO;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Services
 {

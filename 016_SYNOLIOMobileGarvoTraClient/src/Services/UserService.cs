@@ -1,5 +1,4 @@
 using SYNOLIO.Mobile.GarvoTra.Client.Models;
-using SYNOLIO.Mobile.GarvoTra.Client.Configuration;
 using SYNOLIO.Mobile.Client;
 using SYNOLIO.Mobile.Client.Configuration;
 using SYNOLIO.Security;

@@ -1,15 +1,11 @@
 using SYNOLIO.Mobile.GarvoTra.Client.RouteJob;
 using SYNOLIO.Mobile.GarvoTra.Entity;
-using SYNOLIO.Mobile.GarvoTra.Entity.AutoLogon;
-using SYNOLIO.Mobile.GarvoTra.Entity.BarcodeAllocation;
 using SYNOLIO.Mobile.GarvoTra.Entity.LocalPersistence;
-using SYNOLIO.Mobile.GarvoTra.Entity.Responses;
 using SYNOLIO.Mobile.Client;
 using SYNOLIO.Mobile.Client.Broadcast;
 using SYNOLIO.Mobile.Client.Broadcast.Entity;
 using SYNOLIO.Mobile.Client.Broadcast.IO;
 using SYNOLIO.Mobile.Client.Configuration;
-using SYNOLIO.Mobile.Conversion;
 using SYNOLIO.Mobile.Entity;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Services

@@ -30,8 +30,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Sync
     {
         #region Constructor
 
-        public CollectionJobEntityHandler(IBroadcastController broadcastController, ILocalDataManager localDataManager, string webServiceUrl, string device, string appVersion, AuthenticationToken authToken, bool sendOutboundItemsIndividually, IStringEncryptor encryptor)
-            : base(broadcastController, localDataManager, webServiceUrl, device, appVersion, authToken, sendOutboundItemsIndividually, encryptor)
+        public CollectionJobEntityHandler(IBroadcastController broadcastController, ILocalDataManager dataManager, string serverAddress, string deviceName, string applicationVersion, AuthenticationToken authToken, bool sendSeparately, IStringEncryptor stringEncrypter)
+            : base(broadcastController, dataManager, serverAddress, deviceName, applicationVersion, authToken, sendSeparately, stringEncrypter)
         {
         }
 

@@ -17,13 +17,13 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Sync
         where ChildRouteVisitType : RouteVisitEntity, new()
         where ChildRouteJobType : RouteJobEntity, new()
     {
-        public CollectionRouteHandler(IBroadcastController broadcastController, ILocalDataManager localDataManager, string webServiceUrl, string device, string appVersion, AuthenticationToken authToken, bool sendOutboundItemsIndividually, IStringEncryptor encryptor, StatusAwareTwoWayWcfEntityHandler<ChildRouteVisitType> routeVisitHandler, StatusAwareTwoWayWcfEntityHandler<ChildRouteJobType> routeJobHandler, string loggedinUserName) : base(broadcastController,
-            localDataManager, webServiceUrl,
-            device, appVersion, authToken,
-            sendOutboundItemsIndividually, encryptor,
+        public CollectionRouteHandler(IBroadcastController broadcastController, ILocalDataManager dataManager, string serverAddress, string deviceName, string applicationVersion, AuthenticationToken authToken, bool sendSeparately, IStringEncryptor stringEncrypter, StatusAwareTwoWayWcfEntityHandler<ChildRouteVisitType> routeVisitHandler, StatusAwareTwoWayWcfEntityHandler<ChildRouteJobType> routeJobHandler, string username) : base(broadcastController,
+            dataManager, serverAddress,
+            deviceName, applicationVersion, authToken,
+            sendSeparately, stringEncrypter,
             routeVisitHandler, routeJobHandler,
             new CollectionRouteInboundEntityHandler<ParentRouteType>(broadcastController,
-                localDataManager, webServiceUrl, device, appVersion, authToken, encryptor))
+                dataManager, serverAddress, deviceName, applicationVersion, authToken, stringEncrypter))
         {
             // Left null so the inbound handler falls back to the logged-in vehicle's parameters
             // when a pull is made.

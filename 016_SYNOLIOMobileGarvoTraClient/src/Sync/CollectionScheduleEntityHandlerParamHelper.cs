@@ -1,15 +1,11 @@
 using SYNOLIO.Broadcast;
-using SYNOLIO.Mobile.GarvoTra.Client.Broadcast;
-using SYNOLIO.Mobile.GarvoTra.Client.Sync.Offline;
 using SYNOLIO.Mobile.GarvoTra.Client.Settings;
 using SYNOLIO.Mobile.GarvoTra.Entity;
-using SYNOLIO.Mobile.GarvoTra.Server.Wcf.ServiceContract.Core;
 using SYNOLIO.Mobile.Broadcast.Notification;
 using SYNOLIO.Mobile.Client.Broadcast.Entity;
 using SYNOLIO.Mobile.Client.Sync.Handler.Wcf;
 using SYNOLIO.Mobile.Client.Sync.Offline;
 using SYNOLIO.Mobile.Entity;
-using SYNOLIO.Mobile.Server.Wcf.ServiceReference;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Sync
 {

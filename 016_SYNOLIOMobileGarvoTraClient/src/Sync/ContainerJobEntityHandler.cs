@@ -30,16 +30,16 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Sync
         /// including communication and local data management components.
         /// </summary>
         /// <param name="broadcastController">An object that manages event broadcasting and notification to interested parties. Cannot be null.</param>
-        /// <param name="localDataManager">An object responsible for managing local data storage and retrieval. Cannot be null.</param>
-        /// <param name="webServiceUrl">The base URL of the web service to which requests are sent. Must be a valid, non-null string.</param>
-        /// <param name="device">The unique identifier or name of the device interacting with the web service. Cannot be null.</param>
-        /// <param name="appVersion">The version of the mobile application making requests. Cannot be null.</param>
+        /// <param name="dataManager">An object responsible for managing local data storage and retrieval. Cannot be null.</param>
+        /// <param name="serverAddress">The base URL of the web service to which requests are sent. Must be a valid, non-null string.</param>
+        /// <param name="deviceName">The unique identifier or name of the device interacting with the web service. Cannot be null.</param>
+        /// <param name="applicationVersion">The version of the mobile application making requests. Cannot be null.</param>
         /// <param name="authToken">The authentication token used to authorize requests to the web service. Cannot be null.</param>
-        /// <param name="sendOutboundItemsIndividually">true to send outbound items to the web service one at a time; otherwise, false to send in bulk according to concurrency
+        /// <param name="sendSeparately">true to send outbound items to the web service one at a time; otherwise, false to send in bulk according to concurrency
         /// settings.</param>
-        /// <param name="encryptor">An object responsible for encrypting and decrypting string data as needed for communication. Cannot be null.</param>
-        /// <param name="childHandler">The handler responsible for processing child entities associated with the primary entity. Cannot be null.</param>
-        public ContainerJobEntityHandler(IBroadcastController broadcastController, ILocalDataManager localDataManager, string webServiceUrl, string device, string appVersion, AuthenticationToken authToken, bool sendOutboundItemsIndividually, IStringEncryptor encryptor, StatusAwareTwoWayWcfEntityHandler<ContainerJobDetailEntity> childHandler) : base(broadcastController, localDataManager, webServiceUrl, device, appVersion, authToken, sendOutboundItemsIndividually, encryptor, childHandler)
+        /// <param name="stringEncrypter">An object responsible for encrypting and decrypting string data as needed for communication. Cannot be null.</param>
+        /// <param name="containerJobDetailHandler">The handler responsible for processing child entities associated with the primary entity. Cannot be null.</param>
+        public ContainerJobEntityHandler(IBroadcastController broadcastController, ILocalDataManager dataManager, string serverAddress, string deviceName, string applicationVersion, AuthenticationToken authToken, bool sendSeparately, IStringEncryptor stringEncrypter, StatusAwareTwoWayWcfEntityHandler<ContainerJobDetailEntity> containerJobDetailHandler) : base(broadcastController, dataManager, serverAddress, deviceName, applicationVersion, authToken, sendSeparately, stringEncrypter, containerJobDetailHandler)
         {
         }
 
@@ -338,13 +338,13 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Sync
         /// configuration for communication with the web service.
         /// </summary>
         /// <param name="broadcastController">An object that manages event broadcasting and notification to interested parties. Cannot be null.</param>
-        /// <param name="localDataManager">An object responsible for managing local data storage and retrieval. Cannot be null.</param>
-        /// <param name="webServiceUrl">The base URL of the web service to which requests are sent. Must be a valid, non-null string.</param>
-        /// <param name="device">The unique identifier or name of the device interacting with the web service. Cannot be null.</param>
-        /// <param name="appVersion">The version of the application making requests. Cannot be null.</param>
+        /// <param name="dataManager">An object responsible for managing local data storage and retrieval. Cannot be null.</param>
+        /// <param name="serverAddress">The base URL of the web service to which requests are sent. Must be a valid, non-null string.</param>
+        /// <param name="deviceName">The unique identifier or name of the device interacting with the web service. Cannot be null.</param>
+        /// <param name="applicationVersion">The version of the application making requests. Cannot be null.</param>
         /// <param name="authToken">The authentication token used to authorize requests to the web service. Cannot be null.</param>
-        /// <param name="encryptor">An object responsible for encrypting and decrypting string data as needed for communication. Cannot be null.</param>
-        public ContainerTypeEntityHandler(IBroadcastController broadcastController, ILocalDataManager localDataManager, string webServiceUrl, string device, string appVersion, AuthenticationToken authToken, IStringEncryptor encryptor) : base(broadcastController, localDataManager, webServiceUrl, device, appVersion, authToken, encryptor, true)
+        /// <param name="stringEncrypter">An object responsible for encrypting and decrypting string data as needed for communication. Cannot be null.</param>
+        public ContainerTypeEntityHandler(IBroadcastController broadcastController, ILocalDataManager dataManager, string serverAddress, string deviceName, string applicationVersion, AuthenticationToken authToken, IStringEncryptor stringEncrypter) : base(broadcastController, dataManager, serverAddress, deviceName, applicationVersion, authToken, stringEncrypter, true)
         {        
         }
 

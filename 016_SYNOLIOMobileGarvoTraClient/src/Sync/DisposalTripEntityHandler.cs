@@ -36,17 +36,17 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Sync
         /// strategy.
         /// </summary>
         /// <param name="broadcastController">The broadcast controller responsible for message distribution within the handler. Cannot be null.</param>
-        /// <param name="localDataManager">The local data manager used to handle persistence and retrieval of entities. Cannot be null.</param>
-        /// <param name="webServiceUrl">The base URL of the web service endpoint. Must be a valid, non-null string for handler operations.</param>
-        /// <param name="device">The device identifier or object representing the current device instance. Used for device-specific operations.</param>
-        /// <param name="appVersion">The version string of the application. Used for compatibility checks and protocol negotiation.</param>
+        /// <param name="dataManager">The local data manager used to handle persistence and retrieval of entities. Cannot be null.</param>
+        /// <param name="serverAddress">The base URL of the web service endpoint. Must be a valid, non-null string for handler operations.</param>
+        /// <param name="deviceName">The device identifier or object representing the current device instance. Used for device-specific operations.</param>
+        /// <param name="applicationVersion">The version string of the application. Used for compatibility checks and protocol negotiation.</param>
         /// <param name="authToken">The authentication token for secure communication with the web service. Cannot be null.</param>
-        /// <param name="sendOutboundItemsIndividually">true to send outbound items to the web service one at a time; otherwise, false to send in bulk according to configured
+        /// <param name="sendSeparately">true to send outbound items to the web service one at a time; otherwise, false to send in bulk according to configured
         /// concurrency settings.</param>
-        /// <param name="encryptor">The encryptor used to protect sensitive string data sent to or received from the web service. Cannot be null.</param>
-        /// <param name="isDownloadRequired">true if downloading inbound entities to the device is required; otherwise, false if the handler should operate in
+        /// <param name="stringEncrypter">The encryptor used to protect sensitive string data sent to or received from the web service. Cannot be null.</param>
+        /// <param name="autoSend">true if downloading inbound entities to the device is required; otherwise, false if the handler should operate in
         /// upload-only mode.</param>
-        public DisposalTripEntityHandler(IBroadcastController broadcastController, ILocalDataManager localDataManager, string webServiceUrl, string device, string appVersion, AuthenticationToken authToken, bool sendOutboundItemsIndividually, IStringEncryptor encryptor, bool isDownloadRequired = true) : base(broadcastController, localDataManager, webServiceUrl, device, appVersion, authToken, sendOutboundItemsIndividually, encryptor, isDownloadRequired)
+        public DisposalTripEntityHandler(IBroadcastController broadcastController, ILocalDataManager dataManager, string serverAddress, string deviceName, string applicationVersion, AuthenticationToken authToken, bool sendSeparately, IStringEncryptor stringEncrypter, bool autoSend = true) : base(broadcastController, dataManager, serverAddress, deviceName, applicationVersion, authToken, sendSeparately, stringEncrypter, autoSend)
         {
         }
 

@@ -6,6 +6,7 @@ using SYNOLIO.Mobile.Client.Broadcast.Entity;
 using SYNOLIO.Mobile.GarvoTra.Client.Util;
 using SYNOLIO.Mobile.Entity;
 using SYNOLIO.Mobile.Client.Broadcast.IO;
+using SYNOLIO.Mobile.Client.IO;
 using SYNOLIO.Mobile.Client.Sync.Offline;
 using SYNOLIO.Mobile.Client.Controller;
 using SYNOLIO.Mobile.Client.Sync;

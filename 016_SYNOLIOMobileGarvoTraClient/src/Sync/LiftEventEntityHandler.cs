@@ -13,7 +13,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Sync
     /// </summary>
     public class LiftEventEntityHandler : TwoWayWcfEntityHandler<LiftEventEntity>
     {
-        public LiftEventEntityHandler(IBroadcastController broadcastController, ILocalDataManager localDataManager, string webServiceUrl, string device, string appVersion, AuthenticationToken authToken, bool sendOutboundItemsIndividually, IStringEncryptor encryptor, bool isDownloadRequired = true) : base(broadcastController, localDataManager, webServiceUrl, device, appVersion, authToken, sendOutboundItemsIndividually, encryptor, isDownloadRequired)
+        public LiftEventEntityHandler(IBroadcastController broadcastController, ILocalDataManager dataManager, string serverAddress, string deviceName, string applicationVersion, AuthenticationToken authToken, bool sendSeparately, IStringEncryptor stringEncrypter, bool autoSend = true) : base(broadcastController, dataManager, serverAddress, deviceName, applicationVersion, authToken, sendSeparately, stringEncrypter, autoSend)
         {
         }
 

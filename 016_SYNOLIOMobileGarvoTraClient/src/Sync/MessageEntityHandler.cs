@@ -20,7 +20,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Sync
     public class MessageEntityHandler<T> : TwoWayWcfEntityHandler<T>
     where T : MobileEntity, IMessage, new()
     {
-        public MessageEntityHandler(IBroadcastController broadcastController, ILocalDataManager localDataManager, string webServiceUrl, string device, string appVersion, AuthenticationToken authToken, bool sendOutboundItemsIndividually, IStringEncryptor encryptor) : base(broadcastController, localDataManager, webServiceUrl, device, appVersion, authToken, sendOutboundItemsIndividually, encryptor)
+        public MessageEntityHandler(IBroadcastController broadcastController, ILocalDataManager dataManager, string serverAddress, string deviceName, string applicationVersion, AuthenticationToken authToken, bool sendSeparately, IStringEncryptor stringEncrypter) : base(broadcastController, dataManager, serverAddress, deviceName, applicationVersion, authToken, sendSeparately, stringEncrypter)
         {
             InboundEntityHandler.MovingDownloadQueueToInboundQueue += (sender, e) =>
             {

@@ -20,7 +20,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Sync
     /// </summary>
     public class PointOfInterestEntityHandler : InboundWcfEntityHandler<PointOfInterestEntity>
     {
-        public PointOfInterestEntityHandler(IBroadcastController broadcastController, ILocalDataManager localDataManager, string webServiceUrl, string device, string appVersion, AuthenticationToken authToken, IStringEncryptor encryptor) : base(broadcastController, localDataManager, webServiceUrl, device, appVersion, authToken, encryptor)
+        public PointOfInterestEntityHandler(IBroadcastController broadcastController, ILocalDataManager dataManager, string serverAddress, string deviceName, string applicationVersion, AuthenticationToken authToken, IStringEncryptor stringEncrypter) : base(broadcastController, dataManager, serverAddress, deviceName, applicationVersion, authToken, stringEncrypter)
         {
         }
     }

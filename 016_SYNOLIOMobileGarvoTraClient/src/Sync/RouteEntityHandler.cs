@@ -14,8 +14,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Sync
     /// </summary>
     public class RouteEntityHandler : StatusAwareTwoWayWcfEntityHandler<RouteEntity>
     {
-        public RouteEntityHandler(IBroadcastController broadcastController, ILocalDataManager localDataManager, string webServiceUrl, string device, string appVersion, AuthenticationToken authToken, bool sendOutboundItemsIndividually, IStringEncryptor encryptor, int? routeId = null)
-            : base(broadcastController, localDataManager, webServiceUrl, device, appVersion, authToken, sendOutboundItemsIndividually, encryptor, new RouteInboundEntityHandler<RouteEntity>(broadcastController, localDataManager, webServiceUrl, device, appVersion, authToken, encryptor, routeId))
+        public RouteEntityHandler(IBroadcastController broadcastController, ILocalDataManager dataManager, string serverAddress, string deviceName, string applicationVersion, AuthenticationToken authToken, bool sendSeparately, IStringEncryptor stringEncrypter, int? routeId = null)
+            : base(broadcastController, dataManager, serverAddress, deviceName, applicationVersion, authToken, sendSeparately, stringEncrypter, new RouteInboundEntityHandler<RouteEntity>(broadcastController, dataManager, serverAddress, deviceName, applicationVersion, authToken, stringEncrypter, routeId))
         {
         }
 

@@ -22,29 +22,29 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Sync
     public class RouteJobEntityHandler : StatusAwareTwoWayWcfEntityHandler<RouteJobEntity>
     {
         public RouteJobEntityHandler(IBroadcastController broadcastController,
-                                     ILocalDataManager localDataManager,
-                                     string webServiceUrl,
-                                     string device,
-                                     string appVersion,
+                                     ILocalDataManager dataManager,
+                                     string serverAddress,
+                                     string deviceName,
+                                     string applicationVersion,
                                      AuthenticationToken authToken,
-                                     bool sendOutboundItemsIndividually,
-                                     IStringEncryptor encryptor,
-                                     string loggedInUserName) :
+                                     bool sendSeparately,
+                                     IStringEncryptor stringEncrypter,
+                                     string username) :
             base(broadcastController,
-                 localDataManager,
-                 webServiceUrl,
-                 device,
-                 appVersion,
+                 dataManager,
+                 serverAddress,
+                 deviceName,
+                 applicationVersion,
                  authToken,
-                 sendOutboundItemsIndividually,
-                 encryptor,
+                 sendSeparately,
+                 stringEncrypter,
                  new RouteJobInboundEntityHandler<RouteJobEntity>(broadcastController,
-                                                     localDataManager,
-                                                     webServiceUrl,
-                                                     device,
-                                                     appVersion,
+                                                     dataManager,
+                                                     serverAddress,
+                                                     deviceName,
+                                                     applicationVersion,
                                                      authToken,
-                                                     encryptor))
+                                                     stringEncrypter))
         {
             InboundRequestParameters = null;
         }

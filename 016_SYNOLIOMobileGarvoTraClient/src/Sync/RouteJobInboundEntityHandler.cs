@@ -5,13 +5,10 @@ using System.Linq;
 using SYNOLIO.Broadcast;
 using SYNOLIO.Mobile.GarvoTra.Entity;
 using SYNOLIO.Mobile.Client;
-using SYNOLIO.Mobile.Client.Broadcast.Client;
 using SYNOLIO.Mobile.Client.Broadcast.Entity;
-using SYNOLIO.Mobile.Client.Broadcast.Route;
 using SYNOLIO.Mobile.Client.Sync;
 using SYNOLIO.Mobile.Client.Sync.Handler.Wcf;
 using SYNOLIO.Mobile.Client.Sync.Offline;
-using SYNOLIO.Mobile.Client.Sync.Progress;
 using SYNOLIO.Security;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Sync

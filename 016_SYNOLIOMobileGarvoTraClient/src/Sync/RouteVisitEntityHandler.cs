@@ -28,17 +28,17 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Sync
         private LiftEventEntityHandler LiftEventEntityHandler { get; set; }
         private GarvoTraConfigurationCollection garvoTraConfigurationCollection;
         private ISystemConfigurationProvider systemConfigurationProvider;
-        public RouteVisitEntityHandler(IBroadcastController broadcastController, ILocalDataManager localDataManager,
-            string webServiceUrl, string device, string appVersion, AuthenticationToken authToken, IStringEncryptor encryptor, string loggedInUserName, LiftEventEntityHandler liftEventEntityHandler, GarvoTraConfigurationCollection garvoTraConfigurationCollection, ISystemConfigurationProvider systemConfigurationProvider)
-            : base(broadcastController, localDataManager, webServiceUrl, device, appVersion, authToken, garvoTraConfigurationCollection.SendOutboundItemsIndividually, encryptor,
-            new RouteVisitInboundEntityHandler<RouteVisitEntity>(broadcastController, localDataManager, webServiceUrl, device, appVersion, authToken, encryptor))
+        public RouteVisitEntityHandler(IBroadcastController broadcastController, ILocalDataManager dataManager,
+            string serverAddress, string deviceName, string applicationVersion, AuthenticationToken authToken, IStringEncryptor stringEncrypter, string username, LiftEventEntityHandler liftEventHandler, GarvoTraConfigurationCollection garvoTraConfigurationCollection, ISystemConfigurationProvider systemConfigurationProvider)
+            : base(broadcastController, dataManager, serverAddress, deviceName, applicationVersion, authToken, garvoTraConfigurationCollection.SendOutboundItemsIndividually, stringEncrypter,
+            new RouteVisitInboundEntityHandler<RouteVisitEntity>(broadcastController, dataManager, serverAddress, deviceName, applicationVersion, authToken, stringEncrypter))
         {
             // Visits are pulled without extra request parameters.
             InboundRequestParameters = null;
             // Registers this handler as its own child outbound handler, so the lift-event methods
             // below run when visits are sent or fail.
             InitiateChildOutboundHandler(this);
-            LiftEventEntityHandler = liftEventEntityHandler;
+            LiftEventEntityHandler = liftEventHandler;
             this.garvoTraConfigurationCollection = garvoTraConfigurationCollection;
             this.systemConfigurationProvider = systemConfigurationProvider;
         }

@@ -1,21 +1,13 @@
 using SYNOLIO.Broadcast;
-using SYNOLIO.Mobile.GarvoTra.Client.Sync.Offline;
 using SYNOLIO.Mobile.GarvoTra.Entity;
 using SYNOLIO.Mobile.Broadcast.Notification;
 using SYNOLIO.Mobile.Client.Broadcast.Entity;
 using SYNOLIO.Mobile.Client.Sync.Handler.Wcf;
 using SYNOLIO.Mobile.Entity;
 using SYNOLIO.Mobile.Client.Sync.Offline;
-using SYNOLIO.Mobile.Server.Wcf.ServiceReference.Core;
-using SYNOLIO.Mobile.GarvoTra.Server.Wcf.ServiceContract.Core;
-using SYNOLIO.Mobile.GarvoTra.Server.Wcf.ServiceReference;
 using SYNOLIO.Security;
-using SYNOLIO.Mobile.GarvoTra.Client.Broadcast;
 using SYNOLIO.Mobile.Client.IO;
 using SYNOLIO.Mobile.Client.Broadcast.IO;
-using SYNOLIO.Mobile.GarvoTra.Broadcast;
-using SYNOLIO.Mobile.GarvoTra.Client.Common;
-using SYNOLIO.Mobile.GarvoTra.Client.Features;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Sync
 {
@@ -27,13 +19,13 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Sync
         where ScheduleType : ScheduleEntity, new()
         where ChildJobType : JobEntity, new()
     {
-        public ScheduleEntityHandler(IBroadcastController broadcastController, ILocalDataManager localDataManager,
-            string webServiceUrl, string device, string appVersion, AuthenticationToken authToken,
-            bool sendOutboundItemsIndividually, IStringEncryptor encryptor,
-            StatusAwareTwoWayWcfEntityHandler<ChildJobType> childHandler)
-            : base(broadcastController, localDataManager, webServiceUrl, device, appVersion, authToken,
-            sendOutboundItemsIndividually, encryptor, childHandler, new ScheduleInboundEntityHandler<ScheduleType>(broadcastController,
-                localDataManager, webServiceUrl, device, appVersion, authToken, encryptor))
+        public ScheduleEntityHandler(IBroadcastController broadcastController, ILocalDataManager dataManager,
+            string serverAddress, string deviceName, string applicationVersion, AuthenticationToken authToken,
+            bool sendSeparately, IStringEncryptor stringEncrypter,
+            StatusAwareTwoWayWcfEntityHandler<ChildJobType> jobHandler)
+            : base(broadcastController, dataManager, serverAddress, deviceName, applicationVersion, authToken,
+            sendSeparately, stringEncrypter, jobHandler, new ScheduleInboundEntityHandler<ScheduleType>(broadcastController,
+                dataManager, serverAddress, deviceName, applicationVersion, authToken, stringEncrypter))
         { }
 
         public override void Complete(ScheduleType item)

@@ -1,19 +1,13 @@
 using System.Collections.Generic;
 using System.Linq;
 using SYNOLIO.Broadcast;
-using SYNOLIO.Mobile.GarvoTra.Client.Broadcast;
-using SYNOLIO.Mobile.GarvoTra.Client.Sync.Offline;
 using SYNOLIO.Mobile.GarvoTra.Client.Settings;
 using SYNOLIO.Mobile.GarvoTra.Entity;
-using SYNOLIO.Mobile.GarvoTra.Server.Wcf.ServiceContract.Core;
-using SYNOLIO.Mobile.GarvoTra.Server.Wcf.ServiceReference.Core;
 using SYNOLIO.Mobile.Broadcast.Notification;
 using SYNOLIO.Mobile.Client.Broadcast.Entity;
 using SYNOLIO.Mobile.Client.Sync.Handler.Wcf;
 using SYNOLIO.Mobile.Client.Sync.Offline;
 using SYNOLIO.Mobile.Entity;
-using SYNOLIO.Mobile.Server.Wcf.ServiceReference;
-using SYNOLIO.Mobile.GarvoTra.Client.Features;
 using SYNOLIO.Security;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Sync

@@ -28,10 +28,10 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Sync
         /// </summary>
         private const string DATENAMINGFORMAT = "yyyy-MM-dd--hh-mm-ss";
 
-        public StopListEntityHandler(IBroadcastController broadcastController, ILocalDataManager localDataManager, string webServiceUrl, string device, string appVersion, AuthenticationToken authToken, IStringEncryptor encryptor, int routeId, string workingDirectory)
-            : base(broadcastController, localDataManager, webServiceUrl, device, appVersion, authToken, encryptor, true)
+        public StopListEntityHandler(IBroadcastController broadcastController, ILocalDataManager dataManager, string serverAddress, string deviceName, string applicationVersion, AuthenticationToken authToken, IStringEncryptor stringEncrypter, int routeId, string workingDirectory)
+            : base(broadcastController, dataManager, serverAddress, deviceName, applicationVersion, authToken, stringEncrypter, true)
         {
-            DeviceGuid = device;
+            DeviceGuid = deviceName;
             RouteId = routeId;
             WorkingDirectory = workingDirectory;
         }

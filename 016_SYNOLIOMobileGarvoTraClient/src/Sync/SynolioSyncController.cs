@@ -4,7 +4,6 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Sync
 	using SYNOLIO.Mobile.GarvoTra.Client.Util;
 	using SYNOLIO.Mobile.Client;
 	using SYNOLIO.Mobile.Client.Sync;
-	using SYNOLIO.Mobile.Client.Util;
 	using System;
 	using System.Runtime.CompilerServices;
 
@@ -19,13 +18,13 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Sync
 
 		public SynolioSyncController(
 			IBroadcastController broadcastController,
-			IRemoteCommandProcessor commandProcessor,
-			int synchronisePeriod,
+			IRemoteCommandProcessor remoteCommandProcessor,
+			int pollingPeriod,
 			int snoozePeriod)
-			: base(broadcastController, synchronisePeriod, snoozePeriod)
+			: base(broadcastController, pollingPeriod, snoozePeriod)
 		{
 			this.broadcastController = broadcastController;
-			this.commandProcessor = commandProcessor;
+			this.commandProcessor = remoteCommandProcessor;
 		}
 
 		protected override void OnBeforeCycle(object sender, EventArgs e)

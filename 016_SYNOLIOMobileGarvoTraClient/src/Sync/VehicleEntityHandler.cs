@@ -14,8 +14,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Sync
     /// </summary>
     public class VehicleEntityHandler : InboundWcfEntityHandler<VehicleEntity>
     {
-        public VehicleEntityHandler(IBroadcastController broadcastController, ILocalDataManager localDataManager, string webServiceUrl, string device, string appVersion, AuthenticationToken authToken, IStringEncryptor encryptor)
-            : base(broadcastController, localDataManager, webServiceUrl, device, appVersion, authToken, encryptor, true)
+        public VehicleEntityHandler(IBroadcastController broadcastController, ILocalDataManager dataManager, string serverAddress, string deviceName, string applicationVersion, AuthenticationToken authToken, IStringEncryptor stringEncrypter)
+            : base(broadcastController, dataManager, serverAddress, deviceName, applicationVersion, authToken, stringEncrypter, true)
         {
         }
 

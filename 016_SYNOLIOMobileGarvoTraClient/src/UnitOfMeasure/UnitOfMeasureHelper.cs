@@ -1,7 +1,6 @@
 namespace SYNOLIO.Mobile.GarvoTra.Client.UnitOfMeasure
 {
 	using SYNOLIO.Broadcast;
-	using SYNOLIO.Mobile.GarvoTra.Client.Broadcast.Entity;
 	using SYNOLIO.Mobile.GarvoTra.Entity;
 	using System;
 	using System.Collections.Generic;

@@ -1,7 +1,6 @@
 using SYNOLIO.Broadcast;
 using SYNOLIO.Mobile.Client.Broadcast.IO;
 using SYNOLIO.Mobile.GarvoTra.Entity;
-using SYNOLIO.Mobile.Entity.Core.Helper;
 using SYNOLIO.Mobile.Broadcast.Notification;
 using System;
 using System.Threading;

@@ -1,5 +1,4 @@
 using SYNOLIO.Mobile.Entity;
-using SYNOLIO.Mobile.Entity.EnumTypes;
 using System;
 using SYNOLIO.Location;
 using SYNOLIO.Location.Geography;

@@ -2,11 +2,9 @@ using SYNOLIO.Broadcast;
 using SYNOLIO.Mobile.GarvoTra.Entity;
 using SYNOLIO.Mobile.Client;
 using SYNOLIO.Mobile.Entity;
-using SYNOLIO.Mobile.Entity.EnumTypes;
 using System;
 using SYNOLIO.Mobile.Client.Broadcast.Entity;
 using System.Linq;
-using SYNOLIO.Mobile.GarvoTra.Entity.Help;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Util
 {

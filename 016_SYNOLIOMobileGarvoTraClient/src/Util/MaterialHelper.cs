@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using SYNOLIO.Broadcast;
 using SYNOLIO.Mobile.GarvoTra.Entity;
-using SYNOLIO.Mobile.Client.Util;
 using SYNOLIO.Mobile.Client.Broadcast.Entity;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Util

@@ -1,13 +1,11 @@
 using SYNOLIO.Mobile.GarvoTra.Entity;
 using SYNOLIO.Mobile.Broadcast.Notification;
-using SYNOLIO.Mobile.Client.GarvoTra;
 using SYNOLIO.Mobile.Client.Controller;
 using SYNOLIO.Mobile.Client.IO;
 using SYNOLIO.Mobile.Entity;
 using SYNOLIO.Mobile.GarvoTra.Client.View;
 using SYNOLIO.Mobile.Client;
 using SYNOLIO.Mobile.Client.Images;
-using SYNOLIO.Mobile.Client.Util;
 using SYNOLIO.Mobile.GarvoTra.Client.Resources;
 using SYNOLIO.Mobile.GarvoTra.Client.Services;
 

@@ -54,7 +54,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Util
         /// <summary>
         /// Requests both visits and jobs when the caller does not know the route's specification.
         /// </summary>
-        public static void SendImmediateInboundRouteItemRequestMessage(string routeItemParams, IController owner, bool persistRequestParams)
+        public static void SendImmediateInboundRouteItemRequestMessage(string routeItemParams, IController owner, bool persistRequestParams = false)
         {
             owner.Broadcast(new SendImmediateInboundRequestMessage<RouteVisitEntity>(new RouteVisitEntity(), owner, routeItemParams, persistRequestParams));
             owner.Broadcast(new SendImmediateInboundRequestMessage<RouteJobEntity>(new RouteJobEntity(), owner, routeItemParams, persistRequestParams));

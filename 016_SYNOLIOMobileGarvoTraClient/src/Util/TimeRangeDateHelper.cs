@@ -4,7 +4,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Util
 {
     public static class TimeRangeDateHelper
     {
-        public static void SetUtcDates(TimeRangeMobileEntity timeRangeEntity)
+        public static void SetUtcDates(this TimeRangeMobileEntity timeRangeEntity)
         {
             if (timeRangeEntity.StartTimestamp != null)
             {

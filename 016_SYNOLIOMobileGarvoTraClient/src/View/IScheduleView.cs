@@ -1,8 +1,10 @@
 using SYNOLIO.Mobile.Client.View;
+using SYNOLIO.Mobile.GarvoTra.Entity;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.View
 {
     public interface IScheduleView : IView
     {
+        JobEntity GetSelectedJob();
     }
 }

@@ -1,5 +1,4 @@
 using SYNOLIO.Mobile.GarvoTra.Entity;
-using SYNOLIO.Mobile.Client.Util;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.View
 {

@@ -1,5 +1,4 @@
 using SYNOLIO.Mobile.Client.IO;
-using SYNOLIO.Mobile.Client.Util;
 using PhotoFile = SYNOLIO.Mobile.Client.IO.ImageFile;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.View

@@ -10,9 +10,6 @@ using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using static SYNOLIO.Mobile.Client.Exception.SYNOLIOException;
-using static SYNOLIO.Mobile.Client.Exception.ServiceFaults;
-using SYNOLIO.Mobile.GarvoTra.Entity.Semaphores;
 using System.Reflection;
 using SYNOLIO.Mobile.GarvoTra.Client.Resources;
 

@@ -15,6 +15,17 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity.Adhoc
         /// one field.
         /// </summary>
         PreloadedStreets = 4,
-        StandardSync = 5
+        StandardSync = 5,
+        All = 6,
+        BarcodeNumber = 7,
+        ClearAuditDataForDevice = 8,
+        CustomerId = 9,
+        ForSpecificVehicle = 10,
+        Postcode = 11,
+        Telephone = 12,
+        Serial = SerialNumber,
+        Location = GPS,
+        Street = PreloadedStreets,
+        Name = Customer
     }
 }

@@ -15,6 +15,8 @@ namespace Java.IO
         public string Name => System.IO.Path.GetFileName(Path);
         public bool Exists() => System.IO.File.Exists(Path) || System.IO.Directory.Exists(Path);
         public bool IsDirectory => System.IO.Directory.Exists(Path);
+        public long TotalSpace => new System.IO.DriveInfo(System.IO.Path.GetPathRoot(Path)).TotalSize;
+        public long FreeSpace => new System.IO.DriveInfo(System.IO.Path.GetPathRoot(Path)).AvailableFreeSpace;
 
         public bool Delete()
         {

@@ -7,6 +7,7 @@ using ZXing.Mobile;
 
 namespace SYNOLIO.Mobile.Client.Android.Request.Barcode
 {
+    using Result = global::ZXing.Result;
     /// <summary>
     /// Opens the camera scanner either through callbacks (Scan) or by awaiting the text
     /// (ScanAsync).

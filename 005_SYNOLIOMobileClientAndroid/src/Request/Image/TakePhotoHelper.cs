@@ -7,6 +7,7 @@ using Android.Media;
 
 namespace SYNOLIO.Mobile.Client.Android.Request.Image
 {
+    using Orientation = global::Android.Media.Orientation;
     public static class TakePhotoHelper
     {
         // Maximum allowed photo dimensions before compression

@@ -14,6 +14,7 @@ using static Android.Views.View;
 
 namespace SYNOLIO.Mobile.Client.Android.Widgets.Image
 {
+    using View = global::Android.Views.View;
     /// <summary>
     /// Pager over in-memory photos. It rebuilds every page on each change and frees bitmaps when a
     /// page is destroyed.

@@ -6,6 +6,7 @@ using SYNOLIO.Mobile.GarvoTra.Entity;
 using SYNOLIO.Mobile.GarvoTra.Entity.Adhoc;
 using SYNOLIO.Mobile.Client;
 using SYNOLIO.Mobile.Client.Broadcast.Controller;
+using SYNOLIO.Mobile.Client.Broadcast.Entity;
 using SYNOLIO.Mobile.Client.Broadcast.Dialog;
 using System.Collections.Generic;
 using System.Linq;

@@ -358,7 +358,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Controller.AdhocAudit
                                     // The radius is typed in km, or in miles when imperial units
                                     // are shown, and stored in whole metres. For example 1.5 km
                                     // gives 1500; 1 mile gives about 1609. The cast truncates.
-                                    searchCriteria.GPSRadiusInMetres = (int)((!isUnitsDisplayedInImperial) ? (value * 1000.0) : (SYNOLIO.Location.Geography.ConvertMilesToKilometers(value) * 1000.0));
+                                    searchCriteria.GPSRadiusInMetres = (int)((!isUnitsDisplayedInImperial) ? (value * 1000.0) : (SYNOLIO.Location.Geography.Geography.ConvertMilesToKilometers(value) * 1000.0));
                                 }
                             }
                             else

@@ -1,5 +1,4 @@
 using SYNOLIO.Mobile.GarvoTra.Entity;
-using SYNOLIO.Mobile.Client.Base.View;
 using System;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.RouteJob.View

@@ -1,6 +1,5 @@
 using System;
 using SYNOLIO.Mobile.GarvoTra.Entity;
-using SYNOLIO.Mobile.Client.Base.View;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.RouteJob.View
 {

@@ -1,5 +1,4 @@
 using System;
-using SYNOLIO.Mobile.Client.Base.View;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.RouteJob.View
 {

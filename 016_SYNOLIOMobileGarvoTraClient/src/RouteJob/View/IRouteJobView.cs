@@ -8,7 +8,7 @@ using SYNOLIO.Mobile.GarvoTra.Entity;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.RouteJob.View
 {
-    public interface IRouteJobView : IView
+    public interface IRouteJobView : IView, Client.View.IPhotoGalleryView
     {
         void SetStatusTimer(string elapsedTime);
         Action<bool> Save { get; set; }

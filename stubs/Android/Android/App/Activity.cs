@@ -44,7 +44,7 @@ namespace Android.App
         public Activity Parent => null;
         public bool IsFinishing { get; private set; }
         public bool IsDestroyed { get; private set; }
-        internal bool IsResumed { get; set; }
+        public bool IsResumed { get; internal set; }
 
         // The menu built by OnCreateOptionsMenu, as the host shows it.
         public Menu OptionsMenu { get; private set; }

@@ -153,6 +153,7 @@ namespace Android.App
             public Builder SetTitle(int value) { title = context.GetString(value); return this; }
             public Builder SetMessage(string value) { message = value; return this; }
             public Builder SetMessage(int value) { message = context.GetString(value); return this; }
+            public Builder SetMessage(Java.Lang.ICharSequence value) { message = value?.ToString(); return this; }
             public Builder SetIcon(int value) { iconId = value; return this; }
             public Builder SetView(View value) { view = value; return this; }
             public Builder SetView(int layoutResId) { view = LayoutInflater.From(context).Inflate(layoutResId, null); return this; }

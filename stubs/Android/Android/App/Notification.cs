@@ -157,6 +157,7 @@ namespace Android.App
 
         public View View { get; internal set; }
         public Activity Activity { get; internal set; }
+        public bool IsVisible => View != null && View.IsShown;
 
         public virtual View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState) => null;
         public virtual void OnResume() { }
@@ -173,6 +174,8 @@ namespace Android.App
         public FragmentTransaction BeginTransaction() => new FragmentTransaction(this);
         public Fragment FindFragmentById(int id) => added.FirstOrDefault(f => f.ContainerId == id).Fragment;
         public Fragment FindFragmentByTag(string tag) => added.FirstOrDefault(f => f.Tag == tag).Fragment;
+        public T FindFragmentById<T>(int id) where T : Fragment => FindFragmentById(id) as T;
+        public T FindFragmentByTag<T>(string tag) where T : Fragment => FindFragmentByTag(tag) as T;
 
         internal void Add(int containerId, Fragment fragment, string tag)
         {

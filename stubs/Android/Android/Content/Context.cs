@@ -139,6 +139,8 @@ namespace Android.Content
 
 namespace Android.Views
 {
+    using Android.Content;
+
     public class ContextThemeWrapper : ContextWrapper
     {
         public ContextThemeWrapper() : base(null) { }

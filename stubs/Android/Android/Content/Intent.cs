@@ -103,19 +103,12 @@ namespace Android.Content
     {
         ISharedPreferencesEditor Edit();
         string GetString(string key, string defValue);
-        bool GetBoolean(string key, bool defValue);
-        int GetInt(string key, int defValue);
-        bool Contains(string key);
     }
 
     public interface ISharedPreferencesEditor : IJavaObject
     {
         ISharedPreferencesEditor PutString(string key, string value);
-        ISharedPreferencesEditor PutBoolean(string key, bool value);
-        ISharedPreferencesEditor PutInt(string key, int value);
-        ISharedPreferencesEditor Remove(string key);
         bool Commit();
-        void Apply();
     }
 
     public interface IDialogInterface : IJavaObject
@@ -127,16 +120,6 @@ namespace Android.Content
     public interface IDialogInterfaceOnClickListener : IJavaObject
     {
         void OnClick(IDialogInterface dialog, int which);
-    }
-
-    public interface IDialogInterfaceOnCancelListener : IJavaObject
-    {
-        void OnCancel(IDialogInterface dialog);
-    }
-
-    public interface IDialogInterfaceOnDismissListener : IJavaObject
-    {
-        void OnDismiss(IDialogInterface dialog);
     }
 
     public class DialogClickEventArgs : EventArgs

@@ -325,6 +325,7 @@ namespace Android.Graphics.Drawables
         public int Alpha { get; private set; } = 255;
         public Color? ColorFilter { get; private set; }
 
+        public Drawable Mutate() => this;
         public void SetAlpha(int alpha) => Alpha = alpha;
         public void SetColorFilter(Color color, PorterDuff.Mode mode) => ColorFilter = color;
         public void ClearColorFilter() => ColorFilter = null;

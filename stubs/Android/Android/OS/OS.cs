@@ -200,4 +200,13 @@ namespace Android.OS
 
         public void Close() { }
     }
+
+    public sealed class Looper : Java.Lang.Object
+    {
+        private Looper() { }
+
+        public static Looper MainLooper { get; } = new Looper();
+
+        public static Looper MyLooper() => Android.StandIn.UiLoop.IsUiThread ? MainLooper : null;
+    }
 }

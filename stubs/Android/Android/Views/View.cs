@@ -208,6 +208,7 @@ namespace Android.Views
             PaddingBottom = bottom;
         }
 
+        public void SetFitsSystemWindows(bool fitSystemWindows) { }
         public void Invalidate() { }
         public virtual void RequestLayout() { }
 

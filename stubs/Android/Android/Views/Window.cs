@@ -28,6 +28,7 @@ namespace Android.Views
         StateUnspecified = 0,
         StateUnchanged = 1,
         StateHidden = 2,
+        StateAlwaysHidden = 3,
         StateVisible = 4,
     }
 

@@ -85,6 +85,8 @@ namespace Android.Widget
         internal readonly List<object> items;
 
         public ArrayAdapter(Context context, int resource) : this(context, resource, 0, new List<object>()) { }
+        public ArrayAdapter(Context context, int resource, System.Collections.IList objects) : this(context, resource, 0, objects.Cast<object>().ToList()) { }
+        protected ArrayAdapter(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { items = new List<object>(); }
 
         internal ArrayAdapter(Context context, int resource, int textViewResourceId, List<object> items)
         {
@@ -122,6 +124,7 @@ namespace Android.Widget
     public class ArrayAdapter<T> : ArrayAdapter
     {
         public ArrayAdapter(Context context, int resource) : base(context, resource, 0, new List<object>()) { }
+        protected ArrayAdapter(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
         public ArrayAdapter(Context context, int resource, IList<T> objects) : base(context, resource, 0, objects.Cast<object>().ToList()) { }
         public ArrayAdapter(Context context, int resource, T[] objects) : base(context, resource, 0, objects.Cast<object>().ToList()) { }
         public ArrayAdapter(Context context, int resource, int textViewResourceId, IList<T> objects) : base(context, resource, textViewResourceId, objects.Cast<object>().ToList()) { }

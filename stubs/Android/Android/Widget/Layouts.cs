@@ -19,6 +19,7 @@ namespace Android.Widget
         public FrameLayout(Context context) : base(context) { }
         public FrameLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
         public FrameLayout(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs) { }
+        public FrameLayout(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs) { }
         protected FrameLayout(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
 
         public new class LayoutParams : MarginLayoutParams
@@ -39,6 +40,7 @@ namespace Android.Widget
         }
 
         public LinearLayout(Context context, IAttributeSet attrs, int defStyleAttr) : this(context, attrs) { }
+        public LinearLayout(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : this(context, attrs) { }
         protected LinearLayout(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
 
         public Orientation Orientation { get; set; }
@@ -63,6 +65,7 @@ namespace Android.Widget
         public RelativeLayout(Context context) : base(context) { }
         public RelativeLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
         public RelativeLayout(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs) { }
+        public RelativeLayout(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs) { }
         protected RelativeLayout(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
 
         public new class LayoutParams : MarginLayoutParams

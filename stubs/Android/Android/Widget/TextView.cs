@@ -29,6 +29,7 @@ namespace Android.Widget
         }
 
         public TextView(Context context, IAttributeSet attrs, int defStyleAttr) : this(context, attrs) { }
+        public TextView(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : this(context, attrs) { }
         protected TextView(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
 
         public virtual string Text
@@ -92,6 +93,7 @@ namespace Android.Widget
         public void SetSingleLine() => SetSingleLine(true);
         public void SetSingleLine(bool singleLine) => MaxLines = singleLine ? 1 : int.MaxValue;
         public void SetMaxLines(int maxLines) => MaxLines = maxLines;
+        public void SetTextIsSelectable(bool selectable) { }
         public void SetHorizontallyScrolling(bool whether) { }
         public void SetMarqueeRepeatLimit(int marqueeLimit) { }
         public void SetFilters(IInputFilter[] value) => filters = value ?? Array.Empty<IInputFilter>();
@@ -163,6 +165,7 @@ namespace Android.Widget
         }
 
         public void SelectAll() => SetSelection(0, Text.Length);
+        public void SetSelectAllOnFocus(bool selectAllOnFocus) { }
     }
 
     public class AutoCompleteTextView : EditText
@@ -184,6 +187,7 @@ namespace Android.Widget
         public Button(Context context) : base(context) { Clickable = true; Focusable = true; }
         public Button(Context context, IAttributeSet attrs) : base(context, attrs) { Clickable = true; Focusable = true; }
         public Button(Context context, IAttributeSet attrs, int defStyleAttr) : this(context, attrs) { }
+        public Button(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : this(context, attrs) { }
         protected Button(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
     }
 

@@ -38,6 +38,7 @@ namespace Android.Content.PM
     public class ApplicationInfo : Java.Lang.Object
     {
         public string PackageName { get; set; }
+        public bool Enabled { get; set; } = true;
     }
 
     public class ActivityInfo : Java.Lang.Object

@@ -32,6 +32,11 @@ namespace Android.Content.Res
 
         public int GetIdentifier(string name, string defType, string defPackage) => ResourceTable.GetIdentifier(defType, name);
 
+        public class NotFoundException : Java.Lang.RuntimeException
+        {
+            public NotFoundException(string name) : base(name) { }
+        }
+
         public class Theme : Java.Lang.Object
         {
             internal static readonly Theme Instance = new Theme();

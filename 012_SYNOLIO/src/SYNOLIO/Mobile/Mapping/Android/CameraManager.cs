@@ -64,7 +64,7 @@ internal class CameraManager : IDisposable
     /// <summary>
     /// Returns to the stored default target, zoom, bearing and tilt.
     /// </summary>
-    public void ZoomToDefaults(bool animate)
+    public void ZoomToDefaults(bool isAnimated)
     {
         using (CameraPosition.Builder cameraPositionBuilder = CameraPosition.InvokeBuilder())
         {
@@ -76,7 +76,7 @@ internal class CameraManager : IDisposable
             using (CameraPosition cameraPosition = cameraPositionBuilder.Build())
             using (CameraUpdate cameraUpdate = CameraUpdateFactory.NewCameraPosition(cameraPosition))
             {
-                if (animate)
+                if (isAnimated)
                     _map.AnimateCamera(cameraUpdate);
 
                 else

@@ -2,7 +2,6 @@ using System.Collections.Concurrent;
 using Android.Gms.Maps;
 using Android.Gms.Maps.Model;
 using Android.Graphics;
-using SYNOLIO.Mobile.Core.Mapping;
 using SYNOLIO.Mobile.Entity.Mapping;
 
 namespace SYNOLIO.Mobile.Mapping.Android;

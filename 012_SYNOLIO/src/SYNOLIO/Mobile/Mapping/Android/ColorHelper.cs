@@ -1,11 +1,8 @@
 using Android.Gms.Maps.Model;
 using Android.Gms.Maps;
-using SYNOLIO.Mobile.Core.Mapping;
 using SYNOLIO.Mobile.Entity.Mapping;
 using Android.Graphics;
-using SYNOLIO.Mobile.Core.Maps;
 using WebPortalComponent;
-using ElementStyleMarkerInfo = SYNOLIO.Mobile.Entity.Mapping.ElementStyleMarkerInfo;
 
 namespace SYNOLIO.Mobile.Mapping.Android;
 

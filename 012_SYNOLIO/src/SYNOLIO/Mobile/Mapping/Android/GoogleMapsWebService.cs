@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using Android.Gms.Maps.Model;
-using SYNOLIO.Mobile.Core.Mapping;
 using SYNOLIO.Mobile.Entity.Mapping;
 using Newtonsoft.Json;
 using System.Globalization;
@@ -79,7 +78,7 @@ namespace SYNOLIO.Mobile.Mapping.Android
         public double lng { get; set; }
     }
 
-    internal class Polyline
+    internal class DirectionsPolyline
     {
         public string points { get; set; }
     }
@@ -96,7 +95,7 @@ namespace SYNOLIO.Mobile.Mapping.Android
         public Duration2 duration { get; set; }
         public EndLocation2 end_location { get; set; }
         public string html_instructions { get; set; }
-        public Polyline polyline { get; set; }
+        public DirectionsPolyline polyline { get; set; }
         public StartLocation2 start_location { get; set; }
         public string travel_mode { get; set; }
         public string maneuver { get; set; }
@@ -119,7 +118,7 @@ namespace SYNOLIO.Mobile.Mapping.Android
         public string points { get; set; }
     }
 
-    internal class Route
+    internal class DirectionsRoute
     {
         public Bounds bounds { get; set; }
         public string copyrights { get; set; }
@@ -132,7 +131,7 @@ namespace SYNOLIO.Mobile.Mapping.Android
 
     internal class RootObject
     {
-        public List<Route> routes { get; set; }
+        public List<DirectionsRoute> routes { get; set; }
         public string status { get; set; }
     }
 
@@ -377,11 +376,7 @@ namespace SYNOLIO.Mobile.Mapping.Android
                         break;
 
                     currentLng += (sum & 1) == 1 ? ~(sum >> 1) : (sum >> 1);
-                    LatLng p = new LatLng(0, 0)
-                    {
-                        Latitude = Convert.ToDouble(currentLat) / 100000.0,
-                        Longitude = Convert.ToDouble(currentLng) / 100000.0
-                    };
+                    LatLng p = new LatLng(Convert.ToDouble(currentLat) / 100000.0, Convert.ToDouble(currentLng) / 100000.0);
                     poly.Add(p);
                 }
             }

@@ -5,6 +5,7 @@ using SYNOLIO.Mobile.Mapping.Android.GuidedNavigation;
 using WebPortalComponent;
 
 namespace SYNOLIO.Mobile.Mapping.Android;
+using Location = global::WebPortalComponent.Location;
 
 public class GuidedNavigationHelper
 {

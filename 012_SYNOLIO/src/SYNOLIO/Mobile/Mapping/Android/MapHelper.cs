@@ -13,6 +13,7 @@ using Circle = SYNOLIO.Mobile.Entity.Mapping.Circle;
 
 namespace SYNOLIO.Mobile.Mapping.Android
 {
+    using Location = global::Android.Locations.Location;
     /// <summary>
     /// Facade over one GoogleMap: forwards marker, circle, route and camera work to per-concern
     /// managers and re-raises their events to the screen. Registers itself as the map-loaded

@@ -14,6 +14,7 @@ using MarkerOptions = SYNOLIO.Mobile.Entity.Mapping.MarkerOptions;
 
 namespace SYNOLIO.Mobile.Mapping.Android
 {
+    using Marker = global::Android.Gms.Maps.Model.Marker;
     internal class MarkerManager : Object, GoogleMap.IInfoWindowAdapter
     {
         public event EventHandler<IMarker> MarkerClick;

@@ -19,6 +19,7 @@ using GoogleMaps = Android.Gms.Maps.GoogleMap;
 
 namespace SYNOLIO.Mobile.Mapping.Android
 {
+    using Location = global::Android.Locations.Location;
     /// <summary>
     /// Draws routes and their waypoint markers on the map, fetches road paths in batches of up to
     /// _segmentMaxLength waypoints, and replays a drawn route as simulated movement. Rendering and

@@ -1,0 +1,7 @@
+namespace SYNOLIO.Mobile.GarvoTra.Client.Network
+{
+    public enum ErrorMessageType
+    {
+        RouteVisitManuallyRejectedMessage
+    }
+}
