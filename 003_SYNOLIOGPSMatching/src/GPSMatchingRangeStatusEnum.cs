@@ -10,6 +10,15 @@ namespace SYNOLIO.GPSMatching
         OK,
         LessThanMinProximity,
         AutoGpsMatchingDisabled,
-        InvalidRange
+        InvalidRange,
+        Matched,
+        Inconclusive,
+        Failed,
+        InRange,
+        OutOfRange,
+        WarmingUp,
+        Outside,
+        NotEnabled = AutoGpsMatchingDisabled,
+        NoData = NotSet
     }
 }

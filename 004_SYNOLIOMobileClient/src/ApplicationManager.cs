@@ -538,6 +538,7 @@ namespace SYNOLIO.Mobile.Client
             {
                 messageHandlers.Add(new SaveFileMessageHandler(fileManager));
                 messageHandlers.Add(new LoadFileMessageHandler(fileManager));
+                messageHandlers.Add(new LoadCompatibleFileMessageHandler(fileManager));
                 messageHandlers.Add(new DeleteFileMessageHandler(fileManager));
                 messageHandlers.Add(new GetFileSystemPathMessageHandler(fileManager));
                 messageHandlers.Add(new SaveDataMessageHandler(fileManager));

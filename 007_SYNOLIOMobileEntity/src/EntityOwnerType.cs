@@ -27,6 +27,7 @@ namespace SYNOLIO.Mobile.Entity
         Job = 20,
         ROUTE = Route,
         VEHICLE = Vehicle,
-        RouteJobEntity = RouteJob
+        RouteJobEntity = RouteJob,
+        CurrentVehicle = Vehicle
     };
 }

@@ -7,7 +7,9 @@ namespace SYNOLIO.Mobile.Entity
         /// </summary>
         Enter,
         Exit,
-        Dwell
+        Dwell,
+        Entered = Enter,
+        Exited = Exit
     }
 
     public enum GeofenceCurrentTask

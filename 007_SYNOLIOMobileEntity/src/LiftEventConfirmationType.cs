@@ -8,6 +8,13 @@ namespace SYNOLIO.Mobile.Entity
         Match,
         UnMatch,
         Extra,
-        Rejection
+        Rejection,
+        Matched = Match,
+        MatchedLifts = Match,
+        Unmatched = UnMatch,
+        UnmatchedLifts = UnMatch,
+        ExtraLifts = Extra,
+        AllLifts = Rejection,
+        RouteVisitIn = Rejection
     };
 }

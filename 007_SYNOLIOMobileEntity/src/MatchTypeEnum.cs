@@ -11,6 +11,7 @@ namespace SYNOLIO.Mobile.Entity
         Automatic,
         AllocationOnly,
         Gps = GPS,
-        Matched = Manual
+        Matched = Manual,
+        Exact = Manual
     };
 }

@@ -7,6 +7,8 @@ namespace SYNOLIO.Mobile.Entity
         /// </summary>
         None,
         ResendMobileData,
-        MobileBackup
+        MobileBackup,
+        Resend = ResendMobileData,
+        CloudBackup = MobileBackup
     };
 }

@@ -16,5 +16,6 @@ namespace SYNOLIO.Mobile.Entity
         NotAvailable = Unavailable,
         Hidden = Unavailable,
         HideControl = Unavailable,
+        None = Unavailable,
     }
 }

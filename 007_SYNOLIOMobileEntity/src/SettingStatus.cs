@@ -7,6 +7,8 @@ namespace SYNOLIO.Mobile.Entity
         /// </summary>
         Editable,
         Hidden,
-        ReadOnly
+        ReadOnly,
+        ReadWrite = Editable,
+        DisplayOnly = ReadOnly
     }
 }

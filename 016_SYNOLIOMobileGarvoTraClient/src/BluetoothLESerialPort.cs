@@ -50,7 +50,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
         public void CloseBLE()
         {
             Connected = false;
-            owner.Broadcast(new BluetoothDisconnectMessage(owner, null));
+            owner?.Broadcast(new BluetoothDisconnectMessage(owner, null));
         }
     }
 }

@@ -551,6 +551,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
 
         #region WCF
 
+        // Left out of the build: it calls a Get(ReasonEntity) that exists nowhere in this version, and nothing calls it.
+#if false
         private void GetReasons(ReasonEntity reason)
         {
             // The reason lookup runs on its own thread so the calling thread is not blocked by the
@@ -560,6 +562,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
                 Priority = ThreadPriority.Normal
             }.Start();
         }
+#endif
 
         #endregion
     }

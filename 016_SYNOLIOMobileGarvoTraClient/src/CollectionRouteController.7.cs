@@ -64,7 +64,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
             // so travel time and route end agree.
             var travelToWorkTime = new TravelTimeEntity
             {
-                OwnerType = EntityOwnerType.CollectionRoute,
+                OwnerType = (int)EntityOwnerType.CollectionRoute,
                 OwnerId = Route.RouteId,
                 IsTravelToWork = false,
                 EndTimestamp = endTime,

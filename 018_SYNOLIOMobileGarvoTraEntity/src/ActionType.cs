@@ -26,6 +26,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
         RemoveExisting = 11,
         RepairExisting = 12,
         TransferAssetNo = 13,
+        SaveFile = 14,
         Removal = Remove,
         Delivery = Drop,
         Install = Installation,

@@ -9,7 +9,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
     /// <summary>
     /// Message attached to a route; the route id doubles as owner and parent id.
     /// </summary>
-    public class RouteMessageEntity : MobileEntity, IOwnerMessage
+    public class RouteMessageEntity : MobileEntity, IOwnerMessage, IChildMobileEntity
     {
         #region Private members
 

@@ -10,7 +10,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
     /// Schedule message kept on the device and received from the office only; its owner is the
     /// schedule, so OwnerId and ParentId both read and write ScheduleId.
     /// </summary>
-    public class ScheduleMessageEntity : SYNOLIO.Mobile.Entity.MobileEntity, IOwnerMessage
+    public class ScheduleMessageEntity : SYNOLIO.Mobile.Entity.MobileEntity, IOwnerMessage, SYNOLIO.Mobile.Entity.IChildMobileEntity
     {
         private string _Content;
         public int? ScheduleMessageId { get; set; }

@@ -7,5 +7,6 @@ namespace SYNOLIO.Mobile.Client.HardwareIntegration
     {
         CustomerArrival,
         CustomerDeparture,
+        WakeUp,
     }
 }

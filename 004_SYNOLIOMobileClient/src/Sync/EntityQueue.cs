@@ -9,6 +9,12 @@ namespace SYNOLIO.Mobile.Client.Sync
         Outbound,
         Sent,
         InboundAndOutbound,
-        OutboundError
+        OutboundError,
+        OutboundComplete,
+        OutboundPending = Outbound,
+        Forwarded = Sent,
+        OutboundBlocked = OutboundError,
+        Error = OutboundError, Active = Outbound, Completed = Sent,
+        SubmitAndReturn = Inbound, MainQueue = Inbound, RouteJob = Inbound
     }
 }

@@ -32,15 +32,15 @@ namespace SYNOLIO.Mobile.Log
         /// Log an exception to the log file.
         /// </summary>
         /// <param name="exception">The exception to be logged.</param>
-        /// <param name="caller">The caller.</param>
-        /// <param name="extraInfo">extra key value info to log about the exception.</param>
-        /// <param name="attachments">filenames to attach to the notification.</param>
+        /// <param name="title">The caller.</param>
+        /// <param name="extendedData">extra key value info to log about the exception.</param>
+        /// <param name="actionStack">filenames to attach to the notification.</param>
         /// <param name="unhandled">if set to <c>true</c> [unhandled].</param>
         void LogException(
             Exception exception,
-            string caller = null,
-            Dictionary<string, string> extraInfo = null,
-            IReadOnlyList<string> attachments = null,
+            string title = null,
+            Dictionary<string, string> extendedData = null,
+            IReadOnlyList<string> actionStack = null,
             bool unhandled = false);
 
         /// <summary>

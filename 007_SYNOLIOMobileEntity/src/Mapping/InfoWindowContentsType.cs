@@ -24,6 +24,12 @@ namespace SYNOLIO.Mobile.Entity.Mapping
         /// 
         /// Note: Caller should be providing IMarker.InfoWindowString.
         /// </summary>
-        SingleString
+        SingleString,
+        Basic,
+        InfoOnly,
+        Other,
+        RouteItem,
+        Default = None,
+        KeyValuePair = Dictionary
     }
 }

@@ -18,6 +18,17 @@ namespace SYNOLIO.Mobile.Entity.Mapping
         Orange,
         Aqua,
         Gray,
-        Maroon
+        Maroon,
+        BlueViolet,
+        White,
+        AppColorMapBlue,
+        LightBlue,
+        Magenta,
+        DefaultMapColor = Default,
+        BLUE = Blue,
+        RED = Red,
+        GREEN = Green,
+        Grey = Gray,
+        Cyan = Aqua
         }
 }

@@ -9,7 +9,7 @@ namespace SYNOLIO.Mobile.Entity.Mapping
         /// Constructor that defines the type of info window contents
         /// </summary>
         /// <param name="infoWindowType"></param>
-        public Marker(InfoWindowContentsType infoWindowType)
+        public Marker(InfoWindowContentsType infoWindowType = InfoWindowContentsType.None)
         {
             // Info window content is fixed at construction. The dictionary starts empty instead of
             // null, and each marker gets a new Guid.

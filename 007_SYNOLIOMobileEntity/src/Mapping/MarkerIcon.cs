@@ -97,6 +97,29 @@ namespace SYNOLIO.Mobile.Entity.Mapping
         /// <summary>
         /// A toilet
         /// </summary>
-        Toilet
+        Toilet,
+        Common,
+        Dot,
+        WaypointMarker,
+        DangerousGoods,
+        Depot,
+        Parking,
+        WeighBridge,
+        DefaultGreenMarker,
+        DefaultRedMarker,
+        DefaultWhiteMarker,
+        DefaultYellowMarker,
+        DriverBlueDrop,
+        FromBus,
+        MarkerDropIcon,
+        MobileArrow,
+        maps_flag,
+        Normal = Default,
+        CompanySite = CompanyOutlet,
+        CurrentLocation = Callout,
+        RouteContainerArea = CustomerSiteArea,
+        DefaultDotMarker = Dot,
+        GARBAGE_TRUCK = Vehicle,
+        Truck = Vehicle
     }
 }

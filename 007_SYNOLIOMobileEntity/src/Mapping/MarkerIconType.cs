@@ -6,6 +6,18 @@ namespace SYNOLIO.Mobile.Entity.Mapping
         /// IconImage is 0 and is the default.
         /// </summary>
         IconImage,
-        TextBubble
+        TextBubble,
+        Custom,
+        CustomDrawable,
+        SvgIcon,
+        Url,
+        Vector,
+        Type_1,
+        VEHICLE,
+        Icon = IconImage,
+        MapIcon = IconImage,
+        Predefined = IconImage,
+        StaticColor = TextBubble,
+        ICON_TEXT = TextBubble
     }
 }

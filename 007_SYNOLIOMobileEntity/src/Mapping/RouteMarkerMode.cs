@@ -16,6 +16,13 @@ namespace SYNOLIO.Mobile.Entity.Mapping
         /// <summary>
         /// No marker for all modes
         /// </summary>
-        None
+        None,
+        END,
+        Detailed = Numerical,
+        All = NonNumerical,
+        AreaBoundary = None,
+        Hidden = None,
+        HideAll = None,
+        NONE = None
     }
 }

@@ -16,6 +16,10 @@ namespace SYNOLIO.Mobile.Entity.Mapping
         /// <summary>
         /// Plane
         /// </summary>
-        Flying
+        Flying,
+        DRIVING = Driving,
+        BestEffort = Driving,
+        ShortestDistance = Driving,
+        Straight = Flying
     }
 }

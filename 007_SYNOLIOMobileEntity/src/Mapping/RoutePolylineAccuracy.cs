@@ -6,6 +6,8 @@ namespace SYNOLIO.Mobile.Entity.Mapping
         /// Accurate is 0 and is the default.
         /// </summary>
         Accurate,
-        Rough
+        Rough,
+        High = Accurate,
+        Low = Rough
     }
 }

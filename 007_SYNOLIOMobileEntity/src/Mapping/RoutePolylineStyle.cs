@@ -6,6 +6,7 @@ namespace SYNOLIO.Mobile.Entity.Mapping
         /// Solid is 0 and is the default.
         /// </summary>
         Solid,
-        Dotted
+        Dotted,
+        Dashed = Dotted
     }
 }

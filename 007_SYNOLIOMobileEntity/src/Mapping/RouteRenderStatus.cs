@@ -8,6 +8,11 @@ namespace SYNOLIO.Mobile.Entity.Mapping
         None,
         RenderInProgress,
         RenderFinished,
-        RenderFailed
+        RenderFailed,
+        Empty,
+        Rendering = RenderInProgress,
+        Rendered = RenderFinished,
+        Completed = RenderFinished,
+        Error = RenderFailed
     }
 }

@@ -7,6 +7,15 @@ namespace SYNOLIO.Mobile.Entity.Mapping
         /// </summary>
         Vehicle,
         Customer,
-        VehicleAndCustomer
+        VehicleAndCustomer,
+        None,
+        FixedGPS = None,
+        Follow = Vehicle,
+        VehicleOnly = Vehicle,
+        AlwaysTrack = Vehicle,
+        VehicleTransport = Vehicle,
+        FollowWithHeading = VehicleAndCustomer,
+        VehicleAndSite = VehicleAndCustomer,
+        AllMarkers = VehicleAndCustomer
     }
 }

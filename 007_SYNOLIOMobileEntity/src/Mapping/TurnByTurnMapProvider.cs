@@ -6,6 +6,8 @@ namespace SYNOLIO.Mobile.Entity.Mapping
         /// Google is 0 and is the default provider.
         /// </summary>
         Google,
-        HERE
+        HERE,
+        GoogleMaps = Google,
+        HEREMAPS = HERE
     }
 }

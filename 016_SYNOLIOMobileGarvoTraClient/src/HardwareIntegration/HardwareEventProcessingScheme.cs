@@ -8,6 +8,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.HardwareIntegration
     {
         Unattached,
         Route,
-        Schedule
+        Schedule,
+        Attached = Route
     }
 }

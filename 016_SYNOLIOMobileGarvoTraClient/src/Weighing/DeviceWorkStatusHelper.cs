@@ -12,11 +12,15 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Weighing
     /// </summary>
     public class DeviceWorkStatusHelper
     {
-        private readonly IBroadcaster broadcaster;
+        private readonly IBroadcastController broadcastController;
 
-        public DeviceWorkStatusHelper(IBroadcaster broadcaster)
+        public DeviceWorkStatusHelper(IBroadcaster broadcaster) : this(broadcaster.BroadcastController)
         {
-            this.broadcaster = broadcaster;
+        }
+
+        public DeviceWorkStatusHelper(IBroadcastController broadcastController)
+        {
+            this.broadcastController = broadcastController;
         }
 
         public void SaveWorkStatus(DeviceWorkStatusEntity workStatusEntity, DeviceWorkStatusEntity.DeviceWorkItemStatusType statusType)
@@ -25,7 +29,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Weighing
             workStatusEntity.VehicleId ??= ApplicationManager.Instance.LoggedInVehicle?.VehicleId;
             workStatusEntity.TimeStamp = DateTime.UtcNow;
 
-            broadcaster.Broadcast(new PostEntityMessage<DeviceWorkStatusEntity>(workStatusEntity));
+            broadcastController.BroadcastMessage(new PostEntityMessage<DeviceWorkStatusEntity>(workStatusEntity));
         }
     }
 }

@@ -689,8 +689,8 @@ namespace AndroidX.Fragment.App
         }
     }
 
-    // Makes the views of <fragment> elements in layouts: support fragments are added to the
-    // activity's support fragment manager; other fragments go to the factory set before.
+    // Makes the views of <fragment> elements in layouts: support fragments go to the activity's
+    // support fragment manager, platform fragments (such as MapFragment) to its fragment manager.
     internal sealed class FragmentInflation
     {
         private static readonly Dictionary<string, Type> types = new Dictionary<string, Type>();
@@ -698,6 +698,7 @@ namespace AndroidX.Fragment.App
 
         private FragmentInflation(Func<Context, string, Android.Util.IAttributeSet, ViewGroup, View> previous) { this.previous = previous; }
 
+        [System.Runtime.CompilerServices.ModuleInitializer]
         internal static void Install()
         {
             var current = LayoutInflater.FragmentViewFactory;
@@ -712,21 +713,32 @@ namespace AndroidX.Fragment.App
         private View Create(Context context, string className, Android.Util.IAttributeSet attrs, ViewGroup parent)
         {
             var type = FindType(className);
-            if (type == null || !typeof(Fragment).IsAssignableFrom(type) || context is not FragmentActivity activity)
+            var idValue = attrs.GetAttributeValue(ResourceTable.AndroidNs, "id");
+            int id = idValue == null ? 0 : ResourceTable.ResolveReference(idValue);
+            var tag = attrs.GetAttributeValue(ResourceTable.AndroidNs, "tag");
+            View view;
+            if (type != null && typeof(Fragment).IsAssignableFrom(type) && context is FragmentActivity activity)
+            {
+                var manager = activity.SupportFragmentManager;
+                var fragment = (id != 0 ? manager.FindFragmentById(id) : null) ?? manager.FindFragmentByTag(tag) ?? (Fragment)Activator.CreateInstance(type, true);
+                fragment.Id = id;
+                fragment.Tag = tag;
+                fragment.layoutParent = parent;
+                manager.AddFragment(fragment);
+                view = fragment.View;
+            }
+            else if (previous == null && type != null && typeof(Android.App.Fragment).IsAssignableFrom(type) && context is Android.App.Activity platformActivity)
+            {
+                var fragment = (Android.App.Fragment)Activator.CreateInstance(type, true);
+                platformActivity.FragmentManager.Add(id, fragment, tag);
+                view = fragment.View;
+            }
+            else
             {
                 return previous != null ? previous(context, className, attrs, parent) : new Android.Widget.FrameLayout(context, attrs);
             }
 
-            var idValue = attrs.GetAttributeValue(ResourceTable.AndroidNs, "id");
-            int id = idValue == null ? 0 : ResourceTable.ResolveReference(idValue);
-            var tag = attrs.GetAttributeValue(ResourceTable.AndroidNs, "tag");
-            var manager = activity.SupportFragmentManager;
-            var fragment = (id != 0 ? manager.FindFragmentById(id) : null) ?? manager.FindFragmentByTag(tag) ?? (Fragment)Activator.CreateInstance(type, true);
-            fragment.Id = id;
-            fragment.Tag = tag;
-            fragment.layoutParent = parent;
-            manager.AddFragment(fragment);
-            var view = fragment.View ?? new Android.Widget.FrameLayout(context, attrs);
+            view ??= new Android.Widget.FrameLayout(context);
             if (view.Id == -1 && id != 0)
             {
                 view.Id = id;

@@ -74,9 +74,9 @@ namespace SYNOLIO.Mobile.Client.Broadcast.Entity
         /// <summary>
         /// Only this form lets the caller choose the queue.
         /// </summary>
-        public GetAllEntitiesMessage(EntityQueue queueType, bool asCopy, Action<IList<T>> callback): base(typeof(T), queueType, asCopy, null)
+        public GetAllEntitiesMessage(EntityQueue queueType, bool isBlocking, Action<IList<T>> callbackAction): base(typeof(T), queueType, isBlocking, null)
         {
-            this.Callback = callback;
+            this.Callback = callbackAction;
         }
     }
 }

@@ -25,7 +25,8 @@ namespace SYNOLIO.Mobile.Client.Broadcast.Entity
         public enum Mailbox
         {
             Outbox,
-            Sentbox
+            Sentbox,
+            Sent = Sentbox
         }
     }
 }

@@ -34,7 +34,7 @@ namespace SYNOLIO.Mobile.Client.Broadcast.Entity
     {
         public new T Entity => (T)base.Entity;
 
-        public SendImmediateOutboundRequestMessage(T entity, IController owner, Action callback = null) : base(entity, owner, callback)
+        public SendImmediateOutboundRequestMessage(T entity, IController owner = null, Action callback = null) : base(entity, owner, callback)
         {
         }
     }

@@ -4,7 +4,8 @@ namespace SYNOLIO.Mobile.Client.Request.Dialog
     {
         Yes,
         No,
-        Cancel
+        Cancel,
+        Ok = Yes, Positive = Yes, First = Yes, YesLoginNoLocation = Yes, Accept = Yes
     }
     /// <summary>
     /// Exactly one of the three callbacks is expected per dialog; isCancelable controls whether the

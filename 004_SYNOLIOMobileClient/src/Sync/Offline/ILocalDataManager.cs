@@ -14,7 +14,7 @@ namespace SYNOLIO.Mobile.Client.Sync.Offline
         /// <summary>
         /// The next id is taken from the items already stored in that list.
         /// </summary>
-        int GetNextId<T>(string listId) where T : MobileEntity;
+        int GetNextId<T>(string listId = null) where T : MobileEntity;
 
         void SaveItem<T>(string listId, T item) where T : MobileEntity;
 

@@ -157,13 +157,6 @@ namespace Android.App
 
         public virtual bool DispatchTouchEvent(MotionEvent ev) => Window.DecorView.DispatchTouchEvent(ev);
 
-        public virtual bool DispatchKeyEvent(KeyEvent e)
-        {
-            var focus = CurrentFocus;
-            if (focus != null && focus.DispatchKeyEvent(e)) return true;
-            return e.Action == KeyEventActions.Down && OnKeyDown(e.KeyCode, e);
-        }
-
         // Lifecycle entry points the activity stack calls.
         internal void PerformCreate(Bundle state)
         {
@@ -235,7 +228,6 @@ namespace Android.App
         public virtual void OnTrimMemory(TrimMemory level) { }
 
         public void RegisterActivityLifecycleCallbacks(IActivityLifecycleCallbacks callback) => callbacks.Add(callback);
-        public void UnregisterActivityLifecycleCallbacks(IActivityLifecycleCallbacks callback) => callbacks.Remove(callback);
 
         internal void DispatchActivity(Action<IActivityLifecycleCallbacks> action)
         {
@@ -285,8 +277,6 @@ namespace Android.App
         public virtual void OnTrimMemory(TrimMemory level) { }
 
         public void StartForeground(int id, Notification notification) => Screen.Notify(id, notification);
-        public void StopForeground(bool removeNotification) { }
-        public void StopSelf() => Services.Stop(GetType());
 
         internal void Attach(Context baseContext) => AttachBaseContext(baseContext);
     }
@@ -299,12 +289,8 @@ namespace Android.App
         public string Theme { get; set; }
         public string Icon { get; set; }
         public bool Exported { get; set; }
-        public bool MainLauncher { get; set; }
-        public bool NoHistory { get; set; }
         public ScreenOrientation ScreenOrientation { get; set; }
         public ConfigChanges ConfigurationChanges { get; set; }
-        public LaunchMode LaunchMode { get; set; }
-        public SoftInput WindowSoftInputMode { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Class)]
@@ -331,13 +317,5 @@ namespace Android.App
         public string Icon { get; set; }
         public string Theme { get; set; }
         public bool Debuggable { get; set; }
-    }
-
-    public enum LaunchMode
-    {
-        Multiple = 0,
-        SingleTop = 1,
-        SingleTask = 2,
-        SingleInstance = 3,
     }
 }

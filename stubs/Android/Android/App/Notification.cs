@@ -164,6 +164,11 @@ namespace Android.App
         public virtual void OnPause() { }
     }
 
+    public class DialogFragment : Fragment
+    {
+        public const int StyleNoTitle = 1;
+    }
+
     public class FragmentManager : Java.Lang.Object
     {
         private readonly Activity activity;

@@ -95,8 +95,6 @@ namespace Android.Content
     public sealed class ContentResolver : Java.Lang.Object
     {
         internal static readonly ContentResolver Instance = new ContentResolver();
-
-        public System.IO.Stream OpenInputStream(Android.Net.Uri uri) => System.IO.File.OpenRead(uri.Path);
     }
 
     [Flags]

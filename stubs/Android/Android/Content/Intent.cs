@@ -86,9 +86,6 @@ namespace Android.Content
     {
         public IntentFilterAttribute(string[] actions) { Actions = actions; }
         public string[] Actions { get; }
-        public string[] Categories { get; set; }
-        public string DataScheme { get; set; }
-        public int Priority { get; set; }
     }
 
     public abstract class BroadcastReceiver : Java.Lang.Object

@@ -328,7 +328,6 @@ namespace Android.Graphics.Drawables
         public Drawable Mutate() => this;
         public void SetAlpha(int alpha) => Alpha = alpha;
         public void SetColorFilter(Color color, PorterDuff.Mode mode) => ColorFilter = color;
-        public void ClearColorFilter() => ColorFilter = null;
     }
 
     public class ColorDrawable : Drawable

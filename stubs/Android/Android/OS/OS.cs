@@ -201,6 +201,13 @@ namespace Android.OS
         public void Close() { }
     }
 
+    public static class SystemClock
+    {
+        private static readonly System.Diagnostics.Stopwatch uptime = System.Diagnostics.Stopwatch.StartNew();
+
+        public static long UptimeMillis() => uptime.ElapsedMilliseconds;
+    }
+
     public sealed class Looper : Java.Lang.Object
     {
         private Looper() { }

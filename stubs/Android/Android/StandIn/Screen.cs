@@ -198,14 +198,6 @@ namespace Android.StandIn
             return new ComponentName(Screen.PackageName, type.FullName);
         }
 
-        public static void Stop(Type type)
-        {
-            UiLoop.Post(() =>
-            {
-                if (running.Remove(type, out var service)) service.OnDestroy();
-            });
-        }
-
         public static IEnumerable<Service> Running => running.Values.ToList();
     }
 

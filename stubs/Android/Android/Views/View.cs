@@ -96,7 +96,6 @@ namespace Android.Views
         public event EventHandler<LongClickEventArgs> LongClick;
         public event EventHandler<TouchEventArgs> Touch;
         public event EventHandler<FocusChangeEventArgs> FocusChange;
-        public event EventHandler<KeyEventArgs> KeyPress;
 
         public bool HasOnClickListeners => clickListener != null || Click != null;
 
@@ -156,14 +155,6 @@ namespace Android.Views
         {
             if (e.Action == MotionEventActions.Up && Clickable) return PerformClick();
             return Clickable;
-        }
-
-        public bool DispatchKeyEvent(KeyEvent e)
-        {
-            if (KeyPress == null) return false;
-            var args = new KeyEventArgs(true, e.KeyCode, e);
-            KeyPress(this, args);
-            return args.Handled;
         }
 
         public Java.Lang.Object GetTag(int key) => keyedTags.TryGetValue(key, out var value) ? value : null;
@@ -262,6 +253,8 @@ namespace Android.Views
 
         public ViewPropertyAnimator Animate() => new ViewPropertyAnimator(this);
 
+        public static View Inflate(Context context, int resource, ViewGroup root) => LayoutInflater.From(context).Inflate(resource, root);
+
         public bool Post(Action action)
         {
             Android.StandIn.UiLoop.Post(action);
@@ -325,13 +318,6 @@ namespace Android.Views
             public bool HasFocus { get; }
         }
 
-        public class KeyEventArgs : EventArgs
-        {
-            public KeyEventArgs(bool handled, Keycode keyCode, KeyEvent e) { Handled = handled; KeyCode = keyCode; Event = e; }
-            public bool Handled { get; set; }
-            public Keycode KeyCode { get; }
-            public KeyEvent Event { get; }
-        }
     }
 
     public enum MeasureSpecMode

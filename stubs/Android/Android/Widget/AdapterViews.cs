@@ -39,9 +39,7 @@ namespace Android.Widget
         public event EventHandler<ItemClickEventArgs> ItemClick;
         public event EventHandler<ItemLongClickEventArgs> ItemLongClick;
         public event EventHandler<ItemSelectedEventArgs> ItemSelected;
-        public event EventHandler<NothingSelectedEventArgs> NothingSelected;
 
-        public IOnItemClickListener OnItemClickListener { get; set; }
         public IOnItemSelectedListener OnItemSelectedListener { get; set; }
 
         internal IAdapter RawAdapter
@@ -59,9 +57,7 @@ namespace Android.Widget
 
         public int Count => adapter?.Count ?? 0;
         public int SelectedItemPosition => selectedPosition;
-        public long SelectedItemId => selectedPosition >= 0 && selectedPosition < Count ? adapter.GetItemId(selectedPosition) : long.MinValue;
         public Java.Lang.Object SelectedItem => selectedPosition >= 0 && selectedPosition < Count ? adapter.GetItem(selectedPosition) : null;
-        public View SelectedView => GetChildAt(selectedPosition);
 
         public Java.Lang.Object GetItemAtPosition(int position) => adapter == null || position < 0 || position >= Count ? null : adapter.GetItem(position);
         public long GetItemIdAtPosition(int position) => adapter == null || position < 0 || position >= Count ? long.MinValue : adapter.GetItemId(position);
@@ -84,14 +80,12 @@ namespace Android.Widget
             else
             {
                 OnItemSelectedListener?.OnNothingSelected(this);
-                NothingSelected?.Invoke(this, new NothingSelectedEventArgs(this));
             }
         }
 
         public virtual bool PerformItemClick(View view, int position, long id)
         {
             bool handled = false;
-            if (OnItemClickListener != null) { OnItemClickListener.OnItemClick(this, view, position, id); handled = true; }
             if (ItemClick != null) { ItemClick(this, new ItemClickEventArgs(this, view, position, id)); handled = true; }
             return handled;
         }
@@ -134,11 +128,6 @@ namespace Android.Widget
             public override void OnInvalidated() => UiLoop.Run(owner.OnDataChanged);
         }
 
-        public interface IOnItemClickListener : IJavaObject
-        {
-            void OnItemClick(AdapterView parent, View view, int position, long id);
-        }
-
         public interface IOnItemSelectedListener : IJavaObject
         {
             void OnItemSelected(AdapterView parent, View view, int position, long id);
@@ -173,11 +162,6 @@ namespace Android.Widget
             public long Id { get; }
         }
 
-        public class NothingSelectedEventArgs : EventArgs
-        {
-            public NothingSelectedEventArgs(AdapterView parent) { Parent = parent; }
-            public AdapterView Parent { get; }
-        }
     }
 
     public abstract class AdapterView<T> : AdapterView where T : class, IAdapter
@@ -282,7 +266,6 @@ namespace Android.Widget
 
         public int DividerHeight { get; set; }
         public int HeaderViewsCount => headers.Count;
-        public int FooterViewsCount => footers.Count;
 
         public override IListAdapter Adapter
         {
@@ -362,7 +345,6 @@ namespace Android.Widget
         public IExpandableListAdapter ExpandableListAdapter => adapter;
 
         public event EventHandler<ChildClickEventArgs> ChildClick;
-        public event EventHandler<GroupClickEventArgs> GroupClick;
         public event EventHandler<GroupExpandEventArgs> GroupExpand;
         public event EventHandler<GroupCollapseEventArgs> GroupCollapse;
 
@@ -428,13 +410,8 @@ namespace Android.Widget
             var (g, c) = rows[position];
             if (c < 0)
             {
-                var args = new GroupClickEventArgs(false, this, view, g, adapter.GetGroupId(g));
-                GroupClick?.Invoke(this, args);
-                if (!args.Handled)
-                {
-                    if (expanded.Contains(g)) CollapseGroup(g);
-                    else ExpandGroup(g);
-                }
+                if (expanded.Contains(g)) CollapseGroup(g);
+                else ExpandGroup(g);
                 return true;
             }
             var childArgs = new ChildClickEventArgs(true, this, view, g, c, adapter.GetChildId(g, c));
@@ -460,19 +437,6 @@ namespace Android.Widget
             public View ClickedView { get; }
             public int GroupPosition { get; }
             public int ChildPosition { get; }
-            public long Id { get; }
-        }
-
-        public class GroupClickEventArgs : EventArgs
-        {
-            public GroupClickEventArgs(bool handled, ExpandableListView parent, View clickedView, int groupPosition, long id)
-            {
-                Handled = handled; Parent = parent; ClickedView = clickedView; GroupPosition = groupPosition; Id = id;
-            }
-            public bool Handled { get; set; }
-            public ExpandableListView Parent { get; }
-            public View ClickedView { get; }
-            public int GroupPosition { get; }
             public long Id { get; }
         }
 

@@ -43,6 +43,7 @@ namespace Android.Widget
         public abstract View GetView(int position, View convertView, ViewGroup parent);
 
         public virtual bool HasStableIds => false;
+        public virtual bool IsEmpty => Count == 0;
         public virtual bool IsEnabled(int position) => true;
         public virtual View GetDropDownView(int position, View convertView, ViewGroup parent) => GetView(position, convertView, parent);
 
@@ -54,13 +55,6 @@ namespace Android.Widget
             DataSetObserver[] current;
             lock (observers) current = observers.ToArray();
             foreach (var observer in current) observer.OnChanged();
-        }
-
-        public virtual void NotifyDataSetInvalidated()
-        {
-            DataSetObserver[] current;
-            lock (observers) current = observers.ToArray();
-            foreach (var observer in current) observer.OnInvalidated();
         }
     }
 
@@ -134,7 +128,6 @@ namespace Android.Widget
         public int GetPosition(T item) => items.IndexOf(item);
 
         public void Add(T item) { items.Add(item); NotifyDataSetChanged(); }
-        public void AddAll(ICollection<T> collection) { items.AddRange(collection.Cast<object>()); NotifyDataSetChanged(); }
         public void Insert(T item, int index) { items.Insert(index, item); NotifyDataSetChanged(); }
         public void Remove(T item) { items.Remove(item); NotifyDataSetChanged(); }
         public void Clear() { items.Clear(); NotifyDataSetChanged(); }

@@ -101,15 +101,6 @@ namespace Android.Widget
     {
         public ScrollView(Context context) : base(context) { }
         public ScrollView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-
-        public void ScrollTo(int x, int y) { }
-        public bool FullScroll(FocusSearchDirection direction) => true;
-    }
-
-    public enum FocusSearchDirection
-    {
-        Up = 33,
-        Down = 130,
     }
 
     public class HorizontalScrollView : FrameLayout
@@ -138,8 +129,6 @@ namespace Android.Widget
             if (FindViewById(id) is RadioButton button) button.Checked = true;
             else SetChecked(id);
         }
-
-        public void ClearCheck() => Check(-1);
 
         internal void ChildChecked(CompoundButton button, bool isChecked)
         {
@@ -172,13 +161,11 @@ namespace Android.Widget
         public string Query { get; private set; } = string.Empty;
 
         public event EventHandler<QueryTextChangeEventArgs> QueryTextChange;
-        public event EventHandler<QueryTextSubmitEventArgs> QueryTextSubmit;
 
         public void SetQuery(string query, bool submit)
         {
             Query = query ?? string.Empty;
             QueryTextChange?.Invoke(this, new QueryTextChangeEventArgs(true, Query));
-            if (submit) QueryTextSubmit?.Invoke(this, new QueryTextSubmitEventArgs(true, Query));
         }
 
         public class QueryTextChangeEventArgs : EventArgs
@@ -186,13 +173,6 @@ namespace Android.Widget
             public QueryTextChangeEventArgs(bool handled, string newText) { Handled = handled; NewText = newText; }
             public bool Handled { get; set; }
             public string NewText { get; }
-        }
-
-        public class QueryTextSubmitEventArgs : EventArgs
-        {
-            public QueryTextSubmitEventArgs(bool handled, string query) { Handled = handled; Query = query; }
-            public bool Handled { get; set; }
-            public string Query { get; }
         }
     }
 }

@@ -55,7 +55,6 @@ namespace Android.Widget
         public int MaxLines { get; private set; } = int.MaxValue;
         public int Length() => text.Length;
 
-        public event EventHandler<TextChangedEventArgs> BeforeTextChanged;
         public event EventHandler<TextChangedEventArgs> TextChanged;
         public event EventHandler<AfterTextChangedEventArgs> AfterTextChanged;
         public event EventHandler<EditorActionEventArgs> EditorAction;
@@ -69,7 +68,6 @@ namespace Android.Widget
                 if (replaced != null) value = replaced.ToString();
             }
             var old = text;
-            BeforeTextChanged?.Invoke(this, new TextChangedEventArgs(old, 0, old.Length, value.Length));
             text = value;
             OnTextChanged(value, 0, old.Length, value.Length);
             TextChanged?.Invoke(this, new TextChangedEventArgs(value, 0, old.Length, value.Length));
@@ -179,7 +177,6 @@ namespace Android.Widget
 
         public void SetAdapter(IListAdapter adapter) => Adapter = adapter;
         public void ShowDropDown() => IsPopupShowing = true;
-        public void DismissDropDown() => IsPopupShowing = false;
     }
 
     public class Button : TextView

@@ -1,0 +1,285 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using SYNOLIO.Broadcast;
+using SYNOLIO.Mobile.GarvoTra.Client.Breaks;
+using SYNOLIO.Mobile.GarvoTra.Client.View;
+using SYNOLIO.Mobile.GarvoTra.Client.Weighing;
+using SYNOLIO.Mobile.GarvoTra.Entity;
+using SYNOLIO.Mobile.Client;
+using SYNOLIO.Mobile.Client.Broadcast.Controller;
+using SYNOLIO.Mobile.Client.Broadcast.Entity;
+using SYNOLIO.Mobile.Entity;
+
+namespace SYNOLIO.Mobile.GarvoTra.Client
+{
+    /// <summary>
+    /// Screen controller for one schedule: its job list, the job editors, schedule start, events,
+    /// breaks, messages and history. Schedule must be set before initialisation.
+    /// </summary>
+    public abstract class ScheduleController<ViewType> : GarvoTraBaseController<ViewType>
+        where ViewType : IScheduleView
+    {
+        public ScheduleEntity Schedule { get; set; }
+
+        public JobEntity SelectedJob { get; set; }
+
+        /// <summary>
+        /// The system configuration switch "MobileJobDocketPrinting", read when the screen opens.
+        /// </summary>
+        protected bool MobileJobDocketPrinting { get; private set; }
+
+        private List<JobEntity> scheduleJobs = new List<JobEntity>();
+
+        protected ScheduleController(IBroadcastController broadcastController, IToaster toaster)
+            : base(broadcastController, toaster)
+        {
+        }
+
+        public override void AttachView(ViewType viewType)
+        {
+            viewType.SelectJob += OnSelectJob;
+            viewType.OpenJob += job => OpenJob(job, JobEditorController.Page_Job);
+            viewType.OpenJobForImages += job => OpenJob(job, JobEditorController.Page_Images);
+            viewType.RecordJobStartTime += OnRecordJobStartTime;
+            viewType.RecordJobEndTime += OnRecordJobEndTime;
+            viewType.FilterJobs += RefreshJobs;
+            viewType.StartSchedule += OnStartSchedule;
+            viewType.UnQueueJob += OnUnQueueJob;
+            viewType.Resequence += OnResequence;
+            viewType.ShowHistory += OnShowHistory;
+            viewType.OnBreak += OnStartBreak;
+            viewType.RecordEvent += () => ShowEventController(typeof(EventTypeSelectorController));
+            viewType.RecordBlockageEvent += () => ShowEventController(typeof(RoadBlockageController));
+            viewType.RecordDisposalEvent += () => ShowEventController(typeof(DisposalTripController));
+            viewType.RecordMiscEvent += () => ShowEventController(typeof(MiscTimeSinkController));
+            viewType.RecordRefuelEvent += () => ShowEventController(typeof(RefuelEventController));
+            viewType.RefreshMessages += RefreshMessages;
+            viewType.SendMessage += OnSendMessage;
+            viewType.ViewMessages += OnViewMessages;
+            viewType.Logout += OnLogout;
+        }
+
+        protected override void OnInitialised(object sender, EventArgs e)
+        {
+            base.OnInitialised(sender, e);
+
+            View.InitialiseMap(GarvoTraConfigurationCollection.Instance.MapHostUrl,
+                GarvoTraConfigurationCollection.Instance.InitialZoom,
+                GarvoTraConfigurationCollection.Instance.DefaultCentre,
+                GarvoTraConfigurationCollection.Instance.MapDebuggingPort);
+
+            Broadcast(new GetAllEntitiesMessage<SystemConfigurationEntity>(true, sysconfigs =>
+            {
+                foreach (SystemConfigurationEntity syscptn in sysconfigs)
+                {
+                    if (syscptn.Name.Trim() == SystemConfigurationEntity.Key_MobileJobDocketPrinting)
+                    {
+                        MobileJobDocketPrinting = syscptn.Value.ToLower() == Boolean.TrueString.ToLower();
+                        break;
+                    }
+                }
+            }));
+
+            View.SetSchedule(Schedule);
+            View.SetJobDocketPrinting(MobileJobDocketPrinting);
+        }
+
+        protected override void OnActivated(object sender, EventArgs e)
+        {
+            base.OnActivated(sender, e);
+
+            RefreshJobs();
+            RefreshMessages();
+        }
+
+        /// <summary>
+        /// Opens the editor for the job on the given page.
+        /// </summary>
+        protected abstract void OpenJob(JobEntity job, string initialPage);
+
+        /// <summary>
+        /// Stamps the time the job was started, unless it already has one, and saves the job.
+        /// </summary>
+        protected void SetJobStartTime(JobEntity job)
+        {
+            if (!job.TimeInCustomerSite.HasValue)
+            {
+                job.TimeInCustomerSite = DateTime.Now;
+                SaveJob(job);
+            }
+        }
+
+        /// <summary>
+        /// Posts the job's work status for this schedule to the server.
+        /// </summary>
+        protected void SaveJobStatus(JobEntity job, DeviceWorkStatusEntity.DeviceWorkItemStatusType status)
+        {
+            var workStatusEntity = new DeviceWorkStatusEntity
+            {
+                ScheduleId = Schedule.ScheduleId,
+                JobId = job.JobId
+            };
+            new DeviceWorkStatusHelper(this).SaveWorkStatus(workStatusEntity, status);
+        }
+
+        private void SaveJob(JobEntity job)
+        {
+            if (job is ContainerJobEntity containerJob)
+            {
+                Broadcast(new SaveEntityMessage<ContainerJobEntity>(containerJob));
+            }
+            else if (job is CollectionJobEntity collectionJob)
+            {
+                Broadcast(new SaveEntityMessage<CollectionJobEntity>(collectionJob));
+            }
+        }
+
+        private void RefreshJobs()
+        {
+            Action<IEnumerable<JobEntity>> showJobs = jobs =>
+            {
+                scheduleJobs = (jobs ?? Enumerable.Empty<JobEntity>()).OrderBy(j => j.Position).ToList();
+
+                // Jobs are matched on the search text in their description or reference.
+                string filter = View.GetSearchFilter();
+                var openJobs = scheduleJobs.Where(j => j.SendStatus != SendStatusEnum.Complete &&
+                    (string.IsNullOrEmpty(filter) || (j.GetDescription() ?? string.Empty).IndexOf(filter, StringComparison.OrdinalIgnoreCase) >= 0)).ToList();
+
+                View.PendingJobs = openJobs.Where(j => !j.QueuedByDriverTimestamp.HasValue).ToList();
+                View.QueuedJobs = openJobs.Where(j => j.QueuedByDriverTimestamp.HasValue).ToList();
+                View.MappableJobs = View.PendingJobs.Where(j => j.HasValidCoordinates).ToList();
+                View.RefreshJobs();
+
+                if (SelectedJob != null)
+                {
+                    View.SetSelectedJob(SelectedJob);
+                }
+            };
+
+            if (Schedule is ContainerScheduleEntity)
+            {
+                Broadcast(new GetEntitiesByParentTemplateMessage<ContainerJobEntity>(Schedule, jobs => showJobs(jobs)));
+            }
+            else
+            {
+                Broadcast(new GetEntitiesByParentTemplateMessage<CollectionJobEntity>(Schedule, jobs => showJobs(jobs)));
+            }
+        }
+
+        private void OnSelectJob(JobEntity job)
+        {
+            SelectedJob = job;
+        }
+
+        private void OnRecordJobStartTime(JobEntity job)
+        {
+            job.TimeInCustomerSite = DateTime.Now;
+            SaveJob(job);
+            SaveJobStatus(job, DeviceWorkStatusEntity.DeviceWorkItemStatusType.OnSite);
+            RefreshJobs();
+        }
+
+        private void OnRecordJobEndTime(JobEntity job)
+        {
+            job.TimeOutCustomerSite = DateTime.Now;
+            SaveJob(job);
+            SaveJobStatus(job, DeviceWorkStatusEntity.DeviceWorkItemStatusType.OnRoute);
+            RefreshJobs();
+        }
+
+        private void OnUnQueueJob(JobEntity job)
+        {
+            job.QueuedByDriverTimestamp = null;
+            SaveJob(job);
+            RefreshJobs();
+        }
+
+        private void OnStartSchedule()
+        {
+            Schedule.IsStartTimeRecorded = true;
+            if (Schedule is ContainerScheduleEntity containerSchedule)
+            {
+                Broadcast(new SaveEntityMessage<ContainerScheduleEntity>(containerSchedule));
+            }
+            else if (Schedule is CollectionScheduleEntity collectionSchedule)
+            {
+                Broadcast(new SaveEntityMessage<CollectionScheduleEntity>(collectionSchedule));
+            }
+
+            var workStatusEntity = new DeviceWorkStatusEntity { ScheduleId = Schedule.ScheduleId };
+            new DeviceWorkStatusHelper(this).SaveWorkStatus(workStatusEntity, DeviceWorkStatusEntity.DeviceWorkItemStatusType.OnRoute);
+
+            View.SetSchedule(Schedule);
+            View.RefreshMenu();
+        }
+
+        private void OnResequence()
+        {
+            var parameters = new Dictionary<string, object>
+            {
+                { "Schedule", Schedule },
+                { "OriginalScheduleJobs", new List<JobEntity>(scheduleJobs) }
+            };
+
+            Broadcast(new ShowControllerMessage(this, typeof(ScheduleResequenceController), parameters, false, null,
+                (s, e) => RefreshJobs()));
+        }
+
+        private void OnShowHistory()
+        {
+            var parameters = new Dictionary<string, object>
+            {
+                { "ParentId", Schedule.ScheduleId },
+                { "ParentType", Schedule is ContainerScheduleEntity ? HistoryOwnerType.ContainerSchedule : HistoryOwnerType.CollectionSchedule }
+            };
+
+            Broadcast(new ShowControllerMessage(this, typeof(WorkItemHistoryController), parameters));
+        }
+
+        private void OnStartBreak()
+        {
+            BreakControllerHelper.CreateBreakControllerMessage(this,
+                BreakTypeEnum.Break,
+                EntityOwnerType.Schedule, Schedule.ScheduleId);
+        }
+
+        private void ShowEventController(Type controllerType)
+        {
+            // Each event screen gets the schedule as its owner.
+            var parameters = new Dictionary<string, object>
+            {
+                { "OwnerType", EntityOwnerType.Schedule },
+                { "OwnerId", Schedule.ScheduleId }
+            };
+
+            Broadcast(new ShowControllerMessage(this, controllerType, parameters));
+        }
+
+        private void OnSendMessage(ScheduleMessageEntity message)
+        {
+            Broadcast(new PostCopyEntityMessage<ScheduleMessageEntity>(message));
+        }
+
+        private void OnViewMessages()
+        {
+            var parameters = new Dictionary<string, object>
+            {
+                { "ScheduleId", Schedule.ScheduleId }
+            };
+
+            Broadcast(new ShowControllerMessage<ScheduleMessageBrowserController>(this, parameters));
+        }
+
+        private void RefreshMessages()
+        {
+            Broadcast(new GetAllEntitiesMessage<ScheduleMessageEntity>(scheduleMessages =>
+            {
+                var messages = scheduleMessages.Where(m => m.OwnerId == Schedule.ScheduleId).ToList();
+
+                View.SetMessages(messages);
+                View.SetMessagesUnreadCount(messages.Count(m => !m.IsRead && m.MessageDirection == MessageDirectionEnum.OfficeToMobile));
+            }));
+        }
+    }
+}

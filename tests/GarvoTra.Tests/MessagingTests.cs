@@ -1,0 +1,79 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading.Tasks;
+using SYNOLIO.Portable.Message;
+using SYNOLIO.Portable.Message.Comms.Subscription;
+using SYNOLIO.Portable.Message.Comms.Subscription.Messages;
+using SYNOLIO.Portable.Message.Envelope;
+using SYNOLIO.Portable.Message.Transaction;
+using Xunit;
+
+namespace GarvoTra.Tests
+{
+    public class MessagingTests
+    {
+        public class RouteChanged : Message { public int RouteId { get; set; } }
+
+        class TcpSubscriptionServer : DefaultMessageSubscriptionServer
+        {
+            readonly TcpListener listener = new(IPAddress.Loopback, 0);
+            public TcpSubscriptionServer(IMessageCentre centre) : base(centre, new DefaultEnvelopeFactory()) { }
+            public int Port => ((IPEndPoint)listener.LocalEndpoint).Port;
+
+            protected override void StartAcceptingConnections()
+            {
+                listener.Start();
+                listener.BeginAcceptTcpClient(ar => { var stream = listener.EndAcceptTcpClient(ar).GetStream(); AcceptConnection("client", stream, stream); }, null);
+            }
+
+            protected override void StopAcceptingConnections() => listener.Stop();
+        }
+
+        static readonly TimeSpan Timeout = TimeSpan.FromSeconds(5);
+
+        static MessageCentre Centre() => new(new DefaultMessageTransactionFactory(Timeout));
+
+        [Fact]
+        public async Task EnvelopeIsReadBackAndEndOfTransmissionClosesTheChannel()
+        {
+            var wire = new MemoryStream();
+            var sender = new MessageChannel("out", new DefaultEnvelopeFactory(), Stream.Null, wire);
+            sender.Open();
+            sender.Send<JsonEnvelope>(new RouteChanged { RouteId = 7 });
+            sender.Close();
+            Assert.Equal(MessageChannel.EndOfTransmissionByte, wire.ToArray()[^1]);
+
+            var receiver = new MessageChannel("in", new DefaultEnvelopeFactory(), new MemoryStream(wire.ToArray()));
+            var received = new TaskCompletionSource<IMessage>();
+            var closed = new TaskCompletionSource();
+            receiver.Received += (s, e) => received.TrySetResult(e.Receipt.Message);
+            receiver.Closed += (s, e) => closed.TrySetResult();
+            receiver.Open();
+
+            Assert.Equal(7, ((RouteChanged)await received.Task.WaitAsync(Timeout)).RouteId);
+            await closed.Task.WaitAsync(Timeout);
+        }
+
+        [Fact]
+        public async Task SubscriberReceivesWhatTheServerPublishesToItsTopic()
+        {
+            var server = new TcpSubscriptionServer(Centre());
+            server.Start();
+            var client = new TcpMessageSubscriptionClient("127.0.0.1", server.Port, Centre(), new DefaultEnvelopeFactory());
+            var subscribed = new TaskCompletionSource();
+            var published = new TaskCompletionSource<IMessage>();
+            client.Receipt += (s, e) => published.TrySetResult(e.Receipt.Message);
+            client.Connect();
+
+            client.Subscribe<JsonEnvelope>("routes", (s, e) => subscribed.TrySetResult());
+            await subscribed.Task.WaitAsync(Timeout);
+            server.Publish("routes", new RouteChanged { RouteId = 9 });
+
+            Assert.Equal(9, ((RouteChanged)await published.Task.WaitAsync(Timeout)).RouteId);
+            client.Disconnect();
+            server.Stop();
+        }
+    }
+}
