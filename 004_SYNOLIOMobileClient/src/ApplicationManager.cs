@@ -415,7 +415,7 @@ namespace SYNOLIO.Mobile.Client
             bootstrapper.StopRtspManager();
         }
 
-        public void SendHwServicesStoplistSettings(bool? hardwareNoTagStopEnabled, bool? hardwareStoplistEnabled)
+        public void SendHwServicesStoplistSettings(bool? hardwareNoTagStopEnabled = null, bool? hardwareStoplistEnabled = null)
         {
             HardwareIntegrationManager?.SendHwServicesStoplistSettings(hardwareNoTagStopEnabled, hardwareStoplistEnabled);
         }

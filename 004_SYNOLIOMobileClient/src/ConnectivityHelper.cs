@@ -37,7 +37,7 @@ namespace SYNOLIO.Mobile.Client
             }));
         }
 
-        public static Task<bool> IsConnected(IController owner)
+        public static Task<bool> IsConnected(this IController owner)
         {
             var result = new TaskCompletionSource<bool>();
             Connected(owner, connectivityResult => result.TrySetResult(connectivityResult.Connected));

@@ -152,7 +152,7 @@ namespace SYNOLIO.Mobile.Client
         /// <summary>
         /// A null argument leaves that setting unspecified in the message to hardware services.
         /// </summary>
-        void SendHwServicesStoplistSettings(bool? hardwareNoTagStopEnabled, bool? hardwareStoplistEnabled);
+        void SendHwServicesStoplistSettings(bool? hardwareNoTagStopEnabled = null, bool? hardwareStoplistEnabled = null);
         string UpdateStopList(string fileName, string deviceGuid);
         /// <summary>
         /// Limits are counts or thresholds sent to hardware services; null leaves that limit

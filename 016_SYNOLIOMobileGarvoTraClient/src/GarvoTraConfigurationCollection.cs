@@ -477,7 +477,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
         {
             NotSet,
             Routes,
-            Schedules
+            Schedules,
+            Default = NotSet
         }
         /// <summary>
         /// Controller for the initial tab to select when loading 
@@ -859,7 +860,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
             /// </summary>
             Unknown,
             Able,
-            Zebra
+            Zebra,
+            Both
         }
         /// <summary>
         /// Defaults to Unknown, the 0 member, until a value is assigned.

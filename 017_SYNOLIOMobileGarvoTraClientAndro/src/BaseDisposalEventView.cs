@@ -34,6 +34,8 @@ using AlertDialog = Android.App.AlertDialog;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 {
+    using View = global::Android.Views.View;
+
     public abstract class BaseDisposalEventView : TimedEventsViewBase, EBADisposalEventDialog.IEBADisposalEventDialogContext, SelectSiteAndMaterialDialog.ISelectSiteAndMaterialDialogContext
     {
         public CollectionRouteEntity Route { get; set; }

@@ -12,6 +12,8 @@ using AndroidX.ViewPager.Widget;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 {
+    using Fragment = AndroidX.Fragment.App.Fragment;
+
 	using System;
 	using SYNOLIO.Mobile.GarvoTra.Entity;
 	using View = global::Android.Views.View;

@@ -14,6 +14,8 @@ using Android.Runtime;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 {
+    using Fragment = AndroidX.Fragment.App.Fragment;
+
 	using View = global::Android.Views.View;
 
     /// <summary>

@@ -10,7 +10,6 @@ using Android.Gms.Maps;
 using Android.Gms.Maps.Model;
 using Android.Graphics;
 using Android.Graphics.Drawables;
-using Android.Opengl;
 using Android.OS;
 using Android.Text;
 using Android.Runtime;
@@ -19,26 +18,15 @@ using Android.Widget;
 using AndroidX.ViewPager.Widget;
 using SYNOLIO.Broadcast;
 using SYNOLIO.GPSMatching;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Fragments.SystemMessages;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Utils;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Widgets.SettingsMenuItemFragment;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Widgets.SettingsMenuItemFragment.ViewModel;
-using SYNOLIO.Mobile.GarvoTra.Client.Broadcast.Message;
 using SYNOLIO.Mobile.GarvoTra.Client.Collection;
 using SYNOLIO.Mobile.GarvoTra.Client.Collection.Route;
 using SYNOLIO.Mobile.GarvoTra.Client.Settings;
-using SYNOLIO.Mobile.GarvoTra.Client.Utils;
 using SYNOLIO.Mobile.GarvoTra.Entity;
 using SYNOLIO.Mobile.Client;
 using SYNOLIO.Mobile.Client.Android;
-using SYNOLIO.Mobile.Client.Android.Messaging;
 using SYNOLIO.Mobile.Client.Android.Mvvm;
-using SYNOLIO.Mobile.Client.Android.Notification;
-using SYNOLIO.Mobile.Client.ApplicationSettings;
 using SYNOLIO.Mobile.Client.Broadcast.Entity;
 using SYNOLIO.Mobile.Client.Configuration;
-using SYNOLIO.Mobile.Client.Device;
-using SYNOLIO.Mobile.Client.Mvvm.Navigation;
 using SYNOLIO.Mobile.Entity.Mapping;
 using SYNOLIO.Mobile.GarvoTra.Client.View;
 using Fragment = AndroidX.Fragment.App.Fragment;
@@ -47,28 +35,11 @@ using IOnClickListener = Android.Views.View.IOnClickListener;
 using View = Android.Views.View;
 using IOnMapReadyCallback = Android.Gms.Maps.IOnMapReadyCallback;
 using MessagingCenter = GalaSoft.MvvmLight.Messaging.Messenger;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog.SerialNumberDialog;
-using SYNOLIO.Mobile.GarvoTra.Client.Collection.Route.DataEntry.SerialCapture;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Collection.Fragments.ManualLiftDialog;
 using SYNOLIO.Mobile.Mapping.Android;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog.ConfigureRouteScreenDialog;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog.RejectRouteDialog;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog.StartWarningDialog;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog.UnacceptedGroupCalloutsDialog;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Collection.Fragments.NavigationJumpListDialog;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog.StartRouteDialog;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog.AgreeDialog;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Collection.Fragments.POINavigationJumpListDialog;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog.SelectableListDialog;
 using SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog;
 using ZXing.Mobile;
-using SYNOLIO.Mobile.Client.Android.Collection.Fragments.CancelRouteDialog;
 using SYNOLIO.Mobile.GarvoTra.Client.Android.Fragments.Hardware;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Attributes;
 using SYNOLIO.Mobile.GarvoTra.Client.Android.Services;
-using SYNOLIO.Mobile.Client.Android.Widgets.MessageTickerFragment;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog.WEFVariance;
-using TrackTipLocationReferenceEntity = SYNOLIO.Mobile.GarvoTra.Entity.TrackTipLocationReferenceEntity;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 {
@@ -76,11 +47,11 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
     /// Collection route view.
     /// </summary>
     public partial class CollectionRouteView : MvvmActionBarActivity<CollectionRouteController>, ICollectionRouteView,
-        IOnClickListener, AdapterView.IOnItemSelectedListener, IOnMapReadyCallback, IMessageTickerFragmentContext, 
-        INavigationJumpListDialogContext, IHardwareSummaryFragmentContext,
-        IManualLiftDialogContext, IConfigureRouteScreen,
-        IRejectRouteDialogContext, IAgreeWarningMessageContext, IUnacceptedGroupCalloutsDialogContext, IConfirmStartRouteContext,
-        IAgreeContext, IPOINavigationJumpListDialogContext, ISelectableListDialogContext, ISerialNumberDialogContext
+        IOnClickListener, AdapterView.IOnItemSelectedListener, IOnMapReadyCallback, SYNOLIO.Mobile.Client.Android.Widgets.MessageTickerFragment.IMessageTickerFragmentContext, 
+        Collection.Fragments.NavigationJumpListDialog.INavigationJumpListDialogContext, IHardwareSummaryFragmentContext,
+        Collection.Fragments.ManualLiftDialog.IManualLiftDialogContext, Dialog.ConfigureRouteScreenDialog.IConfigureRouteScreen,
+        Dialog.RejectRouteDialog.IRejectRouteDialogContext, Dialog.StartWarningDialog.IAgreeWarningMessageContext, Dialog.UnacceptedGroupCalloutsDialog.IUnacceptedGroupCalloutsDialogContext, Dialog.StartRouteDialog.IConfirmStartRouteContext,
+        Dialog.AgreeDialog.IAgreeContext, Collection.Fragments.POINavigationJumpListDialog.IPOINavigationJumpListDialogContext, Dialog.SelectableListDialog.ISelectableListDialogContext, Dialog.SerialNumberDialog.ISerialNumberDialogContext
     {
         /// <summary>
         /// Sets Enabled on every child of the work-item action bar from the selected work item, the

@@ -16,17 +16,6 @@ using SYNOLIO.Mobile.GarvoTra.Client.View;
 using SYNOLIO.Mobile.GarvoTra.Client.Util;
 using SYNOLIO.Mobile.GarvoTra.Client.Extensions;
 using SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog.AgreeDialog;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog.ConfigureRouteScreenDialog;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog.RejectRouteDialog;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog.StartWarningDialog;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog.UnacceptedGroupCalloutsDialog;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog.StartRouteDialog;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog.SelectableListDialog;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog.SerialNumberDialog;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Collection.Fragments.NavigationJumpListDialog;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Collection.Fragments.ManualLiftDialog;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Collection.Fragments.POINavigationJumpListDialog;
 using SYNOLIO.Mobile.GarvoTra.Client.Android.Fragments.Hardware;
 using SYNOLIO.Mobile.Entity.Mapping;
 using SYNOLIO.Mobile.Entity.Util;
@@ -38,9 +27,9 @@ using RouteSelectedSubTab = SYNOLIO.Mobile.GarvoTra.Client.Collection.Route.Sele
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 {
     public partial class CollectionRouteView : MvvmActionBarActivity<CollectionRouteController>, ICollectionRouteView, IMapLifts, AdapterView.IOnItemSelectedListener,
-        global::Android.Views.View.IOnClickListener, IOnMapReadyCallback, MessageTickerFragment.IMessageTickerFragmentContext, INavigationJumpListDialogContext, IHardwareSummaryFragmentContext, IManualLiftDialogContext,
-        IConfigureRouteScreen, IRejectRouteDialogContext, IAgreeWarningMessageContext, IUnacceptedGroupCalloutsDialogContext, IConfirmStartRouteContext, IAgreeContext,
-        IPOINavigationJumpListDialogContext, ISelectableListDialogContext, ISerialNumberDialogContext
+        global::Android.Views.View.IOnClickListener, IOnMapReadyCallback, MessageTickerFragment.IMessageTickerFragmentContext, Collection.Fragments.NavigationJumpListDialog.INavigationJumpListDialogContext, IHardwareSummaryFragmentContext, Collection.Fragments.ManualLiftDialog.IManualLiftDialogContext,
+        Dialog.ConfigureRouteScreenDialog.IConfigureRouteScreen, Dialog.RejectRouteDialog.IRejectRouteDialogContext, Dialog.StartWarningDialog.IAgreeWarningMessageContext, Dialog.UnacceptedGroupCalloutsDialog.IUnacceptedGroupCalloutsDialogContext, Dialog.StartRouteDialog.IConfirmStartRouteContext, Dialog.AgreeDialog.IAgreeContext,
+        Collection.Fragments.POINavigationJumpListDialog.IPOINavigationJumpListDialogContext, Dialog.SelectableListDialog.ISelectableListDialogContext, Dialog.SerialNumberDialog.ISerialNumberDialogContext
     {
         private bool IsCameraClicked() => (ViewModel.SelectedTab.Equals(RouteSelectedTab.TabCollections) && !IsLandscapeMode) || (ViewModel.SelectedSubTab.Equals(RouteSelectedSubTab.MapTab) && IsLandscapeMode);
 

@@ -12,60 +12,25 @@ using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 using SYNOLIO.Broadcast;
-using SYNOLIO.Data.HardwareIntegration;
-using SYNOLIO.Data.HardwareIntegration.Entity;
 using SYNOLIO.GPSMatching;
-using SYNOLIO.GPSMatching.Entity;
-using SYNOLIO.Location.Interface;
 using SYNOLIO.Mobile.GarvoTra.Client.Android.Adapter.WorkItems;
 using SYNOLIO.Mobile.GarvoTra.Client.Android.Collection.Fragments;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Collection.Fragments.ManualLiftDialog;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Collection.Fragments.NavigationJumpListDialog;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Collection.Fragments.POINavigationJumpListDialog;
 using SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog.AgreeDialog;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog.ConfigureRouteScreenDialog;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog.RejectRouteDialog;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog.SelectableListDialog;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog.SerialNumberDialog;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog.StartRouteDialog;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog.StartWarningDialog;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog.UnacceptedGroupCalloutsDialog;
 using SYNOLIO.Mobile.GarvoTra.Client.Android.Fragments.Hardware;
 using SYNOLIO.Mobile.GarvoTra.Client.Android.MapEntity;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.MapEntity.Graphics;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Resources.Builder;
 using SYNOLIO.Mobile.GarvoTra.Client.Android.Util;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.View.Util;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.ViewModel;
 using SYNOLIO.Mobile.GarvoTra.Client.Collection;
 using SYNOLIO.Mobile.GarvoTra.Client.Collection.Route;
-using SYNOLIO.Mobile.GarvoTra.Client.Controllers;
-using SYNOLIO.Mobile.GarvoTra.Client.Data;
 using SYNOLIO.Mobile.GarvoTra.Client.HardwareIntegration.Controllers;
-using SYNOLIO.Mobile.GarvoTra.Client.Resources.Builder;
 using SYNOLIO.Mobile.GarvoTra.Client.View;
-using SYNOLIO.Mobile.GarvoTra.Client.Work;
-using SYNOLIO.Mobile.GarvoTra.Client.Work.Workflow;
-using SYNOLIO.Mobile.GarvoTra.Data;
 using SYNOLIO.Mobile.GarvoTra.Entity;
-using SYNOLIO.Mobile.GarvoTra.Entity.Collection;
 using SYNOLIO.Mobile.Broadcast.Notification;
 using SYNOLIO.Mobile.Client;
 using SYNOLIO.Mobile.Client.Android.Mvvm;
 using SYNOLIO.Mobile.Client.Android.Util;
-using SYNOLIO.Mobile.Client.Android.Widgets.MessageTickerFragment;
-using SYNOLIO.Mobile.Client.Resources.Builder;
-using SYNOLIO.Mobile.Client.Security;
-using SYNOLIO.Mobile.Client.Settings.Util;
-using SYNOLIO.Mobile.Client.View.Util;
 using SYNOLIO.Mobile.Entity;
 using SYNOLIO.Mobile.Entity.Mapping;
-using SYNOLIO.Mobile.Entity.Messaging;
 using SYNOLIO.Mobile.Mapping.Android;
-using SYNOLIO.Mobile.Mapping.Android.Routing.Android;
-using SYNOLIO.Mobile.Security.Authentication.Entity;
-using SYNOLIO.Mobile.Settings;
 using Java.Lang;
 using WebPortalComponent;
 using Exception = System.Exception;
@@ -73,9 +38,9 @@ using Exception = System.Exception;
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 {
     public partial class CollectionRouteView : MvvmActionBarActivity<CollectionRouteController>, ICollectionRouteView, global::Android.Widget.AdapterView.IOnItemSelectedListener, global::Android.Views.View.IOnClickListener,
-    IOnMapReadyCallback, IMessageTickerFragmentContext, INavigationJumpListDialogContext, IHardwareSummaryFragmentContext, IManualLiftDialogContext,
-    IConfigureRouteScreen, IRejectRouteDialogContext, IAgreeWarningMessageContext, IUnacceptedGroupCalloutsDialogContext, IConfirmStartRouteContext,
-    IAgreeContext, IPOINavigationJumpListDialogContext, ISelectableListDialogContext, ISerialNumberDialogContext
+    IOnMapReadyCallback, SYNOLIO.Mobile.Client.Android.Widgets.MessageTickerFragment.IMessageTickerFragmentContext, Collection.Fragments.NavigationJumpListDialog.INavigationJumpListDialogContext, IHardwareSummaryFragmentContext, Collection.Fragments.ManualLiftDialog.IManualLiftDialogContext,
+    Dialog.ConfigureRouteScreenDialog.IConfigureRouteScreen, Dialog.RejectRouteDialog.IRejectRouteDialogContext, Dialog.StartWarningDialog.IAgreeWarningMessageContext, Dialog.UnacceptedGroupCalloutsDialog.IUnacceptedGroupCalloutsDialogContext, Dialog.StartRouteDialog.IConfirmStartRouteContext,
+    Dialog.AgreeDialog.IAgreeContext, Collection.Fragments.POINavigationJumpListDialog.IPOINavigationJumpListDialogContext, Dialog.SelectableListDialog.ISelectableListDialogContext, Dialog.SerialNumberDialog.ISerialNumberDialogContext
     {
         #region public methods
 

@@ -13,25 +13,13 @@ using AndroidX.Core.Content;
 using SYNOLIO.Mobile.Broadcast.Notification;
 using SYNOLIO.Mobile.Client;
 using SYNOLIO.Mobile.Client.Android.Mvvm;
-using SYNOLIO.Mobile.Client.Android.Widgets.MessageTickerFragment;
 using SYNOLIO.Mobile.Entity;
 using SYNOLIO.Mobile.Entity.Mapping;
 using SYNOLIO.Mobile.GarvoTra.Entity;
 using SYNOLIO.Mobile.GarvoTra.Client.View;
 using SYNOLIO.Mobile.GarvoTra.Client.Collection.Route;
 using SYNOLIO.Mobile.GarvoTra.Client.Android.Util;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Collection.Fragments.POINavigationJumpListDialog;
 using SYNOLIO.Mobile.GarvoTra.Client.Android.Fragments.Hardware;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog.SelectableListDialog;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Collection.Fragments.NavigationJumpListDialog;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Collection.Fragments.ManualLiftDialog;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog.ConfigureRouteScreenDialog;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog.RejectRouteDialog;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog.SerialNumberDialog;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog.UnacceptedGroupCalloutsDialog;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog.StartWarningDialog;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog.AgreeDialog;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog.StartRouteDialog;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 {
@@ -39,19 +27,19 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
         global::Android.Widget.AdapterView.IOnItemSelectedListener,
         global::Android.Views.View.IOnClickListener,
         IOnMapReadyCallback,
-        IMessageTickerFragmentContext,
-        INavigationJumpListDialogContext,
+        SYNOLIO.Mobile.Client.Android.Widgets.MessageTickerFragment.IMessageTickerFragmentContext,
+        Collection.Fragments.NavigationJumpListDialog.INavigationJumpListDialogContext,
         IHardwareSummaryFragmentContext,
-        IManualLiftDialogContext,
-        IConfigureRouteScreen,
-        IRejectRouteDialogContext,
-        IAgreeWarningMessageContext,
-        IUnacceptedGroupCalloutsDialogContext,
-        IConfirmStartRouteContext,
-        IAgreeContext,
-        IPOINavigationJumpListDialogContext,
-        ISelectableListDialogContext,
-        ISerialNumberDialogContext
+        Collection.Fragments.ManualLiftDialog.IManualLiftDialogContext,
+        Dialog.ConfigureRouteScreenDialog.IConfigureRouteScreen,
+        Dialog.RejectRouteDialog.IRejectRouteDialogContext,
+        Dialog.StartWarningDialog.IAgreeWarningMessageContext,
+        Dialog.UnacceptedGroupCalloutsDialog.IUnacceptedGroupCalloutsDialogContext,
+        Dialog.StartRouteDialog.IConfirmStartRouteContext,
+        Dialog.AgreeDialog.IAgreeContext,
+        Collection.Fragments.POINavigationJumpListDialog.IPOINavigationJumpListDialogContext,
+        Dialog.SelectableListDialog.ISelectableListDialogContext,
+        Dialog.SerialNumberDialog.ISerialNumberDialogContext
     {
         private void OnItemClick(AdapterView.ItemClickEventArgs e)
         {

@@ -27,62 +27,24 @@ using SYNOLIO.Location;
 using SYNOLIO.Mobile.GarvoTra.Client.Collection.Route;
 using SYNOLIO.Mobile.GarvoTra.Client.Android.Collection.Fragments;
 using SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog.AgreeDialog;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog.ConfigureRouteScreenDialog;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog.RejectRouteDialog;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog.SelectableListDialog;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog.SerialNumberDialog;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog.StartRouteDialog;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog.StartWarningDialog;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog.UnacceptedGroupCalloutsDialog;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.DriverActions.SerialTare;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Entity.Hardware;
 using SYNOLIO.Mobile.GarvoTra.Client.Android.Fragments.Hardware;
 using SYNOLIO.Mobile.GarvoTra.Client.Android.MapEntity;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Widgets.MessageTickerFragment;
 using SYNOLIO.Mobile.GarvoTra.Client.View;
-using SYNOLIO.Mobile.GarvoTra.Configuration;
 using SYNOLIO.Mobile.GarvoTra.Entity;
-using SYNOLIO.Mobile.GarvoTra.Entity.Hardware;
-using SYNOLIO.Mobile.GarvoTra.Utils;
-using SYNOLIO.Mobile.Broadcast.Barcode.Messages;
-using SYNOLIO.Mobile.Broadcast.RfidTag.Messages;
 using SYNOLIO.Mobile.Client.Android;
-using SYNOLIO.Mobile.Client.Android.Adapters;
-using SYNOLIO.Mobile.Client.Android.Bluetooth;
 using SYNOLIO.Mobile.Client.Android.Mvvm;
-using SYNOLIO.Mobile.Client.Android.Widgets.Collapsible;
-using SYNOLIO.Mobile.ClientService;
-using SYNOLIO.Mobile.Core;
-using SYNOLIO.Mobile.Entity.Core;
 using SYNOLIO.Mobile.Entity.Mapping;
-using SYNOLIO.Mobile.EquipmentScanner.Soosan.Entity;
-using SYNOLIO.Mobile.Licensing.Entity;
-using SYNOLIO.Mobile.ModalFragments;
-using SYNOLIO.Mobile.Module.Modules;
-using SYNOLIO.Mobile.Scales.Entity;
-using SYNOLIO.Mobile.SpeechService;
-using SYNOLIO.Mobile.SQLite.Entity;
-using SYNOLIO.Mobile.Threading;
-using SYNOLIO.Mobile.Utilities;
 
 using AndroidX.RecyclerView.Widget;
 
-using Com.NativeScript.Map;
 
 using Microsoft.Maui.ApplicationModel;
 
-using Plugin.Maui.CurrentActivity;
 
-using YesNoMessageBoxFragment = GarvoTra.Client.Android.ModalFragment.YesNoMessageBoxFragment;
-using MobileListViewActionCallback = SYNOLIO.Mobile.Client.Android.Adapters.MobileListViewActionCallback;
-using MobileListViewAdapter = SYNOLIO.Mobile.Client.Android.Adapters.MobileListViewAdapter;
-using MobileListViewOnItemLongClickListener = SYNOLIO.Mobile.Client.Android.Adapters.MobileListViewOnItemLongClickListener;
-using MobileListViewModalCloseListener = SYNOLIO.Mobile.Client.Android.Adapters.MobileListViewModalCloseListener;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 {
-    public partial class CollectionRouteView : MvvmActionBarActivity<CollectionRouteController>, ICollectionRouteView, NavigationJumpListDialog.INavigationJumpListDialogContext, IHardwareSummaryFragmentContext, ManualLiftDialog.IManualLiftDialogContext, IConfigureRouteScreen, IRejectRouteDialogContext, IAgreeWarningMessageContext, IUnacceptedGroupCalloutsDialogContext, IConfirmStartRouteContext, IAgreeContext, POINavigationJumpListDialog.IPOINavigationJumpListDialogContext, ISelectableListDialogContext, ISerialNumberDialogContext
+    public partial class CollectionRouteView : MvvmActionBarActivity<CollectionRouteController>, ICollectionRouteView, NavigationJumpListDialog.INavigationJumpListDialogContext, IHardwareSummaryFragmentContext, ManualLiftDialog.IManualLiftDialogContext, Dialog.ConfigureRouteScreenDialog.IConfigureRouteScreen, Dialog.RejectRouteDialog.IRejectRouteDialogContext, Dialog.StartWarningDialog.IAgreeWarningMessageContext, Dialog.UnacceptedGroupCalloutsDialog.IUnacceptedGroupCalloutsDialogContext, Dialog.StartRouteDialog.IConfirmStartRouteContext, Dialog.AgreeDialog.IAgreeContext, POINavigationJumpListDialog.IPOINavigationJumpListDialogContext, Dialog.SelectableListDialog.ISelectableListDialogContext, Dialog.SerialNumberDialog.ISerialNumberDialogContext
     {
         /// <summary>
         /// Restyles the tab bar in two passes: the first resets every tab of the group being shown

@@ -9,66 +9,28 @@ using Android.Views;
 using Android.Widget;
 using SYNOLIO.Mobile.GarvoTra.Client.Android.Adapter.WorkItems;
 using SYNOLIO.Mobile.Client.Android.Animation;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Collection.Fragments.ManualLiftDialog;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Collection.Fragments.NavigationJumpListDialog;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Collection.Fragments.POINavigationJumpListDialog;
 using SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog.AgreeDialog;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog.ConfigureRouteScreenDialog;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog.RejectRouteDialog;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog.SelectableListDialog;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog.SerialNumberDialog;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog.StartRouteDialog;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog.StartWarningDialog;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog.UnacceptedGroupCalloutsDialog;
 using SYNOLIO.Mobile.GarvoTra.Client.Android.Fragments.Hardware;
 using SYNOLIO.Mobile.GarvoTra.Client.Android.MapEntity;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Mvvm;
 using SYNOLIO.Mobile.GarvoTra.Client.Android.Util;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Widgets.MessageTickerFragment;
 using SYNOLIO.Mobile.GarvoTra.Client.Android.Widgets.RecyclerView;
 using SYNOLIO.Mobile.GarvoTra.Client.Collection;
 using SYNOLIO.Mobile.GarvoTra.Client.Util;
 using SYNOLIO.Mobile.GarvoTra.Client.View;
 using SYNOLIO.Mobile.GarvoTra.Entity;
 using SYNOLIO.Mobile.Client;
-using SYNOLIO.Mobile.Client.Android.Automapper;
-using SYNOLIO.Mobile.Client.Android.Controls;
-using SYNOLIO.Mobile.Client.Android.DependencyInjection;
-using SYNOLIO.Mobile.Client.Android.Extensions;
 using SYNOLIO.Mobile.Client.Android.Mvvm;
-using SYNOLIO.Mobile.Client.Android.Services;
-using SYNOLIO.Mobile.Client.Android.Services.Interfaces;
-using SYNOLIO.Mobile.Client.Android.Text;
-using SYNOLIO.Mobile.Client.Androidax.Mvvm;
-using SYNOLIO.Mobile.Client.Location;
-using SYNOLIO.Mobile.Client.Location.GPSMatching;
-using SYNOLIO.Mobile.Client.Mvvm;
 using SYNOLIO.Mobile.Client.Sync;
-using SYNOLIO.Mobile.Client.Util;
 using SYNOLIO.Mobile.Client.View;
-using SYNOLIO.Mobile.Clients.Abstractions.Permission;
-using SYNOLIO.Mobile.Clients.Abstractions.Validation;
-using SYNOLIO.Mobile.Diagnostics;
-using SYNOLIO.Mobile.Entity.Core;
-using SYNOLIO.Mobile.Logic;
 using SYNOLIO.Mobile.Mapping;
 using SYNOLIO.Mobile.Mapping.Android;
-using SYNOLIO.Mobile.Mapping.Json;
-using SYNOLIO.Mobile.Mapping.Rendering;
-using SYNOLIO.Mobile.Mapping.Services.MapLocationService;
-using SYNOLIO.Mobile.Mapping.Services.MapRenderingService;
-using SYNOLIO.Mobile.Net.Client;
-using SYNOLIO.Mobile.Net.Client.WCFFacadeServices;
 using SYNOLIO.Mobile.Security;
-using SYNOLIO.Mobile.Util;
 using AndroidX.Fragment.App;
 using Autofac;
 using Autofac.Extras.CommonServiceLocator;
 using CommonServiceLocator;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Messaging;
-using GalaSoft.MvvmLight.Threading;
 using Java.Util;
 using Microsoft.Maui.ApplicationModel;
 using Newtonsoft.Json;
@@ -83,10 +45,8 @@ using Color = Android.Graphics.Color;
 using Console = System.Console;
 using GalaAlertDialog = Android.App.AlertDialog;
 using IList = System.Collections.IList;
-using IMapRenderingService = SYNOLIO.Mobile.GarvoTra.Client.Services.IMapRenderingService;
 using IMarker = SYNOLIO.Mobile.Entity.Mapping.IMarker;
 using IView = SYNOLIO.Mobile.Client.View.IView;
-using Location = SYNOLIO.Mobile.Client.Location.Location;
 using Orientation = Android.Widget.Orientation;
 using RequirementLevelEnum = SYNOLIO.Mobile.Entity.RequirementLevelEnum;
 using Timer = System.Threading.Timer;
@@ -100,19 +60,19 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
         ILoadingDialog,
         IMapLifts,
         AdapterView.IOnItemSelectedListener,
-        IMessageTickerFragmentContext,
-        INavigationJumpListDialogContext,
+        SYNOLIO.Mobile.Client.Android.Widgets.MessageTickerFragment.IMessageTickerFragmentContext,
+        Collection.Fragments.NavigationJumpListDialog.INavigationJumpListDialogContext,
         IHardwareSummaryFragmentContext,
-        IManualLiftDialogContext,
-        IConfigureRouteScreen,
-        IRejectRouteDialogContext,
-        IAgreeWarningMessageContext,
-        IUnacceptedGroupCalloutsDialogContext,
-        IConfirmStartRouteContext,
-        IAgreeContext,
-        IPOINavigationJumpListDialogContext,
-        ISelectableListDialogContext,
-        ISerialNumberDialogContext,
+        Collection.Fragments.ManualLiftDialog.IManualLiftDialogContext,
+        Dialog.ConfigureRouteScreenDialog.IConfigureRouteScreen,
+        Dialog.RejectRouteDialog.IRejectRouteDialogContext,
+        Dialog.StartWarningDialog.IAgreeWarningMessageContext,
+        Dialog.UnacceptedGroupCalloutsDialog.IUnacceptedGroupCalloutsDialogContext,
+        Dialog.StartRouteDialog.IConfirmStartRouteContext,
+        Dialog.AgreeDialog.IAgreeContext,
+        Collection.Fragments.POINavigationJumpListDialog.IPOINavigationJumpListDialogContext,
+        Dialog.SelectableListDialog.ISelectableListDialogContext,
+        Dialog.SerialNumberDialog.ISerialNumberDialogContext,
         global::Android.Views.View.IOnClickListener,
         global::Android.Gms.Maps.IOnMapReadyCallback
     {

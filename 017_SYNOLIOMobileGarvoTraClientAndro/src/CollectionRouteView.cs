@@ -10,7 +10,6 @@ using SYNOLIO.Mobile.Entity.Mapping;
 using SYNOLIO.Mobile.Mapping.Android;
 using SYNOLIO.Mobile.GarvoTra.Client.Android.Adapter;
 using SYNOLIO.Mobile.GarvoTra.Client.Android.Adapter.WorkItems;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog.AgreeDialog;
 using SYNOLIO.Mobile.GarvoTra.Client.Android.Fragments.Hardware;
 using SYNOLIO.Mobile.GarvoTra.Client.Android.Widgets;
 using AndroidX.RecyclerView.Widget;
@@ -19,12 +18,7 @@ using Android.Graphics.Drawables;
 using SYNOLIO.Mobile.GarvoTra.Client.Android.Collection.Fragments;
 using System.Text.RegularExpressions;
 using SYNOLIO.Mobile.GarvoTra.Entity.LocalPersistence;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog.SerialNumberDialog;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog.StartRouteDialog;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog.UnacceptedGroupCalloutsDialog;
 using SYNOLIO.Mobile.GarvoTra.Client.View;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog.SelectableListDialog;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog.ConfigureRouteScreenDialog;
 using SYNOLIO.Mobile.Client.Broadcast;
 using SYNOLIO.Mobile.GarvoTra.Client.HardwareIntegration;
 using SYNOLIO.Mobile.GarvoTra.Client.HardwareIntegration.Controllers;
@@ -47,15 +41,15 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
         NavigationJumpListDialog.INavigationJumpListDialogContext,
         IHardwareSummaryFragmentContext,
         ManualLiftDialog.IManualLiftDialogContext,
-        IConfigureRouteScreen,
+        Dialog.ConfigureRouteScreenDialog.IConfigureRouteScreen,
         SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog.RejectRouteDialog.IRejectRouteDialogContext,
         Dialog.StartWarningDialog.IAgreeWarningMessageContext,
-        IUnacceptedGroupCalloutsDialogContext,
-        IConfirmStartRouteContext,
-        IAgreeContext,
+        Dialog.UnacceptedGroupCalloutsDialog.IUnacceptedGroupCalloutsDialogContext,
+        Dialog.StartRouteDialog.IConfirmStartRouteContext,
+        Dialog.AgreeDialog.IAgreeContext,
         POINavigationJumpListDialog.IPOINavigationJumpListDialogContext,
-        ISelectableListDialogContext,
-        ISerialNumberDialogContext
+        Dialog.SelectableListDialog.ISelectableListDialogContext,
+        Dialog.SerialNumberDialog.ISerialNumberDialogContext
     {
 
         /// <summary>

@@ -4,6 +4,7 @@ using Android.OS;
 using Android.Widget;
 using SYNOLIO.Mobile.GarvoTra.Client.Resources;
 using SYNOLIO.Mobile.GarvoTra.Client.Services;
+using SYNOLIO.Mobile.GarvoTra.Client.Android.Services;
 using SYNOLIO.Mobile.GarvoTra.Client.Util;
 using SYNOLIO.Mobile.Client;
 using SYNOLIO.Mobile.Client.Android;

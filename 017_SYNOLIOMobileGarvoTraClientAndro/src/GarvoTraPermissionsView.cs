@@ -4,6 +4,7 @@ using Android.Provider;
 using System;
 using System.Collections.Generic;
 using SYNOLIO.Mobile.GarvoTra.Client.Services;
+using SYNOLIO.Mobile.GarvoTra.Client.Android.Services;
 using SYNOLIO.Mobile.GarvoTra.Client.Util;
 using SYNOLIO.Mobile.Client.Android;
 using Debug = System.Console;

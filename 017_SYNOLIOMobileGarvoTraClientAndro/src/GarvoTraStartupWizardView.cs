@@ -1,7 +1,6 @@
 using Android.App;
 using Android.Content;
 using SYNOLIO.Mobile.Client.Android;
-using SYNOLIO.Mobile.Client.Android.Wizard;
 using Android.OS;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android;

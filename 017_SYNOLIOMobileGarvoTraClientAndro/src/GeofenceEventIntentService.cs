@@ -10,7 +10,6 @@ using SYNOLIO.Broadcast;
 using SYNOLIO.Mobile.GarvoTra.Client.Services;
 using SYNOLIO.Mobile.GarvoTra.Client.Util;
 using SYNOLIO.Mobile.GarvoTra.Entity;
-using SYNOLIO.Mobile.Android;
 using SYNOLIO.Mobile.Broadcast.Notification;
 using SYNOLIO.Mobile.Client;
 using SYNOLIO.Mobile.Client.Android;
@@ -21,6 +20,8 @@ using Newtonsoft.Json;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 {
+    using Location = global::Android.Locations.Location;
+
     /// <summary>
     /// Registered under a fixed Java name and not exported, so only this app's pending intents from
     /// the geofence tracker can deliver broadcasts here.

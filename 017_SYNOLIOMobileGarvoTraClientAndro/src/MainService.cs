@@ -9,6 +9,8 @@ using System.Timers;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 {
+    using Log = global::Android.Util.Log;
+
     /// <summary>
     /// Sticky service that keeps the app alive through a foreground notification and relaunches the
     /// launcher activity when the app is not running.

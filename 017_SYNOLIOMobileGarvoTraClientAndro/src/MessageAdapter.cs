@@ -10,6 +10,8 @@ using SYNOLIO.Mobile.GarvoTra.Entity;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 {
+    using View = global::Android.Views.View;
+
 	/// <summary>
 	/// Lists messages, with the background colour set by priority, bold text when unread and italic
 	/// text when outgoing.

@@ -19,6 +19,9 @@ using ViewPager = AndroidX.ViewPager.Widget.ViewPager;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 {
+    using Fragment = AndroidX.Fragment.App.Fragment;
+    using View = global::Android.Views.View;
+
   /// <summary>
   /// Photo panel for a route job; lets the driver take, replace and delete photos and locks when
   /// the job is read-only.

@@ -8,6 +8,8 @@ using SYNOLIO.Mobile.GarvoTra.Entity;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 {
+    using View = global::Android.Views.View;
+
     /// <summary>
     /// Adapter for route visits. Each row is either one visit or, when grouping by site, one site
     /// group represented by its first visit.

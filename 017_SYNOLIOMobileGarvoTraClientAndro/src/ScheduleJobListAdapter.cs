@@ -16,6 +16,8 @@ using Android.Graphics;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 {
+    using View = global::Android.Views.View;
+
     /// <summary>
     /// List adapter for scheduled jobs. Rows are coloured by action type, show ticket, site,
     /// address, codes and serial or tag, and keep their checked state across refreshes.

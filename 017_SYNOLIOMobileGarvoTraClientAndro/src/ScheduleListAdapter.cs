@@ -8,6 +8,8 @@ using Android.Text;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 {
+    using View = global::Android.Views.View;
+
     /// <summary>
     /// Base adapter class for Schedule list items.
     /// </summary>

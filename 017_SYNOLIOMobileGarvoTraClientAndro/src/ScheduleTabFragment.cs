@@ -6,6 +6,7 @@ using AndroidX.Fragment.App;
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 {
 	using View = global::Android.Views.View;
+	using Fragment = AndroidX.Fragment.App.Fragment;
 
 	/// <summary>
 	/// Hosts the schedule list. The activity attaches its list setup through CreateView instead of

@@ -35,6 +35,8 @@ using System.Timers;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 {
+    using Timer = System.Timers.Timer;
+
     using View = global::Android.Views.View;
 
     /// <summary>

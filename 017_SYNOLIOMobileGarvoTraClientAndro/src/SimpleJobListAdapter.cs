@@ -6,6 +6,8 @@ using SYNOLIO.Mobile.GarvoTra.Entity;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 {
+    using View = global::Android.Views.View;
+
     /// <summary>
     /// Simple job list adapter for list of jobs with Ticket No, Site location and Action details.
     /// </summary>

@@ -6,6 +6,8 @@ using SYNOLIO.Mobile.GarvoTra.Entity;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 {
+    using View = global::Android.Views.View;
+
     /// <summary>
     /// List adapter for route jobs. It reuses the simple job row layout but shows the job
     /// reference, customer site name and job type instead.

@@ -13,7 +13,6 @@ using SYNOLIO.Mobile.GarvoTra.Client.View;
 using SYNOLIO.Mobile.Client;
 using SYNOLIO.Mobile.Client.Android;
 using SYNOLIO.Mobile.Client.Android.Mvvm;
-using SYNOLIO.Mobile.Client.Android.ViewComponents;
 using SYNOLIO.Mobile.Client.Resources;
 using GalaSoft.MvvmLight.Helpers;
 using System;

@@ -11,8 +11,6 @@ using Android.Views;
 using Android.Widget;
 using SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog;
 using SYNOLIO.Mobile.GarvoTra.Client.Android.Util;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.WorkItemContainerSelection;
-using SYNOLIO.Mobile.GarvoTra.Client.Controller.Impl;
 using SYNOLIO.Mobile.GarvoTra.Client.View;
 using SYNOLIO.Mobile.GarvoTra.Entity;
 using SYNOLIO.Mobile.Broadcast.Notification;

@@ -142,7 +142,19 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
         StartTrip = 43,
         StopListHandler = 44,
         WaitingTimeEnd = 45,
-        Completed = Complete,
+        Completed = 46,
+        Unload = 47,
+        Collection = 48,
+        Arrive = 49,
+        Complained = 50,
+        Canceled = 51,
+        Depart = 52,
+        Loading = 53,
+        StopDriving = 54,
+        PreStart = 55,
+        Driving = 56,
+        Scanning = 57,
+        SecondaryOrder = 58,
         Rejected = Reject,
         Rejection = Reject,
         NoMachedLifts = NoMatchedLiftCount,
@@ -153,6 +165,10 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
         JOB_PAUSED = Pause,
         Unknown = Unspecified,
         StoplistUpdate = StopListUpdateStatus,
-        RouteStarted = RouteStart
+        RouteStarted = RouteStart,
+        Type_01_StartTrip = Start,
+        Type_13_AccessSite = DrivingToCustomer,
+        Type_21_AccessSite = GeofenceEnter,
+        Type_22_ExitSite = GeofenceExit
     }
 }

@@ -24,6 +24,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
         /// The item is Container work: delivery, collection, combination
         /// </summary>
         ContainerWork = 3,
-        ContainerWorkItem = ContainerWork
+        ContainerWorkItem = ContainerWork,
+        Route = RouteJob, Work = ContainerWork
     }
 }

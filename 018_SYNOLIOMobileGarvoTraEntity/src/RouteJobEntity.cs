@@ -29,6 +29,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
         public int RouteJobId { get; set; }
 
         public int RouteItemId => RouteJobId;
+        public int Id => RouteJobId;
         public int VehicleId { get; set; }
         public int RouteId { get; set; }
         public int? RouteGroupId { get; set; }

@@ -37,6 +37,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
 
         #region IRouteItemEntity Implementation
         public int RouteVisitId { get; set; }       
+        public int Id => RouteVisitId;
         public int RouteItemId
         {
             get { return RouteVisitId;}
@@ -444,7 +445,11 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
         /// <summary>
         /// An empty array counts as not captured, the same as null.
         /// </summary>
-        public bool IsSignatureCaptured { get { return Signature != null && Signature.Length > 0; } }
+        public bool IsSignatureCaptured { get { return isSignatureCaptured || (Signature != null && Signature.Length > 0); } set { isSignatureCaptured = value; } }
+        private bool isSignatureCaptured;
+        public bool IsPhotoCaptureRequired { get; set; }
+        public bool IsPhotoCaptured { get; set; }
+        public int? AttachmentId { get; set; }
 
         #region CompleteAction
 

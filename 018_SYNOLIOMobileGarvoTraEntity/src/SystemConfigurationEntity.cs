@@ -70,6 +70,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
 
         public static readonly string Key_UseServiceLocationForContainerDeliveries = "UseServiceLocationForContainerDeliveries";
 
+        public static readonly string Key_Android_FlagEnableDigitalContainerPickList = "Android_FlagEnableDigitalContainerPickList";
+
         public int SystemConfigurationId { get; set; }
 
         public string Name { get; set; }

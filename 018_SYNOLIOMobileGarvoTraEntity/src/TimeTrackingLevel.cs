@@ -17,6 +17,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
         /// Full tracking takes place.
         /// </summary>
         Full = 2,
-        None = Off
+        Extended = 3,
+        None = Off,
+        FullTimeTracking = Full
     }
 }

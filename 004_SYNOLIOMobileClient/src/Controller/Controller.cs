@@ -53,6 +53,8 @@ namespace SYNOLIO.Mobile.Client.Controller
             BroadcastController.BroadcastMessage(message);
         }
 
+        public void Broadcast<TMessage>(TMessage message) where TMessage : IBroadcastMessage => Broadcast((IBroadcastMessage)message);
+
         public virtual void Initialise(IDictionary<string, object> args)
         {
             if (args != null)

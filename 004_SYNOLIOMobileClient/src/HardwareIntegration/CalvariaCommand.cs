@@ -8,5 +8,6 @@ namespace SYNOLIO.Mobile.Client.HardwareIntegration
         CustomerArrival,
         CustomerDeparture,
         WakeUp,
+        RestartApplication,
     }
 }

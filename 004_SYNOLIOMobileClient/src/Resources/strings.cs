@@ -29,6 +29,8 @@ namespace SYNOLIO.Mobile.Client.Resources
 
         public static string ConfirmingCancelForItemWithIt => ResourceManager.GetString("ConfirmingCancelForItemWithIt", Culture);
 
+        public static string ConnectionError => ResourceManager.GetString("ConnectionError", Culture);
+        public static string ConnectionErrorHeader => ResourceManager.GetString("ConnectionErrorHeader", Culture);
         public static string CouldNotDownloadFromServerBecauseWorkingOffline => ResourceManager.GetString("CouldNotDownloadFromServerBecauseWorkingOffline", Culture);
 
         public static string CouldNotNotifyServerAboutReceiptBecauseWorkingOffline => ResourceManager.GetString("CouldNotNotifyServerAboutReceiptBecauseWorkingOffline", Culture);
@@ -175,6 +177,7 @@ namespace SYNOLIO.Mobile.Client.Resources
         public static string StopListStorageLocation => ResourceManager.GetString("StopListStorageLocation", Culture);
         public static string StopListStorageLocation_Description => ResourceManager.GetString("StopListStorageLocation_Description", Culture);
         public static string Success => ResourceManager.GetString("Success", Culture);
+        public static string SyncingSignature => ResourceManager.GetString("SyncingSignature", Culture);
         public static string SystemDiagnosticsResultInfo => ResourceManager.GetString("SystemDiagnosticsResultInfo", Culture);
         public static string SystemDiagnosticsResultsTitle => ResourceManager.GetString("SystemDiagnosticsResultsTitle", Culture);
         public static string UploadFailed => ResourceManager.GetString("UploadFailed", Culture);

@@ -6,6 +6,7 @@ using System;
 namespace SYNOLIO.Mobile.Client.Android.Widgets
 {
     using View = global::Android.Views.View;
+    using DialogFragment = global::AndroidX.Fragment.App.DialogFragment;
     using AlertDialog = global::AndroidX.AppCompat.App.AlertDialog;
     /// <summary>
     /// Alert dialog with a title, a message (or MessageView) and one button per callback given:

@@ -12,6 +12,7 @@ using System.Threading.Tasks;
 namespace SYNOLIO.Mobile.Client.Android.Widgets
 {
     using View = global::Android.Views.View;
+    using DialogFragment = global::AndroidX.Fragment.App.DialogFragment;
     using FragmentManager = global::AndroidX.Fragment.App.FragmentManager;
     /// <summary>
     /// Dialog whose content comes from OnCreateContentView, with a row of buttons under it that

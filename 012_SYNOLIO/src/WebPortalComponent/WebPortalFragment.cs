@@ -1,6 +1,5 @@
 using Android.OS;
 using Android.Views;
-using Android.Webkit;
 using AndroidX.Activity;
 using AndroidX.Fragment.App;
 using AndroidX.Lifecycle;

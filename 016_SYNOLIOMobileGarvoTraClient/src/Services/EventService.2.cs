@@ -22,6 +22,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Services
     public enum EventSource
     {
         Geofence,
-        Button
+        Button,
+        User = Button
     }
 }

@@ -52,6 +52,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Util
             callback.Invoke(reasonsToReturn);
         }
 
+        public static void GetReasons(IBroadcaster broadcaster, ReasonCategoryEnum reasonCategory, System.Action<IList<ReasonEntity>> setMiscTimeSinkReasons) => GetReasons(broadcaster, reasonCategory, 0, setMiscTimeSinkReasons);
+
         /// <summary>
         /// Reads straight from the entity manager on a pool thread; the category and outlet rules
         /// match the static GetReasons.

@@ -5,5 +5,6 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.View
     public interface IMiscTimeSinkView : ITimedEventView
     {
         void SetMiscTimeSink(MiscTimeSinkEntity timeSink);
+        void SetMiscTimeSinkReasons(IList<ReasonEntity> reasons);
     }
 }

@@ -3,7 +3,7 @@ using SYNOLIO.Mobile.GarvoTra.Entity;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.View
 {
-    public interface IRouteItemReasonSelectorView : IReasonSelectorView
+    public interface IRouteItemReasonSelectorView : IReasonSelectorView, IPhotoGalleryView
     {
         Func<ImageFile, Task> TakePhoto { get; set; }
         Func<ImageFile, Task> DeletePhoto { get; set; }

@@ -7,6 +7,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.View
     {
         NoAction, 
         SmallSort, 
-        BigSort
+        BigSort,
+        OrderedByProximity = BigSort, SortByProximity = SmallSort, Filter = NoAction
     }
 }

@@ -15,6 +15,7 @@ using SYNOLIO.Mobile.Client.Android;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Adapter
 {
+    using View = global::Android.Views.View;
     /// <summary>
     /// List adapter for site audit items whose rows can be checked; checked state is read back from
     /// the row views it has handed out.

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Adapter
 {
+    using View = global::Android.Views.View;
     /// <summary>
     /// Disposal site list showing the site name with the distance and unit, for example a Distance
     /// of 12 shows as "12mi" when imperial units are set.

@@ -4,6 +4,7 @@ using Android.Widget;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Adapter
 {
+    using View = global::Android.Views.View;
     /// <summary>
     /// Holds the text views of one route exclusion row so binding does not repeat the lookups.
     /// </summary>

@@ -7,6 +7,7 @@ using SYNOLIO.Mobile.GarvoTra.Entity;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Adapter
 {
+    using View = global::Android.Views.View;
     public class FlexiblePrePricedCombinationDialog_MaterialAdapter : 
     BaseAdapter<MaterialEntity>
     {

@@ -9,6 +9,7 @@ using SYNOLIO.Mobile.GarvoTra.Client.Android.Util;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Adapter
 {
+    using View = global::Android.Views.View;
     /// <summary>
     /// Shows search results; every item must also be an IRouteItemEntity, since it is cast that way
     /// and used without a null check.

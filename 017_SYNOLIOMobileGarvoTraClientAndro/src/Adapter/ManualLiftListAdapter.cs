@@ -8,6 +8,7 @@ using SYNOLIO.Mobile.Entity;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Adapter
 {
+    using View = global::Android.Views.View;
     /// <summary>
     /// Lists manual lifts for one container type, each row showing quantity 1, net weight with
     /// unit, and a delete control.

@@ -6,6 +6,7 @@ using SYNOLIO.Mobile.GarvoTra.Entity;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Adapter
 {
+    using View = global::Android.Views.View;
     /// <summary>
     /// List of reasons to choose from, each row showing its description.
     /// </summary>

@@ -8,6 +8,7 @@ using System.Linq;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Adapter
 {
+    using View = global::Android.Views.View;
     /// <summary>
     /// Lists a visit's containers by serial number and tag; the adapter holds the caller's list
     /// itself, so changes to that list show on the next redraw.

@@ -7,6 +7,7 @@ using System.Collections.Generic;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Adapter
 {
+    using View = global::Android.Views.View;
     /// <summary>
     /// Safety check rows with pass and fail buttons; the context must implement
     /// View.IOnClickListener or the casts below throw.

@@ -9,6 +9,7 @@ using System.Linq;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Adapter
 {
+    using View = global::Android.Views.View;
     /// <summary>
     /// Extra charge rows with a tick box and, for unit-priced charges, a quantity counter; edits
     /// are written straight into the JobPriceEntity items.

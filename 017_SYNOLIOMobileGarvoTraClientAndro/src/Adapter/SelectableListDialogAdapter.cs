@@ -7,6 +7,7 @@ using System.Collections.Generic;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Adapter
 {
+    using View = global::Android.Views.View;
     /// <summary>
     /// A list of names with optional address text; the name-only constructor and SetItems store an
     /// empty address for each name.

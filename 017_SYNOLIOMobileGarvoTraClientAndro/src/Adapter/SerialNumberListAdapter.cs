@@ -8,6 +8,7 @@ using System.Linq;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Adapter
 {
+    using View = global::Android.Views.View;
     /// <summary>
     /// Numbers the visit's containers from #1 and shows serial, tag and type, with null fields
     /// shown as empty text.

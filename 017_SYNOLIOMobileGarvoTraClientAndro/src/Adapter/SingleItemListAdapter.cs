@@ -12,6 +12,7 @@ using SYNOLIO.Mobile.GarvoTra.Entity;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Adapter
 {
+    using View = global::Android.Views.View;
    /// <summary>
    /// Base list adapter for rows with a main text and an optional subtext; subclasses supply both
    /// strings per position and the items through SetItems.

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Adapter
 {
+    using View = global::Android.Views.View;
     /// <summary>
     /// Material list showing the description as the main text and the waste flow number as the
     /// subtext, aligned to the left.

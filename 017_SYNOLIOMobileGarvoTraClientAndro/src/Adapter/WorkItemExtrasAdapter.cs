@@ -16,6 +16,7 @@ using System.Text.RegularExpressions;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Adapter
 {
+    using View = global::Android.Views.View;
     /// <summary>
     /// Editable list of extra chargeable items; edits write straight into the entities held in the
     /// list passed in, which GetItems hands back.

@@ -5,6 +5,8 @@ using Android.Views;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.AdhocAudit
 {
+    using View = global::Android.Views.View;
+
     /// <summary>
     /// Empty shell fragment: the owner fills in the pane through the CreateView and Resume
     /// callbacks.

@@ -15,6 +15,8 @@ using SYNOLIO.Mobile.Client.Android;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.AdhocAudit
 {
+    using View = global::Android.Views.View;
+
     public class CustomerSiteAuditDetailView :  MobileActionBarActivity, ICustomerSiteAuditDetailView, AdapterView.IOnItemSelectedListener, PopupMenu.IOnMenuItemClickListener, View.IOnClickListener
     {
         public Action CreateNewBin { get; set; }

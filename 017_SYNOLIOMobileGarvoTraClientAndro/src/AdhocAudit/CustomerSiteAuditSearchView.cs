@@ -27,6 +27,8 @@ using System.Linq;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.AdhocAudit
 {
+    using View = global::Android.Views.View;
+
     /// <summary>
     /// Activity for searching customer sites to audit. It shows the results list, the search-type,
     /// history, street and odd/even spinners, and an optional map. The controller drives it through

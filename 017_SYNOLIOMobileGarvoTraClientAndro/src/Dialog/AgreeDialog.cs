@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog
 {
+    using View = global::Android.Views.View;
     /// <summary>
     /// This class is designed to show an overriddable agree window to the user. E.g. "Your screen resolution isn't optimal, proceed?"
     /// </summary>

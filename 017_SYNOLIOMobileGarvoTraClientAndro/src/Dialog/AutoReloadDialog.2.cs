@@ -10,6 +10,8 @@ using System.Timers;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog
 {
+    using Timer = System.Timers.Timer;
+    using View = global::Android.Views.View;
     public class AutoReloadEvenArgs<T> : EventArgs
     {
         public bool IsConfirmAction { get; set; }

@@ -10,6 +10,7 @@ using Timer = System.Timers.Timer;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog
 {
+    using View = global::Android.Views.View;
     public class AutoReloadEvenArgs : EventArgs
     {
         public bool IsConfirmAction { get; set; }

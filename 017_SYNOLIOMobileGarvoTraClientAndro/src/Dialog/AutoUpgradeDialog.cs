@@ -19,6 +19,7 @@ using SYNOLIO.Mobile.Client.Android;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog
 {
+    using View = global::Android.Views.View;
 	/// <summary>
 	/// Dialog offering a new app version: download with progress, then install or skip. Its result
 	/// type is bool; it cannot be cancelled, so only Install or Skip closes it.

@@ -6,6 +6,7 @@ using SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog
 {
+    using View = global::Android.Views.View;
 	/// <summary>
 	/// Dialog showing the route icon legend, with one button that only closes it.
 	/// </summary>

@@ -12,6 +12,7 @@ using SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog
 {
+    using View = global::Android.Views.View;
     /// <summary>
     /// Lets crews choose which route screen panels show. Every toggle is sent to the host activity
     /// at once, and the choice is saved on first show and on OK.

@@ -20,6 +20,8 @@ using LocationManager = SYNOLIO.Mobile.Client.LocationManager;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog
 {
+    using FragmentManager = global::AndroidX.Fragment.App.FragmentManager;
+    using Fragment = global::AndroidX.Fragment.App.Fragment;
     /// <summary>
     /// Dialog that shows a route stop's matched, unmatched and extra lifts plus its photos in four
     /// tabs, and completes its task with true only after validation passes and the crew confirms.

@@ -8,6 +8,8 @@ using System.Threading.Tasks;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog
 {
+    using FragmentManager = global::AndroidX.Fragment.App.FragmentManager;
+    using View = global::Android.Views.View;
     /// <summary>
     /// Yes/no dialog whose texts live in a Bundle so they survive the fragment being recreated.
     /// </summary>

@@ -6,6 +6,7 @@ using GarvoTra.Client.Android;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog
 {
+    using View = global::Android.Views.View;
     /// <summary>
     /// Informational dialog with one OK button that dismisses it; the dialog listens to its own
     /// button events.

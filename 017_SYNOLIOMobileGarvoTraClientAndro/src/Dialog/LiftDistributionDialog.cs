@@ -16,6 +16,7 @@ using SYNOLIO.Mobile.GarvoTra.Client.Services;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog
 {
+    using View = global::Android.Views.View;
     /// <summary>
     /// Modal dialog that spreads a lift's weight over the containers of several visits;
     /// ShowDialog's task completes true after saving and false on cancel.

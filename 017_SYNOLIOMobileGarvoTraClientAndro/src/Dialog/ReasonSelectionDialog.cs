@@ -11,6 +11,7 @@ using System.Threading.Tasks;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog
 {
+    using View = global::Android.Views.View;
     /// <summary>
     /// List adapter for reasons that marks the single selected reason with a check.
     /// </summary>

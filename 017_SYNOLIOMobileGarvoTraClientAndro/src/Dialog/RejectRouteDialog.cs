@@ -20,6 +20,7 @@ using GarvoTra.Client.Android;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog
 {
+    using View = global::Android.Views.View;
     /// <summary>
     /// Yes/No dialog for rejecting a whole route; Yes calls the host activity's
     /// RejectRouteConfirmed.

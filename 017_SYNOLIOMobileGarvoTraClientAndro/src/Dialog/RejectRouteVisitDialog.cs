@@ -21,6 +21,8 @@ using GarvoTra.Client.Android;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog
 {
+    using Fragment = global::AndroidX.Fragment.App.Fragment;
+    using View = global::Android.Views.View;
     /// <summary>
     /// Reuses the visit confirmation screen to reject one visit: the confirm button is swapped for
     /// a reject button, and the lifts and photos tabs stay.

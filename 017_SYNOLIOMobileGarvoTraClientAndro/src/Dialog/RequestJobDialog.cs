@@ -12,6 +12,7 @@ using Newtonsoft.Json.Linq;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog
 {
+    using View = global::Android.Views.View;
     /// <summary>
     /// Dialog for requesting a repeat job on a route job: the user picks a container type, then one
     /// of that type's actions, and OK broadcasts the request. All values live in a Bundle so they

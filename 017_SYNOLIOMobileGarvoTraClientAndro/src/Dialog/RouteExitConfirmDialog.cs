@@ -11,6 +11,7 @@ using SYNOLIO.Mobile.Client.Android.Widgets;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog
 {
+    using View = global::Android.Views.View;
     /// <summary>
     /// Non-cancellable confirmation shown when leaving a route; leave, complete and reject use
     /// long-press buttons so a single tap cannot trigger them.

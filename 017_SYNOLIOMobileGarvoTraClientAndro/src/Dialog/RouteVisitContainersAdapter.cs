@@ -7,6 +7,7 @@ using SYNOLIO.Mobile.GarvoTra.Client.ViewModels;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog
 {
+    using View = global::Android.Views.View;
     /// <summary>
     /// Lists the lift distribution items of a visit with plus and minus buttons to change each
     /// item's container count.

@@ -10,6 +10,7 @@ using Newtonsoft.Json.Linq;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog
 {
+    using View = global::Android.Views.View;
     /// <summary>
     /// Read-only list of the containers associated with a route visit, closed with a single OK
     /// button.

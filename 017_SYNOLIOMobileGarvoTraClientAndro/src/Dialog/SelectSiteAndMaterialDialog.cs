@@ -21,6 +21,7 @@ using Timer = System.Timers.Timer;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog
 {
+    using View = global::Android.Views.View;
     public class SelectSiteAndMaterialDialog : MobileDialogFragment
     {
         private const string StateKey = "SelectSiteAndMaterialDialog_State";

@@ -9,7 +9,6 @@ using SYNOLIO.Mobile.GarvoTra.Client.Manifest.View;
 using SYNOLIO.Mobile.GarvoTra.Entity;
 using SYNOLIO.Mobile.Client.Android.Request.Barcode;
 using SYNOLIO.Mobile.Client;
-using Plugin.Maui.CurrentActivity;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -7,6 +7,7 @@ using AndroidX.Core.Content;
 using SYNOLIO.Mobile.GarvoTra.Client.Services;
 using SYNOLIO.Mobile.Broadcast.Notification;
 using GalaSoft.MvvmLight.Messaging;
+using NotificationMessage = SYNOLIO.Mobile.Broadcast.Notification.NotificationMessage;
 using System;
 using System.Threading.Tasks;
 using Java.Lang;

@@ -2,8 +2,6 @@ using Android.Content;
 using Android.Content.PM;
 using Android.Provider;
 
-using SYNOLIO.Mobile.GarvoTra.Client.Services.Abstract;
-using SYNOLIO.Mobile.Core.IoC;
 
 using AndroidX.AppCompat.App;
 

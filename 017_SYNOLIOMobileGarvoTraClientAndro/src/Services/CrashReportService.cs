@@ -1,47 +1,59 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using SYNOLIO.Mobile.GarvoTra.Client.Services;
 using SYNOLIO.Mobile.GarvoTra.Client.Util;
 using SYNOLIO.Mobile.Client.Persistance;
 using Newtonsoft.Json;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Services
 {
-    /// <summary>
-    /// ReportCount is derived from the stored exceptions, so it is never serialized separately and
-    /// cannot disagree with the list.
-    /// </summary>
-    public class CrashReport
-    {
-        public List<Exception> Exceptions { get; set; } = new List<Exception>();
-        public DateTime LastReportDate { get; set; }
-        public int ReportCount => Exceptions.Count;
-    }
-
-    public class CrashReportService
+    public class CrashReportService : ICrashReportService
     {
         private readonly IAppStorageAccess storageAccess;
+        private readonly IUserService userService;
+        private readonly object fileLock = new object();
         private const string CrashReportFileName = "lastCrashReport.txt";
+        private const string UiEventLogFileName = "uieventlog.txt";
         private const int MaxReportCount = 3;
 
         private string CrashReportFilePath => Path.Combine(storageAccess.PersistentStoragePath, CrashReportFileName);
 
-        public CrashReportService(IAppStorageAccess storageAccess)
+        public CrashReportService(IAppStorageAccess storageAccess, IUserService userService)
         {
             this.storageAccess = storageAccess;
+            this.userService = userService;
         }
 
         public void Clear()
         {
-            FileUtils.SafeDelete(CrashReportFilePath);
+            lock (fileLock)
+            {
+                FileUtils.SafeDelete(CrashReportFilePath);
+            }
+        }
+
+        public Task<CrashReport> LoadCrashReportAsync()
+        {
+            return Task.Run(() => GetCrashReport());
+        }
+
+        public void StoreAnr(Exception ex)
+        {
+            StoreCrash(ex);
         }
 
         public void StoreCrash(Exception ex)
         {
+            lock (fileLock)
+            {
             // Appends to the existing report so the count grows across app launches; an unreadable
             // or missing file starts a fresh report.
             var crashReport = GetCrashReport() ?? new CrashReport();
             crashReport.LastReportDate = DateTime.Now;
+            crashReport.User = userService.LoggedInUser;
             crashReport.Exceptions.Add(ex);
             try
             {
@@ -53,6 +65,21 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Services
             {
                 // Received a crash while processing a previous crash, so just silently die and do nothing.
             }
+            }
+        }
+
+        /// <summary>
+        /// The UI events are the last lines of the UI event log in the working directory.
+        /// </summary>
+        public string GetLastUiEvents(int count = 50)
+        {
+            var path = Path.Combine(storageAccess.WorkingDirectoryPath, UiEventLogFileName);
+            if (!File.Exists(path))
+            {
+                return string.Empty;
+            }
+
+            return string.Join(Environment.NewLine, File.ReadLines(path).TakeLast(count));
         }
 
         public CrashReport GetCrashReport()

@@ -51,5 +51,14 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Services
 		        loadingProgress.Show();  
 	        });
         }
+
+        public void HideLoadingDialog()
+        {
+            uiDispatcher.CheckBeginInvokeOnUI(() =>
+            {
+                loadingProgress?.Dismiss();
+                loadingProgress = null;
+            });
+        }
     }
 }

@@ -9,6 +9,7 @@ using SYNOLIO.Mobile.Broadcast.Notification;
 using SYNOLIO.Mobile.Client.View;
 using SYNOLIO.Mobile.Entity.Mapping;
 using GalaSoft.MvvmLight.Messaging;
+using NotificationMessage = SYNOLIO.Mobile.Broadcast.Notification.NotificationMessage;
 using SYNOLIO.Mobile.GarvoTra.Client.Resources;
 using System;
 using System.Linq;

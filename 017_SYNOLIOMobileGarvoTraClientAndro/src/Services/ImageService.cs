@@ -10,6 +10,7 @@ using SYNOLIO.Mobile.Client.Images;
 using SYNOLIO.Mobile.Client.IO;
 using SYNOLIO.Mobile.Entity.Mapping;
 using GalaSoft.MvvmLight.Messaging;
+using NotificationMessage = SYNOLIO.Mobile.Broadcast.Notification.NotificationMessage;
 using Plugin.CurrentActivity;
 using System;
 using System.Collections.Generic;

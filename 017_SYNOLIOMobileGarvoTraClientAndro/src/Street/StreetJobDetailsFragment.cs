@@ -14,6 +14,8 @@ using SYNOLIO.Mobile.GarvoTra.Client.View;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Street
 {
+    using Fragment = AndroidX.Fragment.App.Fragment;
+
     /// <summary>
     /// Screen for one street collection job. It reads and writes the job through the hosting
     /// activity, which must implement IStreetJobContext, IMaterialView and INoWeightReasonView,

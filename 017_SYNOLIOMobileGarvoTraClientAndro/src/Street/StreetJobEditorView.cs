@@ -8,15 +8,12 @@ using Android.Views;
 using Android.Widget;
 using SYNOLIO.Mobile.GarvoTra.Client.Android.Street;
 using SYNOLIO.Mobile.GarvoTra.Client.Street.View;
-using SYNOLIO.Mobile.GarvoTra.Core.Utilities;
 using SYNOLIO.Mobile.GarvoTra.Entity;
 using SYNOLIO.Mobile.Client.Android;
 using AndroidX.AppCompat.App;
 using AndroidX.Fragment.App;
 using SYNOLIO.Mobile.GarvoTra.Client.View;
 using Android.Content;
-using SYNOLIO.Mobile.Client.UI;
-using SYNOLIO.Mobile.Client.Android.Widget;
 using ActionBar = AndroidX.AppCompat.App.ActionBar;
 using FragmentTransaction = AndroidX.Fragment.App.FragmentTransaction;
 

@@ -2,6 +2,7 @@ using Android.Views;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Util
 {
+    using View = global::Android.Views.View;
     public static class ActivityViewExtensions
     {
         /// <summary>

@@ -15,6 +15,7 @@ using System.IO;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Widgets
 {
+    using View = global::Android.Views.View;
     public class RtspPlayerView : View, IVideoView
     {
         private readonly MobileActionBarActivity _activityContext;

@@ -14,6 +14,7 @@ using System.Threading.Tasks;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Widgets
 {
+    using View = global::Android.Views.View;
     public class RtspView: View, IVideoView
     {
         private IDvrService _dvrService;

@@ -19,6 +19,7 @@ using UsbClass = Android.Hardware.Usb.UsbClass;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Widgets
 {
+    using View = global::Android.Views.View;
     /// <summary>
     /// Hosts one external UVC camera as an IVideoView. Feed selection is a no-op and FeedId is
     /// always -1. Permission denial and a missing device raise their own events so the parent can

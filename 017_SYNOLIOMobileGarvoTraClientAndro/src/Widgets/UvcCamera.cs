@@ -9,6 +9,7 @@ using Android.Util;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Widgets
 {
+    using Log = global::Android.Util.Log;
     /// <summary>
     /// UVC camera implementation using bulk or isochronous USB transfers.
     /// Handles UVC negotiation, frame assembly, and YUY2/MJPEG decoding.

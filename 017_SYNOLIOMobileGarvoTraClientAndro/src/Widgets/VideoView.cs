@@ -5,8 +5,6 @@ using Android.Util;
 using Android.Views;
 using Android.Widget;
 
-using SYNOLIO.Mobile.Core;
-using SYNOLIO.Mobile.Core.IoC;
 
 using Rectangle = Android.Graphics.Rect;
 

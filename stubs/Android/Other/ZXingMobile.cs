@@ -107,3 +107,28 @@ namespace ZXing.Mobile
         }
     }
 }
+
+namespace ZXing.Mobile
+{
+    public class BarcodeWriter : ZXing.BarcodeWriter<Android.Graphics.Bitmap>
+    {
+        public BarcodeWriter() { Renderer = new BitmapRenderer(); }
+    }
+
+    public class BitmapRenderer : ZXing.Rendering.IBarcodeRenderer<Android.Graphics.Bitmap>
+    {
+        public Android.Graphics.Bitmap Render(ZXing.Common.BitMatrix matrix, BarcodeFormat format, string content)
+            => Render(matrix, format, content, null);
+
+        public Android.Graphics.Bitmap Render(ZXing.Common.BitMatrix matrix, BarcodeFormat format, string content, ZXing.Common.EncodingOptions options)
+        {
+            var pixels = new int[matrix.Width * matrix.Height];
+            for (int y = 0; y < matrix.Height; y++)
+                for (int x = 0; x < matrix.Width; x++)
+                    pixels[y * matrix.Width + x] = matrix[x, y] ? unchecked((int)0xFF000000) : unchecked((int)0xFFFFFFFF);
+            var bitmap = Android.Graphics.Bitmap.CreateBitmap(matrix.Width, matrix.Height, Android.Graphics.Bitmap.Config.Argb8888);
+            bitmap.SetPixels(pixels, 0, matrix.Width, 0, 0, matrix.Width, matrix.Height);
+            return bitmap;
+        }
+    }
+}

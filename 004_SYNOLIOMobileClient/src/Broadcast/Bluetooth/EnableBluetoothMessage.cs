@@ -15,7 +15,7 @@ namespace SYNOLIO.Mobile.Client.Broadcast.Bluetooth
 		//State Callback property
 		public Action<bool> Callback { get; private set; }
 
-		public EnableBluetoothMessage(IController owner, Action<bool> callback)
+		public EnableBluetoothMessage(IController owner, Action<bool> callback = null)
 		{
 			this.Owner = owner;
 			this.Callback = callback;

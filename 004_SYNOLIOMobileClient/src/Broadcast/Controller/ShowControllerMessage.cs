@@ -55,6 +55,10 @@ namespace SYNOLIO.Mobile.Client.Broadcast.Controller
 		{
 		}
 
+		public ShowControllerMessage(object owner, IDictionary<string, object> args, bool closeCallingController, EventHandler<ControllerShownEventArgs> controllerShown, EventHandler<ControllerClosedEventArgs> controllerClosed) : this((IController)owner, args, closeCallingController, controllerShown, controllerClosed)
+		{
+		}
+
 		public ShowControllerMessage(IController owner, IDictionary<string, object> additionalData = null, bool closeCallingController = false, EventHandler<ControllerShownEventArgs> onShownHandler = null, EventHandler<ControllerClosedEventArgs> onClosedHandler = null, bool skipOperatorIdDialogCheck = false) : base(owner, typeof(T), additionalData, closeCallingController, onShownHandler, onClosedHandler)
 		{
 		}

@@ -47,6 +47,10 @@ namespace SYNOLIO.Mobile.Client.Broadcast.Dialog
 		public ShowMessageDialogMessage(IController owner, string title, string message) : this(owner, title, message, false, null, true)
 		{
 		}
+
+		public ShowMessageDialogMessage(IController owner, string title, string message, Action completionCallback, bool fromAlertNotification) : this(owner, title, message, false, completionCallback, !fromAlertNotification)
+		{
+		}
 	}
 
 	public class ShowMessageDialogMessageHandler : BroadcastMessageHandler<ShowMessageDialogMessage>

@@ -61,7 +61,7 @@ namespace SYNOLIO.Mobile.Client.Broadcast.Entity
             DeleteFromOutBound = deleteFromOutBound;
         }
 
-        public DeleteEntityMessage(T entity, bool deleteFromOutBound = false) : base(entity, null, null)
+        public DeleteEntityMessage(T entity, bool deleteFromOutBound = false, bool deleteContainer = false) : base(entity, null, null)
         {
             this.Callback = null;
             DeleteFromOutBound = deleteFromOutBound;

@@ -53,7 +53,7 @@ namespace SYNOLIO.Mobile.Client.Broadcast.Entity
         /// <summary>
         /// Shorter form for callers that never want a copy; AsCopy is false.
         /// </summary>
-        public GetEntityByIdMessage(int id, bool throwExceptionIfNotFound, Action<T> callback) : base(typeof(T), id, throwExceptionIfNotFound, false, null)
+        public GetEntityByIdMessage(int id, bool throwExceptionIfNotFound = false, Action<T> callback = null) : base(typeof(T), id, throwExceptionIfNotFound, false, null)
         {
             this.Callback = callback;
         }

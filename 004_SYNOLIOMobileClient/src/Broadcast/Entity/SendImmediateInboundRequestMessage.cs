@@ -44,7 +44,7 @@ namespace SYNOLIO.Mobile.Client.Broadcast.Entity
     {
         public new T Entity => (T)base.Entity;
 
-        public SendImmediateInboundRequestMessage(T entity, IController owner, string inboundRequestParameters, bool persistRequestParams, Action callback = null) :
+        public SendImmediateInboundRequestMessage(T entity, IController owner, string inboundRequestParameters, bool persistRequestParams = false, Action callback = null) :
             base(entity, owner, inboundRequestParameters, persistRequestParams, callback)
         {
         }

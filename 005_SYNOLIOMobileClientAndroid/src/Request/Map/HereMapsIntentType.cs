@@ -6,6 +6,7 @@ namespace SYNOLIO.Mobile.Client.Android.Request.Map
     public enum HereMapsIntentType
     {
         Location,
-        Activation
+        Activation,
+        ActivateAppIntent = Activation
     }
 }

@@ -8,6 +8,7 @@ using SYNOLIO.Mobile.GarvoTra.Entity;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Adapter
 {
+    using View = global::Android.Views.View;
     /// <summary>
     /// Adapter for choosing a charge in a dialog; it works on its own copy of the list passed in.
     /// </summary>

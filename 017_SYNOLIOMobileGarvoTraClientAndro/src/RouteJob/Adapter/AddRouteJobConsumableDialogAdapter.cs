@@ -6,6 +6,7 @@ using Android.Widget;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Adapter
 {
+    using View = global::Android.Views.View;
     /// <summary>
     /// Adapter for choosing a consumable in a dialog; unlike the charge adapter it keeps the
     /// caller's list instead of copying it.

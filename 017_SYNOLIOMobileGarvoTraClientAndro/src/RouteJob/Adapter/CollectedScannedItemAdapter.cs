@@ -8,6 +8,7 @@ using System.Collections.Generic;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Adapter
 {
+    using View = global::Android.Views.View;
     /// <summary>
     /// Lists collected scanned items; each edit button sends its clicks to the hosting context.
     /// </summary>

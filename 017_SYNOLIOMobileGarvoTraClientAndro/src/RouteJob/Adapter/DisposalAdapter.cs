@@ -7,6 +7,7 @@ using System.Collections.Generic;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Adapter
 {
+    using View = global::Android.Views.View;
     /// <summary>
     /// Lists disposals; every field is shown as the text stored on the item.
     /// </summary>

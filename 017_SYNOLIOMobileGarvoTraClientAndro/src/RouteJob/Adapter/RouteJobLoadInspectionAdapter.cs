@@ -9,6 +9,7 @@ using Java.Lang;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Adapter
 {
+    using View = global::Android.Views.View;
     /// <summary>
     /// List of material compositions for a load inspection; the shared total view is recalculated
     /// whenever a value is typed.

@@ -10,6 +10,7 @@ using SYNOLIO.Mobile.Client.Android.Widgets;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Dialog
 {
+    using View = global::Android.Views.View;
     /// <summary>
     /// Asks the user to confirm a job status change. On YES it reports the status to the host
     /// IRouteJobView as a user-sourced state change.

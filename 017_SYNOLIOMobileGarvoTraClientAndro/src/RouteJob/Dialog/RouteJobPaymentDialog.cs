@@ -13,6 +13,7 @@ using SYNOLIO.Mobile.Client;
 using System.Globalization;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Dialog;
+using View = global::Android.Views.View;
 
 /// <summary>
 /// Dialog for editing one job payment. Every edited field lives in a Bundle, so that a recreated

@@ -8,6 +8,7 @@ using SYNOLIO.Mobile.Client;
 using SYNOLIO.Mobile.Client.Android;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Dialog;
+using View = global::Android.Views.View;
 
 /// <summary>
 /// Lets the user confirm a new type for a route job. Only the single JobType passed to NewInstance

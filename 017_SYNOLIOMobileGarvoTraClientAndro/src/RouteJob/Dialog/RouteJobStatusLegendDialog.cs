@@ -8,6 +8,7 @@ using SYNOLIO.Mobile.Client.Android.Widgets;
 using SYNOLIO.Mobile.Client.Android;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Dialog;
+using View = global::Android.Views.View;
 
 /// <summary>
 /// Read-only legend of job status markers. Which group of markers is shown depends on the time

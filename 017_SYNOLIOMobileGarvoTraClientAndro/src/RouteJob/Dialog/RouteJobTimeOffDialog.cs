@@ -8,6 +8,7 @@ using SYNOLIO.Mobile.Client.Android.Widgets;
 using SYNOLIO.Mobile.Client.Android;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Dialog;
+using View = global::Android.Views.View;
 
 /// <summary>
 /// Sets a job's finish time. Minute buttons cannot move it below the start time, and an error is

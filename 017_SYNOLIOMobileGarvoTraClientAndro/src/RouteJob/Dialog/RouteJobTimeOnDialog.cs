@@ -13,6 +13,7 @@ using System.Text;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Dialog
 {
+    using View = global::Android.Views.View;
     /// <summary>
     /// Dialog that edits a route job's start time; it keeps both the time it opened with and the
     /// edited time, so the reload button can restore the opening value.

@@ -4,6 +4,8 @@ using Android.Views;
 using Android.Widget;
 using AndroidX.Fragment.App;
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Fragments;
+using Fragment = AndroidX.Fragment.App.Fragment;
+using View = global::Android.Views.View;
 /// <summary>
 /// Builds the charge rows for a route job into a caller-supplied LinearLayout; every view is
 /// created with the owning fragment's Context and Resources, so the fragment must be attached when

@@ -10,6 +10,7 @@ using Android.Views;
 using Android.Widget;
 using AndroidX.Fragment.App;
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Fragments;
+using View = global::Android.Views.View;
 /// <summary>
 /// Charges step of the route job wizard; the hosting activity of the parent fragment must implement
 /// IRouteJobChargeContext, IRouteJobContext and IRouteJobCalculateCostsContext, or the casts throw.

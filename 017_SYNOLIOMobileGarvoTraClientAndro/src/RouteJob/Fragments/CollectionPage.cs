@@ -8,6 +8,7 @@ using SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Adapter;
 using System.Linq;
 using SYNOLIO.Mobile.GarvoTra.Client;
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Fragments;
+using View = global::Android.Views.View;
 /// <summary>
 /// Collection step of the wizard; lists only the expected items marked as added, and the host
 /// activity must implement IRouteJobScanContext.

@@ -10,6 +10,7 @@ using System.Linq;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Fragments
 {
+    using View = global::Android.Views.View;
     public class ConsumablesPage : RouteJobDetailsPage
     {
         #region Properties

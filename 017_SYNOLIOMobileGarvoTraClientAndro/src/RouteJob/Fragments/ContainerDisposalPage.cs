@@ -14,6 +14,7 @@ using System.Linq;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Fragments
 {
+    using View = global::Android.Views.View;
     public class ContainerDisposalPage : RouteJobDetailsPage
     {
         #region Properties

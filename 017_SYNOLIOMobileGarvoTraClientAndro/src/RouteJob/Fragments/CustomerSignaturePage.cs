@@ -9,6 +9,7 @@ using SYNOLIO.Mobile.Client;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Fragments
 {
+    using View = global::Android.Views.View;
     public class CustomerSignaturePage : SignaturePage
     {
         #region OverrideProperties

@@ -12,6 +12,7 @@ using SYNOLIO.Mobile.Client.Common.Util;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Fragments
 {
+    using View = global::Android.Views.View;
     /// <summary>
     /// Represent the page which lets the driver manually enters the deliveries.
     /// </summary>

@@ -10,6 +10,7 @@ using SYNOLIO.Mobile.GarvoTra.Entity;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Fragments
 {
+    using View = global::Android.Views.View;
     /// <summary>
     /// Shared page for listing container type and material combinations. Subclasses supply the
     /// combinations and decide what a tap on an item or the add button opens.

@@ -8,6 +8,7 @@ using SYNOLIO.Mobile.GarvoTra.Client.RouteJob.View;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Fragments
 {
+    using View = global::Android.Views.View;
     /// <summary>
     /// Represent the page which lets the driver manually enters the weight.
     /// </summary>

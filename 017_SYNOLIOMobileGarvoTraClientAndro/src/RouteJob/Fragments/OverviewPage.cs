@@ -21,6 +21,7 @@ using SYNOLIO.Mobile.Entity;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Fragments
 {
+    using View = global::Android.Views.View;
     /// <summary>
     /// Driver-facing overview for one route job. OnCreateView finds the views and wires the
     /// handlers; Refresh fills them from DataContext.RouteJob each time the page resumes.

@@ -16,6 +16,7 @@ using SYNOLIO.Mobile.Entity;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Fragments
 {
+    using View = global::Android.Views.View;
     /// <summary>
     /// Page listing the parts used on the route job; the worker picks one from the list and the
     /// choice goes to the hosting activity.

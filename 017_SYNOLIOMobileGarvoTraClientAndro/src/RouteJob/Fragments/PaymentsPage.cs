@@ -13,6 +13,7 @@ using AndroidX.Fragment.App;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Fragments
 {
+    using View = global::Android.Views.View;
     /// <summary>
     /// Page showing charges, consumables and recorded payments with totals and balance, and letting
     /// the worker add, edit or delete payments.

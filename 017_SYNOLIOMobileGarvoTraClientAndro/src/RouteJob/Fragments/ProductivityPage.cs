@@ -13,6 +13,7 @@ using SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Adapter;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Fragments
 {
+    using View = global::Android.Views.View;
     /// <summary>
     /// Page showing a route job's odometer readings, on-site and off-site times and per-type time
     /// totals; dialogs edit the values and Refresh redraws the page.

@@ -15,6 +15,7 @@ using static Android.Resource;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Fragments
 {
+    using View = global::Android.Views.View;
     public class RemovalPage : ScanPage
     {
         /// <summary>

@@ -11,6 +11,7 @@ using System.Linq;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Fragments
 {
+    using View = global::Android.Views.View;
     /// <summary>
     /// Repair step of a route job: shows the job number and container type and keeps the repaired
     /// container's tag, serial number, notes and warranty flag in step with the hosting activity.

@@ -25,6 +25,8 @@ using AndroidX.ViewPager.Widget;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Fragments
 {
+    using Fragment = AndroidX.Fragment.App.Fragment;
+    using View = global::Android.Views.View;
     /// <summary>
     /// Hosts a non-swiping pager of job steps. It checks each page change against the page being
     /// left, and it rebuilds the numbered progress strip. Subclasses pick the steps by overriding

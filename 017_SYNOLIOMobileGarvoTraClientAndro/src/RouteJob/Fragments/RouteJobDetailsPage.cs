@@ -20,6 +20,8 @@ using AndroidX.ViewPager.Widget;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Fragments
 {
+    using Fragment = AndroidX.Fragment.App.Fragment;
+    using View = global::Android.Views.View;
     /// <summary>
     /// Base class for one step of the job. Each step decides whether the driver may leave it going
     /// forward or back, and what to do when it is left.

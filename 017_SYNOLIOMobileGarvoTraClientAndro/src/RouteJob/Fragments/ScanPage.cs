@@ -13,6 +13,7 @@ using SYNOLIO.Mobile.Client.Utils;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Fragments
 {
+    using View = global::Android.Views.View;
     public abstract class ScanPage : RouteJobDetailsPage
     {
         protected IBarcodeScanner barcodeScanner;

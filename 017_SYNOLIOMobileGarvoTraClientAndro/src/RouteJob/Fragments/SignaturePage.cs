@@ -26,6 +26,7 @@ using SYNOLIO.Mobile.Client.Android;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Fragments
 {
+    using View = global::Android.Views.View;
     public abstract class SignaturePage : RouteJobDetailsPage
     {
         #region Abstracts

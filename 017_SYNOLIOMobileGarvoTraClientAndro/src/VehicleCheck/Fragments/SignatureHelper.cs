@@ -8,6 +8,8 @@ using System;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.VehicleCheck.Fragments
 {
+    using View = global::Android.Views.View;
+
     /// <summary>
     /// Shows the captured signature of the vehicle check and starts capture through the activity.
     /// </summary>

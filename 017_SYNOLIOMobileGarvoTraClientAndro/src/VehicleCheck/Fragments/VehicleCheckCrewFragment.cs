@@ -5,6 +5,8 @@ using SYNOLIO.Mobile.GarvoTra.Client.Android.VehicleCheck.Fragments;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.VehicleCheck.Fragments
 {
+    using View = global::Android.Views.View;
+
     /// <summary>
     /// Crew page; all crew logic lives in CrewHelper, driven by the page lifecycle.
     /// </summary>

@@ -10,6 +10,8 @@ using SYNOLIO.Mobile.Client.Android.Widgets;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.VehicleCheck.Fragments
 {
+    using View = global::Android.Views.View;
+
     /// <summary>
     /// Wizard page where the driver sets the route end time; the time is kept in the route's
     /// explicit end time and also copied into the vehicle check's end shift time.

@@ -11,6 +11,8 @@ using SYNOLIO.Mobile.Client.Android.Widgets;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.VehicleCheck.Fragments
 {
+    using View = global::Android.Views.View;
+
     /// <summary>
     /// Wizard page where the driver sets the shift end time; it is saved to the vehicle check's end
     /// shift time and timestamp, and the route is not touched.

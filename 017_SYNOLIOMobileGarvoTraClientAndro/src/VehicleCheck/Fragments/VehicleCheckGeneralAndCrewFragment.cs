@@ -12,6 +12,8 @@ using SYNOLIO.Mobile.Client.Android.Widgets;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.VehicleCheck.Fragments
 {
+    using View = global::Android.Views.View;
+
     /// <summary>
     /// One page that shows the general details and the crew list; both helpers are filled from the
     /// data context on each resume.

@@ -7,6 +7,8 @@ using SYNOLIO.Mobile.Client.Android.Widgets;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.VehicleCheck.Fragments
 {
+    using View = global::Android.Views.View;
+
     /// <summary>
     /// Page with the general vehicle check details only; the helper fills the fields from the data
     /// context on each resume.

@@ -8,6 +8,8 @@ using AndroidX.Fragment.App;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.VehicleCheck.Fragments
 {
+    using View = global::Android.Views.View;
+
     /// <summary>
     /// Safety checks and signature on one page. The helpers are reached through the static
     /// Fragment, which the newest NewInstance call sets.

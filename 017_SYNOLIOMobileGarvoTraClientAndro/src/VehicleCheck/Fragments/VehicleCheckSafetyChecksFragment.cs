@@ -7,6 +7,8 @@ using Android.Widget;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.VehicleCheck.Fragments
 {
+    using View = global::Android.Views.View;
+
     /// <summary>
     /// Tab page for the safety checks; the page's work is done by a ChecksHelper.
     /// </summary>

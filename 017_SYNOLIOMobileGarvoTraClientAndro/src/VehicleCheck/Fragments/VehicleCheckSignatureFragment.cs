@@ -6,6 +6,8 @@ using Android.Views;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.VehicleCheck.Fragments
 {
+    using View = global::Android.Views.View;
+
     /// <summary>
     /// Tab page for the signature; drawing and storage are handled by a SignatureHelper.
     /// </summary>

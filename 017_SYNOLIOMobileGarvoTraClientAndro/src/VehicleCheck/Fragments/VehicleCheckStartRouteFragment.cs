@@ -8,6 +8,8 @@ using Android.Text;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.VehicleCheck.Fragments
 {
+    using View = global::Android.Views.View;
+
     /// <summary>
     /// Tab page for the route start time, shown in local time and stored in UTC, and never later
     /// than now.

@@ -7,6 +7,8 @@ using System;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.VehicleCheck.Fragments
 {
+    using View = global::Android.Views.View;
+
     /// <summary>
     /// Tab page for the shift start time, shown in local time and stored in UTC, and never later
     /// than now.

@@ -302,14 +302,6 @@ namespace Android.App
     }
 
     [AttributeUsage(AttributeTargets.Class)]
-    public sealed class BroadcastReceiverAttribute : Attribute
-    {
-        public string Name { get; set; }
-        public bool Enabled { get; set; }
-        public bool Exported { get; set; }
-    }
-
-    [AttributeUsage(AttributeTargets.Class)]
     public sealed class ApplicationAttribute : Attribute
     {
         public string Name { get; set; }
@@ -317,5 +309,16 @@ namespace Android.App
         public string Icon { get; set; }
         public string Theme { get; set; }
         public bool Debuggable { get; set; }
+    }
+}
+
+namespace Android.Content
+{
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class BroadcastReceiverAttribute : Attribute
+    {
+        public string Name { get; set; }
+        public bool Enabled { get; set; }
+        public bool Exported { get; set; }
     }
 }

@@ -202,6 +202,44 @@ namespace Android.App
         }
     }
 
+    // The stand-in shows the given time; OK reports it.
+    public class TimePickerDialog : AlertDialog
+    {
+        public TimePickerDialog(Context context, EventHandler<TimeSetEventArgs> callBack, int hourOfDay, int minute, bool is24HourView) : base(context)
+        {
+            SetMessage($"{hourOfDay:00}:{minute:00}");
+            SetButton((int)DialogButtonType.Positive, "OK", (s, e) => callBack?.Invoke(this, new TimeSetEventArgs(hourOfDay, minute)));
+            SetButton((int)DialogButtonType.Negative, "Cancel", null);
+        }
+
+        public class TimeSetEventArgs : EventArgs
+        {
+            public TimeSetEventArgs(int hourOfDay, int minute) { HourOfDay = hourOfDay; Minute = minute; }
+            public int HourOfDay { get; }
+            public int Minute { get; }
+        }
+    }
+
+    // The stand-in shows the given date; OK reports it. Months count from 0, as on Android.
+    public class DatePickerDialog : AlertDialog
+    {
+        public DatePickerDialog(Context context, EventHandler<DateSetEventArgs> callBack, int year, int monthOfYear, int dayOfMonth) : base(context)
+        {
+            SetMessage(new DateTime(year, monthOfYear + 1, dayOfMonth).ToLongDateString());
+            SetButton((int)DialogButtonType.Positive, "OK", (s, e) => callBack?.Invoke(this, new DateSetEventArgs(year, monthOfYear, dayOfMonth)));
+            SetButton((int)DialogButtonType.Negative, "Cancel", null);
+        }
+
+        public class DateSetEventArgs : EventArgs
+        {
+            public DateSetEventArgs(int year, int monthOfYear, int dayOfMonth) { Year = year; MonthOfYear = monthOfYear; DayOfMonth = dayOfMonth; }
+            public int Year { get; }
+            public int MonthOfYear { get; }
+            public int DayOfMonth { get; }
+            public DateTime Date => new DateTime(Year, MonthOfYear + 1, DayOfMonth);
+        }
+    }
+
     public class ProgressDialog : AlertDialog
     {
         public ProgressDialog(Context context) : base(context) { }

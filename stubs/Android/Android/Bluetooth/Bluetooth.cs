@@ -21,6 +21,8 @@ namespace Android.Bluetooth
         public static List<BluetoothDevice> PairedDevices { get; } = new List<BluetoothDevice> { new BluetoothDevice("StandIn Printer", "00:11:22:33:44:55") };
 
         public bool IsEnabled => true;
+        // The host's name stands for the device's Bluetooth name.
+        public string Name => Environment.MachineName;
         public ICollection<BluetoothDevice> BondedDevices => PairedDevices.ToList();
         public bool CancelDiscovery() => true;
     }

@@ -73,5 +73,12 @@ namespace Android.Net.Wifi
     public class WifiManager : Java.Lang.Object
     {
         public bool IsWifiEnabled => true;
+        public WifiInfo ConnectionInfo => new WifiInfo();
+    }
+
+    public class WifiInfo : Java.Lang.Object
+    {
+        public SupplicantState SupplicantState => SupplicantState.Completed;
+        public string SSID => "\"StandIn\"";
     }
 }

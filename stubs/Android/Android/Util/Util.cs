@@ -16,6 +16,8 @@ namespace Android.Util
         public int WidthPixels { get; set; }
         public int HeightPixels { get; set; }
         public float ScaledDensity { get; set; } = 1f;
+        public float Xdpi { get; set; } = 160f;
+        public float Ydpi { get; set; } = 160f;
     }
 
     public enum ComplexUnitType

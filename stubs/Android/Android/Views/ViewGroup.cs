@@ -22,6 +22,7 @@ namespace Android.Views
 
         public int IndexOfChild(View child) => children.IndexOf(child);
 
+        public virtual bool OnInterceptTouchEvent(MotionEvent ev) => false;
         public virtual void AddView(View child) => AddView(child, -1, child.LayoutParameters);
         public virtual void AddView(View child, int index) => AddView(child, index, child.LayoutParameters);
         public virtual void AddView(View child, LayoutParams @params) => AddView(child, -1, @params);

@@ -168,6 +168,22 @@ namespace Android.Views
 
     public class GestureDetector : Java.Lang.Object
     {
+        private readonly SimpleOnGestureListener listener;
+        private long lastDown = long.MinValue;
+
+        public GestureDetector(Context context, SimpleOnGestureListener listener) { this.listener = listener; }
+
+        // Two downs within 300 ms make a double tap.
+        public bool OnTouchEvent(MotionEvent e)
+        {
+            if (e.Action != MotionEventActions.Down) return false;
+            var now = Environment.TickCount64;
+            var handled = listener.OnDown(e);
+            if (now - lastDown <= 300) { lastDown = long.MinValue; return listener.OnDoubleTap(e) || handled; }
+            lastDown = now;
+            return handled;
+        }
+
         public class SimpleOnGestureListener : Java.Lang.Object
         {
             public virtual bool OnDown(MotionEvent e) => false;

@@ -275,6 +275,7 @@ namespace Android.Widget
         public void SetColorFilter(Color color) => Drawable?.SetColorFilter(color, PorterDuff.Mode.SrcAtop);
         public void SetColorFilter(Color color, PorterDuff.Mode mode) => Drawable?.SetColorFilter(color, mode);
         public void SetScaleType(ScaleType value) => scaleType = value;
+        public Matrix ImageMatrix { get; set; } = new Matrix();
 
         public sealed class ScaleType : Java.Lang.Object
         {
@@ -282,6 +283,7 @@ namespace Android.Widget
             public static ScaleType CenterInside { get; } = new ScaleType();
             public static ScaleType FitCenter { get; } = new ScaleType();
             public static ScaleType CenterCrop { get; } = new ScaleType();
+            public static ScaleType Matrix { get; } = new ScaleType();
         }
     }
 

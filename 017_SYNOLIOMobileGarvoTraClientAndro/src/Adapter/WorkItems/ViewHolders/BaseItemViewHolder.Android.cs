@@ -6,6 +6,7 @@ using Android.Views;
 using AndroidX.RecyclerView.Widget;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Adapter.WorkItems.ViewHolders;
+using View = global::Android.Views.View;
 
 /// <summary>
 /// Common base for work-list rows: holds the view's Context and shared show/hide helpers.

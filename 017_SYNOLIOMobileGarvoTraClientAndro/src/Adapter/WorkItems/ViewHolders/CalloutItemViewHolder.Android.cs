@@ -4,6 +4,7 @@ using Android.Runtime;
 using Android.Views;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Adapter.WorkItems.ViewHolders;
+using View = global::Android.Views.View;
 
 /// <summary>
 /// Callout rows reuse the route item layout but never show any callout accept or reject buttons.

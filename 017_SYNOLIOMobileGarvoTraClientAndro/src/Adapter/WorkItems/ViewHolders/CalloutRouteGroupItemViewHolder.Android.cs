@@ -5,6 +5,7 @@ using Android.Runtime;
 using Android.Views;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Adapter.WorkItems.ViewHolders;
+using View = global::Android.Views.View;
 
 /// <summary>
 /// Group row for the callouts list: counts show callout pending, accepted and rejected totals

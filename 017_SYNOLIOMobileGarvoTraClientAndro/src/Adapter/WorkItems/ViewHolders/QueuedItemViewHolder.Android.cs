@@ -4,6 +4,7 @@ using Android.Runtime;
 using Android.Views;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Adapter.WorkItems.ViewHolders;
+using View = global::Android.Views.View;
 
 /// <summary>
 /// Queued rows show no action, camera, map, extras or unqueue controls.

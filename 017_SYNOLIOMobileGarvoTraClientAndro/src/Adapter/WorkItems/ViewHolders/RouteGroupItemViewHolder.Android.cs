@@ -12,6 +12,7 @@ using Android.Widget;
 using AndroidX.Core.Content;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Adapter.WorkItems.ViewHolders;
+using View = global::Android.Views.View;
 
 /// <summary>
 /// Row for a route group; visibility of the trip and group buttons depends on the group type,

@@ -18,6 +18,7 @@ using GalaSoft.MvvmLight.Command;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Adapter.WorkItems.ViewHolders
 {
+    using View = global::Android.Views.View;
     public class RouteItemViewHolder : WorkingItemViewHolder
     {
         private readonly RouteItemDescriptionProvider _routeItemDescriptionProvider;

@@ -4,6 +4,7 @@ using SYNOLIO.Mobile.GarvoTra.Entity;
 using Object = Java.Lang.Object;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Adapter.WorkItems.ViewHolders;
+using View = global::Android.Views.View;
 
 /// <summary>
 /// Shows the selected callout with accept and reject buttons, and a countdown only when the base

@@ -5,6 +5,7 @@ using SYNOLIO.Mobile.Client.Android.Mvvm;
 using Object = Java.Lang.Object;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Adapter.WorkItems.ViewHolders;
+using View = global::Android.Views.View;
 
 public class SelectedQueuedItemViewHolder : SelectedRouteItemViewHolder
 {

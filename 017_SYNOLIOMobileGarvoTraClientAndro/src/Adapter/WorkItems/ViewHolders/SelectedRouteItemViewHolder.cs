@@ -23,6 +23,7 @@ using static Android.Views.View;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Adapter.WorkItems.ViewHolders
 {
+    using View = global::Android.Views.View;
     /// <summary>
     /// Expanded view holder for the selected stop on the route list; extends the base route row
     /// with address, contacts, access times, destination, job reference and action buttons.

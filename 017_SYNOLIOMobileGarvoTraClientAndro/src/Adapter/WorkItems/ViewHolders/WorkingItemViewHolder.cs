@@ -8,6 +8,7 @@ using SYNOLIO.Mobile.GarvoTra.Client.Collection.Route;
 using Button = Android.Widget.Button;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Adapter.WorkItems.ViewHolders;
+using View = global::Android.Views.View;
 
 /// <summary>
 /// Base holder for the work-list rows. It looks up every optional section once, and SetDefaults

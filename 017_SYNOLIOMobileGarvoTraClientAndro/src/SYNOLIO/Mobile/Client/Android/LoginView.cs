@@ -15,7 +15,6 @@ using SYNOLIO.Mobile.Entity;
 using System.IO;
 using Android.OS;
 using Android.Content.Res;
-using Java.Lang.Ref;
 using AndroidX.Core.Content;
 using Android.Provider;
 using AndroidX.ViewPager.Widget;
@@ -26,7 +25,6 @@ using Android.Graphics.Drawables;
 using Android.Runtime;
 using SYNOLIO.Mobile.Client.Android.Widgets;
 using Android.Net;
-using Android.Hardware.Camera2;
 using Autofac;
 using Android.Net.Wifi;
 using System.Text.Json;
@@ -166,7 +164,7 @@ namespace SYNOLIO.Mobile.Client.Android
 			// Days are folded into hours, e.g. 1 day 3 h 5 min reads as "Uptime Hours 27 : Minutes
 			// 5".
 			Broadcast(new NotificationMessage($"Uptime Hours {uptime.Days * 24 + uptime.Hours} : Minutes {uptime.Minutes} : Seconds {uptime.Seconds}"));
-			Broadcast(new NotificationMessage($"Process id {global::Android.OS.Process.MyPid()}"));
+			Broadcast(new NotificationMessage($"Process id {(global::Android.OS.Process.MyPid())}"));
 			// Masking with SizeMask keeps only the screen size category bits of the layout flags.
 			global::Android.Content.Res.ScreenLayout screenLayout = Resources.Configuration.ScreenLayout &
 															global::Android.Content.Res.ScreenLayout.SizeMask;

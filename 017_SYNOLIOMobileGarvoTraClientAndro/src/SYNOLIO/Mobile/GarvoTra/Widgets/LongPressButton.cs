@@ -12,6 +12,8 @@ using ElapsedEventArgs = System.Timers.ElapsedEventArgs;
 
 namespace SYNOLIO.Mobile.GarvoTra.Widgets
 {
+    using Timer = System.Timers.Timer;
+
 	/// <summary>
 	/// Hold-to-confirm button: a progress bar grows while the finger is held, and Press fires after
 	/// three seconds, or at once on touch down when canUndo is set.

@@ -16,6 +16,8 @@ using System.Timers;
 
 namespace SYNOLIO.Mobile.Client.Android.Fragments
 {
+    using Timer = System.Timers.Timer;
+
     /// <summary>
     /// Wizard step for the server address, with a connection test and a QR scan that fills in the
     /// address.

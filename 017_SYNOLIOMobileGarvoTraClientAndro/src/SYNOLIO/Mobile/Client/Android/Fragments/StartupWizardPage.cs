@@ -6,6 +6,8 @@ using AndroidX.Fragment.App;
 
 namespace SYNOLIO.Mobile.Client.Android.Fragments
 {
+    using Fragment = AndroidX.Fragment.App.Fragment;
+
     /// <summary>
     /// Base class for wizard steps: it inflates the layout chosen by each subclass and reloads the
     /// configuration each time the page resumes.

@@ -1,0 +1,6 @@
+namespace SYNOLIO.Mobile.GarvoTra.Client.RouteJob.View
+{
+    public interface IRouteJobNestedContext : IRouteJobDisposalContext, IRouteJobServiceContext
+    {
+    }
+}
