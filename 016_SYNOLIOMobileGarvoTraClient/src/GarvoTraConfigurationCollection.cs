@@ -663,7 +663,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
         /// </summary>
         public enum CameraEnum
         {
-            Front, Back, USB
+            Front, Back, USB, UsbUvc = USB, Usb = USB
         }
 
         /// <summary>
@@ -861,7 +861,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
             Unknown,
             Able,
             Zebra,
-            Both
+            Both,
+            BluetoothPrinter = Both
         }
         /// <summary>
         /// Defaults to Unknown, the 0 member, until a value is assigned.

@@ -8,12 +8,16 @@ using SYNOLIO.Mobile.Client.Android.Mvvm;
 using SYNOLIO.Mobile.Client.Android.Util;
 using SYNOLIO.Mobile.Client.Broadcast.Image;
 using SYNOLIO.Mobile.Client.Request.Image;
+using SYNOLIO.Mobile.Entity;
 using SYNOLIO.Mobile.Entity.Mapping;
 using SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog;
 using SYNOLIO.Mobile.GarvoTra.Client.Android.MapEntity;
+using SYNOLIO.Mobile.GarvoTra.Client.Android.Util;
 using SYNOLIO.Mobile.GarvoTra.Client.Android.Widgets;
 using SYNOLIO.Mobile.GarvoTra.Client.Android.Widgets.RecyclerView;
 using SYNOLIO.Mobile.GarvoTra.Client.Collection.Route;
+using SYNOLIO.Mobile.GarvoTra.Client.HardwareIntegration;
+using SYNOLIO.Mobile.GarvoTra.Client.Settings;
 using SYNOLIO.Mobile.GarvoTra.Client.View;
 using SYNOLIO.Mobile.GarvoTra.Entity;
 using SYNOLIO.Mobile.Mapping.Android;
@@ -321,8 +325,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
                                 Id = site.GetId().ToString(),
                                 Lat = site.Latitude.Value,
                                 Lng = site.Longitude.Value,
-                                MarkerText = site.Description,
-                                PopupText = site.Description
+                                MarkerText = site.SiteName,
+                                PopupText = site.SiteName
                             });
                         }
                         guidedNavigationHelper.RefreshMarkers();

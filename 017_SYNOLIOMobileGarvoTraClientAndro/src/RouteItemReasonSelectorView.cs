@@ -252,6 +252,21 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
         /// <summary>
         /// Shows the controls that allow data entry
         /// </summary>
+        public void ShowMandatoryMessage()
+        {
+            this.RunOnUiThread(() =>
+            {
+                AlertDialog.Builder confirmDialog = new AlertDialog.Builder(this);
+                confirmDialog.SetTitle(this.Resources.GetString(Resource.String.Generic_Alert));
+                confirmDialog.SetMessage(this.Resources.GetString(Resource.String.PicturesView_Mandatory_Message));
+                confirmDialog.SetPositiveButton(Resource.String.DataCapture_Message_Ok, (s, e) =>
+                {
+                });
+                confirmDialog.SetCancelable(false);
+                confirmDialog.Show();
+            });
+        }
+
         private void ShowControls()
         {
             this.FindViewById<LinearLayout>(Resource.Id.routeItemReasonSelector_layout_ads).Visibility = ViewStates.Visible;

@@ -19,5 +19,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
         /// Indicates that serial tracking is to take place.
         /// </summary>
         Serial = 2,
+        Untracked = None,
+        Tracked = RFID,
+        TrackedAndSequential = Serial
     }
 }

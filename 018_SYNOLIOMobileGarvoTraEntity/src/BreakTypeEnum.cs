@@ -25,6 +25,13 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
         /// </summary>
         AdhocBreak = 4,
         ShortMeal = 5,
-        Break = DriverBreak
+        Break = DriverBreak,
+        LunchBreak = MealBreak,
+        WaitingTime = WaitingBreak,
+        EventTime = 6,
+        Comfort = 7,
+        Lunch = MealBreak,
+        Tea = ShortMeal,
+        Other = AdhocBreak
     }
 }

@@ -25,5 +25,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
         /// Indicates that the container type is identified via an optional tag number.
         /// </summary>
         TagNumberOptional = 4,
+        SerialNumber = SerialNumberOptional,
+        TagId = TagNumberOptional,
+        TagIdMandatory = TagNumberMandatory
     }
 }

@@ -84,7 +84,14 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
             DeliveryContainerWork = Delivery,
             RemovalContainerWork = Removal,
             RemovedContainer = Removal,
-            RepairedContainer = Repair
+            RepairedContainer = Repair,
+            Service = 9,
+            Swap = 10,
+            Empty = 11,
+            Drop = Delivery,
+            Dropped = Delivery,
+            Removed = Removal,
+            REPAIR = Repair
         }
 
         /// <summary>

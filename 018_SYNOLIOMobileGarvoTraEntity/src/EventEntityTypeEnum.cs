@@ -169,6 +169,14 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
         Type_01_StartTrip = Start,
         Type_13_AccessSite = DrivingToCustomer,
         Type_21_AccessSite = GeofenceEnter,
-        Type_22_ExitSite = GeofenceExit
+        Type_22_ExitSite = GeofenceExit,
+        EnRoute = 59,
+        ExtraProductTipped = 60,
+        Arrived = Arrive,
+        Tipping = Unload,
+        Leaving = Depart,
+        Incomplete = 61,
+        CompletedWithException = 62,
+        EBALeavingDisposal = 63
     }
 }

@@ -16,6 +16,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
         /// <summary>
         /// Indicates the flag is critical.
         /// </summary>
-        Critical = 2
+        Critical = 2,
+        Orange = Important,
+        Red = Critical
     }
 }

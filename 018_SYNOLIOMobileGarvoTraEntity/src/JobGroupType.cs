@@ -18,6 +18,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
         ManualWeight = 2,
         RunGroupForPickUp = 3,
         Transfer = 4,
-        Trip = 5
+        Trip = 5,
+        MaterialSale = 6
     }
 }

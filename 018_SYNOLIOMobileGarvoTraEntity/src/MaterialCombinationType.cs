@@ -12,6 +12,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
         Uncollected = 1,
         Delivery = 2,
         Booked = 3,
-        Collected = Collect
+        Collected = Collect,
+        PrePriced = 4
     }
 }

@@ -28,6 +28,10 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
         /// <summary>
         /// Place to have a coffee.
         /// </summary>
-        CoffeeShop = 4
+        CoffeeShop = 4,
+        DangerousGoods = 5,
+        Depot = 6,
+        Parking = 7,
+        WeighBridge = 8
     }
 }

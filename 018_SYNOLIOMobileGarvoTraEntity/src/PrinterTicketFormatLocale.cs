@@ -16,6 +16,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
         /// <summary>
         /// Display to metric printer locale.
         /// </summary>
-        CAN = 2
+        CAN = 2,
+        Canada = CAN
     }
 }

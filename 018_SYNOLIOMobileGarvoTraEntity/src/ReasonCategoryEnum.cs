@@ -49,6 +49,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
         RouteGroupRejection = RouteGroupReject,
         RouteItemRejection = RouteVisitRejection,
         Job = JobRejection,
-        ScheduleGroupRejection = ScheduleRejection
+        ScheduleGroupRejection = ScheduleRejection,
+        DUMP = 16
     }
 }

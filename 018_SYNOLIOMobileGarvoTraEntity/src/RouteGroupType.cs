@@ -20,6 +20,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
         Standard = 6,
         Timebased = 7,
         Trip = 8,
-        RouteGroup = Route
+        RouteGroup = Route,
+        Yard = 9,
+        Callout = 10
     }
 }

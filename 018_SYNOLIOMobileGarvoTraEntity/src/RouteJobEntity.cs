@@ -1133,7 +1133,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
 
         public decimal? Balance { get; set; }
 
-        public bool IsPaid { get; set; }
+        public bool? IsPaid { get; set; }
 
         /// <summary>
         /// ParentId and RouteId share one value, so setting either one changes both.

@@ -17,5 +17,6 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
         /// Payment will be collected by cheque.
         /// </summary>
         Cheque = 2,
+        Other = 3
     }
 }

@@ -23,6 +23,9 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
         RouteAndResourceRoute = 9,
         Single = 10,
         Tank = 11,
-        Wash = 12
+        Wash = 12,
+        AllInOneFlow = 13,
+        Datapoints = 14,
+        Collection = RefuseCollection
     }
 }

@@ -37,7 +37,12 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
             Accept = 1,
             Reject = 2,
             Open = 3,
-            Complete = 4
+            Complete = 4,
+            Success = 5,
+            Warning = 6,
+            OldItems = 7,
+            ActiveRejectReason = Reject,
+            CompletedSuccessfully = Complete
         }
 
         public enum IconName
@@ -60,6 +65,21 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
             /// Only this icon is named for the Open action.
             /// </summary>
             OpenRouteJob =12,
+            arrow_back = 13,
+            done_all = 14,
+            assignment = 15,
+            assignment_ind = 16,
+            assignment_late = 17,
+            assignment_return = 18,
+            assignment_returned = 19,
+            assignment_turned_in = 20,
+            all_inbox = 21,
+            arrow_advance = 22,
+            person_add_white = 23,
+            None = Unspecified,
+            Complete = AcceptDefault,
+            Cancel = RejectDefault,
+            Open = OpenRouteJob
         }
 
         public override int GetId()

@@ -33,6 +33,11 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
         Job = RouteJob,
         CollectionRouteVisit = RouteVisit,
         CollectionVisit = RouteVisit,
-        CollectionJob = RouteJob
+        CollectionJob = RouteJob,
+        Toilet = 9,
+        TripBegin = 10,
+        TripEnd = 11,
+        Undefined = Unspecified,
+        Collection = RouteVisit
     }
 }

@@ -60,7 +60,7 @@ namespace AndroidHost
                     sb.AppendLine("tabs: " + string.Join(" | ", Enumerable.Range(0, bar.TabCount).Select(i => (bar.GetTabAt(i) == bar.SelectedTab ? "*" : "") + bar.GetTabAt(i).Text)));
                 }
             }
-            foreach (var open in Screen.Dialogs)
+            foreach (var open in Shown())
             {
                 switch (open)
                 {
@@ -170,15 +170,17 @@ namespace AndroidHost
 
         // ---- finding
 
-        // Where views are looked for: the open dialogs and popups (top first), then the top activity.
+        // The open dialogs and popups shown over the top activity (a dialog of an activity below it is out of sight), top last.
+        public static List<object> Shown() =>
+            Screen.Dialogs.Where(d => d is not Dialog dialog || dialog.OwnerActivity == null || dialog.OwnerActivity == Screen.CurrentActivity).ToList();
+
+        // Where views can be touched: the top dialog or popup window while one is open, else the top activity.
         private static IEnumerable<View> Roots()
         {
-            foreach (var open in Screen.Dialogs.Reverse())
-            {
-                if (open is Dialog dialog) yield return dialog.Window.DecorView;
-                else if (open is PopupWindow window) yield return window.ContentView;
-            }
-            if (Screen.CurrentActivity != null) yield return Screen.CurrentActivity.Window.DecorView;
+            var top = Shown().LastOrDefault();
+            if (top is Dialog dialog) yield return dialog.Window.DecorView;
+            else if (top is PopupWindow window) yield return window.ContentView;
+            else if (top == null && Screen.CurrentActivity != null) yield return Screen.CurrentActivity.Window.DecorView;
         }
 
         public View Find(string name)

@@ -120,7 +120,7 @@ namespace AndroidHost
                     break;
                 case "hold":
                     var held = display.Find(Arg(0));
-                    var seconds = double.Parse(Arg(1), CultureInfo.InvariantCulture);
+                    var seconds = Real(Arg(1));
                     held.DispatchTouchEvent(new MotionEvent(MotionEventActions.Down, 0, 0));
                     Pump(seconds);
                     held.DispatchTouchEvent(new MotionEvent(MotionEventActions.Up, 0, 0));
@@ -145,7 +145,7 @@ namespace AndroidHost
                     Menu(Arg(0));
                     break;
                 case "button":
-                    if (Screen.Dialogs.LastOrDefault() is not AlertDialog dialog) throw new HostError("no alert dialog on top");
+                    if (Display.Shown().LastOrDefault() is not AlertDialog dialog) throw new HostError("no alert dialog on top");
                     int which = Arg(0) switch { "positive" => -1, "negative" => -2, "neutral" => -3, _ => throw new HostError("button positive|negative|neutral") };
                     Click(dialog.GetButton(which) ?? throw new HostError($"the dialog has no {words[0]} button"));
                     break;
@@ -153,7 +153,7 @@ namespace AndroidHost
                     Screen.Back();
                     break;
                 case "wait":
-                    Pump(double.Parse(Arg(0), CultureInfo.InvariantCulture));
+                    Pump(Real(Arg(0)));
                     break;
                 case "screen":
                     break;
@@ -163,14 +163,16 @@ namespace AndroidHost
                 case "location":
                     Screen.Location = new Android.Locations.Location("gps")
                     {
-                        Latitude = double.Parse(Arg(0), CultureInfo.InvariantCulture),
-                        Longitude = double.Parse(Arg(1), CultureInfo.InvariantCulture),
+                        Latitude = Real(Arg(0)),
+                        Longitude = Real(Arg(1)),
                     };
                     break;
                 default:
                     throw new HostError($"unknown command {command}");
             }
         }
+
+        private static double Real(string text) => double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out var x) ? x : throw new HostError($"{text} is not a number");
 
         private static int Number(string text) => int.TryParse(text, out var n) && n >= 0 ? n : throw new HostError($"{text} is not a row number");
 
@@ -234,10 +236,10 @@ namespace AndroidHost
         private static void Menu(string name)
         {
             var activity = Screen.CurrentActivity ?? throw new HostError("no activity");
-            var popup = Screen.Dialogs.LastOrDefault() as PopupMenu;
+            var popup = Display.Shown().LastOrDefault() as PopupMenu;
             var menu = (Android.Views.Menu)(popup?.Menu ?? activity.OptionsMenu);
             var items = menu?.Items.SelectMany(i => i.HasSubMenu ? ((Android.Views.Menu)i.SubMenu).Items.Prepend(i) : new[] { i }).ToList() ?? new List<MenuItem>();
-            var item = items.FirstOrDefault(i => i.IsVisible && (display.Name(i.ItemId) == name || i.Title == name));
+            var item = items.FirstOrDefault(i => i.IsVisible && (display.Name(i.ItemId) == name || i.Title == name || "#" + i.ItemId == name));
             if (item == null && popup == null && name.StartsWith("android:"))
                 item = (MenuItem)new Android.Views.Menu(activity).Add(0, display.Id(name), 0, name);   // android:Home, the up button
             if (item == null) throw new HostError($"no menu item {name}");

@@ -1,4 +1,5 @@
 // Stand-in of the back-office server's SOAP service: users, entities and uploads are files in a data folder.
+using System.IO;
 using System.Text.Json;
 using GarvoTra.Server.Wcf.ServiceReference;
 using SYNOLIO.Mobile.Entity;
@@ -78,14 +79,16 @@ namespace GarvoTra.Server.StandIn
             return Store("status", saveFileRequestParameters.ApplicationName + ".txt", saveFileRequestParameters.FileContent);
         }
 
-        private string Store(string folder, string name, string content)
+        private string Store(string folder, string name, string content) => Store(folder, name, System.Text.Encoding.UTF8.GetBytes(content ?? string.Empty));
+
+        private string Store(string folder, string name, byte[] content)
         {
             lock (gate)
             {
                 var directory = Path.Combine(dataFolder, folder);
                 Directory.CreateDirectory(directory);
                 var path = Path.Combine(directory, $"{DateTime.UtcNow:yyyyMMddHHmmssfff}-{Directory.GetFiles(directory).Length + 1}-{name}");
-                File.WriteAllText(path, content ?? string.Empty);
+                File.WriteAllBytes(path, content ?? new byte[0]);
                 return Path.GetFileName(path);
             }
         }

@@ -6,7 +6,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Adapter
     using global::Android.Content;
     using global::Android.Database;
     using global::Android.Views;
-    using global::Android.Views.Animations;
+    using SYNOLIO.Location.Geography;
     using global::Android.Widget;
     using SYNOLIO.Location;
     using System;

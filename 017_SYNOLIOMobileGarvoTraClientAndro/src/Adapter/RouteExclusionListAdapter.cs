@@ -12,7 +12,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Adapter
     /// RecyclerView adapter for route exclusions with a colour-coded reason badge and an optional
     /// date range.
     /// </summary>
-    public class RouteExclusionListAdapter : RecyclerView.Adapter
+    public class RouteExclusionListAdapter : global::AndroidX.RecyclerView.Widget.RecyclerView.Adapter
     {
         /// <summary>
         /// Reasons equal to this text, compared without regard to case, get the DOC styling.
@@ -37,13 +37,13 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Adapter
 
         public override int ItemCount => exclusions.Count;
 
-        public override RecyclerView.ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType)
+        public override global::AndroidX.RecyclerView.Widget.RecyclerView.ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType)
         {
             var view = LayoutInflater.From(parent.Context).Inflate(Resource.Layout.RouteExclusionListItem, parent, false);
             return new ExclusionViewHolder(view);
         }
 
-        public override void OnBindViewHolder(RecyclerView.ViewHolder holder, int position)
+        public override void OnBindViewHolder(global::AndroidX.RecyclerView.Widget.RecyclerView.ViewHolder holder, int position)
         {
             var exclusionHolder = (ExclusionViewHolder)holder;
             var exclusion = exclusions[position];

@@ -20,6 +20,7 @@ using LocationManager = SYNOLIO.Mobile.Client.LocationManager;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog
 {
+    using View = global::Android.Views.View;
     using FragmentManager = global::AndroidX.Fragment.App.FragmentManager;
     using Fragment = global::AndroidX.Fragment.App.Fragment;
     /// <summary>

@@ -6,10 +6,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog
 	using global::Android.Views;
 	using global::Android.Widget;
 	using SYNOLIO.Mobile.GarvoTra.Entity;
-	using SYNOLIO.Mobile.GarvoTra.Entity.Container;
 	using SYNOLIO.Mobile.Client;
 	using SYNOLIO.Mobile.Client.Android.Widgets;
-	using SYNOLIO.Mobile.Client.Android.Workflow.Activities.Capture;
 	using SYNOLIO.Mobile.Client.Broadcast.Entity;
 	using SYNOLIO.Mobile.Entity;
 	using Newtonsoft.Json;

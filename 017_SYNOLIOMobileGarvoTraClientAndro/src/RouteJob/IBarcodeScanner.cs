@@ -4,9 +4,7 @@ using Android.App;
 using Android.Views;
 
 using SYNOLIO.Location;
-using GarvoTra.Entity.Core.MultiSelect;
 
-using AndroidLocationPermission = SYNOLIO.Mobile.Core.Permissions.LocationPermission;
 using RouteController = SYNOLIO.Mobile.GarvoTra.Client.CollectionRouteController;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob;

@@ -1,19 +1,14 @@
 using Android.Widget;
 using AlertDialog = AndroidX.AppCompat.App.AlertDialog;
 using SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Fragments;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.PhotoGallery.Adapter;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.PhotoGallery;
 using SYNOLIO.Mobile.GarvoTra.Client.RouteJob.View;
 using SYNOLIO.Mobile.GarvoTra.Entity;
 using System;
 using GarvoTra.Client;
-using SYNOLIO.Mobile.GarvoTra.Client.Validation;
 using Android.App;
-using SYNOLIO.Mobile.GarvoTra.Client.Serial;
 using Android.Graphics;
 using ZXing;
 using SYNOLIO.Mobile.GarvoTra.Client.View;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.PhotoGallery.View;
 using SYNOLIO.Mobile.GarvoTra.Client.Android.Fragments;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob

@@ -1,13 +1,11 @@
 using AndroidX.AppCompat.App;
 using SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Fragments;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.PhotoGallery.Adapter;
 using SYNOLIO.Mobile.GarvoTra.Client.RouteJob.View;
 using SYNOLIO.Mobile.GarvoTra.Entity;
 using SYNOLIO.Mobile.Entity;
 using System;
 using System.Collections.Generic;
 using SYNOLIO.Mobile.GarvoTra.Client.View;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.PhotoGallery.View;
 using SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Dialog;
 using GarvoTra.Client;
 

@@ -1,5 +1,4 @@
 using System.Diagnostics.CodeAnalysis;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Lib;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Weighing
 {

@@ -19,6 +19,7 @@ using UsbClass = Android.Hardware.Usb.UsbClass;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Widgets
 {
+    using Log = global::Android.Util.Log;
     using View = global::Android.Views.View;
     /// <summary>
     /// Hosts one external UVC camera as an IVideoView. Feed selection is a no-op and FeedId is

@@ -12,7 +12,21 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Collection.Route
         Queued,
         Map,
         Camera,
-        SmartBin
+        SmartBin,
+        Notes,
+        ClosestVisit,
+        UnacceptedExclusions,
+        None = Default,
+        Home = Pending,
+        PENDING = Pending,
+        List = Pending,
+        AllVisits = Pending,
+        Route = Pending,
+        Jobs = Callouts,
+        Callout = Callouts,
+        TabCallouts = Callouts,
+        Exclusion = Exclusions,
+        TabCollections = Camera
     }
 
     public enum SelectedSubTab
@@ -20,7 +34,11 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Collection.Route
         Default,
         None = Default,
         Map,
-        Camera
+        Camera,
+        ClosestVisits,
+        ExclusionQueued,
+        ExclusionUnaccepted,
+        MapTab = Camera
     }
 
     /// <summary>
@@ -31,6 +49,11 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Collection.Route
         ReadOnly,
         Active,
         NotStart = ReadOnly,
-        Start = Active
+        Start = Active,
+        Collect = Active,
+        COLLECTION_MODE = Active,
+        Route = Active,
+        Camera = Active,
+        Normal = Active
     }
 }

@@ -10,6 +10,9 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.RouteJob.View
         /// </summary>
         None,
         Serial,
-        Tag
+        Tag,
+        SerialNo = Serial,
+        UseSerialNumber = Serial,
+        UseTag = Tag
     }
 }

@@ -3,7 +3,6 @@ using Android.OS;
 using Android.Content;
 using Android.Views;
 using Android.Widget;
-using SYNOLIO.Mobile.GarvoTra.Client.RouteJob.Dialog;
 using SYNOLIO.Mobile.GarvoTra.Client.RouteJob.View;
 using SYNOLIO.Mobile.Client.Android.Widgets;
 using Android.Runtime;

@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
-using SYNOLIO.Mobile.GarvoTra.Client.RouteJob.Presentation;
 using SYNOLIO.Mobile.GarvoTra.Entity;
 using SYNOLIO.Mobile.Client;
 

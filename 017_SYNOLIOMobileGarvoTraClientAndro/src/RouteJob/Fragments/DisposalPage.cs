@@ -4,7 +4,6 @@ using Android.Views;
 using Android.Widget;
 using SYNOLIO.Mobile.Client.Android.Animation;
 using SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Adapter;
-using SYNOLIO.Mobile.GarvoTra.Client.RouteJob.Facility;
 using SYNOLIO.Mobile.GarvoTra.Client.RouteJob.View;
 using SYNOLIO.Mobile.GarvoTra.Client.UnitOfMeasure;
 using SYNOLIO.Mobile.GarvoTra.Entity;

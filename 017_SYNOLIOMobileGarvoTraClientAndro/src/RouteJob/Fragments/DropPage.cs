@@ -3,7 +3,6 @@ using Android.Text;
 using Android.Views;
 using Android.Widget;
 using SYNOLIO.Mobile.Client.Android.Adapter;
-using SYNOLIO.Mobile.GarvoTra.Client.RouteJob.Facility;
 using SYNOLIO.Mobile.GarvoTra.Client.RouteJob.View;
 using SYNOLIO.Mobile.GarvoTra.Entity;
 using SYNOLIO.Mobile.Client;

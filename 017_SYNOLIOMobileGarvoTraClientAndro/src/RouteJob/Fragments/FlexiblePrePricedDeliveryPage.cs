@@ -3,12 +3,9 @@ using System.Collections.Generic;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Controls;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Extension;
 using SYNOLIO.Mobile.GarvoTra.Client.Android.Adapter;
 using SYNOLIO.Mobile.GarvoTra.Client.RouteJob.View;
 using SYNOLIO.Mobile.GarvoTra.Entity;
-using SYNOLIO.Mobile.Client.Common.Util;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Fragments
 {

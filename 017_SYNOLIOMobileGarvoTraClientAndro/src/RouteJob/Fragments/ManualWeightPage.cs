@@ -3,7 +3,6 @@ using Android.OS;
 using Android.Text;
 using Android.Views;
 using Android.Widget;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Controls;
 using SYNOLIO.Mobile.GarvoTra.Client.RouteJob.View;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Fragments

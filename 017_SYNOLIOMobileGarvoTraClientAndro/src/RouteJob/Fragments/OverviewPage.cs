@@ -15,8 +15,6 @@ using SYNOLIO.Mobile.GarvoTra.Client.Android.Util;
 using SYNOLIO.Mobile.GarvoTra.Entity;
 using SYNOLIO.Mobile.Client;
 using SYNOLIO.Mobile.Client.Android.Adapter;
-using SYNOLIO.Mobile.Client.Android.RouteJob;
-using SYNOLIO.Mobile.Client.ApplicationSettings;
 using SYNOLIO.Mobile.Entity;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Fragments

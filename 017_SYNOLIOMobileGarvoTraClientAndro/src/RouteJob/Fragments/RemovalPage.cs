@@ -19,6 +19,14 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Fragments
     public class RemovalPage : ScanPage
     {
         /// <summary>
+        /// Position of this page in the job's pager; the overview page comes first.
+        /// </summary>
+        public enum IndexValue
+        {
+            CONTAINER = 1
+        }
+
+        /// <summary>
         /// Resolved on every access by casting the parent fragment's activity, so that activity
         /// must implement IRouteJobRemovalContext or every use of DataContext throws.
         /// </summary>

@@ -18,6 +18,14 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Fragments
     /// </summary>
     public class RepairPage : ScanPage
     {
+        /// <summary>
+        /// Position of this page in the job's pager; the overview page comes first.
+        /// </summary>
+        public enum IndexValue
+        {
+            CONTAINER = 1
+        }
+
         private TextView jobNumberText;
         private LinearLayout jobNumberLayout;
 

@@ -15,7 +15,6 @@ using SYNOLIO.Mobile.GarvoTra.Entity;
 using SYNOLIO.Mobile.Broadcast.Notification;
 using SYNOLIO.Mobile.Client;
 using SYNOLIO.Mobile.Client.Android;
-using SYNOLIO.Mobile.Client.Android.ViewModels.Base;
 using SYNOLIO.Mobile.Client.Android.Widgets;
 using SYNOLIO.Mobile.Entity;
 

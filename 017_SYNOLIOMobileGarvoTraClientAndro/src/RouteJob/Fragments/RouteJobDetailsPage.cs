@@ -7,12 +7,10 @@ using Android.OS;
 using Android.Runtime;
 using Android.Views;
 
-using SYNOLIO.Mobile.GarvoTra.Client.Android.ViewModels.RouteJob.Container;
 using SYNOLIO.Mobile.GarvoTra.Client.RouteJob.View;
 using SYNOLIO.Mobile.GarvoTra.Entity;
 using SYNOLIO.Mobile.Client;
 using SYNOLIO.Mobile.Client.Android;
-using SYNOLIO.Mobile.Client.Android.ViewModels.RouteJob.Material;
 using SYNOLIO.Mobile.Entity;
 
 using AndroidX.Fragment.App;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 
 using SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Adapter;
 using SYNOLIO.Mobile.GarvoTra.Entity;
-using SYNOLIO.Mobile.Client.Android.ViewModels.RouteJob.Material;
 using SYNOLIO.Mobile.Entity;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Fragments

@@ -8,7 +8,6 @@ using Android.Views;
 using Android.Widget;
 using SYNOLIO.Mobile.GarvoTra.Client.RouteJob.View;
 using SYNOLIO.Mobile.GarvoTra.Entity;
-using SYNOLIO.Mobile.Client.RouteJob;
 using SYNOLIO.Mobile.Client.Utils;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Fragments

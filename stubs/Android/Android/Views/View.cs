@@ -47,6 +47,8 @@ namespace Android.Views
         public bool DrawingCacheEnabled { get; set; }
         public float Alpha { get; set; } = 1f;
         public float Rotation { get; set; }
+        public float ScaleX { get; set; } = 1f;
+        public float ScaleY { get; set; } = 1f;
         public string ContentDescription { get; set; }
         public Java.Lang.Object Tag { get; set; }
         public ViewGroup.LayoutParams LayoutParameters { get; set; }
@@ -150,6 +152,10 @@ namespace Android.Views
             }
             return OnTouchEvent(e);
         }
+
+        private static int nextGeneratedId = 1;
+        public static int GenerateViewId() => System.Threading.Interlocked.Increment(ref nextGeneratedId);
+        public void PostInvalidate() => Invalidate();
 
         public virtual bool OnTouchEvent(MotionEvent e)
         {

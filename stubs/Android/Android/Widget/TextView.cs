@@ -51,7 +51,7 @@ namespace Android.Widget
         public TextUtils.TruncateAt Ellipsize { get; set; }
         public Color CurrentTextColor { get; private set; } = Color.Black;
         public float TextSize { get; set; } = 14f;
-        public Typeface Typeface { get; private set; }
+        public Typeface Typeface { get; set; }
         public int MaxLines { get; private set; } = int.MaxValue;
         public int Length() => text.Length;
 
