@@ -13,7 +13,6 @@ using System.Threading.Tasks;
 using SYNOLIO.Mobile.GarvoTra.Client.Util;
 using System.Globalization;
 using SYNOLIO.Mobile.GarvoTra.Client.Extensions;
-using SYNOLIO.Mobile.GarvoTra.Client.Util.Analytics;
 using SYNOLIO.Mobile.GarvoTra.Client;
 using SYNOLIO.Mobile.GarvoTra.Client.UnitOfMeasure;
 using SYNOLIO.Mobile.GarvoTra.Entity;
@@ -27,8 +26,6 @@ using SYNOLIO.Mobile.Client.Android.Adapter;
 using AndroidX.ViewPager.Widget;
 using SYNOLIO.Mobile.Entity;
 using SYNOLIO.Mobile.Client.Android.Widgets;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Core;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Extensions;
 using AndroidX.Activity;
 using AlertDialog = Android.App.AlertDialog;
 

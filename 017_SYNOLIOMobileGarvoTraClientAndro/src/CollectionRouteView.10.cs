@@ -43,6 +43,8 @@ using SYNOLIO.Mobile.GarvoTra.Client.Android.Services;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 {
+    using View = global::Android.Views.View;
+
     /// <summary>
     /// Collection route view.
     /// </summary>

@@ -41,6 +41,11 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
         private readonly object mappingLock = new object();
         private IVideoView videoView;
 
+        private void NavigateToWorkItem(IWorkItemEntity workItem, bool cameFromAdapter)
+        {
+            NavigateToWorkItem(workItem, cameFromAdapter, false);
+        }
+
         private LinearLayout RouteGroupHeader;
         private LinearLayout WorkItemsActionBar;
         private ExtendedRecyclerView WorkItemsListView;

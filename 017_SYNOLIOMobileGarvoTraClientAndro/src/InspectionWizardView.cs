@@ -9,7 +9,6 @@ using SYNOLIO.Mobile.GarvoTra.Entity;
 using SYNOLIO.Mobile.Client.Android.Util;
 using SYNOLIO.Mobile.Client.Android.Widgets.Image;
 using SYNOLIO.Mobile.Client.IO;
-using SYNOLIO.Mobile.Client.Utilities.Events;
 using AndroidX.ViewPager.Widget;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android

@@ -8,7 +8,6 @@ using Android.OS;
 using Android.Views;
 using Android.Widget;
 using AndroidX.Activity;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Controls;
 using SYNOLIO.Mobile.GarvoTra.Client.View;
 using SYNOLIO.Mobile.Entity.Util;
 

@@ -8,7 +8,6 @@ using SYNOLIO.Mobile.GarvoTra.Client.Android.Util;
 using SYNOLIO.Mobile.GarvoTra.Client.View;
 using SYNOLIO.Mobile.GarvoTra.Entity;
 using SYNOLIO.Mobile.Client.Android;
-using SYNOLIO.Mobile.Client.IDialog;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 {

@@ -11,7 +11,6 @@ using SYNOLIO.Mobile.GarvoTra.Client.Android.Weighing;
 using SYNOLIO.Mobile.GarvoTra.Client.View;
 using SYNOLIO.Mobile.GarvoTra.Entity;
 using SYNOLIO.Mobile.Client.Android;
-using SYNOLIO.Mobile.Client.IDialog;
 using SYNOLIO.Mobile.Entity.Util;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android

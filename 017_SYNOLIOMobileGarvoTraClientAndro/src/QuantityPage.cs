@@ -8,7 +8,6 @@ using Android.Text;
 using Android.Views;
 using Android.Widget;
 using SYNOLIO.Mobile.GarvoTra.Client.Android.Util;
-using SYNOLIO.Mobile.Client.Android.Controls;
 using Java.Lang;
 using Java.Util;
 using System;

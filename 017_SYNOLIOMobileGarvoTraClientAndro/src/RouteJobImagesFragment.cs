@@ -8,12 +8,10 @@ using AndroidX.Fragment.App;
 using SYNOLIO.Mobile.GarvoTra.Client.View;
 using static SYNOLIO.Mobile.GarvoTra.Client.Util.RouteExtensions;
 using SYNOLIO.Mobile.Client.Android;
-using SYNOLIO.Mobile.Client.Android.Dialogs;
 using SYNOLIO.Mobile.GarvoTra.Client.Android.Util;
 using SYNOLIO.Mobile.Client.Android.Widgets.Image;
 using SYNOLIO.Mobile.Client.Images;
 using SYNOLIO.Mobile.Client.IO;
-using SYNOLIO.Mobile.Client.Util;
 using SYNOLIO.Mobile.Entity;
 using ViewPager = AndroidX.ViewPager.Widget.ViewPager;
 

@@ -12,7 +12,6 @@ using SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob;
 using SYNOLIO.Mobile.GarvoTra.Client.View;
 using SYNOLIO.Mobile.GarvoTra.Entity;
 using SYNOLIO.Mobile.Broadcast.Notification;
-using SYNOLIO.Mobile.Entity.Core.RouteJob;
 using System.Threading.Tasks;
 using SYNOLIO.Mobile.GarvoTra.Client.Android.Fragments;
 using SYNOLIO.Mobile.Client.Android;

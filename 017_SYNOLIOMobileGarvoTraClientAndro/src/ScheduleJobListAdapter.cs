@@ -7,7 +7,6 @@ using Android.Content;
 using Android.Views;
 using Android.Widget;
 using SYNOLIO.Mobile.Client.Android;
-using GarvoTra.Entity;
 using Android.Database;
 using AndroidX.Core.Content;
 using Android.Text.Style;

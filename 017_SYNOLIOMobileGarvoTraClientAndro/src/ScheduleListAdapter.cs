@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Android.Content;
 using Android.Views;
 using Android.Widget;
-using GarvoTra.Entity;
 using SYNOLIO.Mobile.GarvoTra.Entity;
 using Android.Text;
 

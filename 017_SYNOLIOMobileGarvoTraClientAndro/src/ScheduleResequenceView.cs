@@ -17,7 +17,6 @@ using AndroidX.Activity;
 using AndroidX.AppCompat;
 using AndroidX.AppCompat.App;
 using AndroidX.Core;
-using AndroidX.Core.Graphics;
 using AndroidX.Lifecycle;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android

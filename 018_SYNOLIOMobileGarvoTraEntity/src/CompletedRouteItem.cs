@@ -110,6 +110,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
         /// </summary>
         public WorkItemType WorkItemType { get; set; }
 
+        public bool IsServiceRouteStopType => WorkItemType == WorkItemType.RouteVisit || WorkItemType == WorkItemType.RouteJob;
+
         /// <summary>
         /// The Information flags which affect the completion of the route visit e.g. the driver must scan a signature, the driver must take a photo before completing.
         /// </summary>

@@ -5,7 +5,6 @@ using Android.App;
 using Android.OS;
 using Android.Widget;
 using Android.Views;
-using Client.SYNOLIO.Mobile.GarvoTra.Client.Android;
 using SYNOLIO.Mobile.GarvoTra.Client.Controller.AdhocAudit;
 using SYNOLIO.Mobile.GarvoTra.Entity;
 using SYNOLIO.Mobile.GarvoTra.Entity.Adhoc;

@@ -7,7 +7,6 @@ using Android.OS;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
-using AndroidX.AppCompat.Widget;
 using Debug = System.Diagnostics.Debug;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Manifest;

@@ -20,7 +20,7 @@ using SYNOLIO.Mobile.GarvoTra.Entity;
 using ActionBar = AndroidX.AppCompat.App.ActionBar;
 using FragmentTransaction = AndroidX.Fragment.App.FragmentTransaction;
 
-namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob
+namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 {
     using SetPhotoRequestType = SYNOLIO.Mobile.GarvoTra.Client.View.SetPhotoRequestType;
 
