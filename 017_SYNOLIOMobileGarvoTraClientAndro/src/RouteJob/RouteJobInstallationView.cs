@@ -12,7 +12,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob
     /// Android view for installation route jobs: splits charges and consumables into recorded and
     /// extra lists, holds payments, and turns row-button clicks into remove callbacks.
     /// </summary>
-    public class RouteJobInstallationView : RouteJobView, IRouteJobInstallationView, global::Android.Views.View.IOnClickListener
+    public class RouteJobInstallationView : RouteJobView, IRouteJobInstallationView, IRouteJobChargeContext, IRouteJobConsumablesContext, IRouteJobPaymentsContext, global::Android.Views.View.IOnClickListener
     {
         public Action ChargesChanged { get; set; }
         public Action<int, decimal?> UpdateRouteJobCharge { get; set; }

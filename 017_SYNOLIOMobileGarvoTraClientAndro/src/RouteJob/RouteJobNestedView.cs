@@ -9,7 +9,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob
     /// Nested route job view holding the currently selected disposal and service work items; the
     /// presenter reads them back through the getters.
     /// </summary>
-    public class RouteJobNestedView : RouteJobView, IRouteJobNestedView
+    public class RouteJobNestedView : RouteJobView, IRouteJobNestedView, IRouteJobNestedContext
     {
         private ContainerWorkEntity selectedDisposalItem;
         private ContainerWorkEntity selectedServiceItem;

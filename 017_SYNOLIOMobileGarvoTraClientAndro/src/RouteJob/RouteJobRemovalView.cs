@@ -17,7 +17,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob
     /// Removal route job view; pushes tag and serial values to the container page and stores
     /// whether the serial number is valid.
     /// </summary>
-    public class RouteJobRemovalView : RouteJobView, IRouteJobRemovalView
+    public class RouteJobRemovalView : RouteJobView, IRouteJobRemovalView, IRouteJobRemovalContext
     {
         /// <summary>
         /// Null when the details fragment is not a RouteJobRemovalFragment; the setters below then

@@ -15,7 +15,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob
     /// Repair route job view; holds the repair parts list, updates the container page fields, and
     /// stores whether the serial number is valid.
     /// </summary>
-    public class RouteJobRepairView : RouteJobView, IRouteJobRepairView
+    public class RouteJobRepairView : RouteJobView, IRouteJobRepairView, IRouteJobRepairPartContext, IRouteJobRepairContainerContext, IEditConsumableContext
     {
         private List<IConsumable> parts { get; set; }
         

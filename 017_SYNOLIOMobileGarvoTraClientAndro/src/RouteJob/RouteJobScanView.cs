@@ -12,7 +12,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob
     /// Scan route job view; the delete button on a scanned row asks for confirmation before
     /// anything is removed.
     /// </summary>
-    public class RouteJobScanView : RouteJobView, IRouteJobScanView, global::Android.Views.View.IOnClickListener
+    public class RouteJobScanView : RouteJobView, IRouteJobScanView, IRouteJobScanContext, global::Android.Views.View.IOnClickListener
     {
         public Action AddExpectedItem { get; set; }
         public Action<Guid> RemoveCollectedItem { get; set; }
