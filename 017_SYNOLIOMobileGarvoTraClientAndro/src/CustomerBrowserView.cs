@@ -16,6 +16,7 @@ using SYNOLIO.Mobile.Client;
 using SYNOLIO.Mobile.Client.Android;
 using SYNOLIO.Mobile.Client.Android.Widgets;
 using SYNOLIO.Mobile.Client.GPS;
+using SYNOLIO.Mobile.Client.Translations;
 using SYNOLIO.Mobile.Entity;
 using SYNOLIO.Mobile.Entity.Mapping;
 using SYNOLIO.Mobile.Mapping.Android;

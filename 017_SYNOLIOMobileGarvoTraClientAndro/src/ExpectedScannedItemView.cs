@@ -11,6 +11,7 @@ using SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob;
 using SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Adapter;
 using SYNOLIO.Mobile.GarvoTra.Client.View;
 using SYNOLIO.Mobile.GarvoTra.Entity;
+using SYNOLIO.Mobile.Client.Android;
 using SYNOLIO.Mobile.Client.Android.Request.Barcode;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android

@@ -13,6 +13,8 @@ using System.Linq;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 {
+    using Log = global::Android.Util.Log;
+
     [Activity(Exported = false)]
     public class UsbCameraCaptureActivity : AppCompatActivity
     {

@@ -91,7 +91,13 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
             Drop = Delivery,
             Dropped = Delivery,
             Removed = Removal,
-            REPAIR = Repair
+            REPAIR = Repair,
+            Dump = Tip,
+            OnBoardContainer = Collection,
+            IncomingContainer = Delivery,
+            OutgoingContainer = Removal,
+            Primary = 12,
+            BlockoutContainer = 13
         }
 
         /// <summary>

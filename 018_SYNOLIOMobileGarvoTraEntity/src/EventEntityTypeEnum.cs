@@ -142,7 +142,6 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
         StartTrip = 43,
         StopListHandler = 44,
         WaitingTimeEnd = 45,
-        Completed = 46,
         Unload = 47,
         Collection = 48,
         Arrive = 49,
@@ -177,6 +176,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
         Leaving = Depart,
         Incomplete = 61,
         CompletedWithException = 62,
-        EBALeavingDisposal = 63
+        EBALeavingDisposal = 63,
+        Completed = Complete
     }
 }

@@ -18,6 +18,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
         /// </summary>
         Critical = 2,
         Orange = Important,
-        Red = Critical
+        Red = Critical,
+        Possible = Information
     }
 }

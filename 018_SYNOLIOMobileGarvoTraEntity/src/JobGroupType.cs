@@ -19,6 +19,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
         RunGroupForPickUp = 3,
         Transfer = 4,
         Trip = 5,
-        MaterialSale = 6
+        MaterialSale = 6,
+        NoDisposalPicking = 7
     }
 }

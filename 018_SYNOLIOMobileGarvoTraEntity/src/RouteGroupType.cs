@@ -22,6 +22,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
         Trip = 8,
         RouteGroup = Route,
         Yard = 9,
-        Callout = 10
+        Callout = 10,
+        Smart = Trip,
+        RouteSignOff = 11
     }
 }

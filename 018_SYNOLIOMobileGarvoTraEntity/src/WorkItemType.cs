@@ -38,6 +38,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
         TripBegin = 10,
         TripEnd = 11,
         Undefined = Unspecified,
-        Collection = RouteVisit
+        Collection = RouteVisit,
+        Group = RouteGroup
     }
 }

@@ -1,11 +1,9 @@
 using Android.Graphics;
 
 using SYNOLIO.Broadcast;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.ViewModels.JobSearch;
 using SYNOLIO.Mobile.GarvoTra.Client.ViewModels;
 using SYNOLIO.Mobile.GarvoTra.Entity;
 
-using GarvoTra.Entity.Core.JobSearch;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Container;
 
@@ -73,6 +71,10 @@ public interface IContainerRemovedContext
     IList<TipLocationEntity> GetTipLocations();
     TipLocationEntity GetSelectedTipLocation();
     void SetSelectedTipLocation(TipLocationEntity tipLocation);
+}
+
+public interface IRemovalContainerJobContext : IContainerJobContext, IContainerRemovedContext
+{
 }
 
 /// <summary>

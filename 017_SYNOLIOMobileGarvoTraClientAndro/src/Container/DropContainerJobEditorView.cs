@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using SYNOLIO.Mobile.GarvoTra.Client.Android.Container.Fragments;
-using SYNOLIO.Mobile.GarvoTra.Client.Container.Presenter;
 using SYNOLIO.Mobile.GarvoTra.Client.Container.View;
 using SYNOLIO.Mobile.GarvoTra.Entity;
 
@@ -10,7 +9,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Container
     /// Drop-off editor: the single-container case of the container job editor, reading and writing
     /// the delivered container's serial number, tag and type through the drop details fragment.
     /// </summary>
-    public class DropContainerJobEditorView : ContainerJobEditorView, IDropContainerJobEditorView
+    public class DropContainerJobEditorView : ContainerJobEditorView, IDropContainerJobEditorView, IContainerDeliveredContext
     {
         /// <summary>
         /// Null when the base holds no fragment or one of another type, so every caller below uses

@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using SYNOLIO.Mobile.GarvoTra.Client.Android.Container.Dialog;
 using SYNOLIO.Mobile.GarvoTra.Client.Android.Container.Fragments;
-using SYNOLIO.Mobile.GarvoTra.Client.Container.Presenter;
 using SYNOLIO.Mobile.GarvoTra.Client.Container.View;
 using SYNOLIO.Mobile.GarvoTra.Entity;
-using Bundle = Android.OS.Bundle;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Container
 {
@@ -18,6 +16,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Container
         IExchangeContainerJobEditorView, 
         IContainerRemovedView, 
         IReclassifiableJobEditorView, 
+        IContainerDeliveredContext,
         ReclassifyDialog.IReclassifyContext
     {
         private readonly List<ActionEntity> ReclassifyActions = new(){};

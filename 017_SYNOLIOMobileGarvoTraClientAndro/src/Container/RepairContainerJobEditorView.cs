@@ -2,11 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Android.OS;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Container.Dialog.ReclassifyDialog;
 using SYNOLIO.Mobile.GarvoTra.Client.Android.Container.Fragments;
 using SYNOLIO.Mobile.GarvoTra.Client.Container.View;
 using SYNOLIO.Mobile.GarvoTra.Entity;
-using ReclassifyDialog = SYNOLIO.Mobile.GarvoTra.Client.Android.Container.Dialog.ReclassifyDialog.ReclassifyDialog;
+using ReclassifyDialog = SYNOLIO.Mobile.GarvoTra.Client.Android.Container.Dialog.ReclassifyDialog;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Container
 {
@@ -14,7 +13,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Container
     /// Android editor for a repair job; forwards tag, serial number, parts and reclassify choices
     /// between the fragment and whoever subscribes to the change callbacks.
     /// </summary>
-    public class RepairContainerJobEditorView : ContainerJobEditorView, IRepairContainerJobEditorView, IRepairContainerJobContext, IReclassifyContext
+    public class RepairContainerJobEditorView : ContainerJobEditorView, IRepairContainerJobEditorView, IRepairContainerJobContext, ReclassifyDialog.IReclassifyContext
     {
         private List<ActionEntity> ReclassifyActions = new List<ActionEntity>();
         private ActionEntity SelectedReclassifyAction;

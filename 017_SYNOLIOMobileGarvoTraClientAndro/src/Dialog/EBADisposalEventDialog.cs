@@ -245,6 +245,11 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog
 			}
 		}
 
+		private void SaveWasteTransferEventConfiguration(Action<SettingConfigurationHelper> callBack)
+		{
+			SYNOLIO.Mobile.Client.Configuration.ConfigurationHelper.WriteConfiguration(callBack);
+		}
+
 		public void UpdateEBASettings()
 		{
 			if (!IsJobDisposal)

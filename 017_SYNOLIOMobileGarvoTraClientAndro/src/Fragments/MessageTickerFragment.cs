@@ -6,10 +6,11 @@ using Android.Views;
 using Android.Widget;
 using SYNOLIO.Mobile.GarvoTra.Entity;
 using Fragment = AndroidX.Fragment.App.Fragment;
-using View = Android.Views.View;
 
 namespace SYNOLIO.Mobile.Client.Android.Widgets
 {
+    using View = global::Android.Views.View;
+
     /// <summary>
     /// One scrolling line with the content of the unread messages; a tap goes to the host activity.
     /// </summary>

@@ -26,7 +26,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Collection.Route
         Callout = Callouts,
         TabCallouts = Callouts,
         Exclusion = Exclusions,
-        TabCollections = Camera
+        TabCollections = Camera,
+        CALLOUT = Callouts
     }
 
     public enum SelectedSubTab
@@ -54,6 +55,10 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Collection.Route
         COLLECTION_MODE = Active,
         Route = Active,
         Camera = Active,
-        Normal = Active
+        Normal = Active,
+        Planner = ReadOnly,
+        NotCollecting = ReadOnly,
+        Execution = Active,
+        Unplanned
     }
 }

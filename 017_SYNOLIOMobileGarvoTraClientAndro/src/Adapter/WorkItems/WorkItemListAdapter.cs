@@ -4,10 +4,10 @@ using Android.Graphics;
 using Android.Views;
 using Android.Widget;
 using AndroidX.RecyclerView.Widget;
-using AndroidX.RecyclerView.Widget.Helper;
 using SYNOLIO.Mobile.GarvoTra.Client.Android.Adapter.WorkItems.ViewHolders;
 using SYNOLIO.Mobile.GarvoTra.Entity;
 using System.Collections.Generic;
+using TimeTracking = SYNOLIO.Mobile.GarvoTra.Entity.TimeTrackingLevel;
 
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Adapter.WorkItems

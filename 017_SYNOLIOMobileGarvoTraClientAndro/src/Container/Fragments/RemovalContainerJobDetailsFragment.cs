@@ -1,4 +1,3 @@
-using SYNOLIO.Mobile.GarvoTra.Client.Android.UI;
 using SYNOLIO.Mobile.GarvoTra.Entity;
 using System;
 using System.Collections.Generic;
@@ -7,6 +6,8 @@ using Android.Views;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Container.Fragments
 {
+    using View = global::Android.Views.View;
+
     /// <summary>
     /// Removal wizard host: builds the page list and acts as the context its pages read, forwarding
     /// tip location calls to the activity.

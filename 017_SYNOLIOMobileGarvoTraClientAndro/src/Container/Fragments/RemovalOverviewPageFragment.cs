@@ -3,12 +3,13 @@ using Android.OS;
 using Android.Widget;
 using Android.Content;
 using Android.Views;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.UI;
 using AndroidX.Core.Content;
 using AndroidApp = Android;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Container.Fragments
 {
+    using View = global::Android.Views.View;
+
     /// <summary>
     /// Overview page for removal jobs whose DataContext is the removal wizard fragment rather than
     /// the activity.

@@ -1,11 +1,12 @@
 using Android.OS;
 using Android.Views;
 using SYNOLIO.Mobile.GarvoTra.Client.Android.Container.Adapter;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.UI;
 using AndroidApp = Android;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Container.Fragments
 {
+    using View = global::Android.Views.View;
+
     /// <summary>
     /// Review page for removal jobs, reading removal data from the parent wizard fragment.
     /// </summary>

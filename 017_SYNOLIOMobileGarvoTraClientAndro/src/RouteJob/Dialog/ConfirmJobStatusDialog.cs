@@ -83,9 +83,6 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Dialog
                     case EventEntityTypeEnum.Complained:
                         frag.Message = context.Resources.GetString(Resource.String.RouteJobStatusWaitingForComplaintMessage);
                         break;
-                    case EventEntityTypeEnum.Completed:
-                        frag.Message = context.Resources.GetString(Resource.String.RouteJobStatusCompletedMessage);
-                        break;
                     case EventEntityTypeEnum.Canceled:
                         frag.Message = context.Resources.GetString(Resource.String.RouteJobStatusCanceledMessage);
                         break;

@@ -1,8 +1,6 @@
 using Android.Widget;
 
-using SYNOLIO.Mobile.GarvoTra.Client.Services.WorkItems;
 using SYNOLIO.Mobile.GarvoTra.Entity;
-using AndroidX.AppCompat.Content.Res;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Adapter.WorkItems.Providers;
 

@@ -11,7 +11,7 @@ using View = global::Android.Views.View;
 /// <summary>
 /// Common base for work-list rows: holds the view's Context and shared show/hide helpers.
 /// </summary>
-public abstract class BaseItemViewHolder : RecyclerView.ViewHolder
+public abstract class BaseItemViewHolder : AndroidX.RecyclerView.Widget.RecyclerView.ViewHolder
 {
     protected Context Context { get; }
 

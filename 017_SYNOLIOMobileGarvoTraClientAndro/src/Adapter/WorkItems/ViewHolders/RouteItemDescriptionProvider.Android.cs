@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using SYNOLIO.Mobile.GarvoTra.Entity;
-using SYNOLIO.Mobile.GarvoTra.Entity.ContainerWorkEntity;
+using static SYNOLIO.Mobile.GarvoTra.Entity.ContainerWorkEntity;
 using Android.Content;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Adapter.WorkItems.ViewHolders;

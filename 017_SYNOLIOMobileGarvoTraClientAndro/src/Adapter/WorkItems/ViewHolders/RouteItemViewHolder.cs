@@ -4,7 +4,6 @@ using System.Linq;
 using SYNOLIO.Mobile.Client.Android.Animation;
 using SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog;
 using SYNOLIO.Mobile.Client.Android.Mvvm;
-using SYNOLIO.Mobile.Client.Assistance;
 using SYNOLIO.Mobile.GarvoTra.Client.Android.Adapter.WorkItems.Providers;
 using SYNOLIO.Mobile.GarvoTra.Client.Android.Util;
 using SYNOLIO.Mobile.GarvoTra.Client.Collection.Route;

@@ -5,12 +5,9 @@ using SYNOLIO.Mobile.GarvoTra.Client;
 using SYNOLIO.Mobile.GarvoTra.Client.Android;
 using SYNOLIO.Mobile.GarvoTra.Client.Android.Adapter.WorkItems;
 using SYNOLIO.Mobile.GarvoTra.Client.Android.Adapter.WorkItems.Providers;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Utilities;
-using SYNOLIO.Mobile.GarvoTra.Client.Services.WorkItems;
 using SYNOLIO.Mobile.GarvoTra.Entity;
 using Autofac;
 
-using static SYNOLIO.Mobile.GarvoTra.Client.Android.WorkItemAdapter;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Adapter.WorkItems.ViewHolders;
 

@@ -5,6 +5,7 @@ using Android.Views;
 using Android.Widget;
 using SYNOLIO.Mobile.GarvoTra.Client.Android.Util;
 using SYNOLIO.Mobile.GarvoTra.Client.Collection.Route;
+using SYNOLIO.Mobile.GarvoTra.Entity;
 using Button = Android.Widget.Button;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Adapter.WorkItems.ViewHolders;
