@@ -28,7 +28,11 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Services
 
             return jobEvent;
         }
-        public EventEntity CreateTimeEvent(RouteJobEntity job, EventEntity jobEvent, DateTime startTime, DateTime? endTime, Action callback)
+
+        public EventEntity CreateAndPostJobEvent(RouteJobEntity job, DateTime timestamp, EventEntityTypeEnum eventType, EventSource source)
+            => CreateAndPostJobEvent(job, timestamp, eventType, null, source);
+
+        public EventEntity CreateTimeEvent(RouteJobEntity job, EventEntity jobEvent, DateTime startTime, DateTime? endTime = null, Action callback = null)
         {
             var timedEvent = new TimedEvent(jobEvent)
             {
@@ -58,7 +62,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Services
             return jobEvent;
         }
 
-        public void UpdateLastTimeEvent(RouteJobEntity job, DateTime endTime, Action callback)
+        public void UpdateLastTimeEvent(RouteJobEntity job, DateTime endTime, Action callback = null)
         {
             // With no timed events nothing is changed, but the job is still saved and the callback
             // still passed on.

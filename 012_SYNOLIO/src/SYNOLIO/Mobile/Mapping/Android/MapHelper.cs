@@ -768,7 +768,7 @@ namespace SYNOLIO.Mobile.Mapping.Android
         /// </summary>
         /// <param name="route"></param>
         /// <param name="isAnimated"></param>
-        public void ZoomToRoute(Route route, bool isAnimated)
+        public void ZoomToRoute(Route route, bool isAnimated = true)
         {
             // No emptiness check here, unlike the other ZoomTo* methods; a route with no waypoints
             // hands an empty list to the camera manager.

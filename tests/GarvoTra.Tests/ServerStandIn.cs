@@ -1,0 +1,51 @@
+using System.IO;
+using System.Diagnostics;
+using System.Net;
+using System.Net.Sockets;
+using System.Runtime.CompilerServices;
+
+namespace GarvoTra.Tests
+{
+    // Starts the server stand-in on a free port with a copy of a data folder; stops it on dispose.
+    public sealed class ServerStandIn : IDisposable
+    {
+        private readonly Process process;
+
+        public ServerStandIn(string sourceData)
+        {
+            DataFolder = Directory.CreateTempSubdirectory("gt-server-").FullName;
+            foreach (var file in Directory.GetFiles(sourceData, "*", SearchOption.AllDirectories))
+            {
+                var target = Path.Combine(DataFolder, Path.GetRelativePath(sourceData, file));
+                Directory.CreateDirectory(Path.GetDirectoryName(target));
+                File.Copy(file, target);
+            }
+
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+
+            var dll = Path.Combine(AppContext.BaseDirectory, "GarvoTra.Server.StandIn.dll");
+            process = Process.Start(new ProcessStartInfo("dotnet", $"\"{dll}\" --data \"{DataFolder}\" --port {port}") { RedirectStandardOutput = true });
+            process.StandardOutput.ReadLine();
+            Url = $"http://127.0.0.1:{port}/GarvoTraService.svc";
+        }
+
+        public static string RepositoryRoot => Path.GetFullPath(Path.Combine(Path.GetDirectoryName(SourceFile()), "../.."));
+
+        public static string ExampleData => Path.Combine(RepositoryRoot, "stubs/Server/data");
+
+        private static string SourceFile([CallerFilePath] string path = null) => path;
+
+        public string Url { get; }
+
+        public string DataFolder { get; }
+
+        public void Dispose()
+        {
+            process.Kill();
+            process.WaitForExit();
+        }
+    }
+}
