@@ -18,7 +18,7 @@ namespace SYNOLIO.Mobile.Client.Android
     /// "RequestId" (a root activity has none), gets the controller for its own view type, completes
     /// the request with it and attaches itself as the controller's view.
     /// </summary>
-    public abstract class MobileActivity : AppCompatActivity, IView, IActivityResultExporter
+    public abstract class MobileActivity : AppCompatActivity, IView, IActivityResultExporter, IBroadcaster
     {
         public const string RequestIdExtra = "RequestId";
 
@@ -99,6 +99,8 @@ namespace SYNOLIO.Mobile.Client.Android
             ActivityComplete?.Invoke(this, args);
             GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(args);
         }
+
+        public IBroadcastController BroadcastController => ApplicationManager.Instance.BroadcastController;
 
         public void Broadcast(IBroadcastMessage message)
         {

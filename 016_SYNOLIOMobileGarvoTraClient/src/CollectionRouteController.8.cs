@@ -365,6 +365,11 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
             base.PerformLogout();
         }
 
+        public void OpenHelperListView()
+        {
+            Broadcast(new ShowControllerMessage<HelperListController>(this, new Dictionary<string, object> { { "RouteId", Route.RouteId } }));
+        }
+
         private void OnShowTruckMovingDialog()
         {
             bool isDemoFeaturesActive = GarvoTraConfigurationCollection.Instance.IsDemoFeaturesActive;

@@ -462,6 +462,12 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
             this.View.ConfigureWorkItemActionBar();
         }
 
+        public Task HideActiveRouteGroup()
+        {
+            OnOpenRouteGroup(null);
+            return Task.CompletedTask;
+        }
+
         private async void AcceptCallouts(List<IRouteItemEntity> callouts, int calloutCount, int? parentGroupId)
         {
             foreach (var callout in callouts)

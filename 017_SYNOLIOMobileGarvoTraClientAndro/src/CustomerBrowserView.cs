@@ -16,7 +16,6 @@ using SYNOLIO.Mobile.Client;
 using SYNOLIO.Mobile.Client.Android;
 using SYNOLIO.Mobile.Client.Android.Widgets;
 using SYNOLIO.Mobile.Client.GPS;
-using SYNOLIO.Mobile.Client.Translations;
 using SYNOLIO.Mobile.Entity;
 using SYNOLIO.Mobile.Entity.Mapping;
 using SYNOLIO.Mobile.Mapping.Android;
@@ -25,6 +24,10 @@ using AndroidX.Core.Content;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 {
+	using Translations = Resource.String;
+	using Geography = SYNOLIO.Location.Geography.Geography;
+	using GPSMaths = SYNOLIO.Mobile.Client.GPS.GPSMaths;
+
 	/// <summary>
 	/// Android activity that hosts the customer site browser: a map fragment plus a sliding search
 	/// pane fragment. Every getter and setter reads or writes the pane's widgets, so they do
@@ -285,7 +288,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 			});
 		}
 
-		public void SetMapVehicleLocation(Geography.Position vehicleLocation)
+		public void SetMapVehicleLocation(SYNOLIO.Location.Geography.Position vehicleLocation)
 		{
 			RunOnUiThread(() =>
 			{

@@ -870,7 +870,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
                 // inflation from replacing the handler.
                 if (!menuItem.ActionView.HasOnClickListeners)
                 {
-                    menuItem.ActionView.Tag = menuItem;
+                    menuItem.ActionView.Tag = (Java.Lang.Object)menuItem;
                     menuItem.ActionView.SetOnClickListener(this);
                 }
             }

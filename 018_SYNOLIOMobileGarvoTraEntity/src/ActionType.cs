@@ -30,6 +30,17 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
         Removal = Remove,
         Delivery = Drop,
         Install = Installation,
-        FlexiblePrePricedCollection = FlexiblePrePriced
+        FlexiblePrePricedCollection = FlexiblePrePriced,
+        Collect = Collection,
+        Deliver = Drop,
+        Pickup = Collection,
+        PickupDelivery = DeliveryAndCollection,
+        Medium = Unspecified,
+        Tip = 15,
+        Other = 16,
+        WayPoint = 17,
+        Refuel = 18,
+        Move = 19,
+        Job = 20
     }
 }

@@ -21,6 +21,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
         Serial = 2,
         Untracked = None,
         Tracked = RFID,
-        TrackedAndSequential = Serial
+        TrackedAndSequential = Serial,
+        TagOnly = RFID,
+        SerialOnly = Serial
     }
 }

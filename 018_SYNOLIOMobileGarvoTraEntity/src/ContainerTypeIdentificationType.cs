@@ -27,6 +27,10 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
         TagNumberOptional = 4,
         SerialNumber = SerialNumberOptional,
         TagId = TagNumberOptional,
-        TagIdMandatory = TagNumberMandatory
+        TagIdMandatory = TagNumberMandatory,
+        SerialOnly = SerialNumberMandatory,
+        TagOnly = TagNumberMandatory,
+        TagOrSerial = 5,
+        TagAndSerial = 6
     }
 }

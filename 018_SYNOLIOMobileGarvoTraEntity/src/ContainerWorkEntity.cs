@@ -97,7 +97,11 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
             IncomingContainer = Delivery,
             OutgoingContainer = Removal,
             Primary = 12,
-            BlockoutContainer = 13
+            BlockoutContainer = 13,
+            Disposal = Tip,
+            Bulk = 14,
+            Destination = 15,
+            Source = 16
         }
 
         /// <summary>

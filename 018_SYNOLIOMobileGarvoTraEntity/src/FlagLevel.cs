@@ -19,6 +19,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
         Critical = 2,
         Orange = Important,
         Red = Critical,
-        Possible = Information
+        Possible = Information,
+        Informational = Information
     }
 }

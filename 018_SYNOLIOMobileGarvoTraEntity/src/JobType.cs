@@ -130,6 +130,17 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
         Reset = 58,
         Withdraw = 59,
         ReplaceBag = 60,
-        Move = 61
+        Move = 61,
+        Deliver = Delivery,
+        ExchangeIn = Exchange,
+        Bulk = 62,
+        Tip = 63,
+        ExchangeOut = 64,
+        Skip = 65,
+        Toilet = 66,
+        Cleansing = 67,
+        BulkTip = 68,
+        Stockpile = 69,
+        Replenishment = 70
     }
 }

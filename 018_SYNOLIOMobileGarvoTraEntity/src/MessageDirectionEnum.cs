@@ -21,6 +21,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
         OutMemory = 4,
         FromDispatcher = OfficeToMobile,
         Incoming = OfficeToMobile,
-        Outbound = MobileToOffice
+        Outbound = MobileToOffice,
+        Inbound = OfficeToMobile,
+        Outgoing = MobileToOffice
     }
 }

@@ -16,6 +16,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
         /// <summary>
         /// The priority of the message is high.
         /// </summary>
-        High = 2
+        High = 2,
+        Low = Normal,
+        Medium = AboveNormal
     }
 }

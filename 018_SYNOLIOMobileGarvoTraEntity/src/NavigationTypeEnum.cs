@@ -11,5 +11,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
         FindOnMap = 0,
         Navigate = 1,
         TurnByTurn = 2,
+        NavigationType = Navigate,
+        TurnByTurnType = TurnByTurn,
+        FindOnMapType = FindOnMap,
     }
 }

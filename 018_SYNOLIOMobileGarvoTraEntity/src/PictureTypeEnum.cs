@@ -49,6 +49,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
     ResourceDisposalCustomerSignature = 10,
     UploadPicture = 11,
     VehicleCheckImage = 12,
-    Picture = Photo
+    Picture = Photo,
+    EventPicture = Photo
 }
 }

@@ -32,6 +32,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
         DangerousGoods = 5,
         Depot = 6,
         Parking = 7,
-        WeighBridge = 8
+        WeighBridge = 8,
+        CurrentPosition = 9
     }
 }

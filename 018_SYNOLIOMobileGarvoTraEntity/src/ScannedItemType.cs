@@ -10,6 +10,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
         /// </summary>
         Unspecified = 0,
         Charge = 1,
-        ContainerTypeMaterialCombination = 2
+        ContainerTypeMaterialCombination = 2,
+        MaterialCombination = ContainerTypeMaterialCombination
     }
 }

@@ -71,6 +71,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
         Tonne = 15,
         KILOGRAM = Kilogram,
         LITRE = Litre,
-        Undefined = None
+        Undefined = None,
+        Barrels = 16,
+        Other = 17
     }
 }

@@ -94,7 +94,12 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
             Schedule = 2,
             Run = 3,
             SiteInspection = 4,
-            ROUTE = Route
+            ROUTE = Route,
+            Crew = 5,
+            Thirdparty = 6,
+            Self = 7,
+            InstantChange = 8,
+            Haulier = 9
         }
 
         public enum VehicleCheckType
@@ -110,7 +115,12 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
             Pre = Start,
             PRE_DEPARTURE = Start,
             PostFinish = End,
-            Post = End
+            Post = End,
+            PreTrip = Start,
+            Routine = Operational,
+            PreCheck = Start,
+            MidCheck = Operational,
+            PostCheck = End
         }
 
         public override int GetId()

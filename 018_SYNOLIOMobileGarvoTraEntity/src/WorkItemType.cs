@@ -39,6 +39,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
         TripEnd = 11,
         Undefined = Unspecified,
         Collection = RouteVisit,
-        Group = RouteGroup
+        Group = RouteGroup,
+        Task = 12
     }
 }

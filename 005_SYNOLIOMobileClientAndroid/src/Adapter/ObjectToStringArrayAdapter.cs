@@ -37,6 +37,11 @@ namespace SYNOLIO.Mobile.Client.Android.Adapter
         /// <param name="context">Context to use</param>
         /// <param name="resourceLayoutId">the layout to use for each item</param>
         /// <param name="items">the items to show and convert</param>
+        public ObjectToStringArrayAdapter(Context context, int resourceLayoutId, IList<T> items, Func<T, string> getDisplayedString, bool emptyItem)
+            : this(context, resourceLayoutId, items, getDisplayedString, emptyItem ? " " : null)
+        {
+        }
+
         public ObjectToStringArrayAdapter(Context context, int resourceLayoutId, IList<T> items, Func<T, string> getDisplayedString, string emptyRowText = null, bool removeLeftPadding = false)
             : base(context, resourceLayoutId, new List<string>())
         {

@@ -10,6 +10,9 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.View
         None,
         Jobs,
         JobsAndMap,
-        Map
+        Map,
+        MapFull = JobsAndMap,
+        MapOnly = Map,
+        ListFull = Jobs
     }
 }

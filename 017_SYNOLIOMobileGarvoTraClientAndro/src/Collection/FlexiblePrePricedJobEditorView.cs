@@ -13,10 +13,8 @@ using SYNOLIO.Mobile.GarvoTra.Client.Android.Collection.Holder;
 using SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog;
 using SYNOLIO.Mobile.GarvoTra.Client.Collection.View;
 using SYNOLIO.Mobile.GarvoTra.Client.View;
-using SYNOLIO.Mobile.GarvoTra.Consolidation;
 using SYNOLIO.Mobile.GarvoTra.Entity;
 using AndroidX.RecyclerView.Widget;
-using SignaturePad;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Collection
 {

@@ -29,6 +29,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Container
         protected List<ActionEntity> Actions { get; } = new List<ActionEntity>();
         protected List<MaterialEntity> Materials { get; } = new List<MaterialEntity>();
         protected List<PaymentTypeEntity> PaymentTypes { get; } = new List<PaymentTypeEntity>();
+        public List<ReasonEntity> NoSignatureReasons { get; } = new List<ReasonEntity>();
 
         protected ContainerTypeEntity SelectedContainerType { get; set; }
         protected ReasonEntity SelectedRepairReason { get; set; }
@@ -109,6 +110,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Container
 
         public void SetNoSignatureReasons(IList<ReasonEntity> noSignatureReasons)
         {
+            NoSignatureReasons.Clear();
+            NoSignatureReasons.AddRange(noSignatureReasons);
         }
 
         public void PlayTagReadSoundNotification()

@@ -38,7 +38,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog
 		protected string Action { get { return this.State.GetString("Action"); } set { State.PutString("Action", value); } }
 		protected string Container { get { return this.State.GetString("Container"); } set { State.PutString("Container", value); } }
 
-		public static EBADisposalEventDialog NewInstance(Activity context, bool isDrivingToDisposal, int siteId, string siteDescription, int materialId, string materialDescription, int parentId, bool isJobDisposal = false, string action = "", string container = "", Guid guid = default(Guid))
+		public static EBADisposalEventDialog NewInstance(Activity context, bool isDrivingToDisposal, int siteId, string siteDescription, int materialId, string materialDescription, int parentId, bool isFromTaskList = false, string action = "", string container = "", Guid guid = default(Guid))
 		{
 			var dialog = new EBADisposalEventDialog();
 
@@ -54,7 +54,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog
 			dialog.MaterialId = materialId;
 			dialog.MaterialDescription = materialDescription;
 			dialog.ParentId = parentId;
-			dialog.IsJobDisposal = isJobDisposal;
+			dialog.IsJobDisposal = isFromTaskList;
 			dialog.Action = action;
 			dialog.Container = container;
 			dialog.SetGuid(guid);
@@ -65,14 +65,14 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog
 		/// Creates a dialog without site, material or GUID; those getters then return null, zero or
 		/// false.
 		/// </summary>
-		public static EBADisposalEventDialog NewInstance(bool isDrivingToDisposal, int parentId, bool isJobDisposal = false, bool isResetJobDisposal = true)
+		public static EBADisposalEventDialog NewInstance(bool showDialog, int parentId, bool isJobDisposal = false, bool isEBAReset = true)
 		{
 			return new EBADisposalEventDialog()
 			{
-				IsDrivingToDisposal = isDrivingToDisposal,
+				IsDrivingToDisposal = showDialog,
 				IsJobDisposal = isJobDisposal,
 				ParentId = parentId,
-				IsResetJobDisposal = isResetJobDisposal
+				IsResetJobDisposal = isEBAReset
 			};
 		}
 

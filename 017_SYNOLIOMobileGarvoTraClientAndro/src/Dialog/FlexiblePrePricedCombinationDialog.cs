@@ -249,7 +249,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog
         /// 0 and nothing is preselected. The context is used for the title and must be the activity
         /// that receives the result.
         /// </summary>
-        public static FlexiblePrePricedCombinationDialog NewInstance(Activity context, JobContainerTypeMaterialCombination containerJobCombination, List<JobContainerTypeMaterialCombination> extraCombinations, List<ContainerTypeEntity> flexiblePrePricedContainers, List<MaterialEntity> flexiblePrePricedMaterials, bool hideActualQuantity, bool isRecordSummaryQuantity = false, MaterialCombinationType materialCombinationType = MaterialCombinationType.PrePriced)
+        public static FlexiblePrePricedCombinationDialog NewInstance(Activity context, JobContainerTypeMaterialCombination containerJobCombination, List<JobContainerTypeMaterialCombination> extraCombinations, List<ContainerTypeEntity> flexiblePrePricedContainers, List<MaterialEntity> flexiblePrePricedMaterials, bool hideActualQuantity = false, bool isRecordSummaryQuantity = false, MaterialCombinationType materialCombinationType = MaterialCombinationType.PrePriced)
         {
             // Checked here so a wrong host fails at creation instead of later at OK, when
             // DataContext casts Activity.

@@ -12,6 +12,7 @@ using Debug = System.Diagnostics.Debug;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Fragments
 {
+    using View = global::Android.Views.View;
     /// <summary>
     /// List adapter for one category of lift events; the items are copied from the confirmation
     /// service whenever the category changes.

@@ -17,6 +17,8 @@ using strings = SYNOLIO.Mobile.GarvoTra.Client.Resources.strings;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Fragments
 {
+    using Fragment = global::AndroidX.Fragment.App.Fragment;
+    using View = global::Android.Views.View;
     /// <summary>
     /// Page listing one category of lift events, where each non-matched row can get a rejection
     /// reason.

@@ -11,6 +11,7 @@ using String = System.String;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Fragments
 {
+    using View = global::Android.Views.View;
     /// <summary>
     /// Dialog that shows one message with a single OK button and cannot be cancelled.
     /// </summary>

@@ -25,6 +25,7 @@ using strings = SYNOLIO.Mobile.GarvoTra.Client.Resources.strings;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Fragments
 {
+    using View = global::Android.Views.View;
     /// <summary>
     /// Page for taking, browsing and deleting the visit's photos within the visit's photo limit.
     /// </summary>

@@ -5,6 +5,8 @@ using AndroidX.Fragment.App;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Fragments
 {
+    using Fragment = global::AndroidX.Fragment.App.Fragment;
+    using View = global::Android.Views.View;
     /// <summary>
     /// Host fragment that leaves setup of its view to callbacks set by the owner.
     /// </summary>

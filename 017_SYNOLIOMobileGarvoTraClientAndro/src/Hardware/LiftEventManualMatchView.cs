@@ -9,9 +9,7 @@ using SYNOLIO.Mobile.GarvoTra.Entity;
 using SYNOLIO.Mobile.Client;
 using SYNOLIO.Mobile.Client.Android;
 using SYNOLIO.Mobile.Client.Android.Mvvm;
-using SYNOLIO.Mobile.Client.Hardware;
 using SYNOLIO.Mobile.Client.View;
-using SYNOLIO.Mobile.Configuration;
 using SYNOLIO.Mobile.Entity;
 using AndroidX.Lifecycle;
 using SYNOLIO.Mobile.GarvoTra.Client.Services;
@@ -19,7 +17,6 @@ using AndroidX.AppCompat.App;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using SYNOLIO.Mobile.GarvoTra.Client.View.Hardware;
 using Android.Runtime;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Hardware

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using SYNOLIO.Location;
+using SYNOLIO.Location.Geography;
 using SYNOLIO.Mobile.GarvoTra.Entity;
 using SYNOLIO.Mobile.Entity.Mapping;
 

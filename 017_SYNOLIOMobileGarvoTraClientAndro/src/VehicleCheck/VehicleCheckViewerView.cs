@@ -323,8 +323,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.VehicleCheck {
                 imagesViewPager.Adapter = new ImageGalleryPagerAdapter(
                     context: this,
                     photos: photos,
-                    emptyMessage: Resources.GetString(Resource.String.no_images_text),
-                    enablePhotoActions: false
+                    progressTextFormat: Resources.GetString(Resource.String.no_images_text),
+                    isReadOnly: true
                 );
             }
 

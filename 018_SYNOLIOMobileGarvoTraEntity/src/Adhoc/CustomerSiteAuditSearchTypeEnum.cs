@@ -26,6 +26,11 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity.Adhoc
         Serial = SerialNumber,
         Location = GPS,
         Street = PreloadedStreets,
-        Name = Customer
+        Name = Customer,
+        SiteID = Customer,
+        SiteName = Tag,
+        SiteNumber = SerialNumber,
+        ByDistanceToCurrentVehicle = GPS,
+        SiteStreet = PreloadedStreets
     }
 }

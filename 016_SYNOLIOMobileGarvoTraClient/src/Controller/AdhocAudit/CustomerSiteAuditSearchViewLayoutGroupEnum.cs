@@ -9,6 +9,9 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Controller.AdhocAudit
     {
         MapAndCustomerSiteAuditSearch,
         Map,
-        CustomerSiteAuditSearch
+        CustomerSiteAuditSearch,
+        ShowAll = MapAndCustomerSiteAuditSearch,
+        ShowMapOnly = Map,
+        ShowSearchOnly = CustomerSiteAuditSearch
     }
 }

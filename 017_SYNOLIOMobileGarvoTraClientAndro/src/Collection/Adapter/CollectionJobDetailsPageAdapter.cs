@@ -6,6 +6,7 @@ using String = Java.Lang.String;
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Collection.Adapter;
 
 using Fragments;
+using Fragment = AndroidX.Fragment.App.Fragment;
 
 /// <summary>
 /// Serves already-built job detail pages as tabs; the list is kept by reference, so changes to it

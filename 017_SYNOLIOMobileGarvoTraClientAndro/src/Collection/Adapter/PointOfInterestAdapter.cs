@@ -8,6 +8,8 @@ using AndroidX.RecyclerView.Widget;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Collection.Adapter
 {
+    using View = global::Android.Views.View;
+
 	/// <summary>
 	/// Recycler adapter for nearby points of interest; clicks report the entity's
 	/// PointOfInterestId, not the row position.

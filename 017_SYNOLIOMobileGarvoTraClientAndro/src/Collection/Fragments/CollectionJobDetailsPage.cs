@@ -11,6 +11,8 @@ using Android.Widget;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Collection.Fragments
 {
+    using Fragment = AndroidX.Fragment.App.Fragment;
+
     /// <summary>
     /// Base for each step of the job pager; the hosting activity supplies the shared job state
     /// through the data context.

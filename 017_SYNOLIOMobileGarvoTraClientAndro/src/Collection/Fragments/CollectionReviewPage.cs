@@ -8,6 +8,8 @@ using System.Linq;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Collection.Fragments
 {
+    using View = global::Android.Views.View;
+
     /// <summary>
     /// Final wizard page that shows the job's details and captured signatures read-only; completing
     /// the job is the only way forward.

@@ -8,6 +8,8 @@ using SYNOLIO.Mobile.GarvoTra.Entity;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Collection.Fragments
 {
+    using View = global::Android.Views.View;
+
     /// <summary>
     /// Wizard page that lists the job's container and material combinations and opens a dialog to
     /// add or edit them.

@@ -11,6 +11,8 @@ using Fragment = AndroidX.Fragment.App.Fragment;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Collection.Fragments
 {
+    using View = global::Android.Views.View;
+
     /// <summary>
     /// Pop-up menu of actions for one selected job. Every option state lives in a Bundle, so the
     /// menu comes back the same after the fragment is recreated.

@@ -9,24 +9,19 @@ using Android.OS;
 using Android.Widget;
 using SYNOLIO.Mobile.GarvoTra.Client;
 using SYNOLIO.Mobile.GarvoTra.Client.Android.Adapter;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Collection.Activities;
 using SYNOLIO.Mobile.GarvoTra.Client.UnitOfMeasure;
 using SYNOLIO.Mobile.GarvoTra.Entity;
 using SYNOLIO.Mobile.Client;
-using SYNOLIO.Mobile.Client.Android.Extensions;
 using SYNOLIO.Mobile.Client.Android.Widgets;
 using Android.Runtime;
 using Android.Views;
 using SYNOLIO.Mobile.Client.Android;
-using SYNOLIO.Mobile.Client.Android.Broadcast;
-using Enumeration = SYNOLIO.Mobile.Extensions.Enumeration;
 using Android.Locations;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Collection.Activities.GPS;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Controls;
-using SYNOLIO.Mobile.Client.Android.Constants;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Collection.Fragments
 {
+    using View = global::Android.Views.View;
+
     /// <summary>
     /// Dialog for recording manual lifts on one route visit. Values that must survive re-creation
     /// live in the State bundle; the callbacks and the lift being edited are plain fields and last

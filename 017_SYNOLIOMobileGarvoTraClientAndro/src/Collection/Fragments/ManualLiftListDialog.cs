@@ -7,7 +7,6 @@ using Android.Content;
 using Android.OS;
 using SYNOLIO.Mobile.GarvoTra.Client.Android.Adapter;
 using SYNOLIO.Mobile.GarvoTra.Entity;
-using SYNOLIO.Mobile.Client.Android.Extensions;
 using SYNOLIO.Mobile.Client.Android.Widgets;
 using SYNOLIO.Mobile.Entity;
 using Java.Lang;

@@ -12,6 +12,8 @@ using Android.Graphics;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Collection.Fragments
 {
+    using View = global::Android.Views.View;
+
     /// <summary>
     /// Offers the host's disposal sites as buttons laid out two per row; tapping one starts
     /// navigation and closes the dialog.

@@ -13,6 +13,8 @@ using AndroidX.RecyclerView.Widget;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Collection.Fragments
 {
+    using View = global::Android.Views.View;
+
     /// <summary>
     /// Lists points of interest in a two-column grid, filtered by type and by description text; the
     /// host must implement IPOINavigationJumpListDialogContext.

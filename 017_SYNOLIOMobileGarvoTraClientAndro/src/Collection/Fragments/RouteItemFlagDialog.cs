@@ -8,12 +8,13 @@ using Android.OS;
 using Android.Views;
 using Android.Widget;
 using SYNOLIO.Mobile.GarvoTra.Entity;
-using SYNOLIO.Mobile.Client.Android.Interfaces;
 using SYNOLIO.Mobile.Client.Android.Widgets;
 using AndroidX.Core.Content;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Collection.Fragments
 {
+    using View = global::Android.Views.View;
+
     /// <summary>
     /// Lists a site's warning flags, most severe first, showing each flag's level, description and
     /// whether it prevents actions.

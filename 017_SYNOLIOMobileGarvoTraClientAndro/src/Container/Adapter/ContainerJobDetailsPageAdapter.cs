@@ -7,6 +7,7 @@ using Java.Lang;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Container.Adapter
 {
+    using Fragment = global::AndroidX.Fragment.App.Fragment;
     /// <summary>
     /// Serves a fixed, prebuilt set of detail page fragments to the pager, using the parent
     /// fragment's child manager so the pages are nested under it.

@@ -15,6 +15,7 @@ using Resource = PELROBEX.Mobile.Android.Resource;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Container.Dialog
 {
+    using View = global::Android.Views.View;
     /// <summary>
     /// Shows the job's charges in a multi-select list. On OK it passes the ids of the ticked
     /// charges to the host activity, which must implement IAddJobChargeContext.

@@ -12,6 +12,7 @@ using Resource = PELROBEX.Mobile.Android.Resource;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Container.Dialog
 {
+    using View = global::Android.Views.View;
     /// <summary>
     /// Edits the actual quantity of one charge. Every field lives in the state Bundle, so it
     /// survives recreation, and the host activity must implement IEditJobChargeContext.

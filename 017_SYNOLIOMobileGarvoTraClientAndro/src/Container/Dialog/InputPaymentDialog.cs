@@ -15,6 +15,7 @@ using Android.Widget;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Container.Dialog
 {
+    using View = global::Android.Views.View;
     /// <summary>
     /// Dialog that takes cash plus up to two cheques against a total charge and hands the result to
     /// the hosting activity on OK. All values live in one bundle so they come back after the

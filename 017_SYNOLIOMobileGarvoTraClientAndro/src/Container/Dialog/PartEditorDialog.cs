@@ -9,6 +9,7 @@ using Android.Widget;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Container.Dialog
 {
+    using View = global::Android.Views.View;
     /// <summary>
     /// Dialog that edits a part quantity next to its planned quantity and raises Saved on confirm.
     /// Values live in Arguments so they survive recreation.

@@ -52,6 +52,20 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Container.Fragments
             return Wizard != null && GetWizardPage<T>(Wizard.CurrentItem) != null;
         }
 
+        protected T GetWizardPage<T>() where T : WizardPagerPage
+        {
+            return (Wizard?.Adapter as ContainerJobDetailsPageAdapter)?.GetPageByType(typeof(T)) as T;
+        }
+
+        protected void AddSignaturePages(IList<ContainerJobDetailsPageFragment> pages)
+        {
+            if (ContainerJob?.CustomerSignatureRequirement != SYNOLIO.Mobile.Entity.RequirementLevelEnum.None)
+                pages.Add(CustomerSignaturePageFragment.NewCustomerSignaturePageInstance(Resources.GetString(Resource.String.containerJobCustomerSignatureTitle)));
+
+            if (ContainerJob?.DriverSignatureRequirement != SYNOLIO.Mobile.Entity.RequirementLevelEnum.None)
+                pages.Add(DriverSignaturePageFragment.NewDriverSignaturePageInstance(Resources.GetString(Resource.String.containerJobDriverSignatureTitle)));
+        }
+
         public Action<ContainerTypeEntity> SelectedContainerTypeChanged { get => DataContext.SelectedContainerTypeChanged; set => DataContext.SelectedContainerTypeChanged = value; }
         public Action<ReasonEntity> SelectedRepairReasonChanged { get => DataContext.SelectedRepairReasonChanged; set => DataContext.SelectedRepairReasonChanged = value; }
         public Action RefreshContainerTypes { get => DataContext.RefreshContainerTypes; set => DataContext.RefreshContainerTypes = value; }

@@ -6,23 +6,16 @@ using Android.OS;
 using Android.Runtime;
 using Android.Views;
 using Android.Widget;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Bindings;
-using SYNOLIO.Mobile.GarvoTra.Client.Clients;
-using SYNOLIO.Mobile.GarvoTra.Client.Utils;
 using SYNOLIO.Mobile.GarvoTra.Client.ViewModels;
 using SYNOLIO.Mobile.GarvoTra.Entity;
 using GalaSoft.MvvmLight.Helpers;
-using Cheque = GarvoTra.Client.FormModel.Warehouse.Container.Container.Cheque;
 using static Android.Views.View;
 using SYNOLIO.Mobile.GarvoTra.Client.Extensions;
-using SYNOLIO.Mobile.GarvoTra.Entity.Constants;
-using SYNOLIO.Mobile.Mapping.Core;
-using SYNOLIO.Mobile.GarvoTra.Client.Domain;
 using AndroidX.Fragment.App;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Container.ContainerJobDatacontexts;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Container.Fragments
 {
+    using View = global::Android.Views.View;
     /// <summary>
     /// Review page for an installation job: installed parts with quantities, charges with units,
     /// payment received against the amount charged, and the docket print button.

@@ -12,6 +12,7 @@ using SYNOLIO.Mobile.GarvoTra.Entity;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Container.Fragments
 {
+    using View = global::Android.Views.View;
 	public class OverviewPageFragment : ContainerJobDetailsPageFragment
 	{
 		private View OverviewContent;

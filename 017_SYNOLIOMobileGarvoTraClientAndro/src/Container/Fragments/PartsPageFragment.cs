@@ -10,6 +10,7 @@ using System.Collections.Generic;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Container.Fragments
 {
+    using View = global::Android.Views.View;
     /// <summary>
     /// Page that lists a job's parts and lets the driver edit each part's quantity through a
     /// dialog.

@@ -4,6 +4,7 @@ using Android.Widget;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Container.Fragments
 {
+    using View = global::Android.Views.View;
     /// <summary>
     /// Overview page that also shows the reclassify button and passes the request up to its parent.
     /// </summary>

@@ -7,6 +7,7 @@ using SYNOLIO.Mobile.Entity;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Container.Fragments
 {
+    using View = global::Android.Views.View;
     /// <summary>
     /// Base page for container scanning. It compares the scanned serial number and tag against the
     /// job's expected values and shows a tick box for each that is checked and enabled only while

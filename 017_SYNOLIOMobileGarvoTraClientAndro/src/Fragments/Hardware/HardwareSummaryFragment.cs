@@ -16,6 +16,7 @@ using SYNOLIO.Mobile.Entity;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Fragments.Hardware
 {
+    using View = global::Android.Views.View;
     /// <summary>
     /// Shows lift-event counts, cumulative weight, stop list version and hardware services link
     /// status. The hosting activity must implement IHardwareSummaryFragmentContext, because the

@@ -59,9 +59,10 @@ namespace Android.Content.Res
         private string Raw(int index) => set?.GetAttributeValue(null, ResourceTable.GetName(attrs[index]));
 
         public string GetString(int index) => ResourceTable.ResolveText(Raw(index));
-        public Java.Lang.ICharSequence GetText(int index) => Raw(index) == null ? null : new Java.Lang.String(GetString(index));
+        public string GetText(int index) => Raw(index) == null ? null : GetString(index);
+        public Java.Lang.ICharSequence GetTextFormatted(int index) => Raw(index) == null ? null : new Java.Lang.String(GetString(index));
         public bool GetBoolean(int index, bool defValue) => bool.TryParse(Raw(index), out var b) ? b : defValue;
-        public int GetColor(int index, int defValue) => Raw(index) == null ? defValue : ResourceTable.ResolveColor(Raw(index));
+        public Android.Graphics.Color GetColor(int index, int defValue) => new Android.Graphics.Color(Raw(index) == null ? defValue : ResourceTable.ResolveColor(Raw(index)));
 
         public Drawable GetDrawable(int index)
         {

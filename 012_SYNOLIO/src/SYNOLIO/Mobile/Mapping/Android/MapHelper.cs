@@ -670,7 +670,7 @@ namespace SYNOLIO.Mobile.Mapping.Android
         /// </summary>
         /// <param name="iMarker">IMarker to be centered</param>
         /// <param name="isAnimated">Whether or not transition will be animated</param>
-        public void ZoomToMarker(IMarker iMarker, bool isAnimated)
+        public void ZoomToMarker(IMarker iMarker, bool isAnimated = true)
         {
             ZoomToMarkers(new List<IMarker>() { iMarker }, isAnimated);
         }
@@ -680,7 +680,7 @@ namespace SYNOLIO.Mobile.Mapping.Android
         /// </summary>
         /// <param name="iMarkers">List of markers to be contained within map's bounds</param>
         /// <param name="isAnimated">Whether or not transition will be animated</param>
-        public void ZoomToMarkers(IList<IMarker> iMarkers, bool isAnimated)
+        public void ZoomToMarkers(IList<IMarker> iMarkers, bool isAnimated = true)
         {
             // Only markers the manager knows about are used; if none of the given markers are
             // known, the camera stays still.

@@ -9,6 +9,9 @@ namespace SYNOLIO.Mobile.Client.View
         OutboundPending,
         OutboundRetrying,
         Sent,
-        OutboundError
+        OutboundError,
+        Active = Inbound,
+        OutboundSent = Sent,
+        OutboundBlocked = OutboundError
     }
 }

@@ -13,6 +13,8 @@ using ElapsedEventArgs = System.Timers.ElapsedEventArgs;
 namespace SYNOLIO.Mobile.GarvoTra.Widgets
 {
     using Timer = System.Timers.Timer;
+    using IOnTouchListener = Android.Views.View.IOnTouchListener;
+    using Resource = SYNOLIO.Mobile.GarvoTra.Client.Android.Resource;
 
 	/// <summary>
 	/// Hold-to-confirm button: a progress bar grows while the finger is held, and Press fires after
