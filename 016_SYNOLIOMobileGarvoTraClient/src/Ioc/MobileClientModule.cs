@@ -5,6 +5,8 @@ using SYNOLIO.Mobile.GarvoTra.Client.Util;
 using SYNOLIO.Mobile.GarvoTra.Client.HardwareSettings;
 using SYNOLIO.Mobile.Client;
 using SYNOLIO.Mobile.Client.Controller;
+using SYNOLIO.Mobile.Client.Configuration;
+using SYNOLIO.Mobile.Entity;
 using Autofac;
 using GalaSoft.MvvmLight.Messaging;
 
@@ -62,6 +64,15 @@ public class MobileClientModule : Module
         // Resolves to the static ApplicationManager rather than an Autofac-built object.
         builder
             .Register<IApplicationManager>(context => ApplicationManager.Instance);
+
+        // The controllers that edit the configuration take a helper over the working copy of application.config.
+        builder
+            .Register<IConfigurationHelper<GroupedConfigurationSetting>>(context => new SettingConfigurationHelper
+            {
+                ConfigurationFilePath = System.IO.Path.Combine(ApplicationManager.Instance.GetWorkingDirectory(), "application.config"),
+                ConfigurationCollection = ApplicationManager.Instance.GetConfiguration(),
+                TemplateContentFactory = ApplicationManager.Instance.GetConfigurationTemplate
+            });
 
         // A single Messenger, so senders and subscribers share one channel.
         builder

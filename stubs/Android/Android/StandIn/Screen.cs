@@ -184,17 +184,15 @@ namespace Android.StandIn
         {
             var type = intent.ComponentType;
             if (type == null) return null;
-            UiLoop.Post(() =>
+            // The system records a started service at once; its OnCreate and OnStartCommand run later on the UI thread.
+            if (!running.TryGetValue(type, out var service))
             {
-                if (!running.TryGetValue(type, out var service))
-                {
-                    service = (Service)Activator.CreateInstance(type, true);
-                    service.Attach(Screen.Application);
-                    running[type] = service;
-                    service.OnCreate();
-                }
-                service.OnStartCommand(intent, StartCommandFlags.None, ++startId);
-            });
+                service = (Service)Activator.CreateInstance(type, true);
+                service.Attach(Screen.Application);
+                running[type] = service;
+                UiLoop.Post(() => service.OnCreate());
+            }
+            UiLoop.Post(() => service.OnStartCommand(intent, StartCommandFlags.None, ++startId));
             return new ComponentName(Screen.PackageName, type.FullName);
         }
 
