@@ -167,6 +167,7 @@ namespace Android.App
 
         internal void PerformStart()
         {
+            isStopped = false;
             OnStart();
             Screen.Application?.DispatchActivity(c => c.OnActivityStarted(this));
         }
@@ -188,8 +189,13 @@ namespace Android.App
             Screen.Application?.DispatchActivity(c => c.OnActivityPaused(this));
         }
 
+        // An activity that is already stopped is not stopped again.
+        private bool isStopped;
+
         internal void PerformStop()
         {
+            if (isStopped) return;
+            isStopped = true;
             var state = new Bundle();
             OnSaveInstanceState(state);
             Screen.Application?.DispatchActivity(c => c.OnActivitySaveInstanceState(this, state));
