@@ -1,0 +1,55 @@
+using System.Diagnostics;
+using System.IO;
+using Xunit;
+
+namespace GarvoTra.Tests
+{
+    // The app from launch to the home screen, under the Android host, against the server stand-in.
+    public class StartTests
+    {
+        [Fact]
+        public void PersonReachesTheHomeScreenThroughWizardLoginSyncAndVehicle()
+        {
+            using (var server = new ServerStandIn(ServerStandIn.ExampleData))
+            {
+                var output = RunHost(
+                    $"type StartupWizardView_ServerAddress {server.Url}",
+                    "tap StartupWizardView_ServerAddress_Button_TestConnection", "wait 2", "button positive",
+                    "tap StartupWizardView_Button_Next", "button positive", "wait 2",
+                    "tap LoginView_btnLogin",
+                    "type LoginView_txtUsername driver1", "type LoginView_txtPassword wrong", "tap LoginView_btnLogin", "wait 2",
+                    "button positive", "type LoginView_txtPassword collect123", "tap LoginView_btnLogin", "wait 8",
+                    "tap vehiclesListView 0", "tap okButton", "wait 8", "quit");
+
+                Assert.Contains("== GarvoTraLoginView", output);
+                Assert.Contains("Login error", output);
+                Assert.Contains("== VehicleSelectorView", output);
+                Assert.Contains("TRK01", output);
+                Assert.Contains("TRK02", output);
+                Assert.Contains("== WorkItemContainerSelectionView", output);
+            }
+        }
+
+        private static string RunHost(params string[] commands)
+        {
+            var folder = AppContext.BaseDirectory;
+            var data = Directory.CreateTempSubdirectory("gt-app-").FullName;
+            var start = new ProcessStartInfo("dotnet",
+                $"\"{Path.Combine(folder, "AndroidHost.dll")}\" --app \"{folder}\" --data \"{data}\" --assembly \"{Path.Combine(folder, "SYNOLIO.Mobile.GarvoTra.Client.Android.dll")}\"")
+            {
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true
+            };
+            using (var host = Process.Start(start))
+            {
+                var output = host.StandardOutput.ReadToEndAsync();
+                foreach (var command in commands)
+                    host.StandardInput.WriteLine(command);
+                host.StandardInput.Close();
+                Assert.True(host.WaitForExit(180000), "the host did not finish");
+                Assert.True(host.ExitCode == 0, output.Result);
+                return output.Result;
+            }
+        }
+    }
+}
