@@ -501,7 +501,7 @@ namespace SYNOLIO.Mobile.Client
                     // value afterwards; that value is left stored even when persistRequestParams
                     // is false.
                     inboundEntityHandler.InboundRequestParameters = null;
-                    inboundEntityHandler.OnRequestToRequestInbound(this, new RequestInboundEventArgs(tempRequestParams));
+                    inboundEntityHandler.OnRequestToRequestInbound(this, new RequestInboundEventArgs(tempRequestParams, true));
                     inboundEntityHandler.InboundRequestParameters = tempRequestParams;
                     break;
                 default:

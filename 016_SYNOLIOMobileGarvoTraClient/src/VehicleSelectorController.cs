@@ -266,6 +266,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
             try
             {
                 View.InitiateLoadingUI();
+                await vehicleService.SetLoggedInVehicle(asyncBroadcaster, applicationManager, vehicle);
 
                 int? helperLoginRouteId = null;
                 if (mobileConfiguration.IsHelperLoginMode)

@@ -19,7 +19,7 @@ namespace GarvoTra.Tests
                     "tap LoginView_btnLogin",
                     "type LoginView_txtUsername driver1", "type LoginView_txtPassword wrong", "tap LoginView_btnLogin", "wait 2",
                     "button positive", "type LoginView_txtPassword collect123", "tap LoginView_btnLogin", "wait 8",
-                    "tap vehiclesListView 0", "tap okButton", "wait 8", "quit");
+                    "tap vehiclesListView 0", "tap okButton", "wait 8", "select tabs 1", "quit");
 
                 Assert.Contains("== GarvoTraLoginView", output);
                 Assert.Contains("Login error", output);
@@ -27,6 +27,8 @@ namespace GarvoTra.Tests
                 Assert.Contains("TRK01", output);
                 Assert.Contains("TRK02", output);
                 Assert.Contains("== WorkItemContainerSelectionView", output);
+                Assert.Contains("Domestic collection North", output);
+                Assert.Contains("Trade waste schedule", output);
             }
         }
 

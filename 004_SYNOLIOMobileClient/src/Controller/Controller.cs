@@ -221,13 +221,14 @@ namespace SYNOLIO.Mobile.Client.Controller
 
         private void OnViewActivated(object sender, EventArgs e)
         {
-            OnActivated(sender, e);
-
             if (isFirstActivation)
             {
                 isFirstActivation = false;
+                CreateLocationManager();
                 OnFirstActivated(sender, e);
             }
+
+            OnActivated(sender, e);
 
             Activated?.Invoke(this, e);
         }

@@ -1,0 +1,84 @@
+using System.Runtime.ExceptionServices;
+using Android.App;
+using Android.Widget;
+using Android.StandIn;
+using AndroidX.AppCompat.App;
+using SYNOLIO.Mobile.Client.Android.Widgets;
+using Xunit;
+using View = Android.Views.View;
+using ViewGroup = Android.Views.ViewGroup;
+
+namespace GarvoTra.Tests
+{
+    // The Android stand-in's screen and UI loop are static: tests that use them in-process run one at a time.
+    [CollectionDefinition(nameof(AndroidScreen), DisableParallelization = true)]
+    public class AndroidScreen { }
+
+    // A dialog built on MobileDialogFragment, shown from an activity; its buttons are clicked as the host taps them.
+    [Collection(nameof(AndroidScreen))]
+    public class DialogTests
+    {
+        public class PasswordActivity : AppCompatActivity, PasswordInputDialog.IPasswordInputDialogContext
+        {
+            public List<string> Submitted { get; } = new List<string>();
+            public void OnPasswordInputSubmitted(string input) => Submitted.Add(input);
+        }
+
+        [Fact]
+        public void PasswordDialogHandsWhatWasTypedToItsActivityOnOkOnly()
+        {
+            OnUiThread(() =>
+            {
+                Screen.AppAssembly = typeof(PasswordInputDialog).Assembly;
+                if (Screen.Application == null) Screen.StartApplication(typeof(Application));
+                Screen.StartActivity(typeof(PasswordActivity));
+                Pump();
+                var activity = Assert.IsType<PasswordActivity>(Screen.CurrentActivity);
+
+                Dialog Open()
+                {
+                    PasswordInputDialog.NewInstance(activity, "Password").Show(activity.SupportFragmentManager, "password");
+                    Pump();
+                    return Assert.IsAssignableFrom<Dialog>(Screen.Dialogs.Last());
+                }
+
+                var dialog = Open();
+                Find<EditText>(dialog.Window.DecorView, v => true).Text = "secret";
+                Assert.True(Find<Button>(dialog.Window.DecorView, b => b.Text == "Ok").PerformClick());
+                Pump();
+                Assert.Equal(new[] { "secret" }, activity.Submitted);
+                Assert.DoesNotContain(dialog, Screen.Dialogs);
+
+                dialog = Open();
+                Find<EditText>(dialog.Window.DecorView, v => true).Text = "other";
+                Assert.True(Find<Button>(dialog.Window.DecorView, b => b.Text == "Cancel").PerformClick());
+                Pump();
+                Assert.Equal(new[] { "secret" }, activity.Submitted);
+                Assert.DoesNotContain(dialog, Screen.Dialogs);
+                activity.Finish();
+                Pump();
+            });
+        }
+
+        private static void Pump() => UiLoop.Pump(TimeSpan.FromMilliseconds(200), TimeSpan.FromMilliseconds(50));
+
+        private static T Find<T>(View view, Func<T, bool> match) where T : View =>
+            view is T found && match(found) ? found
+            : view is ViewGroup group ? Enumerable.Range(0, group.ChildCount).Select(i => Find(group.GetChildAt(i), match)).FirstOrDefault(v => v != null)
+            : null;
+
+        // The stand-in's UI thread, on a thread of its own so that the test runner's thread keeps its context.
+        private static void OnUiThread(Action body)
+        {
+            Exception failure = null;
+            var thread = new Thread(() =>
+            {
+                UiLoop.Attach();
+                try { body(); } catch (Exception e) { failure = e; }
+            });
+            thread.Start();
+            thread.Join();
+            if (failure != null) ExceptionDispatchInfo.Capture(failure).Throw();
+        }
+    }
+}
