@@ -141,6 +141,7 @@ namespace SYNOLIO.Mobile.Hardware.Services.Integration.Client.Messaging.v1
             {
                 FileData = fileData,
                 ListId = listId,
+                Crc = crc,
                 DeviceId = deviceId
             };
 
