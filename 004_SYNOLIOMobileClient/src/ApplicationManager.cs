@@ -270,7 +270,6 @@ namespace SYNOLIO.Mobile.Client
         // a running sync it closes them at once.
         public void Logout(IController callingController = null)
         {
-            StopHardwareIntegrationManager();
             StopStopListSync();
 
             var isSyncStarted = SyncManager != null && SyncManager.IsStarted;

@@ -52,8 +52,8 @@ namespace SYNOLIO.Mobile.Client.Android
             IController controller = null;
             Broadcast(new GetControllerInstanceForViewTypeMessage(GetType(), c => controller = c));
 
-            request?.SetControllerInstance(controller);
             AssociateWithController(controller);
+            request?.SetControllerInstance(controller);
             OnCreateActivity(savedInstanceState);
         }
 

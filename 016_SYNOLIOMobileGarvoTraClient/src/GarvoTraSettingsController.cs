@@ -19,11 +19,9 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
     public class GarvoTraSettingsController : SettingsController
     {
         /// <summary>
-        /// The base constructor gets null as its third argument, so this controller supplies
-        /// nothing of its own for that dependency. Everything the base needs beyond the broadcast
-        /// controller and toaster must come from the base's own defaults.
+        /// The configuration helper is handed on to the base, which loads and saves the settings through it.
         /// </summary>
-        public GarvoTraSettingsController(IBroadcastController broadcastController, IToaster toaster) : base(broadcastController, toaster, null)
+        public GarvoTraSettingsController(IBroadcastController broadcastController, IToaster toaster, SYNOLIO.Mobile.Client.Configuration.IConfigurationHelper<GroupedConfigurationSetting> configHelper) : base(broadcastController, toaster, configHelper)
         {
         }
 

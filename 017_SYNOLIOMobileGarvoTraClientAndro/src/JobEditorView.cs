@@ -262,7 +262,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
             switch (tabName)
             {
                 case TABNAME_DETAILS:
-                    SupportActionBar.SelectTab(_detailsTab);
+                    // The job page is the first tab; a subclass may replace the generic one there.
+                    SupportActionBar.SelectTab(SupportActionBar.GetTabAt(0));
                     break;
                 case TABNAME_IMAGES:
                     SupportActionBar.SelectTab(_imagesTab);
@@ -302,6 +303,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 
         public virtual void OnTabReselected(ActionBar.Tab tab, FragmentTransaction ft)
         {
+            // Shows the tab's page again, also when it was selected before its fragment existed.
+            OnTabSelected(tab, ft);
         }
 
         public virtual void OnTabUnselected(ActionBar.Tab tab, FragmentTransaction ft)

@@ -52,8 +52,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 
         /// <summary>
         /// Maps each checked view back to a job through the position stored under the JobPosition
-        /// tag. The shown GetView never sets that tag, so it must be set elsewhere before this is
-        /// read.
+        /// tag, which GetView sets on each row it binds.
         /// </summary>
         public JobEntity[] SelectedItems => childCheckableViews.Where(v => v != null && v.Checked)
             .Select(v => items[(int)v.GetTag(Resource.Id.JobPosition)])
@@ -292,6 +291,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
             {
                 CheckableLinearLayout checkableLayout = convertView as CheckableLinearLayout;
                 childCheckableViews.Add(checkableLayout);
+                checkableLayout.SetTag(Resource.Id.JobPosition, position);
 
                 // The first binding of a position records the view's current state. Later bindings
                 // push the remembered state back onto the recycled view.

@@ -185,8 +185,23 @@ namespace AndroidHost
 
         public View Find(string name)
         {
+            if (!ids.ContainsKey(name)) return Roots().Select(root => SearchUnnamed(root, name)).FirstOrDefault(v => v != null) ?? throw new HostError($"no id named {name}, nor an unnamed view of that text on the screen");
             var id = Id(name);
             return Roots().Select(root => Search(root, id)).FirstOrDefault(v => v != null) ?? throw new HostError($"{name} is not on the screen");
+        }
+
+        // A view without an id, as printed with "-": "-" is the first text field, other names a button's text.
+        private View SearchUnnamed(View view, string name)
+        {
+            if (view == null || view.Visibility != ViewStates.Visible) return null;
+            if (view.Id <= 0 && (name == "-" ? view is EditText : view is Button button && button.Text == name)) return view;
+            if (view is not ViewGroup group || IsList(view)) return null;
+            for (int i = 0; i < group.ChildCount; i++)
+            {
+                var found = SearchUnnamed(group.GetChildAt(i), name);
+                if (found != null) return found;
+            }
+            return null;
         }
 
         // The view with this id inside row `row` of a list on the screen.

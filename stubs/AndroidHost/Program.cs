@@ -115,7 +115,7 @@ namespace AndroidHost
             switch (command)
             {
                 case "tap":
-                    if (words.Length < 2) { Click(display.Find(Arg(0))); break; }
+                    if (words.Length < 2 || !int.TryParse(words[^1], out _)) { Click(display.Find(words.Length < 2 ? Arg(0) : rest)); break; }
                     Tap(Arg(0), Number(Arg(1)));
                     break;
                 case "hold":

@@ -14,6 +14,7 @@ namespace SYNOLIO.Mobile.Client.Controller
     {
         private bool isFirstActivation = true;
         private bool isClosed;
+        private bool isActive;
 
         public event EventHandler<ControllerClosedEventArgs> Closed;
         public event EventHandler Activated;
@@ -228,13 +229,21 @@ namespace SYNOLIO.Mobile.Client.Controller
                 OnFirstActivated(sender, e);
             }
 
+            isActive = true;
             OnActivated(sender, e);
 
             Activated?.Invoke(this, e);
         }
 
+        // A controller that closes while its view is active is deactivated first; the view's later pause is then not reported again.
         private void OnViewDeactivated(object sender, EventArgs e)
         {
+            if (!isActive)
+            {
+                return;
+            }
+
+            isActive = false;
             OnDeactivated(sender, e);
             Deactivated?.Invoke(this, e);
         }
@@ -248,6 +257,11 @@ namespace SYNOLIO.Mobile.Client.Controller
             }
 
             isClosed = true;
+            if (isActive)
+            {
+                OnViewDeactivated(sender, e);
+            }
+
             OnClosed(sender, e);
             Closed?.Invoke(this, new ControllerClosedEventArgs(this, CloseResult));
         }

@@ -19,7 +19,7 @@ using FragmentTransaction = AndroidX.Fragment.App.FragmentTransaction;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Street
 {
-    public class StreetJobEditorView : JobEditorView, IStreetJobEditorView
+    public class StreetJobEditorView : JobEditorView, IStreetJobEditorView, IStreetJobContext
     {
         private class JobAdditionalJobsFragment : StreetJobEditorFragment
         {

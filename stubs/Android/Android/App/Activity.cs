@@ -168,6 +168,7 @@ namespace Android.App
         internal void PerformStart()
         {
             isStopped = false;
+            fragmentManager?.ExecutePending();
             OnStart();
             Screen.Application?.DispatchActivity(c => c.OnActivityStarted(this));
         }
@@ -178,6 +179,7 @@ namespace Android.App
         {
             IsResumed = true;
             OnResume();
+            fragmentManager?.DispatchResume();
             OnPostResume();
             Screen.Application?.DispatchActivity(c => c.OnActivityResumed(this));
         }

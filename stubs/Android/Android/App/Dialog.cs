@@ -120,7 +120,8 @@ namespace Android.App
         public Button GetButton(int whichButton) => buttons.TryGetValue(whichButton, out var button) ? button : null;
 
         public void SetMessage(string message) => Message = message;
-        public void SetView(View view) { View = view; SetContentView(view); }
+        // Android installs the view when the dialog is first shown, so a view built into an earlier, never shown dialog is free.
+        public void SetView(View view) { View = view; (view?.Parent as ViewGroup)?.RemoveView(view); SetContentView(view); }
         public void SetIcon(int iconId) => Icon = new Drawable { ResourceId = iconId };
 
         public void SetButton(int whichButton, string text, EventHandler<DialogClickEventArgs> handler)

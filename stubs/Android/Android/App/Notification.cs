@@ -173,6 +173,7 @@ namespace Android.App
     {
         private readonly Activity activity;
         internal readonly List<(Fragment Fragment, int ContainerId, string Tag)> added = new List<(Fragment, int, string)>();
+        internal readonly List<Action> pending = new List<Action>();
 
         internal FragmentManager(Activity activity) { this.activity = activity; }
 
@@ -189,6 +190,17 @@ namespace Android.App
             if (fragment.View != null) activity.FindViewById<ViewGroup>(containerId)?.AddView(fragment.View);
             added.Add((fragment, containerId, tag));
             if (activity.IsResumed) fragment.OnResume();
+        }
+
+        // As Android: committed transactions run at the latest when the activity starts.
+        internal void ExecutePending()
+        {
+            while (pending.Count > 0) { var run = pending[0]; pending.RemoveAt(0); run(); }
+        }
+
+        internal void DispatchResume()
+        {
+            foreach (var entry in added.ToList()) entry.Fragment.OnResume();
         }
 
         internal void Remove(Fragment fragment)
@@ -233,7 +245,8 @@ namespace Android.App
 
         public int Commit()
         {
-            UiLoop.Post(() => { foreach (var operation in operations) operation(); });
+            manager.pending.Add(() => { foreach (var operation in operations) operation(); });
+            UiLoop.Post(manager.ExecutePending);
             return 0;
         }
     }

@@ -103,8 +103,17 @@ namespace Android.Views
             if (name == "requestFocus" || name == "tag") return;
             var child = CreateView(element, parent);
             if (child == parent) return;
+            // As the parent's generateLayoutParams(attrs): the child gets its layout_width / layout_height.
+            child.LayoutParameters ??= new ViewGroup.LayoutParams(LayoutSize(element, "layout_width"), LayoutSize(element, "layout_height"));
             if (child.Parent == null) parent.AddView(child);
             child.FinishInflate();
+        }
+
+        private static int LayoutSize(XElement element, string name)
+        {
+            var value = (string)element.Attribute(XName.Get(name, ResourceTable.AndroidNs));
+            return value == "match_parent" || value == "fill_parent" ? ViewGroup.LayoutParams.MatchParent
+                : int.TryParse(new string((value ?? "").TakeWhile(char.IsDigit).ToArray()), out var size) ? size : ViewGroup.LayoutParams.WrapContent;
         }
 
         private View Instantiate(string tag, IAttributeSet attrs)

@@ -43,7 +43,7 @@ namespace SYNOLIO.Mobile.Client.Controller
         /// </summary>
         private void CloseController(IController controller)
         {
-            if (controller.Parent != null && !(controller.Parent is LoginController<SYNOLIO.Mobile.Client.View.ILoginView>))
+            if (controller.Parent != null && !typeof(SYNOLIO.Mobile.Client.View.ILoginView).IsAssignableFrom(controller.Parent.ViewType))
 			{
                 CloseController(controller.Parent);
 			}

@@ -37,6 +37,20 @@ namespace SYNOLIO.Mobile.Client.Controller
 			this.configHelper = (IConfigurationHelper<GroupedConfigurationSetting>)configHelper ?? new SettingConfigurationHelper();
 		}
 
+		public override void AttachView(T view)
+		{
+			base.AttachView(view);
+			view.Save = OnSave;
+			view.UnlockSettings = OnUnlockSettings;
+
+			// Until the password is given, only the settings that are neither hidden nor password protected are listed.
+			if (Settings == null)
+			{
+				configHelper.Load();
+				Settings = configHelper.GetSettings().Where(s => s.State != SettingStatus.Hidden && !s.IsPasswordProtected).OrderBy(s => s.Name).ToList();
+			}
+		}
+
 		protected virtual void Localize()
 		{
 			foreach (var setting in Settings)

@@ -8,5 +8,7 @@ namespace SYNOLIO.Mobile.Client.View
         void SetIsSettingsLocked(bool isSettingsLocked);
         void SetBluetoothDevices(IList<string> devices);
         IList<GroupedConfigurationSetting> GetSettings();
+        Action Save { get; set; }
+        Action UnlockSettings { get; set; }
     }
 }
