@@ -58,6 +58,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
             viewType.SendMessage += OnSendMessage;
             viewType.ViewMessages += OnViewMessages;
             viewType.Logout += OnLogout;
+            viewType.Close += Close;
         }
 
         protected override void OnInitialised(object sender, EventArgs e)

@@ -26,6 +26,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.View
         Action<ScheduleMessageEntity> SendMessage { get; set; }
         Action ViewMessages { get; set; }
         Action Logout { get; set; }
+        new Action Close { get; set; }
         List<JobEntity> PendingJobs { get; set; }
         List<JobEntity> QueuedJobs { get; set; }
         List<JobEntity> MappableJobs { get; set; }

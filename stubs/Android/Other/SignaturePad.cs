@@ -55,7 +55,7 @@ namespace Xamarin.Controls
             strokes.AddRange(loadedStrokes.Where(s => s != null && s.Length > 0));
         }
 
-        // A tap draws one short stroke across the pad.
+        // A tap draws one stroke across the pad, sampled as a finger's motion events are (60 points).
         public override bool PerformClick()
         {
             if (!Enabled)
@@ -65,7 +65,7 @@ namespace Xamarin.Controls
 
             float width = Width > 0 ? Width : DefaultWidth, height = Height > 0 ? Height : DefaultHeight;
             float y = height * (0.3f + 0.1f * (strokes.Count % 5));
-            strokes.Add(new[] { new PointF(width * 0.2f, y), new PointF(width * 0.5f, y + height * 0.1f), new PointF(width * 0.8f, y) });
+            strokes.Add(Enumerable.Range(0, 60).Select(i => new PointF(width * (0.2f + 0.01f * i), y + height * 0.1f * (float)Math.Sin(i * Math.PI / 59))).ToArray());
             StrokeCompleted?.Invoke(this, EventArgs.Empty);
             return base.PerformClick();
         }

@@ -98,8 +98,8 @@ namespace Android.Widget
             return args.Handled;
         }
 
-        // Taps the row at this position, as a finger would.
-        public bool TapRow(int position) => PerformItemClick(GetChildAt(position), position, GetItemIdAtPosition(position));
+        // Taps the row at this position, as a finger would: a row with its own click listener (e.g. a footer) takes the tap itself.
+        public bool TapRow(int position) => GetChildAt(position) is { HasOnClickListeners: true } row ? row.PerformClick() : PerformItemClick(GetChildAt(position), position, GetItemIdAtPosition(position));
 
         // Rebuilds the row views from the adapter, reusing the old ones as convert views.
         internal virtual void OnDataChanged()
