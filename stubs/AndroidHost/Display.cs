@@ -131,6 +131,8 @@ namespace AndroidHost
                         .Select(i => (i == pager.CurrentItem ? "*" : "") + (pager.Adapter.GetPageTitle(i) ?? i.ToString()))));
                     break;
             }
+            // An unnamed image button is known to a person by its icon: shown by its content description.
+            if (view.Id <= 0 && view is ImageView && !string.IsNullOrEmpty(view.ContentDescription)) parts.Add("icon:" + Q(view.ContentDescription));
             if (view is CompoundButton check) parts.Add(check.Checked ? "[x]" : "[ ]");
             if (!view.Enabled) parts.Add("disabled");
             return parts.Count == 0 ? null : " " + string.Join(" ", parts);
@@ -194,7 +196,7 @@ namespace AndroidHost
         private View SearchUnnamed(View view, string name)
         {
             if (view == null || view.Visibility != ViewStates.Visible) return null;
-            if (view.Id <= 0 && (name == "-" ? view is EditText : view is Button button && button.Text == name)) return view;
+            if (view.Id <= 0 && (name == "-" ? view is EditText : view is Button button && button.Text == name || view is ImageView && view.ContentDescription == name)) return view;
             if (view is not ViewGroup group || IsList(view)) return null;
             for (int i = 0; i < group.ChildCount; i++)
             {
