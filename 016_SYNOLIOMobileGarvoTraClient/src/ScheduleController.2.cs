@@ -8,7 +8,9 @@ using SYNOLIO.Mobile.GarvoTra.Client.Weighing;
 using SYNOLIO.Mobile.GarvoTra.Entity;
 using SYNOLIO.Mobile.Client;
 using SYNOLIO.Mobile.Client.Broadcast.Controller;
+using SYNOLIO.Mobile.Client.Broadcast.Dialog;
 using SYNOLIO.Mobile.Client.Broadcast.Entity;
+using SYNOLIO.Mobile.Client.Request.Dialog;
 using SYNOLIO.Mobile.Entity;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client
@@ -41,10 +43,14 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
             viewType.SelectJob += OnSelectJob;
             viewType.OpenJob += job => OpenJob(job, JobEditorController.Page_Job);
             viewType.OpenJobForImages += job => OpenJob(job, JobEditorController.Page_Images);
+            viewType.CompleteJob += OnCompleteJob;
+            viewType.RejectJob += OnRejectJob;
             viewType.RecordJobStartTime += OnRecordJobStartTime;
             viewType.RecordJobEndTime += OnRecordJobEndTime;
             viewType.FilterJobs += RefreshJobs;
             viewType.StartSchedule += OnStartSchedule;
+            viewType.CompleteSchedule += OnCompleteSchedule;
+            viewType.RejectSchedule += OnRejectSchedule;
             viewType.UnQueueJob += OnUnQueueJob;
             viewType.Resequence += OnResequence;
             viewType.ShowHistory += OnShowHistory;
@@ -144,7 +150,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
 
                 // Jobs are matched on the search text in their description or reference.
                 string filter = View.GetSearchFilter();
-                var openJobs = scheduleJobs.Where(j => j.SendStatus != SendStatusEnum.Complete &&
+                var openJobs = scheduleJobs.Where(j => j.SendStatus != SendStatusEnum.Complete && j.SendStatus != SendStatusEnum.Rejected &&
                     (string.IsNullOrEmpty(filter) || (j.GetDescription() ?? string.Empty).IndexOf(filter, StringComparison.OrdinalIgnoreCase) >= 0)).ToList();
 
                 View.PendingJobs = openJobs.Where(j => !j.QueuedByDriverTimestamp.HasValue).ToList();
@@ -187,6 +193,103 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
             SaveJob(job);
             SaveJobStatus(job, DeviceWorkStatusEntity.DeviceWorkItemStatusType.OnRoute);
             RefreshJobs();
+        }
+
+        private void OnCompleteJob(JobEntity job)
+        {
+            Broadcast(new ShowChoiceDialogMessage(this, Resources.strings.Complete, Resources.strings.AreYouSure, false, choice =>
+            {
+                if (choice == DialogChoice.Yes)
+                {
+                    if (!job.TimeOutCustomerSite.HasValue)
+                    {
+                        job.TimeOutCustomerSite = DateTime.Now;
+                    }
+                    if (job is ContainerJobEntity containerJob)
+                    {
+                        Broadcast(new CompleteEntityMessage<ContainerJobEntity>(containerJob));
+                    }
+                    else if (job is CollectionJobEntity collectionJob)
+                    {
+                        Broadcast(new CompleteEntityMessage<CollectionJobEntity>(collectionJob));
+                    }
+                    SaveJobStatus(job, DeviceWorkStatusEntity.DeviceWorkItemStatusType.Completed);
+                    RefreshJobs();
+                }
+            }, true));
+        }
+
+        private void OnRejectJob(JobEntity job)
+        {
+            var parameters = new Dictionary<string, object>
+            {
+                { "Job", job },
+                { "ReasonCategory", ReasonCategoryEnum.JobRejection },
+                { "CompanyOutletId", job.CompanyOutletId ?? 0 }
+            };
+
+            Broadcast(new ShowControllerMessage<JobReasonSelectorController>(this, parameters, false, (s, e) =>
+            {
+                var reason = e.ControllerResult as ReasonEntity;
+                if (reason != null && reason.ReasonId > 0)
+                {
+                    job.RejectedReasonId = reason.ReasonId;
+                    if (job is ContainerJobEntity containerJob)
+                    {
+                        Broadcast(new RejectEntityMessage<ContainerJobEntity>(containerJob));
+                    }
+                    else if (job is CollectionJobEntity collectionJob)
+                    {
+                        Broadcast(new RejectEntityMessage<CollectionJobEntity>(collectionJob));
+                    }
+                    RefreshJobs();
+                }
+            }));
+        }
+
+        private void OnCompleteSchedule()
+        {
+            Broadcast(new ShowChoiceDialogMessage(this, Resources.strings.CompleteSchedule, Resources.strings.AreYouSure, false, choice =>
+            {
+                if (choice == DialogChoice.Yes)
+                {
+                    if (Schedule is ContainerScheduleEntity containerSchedule)
+                    {
+                        Broadcast(new CompleteEntityMessage<ContainerScheduleEntity>(containerSchedule));
+                    }
+                    else if (Schedule is CollectionScheduleEntity collectionSchedule)
+                    {
+                        Broadcast(new CompleteEntityMessage<CollectionScheduleEntity>(collectionSchedule));
+                    }
+                    Close();
+                }
+            }, true));
+        }
+
+        private void OnRejectSchedule()
+        {
+            var parameters = new Dictionary<string, object>
+            {
+                { "ReasonCategory", ReasonCategoryEnum.ScheduleRejection }
+            };
+
+            Broadcast(new ShowControllerMessage<ReasonSelectorController>(this, parameters, false, (s, e) =>
+            {
+                var reason = e.ControllerResult as ReasonEntity;
+                if (reason != null && reason.ReasonId > 0)
+                {
+                    Schedule.RejectedScheduleReasonId = reason.ReasonId;
+                    if (Schedule is ContainerScheduleEntity containerSchedule)
+                    {
+                        Broadcast(new RejectEntityMessage<ContainerScheduleEntity>(containerSchedule));
+                    }
+                    else if (Schedule is CollectionScheduleEntity collectionSchedule)
+                    {
+                        Broadcast(new RejectEntityMessage<CollectionScheduleEntity>(collectionSchedule));
+                    }
+                    Close();
+                }
+            }));
         }
 
         private void OnUnQueueJob(JobEntity job)

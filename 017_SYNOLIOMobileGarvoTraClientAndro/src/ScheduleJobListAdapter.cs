@@ -129,6 +129,10 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 
             var job = items[position];
 
+            var ibtnRejectPendingJob = convertView.FindViewById(Resource.Id.ibtnRejectPendingJob);
+            ibtnRejectPendingJob.SetTag(Resource.Id.pslQueuedJobRejectAction, item.JobId);
+            ibtnRejectPendingJob.SetOnClickListener((View.IOnClickListener)context);
+
             var txtJobTicketNo = convertView.FindViewById<TextView>(Resource.Id.txtJobTicketNo);
             var txtJobType = convertView.FindViewById<TextView>(Resource.Id.txtJobType);
             var txtJobAddress = convertView.FindViewById<TextView>(Resource.Id.txtJobAddress);

@@ -9,11 +9,15 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.View
         Action<JobEntity> SelectJob { get; set; }
         Action<JobEntity> OpenJob { get; set; }
         Action<JobEntity> OpenJobForImages { get; set; }
+        Action<JobEntity> CompleteJob { get; set; }
+        Action<JobEntity> RejectJob { get; set; }
         Action<JobEntity> RecordJobStartTime { get; set; }
         Action<JobEntity> RecordJobEndTime { get; set; }
         Action<JobEntity> UnQueueJob { get; set; }
         Action FilterJobs { get; set; }
         Action StartSchedule { get; set; }
+        Action CompleteSchedule { get; set; }
+        Action RejectSchedule { get; set; }
         Action Resequence { get; set; }
         Action ShowHistory { get; set; }
         Action OnBreak { get; set; }

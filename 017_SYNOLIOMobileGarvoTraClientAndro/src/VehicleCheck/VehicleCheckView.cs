@@ -251,6 +251,13 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.VehicleCheck
         {
             RunOnUiThread(() =>
             {
+                // The controller calls this on every activation; a new adapter would reopen the
+                // first page with fresh fragments, losing the place and the pages' state.
+                if (Pager.Adapter != null)
+                {
+                    return;
+                }
+
                 bool isStartCheck = vehicleCheck?.CheckType == VehicleCheckEntity.VehicleCheckType.StartOfShift;
 
                 pages.Clear();
