@@ -12,7 +12,7 @@ namespace GarvoTra.Tests
         {
             using (var server = new ServerStandIn(ServerStandIn.ExampleData))
             {
-                var output = RunHost(
+                var output = AndroidHost.Run(
                     $"type StartupWizardView_ServerAddress {server.Url}",
                     "tap StartupWizardView_ServerAddress_Button_TestConnection", "wait 2", "button positive",
                     "tap StartupWizardView_Button_Next", "button positive", "wait 2",
@@ -29,28 +29,6 @@ namespace GarvoTra.Tests
                 Assert.Contains("== WorkItemContainerSelectionView", output);
                 Assert.Contains("Domestic collection North", output);
                 Assert.Contains("Trade waste schedule", output);
-            }
-        }
-
-        private static string RunHost(params string[] commands)
-        {
-            var folder = AppContext.BaseDirectory;
-            var data = Directory.CreateTempSubdirectory("gt-app-").FullName;
-            var start = new ProcessStartInfo("dotnet",
-                $"\"{Path.Combine(folder, "AndroidHost.dll")}\" --app \"{folder}\" --data \"{data}\" --assembly \"{Path.Combine(folder, "SYNOLIO.Mobile.GarvoTra.Client.Android.dll")}\"")
-            {
-                RedirectStandardInput = true,
-                RedirectStandardOutput = true
-            };
-            using (var host = Process.Start(start))
-            {
-                var output = host.StandardOutput.ReadToEndAsync();
-                foreach (var command in commands)
-                    host.StandardInput.WriteLine(command);
-                host.StandardInput.Close();
-                Assert.True(host.WaitForExit(180000), "the host did not finish");
-                Assert.True(host.ExitCode == 0, output.Result);
-                return output.Result;
             }
         }
     }

@@ -1,0 +1,42 @@
+using System.Diagnostics;
+using System.IO;
+using Xunit;
+
+namespace GarvoTra.Tests
+{
+    // Runs the app under the Android host (a process of its own) with the given commands and returns what it printed.
+    internal static class AndroidHost
+    {
+        // From launch to the home screen with vehicle TRK01 chosen.
+        public static string[] ToHomeScreen(string serverUrl) => new[]
+        {
+            $"type StartupWizardView_ServerAddress {serverUrl}",
+            "tap StartupWizardView_ServerAddress_Button_TestConnection", "wait 2", "button positive",
+            "tap StartupWizardView_Button_Next", "button positive", "wait 2",
+            "type LoginView_txtUsername driver1", "type LoginView_txtPassword collect123", "tap LoginView_btnLogin", "wait 8",
+            "tap vehiclesListView 0", "tap okButton", "wait 8"
+        };
+
+        public static string Run(params string[] commands)
+        {
+            var folder = AppContext.BaseDirectory;
+            var data = Directory.CreateTempSubdirectory("gt-app-").FullName;
+            var start = new ProcessStartInfo("dotnet",
+                $"\"{Path.Combine(folder, "AndroidHost.dll")}\" --app \"{folder}\" --data \"{data}\" --assembly \"{Path.Combine(folder, "SYNOLIO.Mobile.GarvoTra.Client.Android.dll")}\"")
+            {
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true
+            };
+            using (var host = Process.Start(start))
+            {
+                var output = host.StandardOutput.ReadToEndAsync();
+                foreach (var command in commands)
+                    host.StandardInput.WriteLine(command);
+                host.StandardInput.Close();
+                Assert.True(host.WaitForExit(180000), "the host did not finish");
+                Assert.True(host.ExitCode == 0, output.Result);
+                return output.Result;
+            }
+        }
+    }
+}
