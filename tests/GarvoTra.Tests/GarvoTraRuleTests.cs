@@ -1,0 +1,89 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using SYNOLIO.Mobile.Client;
+using SYNOLIO.Mobile.Client.Sync;
+using SYNOLIO.Mobile.Client.Sync.Handler;
+using SYNOLIO.Mobile.GarvoTra.Client;
+using SYNOLIO.Mobile.GarvoTra.Entity;
+using Xunit;
+
+namespace GarvoTra.Tests
+{
+    // Records each call as "label:Method"; stands in for the sync manager and the entity handlers.
+    public class Recorder : DispatchProxy
+    {
+        public string Label; public Type Handled; public List<string> Log; public IList<IEntityHandler> Handlers;
+
+        public static T Create<T>(string label, Type handled, List<string> log, IList<IEntityHandler> handlers = null)
+        {
+            var proxy = DispatchProxy.Create<T, Recorder>();
+            var recorder = (Recorder)(object)proxy;
+            recorder.Label = label; recorder.Handled = handled; recorder.Log = log; recorder.Handlers = handlers;
+            return proxy;
+        }
+
+        protected override object Invoke(MethodInfo method, object[] args)
+        {
+            switch (method.Name)
+            {
+                case "GetHandledType": return Handled;
+                case "get_LastStartTime": return DateTime.MaxValue;
+                case "GetEntityHandlers": return Handlers;
+                case "get_InboundRequestParameters": return "stored";
+            }
+            Log.Add(Label + ":" + method.Name);
+            return method.ReturnType.IsValueType && method.ReturnType != typeof(void) ? Activator.CreateInstance(method.ReturnType) : null;
+        }
+    }
+
+    public class GarvoTraRuleTests
+    {
+        [Fact]
+        public void SyncTypeDecidesWhichHandlerPostAndInboundRequestsReach()
+        {
+            var log = new List<string>();
+            var handlers = new List<IEntityHandler>
+            {
+                Recorder.Create<IOutboundEntityHandler<VehicleCheckEntity>>("out", typeof(VehicleCheckEntity), log),       // NonContainerData = Out
+                Recorder.Create<ITwoWayEntityHandler<RouteMessageEntity>>("two", typeof(RouteMessageEntity), log),          // Router = InOut
+                Recorder.Create<IInboundEntityHandler<SystemConfigurationEntity>>("in", typeof(SystemConfigurationEntity), log), // DriverSync = In
+            };
+            var manager = new MobileEntityManager(null, Recorder.Create<ISyncManager>("sync", null, log, handlers));
+
+            manager.Post(new VehicleCheckEntity());
+            Assert.Equal(new[] { "out:GetNextId", "out:AddToOutboundQueue" }, log);
+            Assert.Throws<ArgumentException>(() => manager.SendImmediateInboundRequest(new VehicleCheckEntity(), "p"));
+
+            log.Clear();
+            manager.Post(new RouteMessageEntity());
+            manager.SendImmediateInboundRequest(new RouteMessageEntity(), "p");
+            Assert.Equal(new[] { "two:Post", "two:set_InboundRequestParameters", "two:OnRequestToRequestInbound", "two:set_InboundRequestParameters" }, log);
+
+            log.Clear();
+            Assert.Throws<ArgumentException>(() => manager.Post(new SystemConfigurationEntity()));
+            manager.SendImmediateInboundRequest(new SystemConfigurationEntity(), "p");
+            Assert.Equal(new[] { "in:set_InboundRequestParameters", "in:OnRequestToRequestInbound", "in:set_InboundRequestParameters" }, log);
+        }
+
+        [Fact]
+        public void RouteExpiresAfterItsOwnDaysElseTheConfiguredDaysAndNeverAtMinusOne()
+        {
+            var controller = RuntimeHelpers.GetUninitializedObject(typeof(WorkItemContainerSelectorController));
+            var isRouteExpired = typeof(WorkItemContainerSelectorController).GetMethod("IsRouteExpired", BindingFlags.NonPublic | BindingFlags.Instance);
+            bool Expired(int? days, int daysAgo) => (bool)isRouteExpired.Invoke(controller, new object[] { new CollectionRouteEntity { DaysBeforeExpiry = days, RouteDate = DateTime.UtcNow.AddDays(-daysAgo) } });
+            var configured = GarvoTraConfigurationCollection.Instance.DaysBeforeExpiry;
+            GarvoTraConfigurationCollection.Instance.DaysBeforeExpiry = 5;
+            try
+            {
+                Assert.False(Expired(-1, 100));
+                Assert.True(Expired(2, 3));
+                Assert.False(Expired(2, 1));
+                Assert.True(Expired(null, 6));
+                Assert.False(Expired(null, 4));
+            }
+            finally { GarvoTraConfigurationCollection.Instance.DaysBeforeExpiry = configured; }
+        }
+    }
+}
