@@ -2,7 +2,12 @@
 using System.IO;
 using System.Text.Json;
 using GarvoTra.Server.Wcf.ServiceReference;
+using SYNOLIO.Mobile;
+using SYNOLIO.Mobile.Client.GPS;
 using SYNOLIO.Mobile.Entity;
+using SYNOLIO.Mobile.Entity.Mapping;
+using SYNOLIO.Mobile.GarvoTra.Entity;
+using SYNOLIO.Mobile.GarvoTra.Entity.Adhoc;
 using SYNOLIO.Security;
 
 namespace GarvoTra.Server.StandIn
@@ -47,15 +52,48 @@ namespace GarvoTra.Server.StandIn
         }
 
         // entities/TYPE.xml holds the entities of a type as the client's serialiser writes them. A device that has
-        // notified receipt gets nothing more until the file changes.
+        // notified receipt gets nothing more until the file changes, except the sites a site-audit search asks for.
         public string GetEntitiesAsXml(AuthenticationToken authToken, GetRequestParameters getRequestParameters)
         {
             Authorise(authToken);
             var file = Path.Combine(dataFolder, "entities", getRequestParameters.TypeFullName + ".xml");
             var received = ReceiptFile(getRequestParameters.DeviceGuid, getRequestParameters.TypeFullName);
-            if (!File.Exists(file) || (File.Exists(received) && File.GetLastWriteTimeUtc(received) >= File.GetLastWriteTimeUtc(file)))
+            var criteria = getRequestParameters.AdditionalIdentifier is string xml && xml.Contains("<" + nameof(CustomerSiteAuditSearchCriteria))
+                ? (CustomerSiteAuditSearchCriteria)new CompactSerialiser(typeof(CustomerSiteAuditSearchCriteria)).DeserializeFromXmlString(xml) : null;
+            // The device cleared its sites: the next request sends them all again.
+            if (criteria?.SearchType == CustomerSiteAuditSearchTypeEnum.ClearAuditDataForDevice && File.Exists(received))
+                File.Delete(received);
+            if (!File.Exists(file) || criteria?.SearchType == CustomerSiteAuditSearchTypeEnum.ClearAuditDataForDevice)
+                return null;
+            var sites = criteria == null ? null : SearchSites((CustomerSiteAuditEntity[])new CompactSerialiser(typeof(CustomerSiteAuditEntity[])).DeserializeFromXmlString(File.ReadAllText(file)), criteria);
+            if (sites != null)
+                return new CompactSerialiser(typeof(CustomerSiteAuditEntity[])).SerialiseToXmlString(sites.Take(criteria.AdhocSearchResultMaxResults > 0 ? criteria.AdhocSearchResultMaxResults : int.MaxValue).ToArray());
+            if (File.Exists(received) && File.GetLastWriteTimeUtc(received) >= File.GetLastWriteTimeUtc(file))
                 return null;
             return File.ReadAllText(file);
+        }
+
+        // The sites a search asks for, matched as the client's own local search matches them; null for the requests
+        // that ask for all of them (All, ForSpecificVehicle, StandardSync).
+        private static IEnumerable<CustomerSiteAuditEntity> SearchSites(CustomerSiteAuditEntity[] sites, CustomerSiteAuditSearchCriteria criteria)
+        {
+            bool Has(string value, string text) => value != null && text != null && value.Contains(text, StringComparison.OrdinalIgnoreCase);
+            switch (criteria.SearchType)
+            {
+                case CustomerSiteAuditSearchTypeEnum.Customer:
+                    return sites.Where(s => Has(s.CustomerName, criteria.CustomerDetails) || Has(s.SiteName, criteria.CustomerDetails) || Has(s.AddressLine, criteria.CustomerDetails) || Has(s.AlternativeSearchReference, criteria.CustomerDetails));
+                case CustomerSiteAuditSearchTypeEnum.Tag:
+                    return sites.Where(s => Has(s.Tags, criteria.Tag));
+                case CustomerSiteAuditSearchTypeEnum.SerialNumber:
+                    return sites.Where(s => Has(s.SerialNumbers, criteria.SerialNumber));
+                case CustomerSiteAuditSearchTypeEnum.GPS:
+                    var here = new GPSCoordinate(criteria.GPSLocation_Latitude, criteria.GPSLocation_Longitude);
+                    return sites.Where(s => s.Latitude.HasValue && s.Longitude.HasValue && criteria.GPSRadiusInMetres >= GPSMaths.DistanceInKM(here, new GPSCoordinate(s.Latitude.Value, s.Longitude.Value)) * 1000.0);
+                case CustomerSiteAuditSearchTypeEnum.PreloadedStreets:
+                    return sites.Where(s => s.StreetName == criteria.SearchText);
+                default:
+                    return null;
+            }
         }
 
         public void NotifyReceived(AuthenticationToken authToken, NotifyRequestParameters notifyRequestParameters)
@@ -100,7 +138,7 @@ namespace GarvoTra.Server.StandIn
             var valid = IsValid(authToken);
             return new List<SystemDiagnosticsTestEntity>
             {
-                new SystemDiagnosticsTestEntity { Name = "Mobile service", Description = "Credentials accepted by the server", Result = valid ? TestResultEnum.PASS : TestResultEnum.FAIL, TestType = TestTypeEnum.OnDevice }
+                new SystemDiagnosticsTestEntity { Name = "Mobile service", ResultInformation = valid ? "Credentials accepted by the server" : "Credentials refused by the server", Result = valid ? TestResultEnum.PASS : TestResultEnum.FAIL, TestType = TestTypeEnum.OnDevice }
             };
         }
 
@@ -118,9 +156,16 @@ namespace GarvoTra.Server.StandIn
         public List<RemoteCommand> GetCommands(AuthenticationToken authToken, string deviceId, string lastCommandId)
         {
             Authorise(authToken);
-            var commands = ReadJson("commands.json", new List<RemoteCommand>());
-            var after = commands.FindIndex(c => c.Id == lastCommandId);
-            return commands.Skip(after + 1).Where(c => c.DeviceId == null || c.DeviceId == deviceId).ToList();
+            // The client sends "user:N;device:M", the last user and device commands it ran ("0": none yet).
+            var last = (lastCommandId ?? string.Empty).Split(';').Select(p => p.Split(':', 2)).Where(p => p.Length == 2).ToDictionary(p => p[0], p => p[1]);
+            var commands = ReadJson("commands.json", new List<RemoteCommand>()).Where(c => c.DeviceId == null || c.DeviceId == deviceId).ToList();
+            return After(commands.Where(c => c.IsDeviceCommand).ToList(), last.GetValueOrDefault("device"))
+                .Concat(After(commands.Where(c => !c.IsDeviceCommand).ToList(), last.GetValueOrDefault("user"))).ToList();
+        }
+
+        private static IEnumerable<RemoteCommand> After(List<RemoteCommand> commands, string lastId)
+        {
+            return commands.Skip(commands.FindIndex(c => c.Id == lastId) + 1);
         }
 
         private T ReadJson<T>(string name, T empty)
