@@ -86,10 +86,15 @@ namespace SYNOLIO.Mobile.Client
             }
         }
 
-        // Null returns to the working directory the bootstrapper was built with.
+        // Null returns to the working directory the bootstrapper was built with. A demo being
+        // started works in the new directory on a copy of the working files saved with it.
         public static void ChangeWorkingDirectory(string newWorkingDirectory)
         {
             instance.Unhook();
+            if (newWorkingDirectory != null && instance.IsDemo)
+            {
+                instance.CopyDirectory(System.IO.Path.Combine(GetDemoRootDirectory(), "AppDemos", instance.DemoName), newWorkingDirectory, "Persist");
+            }
             instance.bootstrapper.Reload(newWorkingDirectory);
             instance.Hook();
         }
@@ -385,7 +390,15 @@ namespace SYNOLIO.Mobile.Client
             }
 
             CopyDirectory(GetWorkingDirectory(), demoDirectory, "AppDemos");
-            CopyDirectory(fileSystem.Path.Combine(bootstrapper.PersistentStoragePath, ApplicationVersion), fileSystem.Path.Combine(demoDirectory, "Persist", ApplicationVersion), null);
+            var demoPersistDirectory = fileSystem.Path.Combine(demoDirectory, "Persist", ApplicationVersion);
+            CopyDirectory(fileSystem.Path.Combine(bootstrapper.PersistentStoragePath, ApplicationVersion), demoPersistDirectory, null);
+
+            // The demo picker signs in with the demo's first sign-in record: the user logged in now.
+            var demoData = new LocalDataManager(BroadcastController, demoPersistDirectory);
+            if (!string.IsNullOrEmpty(LoggedInUsername) && demoData.GetList<AppTypeData>(AppData.AppTypeData.ToString()).Count == 0)
+            {
+                demoData.RefreshList(AppData.AppTypeData.ToString(), new List<AppTypeData> { new AppTypeData { LoginDetails = LoggedInUsername, DevicePin = DeviceName } });
+            }
 
             onComplete?.Invoke();
         }

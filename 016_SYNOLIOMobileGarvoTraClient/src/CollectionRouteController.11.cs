@@ -102,12 +102,10 @@ public partial class CollectionRouteController : GarvoTraBaseController<ICollect
 
             IList<RouteVisitEntity> visits = GetWorkItems(workItems => workItems.GetMatchableVisits());
 
-            // When no id is requested, -1 is used so that no visit matches and the toast below is
-            // shown.
-            int requestedId = request.RouteVisitId ?? -1;
-            var selectedVisit = visits.FirstOrDefault(x => x.GetId() == requestedId);
+            // When no id is requested, no visit is selected and the viewer shows the whole route.
+            var selectedVisit = visits.FirstOrDefault(x => x.GetId() == request.RouteVisitId);
 
-            if (selectedVisit == null)
+            if (request.RouteVisitId != null && selectedVisit == null)
             {
                 Toaster.ShowToast(strings.LiftEventViewer_CannotOpenForThisItem);
                 return;

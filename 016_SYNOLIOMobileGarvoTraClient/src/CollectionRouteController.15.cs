@@ -365,8 +365,6 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
 
         private void OnResequence()
         {
-            // Every work item is cast to RouteJobEntity; any item of another type becomes null in
-            // the list.
             if (WorkItems.Count > 0)
             {
                 IList<RouteJobEntity> routeJobs = new List<RouteJobEntity>();
@@ -376,7 +374,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
 
                 foreach (var workItem in WorkItems)
                 {
-                    routeJobs.Add(workItem as RouteJobEntity);
+                    if (workItem is RouteJobEntity)
+                        routeJobs.Add(workItem as RouteJobEntity);
                 }
 
                 // Only open items that are not callouts take part in resequencing.

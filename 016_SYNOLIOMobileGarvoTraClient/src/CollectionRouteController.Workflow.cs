@@ -28,13 +28,13 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
         private void OnConfirmStartTrip(IWorkItemEntity workItem, RouteGroupEntity routeGroup)
         {
             // Trip start handling runs only with smart tracking enabled. Any other work item type
-            // than Trip or Haul also ends here without effect.
+            // than Trip (a route group) or Haul also ends here without effect.
             if (!IsSmartTrackingEnabled)
             {
                 return;
             }
 
-            if (workItem.WorkItemType == WorkItemType.Trip)
+            if (workItem.WorkItemType == WorkItemType.Trip || workItem.WorkItemType == WorkItemType.RouteGroup)
             {
                 var tripId = ((RouteGroupEntity)workItem).RouteGroupId;
             }

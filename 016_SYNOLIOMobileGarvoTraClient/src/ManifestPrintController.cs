@@ -84,7 +84,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
                 View.SetJob(Job);
                 // The schedule is loaded without waiting. PrintLabels uses its date only when
                 // Job.JobDate has no value.
-                Broadcast(new GetEntityByIdMessage<ScheduleEntity>(Job.ScheduleId, false, (schedule) =>
+                Broadcast(new GetEntityByIdMessage<CollectionScheduleEntity>(Job.ScheduleId, false, (schedule) =>
                 {
                     Schedule = schedule;
                 }));

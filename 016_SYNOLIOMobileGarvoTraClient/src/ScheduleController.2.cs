@@ -52,6 +52,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
             viewType.CompleteSchedule += OnCompleteSchedule;
             viewType.RejectSchedule += OnRejectSchedule;
             viewType.UnQueueJob += OnUnQueueJob;
+            viewType.SaveAndPostJobs += OnSaveAndPostJobs;
             viewType.Resequence += OnResequence;
             viewType.ShowHistory += OnShowHistory;
             viewType.OnBreak += OnStartBreak;
@@ -83,7 +84,10 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
                     if (syscptn.Name.Trim() == SystemConfigurationEntity.Key_MobileJobDocketPrinting)
                     {
                         MobileJobDocketPrinting = syscptn.Value.ToLower() == Boolean.TrueString.ToLower();
-                        break;
+                    }
+                    else if (syscptn.Name.Trim() == SystemConfigurationEntity.Key_MobileAcceptedWorkItemGracePeriod && int.TryParse(syscptn.Value, out var gracePeriod))
+                    {
+                        View.QueuedJobGracePeriod = gracePeriod;
                     }
                 }
             }));
@@ -97,6 +101,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
             base.OnActivated(sender, e);
 
             RefreshJobs();
+            OnSaveAndPostJobs();
             RefreshMessages();
         }
 
@@ -290,6 +295,31 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
                     Close();
                 }
             }));
+        }
+
+        /// <summary>
+        /// Completes and sends the queued jobs whose grace period has passed; with no grace period,
+        /// as soon as the driver queues them.
+        /// </summary>
+        private void OnSaveAndPostJobs()
+        {
+            var dueJobs = (View.QueuedJobs ?? new List<JobEntity>()).Where(j => (int)(DateTime.Now - j.QueuedByDriverTimestamp.Value).TotalSeconds >= View.QueuedJobGracePeriod).ToList();
+            foreach (var job in dueJobs)
+            {
+                if (job is ContainerJobEntity containerJob)
+                {
+                    Broadcast(new CompleteEntityMessage<ContainerJobEntity>(containerJob));
+                }
+                else if (job is CollectionJobEntity collectionJob)
+                {
+                    Broadcast(new CompleteEntityMessage<CollectionJobEntity>(collectionJob));
+                }
+                SaveJobStatus(job, DeviceWorkStatusEntity.DeviceWorkItemStatusType.Completed);
+            }
+            if (dueJobs.Any())
+            {
+                RefreshJobs();
+            }
         }
 
         private void OnUnQueueJob(JobEntity job)

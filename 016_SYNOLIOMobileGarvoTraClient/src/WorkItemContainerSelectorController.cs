@@ -333,6 +333,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
             //Retrieve information about the logged in Sys User
             this.InventoryValidationListHelper = new InventoryValidationListHelper(BroadcastController);
             this.loggedInUser = LoggedInUserHelper.GetLoggedInUser(this);
+            this.RefreshVehicles();
             this.crashReportService.Clear();
         }
 
@@ -804,7 +805,11 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
                             (sender, arg) =>
                             {
                                 isVehicleChecksOpen = false;
-                                isScheduleOpen = false;
+                                isScheduleOpen = arg.ControllerResult is true;
+                                if (isScheduleOpen)
+                                {
+                                    OpenScheduleController(schedule);
+                                }
                             }));
                     }
                 }

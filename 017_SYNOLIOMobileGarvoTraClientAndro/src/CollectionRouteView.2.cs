@@ -241,11 +241,13 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
             switch (v.Id)
             {
                 case Resource.Id.rejectOption:
+                case Resource.Id.rejectCalloutButton:
                     ShowRejectCalloutReasonSelector?.Invoke();
                     break;
 
                 case Resource.Id.rejectRouteGroup:
                 case Resource.Id.RejectTripItemWrapperView:
+                case Resource.Id.trip_reject_button:
                     // The view must carry a boxed int under this tag key. A missing tag or one of
                     // another type makes the cast throw, and OnClick reports it.
                     var routeGroupId = (int)v.GetTag(Resource.Id.rejectRouteGroupId);
@@ -268,6 +270,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
                     break;
 
                 case Resource.Id.StartTripItemWrapperView:
+                case Resource.Id.trip_start_button:
                     {
                         var startTripId = (int)v.GetTag(Resource.Id.StartTripItemId);
                         // FirstOrDefault gives null when no work item has this id, and the null is
@@ -281,6 +284,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
                     break;
                 
                 case Resource.Id.CompleteRouteGroupItemWrapperView:
+                case Resource.Id.trip_complete_button:
                 {
                     var completeTripId = (int)v.GetTag(Resource.Id.CompleteRouteGroupItemId);
                     // Only route groups are searched, so an id belonging to any other kind of work
@@ -294,6 +298,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
                 }
 
                 case Resource.Id.lifts_report_next_step_button:
+                case Resource.Id.matchedLiftCounts:
                     {
                         if (RequestLiftEventViewerController == null)
                         {
@@ -314,6 +319,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
                     }
                     
                 case Resource.Id.containers_icon:
+                case Resource.Id.routeItemDetails:
                     {
                         // The cast with "as" gives null when the selected item is not a route
                         // visit, and that null goes to the dialog.
@@ -324,6 +330,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
                     }
 
                 case Resource.Id.routeImageIcon:
+                case Resource.Id.workitem_cameraButton:
                     if (ViewModel.SelectedWorkItem != null)
                     {
                         {
@@ -339,6 +346,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
                     break;
                 
                 case Resource.Id.route_additional_extra:
+                case Resource.Id.workitem_extrasButton_layout:
                 {
                     if (RequestAdditionalExtraUI != null)
                     {

@@ -7,7 +7,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 	/// Disposal-site version of the weighing event screen, supplying its own strings and layout
 	/// visibility.
 	/// </summary>
-	public class DisposalEventView : BaseDisposalEventView
+	public class DisposalEventView : BaseDisposalEventView, SYNOLIO.Mobile.GarvoTra.Client.View.IDisposalTripView
 	{
 		protected override Weighing.WeighingResourceIds ResourceIds => new Weighing.WeighingResourceIds
 		{

@@ -120,6 +120,7 @@ public class GarvoTraPermissionsView : AppPermissionsView
         // of the app.
         if (service.HasCriticalCrash())
         {
+            ((ApplicationEntry)Application).ReInitialiseAppManagerIfNeeded();
             StartActivity(typeof(ErrorReportView));
             Finish();
         }

@@ -94,6 +94,11 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
             var viewLeftMargin = convertView.FindViewById<global::Android.Views.View>(Resource.Id.IMViewLeftMargin);
             viewLeftMargin.SetTag(2131362757, labels[position].ManifestLabelId);
             viewLeftMargin.SetOnClickListener(_context as global::Android.Views.View.IOnClickListener);
+            foreach (var rowButton in new[] { convertView.FindViewById<global::Android.Views.View>(Resource.Id.joe_row_edit), convertView.FindViewById<global::Android.Views.View>(Resource.Id.joe_row_delete) })
+            {
+                rowButton.SetTag(2131362757, labels[position].ManifestLabelId);
+                rowButton.SetOnClickListener(_context as global::Android.Views.View.IOnClickListener);
+            }
 
             return convertView;
         }

@@ -29,7 +29,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
     /// job kind creates) and a "photos" tab, under a bar with the job status and its timer.
     /// </summary>
     public abstract class RouteJobView : MobileActionBarActivity, IRouteJobView, IRouteJobContext, ActionBar.ITabListener,
-        RouteJobOdometerDialog.IOdometerDialogContext, EBADisposalEventDialog.IEBADisposalEventDialogContext
+        RouteJobOdometerDialog.IOdometerDialogContext, EBADisposalEventDialog.IEBADisposalEventDialogContext, global::Android.Views.View.IOnClickListener
     {
         private const string TabDetails = "details";
         private const string TabPhotos = "photos";
@@ -82,6 +82,9 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
         public Func<ImageFile, Task> DeletePhoto { get; set; }
         public Action Complete { get; set; }
         public Action Reclassify { get; set; }
+
+        /// <summary>The overview page's reclassify button: the driver confirms the new type in the dialog, whose OK invokes Reclassify.</summary>
+        public void OnClick(global::Android.Views.View v) => RouteJobReclassifyDialog.NewInstance(this, RouteJob.JobType == JobType.Empty ? JobType.Delivery : JobType.Pickup).Show(SupportFragmentManager, "RouteJobReclassifyDialog");
         public Action<string> BarcodeScanComplete { get; set; }
         public Action<string> LogDiagnostic { get; set; }
         public Action ClearCustomerSignature { get; set; }

@@ -19,6 +19,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 	public class RouteTabFragment : Fragment
 	{
 		private ListView routeListView;
+		private Binding vehicleBinding;
 
 		private WorkItemContainerSelectorController ViewModel => ((WorkItemContainerSelectionView)Activity).ViewModel;
 
@@ -37,7 +38,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 			routeListView.ItemClick += (s, e) => ViewModel.SelectedRoute = ViewModel.Routes[e.Position];
 
 			var vehicleButton = routesView.FindViewById<Button>(Resource.Id.routeSelectVehicleButton);
-			vehicleButton.Text = ViewModel.SelectedVehicle == null ? GetString(Resource.String.select_vehicle) : GetVehicleDisplayIdentifier(ViewModel.SelectedVehicle);
+			vehicleBinding = this.SetBinding(() => ViewModel.SelectedVehicle).WhenSourceChanges(() =>
+				vehicleButton.Text = ViewModel.SelectedVehicle == null ? GetString(Resource.String.select_vehicle) : GetVehicleDisplayIdentifier(ViewModel.SelectedVehicle));
 			vehicleButton.SetCommand("Click", ViewModel.SelectVehicleCommand);
 			routesView.FindViewById<Button>(Resource.Id.routeRefreshButton).SetCommand("Click", ViewModel.RefreshCommand);
 

@@ -13,7 +13,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
         LeftOnSite = 2,
         Pick = 3,
         PrePriced = 4,
-        Step = 5,
+        Step = Pick,
         Load = Step
     }
 }

@@ -18,7 +18,7 @@ namespace AndroidHost
     internal sealed class Display
     {
         private readonly Dictionary<int, string> names = new();
-        private readonly Dictionary<string, int> ids = new(StringComparer.OrdinalIgnoreCase);
+        private readonly Dictionary<string, int> ids = new();
 
         // Id names from the app's _Microsoft.Android.Resource.Designer.ResourceConstant.Id, and android:NAME for the platform's.
         public Display(Assembly app)
@@ -185,22 +185,22 @@ namespace AndroidHost
             else if (top == null && Screen.CurrentActivity != null) yield return Screen.CurrentActivity.Window.DecorView;
         }
 
-        public View Find(string name)
+        public View Find(string name, Func<View, bool> unnamed = null)
         {
-            if (!ids.ContainsKey(name)) return Roots().Select(root => SearchUnnamed(root, name)).FirstOrDefault(v => v != null) ?? throw new HostError($"no id named {name}, nor an unnamed view of that text on the screen");
+            if (!ids.ContainsKey(name)) return Roots().Select(root => SearchUnnamed(root, name, unnamed ?? (v => v is EditText))).FirstOrDefault(v => v != null) ?? throw new HostError($"no id named {name}, nor an unnamed view of that text on the screen");
             var id = Id(name);
             return Roots().Select(root => Search(root, id)).FirstOrDefault(v => v != null) ?? throw new HostError($"{name} is not on the screen");
         }
 
-        // A view without an id, as printed with "-": "-" is the first text field, other names a button's text.
-        private View SearchUnnamed(View view, string name)
+        // A view without an id, as printed with "-": "-" is the first text field (or other kind asked for), other names a button's text.
+        private View SearchUnnamed(View view, string name, Func<View, bool> unnamed)
         {
             if (view == null || view.Visibility != ViewStates.Visible) return null;
-            if (view.Id <= 0 && (name == "-" ? view is EditText : view is Button button && button.Text == name || view is ImageView && view.ContentDescription == name)) return view;
+            if (view.Id <= 0 && (name == "-" ? unnamed(view) : view is Button button && button.Text == name || view is ImageView && view.ContentDescription == name)) return view;
             if (view is not ViewGroup group || IsList(view)) return null;
             for (int i = 0; i < group.ChildCount; i++)
             {
-                var found = SearchUnnamed(group.GetChildAt(i), name);
+                var found = SearchUnnamed(group.GetChildAt(i), name, unnamed);
                 if (found != null) return found;
             }
             return null;

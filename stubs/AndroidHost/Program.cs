@@ -8,14 +8,17 @@
 //     tap ID [ROW]      click a view, a list row, or the view ID inside row ROW of a list
 //     hold ID SECONDS   press and hold a view (touch down, wait, touch up)
 //     type ID TEXT      set the text of a text field        check ID    tap a check box / switch / radio button
-//     select ID ROW     choose a spinner item, list row, radio group button or pager page; `select tabs ROW` picks a tab
+//     select ID ROW     choose a spinner item, list row, radio group button or pager page; `select tabs ROW` picks a tab,
+//                       `select - ROW` an item of the first spinner with no id
+//     enter ID [ACTION] the keyboard's Enter key (no ACTION) or action key (search, go, done, next, send) on a text field
 //     menu ID           an item of the open popup menu, else of the options menu (ID: id name or title)
 //     button positive|negative|neutral   a button of the top alert dialog
 //     back | wait SECONDS | screen | scan TEXT (the next barcode scan) | location LAT LON | quit
-//   Exits 0 on quit or end of input, 1 when the app throws out of the UI loop (the exception is printed).
+//   Exits 0 on quit or end of input, 1 when the app crashes (an exception no handler took; the exception is printed).
 using System.Globalization;
 using System.IO;
 using System.Reflection;
+using System.Runtime.ExceptionServices;
 using Android.App;
 using Android.StandIn;
 using Android.Views;
@@ -54,7 +57,12 @@ namespace AndroidHost
             catch (Exception e)
             {
                 while (e is TargetInvocationException && e.InnerException != null) e = e.InnerException;
-                Console.WriteLine("!! the app threw: " + e);
+                var crash = "!! the app crashed: " + e;
+                // As on Android, an exception no handler took ends the app, after its AppDomain.UnhandledException handlers ran.
+                if (e is not HostError)
+                    try { ExceptionHandling.RaiseAppDomainUnhandledExceptionEvent(e); }
+                    catch (Exception) { }
+                Console.WriteLine(crash);
                 code = 1;
             }
             Console.Out.Flush();
@@ -102,6 +110,10 @@ namespace AndroidHost
                     Console.WriteLine("! " + e.Message);
                     continue;
                 }
+                catch (Exception e) when (Android.Runtime.AndroidEnvironment.RaiseUnhandled(e))
+                {
+                    // An exception thrown in a tap or menu handler goes to the app's handler first, as in the UI loop.
+                }
                 Settle();
                 Console.Write(display.Print());
             }
@@ -140,6 +152,12 @@ namespace AndroidHost
                     break;
                 case "select":
                     Select(Arg(0), Number(Arg(1)));
+                    break;
+                case "enter":
+                    if (display.Find(Arg(0)) is not TextView editor) throw new HostError($"{words[0]} is not a text field");
+                    var action = words.Length < 2 ? Android.Views.InputMethods.ImeAction.Unspecified
+                        : Enum.TryParse<Android.Views.InputMethods.ImeAction>(words[1], true, out var a) ? a : throw new HostError("enter ID [search|go|done|next|send]");
+                    editor.OnEditorAction(action);
                     break;
                 case "menu":
                     Menu(Arg(0));
@@ -214,7 +232,7 @@ namespace AndroidHost
                 bar.GetTabAt(row).Select();
                 return;
             }
-            switch (display.Find(name))
+            switch (display.Find(name, v => v is AdapterView))
             {
                 case AndroidX.ViewPager.Widget.ViewPager pager:
                     pager.SetCurrentItem(row, false);

@@ -583,7 +583,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Container
 
         /// <summary>
         /// Offers only actions whose type matches the job's action type, sorted by description. A
-        /// job action type outside the five cases throws inside the callback.
+        /// job action type outside the six cases throws inside the callback.
         /// </summary>
         private void RefreshActions()
         {
@@ -638,6 +638,15 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Container
                                                                                       ActionEntity
                                                                                           .ActionTypeEnum
                                                                                           .Repair));
+                                                                          break;
+                                                                      case ActionType.Installation:
+                                                                          filteredActions.AddRange(
+                                                                              actions.Where(
+                                                                                  a =>
+                                                                                      a.ActionType ==
+                                                                                      ActionEntity
+                                                                                          .ActionTypeEnum
+                                                                                          .Installation));
                                                                           break;
                                                                       default:
                                                                           throw new Exception(

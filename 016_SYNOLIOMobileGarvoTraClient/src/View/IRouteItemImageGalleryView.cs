@@ -3,7 +3,7 @@ using SYNOLIO.Mobile.Client.View;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.View
 {
-    public interface IRouteItemImageGalleryView : IView
+    public interface IRouteItemImageGalleryView : IView, IPhotoGalleryView
     {
         Action<bool> Cancel { get; set; }
         Func<ImageFile, Task> DeletePhoto { get; set; }

@@ -14,6 +14,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.View
         Action<JobEntity> RecordJobStartTime { get; set; }
         Action<JobEntity> RecordJobEndTime { get; set; }
         Action<JobEntity> UnQueueJob { get; set; }
+        Action SaveAndPostJobs { get; set; }
         Action FilterJobs { get; set; }
         Action StartSchedule { get; set; }
         Action CompleteSchedule { get; set; }
@@ -33,6 +34,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.View
         new Action Close { get; set; }
         List<JobEntity> PendingJobs { get; set; }
         List<JobEntity> QueuedJobs { get; set; }
+        int QueuedJobGracePeriod { get; set; }
         List<JobEntity> MappableJobs { get; set; }
         void InitialiseMap(string hostUrl, int initialZoom, string defaultCentre, int debuggingPort);
         void SetSchedule(ScheduleEntity schedule);

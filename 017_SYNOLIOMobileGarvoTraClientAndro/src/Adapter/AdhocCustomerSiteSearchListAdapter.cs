@@ -127,7 +127,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Adapter
             // Looks up the spinner in the hosting activity, so this adapter only works inside the
             // search screen that has it.
             var spinner = context.FindViewById<Spinner>(
-                SYNOLIO.Mobile.GarvoTra.Client.Android.Resource.Id.adhoc_customer_site_search_drop_down_list);
+                SYNOLIO.Mobile.GarvoTra.Client.Android.Resource.Id.spinnerTypeSelection);
 
             // Spinner position 3 shows distance, 1 tags, 2 serials; any other position leaves the
             // field empty and hidden.
@@ -178,6 +178,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Adapter
             {
                 var checkableView = convertView as CheckableLinearLayout;
                 this.childCheckableViews.Add(checkableView);
+                checkableView.SetTag(Resource.Id.customer_content_parent_position, position);
 
                 // The first check state seen for a position is remembered and reapplied when that
                 // position is drawn again.

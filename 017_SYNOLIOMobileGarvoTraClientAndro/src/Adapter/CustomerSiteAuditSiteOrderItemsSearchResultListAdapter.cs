@@ -129,6 +129,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Adapter
             {
                 var v = convertView as CheckableLinearLayout;
                 childCheckableViews.Add(v);
+                v.SetTag(Resource.Id.tag_recordId, position);
 
                 // A position seen before gets its stored checked flag; a new one records the flag
                 // the reused view currently has.

@@ -67,6 +67,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.VehicleCheck
             FindViewById<Button>(Resource.Id.vehicle_check_back).Click += (s, e) => Pager.Back();
             FindViewById<Button>(Resource.Id.vehicle_check_next).Click += (s, e) => Pager.Next();
             FindViewById<Button>(Resource.Id.vehicle_check_take_photo).Click += (s, e) => TakePhoto?.Invoke();
+            Pager.PageSelected += (s, e) => DisplayPhotos?.Invoke(pages[e.Position] is VehicleCheckSafetyChecksAndSignatureFragment);
             FindViewById<Button>(Resource.Id.vehicle_check_submit).Click += (s, e) =>
             {
                 if (ValidateSafetyCheckAndSignature == null || ValidateSafetyCheckAndSignature())

@@ -1,9 +1,11 @@
-// Stand-in of ZXing.Net.Mobile (ZXing.Mobile): no camera; a scan returns the text the host has put in NextScanText.
+// Stand-in of ZXing.Net.Mobile (ZXing.Mobile): no camera; a scan returns the text the host has put in NextScanText,
+// pausing the calling activity while the scanner's activity is open.
 using System;
 using System.Threading;
 using System.Threading.Tasks;
 using Android.OS;
 using Android.Runtime;
+using Android.StandIn;
 using Android.Views;
 
 namespace ZXing.Mobile
@@ -42,8 +44,27 @@ namespace ZXing.Mobile
 
         public Task<Result> Scan() => Scan(new MobileBarcodeScanningOptions());
 
-        // Nothing to scan means the person backed out: the result is null, as on a device.
-        public Task<Result> Scan(MobileBarcodeScanningOptions options) => Task.FromResult(TakeScan());
+        // Nothing to scan means the person backed out: the result is null, as on a device. As the scanner's own
+        // activity, which opens over the calling one: the caller pauses and stops while it is open, and restarts
+        // and resumes after the result is handed on.
+        public Task<Result> Scan(MobileBarcodeScanningOptions options)
+        {
+            var scan = new TaskCompletionSource<Result>(TaskCreationOptions.RunContinuationsAsynchronously);
+            UiLoop.Post(() =>
+            {
+                var caller = Screen.CurrentActivity;
+                if (caller != null && caller.IsResumed) { caller.PerformPause(); caller.PerformStop(); }
+                scan.SetResult(TakeScan());
+                UiLoop.Post(() =>
+                {
+                    if (caller == null || caller.IsFinishing || caller.IsResumed) return;
+                    caller.PerformRestart();
+                    caller.PerformStart();
+                    caller.PerformResume();
+                });
+            });
+            return scan.Task;
+        }
     }
 
     public class ZXingScannerFragment : AndroidX.Fragment.App.Fragment

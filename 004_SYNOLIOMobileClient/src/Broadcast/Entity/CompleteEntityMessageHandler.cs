@@ -16,12 +16,15 @@ namespace SYNOLIO.Mobile.Client.Broadcast.Entity
         }
 
         /// <summary>
-        /// The generic method is closed over the entity's runtime type. That type must therefore
-        /// match the message's T exactly, or Invoke fails on the argument type. A null Entity
+        /// The generic method is closed over the entity's runtime type; a message typed as a base of
+        /// the entity is first rebuilt for that type, as the save handler does. A null Entity
         /// throws here.
         /// </summary>
         public override void HandleBroadcastMessage(CompleteEntityMessage message)
         {
+            if (message.GetType().GetGenericArguments()[0] != message.Entity.GetType())
+                message = (CompleteEntityMessage)Activator.CreateInstance(typeof(CompleteEntityMessage<>).MakeGenericType(message.Entity.GetType()), message.Entity, message.Callback);
+
             // Call our own method using reflection so we can call our own generic method with the correct type
             MethodInfo method = this.GetType().GetMethod(nameof(this.CompleteEntity), BindingFlags.Instance | BindingFlags.NonPublic);
             MethodInfo generic = method.MakeGenericMethod(message.Entity.GetType());

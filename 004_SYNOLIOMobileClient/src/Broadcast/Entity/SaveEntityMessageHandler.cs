@@ -20,11 +20,11 @@ namespace SYNOLIO.Mobile.Client.Broadcast.Entity
 
         public override void HandleBroadcastMessage(SaveEntityMessage message)
         {
-            if (!message.GetType().IsGenericType)
+            if (!message.GetType().IsGenericType || message.GetType().GetGenericArguments()[0] != message.Entity.GetType())
             {
                 Type entityType = message.Entity.GetType();
 
-                // Rebinds the base SaveEntityMessage to a SaveEntityMessage<T> where T is the type of the mobile entity property;
+                // Rebinds the base SaveEntityMessage (or one typed as a base of the entity) to a SaveEntityMessage<T> where T is the type of the mobile entity property;
                 message = Activator.CreateInstance(typeof(SaveEntityMessage<>).MakeGenericType(entityType),
                     new object[] { message.Entity, message.Callback, message.OnErrorCallback }) as SaveEntityMessage;
             }

@@ -12,7 +12,7 @@ namespace SYNOLIO.Mobile.Client.Persistance.Encryption
         BothVersionsExistsError,
         SchemaOutOfDate,
         TablesEncrypted = Encrypted,
-        TablesDecrypted = Raw,
-        UserNotFound = NonExisting
+        TablesDecrypted = NonExisting,
+        UserNotFound = Raw
     }
 }

@@ -416,7 +416,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Controller.AdhocAudit
                 };
                 CompactSerialiser compactSerialiser = new CompactSerialiser(typeof(CustomerSiteAuditSearchCriteria));
                 string inboundRequestBody = compactSerialiser.SerialiseToXmlString(clearCriteria);
-                Broadcast(new SendImmediateInboundRequestMessage<CustomerSiteAuditEntity>(new CustomerSiteAuditEntity(), this, inboundRequestBody, false, delegate
+                Broadcast(new SendImmediateInboundRequestMessage<CustomerSiteAuditEntity>(new CustomerSiteAuditEntity(), this, inboundRequestBody, true, delegate
                 {
                     DoSearch(searchCriteria);
                 }));
@@ -474,7 +474,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Controller.AdhocAudit
                         // A server search first pulls matching sites onto the device, and the
                         // local search then runs in the callback, so results always come from the
                         // local store.
-                        Broadcast(new SendImmediateInboundRequestMessage<CustomerSiteAuditEntity>(new CustomerSiteAuditEntity(), this, inboundRequestBody, false, delegate
+                        Broadcast(new SendImmediateInboundRequestMessage<CustomerSiteAuditEntity>(new CustomerSiteAuditEntity(), this, inboundRequestBody, true, delegate
                         {
                             LocalSearch(searchCriteria);
                             callback?.Invoke();

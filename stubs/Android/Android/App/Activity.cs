@@ -113,13 +113,23 @@ namespace Android.App
 
         internal void FinishSilently() => IsFinishing = true;
 
+        // Marks the menu invalid; it is rebuilt later on the UI loop, once however often it is marked before then
+        // (a call made while it is being rebuilt is taken by that rebuild).
+        private bool menuInvalid;
+
         public void InvalidateOptionsMenu()
         {
-            UiLoop.Run(() =>
+            if (menuInvalid) return;
+            menuInvalid = true;
+            UiLoop.Post(() =>
             {
-                var menu = new Menu(this);
-                if (OnCreateOptionsMenu(menu) && OnPrepareOptionsMenu(menu)) OptionsMenu = menu;
-                else OptionsMenu = null;
+                try
+                {
+                    var menu = new Menu(this);
+                    if (OnCreateOptionsMenu(menu) && OnPrepareOptionsMenu(menu)) OptionsMenu = menu;
+                    else OptionsMenu = null;
+                }
+                finally { menuInvalid = false; }
             });
         }
 

@@ -1,5 +1,5 @@
 // Stand-in of Mono.Android (.NET for Android): Android.Views.LayoutInflater, building views from the app's
-// Resources/layout/NAME.xml.
+// Resources/layout/NAME.xml (or another folder's XML resource).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -43,7 +43,7 @@ namespace Android.Views
             var (kind, name) = ResourceTable.Lookup(resource);
             if (name == null) throw new Android.Content.Res.Resources.NotFoundException($"Resource ID #0x{resource:x}");
             if (name.StartsWith("android:")) return FrameworkLayout(name.Substring(8));
-            var element = LoadLayout(name);
+            var element = LoadLayout(kind, name);
             if (element.Name.LocalName == "merge")
             {
                 foreach (var child in element.Elements()) AddChild(root, child);
@@ -54,14 +54,15 @@ namespace Android.Views
             return view;
         }
 
-        private static XElement LoadLayout(string name)
+        // Any XML resource inflates, from its own folder (layout/, drawable/, ...).
+        private static XElement LoadLayout(string kind, string name)
         {
-            var dir = System.IO.Path.Combine(Screen.AppFolder, "Resources", "layout");
+            var dir = System.IO.Path.Combine(Screen.AppFolder, "Resources", kind);
             var file = System.IO.Directory.Exists(dir)
-                ? System.IO.Directory.GetFiles(dir).FirstOrDefault(f =>
+                ? System.IO.Directory.GetFiles(dir, "*.xml").FirstOrDefault(f =>
                     string.Equals(System.IO.Path.GetFileNameWithoutExtension(f), name, StringComparison.OrdinalIgnoreCase))
                 : null;
-            if (file == null) throw new InflateException($"Layout file not found: Resources/layout/{name}.xml");
+            if (file == null) throw new InflateException($"Layout file not found: Resources/{kind}/{name}.xml");
             return XDocument.Load(file).Root;
         }
 

@@ -177,6 +177,8 @@ namespace Android.Views
                 if ((string)element.Attribute(android + "checked") == "true") item.SetChecked(true);
                 var actionLayout = (string)element.Attribute(android + "actionLayout") ?? (string)element.Attribute(app + "actionLayout");
                 if (actionLayout != null) item.SetActionView(ResourceTable.ResolveReference(actionLayout));
+                var actionViewClass = (string)element.Attribute(android + "actionViewClass") ?? (string)element.Attribute(app + "actionViewClass");
+                if (actionViewClass != null) item.SetActionView((View)Activator.CreateInstance(LayoutInflater.FindViewType(actionViewClass), context));
                 var show = (string)element.Attribute(android + "showAsAction") ?? (string)element.Attribute(app + "showAsAction") ?? string.Empty;
                 item.SetShowAsAction((show.Contains("always") ? ShowAsAction.Always : show.Contains("ifRoom") ? ShowAsAction.IfRoom : ShowAsAction.Never)
                     | (show.Contains("withText") ? ShowAsAction.WithText : 0));

@@ -94,12 +94,18 @@ namespace Android.Views
             }
         }
 
-        public event EventHandler Click;
+        // Subscribing to Click sets a click listener, which makes the view clickable.
+        private EventHandler click;
+        public event EventHandler Click
+        {
+            add { click += value; Clickable = true; }
+            remove => click -= value;
+        }
         public event EventHandler<LongClickEventArgs> LongClick;
         public event EventHandler<TouchEventArgs> Touch;
         public event EventHandler<FocusChangeEventArgs> FocusChange;
 
-        public bool HasOnClickListeners => clickListener != null || Click != null;
+        public bool HasOnClickListeners => clickListener != null || click != null;
 
         public void SetOnClickListener(IOnClickListener listener)
         {
@@ -121,7 +127,7 @@ namespace Android.Views
             OnPerformClick();
             bool handled = false;
             if (clickListener != null) { clickListener.OnClick(this); handled = true; }
-            if (Click != null) { Click(this, EventArgs.Empty); handled = true; }
+            if (click != null) { click(this, EventArgs.Empty); handled = true; }
             return handled;
         }
 

@@ -93,7 +93,7 @@ public class TripItemViewHolder : BaseItemViewHolder
         
         SetClickListener(StartTripButton, 2131363692, item.WorkItemId);
         SetClickListener(CompleteTripButton, 2131363683, item.WorkItemId);
-        SetClickListener(RejectTripButton, Resource.Id.reject_trip_button, item.WorkItemId);
+        SetClickListener(RejectTripButton, Resource.Id.rejectRouteGroupId, item.WorkItemId);
         
         // Start from everything hidden so that each branch below only has to show what applies to
         // it.

@@ -65,13 +65,14 @@ namespace SYNOLIO.Mobile.Client.Controller
             view.Save = this.OnSave;
 
             // The page flags must be set before the view builds its pages; with no page required
-            // the view calls Save at once.
+            // the view calls Save at once, which then goes straight on to the follow-on controller.
             if (this.isFirstAttach)
             {
                 this.isFirstAttach = false;
                 this.OriginalConfigurationData = new ConfigurationCollection(ApplicationManager.Instance.GetConfiguration());
                 this.ConfigurationData = new ConfigurationCollection(ApplicationManager.Instance.GetConfiguration());
-                this.IsWizardRequired();
+                if (!this.IsWizardRequired())
+                    view.Save = () => this.BroadcastController.BroadcastMessage(new ShowControllerMessage(this, this.GetControllerShownIfWizardNotRequired(), null, true));
             }
         }
 

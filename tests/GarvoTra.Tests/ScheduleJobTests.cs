@@ -1,0 +1,58 @@
+using System.IO;
+using Xunit;
+
+namespace GarvoTra.Tests
+{
+    // Schedule jobs: manifest labels scanned, edited and printed; a container job completed and sent to the server.
+    public class ScheduleJobTests
+    {
+        private static ServerStandIn StartServer()
+        {
+            var server = new ServerStandIn(ServerStandIn.ExampleData);
+            foreach (var file in Directory.GetFiles(Path.Combine(ServerStandIn.RepositoryRoot, "tests/GarvoTra.Tests/Data/Schedules")))
+                File.Copy(file, Path.Combine(server.DataFolder, "entities", Path.GetFileName(file)), true);
+            return server;
+        }
+
+        private static string[] OpenSchedule(ServerStandIn server, int row) => AndroidHost.ToHomeScreen(server.Url)
+            .Concat(new[] { "select tabs 1", "wait 2", $"tap scheduleListView {row}", "wait 3", "menu menu_start", "wait 2", "tap lvJobs 0", "wait 4" }).ToArray();
+
+        [Fact]
+        public void CrewScansEditsAndPrintsManifestLabels()
+        {
+            using (var server = StartServer())
+            {
+                var output = AndroidHost.Run(OpenSchedule(server, 2)
+                    .Concat(new[] { "scan LBL-A1", "tap joe_LabelScanner", "wait 4", "tap joe_OpenLabelManualInput", "type - lbl-b1", "button positive", "wait 4" })
+                    .Concat(new[] { "tap joe_row_edit 0", "wait 3", "type tracking_quantity 2.5", "tap save", "wait 3" })
+                    .Concat(new[] { "tap joe_PrintLabels", "wait 4", "type ManifestPrintView_Count 2", "tap ManifestPrintView_PrintButton", "wait 8", "screen", "quit" }).ToArray());
+
+                Assert.Contains("Manifest label total summary 2 3", output);
+                Assert.Contains("== ManifestEditView", output);
+                Assert.Contains("2.5", output.Substring(output.IndexOf("> tap save")));
+                var last = output.Substring(output.LastIndexOf("\n== ") + 1);
+                Assert.StartsWith("== ManifestJobEditorView", last);
+                Assert.Contains("Manifest label total summary 2 5", last);
+            }
+        }
+
+        [Fact]
+        public void CrewCompletesAContainerJobAndItReachesTheServer()
+        {
+            using (var server = StartServer())
+            {
+                var output = AndroidHost.Run(OpenSchedule(server, 1)
+                    .Concat(new[] { "tap container_overview_next_button", "wait 2", "type barcodeSerialNumberEditText SK-NEW-77", "tap containerNextButton", "wait 2" })
+                    .Concat(new[] { "tap containerSignatureNextButton", "wait 2", "tap containerSignatureNextButton", "wait 2", "tap containerReviewCompleteButton", "wait 10", "screen", "quit" }).ToArray());
+
+                var last = output.Substring(output.LastIndexOf("\n== ") + 1);
+                Assert.StartsWith("== StreetScheduleView", last);
+                Assert.DoesNotContain("Builders Yard Ltd", last);
+                var uploads = Path.Combine(server.DataFolder, "uploads");
+                Assert.True(Directory.Exists(uploads), output);
+                Assert.Contains(Directory.GetFiles(uploads).Select(File.ReadAllText), xml =>
+                    xml.Contains("<ContainerJobEntity>") && xml.Contains("<SendStatus>Complete</SendStatus>") && xml.Contains("SK-NEW-77"));
+            }
+        }
+    }
+}

@@ -1,0 +1,116 @@
+using System.IO;
+using Xunit;
+
+namespace GarvoTra.Tests
+{
+    // Disposal trip, time events, a vehicle check with a photo before its schedule, and a load inspection, run under
+    // the host; each asserts on what reaches the server stand-in.
+    public class TripAndEventTests
+    {
+        private static readonly string[] RouteAfterCheck =
+        {
+            "tap routeListView 0", "wait 8", "tap vehicle_check_next", "wait 1", "tap imgbtn_check_pass 0",
+            "tap imgbtn_check_pass 1", "tap vehicle_check_signature_capture_button", "wait 2",
+            "tap SignatureCaptureView_sigArea", "tap SignatureCaptureView_btnSave", "wait 2", "tap vehicle_check_submit", "wait 8"
+        };
+
+        private static string Uploads(ServerStandIn server) =>
+            string.Concat(Directory.GetFiles(Path.Combine(server.DataFolder, "uploads")).Select(File.ReadAllText));
+
+        [Fact]
+        public void DisposalTripRefusesATareAboveTheGrossThenReachesTheServer()
+        {
+            using (var server = new ServerStandIn(ServerStandIn.ExampleData))
+            {
+                foreach (var file in Directory.GetFiles(Path.Combine(ServerStandIn.RepositoryRoot, "tests/GarvoTra.Tests/Data/Trips")))
+                    File.Copy(file, Path.Combine(server.DataFolder, "entities", Path.GetFileName(file)), true);
+
+                var output = AndroidHost.Run(AndroidHost.ToHomeScreen(server.Url).Concat(RouteAfterCheck).Concat(new[]
+                {
+                    "menu disposal_record", "wait 4", "tap disposal_searchbutton", "wait 2", "tap siteList 0", "tap materialList 0",
+                    "tap saveButton", "wait 2", "type disposal_grossweighttextview 5000", "type disposal_tareweighttextview 8000",
+                    "tap disposal_completebutton", "wait 3", "button positive", "type disposal_tareweighttextview 3000",
+                    "tap disposal_completebutton", "wait 4", "menu action_sync", "wait 10", "quit"
+                }).ToArray());
+
+                Assert.Contains("== DisposalEventView", output);
+                Assert.Contains("Error tare weight is lesser", output);
+                var uploads = Uploads(server);
+                Assert.Contains("<DisposalTripEntity", uploads);
+                Assert.Contains("<GrossWeight>5000</GrossWeight>", uploads);
+                Assert.Contains("<TareWeight>3000</TareWeight>", uploads);
+                Assert.DoesNotContain("<TareWeight>8000</TareWeight>", uploads);
+            }
+        }
+
+        [Fact]
+        public void MiscellaneousEventAndWaitingTimeReachTheServer()
+        {
+            using (var server = new ServerStandIn(ServerStandIn.ExampleData))
+            {
+                var output = AndroidHost.Run(AndroidHost.ToHomeScreen(server.Url).Concat(RouteAfterCheck).Concat(new[]
+                {
+                    "menu recordMiscEvent", "wait 3", "type timed_event_description_box Bin lift jammed", "tap timedEventSaveButton", "wait 3",
+                    "tap work_items_list 2", "wait 2", "menu waiting_time_record", "wait 3", "screen", "tap timedEventSaveButton", "wait 3",
+                    "tap Unspecified", "wait 3", "back", "wait 2", "menu action_sync", "wait 10", "quit"
+                }).ToArray());
+
+                var waiting = output.IndexOf("== WaitingTimeEventView");
+                Assert.True(waiting > 0, output);
+                Assert.Contains("timedEventLblSeconds", output.Substring(waiting));
+                var uploads = Uploads(server);
+                Assert.Contains("<MiscTimeSinkEntity", uploads);
+                Assert.Contains("Bin lift jammed", uploads);
+                Assert.Contains("<EventType>WaitingTimeEnd</EventType>", uploads);
+                Assert.Contains("1 Mill Lane", uploads);
+            }
+        }
+
+        [Fact]
+        public void VehicleCheckWithAPhotoOpensItsSchedule()
+        {
+            using (var server = new ServerStandIn(ServerStandIn.ExampleData))
+            {
+                var output = AndroidHost.Run(AndroidHost.ToHomeScreen(server.Url).Concat(new[]
+                {
+                    "select tabs 1", "wait 3", "tap scheduleListView 1", "wait 5", "type vehicle_check_general_notes Schedule check",
+                    "tap vehicle_check_next", "wait 1", "tap vehicle_check_take_photo", "wait 3", "tap vehicle_check_signature_capture_button",
+                    "wait 2", "tap SignatureCaptureView_sigArea", "tap SignatureCaptureView_btnSave", "wait 2", "tap vehicle_check_submit",
+                    "wait 8", "screen", "quit"
+                }).ToArray());
+
+                Assert.Contains("vehicle_check_photo_count TextView \"1\"", output);
+                var last = output.Substring(output.LastIndexOf("> screen"));
+                Assert.Contains("== StreetScheduleView", last);
+                var uploads = Uploads(server);
+                Assert.Contains("Schedule check", uploads);
+                Assert.Contains("<Filename>Schedule_6001_MidCheck_101_driver1_Photo_0.vehiclecheckimage</Filename>", uploads);
+            }
+        }
+
+        [Fact]
+        public void LoadInspectionWithAPhotoReachesTheServer()
+        {
+            using (var server = new ServerStandIn(ServerStandIn.ExampleData))
+            {
+                File.WriteAllText(Path.Combine(server.DataFolder, "mobile-settings.json"),
+                    "{\"TurnByTurnMapProvider\":0,\"InspectionMaterials\":[{\"Id\":1,\"Name\":\"Cardboard\"},{\"Id\":2,\"Name\":\"Plastic film\"}]}");
+
+                var output = AndroidHost.Run(AndroidHost.ToHomeScreen(server.Url).Concat(RouteAfterCheck).Concat(new[]
+                {
+                    "tap work_items_list 2", "wait 1", "tap work_items_list 0", "wait 1", "menu recordInspectionEvent", "wait 3",
+                    "tap routeItemImageGalleryView_captureButton", "wait 3", "screen", "tap routeItemImageGalleryView_doneButton", "wait 3",
+                    "tap LoadinspectionButtonPlus 0", "tap LoadinspectionButtonPlus 0", "menu saveBtn", "wait 3", "menu action_sync", "wait 10", "quit"
+                }).ToArray());
+
+                var wizard = output.IndexOf("> screen");
+                Assert.True(wizard > 0, output);
+                Assert.Contains("routeItemImageGalleryView_imagePager ViewPager pages: *0", output.Substring(wizard));
+                var uploads = Uploads(server);
+                Assert.Contains("<EventType>LoadInspection</EventType>", uploads);
+                Assert.Contains("\"Material\":\"Cardboard\",\"Composition\":2", uploads);
+                Assert.Contains("<OwnerTypeName>RouteJobEntity</OwnerTypeName>", uploads);
+            }
+        }
+    }
+}
