@@ -30,7 +30,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
 
             base.OnFirstActivated(sender, e);
 
-            if (Route.RouteSpecification == RouteSpecification.Tank)
+            if (Route.RouteSpecification == RouteSpecification.Tank || Route.RouteSpecification == RouteSpecification.Metrix)
             {
                 SetLiftProcessorHelperEvents();
             }

@@ -3,10 +3,13 @@ using System.Collections.Generic;
 using System.Linq;
 using SYNOLIO.Broadcast;
 using SYNOLIO.Mobile.GarvoTra.Client.Breaks;
+using SYNOLIO.Mobile.GarvoTra.Client.Util;
 using SYNOLIO.Mobile.GarvoTra.Client.View;
 using SYNOLIO.Mobile.GarvoTra.Client.Weighing;
 using SYNOLIO.Mobile.GarvoTra.Entity;
 using SYNOLIO.Mobile.Client;
+using SYNOLIO.Mobile.Client.BluetoothPrinter;
+using SYNOLIO.Mobile.Client.Broadcast.Bluetooth;
 using SYNOLIO.Mobile.Client.Broadcast.Controller;
 using SYNOLIO.Mobile.Client.Broadcast.Dialog;
 using SYNOLIO.Mobile.Client.Broadcast.Entity;
@@ -44,6 +47,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
             viewType.OpenJob += job => OpenJob(job, JobEditorController.Page_Job);
             viewType.OpenJobForImages += job => OpenJob(job, JobEditorController.Page_Images);
             viewType.CompleteJob += OnCompleteJob;
+            viewType.PreviewPrintJob += job => View.ShowPrintPreviewDialog(JobTicketPrintHelper.GetPrinterLines(job, this));
+            viewType.PrintJob += OnPrintJob;
             viewType.RejectJob += OnRejectJob;
             viewType.RecordJobStartTime += OnRecordJobStartTime;
             viewType.RecordJobEndTime += OnRecordJobEndTime;
@@ -222,6 +227,25 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
                     RefreshJobs();
                 }
             }, true));
+        }
+
+        /// <summary>
+        /// Prints the job's ticket, as the preview showed it, on the configured Bluetooth printer.
+        /// </summary>
+        private void OnPrintJob(JobEntity job)
+        {
+            var data = new TicketFormatter().FormatTicketRequest(JobTicketPrintHelper.GetPrinterLines(job, this), new AblePrinterFormatter());
+            Broadcast(new BluetoothConnectMessage(this, GarvoTraConfigurationCollection.Instance.BluetoothPrinterDeviceAddress, null, connected =>
+            {
+                if (connected)
+                {
+                    Broadcast(new BluetoothWriteMessage(this, data, null));
+                }
+                else
+                {
+                    Broadcast(new ShowMessageDialogMessage(this, Resources.strings.Error, Resources.strings.PrinterNoBluetooth));
+                }
+            }, null));
         }
 
         private void OnRejectJob(JobEntity job)

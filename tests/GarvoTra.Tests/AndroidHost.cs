@@ -17,10 +17,12 @@ namespace GarvoTra.Tests
             "tap vehiclesListView 0", "tap okButton", "wait 8"
         };
 
-        public static string Run(params string[] commands)
+        public static string Run(params string[] commands) => RunIn(Directory.CreateTempSubdirectory("gt-app-").FullName, commands);
+
+        // As Run, on the device data folder given (a restart of the same device).
+        public static string RunIn(string data, params string[] commands)
         {
             var folder = AppContext.BaseDirectory;
-            var data = Directory.CreateTempSubdirectory("gt-app-").FullName;
             var start = new ProcessStartInfo("dotnet",
                 $"\"{Path.Combine(folder, "AndroidHost.dll")}\" --app \"{folder}\" --data \"{data}\" --assembly \"{Path.Combine(folder, "SYNOLIO.Mobile.GarvoTra.Client.Android.dll")}\"")
             {

@@ -43,11 +43,10 @@ namespace GarvoTra.Tests
             {
                 var output = AndroidHost.Run(OpenSchedule(server, 1)
                     .Concat(new[] { "tap container_overview_next_button", "wait 2", "type barcodeSerialNumberEditText SK-NEW-77", "tap containerNextButton", "wait 2" })
-                    .Concat(new[] { "tap containerSignatureNextButton", "wait 2", "tap containerSignatureNextButton", "wait 2", "tap containerReviewCompleteButton", "wait 10", "screen", "quit" }).ToArray());
+                    .Concat(new[] { "tap containerSignatureNextButton", "wait 2", "tap containerSignatureNextButton", "wait 2", "tap containerReviewCompleteButton", "wait 3", "screen", "back", "wait 2", "menu action_force_sync", "wait 10", "quit" }).ToArray());
 
-                var last = output.Substring(output.LastIndexOf("\n== ") + 1);
-                Assert.StartsWith("== StreetScheduleView", last);
-                Assert.DoesNotContain("Builders Yard Ltd", last);
+                var schedule = output.Substring(output.LastIndexOf("== StreetScheduleView"));
+                Assert.DoesNotContain("Builders Yard Ltd", schedule.Substring(0, schedule.IndexOf("> back")));
                 var uploads = Path.Combine(server.DataFolder, "uploads");
                 Assert.True(Directory.Exists(uploads), output);
                 Assert.Contains(Directory.GetFiles(uploads).Select(File.ReadAllText), xml =>

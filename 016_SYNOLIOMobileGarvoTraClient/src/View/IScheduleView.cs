@@ -10,6 +10,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.View
         Action<JobEntity> OpenJob { get; set; }
         Action<JobEntity> OpenJobForImages { get; set; }
         Action<JobEntity> CompleteJob { get; set; }
+        Action<JobEntity> PreviewPrintJob { get; set; }
+        Action<JobEntity> PrintJob { get; set; }
         Action<JobEntity> RejectJob { get; set; }
         Action<JobEntity> RecordJobStartTime { get; set; }
         Action<JobEntity> RecordJobEndTime { get; set; }
@@ -39,6 +41,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.View
         void InitialiseMap(string hostUrl, int initialZoom, string defaultCentre, int debuggingPort);
         void SetSchedule(ScheduleEntity schedule);
         void SetJobDocketPrinting(bool isPrintingEnabled);
+        void ShowPrintPreviewDialog(List<SYNOLIO.Mobile.Entity.PrinterLine> request);
         string GetSearchFilter();
         void RefreshJobs();
         void SetSelectedJob(JobEntity job);

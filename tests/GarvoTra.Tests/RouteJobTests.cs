@@ -1,0 +1,94 @@
+using System.IO;
+using Xunit;
+
+namespace GarvoTra.Tests
+{
+    // Route jobs from open to complete, and the route-item gallery, as the server stand-in receives them.
+    public class RouteJobTests
+    {
+        private static ServerStandIn Server(params string[] files)
+        {
+            var server = new ServerStandIn(ServerStandIn.ExampleData);
+            foreach (var file in files)
+                File.Copy(Path.Combine(ServerStandIn.RepositoryRoot, "tests/GarvoTra.Tests/Data/RouteJobs", file),
+                    Path.Combine(server.DataFolder, "entities", file), true);
+            return server;
+        }
+
+        private static string Uploads(ServerStandIn server) =>
+            string.Concat(Directory.GetFiles(Path.Combine(server.DataFolder, "uploads")).Select(File.ReadAllText));
+
+        [Fact]
+        public void DriverCompletesACollectionJobWithSignaturesAndItReachesTheServer()
+        {
+            using (var server = Server("SYNOLIO.Mobile.GarvoTra.Entity.SystemConfigurationEntity.xml"))
+            {
+                var output = AndroidHost.Run(AndroidHost.ToHomeScreen(server.Url).Concat(new[]
+                {
+                    "tap routeListView 0", "wait 10", "tap Open", "wait 5",
+                    "type driverNotesInputText Bins behind the gate", "tap bottom_order_details_next_button", "wait 2",
+                    "tap signaturePadView", "type editTextPrintedName Jane Baker", "tap button_routejob_details_next", "wait 2", "button positive",
+                    "tap productivityCompleteButton", "wait 2",
+                    "tap signaturePadView", "tap button_routejob_details_next", "wait 3",
+                    "tap button_complete", "wait 5", "menu action_sync", "wait 15", "quit"
+                }).ToArray());
+
+                Assert.Contains("== RouteJobCollectionView", output);
+                Assert.Contains("*Review", output);
+                var uploads = Uploads(server);
+                Assert.Contains("<JobReference>J8001</JobReference>", uploads);
+                Assert.Contains("<DriverNotes>Bins behind the gate</DriverNotes>", uploads);
+                Assert.Contains("<CustomerSignatureName>Jane Baker</CustomerSignatureName>", uploads);
+                Assert.Contains("<PictureSource>Customer</PictureSource>", uploads);
+                Assert.Contains("<PictureSource>Driver</PictureSource>", uploads);
+            }
+        }
+
+        [Fact]
+        public void DriverScansItemsOfAScanJobIsRefusedWithoutASignatureAndCompletesIt()
+        {
+            using (var server = Server("SYNOLIO.Mobile.GarvoTra.Entity.SystemConfigurationEntity.xml", "SYNOLIO.Mobile.GarvoTra.Entity.RouteJobEntity.xml"))
+            {
+                var output = AndroidHost.Run(AndroidHost.ToHomeScreen(server.Url).Concat(new[]
+                {
+                    "tap routeListView 0", "wait 10", "tap Open", "wait 5", "tap bottom_order_details_next_button", "wait 2",
+                    "tap addItem", "wait 3", "scan BAG001", "tap btnBarcode", "wait 3", "scan BAG101", "wait 5", "tap saveButton", "wait 3",
+                    "tap page_move_next_button", "wait 2", "tap button_routejob_details_next", "wait 1",
+                    "tap signaturePadView", "type editTextPrintedName Jane Baker", "tap button_routejob_details_next", "wait 2", "button positive",
+                    "tap productivityCompleteButton", "wait 2",
+                    "tap signaturePadView", "tap button_routejob_details_next", "wait 3",
+                    "tap button_complete", "wait 5", "menu action_sync", "wait 15", "quit"
+                }).ToArray());
+
+                Assert.Contains("== ScannedItemView", output);
+                Assert.Contains("toast \"Empty signature reason message signaturepage\"", output);
+                var uploads = Uploads(server);
+                Assert.Contains("<JobReference>J8003</JobReference>", uploads);
+                Assert.Contains("<Barcode>BAG101</Barcode>", uploads);
+                Assert.Contains("<PictureSource>Customer</PictureSource>", uploads);
+            }
+        }
+
+        [Fact]
+        public void DriverTakesAPhotoInTheRouteItemGalleryAndItReachesTheServer()
+        {
+            using (var server = Server("SYNOLIO.Mobile.GarvoTra.Entity.SystemConfigurationEntity.xml",
+                "SYNOLIO.Mobile.GarvoTra.Entity.WorkItemActionBarButtonEntity.xml", "SYNOLIO.Mobile.GarvoTra.Entity.CollectionRouteEntity.xml"))
+            {
+                var output = AndroidHost.Run(AndroidHost.ToHomeScreen(server.Url).Concat(new[]
+                {
+                    "tap routeListView 0", "wait 10", "tap work_items_list 2", "wait 3", "tap AcceptDefault", "wait 4",
+                    "tap routeItemImageGalleryView_captureButton", "wait 4", "screen",
+                    "tap routeItemImageGalleryView_doneButton", "wait 4", "menu action_sync", "wait 15", "quit"
+                }).ToArray());
+
+                var gallery = output.Substring(output.LastIndexOf("> screen"));
+                Assert.Contains("routeItemImageGalleryView_imagePager ViewPager pages: *0", gallery);
+                Assert.Contains("== CollectionRouteView", output.Substring(output.LastIndexOf("> tap routeItemImageGalleryView_doneButton")));
+                var uploads = Uploads(server);
+                Assert.Contains("<PictureSource>Camera</PictureSource>", uploads);
+                Assert.Contains("<OwnerTypeName>RouteVisitEntity</OwnerTypeName>", uploads);
+            }
+        }
+    }
+}

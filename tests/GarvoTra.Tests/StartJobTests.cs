@@ -1,0 +1,119 @@
+using System.IO;
+using Xunit;
+
+namespace GarvoTra.Tests
+{
+    // The start jobs beyond the first launch: a restart of a configured device, the helper list, the settings password,
+    // the crash-report screen and a demo set saved from the app.
+    public class StartJobTests
+    {
+        private static string[] Login => new[]
+        {
+            "type LoginView_txtUsername driver1", "type LoginView_txtPassword collect123", "tap LoginView_btnLogin", "wait 8"
+        };
+
+        private static string[] ToLogin(string serverUrl) => AndroidHost.ToHomeScreen(serverUrl).Take(7).ToArray();
+
+        private static string DeviceFolder() => Directory.CreateTempSubdirectory("gt-app-").FullName;
+
+        [Fact]
+        public void ARestartedDeviceGoesStraightToLoginKeepingItsNameAndLogsInAgainToItsVehicles()
+        {
+            using (var server = new ServerStandIn(ServerStandIn.ExampleData))
+            {
+                var device = DeviceFolder();
+                var first = AndroidHost.RunIn(device, AndroidHost.ToHomeScreen(server.Url).Append("quit").ToArray());
+                var second = AndroidHost.RunIn(device, Login.Concat(new[]
+                {
+                    "tap vehiclesListView 0", "tap okButton", "wait 8", "tap routeSelectVehicleButton", "wait 2", "quit"
+                }).ToArray());
+
+                var name = File.ReadAllText(Path.Combine(device, "external/files/mobile/Device.FriendlyName"));
+                Assert.Contains($"LoginView_TextView_DeviceFriendlyName TextView \"{name}\"", first);
+                Assert.DoesNotContain("Settings saved", second);
+                Assert.StartsWith("== GarvoTraLoginView", second.Substring(second.IndexOf("== ")));
+                Assert.Contains($"LoginView_TextView_DeviceFriendlyName TextView \"{name}\"", second);
+                Assert.DoesNotContain("Demos_ConfigureDemo", second);
+                Assert.Contains("*0: TRK01", second.Substring(second.IndexOf("== VehicleSelectorView")));
+                Assert.Contains("1: TRK02", second.Substring(second.IndexOf("dialog Dialog \"Select vehicle\"")));
+            }
+        }
+
+        [Fact]
+        public void TheDriverChoosesAHelperAndTheQrCodeScreenShowsThem()
+        {
+            using (var server = new ServerStandIn(ServerStandIn.ExampleData))
+            {
+                File.Copy(Path.Combine(ServerStandIn.RepositoryRoot, "tests/GarvoTra.Tests/Data/RouteJobs/SYNOLIO.Mobile.GarvoTra.Entity.SystemConfigurationEntity.xml"),
+                    Path.Combine(server.DataFolder, "entities/SYNOLIO.Mobile.GarvoTra.Entity.SystemConfigurationEntity.xml"), true);
+                var output = AndroidHost.Run(AndroidHost.ToHomeScreen(server.Url).Concat(new[]
+                {
+                    "tap routeListView 0", "wait 8", "menu helper_list_view", "wait 2", "tap listViewHelper 0", "tap helperContainerOkButton", "wait 3", "quit"
+                }).ToArray());
+
+                Assert.Contains("== HelperShowQRCodeView", output);
+                Assert.Contains("Helper show QR code view user name Dan Driver", output);
+            }
+        }
+
+        [Fact]
+        public void TheSettingsPasswordOfTheShippedTemplateUnlocksTheSettings()
+        {
+            using (var server = new ServerStandIn(ServerStandIn.ExampleData))
+            {
+                var output = AndroidHost.Run(ToLogin(server.Url).Concat(new[]
+                {
+                    "menu LoginView_ActionButton_Settings", "wait 2", "menu SettingsView_ActionButton_Unlock", "type - 1234", "tap Ok", "wait 1",
+                    "tap SettingsView_List 0", "wait 1", "quit"
+                }).ToArray());
+
+                Assert.Contains("Settings view action button unlock disabled", output);
+                Assert.Contains("| Unknown | Bluetooth printer device type", output);
+            }
+        }
+
+        [Fact]
+        public void TheCrashReportScreenBacksUpTheDataAndClearsTheReport()
+        {
+            using (var server = new ServerStandIn(ServerStandIn.ExampleData))
+            {
+                var device = DeviceFolder();
+                AndroidHost.RunIn(device, ToLogin(server.Url).Append("quit").ToArray());
+                var report = Path.Combine(device, "external/files/mobile/persist/lastCrashReport.txt");
+                File.Copy(Path.Combine(ServerStandIn.RepositoryRoot, "tests/GarvoTra.Tests/Data/Start/lastCrashReport.txt"), report);
+
+                var output = AndroidHost.RunIn(device, "tap ClearCrashButton", "wait 6", "quit");
+
+                Assert.Contains("== ErrorReportView", output);
+                Assert.Contains("toast \"Backup successful\"", output);
+                Assert.NotEmpty(Directory.GetFiles(Path.Combine(server.DataFolder, "backups")));
+                Assert.False(File.Exists(report));
+            }
+        }
+
+        [Fact]
+        public void ADemoSetSavedFromTheAppStartsAndItsUserLogsInToItsData()
+        {
+            using (var server = new ServerStandIn(ServerStandIn.ExampleData))
+            {
+                var device = DeviceFolder();
+                AndroidHost.RunIn(device, AndroidHost.ToHomeScreen(server.Url).Append("quit").ToArray());
+                var config = Path.Combine(device, "external/files/mobile/application.config");
+                File.WriteAllText(config, File.ReadAllText(config).Replace("key=\"IsDemoFeaturesActive\" value=\"False\"", "key=\"IsDemoFeaturesActive\" value=\"True\""));
+                AndroidHost.RunIn(device, new[] { "tap DemoConfigurationView_Button_StartNormal", "wait 2" }.Concat(Login).Concat(new[]
+                {
+                    "tap vehiclesListView 0", "tap okButton", "wait 8", "menu MobileActionBarActivity_ActionButton_Demos", "type - DemoX", "button positive", "wait 3", "quit"
+                }).ToArray());
+
+                var output = AndroidHost.RunIn(device, new[]
+                {
+                    "select DemoConfigurationView_Spinner_Demo 1", "tap DemoConfigurationView_Button_StartDemo", "wait 8"
+                }.Concat(Login).Append("quit").ToArray());
+
+                Assert.Contains("1: DemoX", output);
+                Assert.Contains(server.Url, File.ReadAllText(Path.Combine(device, "external/files/mobile/AppDemos/__Current__/application.config")));
+                Assert.Contains("*0: TRK01", output.Substring(output.IndexOf("== VehicleSelectorView")));
+            }
+        }
+    }
+}
