@@ -380,9 +380,9 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
                 startRouteEvent.Longitude = LocationManager.GetCurrentLocation().Location.Longitude;
             }
 
-            // For wash and metrix routes, lift processing runs on the matchable visits once the
-            // route has started.
-            if (Route.RouteSpecification == RouteSpecification.Wash || Route.RouteSpecification == RouteSpecification.Metrix)
+            // For wash routes, lift processing runs on the matchable visits once the route has
+            // started.
+            if (Route.RouteSpecification == RouteSpecification.Wash)
             {
                 LiftProcessorHelper.Instance.Process(Route, GetWorkItems(workItems => workItems.GetMatchableVisits()).ToList());
                 UpdateHardwareLiftProcessorInfo();

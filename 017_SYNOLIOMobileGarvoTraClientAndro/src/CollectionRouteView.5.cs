@@ -108,7 +108,6 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 		{
 			// Statistics are dropped, not queued, while the fragment is missing, detached or
 			// stopped.
-			Console.Error.WriteLine($"DBG12 view frag={hardwareSummaryFragment != null} added={hardwareSummaryFragment?.IsAdded} stopped={hardwareSummaryFragment?.IsStopped} w={vehicleStats?.CumulativeWeight}");
 			if (hardwareSummaryFragment != null && hardwareSummaryFragment.IsAdded
 			                                    && !hardwareSummaryFragment.IsStopped)
 			{

@@ -4,7 +4,8 @@ using Xunit;
 
 namespace GarvoTra.Tests
 {
-    // Ad-hoc site audit: a site no longer on the device is found on the server and opened; a new order from the schedule screen.
+    // Ad-hoc site audit: a site no longer on the device is found on the server, opened, and a repair of its bin started; a new
+    // order from the schedule screen.
     public class SiteAuditTests
     {
         private static ServerStandIn StartServer()
@@ -16,7 +17,7 @@ namespace GarvoTra.Tests
         }
 
         [Fact]
-        public void SiteClearedFromTheDeviceIsFoundOnTheServerAndOpened()
+        public void SiteClearedFromTheDeviceIsFoundOnTheServerAndItsBinRepairStarted()
         {
             using (var server = StartServer())
             {
@@ -24,7 +25,8 @@ namespace GarvoTra.Tests
                 {
                     "menu action_start_adhoc", "wait 3", "type editSearchText Market", "tap btnSearch", "wait 3",
                     "menu menu_item_clear_local_audit", "wait 5", "screen",
-                    "tap listViewSiteResults 0", "wait 8", "screen", "tap listViewSiteResults 0", "wait 4", "quit"
+                    "tap listViewSiteResults 0", "wait 8", "screen", "tap listViewSiteResults 0", "wait 4",
+                    "tap notification_layout 1", "menu repairAsset", "wait 4", "quit"
                 }).ToArray());
 
                 var cleared = output.IndexOf("> menu menu_item_clear_local_audit");
@@ -35,7 +37,10 @@ namespace GarvoTra.Tests
                 var detail = output.IndexOf("== CustomerSiteAuditDetailView", serverSearch);
                 Assert.True(detail > 0, output);
                 Assert.Contains("Market Butchers", output.Substring(serverSearch, detail - serverSearch));
-                Assert.Contains("1100L bin | General waste | SN-9201", output.Substring(detail));
+                var repair = output.IndexOf("== RepairContainerJobEditorView", detail);
+                Assert.True(repair > 0, output);
+                Assert.Contains("1100L bin | General waste | SN-9201", output.Substring(detail, repair - detail));
+                Assert.Contains("site_name TextView \"Market Butchers\"", output.Substring(repair));
             }
         }
 

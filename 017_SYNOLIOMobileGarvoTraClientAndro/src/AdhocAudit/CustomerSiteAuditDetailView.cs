@@ -271,11 +271,11 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.AdhocAudit
 
         public void OnClick(View v)
         {
-            if (v.Id == Resource.Id.exAssetMoreActions)
+            if (v.Id == Resource.Id.notification_layout)
             {
-                // The tag under layReference must be a boxed int holding a SiteOrderItemId; any
+                // The tag under notification_tag must be a boxed int holding a SiteOrderItemId; any
                 // other type makes this unboxing throw.
-                var relatedsiteOrderId = (int)v.GetTag(Resource.Id.layReference);
+                var relatedsiteOrderId = (int)v.GetTag(Resource.Id.notification_tag);
 
                 var selectedJob =
                     siteOrderItems.FirstOrDefault(
