@@ -160,7 +160,6 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
             // The unit-of-measure code labels the weight. It is empty when no default unit is set.
             string message = defaultUOM?.Code ?? string.Empty;
             HardwareLiftEventStatisticSummary lifteventStat = GetLiftStatistics();
-            Console.Error.WriteLine($"DBG12 summary total={lifteventStat.TotalLiftEvents} matched={lifteventStat.MatchedLiftEvents} un={lifteventStat.UnMatchedLiftEvents}");
 
             VehicleStatistics vehicleStats = vehicleStatsHelper.LoadStatistics();
 

@@ -207,9 +207,9 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
 
 			// The job link is posted only once the order post completes, because it refers to the
 			// order by SiteOrderGuid. The success dialog below does not wait for either post.
-			Broadcast(new PostCopyEntityMessage<SiteOrderEntity>(Order, () =>
+			Broadcast(new PostEntityMessage<SiteOrderEntity>(Order, () =>
 			{
-				Broadcast(new PostCopyEntityMessage<ServiceAgreementPricesForNewJobsEntity>(jobsToAttachToOrder, () =>
+				Broadcast(new PostEntityMessage<ServiceAgreementPricesForNewJobsEntity>(jobsToAttachToOrder, () =>
 				{
 				}));
 			}));

@@ -19,8 +19,10 @@ namespace GarvoTra.Tests
 
         public static string Run(params string[] commands) => RunIn(Directory.CreateTempSubdirectory("gt-app-").FullName, commands);
 
-        // As Run, on the device data folder given (a restart of the same device).
-        public static string RunIn(string data, params string[] commands)
+        public static string RunIn(string data, params string[] commands) => RunIn(data, 0, commands);
+
+        // As Run, on the device data folder given (a restart of the same device), ending with the exit code given (1: the app crashed).
+        public static string RunIn(string data, int exitCode, params string[] commands)
         {
             var folder = AppContext.BaseDirectory;
             var start = new ProcessStartInfo("dotnet",
@@ -36,7 +38,7 @@ namespace GarvoTra.Tests
                     host.StandardInput.WriteLine(command);
                 host.StandardInput.Close();
                 Assert.True(host.WaitForExit(180000), "the host did not finish");
-                Assert.True(host.ExitCode == 0, output.Result);
+                Assert.True(host.ExitCode == exitCode, output.Result);
                 return output.Result;
             }
         }

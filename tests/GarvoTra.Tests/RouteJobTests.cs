@@ -70,6 +70,29 @@ namespace GarvoTra.Tests
         }
 
         [Fact]
+        public void DriverScansBinsOfAFlexiblePrePricedCombinationAndTheyAreCounted()
+        {
+            using (var server = Server("SYNOLIO.Mobile.GarvoTra.Entity.SystemConfigurationEntity.xml", "SYNOLIO.Mobile.GarvoTra.Entity.RouteJobEntity.xml"))
+            {
+                var output = AndroidHost.Run(AndroidHost.ToHomeScreen(server.Url).Concat(new[]
+                {
+                    "tap routeListView 0", "wait 10", "tap work_items_list 1", "wait 3", "tap Open", "wait 5",
+                    "tap bottom_order_details_next_button", "wait 2", "tap list 0", "wait 4",
+                    "scan GW0001", "wait 5", "scan GW0002", "wait 5", "tap saveComboButton", "wait 3", "screen",
+                    "tap next", "wait 2", "tap productivityCompleteButton", "wait 2", "tap button_complete", "wait 5",
+                    "menu action_sync", "wait 15", "quit"
+                }).ToArray());
+
+                var combinations = output.Substring(output.LastIndexOf("> screen"));
+                Assert.Contains("0: 2 | 240L wheelie bin", combinations);
+                var uploads = Uploads(server);
+                Assert.Contains("<JobReference>J8005</JobReference>", uploads);
+                Assert.Contains("<Barcode>GW0002</Barcode>", uploads);
+                Assert.Contains("<ActualQuantity>2</ActualQuantity>", uploads);
+            }
+        }
+
+        [Fact]
         public void DriverTakesAPhotoInTheRouteItemGalleryAndItReachesTheServer()
         {
             using (var server = Server("SYNOLIO.Mobile.GarvoTra.Entity.SystemConfigurationEntity.xml",

@@ -22,7 +22,15 @@ namespace GarvoTra.Tests
         {
             using (var server = StartServer())
             {
-                var output = AndroidHost.Run(OpenSchedule(server, 2)
+                // The printer paired in the settings: the stand-in's paired printer.
+                var device = Directory.CreateTempSubdirectory("gt-app-").FullName;
+                AndroidHost.RunIn(device, AndroidHost.ToHomeScreen(server.Url).Take(7).Append("quit").ToArray());
+                var config = Path.Combine(device, "external/files/mobile/application.config");
+                File.WriteAllText(config, File.ReadAllText(config)
+                    .Replace("key=\"BluetoothPrinterDevice\" value=\"\"", "key=\"BluetoothPrinterDevice\" value=\"StandIn Printer\"")
+                    .Replace("key=\"BluetoothPrinterDeviceAddress\" value=\"\"", "key=\"BluetoothPrinterDeviceAddress\" value=\"00:11:22:33:44:55\"")
+                    .Replace("key=\"BluetoothPrinterDeviceType\" value=\"Unknown\"", "key=\"BluetoothPrinterDeviceType\" value=\"Both\""));
+                var output = AndroidHost.RunIn(device, OpenSchedule(server, 2).Skip(7)
                     .Concat(new[] { "scan LBL-A1", "tap joe_LabelScanner", "wait 4", "tap joe_OpenLabelManualInput", "type - lbl-b1", "button positive", "wait 4" })
                     .Concat(new[] { "tap joe_row_edit 0", "wait 3", "type tracking_quantity 2.5", "tap save", "wait 3" })
                     .Concat(new[] { "tap joe_PrintLabels", "wait 4", "type ManifestPrintView_Count 2", "tap ManifestPrintView_PrintButton", "wait 8", "screen", "quit" }).ToArray());
@@ -33,6 +41,8 @@ namespace GarvoTra.Tests
                 var last = output.Substring(output.LastIndexOf("\n== ") + 1);
                 Assert.StartsWith("== ManifestJobEditorView", last);
                 Assert.Contains("Manifest label total summary 2 5", last);
+                var printed = File.ReadAllText(Directory.GetFiles(device, "00-11-22-33-44-55.bin", SearchOption.AllDirectories).Single());
+                Assert.Equal(2, printed.Split("Garvo Dental Clinic").Length - 1);
             }
         }
 

@@ -5,7 +5,7 @@ using Xunit;
 namespace GarvoTra.Tests
 {
     // Ad-hoc site audit: a site no longer on the device is found on the server, opened, and a repair of its bin started; a new
-    // order from the schedule screen.
+    // order from the schedule screen, saved and sent to the server.
     public class SiteAuditTests
     {
         private static ServerStandIn StartServer()
@@ -49,10 +49,11 @@ namespace GarvoTra.Tests
         {
             using (var server = StartServer())
             {
-                // New orders are on in the device's settings, with the ids an order needs.
+                // New orders and their prices are on in the device's settings, with the ids an order needs; a short sync
+                // period sends the order soon after it is saved.
                 var data = Directory.CreateTempSubdirectory("gt-app-").FullName;
                 var config = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Assets/application.config"));
-                foreach (var (key, value) in new[] { ("NewOrderEnabled", "True"), ("CompanyOutletId", "1"), ("DestinationId", "1"), ("MaterialClassId", "1"), ("MaterialId", "1") })
+                foreach (var (key, value) in new[] { ("NewOrderEnabled", "True"), ("AdditionalJobEnabled", "True"), ("CompanyOutletId", "1"), ("DestinationId", "1"), ("MaterialClassId", "1"), ("MaterialId", "1"), ("PollingPeriod", "10000") })
                     config = Regex.Replace(config, $"key=\"{key}\" value=\"[^\"]*\"", $"key=\"{key}\" value=\"{value}\"");
                 Directory.CreateDirectory(Path.Combine(data, "external/files/mobile"));
                 File.WriteAllText(Path.Combine(data, "external/files/mobile/application.config"), config);
@@ -67,14 +68,28 @@ namespace GarvoTra.Tests
                     .Concat(new[]
                     {
                         "tap scheduleListView 1", "wait 3", "menu neworder", "wait 3", "location 51.506 -0.145", "wait 2",
-                        "type editSearch Quay", "enter editSearch search", "wait 3", "tap searchResults 0", "wait 1", "tap buttonSelect", "wait 5", "quit"
+                        "type editSearch Quay", "enter editSearch search", "wait 3", "tap searchResults 1", "wait 1", "tap buttonSelect", "wait 5",
+                        "select view_order_service_agreement 1", "wait 3", "select view_order_service 1", "wait 3", "tap view_order_job_prices 0",
+                        "type view_order_notes Side gate", "menu menu_order_local_save", "wait 2", "button positive", "wait 30", "quit"
                     }).ToArray());
 
                 var browser = output.IndexOf("== CustomerBrowserView");
                 Assert.True(browser > 0, output);
                 var order = output.IndexOf("== OrderView", browser);
                 Assert.True(order > 0, output);
-                Assert.Contains("Quay Street", output.Substring(order));
+                Assert.Contains("view_order_customer_site_name TextView \"Harbour Cafe\"", output.Substring(order));
+                Assert.Contains("*0: Empty General waste 1100L bin", output.Substring(order));
+                Assert.Contains("New order submitted: 1, Harbour Cafe Ltd", output.Substring(order));
+
+                // The order for the site, with the agreement, service, notes and the chosen price, reaches the server.
+                var uploads = Directory.Exists(Path.Combine(server.DataFolder, "uploads"))
+                    ? string.Concat(Directory.GetFiles(Path.Combine(server.DataFolder, "uploads")).Select(File.ReadAllText)) : "";
+                var siteOrder = Regex.Match(uploads, "<SiteOrderEntity>.*?</SiteOrderEntity>");
+                Assert.True(siteOrder.Success, uploads);
+                foreach (var value in new[] { "<CustomerSiteId>1601</CustomerSiteId>", "<ServiceAgreementId>1</ServiceAgreementId>", "<ServiceId>1</ServiceId>", "<Notes>Side gate</Notes>" })
+                    Assert.Contains(value, siteOrder.Value);
+                var guid = Regex.Match(siteOrder.Value, "<GUID>(.*?)</GUID>").Groups[1].Value;
+                Assert.Matches($"<ServiceAgreementPricesForNewJobsEntity>.*<SiteOrderGuid>{guid}</SiteOrderGuid>.*<ServiceAgreementPriceIds><int>1</int></ServiceAgreementPriceIds>", uploads);
             }
         }
     }

@@ -77,13 +77,19 @@ namespace GarvoTra.Tests
         {
             using (var server = new ServerStandIn(ServerStandIn.ExampleData))
             {
+                File.Copy(Path.Combine(ServerStandIn.RepositoryRoot, "tests/GarvoTra.Tests/Data/RouteJobs/SYNOLIO.Mobile.GarvoTra.Entity.SystemConfigurationEntity.xml"),
+                    Path.Combine(server.DataFolder, "entities/SYNOLIO.Mobile.GarvoTra.Entity.SystemConfigurationEntity.xml"), true);
                 var device = DeviceFolder();
-                AndroidHost.RunIn(device, ToLogin(server.Url).Append("quit").ToArray());
+                // Three crashes of one run away from home (which clears the report): two freezes, then a crash.
+                var crashed = AndroidHost.RunIn(device, 1, AndroidHost.ToHomeScreen(server.Url).Concat(new[]
+                {
+                    "tap routeListView 0", "wait 8", "menu action_test_anr", "wait 14", "menu action_test_anr", "wait 14", "menu action_test_crash"
+                }).ToArray());
                 var report = Path.Combine(device, "external/files/mobile/persist/lastCrashReport.txt");
-                File.Copy(Path.Combine(ServerStandIn.RepositoryRoot, "tests/GarvoTra.Tests/Data/Start/lastCrashReport.txt"), report);
 
                 var output = AndroidHost.RunIn(device, "tap ClearCrashButton", "wait 6", "quit");
 
+                Assert.Contains("!! the app crashed", crashed);
                 Assert.Contains("== ErrorReportView", output);
                 Assert.Contains("toast \"Backup successful\"", output);
                 Assert.NotEmpty(Directory.GetFiles(Path.Combine(server.DataFolder, "backups")));

@@ -165,6 +165,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Util
             // with no StartRouteTime still gives an Unattached processor.
             SetLiftEventProcessor(this.currentRoute);
             SetMappedLiftHelperEvents();
+            BuildTagIndex();
         }
 
         public void ClearProcessor()
@@ -393,10 +394,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Util
             liftProcessingBackgroundThread = new Thread(() =>
             {
                 owner.Broadcast(new Broadcast.Notification.NotificationMessage("Start Processing incoming lift while user is on the collection screen..."));
-                string dbgLast = null;
                 while (runBackgroundProcess)
                 {
-                    { var d = $"DBG12 route={currentRoute != null} started={currentRoute?.StartRouteTime} proc={liftEventProcessor != null} manual={IsManualMatchingControllerOpen} gps={AreWeRecalculatingGPS} ctx={liftEventProcessingContext?.HardwareEventProcessingScheme}"; if (d != dbgLast) { Console.Error.WriteLine(d); dbgLast = d; } }
                     // Matching is paused while the manual match screen is open or GPS is being
                     // recalculated, so lifts do not change underneath those screens. The loop
                     // still sleeps on each pass.
@@ -408,7 +407,6 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Util
                             {
                                 owner.Broadcast(new GetAllEntitiesMessage<HardwareLiftEventEntity>(true, (hwLiftEvents) =>
                                 {
-                                    if (hwLiftEvents?.Count > 0) Console.Error.WriteLine($"DBG12 hw={hwLiftEvents?.Count}");
                                     if (hwLiftEvents != null && hwLiftEvents.Count > 0)
                                     {
                                         // Raw hardware lifts are turned into lift events first,
@@ -416,7 +414,6 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Util
                                         // lifts are in the set being matched.
                                         liftEventProcessor?.ProcessHardwareLiftEvents(hwLiftEvents);
                                         liftEvents = GetLiftEvents();
-                                        Console.Error.WriteLine($"DBG12 lifts={liftEvents?.Count}");
 
                                         if (liftEvents?.Count > 0)
                                         {

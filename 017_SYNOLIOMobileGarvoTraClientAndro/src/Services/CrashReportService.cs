@@ -42,7 +42,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Services
 
         public void StoreAnr(Exception ex)
         {
-            StoreCrash(ex);
+            // The ANR error is no serializable exception, so it is stored as one that reads back.
+            StoreCrash(new Exception(ex.ToString()));
         }
 
         public void StoreCrash(Exception ex)

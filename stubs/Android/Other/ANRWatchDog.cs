@@ -62,7 +62,8 @@ namespace Xamarin.ANRWatchDog
                 }
 
                 listener?.OnAppNotResponding(new ANRError("Application Not Responding for at least " + timeoutInterval + " ms."));
-                return;
+                // One report a freeze: watch again once the UI loop moves.
+                while (tick == before) Thread.Sleep(100);
             }
         }
     }

@@ -69,8 +69,18 @@ namespace Android.Widget
             UiLoop.Post(FireSelection);
         }
 
+        // As on Android, a selection still pending when the view leaves its window (its fragment removed) is not reported.
+        private bool detached;
+
+        internal override void DispatchAttached(bool attached)
+        {
+            detached = !attached;
+            base.DispatchAttached(attached);
+        }
+
         internal void FireSelection()
         {
+            if (detached) return;
             if (selectedPosition >= 0 && selectedPosition < Count)
             {
                 var view = GetChildAt(selectedPosition);
