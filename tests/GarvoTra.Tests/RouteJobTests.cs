@@ -93,6 +93,32 @@ namespace GarvoTra.Tests
         }
 
         [Fact]
+        public void DriverAddsChargesAndAPaymentToAnInstallationJobAndCompletesIt()
+        {
+            using (var server = Server("SYNOLIO.Mobile.GarvoTra.Entity.SystemConfigurationEntity.xml", "SYNOLIO.Mobile.GarvoTra.Entity.RouteJobEntity.xml",
+                "SYNOLIO.Mobile.GarvoTra.Entity.ChargeEntity.xml", "SYNOLIO.Mobile.GarvoTra.Entity.ConsumableEntity.xml"))
+            {
+                var output = AndroidHost.Run(AndroidHost.ToHomeScreen(server.Url).Concat(new[]
+                {
+                    "tap routeListView 0", "wait 10", "tap work_items_list 2", "wait 3", "tap Open", "wait 5",
+                    "tap bottom_order_details_next_button", "wait 2", "tap charges_add_button", "wait 2",
+                    "tap list 0", "tap list 1", "tap Close button text", "wait 2", "screen",
+                    "tap page_move_next_button", "wait 2", "tap nextButton", "wait 2",
+                    "tap fragmentrouteJobPayments_addButton", "wait 2", "type jobPaymentAmountEditText 25", "tap Ok", "wait 2",
+                    "tap fragmentrouteJobPayments_next", "wait 2", "tap productivityCompleteButton", "wait 2", "tap button_complete", "wait 5",
+                    "menu action_sync", "wait 15", "quit"
+                }).ToArray());
+
+                var charges = output.Substring(output.LastIndexOf("> screen"));
+                Assert.Contains("1: Extra bag charge | 2", charges);
+                var uploads = Uploads(server);
+                Assert.Contains("<JobReference>J8004</JobReference>", uploads);
+                Assert.Contains("<ChargeId>12</ChargeId>", uploads);
+                Assert.Contains("<Amount>25</Amount>", uploads);
+            }
+        }
+
+        [Fact]
         public void DriverTakesAPhotoInTheRouteItemGalleryAndItReachesTheServer()
         {
             using (var server = Server("SYNOLIO.Mobile.GarvoTra.Entity.SystemConfigurationEntity.xml",
