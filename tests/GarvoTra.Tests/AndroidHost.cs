@@ -17,6 +17,20 @@ namespace GarvoTra.Tests
             "tap vehiclesListView 0", "tap okButton", "wait 8"
         };
 
+        // A device taken through the startup wizard to the login screen, with settings of its application.config set
+        // as a person sets them in Settings.
+        public static string DeviceAtLogin(string serverUrl, params (string Key, string Value)[] settings)
+        {
+            var device = Directory.CreateTempSubdirectory("gt-app-").FullName;
+            RunIn(device, ToHomeScreen(serverUrl).Take(7).Append("quit").ToArray());
+            var config = Path.Combine(device, "external/files/mobile/application.config");
+            var text = File.ReadAllText(config);
+            foreach (var (key, value) in settings)
+                text = System.Text.RegularExpressions.Regex.Replace(text, $"key=\"{key}\" value=\"[^\"]*\"", $"key=\"{key}\" value=\"{value}\"");
+            File.WriteAllText(config, text);
+            return device;
+        }
+
         public static string Run(params string[] commands) => RunIn(Directory.CreateTempSubdirectory("gt-app-").FullName, commands);
 
         public static string RunIn(string data, params string[] commands) => RunIn(data, 0, commands);

@@ -124,18 +124,19 @@ namespace GarvoTra.Tests
             using (var server = Server("SYNOLIO.Mobile.GarvoTra.Entity.SystemConfigurationEntity.xml",
                 "SYNOLIO.Mobile.GarvoTra.Entity.WorkItemActionBarButtonEntity.xml", "SYNOLIO.Mobile.GarvoTra.Entity.CollectionRouteEntity.xml"))
             {
-                var output = AndroidHost.Run(AndroidHost.ToHomeScreen(server.Url).Concat(new[]
+                var device = AndroidHost.DeviceAtLogin(server.Url, ("VisitPhotoLimitPerQuantity", "3"));
+                var output = AndroidHost.RunIn(device, AndroidHost.ToHomeScreen(server.Url).Skip(7).Concat(new[]
                 {
                     "tap routeListView 0", "wait 10", "tap work_items_list 2", "wait 3", "tap AcceptDefault", "wait 4",
-                    "tap routeItemImageGalleryView_captureButton", "wait 4", "screen",
+                    "tap routeItemImageGalleryView_captureButton", "wait 4", "tap routeItemImageGalleryView_captureButton", "wait 4", "screen",
                     "tap routeItemImageGalleryView_doneButton", "wait 4", "menu action_sync", "wait 15", "quit"
                 }).ToArray());
 
                 var gallery = output.Substring(output.LastIndexOf("> screen"));
-                Assert.Contains("routeItemImageGalleryView_imagePager ViewPager pages: *0", gallery);
+                Assert.Contains("routeItemImageGalleryView_imagePager ViewPager pages: *0 | 1", gallery);
                 Assert.Contains("== CollectionRouteView", output.Substring(output.LastIndexOf("> tap routeItemImageGalleryView_doneButton")));
                 var uploads = Uploads(server);
-                Assert.Contains("<PictureSource>Camera</PictureSource>", uploads);
+                Assert.Equal(2, uploads.Split("<PictureSource>Camera</PictureSource>").Length - 1);
                 Assert.Contains("<OwnerTypeName>RouteVisitEntity</OwnerTypeName>", uploads);
             }
         }

@@ -23,13 +23,8 @@ namespace GarvoTra.Tests
             using (var server = StartServer())
             {
                 // The printer paired in the settings: the stand-in's paired printer.
-                var device = Directory.CreateTempSubdirectory("gt-app-").FullName;
-                AndroidHost.RunIn(device, AndroidHost.ToHomeScreen(server.Url).Take(7).Append("quit").ToArray());
-                var config = Path.Combine(device, "external/files/mobile/application.config");
-                File.WriteAllText(config, File.ReadAllText(config)
-                    .Replace("key=\"BluetoothPrinterDevice\" value=\"\"", "key=\"BluetoothPrinterDevice\" value=\"StandIn Printer\"")
-                    .Replace("key=\"BluetoothPrinterDeviceAddress\" value=\"\"", "key=\"BluetoothPrinterDeviceAddress\" value=\"00:11:22:33:44:55\"")
-                    .Replace("key=\"BluetoothPrinterDeviceType\" value=\"Unknown\"", "key=\"BluetoothPrinterDeviceType\" value=\"Both\""));
+                var device = AndroidHost.DeviceAtLogin(server.Url, ("BluetoothPrinterDevice", "StandIn Printer"),
+                    ("BluetoothPrinterDeviceAddress", "00:11:22:33:44:55"), ("BluetoothPrinterDeviceType", "Both"));
                 var output = AndroidHost.RunIn(device, OpenSchedule(server, 2).Skip(7)
                     .Concat(new[] { "scan LBL-A1", "tap joe_LabelScanner", "wait 4", "tap joe_OpenLabelManualInput", "type - lbl-b1", "button positive", "wait 4" })
                     .Concat(new[] { "tap joe_row_edit 0", "wait 3", "type tracking_quantity 2.5", "tap save", "wait 3" })

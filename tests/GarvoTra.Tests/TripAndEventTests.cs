@@ -89,27 +89,28 @@ namespace GarvoTra.Tests
         }
 
         [Fact]
-        public void LoadInspectionWithAPhotoReachesTheServer()
+        public void LoadInspectionWithTwoPhotosReachesTheServer()
         {
             using (var server = new ServerStandIn(ServerStandIn.ExampleData))
             {
                 File.WriteAllText(Path.Combine(server.DataFolder, "mobile-settings.json"),
                     "{\"TurnByTurnMapProvider\":0,\"InspectionMaterials\":[{\"Id\":1,\"Name\":\"Cardboard\"},{\"Id\":2,\"Name\":\"Plastic film\"}]}");
 
-                var output = AndroidHost.Run(AndroidHost.ToHomeScreen(server.Url).Concat(RouteAfterCheck).Concat(new[]
+                var device = AndroidHost.DeviceAtLogin(server.Url, ("PerJobPhotoLimit", "3"));
+                var output = AndroidHost.RunIn(device, AndroidHost.ToHomeScreen(server.Url).Skip(7).Concat(RouteAfterCheck).Concat(new[]
                 {
                     "tap work_items_list 2", "wait 1", "tap work_items_list 0", "wait 1", "menu recordInspectionEvent", "wait 3",
-                    "tap routeItemImageGalleryView_captureButton", "wait 3", "screen", "tap routeItemImageGalleryView_doneButton", "wait 3",
+                    "tap routeItemImageGalleryView_captureButton", "wait 3", "tap routeItemImageGalleryView_captureButton", "wait 3", "screen", "tap routeItemImageGalleryView_doneButton", "wait 3",
                     "tap LoadinspectionButtonPlus 0", "tap LoadinspectionButtonPlus 0", "menu saveBtn", "wait 3", "menu action_sync", "wait 10", "quit"
                 }).ToArray());
 
                 var wizard = output.IndexOf("> screen");
                 Assert.True(wizard > 0, output);
-                Assert.Contains("routeItemImageGalleryView_imagePager ViewPager pages: *0", output.Substring(wizard));
+                Assert.Contains("routeItemImageGalleryView_imagePager ViewPager pages: *0 | 1", output.Substring(wizard));
                 var uploads = Uploads(server);
                 Assert.Contains("<EventType>LoadInspection</EventType>", uploads);
                 Assert.Contains("\"Material\":\"Cardboard\",\"Composition\":2", uploads);
-                Assert.Contains("<OwnerTypeName>RouteJobEntity</OwnerTypeName>", uploads);
+                Assert.Equal(2, uploads.Split("<OwnerTypeName>RouteJobEntity</OwnerTypeName>").Length - 1);
             }
         }
     }
