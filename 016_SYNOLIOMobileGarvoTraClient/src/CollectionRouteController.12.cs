@@ -380,9 +380,10 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
                 startRouteEvent.Longitude = LocationManager.GetCurrentLocation().Location.Longitude;
             }
 
-            // For wash routes, lift processing runs on the matchable visits once the route has
-            // started.
-            if (Route.RouteSpecification == RouteSpecification.Wash)
+            // For wash routes, and for Metrix routes started while the screen is active (one
+            // started on first activation is attached when the screen is activated), lift
+            // processing runs on the matchable visits once the route has started.
+            if (Route.RouteSpecification == RouteSpecification.Wash || (Route.RouteSpecification == RouteSpecification.Metrix && isViewActive))
             {
                 LiftProcessorHelper.Instance.Process(Route, GetWorkItems(workItems => workItems.GetMatchableVisits()).ToList());
                 UpdateHardwareLiftProcessorInfo();

@@ -155,10 +155,10 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
                                     liftEvents[i - 1].NetWeight = liftWeightFraction;
                                     liftEvents[i - 1].GrossWeight = liftWeightFraction;
                                 }
-                                // Each manual lift is saved on its own as it is weighted. The save
-                                // callback does nothing, so the code does not wait for the save to
-                                // finish.
-                                Broadcast(new SaveEntityMessage<LiftEventEntity>(liftEvents[i - 1], () => { }));
+                                // Each manual lift is saved on its own as it is weighted, and once
+                                // saved (so it has its id) it is matched to the visit.
+                                var liftEvent = liftEvents[i - 1];
+                                Broadcast(new SaveEntityMessage<LiftEventEntity>(liftEvent, () => LiftProcessorHelper.Instance.MatchLiftEventToItem(liftEvent, match)));
                             }
                         }
 

@@ -77,9 +77,37 @@ namespace GarvoTra.Tests
             }
         }
 
+        [Fact]
+        public void ManualLiftCompletesTheVisitAndItsLiftsReachTheServer()
+        {
+            using (var server = Server("RouteJobs/SYNOLIO.Mobile.GarvoTra.Entity.SystemConfigurationEntity.xml",
+                       "RouteScreen/Lifts-SYNOLIO.Mobile.GarvoTra.Entity.CollectionRouteEntity.xml",
+                       "RouteScreen/Lifts-SYNOLIO.Mobile.GarvoTra.Entity.RouteVisitEntity.xml"))
+            using (var hardware = new HardwareStandIn("12121212-1212-4212-8212-121212121212@hws.local", "hwpass1"))
+            {
+                var output = RunWithHardware(server.Url, hardware, "12121212-1212-4212-8212-121212121212",
+                    new[]
+                    {
+                        "type LoginView_txtUsername driver1", "type LoginView_txtPassword collect123", "tap LoginView_btnLogin", "wait 10",
+                        "tap vehiclesListView 0", "tap okButton", "wait 10", "tap routeListView 0", "wait 10",
+                        "location 51.5005 -0.1415", "tap Agree", "wait 3", "button positive", "wait 8"
+                    },
+                    new[] { "lift TAG7001 85.5" },
+                    new[] { "wait 8", "screen", "tap work_items_list 4", "wait 3", "tap AcceptDefault", "wait 4", "tap ManualliftCalcButton", "wait 4", "screen", "tap btnComplete", "wait 75", "quit" },
+                    true);
+
+                var started = output.IndexOf("> screen");
+                Assert.Contains("matchedLiftEventsCount TextView \"1\"", output.Substring(started, output.IndexOf("> tap work_items_list 4") - started));
+                var dialog = output.Substring(output.LastIndexOf("> screen"));
+                Assert.Contains("btnComplete Button\n", dialog.Replace("\r", ""));
+                var lifts = Directory.GetFiles(Path.Combine(server.DataFolder, "uploads")).Select(File.ReadAllText).Where(u => u.Contains("<LiftEventEntity>")).ToList();
+                Assert.Contains(lifts, u => u.Contains("<RouteVisitId>7003</RouteVisitId>") && u.Contains("<IsManual>true</IsManual>"));
+            }
+        }
+
         // Runs the host on a device folder already set up for the server and the hardware stand-in; the lifts are
         // published once the first commands have run, then the rest follow.
-        private static string RunWithHardware(string serverUrl, HardwareStandIn hardware, string deviceGuid, string[] before, string[] lifts, string[] after)
+        private static string RunWithHardware(string serverUrl, HardwareStandIn hardware, string deviceGuid, string[] before, string[] lifts, string[] after, bool preview = false)
         {
             var folder = AppContext.BaseDirectory;
             var data = Directory.CreateTempSubdirectory("gt-app-").FullName;
@@ -90,7 +118,7 @@ namespace GarvoTra.Tests
                      {
                          ("ServerAddress", serverUrl), ("IsApplicationConfigured", "True"), ("IsHardwareIntegrationEnabled", "True"),
                          ("HardwareServicesLocation", "OnDevice"), ("HardwareIntegrationServerDomainName", "@hws.local"),
-                         ("HardwareIntegrationServerUserPassword", "hwpass1")
+                         ("HardwareIntegrationServerUserPassword", "hwpass1"), ("RoutePreviewModeEnabled", preview ? "True" : "False")
                      })
                 config = System.Text.RegularExpressions.Regex.Replace(config, $"key=\"{key}\" value=\"[^\"]*\"", $"key=\"{key}\" value=\"{value}\"");
             File.WriteAllText(Path.Combine(mobile, "application.config"), config);

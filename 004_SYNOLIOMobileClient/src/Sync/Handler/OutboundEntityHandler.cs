@@ -116,7 +116,10 @@ namespace SYNOLIO.Mobile.Client.Sync.Handler
                     }
 
                     if (sentItems.Count > 0)
+                    {
+                        ChildOutboundEntityHnadler?.SendChildEntitiesToOutbound(sentItems);
                         OnOutboundQueueSent(this, new QueueEventArgs<T>(sentItems));
+                    }
                 }
                 catch (Exception exception)
                 {
