@@ -86,12 +86,14 @@ namespace SYNOLIO.Mobile.Client
             }
         }
 
-        // Null returns to the working directory the bootstrapper was built with. A demo being
-        // started works in the new directory on a copy of the working files saved with it.
+        // Null returns to the working directory the bootstrapper was built with, which ends a
+        // demo. A demo being started works in the new directory on a copy of the working files
+        // saved with it.
         public static void ChangeWorkingDirectory(string newWorkingDirectory)
         {
             instance.Unhook();
-            if (newWorkingDirectory != null && instance.IsDemo)
+            instance.IsDemo = instance.IsDemo && newWorkingDirectory != null;
+            if (instance.IsDemo)
             {
                 instance.CopyDirectory(System.IO.Path.Combine(GetDemoRootDirectory(), "AppDemos", instance.DemoName), newWorkingDirectory, "Persist");
             }
@@ -180,6 +182,8 @@ namespace SYNOLIO.Mobile.Client
         {
             this.bootstrapper = bootstrapper;
             this.fileSystem = fileSystemImplementation;
+            // A restart inside a demo starts in the demo's directory (the bootstrapper's first load).
+            IsDemo = bootstrapper.GetWorkingDirectory() != bootstrapper.WorkingDirectory;
             this.culture = CultureInfo.CurrentCulture;
             ((IApplicationManager)this).Initialise();
         }

@@ -4,7 +4,8 @@ namespace SYNOLIO.Mobile.Client.Android
 {
     /// <summary>
     /// The app's folders on external storage: "mobile" is the working directory and
-    /// "mobile/persist" holds the database and the files kept across installations.
+    /// "mobile/persist" holds the database and the files kept across installations. A running
+    /// demo works in its own directory, so its "persist" folder is the one under that directory.
     /// </summary>
     public class AppStorageAccess : IAppStorageAccess
     {
@@ -16,7 +17,7 @@ namespace SYNOLIO.Mobile.Client.Android
 
         public string WorkingDirectoryPath => ExternalFilesDir("mobile");
 
-        public string PersistentStoragePath => ExternalFilesDir("mobile/persist");
+        public string PersistentStoragePath => ApplicationManager.IsInitialised ? System.IO.Path.Combine(ApplicationManager.Instance.GetWorkingDirectory(), "persist") : ExternalFilesDir("mobile/persist");
 
         public string FileManagerStoragePath => WorkingDirectoryPath;
 

@@ -100,9 +100,11 @@ namespace GarvoTra.Tests
         [Fact]
         public void ADemoSetSavedFromTheAppStartsAndItsUserLogsInToItsData()
         {
+            var device = DeviceFolder();
+            string url;
             using (var server = new ServerStandIn(ServerStandIn.ExampleData))
             {
-                var device = DeviceFolder();
+                url = server.Url;
                 AndroidHost.RunIn(device, AndroidHost.ToHomeScreen(server.Url).Append("quit").ToArray());
                 var config = Path.Combine(device, "external/files/mobile/application.config");
                 File.WriteAllText(config, File.ReadAllText(config).Replace("key=\"IsDemoFeaturesActive\" value=\"False\"", "key=\"IsDemoFeaturesActive\" value=\"True\""));
@@ -110,16 +112,18 @@ namespace GarvoTra.Tests
                 {
                     "tap vehiclesListView 0", "tap okButton", "wait 8", "menu MobileActionBarActivity_ActionButton_Demos", "type - DemoX", "button positive", "wait 3", "quit"
                 }).ToArray());
-
-                var output = AndroidHost.RunIn(device, new[]
-                {
-                    "select DemoConfigurationView_Spinner_Demo 1", "tap DemoConfigurationView_Button_StartDemo", "wait 8"
-                }.Concat(Login).Append("quit").ToArray());
-
-                Assert.Contains("1: DemoX", output);
-                Assert.Contains(server.Url, File.ReadAllText(Path.Combine(device, "external/files/mobile/AppDemos/__Current__/application.config")));
-                Assert.Contains("*0: TRK01", output.Substring(output.IndexOf("== VehicleSelectorView")));
             }
+            // The device's own data is gone after the save, and no server is there to fill it again.
+            File.Delete(Path.Combine(device, "external/files/mobile/persist/SYNOLIO.db"));
+
+            var output = AndroidHost.RunIn(device, new[]
+            {
+                "select DemoConfigurationView_Spinner_Demo 1", "tap DemoConfigurationView_Button_StartDemo", "wait 8"
+            }.Concat(Login).Append("quit").ToArray());
+
+            Assert.Contains("1: DemoX", output);
+            Assert.Contains(url, File.ReadAllText(Path.Combine(device, "external/files/mobile/AppDemos/__Current__/application.config")));
+            Assert.Contains("*0: TRK01", output.Substring(output.IndexOf("== VehicleSelectorView")));
         }
     }
 }
