@@ -4,8 +4,8 @@ using Xunit;
 
 namespace GarvoTra.Tests
 {
-    // Ad-hoc site audit: a site no longer on the device is found on the server, opened, and a repair of its bin started; a new
-    // order from the schedule screen, saved and sent to the server.
+    // Ad-hoc site audit: a site no longer on the device is found on the server, opened, its bin repaired and a new bin delivered,
+    // both jobs sent to the server; a new order from the schedule screen, saved and sent to the server.
     public class SiteAuditTests
     {
         private static ServerStandIn StartServer()
@@ -17,17 +17,22 @@ namespace GarvoTra.Tests
         }
 
         [Fact]
-        public void SiteClearedFromTheDeviceIsFoundOnTheServerAndItsBinRepairStarted()
+        public void SiteClearedFromTheDeviceIsFoundOnTheServerAuditedAndItsJobsReachTheServer()
         {
             using (var server = StartServer())
             {
+                // The wizard of an ad-hoc job, from its action through the pages given to Complete.
+                string[] Wizard(params string[] pages) => new[] { "wait 4", "select action_spinner 0", "tap container_overview_next_button", "wait 2" }.Concat(pages)
+                    .Concat(new[] { "tap containerSignatureNextButton", "wait 2", "tap containerSignatureNextButton", "wait 2", "tap containerReviewCompleteButton", "wait 3" }).ToArray();
                 var output = AndroidHost.Run(AndroidHost.ToHomeScreen(server.Url).Concat(new[]
                 {
                     "menu action_start_adhoc", "wait 3", "type editSearchText Market", "tap btnSearch", "wait 3",
                     "menu menu_item_clear_local_audit", "wait 5", "screen",
                     "tap listViewSiteResults 0", "wait 8", "screen", "tap listViewSiteResults 0", "wait 4",
-                    "tap notification_layout 1", "menu repairAsset", "wait 4", "quit"
-                }).ToArray());
+                    "tap notification_layout 1", "menu repairAsset"
+                }).Concat(Wizard("tap containerNextButton", "wait 2", "tap partNextButton", "wait 2"))
+                    .Concat(new[] { "tap NewBinButton" }).Concat(Wizard("type barcodeSerialNumberEditText SN-NEW-1", "tap containerNextButton", "wait 2"))
+                    .Concat(new[] { "back", "wait 2", "back", "wait 2", "menu action_force_sync", "wait 10", "quit" }).ToArray());
 
                 var cleared = output.IndexOf("> menu menu_item_clear_local_audit");
                 var serverSearch = output.IndexOf("> tap listViewSiteResults 0");
@@ -41,6 +46,15 @@ namespace GarvoTra.Tests
                 Assert.True(repair > 0, output);
                 Assert.Contains("1100L bin | General waste | SN-9201", output.Substring(detail, repair - detail));
                 Assert.Contains("site_name TextView \"Market Butchers\"", output.Substring(repair));
+                Assert.Contains("== DropContainerJobEditorView", output);
+
+                // The repair of the audited bin and the new bin, completed, reach the server.
+                var uploads = Directory.Exists(Path.Combine(server.DataFolder, "uploads"))
+                    ? string.Concat(Directory.GetFiles(Path.Combine(server.DataFolder, "uploads")).Select(File.ReadAllText)) : "";
+                var jobs = Regex.Matches(uploads, "<ContainerJobEntity>.*?</ContainerJobEntity>").Select(m => m.Value).ToList();
+                Assert.Contains(jobs, job => job.Contains("<SendStatus>Complete</SendStatus>") && job.Contains("<ActionTypeEnum>Repair</ActionTypeEnum>") && job.Contains("<ContainerSerialNo>SN-9201</ContainerSerialNo>"));
+                Assert.Contains(jobs, job => job.Contains("<SendStatus>Complete</SendStatus>") && job.Contains("<ActionTypeEnum>Drop</ActionTypeEnum>") && job.Contains("<DeliveredSerialNo>SN-NEW-1</DeliveredSerialNo>"));
+                Assert.True(jobs.All(job => job.Contains("<CustomerSiteId>902</CustomerSiteId>")), uploads);
             }
         }
 

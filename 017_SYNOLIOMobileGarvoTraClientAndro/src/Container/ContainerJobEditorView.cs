@@ -136,7 +136,6 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Container
             if (containerType == null)
                 return;
 
-            ContainerJob.ContainerTypeId = containerType.ContainerTypeId;
             SelectedContainerTypeChanged?.Invoke(containerType);
         }
 
@@ -156,7 +155,6 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Container
             if (repairReason == null)
                 return;
 
-            ContainerJob.RepairReasonId = repairReason.ReasonId;
             SelectedRepairReasonChanged?.Invoke(repairReason);
         }
 
@@ -176,7 +174,6 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Container
             if (action == null)
                 return;
 
-            ContainerJob.ActionId = action.ActionId;
             SelectedActionChanged?.Invoke(action);
         }
 
@@ -197,7 +194,6 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Container
             if (material == null)
                 return;
 
-            ContainerJob.MaterialId = material.MaterialId;
             SelectedMaterialChanged?.Invoke(material);
         }
 
