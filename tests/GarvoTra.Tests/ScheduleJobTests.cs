@@ -42,6 +42,27 @@ namespace GarvoTra.Tests
         }
 
         [Fact]
+        public void CrewPreviewsAndPrintsAJobDocketAndOpensItsImages()
+        {
+            using (var server = StartServer())
+            {
+                var device = AndroidHost.DeviceAtLogin(server.Url, ("BluetoothPrinterDevice", "StandIn Printer"),
+                    ("BluetoothPrinterDeviceAddress", "00:11:22:33:44:55"), ("BluetoothPrinterDeviceType", "Both"));
+                var output = AndroidHost.RunIn(device, OpenSchedule(server, 2).Skip(7).SkipLast(2)
+                    .Concat(new[] { "tap ibtnRejectPendingJob 0", "wait 2", "tap ContextMenu_Button_Print", "wait 2", "tap Print", "wait 6" })
+                    .Concat(new[] { "tap ibtnRejectPendingJob 0", "wait 2", "tap ContextMenu_Button_Images", "wait 4", "screen", "quit" }).ToArray());
+
+                Assert.Contains("Show docket", output);
+                var printed = File.ReadAllText(Directory.GetFiles(device, "00-11-22-33-44-55.bin", SearchOption.AllDirectories).Single());
+                Assert.Contains("vehicle reg: TRK01", printed);
+                Assert.Contains("12 Hospital Road", printed);
+                var last = output.Substring(output.LastIndexOf("\n== ") + 1);
+                Assert.StartsWith("== ManifestJobEditorView", last);
+                Assert.Contains("jobEditorImages", last);
+            }
+        }
+
+        [Fact]
         public void CrewCompletesAContainerJobAndItReachesTheServer()
         {
             using (var server = StartServer())

@@ -1,5 +1,5 @@
 // Stand-in of Mono.Android (.NET for Android): Android.Bluetooth. Paired devices are the host's; what is
-// written to a socket is appended to DataFolder/bluetooth/ADDRESS.bin.
+// written to a socket is appended to DataFolder/bluetooth/ADDRESS.bin at once, as a socket sends it.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -56,7 +56,7 @@ namespace Android.Bluetooth
         {
             var dir = System.IO.Path.Combine(Screen.DataFolder, "bluetooth");
             Directory.CreateDirectory(dir);
-            OutputStream = new FileStream(System.IO.Path.Combine(dir, device.Address.Replace(':', '-') + ".bin"), FileMode.Append, FileAccess.Write, FileShare.Read);
+            OutputStream = new FileStream(System.IO.Path.Combine(dir, device.Address.Replace(':', '-') + ".bin"), FileMode.Append, FileAccess.Write, FileShare.Read, bufferSize: 1);
             InputStream = new SilentStream(closed);
             IsConnected = true;
         }
