@@ -119,6 +119,32 @@ namespace GarvoTra.Tests
         }
 
         [Fact]
+        public void DriverCompletesTheServiceItemsOfANestedJobIsRefusedWhileOneIsOpenAndItReachesTheServer()
+        {
+            using (var server = Server("SYNOLIO.Mobile.GarvoTra.Entity.SystemConfigurationEntity.xml", "SYNOLIO.Mobile.GarvoTra.Entity.RouteJobEntity.xml"))
+            {
+                var output = AndroidHost.Run(AndroidHost.ToHomeScreen(server.Url).Concat(new[]
+                {
+                    "tap routeListView 0", "wait 10", "tap work_items_list 3", "wait 3", "tap Open", "wait 5",
+                    "tap bottom_order_details_next_button", "wait 2", "tap routejob_details_service_page_next", "wait 2",
+                    "tap routejob_details_arrival_of_products_listview 1", "tap ImageInfo", "wait 3",
+                    "type txt_serialValue SN4101", "type txt_notesValue Lid broken", "tap done", "wait 3", "tap ImageComplete", "wait 2",
+                    "tap routejob_details_arrival_of_products_listview 2", "tap ImageComplete", "wait 2", "screen",
+                    "tap routejob_details_service_page_next", "wait 2", "tap nextButton", "wait 2",
+                    "tap productivityCompleteButton", "wait 2", "tap button_complete", "wait 5",
+                    "menu action_sync", "wait 15", "quit"
+                }).ToArray());
+
+                Assert.Contains("toast \"Routejob details incomplete work items moveon prompt\"", output);
+                Assert.Contains("2: CW42", output.Substring(output.LastIndexOf("> screen")));
+                var uploads = Uploads(server);
+                Assert.Contains("<JobReference>J8008</JobReference>", uploads);
+                Assert.Contains("<SerialNumber>SN4101</SerialNumber><Notes>Lid broken</Notes>", uploads);
+                Assert.Equal(2, uploads.Split("<IsComplete>true</IsComplete><CompletedTimestamp>").Length - 1);
+            }
+        }
+
+        [Fact]
         public void DriverTakesAPhotoInTheRouteItemGalleryAndItReachesTheServer()
         {
             using (var server = Server("SYNOLIO.Mobile.GarvoTra.Entity.SystemConfigurationEntity.xml",
