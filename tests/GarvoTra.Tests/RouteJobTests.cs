@@ -6,22 +6,10 @@ namespace GarvoTra.Tests
     // Route jobs from open to complete, and the route-item gallery, as the server stand-in receives them.
     public class RouteJobTests
     {
-        private static ServerStandIn Server(params string[] files)
-        {
-            var server = new ServerStandIn(ServerStandIn.ExampleData);
-            foreach (var file in files)
-                File.Copy(Path.Combine(ServerStandIn.RepositoryRoot, "tests/GarvoTra.Tests/Data/RouteJobs", file),
-                    Path.Combine(server.DataFolder, "entities", file), true);
-            return server;
-        }
-
-        private static string Uploads(ServerStandIn server) =>
-            string.Concat(Directory.GetFiles(Path.Combine(server.DataFolder, "uploads")).Select(File.ReadAllText));
-
         [Fact]
         public void DriverCompletesACollectionJobWithSignaturesAndItReachesTheServer()
         {
-            using (var server = Server("SYNOLIO.Mobile.GarvoTra.Entity.SystemConfigurationEntity.xml"))
+            using (var server = ServerStandIn.WithTestData("RouteJobs/SYNOLIO.Mobile.GarvoTra.Entity.SystemConfigurationEntity.xml"))
             {
                 var output = AndroidHost.Run(AndroidHost.ToHomeScreen(server.Url).Concat(new[]
                 {
@@ -35,7 +23,7 @@ namespace GarvoTra.Tests
 
                 Assert.Contains("== RouteJobCollectionView", output);
                 Assert.Contains("*Review", output);
-                var uploads = Uploads(server);
+                var uploads = server.Uploads;
                 Assert.Contains("<JobReference>J8001</JobReference>", uploads);
                 Assert.Contains("<DriverNotes>Bins behind the gate</DriverNotes>", uploads);
                 Assert.Contains("<CustomerSignatureName>Jane Baker</CustomerSignatureName>", uploads);
@@ -47,7 +35,7 @@ namespace GarvoTra.Tests
         [Fact]
         public void DriverScansItemsOfAScanJobIsRefusedWithoutASignatureAndCompletesIt()
         {
-            using (var server = Server("SYNOLIO.Mobile.GarvoTra.Entity.SystemConfigurationEntity.xml", "SYNOLIO.Mobile.GarvoTra.Entity.RouteJobEntity.xml"))
+            using (var server = ServerStandIn.WithTestData("RouteJobs/SYNOLIO.Mobile.GarvoTra.Entity.SystemConfigurationEntity.xml", "RouteJobs/SYNOLIO.Mobile.GarvoTra.Entity.RouteJobEntity.xml"))
             {
                 var output = AndroidHost.Run(AndroidHost.ToHomeScreen(server.Url).Concat(new[]
                 {
@@ -62,7 +50,7 @@ namespace GarvoTra.Tests
 
                 Assert.Contains("== ScannedItemView", output);
                 Assert.Contains("toast \"Empty signature reason message signaturepage\"", output);
-                var uploads = Uploads(server);
+                var uploads = server.Uploads;
                 Assert.Contains("<JobReference>J8003</JobReference>", uploads);
                 Assert.Contains("<Barcode>BAG101</Barcode>", uploads);
                 Assert.Contains("<PictureSource>Customer</PictureSource>", uploads);
@@ -72,7 +60,7 @@ namespace GarvoTra.Tests
         [Fact]
         public void DriverScansBinsOfAFlexiblePrePricedCombinationAndTheyAreCounted()
         {
-            using (var server = Server("SYNOLIO.Mobile.GarvoTra.Entity.SystemConfigurationEntity.xml", "SYNOLIO.Mobile.GarvoTra.Entity.RouteJobEntity.xml"))
+            using (var server = ServerStandIn.WithTestData("RouteJobs/SYNOLIO.Mobile.GarvoTra.Entity.SystemConfigurationEntity.xml", "RouteJobs/SYNOLIO.Mobile.GarvoTra.Entity.RouteJobEntity.xml"))
             {
                 var output = AndroidHost.Run(AndroidHost.ToHomeScreen(server.Url).Concat(new[]
                 {
@@ -85,7 +73,7 @@ namespace GarvoTra.Tests
 
                 var combinations = output.Substring(output.LastIndexOf("> screen"));
                 Assert.Contains("0: 2 | 240L wheelie bin", combinations);
-                var uploads = Uploads(server);
+                var uploads = server.Uploads;
                 Assert.Contains("<JobReference>J8005</JobReference>", uploads);
                 Assert.Contains("<Barcode>GW0002</Barcode>", uploads);
                 Assert.Contains("<ActualQuantity>2</ActualQuantity>", uploads);
@@ -95,8 +83,8 @@ namespace GarvoTra.Tests
         [Fact]
         public void DriverAddsChargesAndAPaymentToAnInstallationJobAndCompletesIt()
         {
-            using (var server = Server("SYNOLIO.Mobile.GarvoTra.Entity.SystemConfigurationEntity.xml", "SYNOLIO.Mobile.GarvoTra.Entity.RouteJobEntity.xml",
-                "SYNOLIO.Mobile.GarvoTra.Entity.ChargeEntity.xml", "SYNOLIO.Mobile.GarvoTra.Entity.ConsumableEntity.xml"))
+            using (var server = ServerStandIn.WithTestData("RouteJobs/SYNOLIO.Mobile.GarvoTra.Entity.SystemConfigurationEntity.xml", "RouteJobs/SYNOLIO.Mobile.GarvoTra.Entity.RouteJobEntity.xml",
+                "RouteJobs/SYNOLIO.Mobile.GarvoTra.Entity.ChargeEntity.xml", "RouteJobs/SYNOLIO.Mobile.GarvoTra.Entity.ConsumableEntity.xml"))
             {
                 var output = AndroidHost.Run(AndroidHost.ToHomeScreen(server.Url).Concat(new[]
                 {
@@ -111,7 +99,7 @@ namespace GarvoTra.Tests
 
                 var charges = output.Substring(output.LastIndexOf("> screen"));
                 Assert.Contains("1: Extra bag charge | 2", charges);
-                var uploads = Uploads(server);
+                var uploads = server.Uploads;
                 Assert.Contains("<JobReference>J8004</JobReference>", uploads);
                 Assert.Contains("<ChargeId>12</ChargeId>", uploads);
                 Assert.Contains("<Amount>25</Amount>", uploads);
@@ -121,7 +109,7 @@ namespace GarvoTra.Tests
         [Fact]
         public void DriverCompletesTheServiceItemsOfANestedJobIsRefusedWhileOneIsOpenAndItReachesTheServer()
         {
-            using (var server = Server("SYNOLIO.Mobile.GarvoTra.Entity.SystemConfigurationEntity.xml", "SYNOLIO.Mobile.GarvoTra.Entity.RouteJobEntity.xml"))
+            using (var server = ServerStandIn.WithTestData("RouteJobs/SYNOLIO.Mobile.GarvoTra.Entity.SystemConfigurationEntity.xml", "RouteJobs/SYNOLIO.Mobile.GarvoTra.Entity.RouteJobEntity.xml"))
             {
                 var output = AndroidHost.Run(AndroidHost.ToHomeScreen(server.Url).Concat(new[]
                 {
@@ -137,7 +125,7 @@ namespace GarvoTra.Tests
 
                 Assert.Contains("toast \"Routejob details incomplete work items moveon prompt\"", output);
                 Assert.Contains("2: CW42", output.Substring(output.LastIndexOf("> screen")));
-                var uploads = Uploads(server);
+                var uploads = server.Uploads;
                 Assert.Contains("<JobReference>J8008</JobReference>", uploads);
                 Assert.Contains("<SerialNumber>SN4101</SerialNumber><Notes>Lid broken</Notes>", uploads);
                 Assert.Equal(2, uploads.Split("<IsComplete>true</IsComplete><CompletedTimestamp>").Length - 1);
@@ -147,8 +135,8 @@ namespace GarvoTra.Tests
         [Fact]
         public void DriverTakesAPhotoInTheRouteItemGalleryAndItReachesTheServer()
         {
-            using (var server = Server("SYNOLIO.Mobile.GarvoTra.Entity.SystemConfigurationEntity.xml",
-                "SYNOLIO.Mobile.GarvoTra.Entity.WorkItemActionBarButtonEntity.xml", "SYNOLIO.Mobile.GarvoTra.Entity.CollectionRouteEntity.xml"))
+            using (var server = ServerStandIn.WithTestData("RouteJobs/SYNOLIO.Mobile.GarvoTra.Entity.SystemConfigurationEntity.xml",
+                "RouteJobs/SYNOLIO.Mobile.GarvoTra.Entity.WorkItemActionBarButtonEntity.xml", "RouteJobs/SYNOLIO.Mobile.GarvoTra.Entity.CollectionRouteEntity.xml"))
             {
                 var device = AndroidHost.DeviceAtLogin(server.Url, ("VisitPhotoLimitPerQuantity", "3"));
                 var output = AndroidHost.RunIn(device, AndroidHost.ToHomeScreen(server.Url).Skip(7).Concat(new[]
@@ -161,7 +149,7 @@ namespace GarvoTra.Tests
                 var gallery = output.Substring(output.LastIndexOf("> screen"));
                 Assert.Contains("routeItemImageGalleryView_imagePager ViewPager pages: *0 | 1", gallery);
                 Assert.Contains("== CollectionRouteView", output.Substring(output.LastIndexOf("> tap routeItemImageGalleryView_doneButton")));
-                var uploads = Uploads(server);
+                var uploads = server.Uploads;
                 Assert.Equal(2, uploads.Split("<PictureSource>Camera</PictureSource>").Length - 1);
                 Assert.Contains("<OwnerTypeName>RouteVisitEntity</OwnerTypeName>", uploads);
             }

@@ -8,19 +8,10 @@ namespace GarvoTra.Tests
     // The route screen's other paths: a simple route, resequencing the route's jobs, and lifts from the truck's hardware.
     public class RouteScreenTests
     {
-        private static ServerStandIn Server(params string[] files)
-        {
-            var server = new ServerStandIn(ServerStandIn.ExampleData);
-            foreach (var file in files)
-                File.Copy(Path.Combine(ServerStandIn.RepositoryRoot, "tests/GarvoTra.Tests/Data", file),
-                    Path.Combine(server.DataFolder, "entities", Path.GetFileName(file).Substring(Path.GetFileName(file).IndexOf('-') + 1)), true);
-            return server;
-        }
-
         [Fact]
         public void CrewOpensASimpleRouteAndCompletesIt()
         {
-            using (var server = Server("RouteScreen/SimpleRoute-SYNOLIO.Mobile.GarvoTra.Entity.CollectionRouteEntity.xml"))
+            using (var server = ServerStandIn.WithTestData("RouteScreen/SimpleRoute-SYNOLIO.Mobile.GarvoTra.Entity.CollectionRouteEntity.xml"))
             {
                 var output = AndroidHost.Run(AndroidHost.ToHomeScreen(server.Url).Concat(new[]
                 {
@@ -38,7 +29,7 @@ namespace GarvoTra.Tests
         [Fact]
         public void CrewResequencesTheRouteJobs()
         {
-            using (var server = Server("RouteJobs/SYNOLIO.Mobile.GarvoTra.Entity.SystemConfigurationEntity.xml"))
+            using (var server = ServerStandIn.WithTestData("RouteJobs/SYNOLIO.Mobile.GarvoTra.Entity.SystemConfigurationEntity.xml"))
             {
                 var output = AndroidHost.Run(AndroidHost.ToHomeScreen(server.Url).Concat(new[]
                 {
@@ -55,7 +46,7 @@ namespace GarvoTra.Tests
         [Fact]
         public void LiftsFromTheHardwareAreMatchedToTheirVisits()
         {
-            using (var server = Server("RouteJobs/SYNOLIO.Mobile.GarvoTra.Entity.SystemConfigurationEntity.xml",
+            using (var server = ServerStandIn.WithTestData("RouteJobs/SYNOLIO.Mobile.GarvoTra.Entity.SystemConfigurationEntity.xml",
                        "RouteScreen/Lifts-SYNOLIO.Mobile.GarvoTra.Entity.CollectionRouteEntity.xml",
                        "RouteScreen/Lifts-SYNOLIO.Mobile.GarvoTra.Entity.RouteVisitEntity.xml"))
             using (var hardware = new HardwareStandIn("12121212-1212-4212-8212-121212121212@hws.local", "hwpass1"))
@@ -80,7 +71,7 @@ namespace GarvoTra.Tests
         [Fact]
         public void ManualLiftCompletesTheVisitAndItsLiftsReachTheServer()
         {
-            using (var server = Server("RouteJobs/SYNOLIO.Mobile.GarvoTra.Entity.SystemConfigurationEntity.xml",
+            using (var server = ServerStandIn.WithTestData("RouteJobs/SYNOLIO.Mobile.GarvoTra.Entity.SystemConfigurationEntity.xml",
                        "RouteScreen/Lifts-SYNOLIO.Mobile.GarvoTra.Entity.CollectionRouteEntity.xml",
                        "RouteScreen/Lifts-SYNOLIO.Mobile.GarvoTra.Entity.RouteVisitEntity.xml"))
             using (var hardware = new HardwareStandIn("12121212-1212-4212-8212-121212121212@hws.local", "hwpass1"))

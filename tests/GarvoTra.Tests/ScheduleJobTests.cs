@@ -6,21 +6,13 @@ namespace GarvoTra.Tests
     // Schedule jobs: manifest labels scanned, edited and printed; a container job completed and sent to the server.
     public class ScheduleJobTests
     {
-        private static ServerStandIn StartServer()
-        {
-            var server = new ServerStandIn(ServerStandIn.ExampleData);
-            foreach (var file in Directory.GetFiles(Path.Combine(ServerStandIn.RepositoryRoot, "tests/GarvoTra.Tests/Data/Schedules")))
-                File.Copy(file, Path.Combine(server.DataFolder, "entities", Path.GetFileName(file)), true);
-            return server;
-        }
-
         private static string[] OpenSchedule(ServerStandIn server, int row) => AndroidHost.ToHomeScreen(server.Url)
             .Concat(new[] { "select tabs 1", "wait 2", $"tap scheduleListView {row}", "wait 3", "menu menu_start", "wait 2", "tap lvJobs 0", "wait 4" }).ToArray();
 
         [Fact]
         public void CrewScansEditsAndPrintsManifestLabels()
         {
-            using (var server = StartServer())
+            using (var server = ServerStandIn.WithTestData("Schedules"))
             {
                 // The printer paired in the settings: the stand-in's paired printer.
                 var device = AndroidHost.DeviceAtLogin(server.Url, ("BluetoothPrinterDevice", "StandIn Printer"),
@@ -44,7 +36,7 @@ namespace GarvoTra.Tests
         [Fact]
         public void CrewPreviewsAndPrintsAJobDocketAndOpensItsImages()
         {
-            using (var server = StartServer())
+            using (var server = ServerStandIn.WithTestData("Schedules"))
             {
                 var device = AndroidHost.DeviceAtLogin(server.Url, ("BluetoothPrinterDevice", "StandIn Printer"),
                     ("BluetoothPrinterDeviceAddress", "00:11:22:33:44:55"), ("BluetoothPrinterDeviceType", "Both"));
@@ -65,7 +57,7 @@ namespace GarvoTra.Tests
         [Fact]
         public void CrewCompletesAContainerJobAndItReachesTheServer()
         {
-            using (var server = StartServer())
+            using (var server = ServerStandIn.WithTestData("Schedules"))
             {
                 var output = AndroidHost.Run(OpenSchedule(server, 1)
                     .Concat(new[] { "tap container_overview_next_button", "wait 2", "type barcodeSerialNumberEditText SK-NEW-77", "tap containerNextButton", "wait 2" })

@@ -40,6 +40,27 @@ namespace GarvoTra.Tests
 
         public string Url { get; }
 
+        // The example data with test data added to its entities: each path under tests/GarvoTra.Tests/Data names a file
+        // or a folder of files; a file named "NAME-TYPE.xml" is served as TYPE.xml.
+        public static ServerStandIn WithTestData(params string[] paths)
+        {
+            var server = new ServerStandIn(ExampleData);
+            foreach (var path in paths)
+            {
+                var full = Path.Combine(RepositoryRoot, "tests/GarvoTra.Tests/Data", path);
+                foreach (var file in Directory.Exists(full) ? Directory.GetFiles(full) : new[] { full })
+                {
+                    var name = Path.GetFileName(file);
+                    File.Copy(file, Path.Combine(server.DataFolder, "entities", name.Substring(name.IndexOf('-') + 1)), true);
+                }
+            }
+            return server;
+        }
+
+        // What the app uploaded, in one text.
+        public string Uploads => Directory.Exists(Path.Combine(DataFolder, "uploads"))
+            ? string.Concat(Directory.GetFiles(Path.Combine(DataFolder, "uploads")).Select(File.ReadAllText)) : "";
+
         public string DataFolder { get; }
 
         public void Dispose()

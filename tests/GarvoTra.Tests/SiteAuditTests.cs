@@ -8,18 +8,10 @@ namespace GarvoTra.Tests
     // both jobs sent to the server; a new order from the schedule screen, saved and sent to the server.
     public class SiteAuditTests
     {
-        private static ServerStandIn StartServer()
-        {
-            var server = new ServerStandIn(ServerStandIn.ExampleData);
-            foreach (var file in Directory.GetFiles(Path.Combine(ServerStandIn.RepositoryRoot, "tests/GarvoTra.Tests/Data/SiteAudit")))
-                File.Copy(file, Path.Combine(server.DataFolder, "entities", Path.GetFileName(file)));
-            return server;
-        }
-
         [Fact]
         public void SiteClearedFromTheDeviceIsFoundOnTheServerAuditedAndItsJobsReachTheServer()
         {
-            using (var server = StartServer())
+            using (var server = ServerStandIn.WithTestData("SiteAudit"))
             {
                 // The wizard of an ad-hoc job, from its action through the pages given to Complete.
                 string[] Wizard(params string[] pages) => new[] { "wait 4", "select action_spinner 0", "tap container_overview_next_button", "wait 2" }.Concat(pages)
@@ -49,8 +41,7 @@ namespace GarvoTra.Tests
                 Assert.Contains("== DropContainerJobEditorView", output);
 
                 // The repair of the audited bin and the new bin, completed, reach the server.
-                var uploads = Directory.Exists(Path.Combine(server.DataFolder, "uploads"))
-                    ? string.Concat(Directory.GetFiles(Path.Combine(server.DataFolder, "uploads")).Select(File.ReadAllText)) : "";
+                var uploads = server.Uploads;
                 var jobs = Regex.Matches(uploads, "<ContainerJobEntity>.*?</ContainerJobEntity>").Select(m => m.Value).ToList();
                 Assert.Contains(jobs, job => job.Contains("<SendStatus>Complete</SendStatus>") && job.Contains("<ActionTypeEnum>Repair</ActionTypeEnum>") && job.Contains("<ContainerSerialNo>SN-9201</ContainerSerialNo>"));
                 Assert.Contains(jobs, job => job.Contains("<SendStatus>Complete</SendStatus>") && job.Contains("<ActionTypeEnum>Drop</ActionTypeEnum>") && job.Contains("<DeliveredSerialNo>SN-NEW-1</DeliveredSerialNo>"));
@@ -61,7 +52,7 @@ namespace GarvoTra.Tests
         [Fact]
         public void NewOrderStartsForASiteFoundFromTheScheduleScreen()
         {
-            using (var server = StartServer())
+            using (var server = ServerStandIn.WithTestData("SiteAudit"))
             {
                 // New orders and their prices are on in the device's settings, with the ids an order needs; a short sync
                 // period sends the order soon after it is saved.
@@ -96,8 +87,7 @@ namespace GarvoTra.Tests
                 Assert.Contains("New order submitted: 1, Harbour Cafe Ltd", output.Substring(order));
 
                 // The order for the site, with the agreement, service, notes and the chosen price, reaches the server.
-                var uploads = Directory.Exists(Path.Combine(server.DataFolder, "uploads"))
-                    ? string.Concat(Directory.GetFiles(Path.Combine(server.DataFolder, "uploads")).Select(File.ReadAllText)) : "";
+                var uploads = server.Uploads;
                 var siteOrder = Regex.Match(uploads, "<SiteOrderEntity>.*?</SiteOrderEntity>");
                 Assert.True(siteOrder.Success, uploads);
                 foreach (var value in new[] { "<CustomerSiteId>1601</CustomerSiteId>", "<ServiceAgreementId>1</ServiceAgreementId>", "<ServiceId>1</ServiceId>", "<Notes>Side gate</Notes>" })

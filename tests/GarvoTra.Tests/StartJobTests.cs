@@ -42,10 +42,8 @@ namespace GarvoTra.Tests
         [Fact]
         public void TheDriverChoosesAHelperAndTheQrCodeScreenShowsThem()
         {
-            using (var server = new ServerStandIn(ServerStandIn.ExampleData))
+            using (var server = ServerStandIn.WithTestData("RouteJobs/SYNOLIO.Mobile.GarvoTra.Entity.SystemConfigurationEntity.xml"))
             {
-                File.Copy(Path.Combine(ServerStandIn.RepositoryRoot, "tests/GarvoTra.Tests/Data/RouteJobs/SYNOLIO.Mobile.GarvoTra.Entity.SystemConfigurationEntity.xml"),
-                    Path.Combine(server.DataFolder, "entities/SYNOLIO.Mobile.GarvoTra.Entity.SystemConfigurationEntity.xml"), true);
                 var output = AndroidHost.Run(AndroidHost.ToHomeScreen(server.Url).Concat(new[]
                 {
                     "tap routeListView 0", "wait 8", "menu helper_list_view", "wait 2", "tap listViewHelper 0", "tap helperContainerOkButton", "wait 3", "quit"
@@ -75,10 +73,8 @@ namespace GarvoTra.Tests
         [Fact]
         public void TheCrashReportScreenBacksUpTheDataAndClearsTheReport()
         {
-            using (var server = new ServerStandIn(ServerStandIn.ExampleData))
+            using (var server = ServerStandIn.WithTestData("RouteJobs/SYNOLIO.Mobile.GarvoTra.Entity.SystemConfigurationEntity.xml"))
             {
-                File.Copy(Path.Combine(ServerStandIn.RepositoryRoot, "tests/GarvoTra.Tests/Data/RouteJobs/SYNOLIO.Mobile.GarvoTra.Entity.SystemConfigurationEntity.xml"),
-                    Path.Combine(server.DataFolder, "entities/SYNOLIO.Mobile.GarvoTra.Entity.SystemConfigurationEntity.xml"), true);
                 var device = DeviceFolder();
                 // Three crashes of one run away from home (which clears the report): two freezes, then a crash.
                 var crashed = AndroidHost.RunIn(device, 1, AndroidHost.ToHomeScreen(server.Url).Concat(new[]

@@ -14,16 +14,11 @@ namespace GarvoTra.Tests
             "tap SignatureCaptureView_sigArea", "tap SignatureCaptureView_btnSave", "wait 2", "tap vehicle_check_submit", "wait 8"
         };
 
-        private static string Uploads(ServerStandIn server) =>
-            string.Concat(Directory.GetFiles(Path.Combine(server.DataFolder, "uploads")).Select(File.ReadAllText));
-
         [Fact]
         public void DisposalTripRefusesATareAboveTheGrossThenReachesTheServer()
         {
-            using (var server = new ServerStandIn(ServerStandIn.ExampleData))
+            using (var server = ServerStandIn.WithTestData("Trips"))
             {
-                foreach (var file in Directory.GetFiles(Path.Combine(ServerStandIn.RepositoryRoot, "tests/GarvoTra.Tests/Data/Trips")))
-                    File.Copy(file, Path.Combine(server.DataFolder, "entities", Path.GetFileName(file)), true);
 
                 var output = AndroidHost.Run(AndroidHost.ToHomeScreen(server.Url).Concat(RouteAfterCheck).Concat(new[]
                 {
@@ -35,7 +30,7 @@ namespace GarvoTra.Tests
 
                 Assert.Contains("== DisposalEventView", output);
                 Assert.Contains("Error tare weight is lesser", output);
-                var uploads = Uploads(server);
+                var uploads = server.Uploads;
                 Assert.Contains("<DisposalTripEntity", uploads);
                 Assert.Contains("<GrossWeight>5000</GrossWeight>", uploads);
                 Assert.Contains("<TareWeight>3000</TareWeight>", uploads);
@@ -58,7 +53,7 @@ namespace GarvoTra.Tests
                 var waiting = output.IndexOf("== WaitingTimeEventView");
                 Assert.True(waiting > 0, output);
                 Assert.Contains("timedEventLblSeconds", output.Substring(waiting));
-                var uploads = Uploads(server);
+                var uploads = server.Uploads;
                 Assert.Contains("<MiscTimeSinkEntity", uploads);
                 Assert.Contains("Bin lift jammed", uploads);
                 Assert.Contains("<EventType>WaitingTimeEnd</EventType>", uploads);
@@ -82,7 +77,7 @@ namespace GarvoTra.Tests
                 Assert.Contains("vehicle_check_photo_count TextView \"1\"", output);
                 var last = output.Substring(output.LastIndexOf("> screen"));
                 Assert.Contains("== StreetScheduleView", last);
-                var uploads = Uploads(server);
+                var uploads = server.Uploads;
                 Assert.Contains("Schedule check", uploads);
                 Assert.Contains("<Filename>Schedule_6001_MidCheck_101_driver1_Photo_0.vehiclecheckimage</Filename>", uploads);
             }
@@ -107,7 +102,7 @@ namespace GarvoTra.Tests
                 var wizard = output.IndexOf("> screen");
                 Assert.True(wizard > 0, output);
                 Assert.Contains("routeItemImageGalleryView_imagePager ViewPager pages: *0 | 1", output.Substring(wizard));
-                var uploads = Uploads(server);
+                var uploads = server.Uploads;
                 Assert.Contains("<EventType>LoadInspection</EventType>", uploads);
                 Assert.Contains("\"Material\":\"Cardboard\",\"Composition\":2", uploads);
                 Assert.Equal(2, uploads.Split("<OwnerTypeName>RouteJobEntity</OwnerTypeName>").Length - 1);
