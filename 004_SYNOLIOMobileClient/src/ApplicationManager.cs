@@ -44,6 +44,7 @@ namespace SYNOLIO.Mobile.Client
     {
         private const string FriendlyNameFileName = "Device.FriendlyName";
         private const string GuidFileName = "Device.Guid";
+        private const string DemoNameFileName = "Demo.Name";
 
         private static ApplicationManager instance;
 
@@ -96,6 +97,7 @@ namespace SYNOLIO.Mobile.Client
             if (instance.IsDemo)
             {
                 instance.CopyDirectory(System.IO.Path.Combine(GetDemoRootDirectory(), "AppDemos", instance.DemoName), newWorkingDirectory, "Persist");
+                instance.fileSystem.File.WriteAllText(System.IO.Path.Combine(newWorkingDirectory, DemoNameFileName), instance.DemoName);
             }
             instance.bootstrapper.Reload(newWorkingDirectory);
             instance.Hook();
@@ -182,8 +184,9 @@ namespace SYNOLIO.Mobile.Client
         {
             this.bootstrapper = bootstrapper;
             this.fileSystem = fileSystemImplementation;
-            // A restart inside a demo starts in the demo's directory (the bootstrapper's first load).
+            // A restart inside a demo starts in the demo's directory (the bootstrapper's first load), which keeps its name.
             IsDemo = bootstrapper.GetWorkingDirectory() != bootstrapper.WorkingDirectory;
+            DemoName = IsDemo ? fileSystem.File.ReadAllText(System.IO.Path.Combine(bootstrapper.GetWorkingDirectory(), DemoNameFileName)) : null;
             this.culture = CultureInfo.CurrentCulture;
             ((IApplicationManager)this).Initialise();
         }

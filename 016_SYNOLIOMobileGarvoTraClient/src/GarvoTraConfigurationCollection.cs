@@ -477,8 +477,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
         {
             NotSet,
             Routes,
-            Schedules,
-            Default = NotSet
+            Schedules
         }
         /// <summary>
         /// Controller for the initial tab to select when loading 

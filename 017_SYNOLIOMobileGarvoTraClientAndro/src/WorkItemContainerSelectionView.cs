@@ -473,15 +473,15 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 		}
 
 		/// <summary>
-		/// Resolves Default and Schedules to a concrete tab. Routes-only mode always forces Routes.
-		/// Default uses the configured default tab, and any value other than Schedules becomes
+		/// Resolves NotSet and Schedules to a concrete tab. Routes-only mode always forces Routes.
+		/// NotSet uses the configured default tab, and any value other than Schedules becomes
 		/// Routes.
 		/// </summary>
 		private void SetCurrentTab(TabEnum tabEnum)
 		{
 			switch (tabEnum)
 			{
-				case TabEnum.Default:
+				case TabEnum.NotSet:
 					if (isRoutesOnly)
 					{
 						tabEnum = TabEnum.Routes;

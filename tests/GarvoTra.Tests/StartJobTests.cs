@@ -4,7 +4,7 @@ using Xunit;
 namespace GarvoTra.Tests
 {
     // The start jobs beyond the first launch: a restart of a configured device, the helper list, the settings password,
-    // the crash-report screen and a demo set saved from the app.
+    // settings saved from their screen, the crash-report screen and a demo set saved from the app.
     public class StartJobTests
     {
         private static string[] Login => new[]
@@ -67,6 +67,29 @@ namespace GarvoTra.Tests
 
                 Assert.Contains("Settings view action button unlock disabled", output);
                 Assert.Contains("| Unknown | Bluetooth printer device type", output);
+            }
+        }
+
+        [Fact]
+        public void SettingsEditedOnTheScreenAreSavedOnBackAndInForceAfterARestart()
+        {
+            using (var server = new ServerStandIn(ServerStandIn.ExampleData))
+            {
+                var device = DeviceFolder();
+                // Application name (text), Auto open route (toggle), Default selected tab (list: Schedules).
+                var settings = AndroidHost.RunIn(device, ToLogin(server.Url).Concat(new[]
+                {
+                    "menu LoginView_ActionButton_Settings", "wait 2", "menu SettingsView_ActionButton_Unlock", "type - 1234", "tap Ok", "wait 1",
+                    "tap SettingsView_List 0", "wait 1", "tap SettingsView_List 5", "type - GarvoTra North", "button positive",
+                    "tap SettingListItem_ToggleButton 7", "tap SettingsView_List 36", "select - 2", "button positive", "back", "wait 3", "quit"
+                }).ToArray());
+                var home = AndroidHost.RunIn(device, Login.Concat(new[] { "tap vehiclesListView 0", "tap okButton", "wait 8", "quit" }).ToArray());
+
+                Assert.Contains("toast \"Settings saved\"", settings);
+                Assert.Contains("key=\"ApplicationName\" value=\"GarvoTra North\"", File.ReadAllText(Path.Combine(device, "external/files/mobile/application.config")));
+                Assert.Contains("LoginView_lblTitle TextView \"GarvoTra North\"", home);
+                Assert.Contains("dialog Dialog \"Auto open route title\"", home);
+                Assert.Contains("| *Work item container schedule default title", home);
             }
         }
 
