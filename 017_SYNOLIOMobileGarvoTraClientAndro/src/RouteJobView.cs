@@ -184,7 +184,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
             {
                 if (DetailsFragment?.View != null)
                 {
-                    DetailsFragment.Refresh();
+                    DetailsFragment.RefreshPage();
                 }
                 else
                 {

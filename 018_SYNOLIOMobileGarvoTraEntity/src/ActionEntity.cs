@@ -18,7 +18,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
             FlexiblePrePriced,
             Transfer,
             Collection = Remove,
-            BusinessSpecific = 9,
+            BusinessSpecific = Exchange,
             DeliveryAndCollection = Exchange,
             ExchangeExisting = 11,
             Reclassify = 12,

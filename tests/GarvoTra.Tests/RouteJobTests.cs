@@ -124,11 +124,34 @@ namespace GarvoTra.Tests
                 }).ToArray());
 
                 Assert.Contains("toast \"Routejob details incomplete work items moveon prompt\"", output);
+                var firstComplete = output.Substring(output.IndexOf("> tap ImageComplete"));
+                Assert.Contains("| 1 / 2", firstComplete.Substring(0, firstComplete.IndexOf("> tap routejob_details_arrival_of_products_listview 2")));
                 Assert.Contains("2: CW42", output.Substring(output.LastIndexOf("> screen")));
                 var uploads = server.Uploads;
                 Assert.Contains("<JobReference>J8008</JobReference>", uploads);
                 Assert.Contains("<SerialNumber>SN4101</SerialNumber><Notes>Lid broken</Notes>", uploads);
                 Assert.Equal(2, uploads.Split("<IsComplete>true</IsComplete><CompletedTimestamp>").Length - 1);
+            }
+        }
+
+        [Fact]
+        public void DriverTypesTheSerialsOfAnExchangeJobWhoseContainerTypeIsKnownAndTheyReachTheServer()
+        {
+            using (var server = ServerStandIn.WithTestData("RouteJobs/SYNOLIO.Mobile.GarvoTra.Entity.SystemConfigurationEntity.xml", "RouteJobs/SYNOLIO.Mobile.GarvoTra.Entity.RouteJobEntity.xml",
+                "RouteJobs/SYNOLIO.Mobile.GarvoTra.Entity.ContainerTypeEntity.xml"))
+            {
+                var output = AndroidHost.Run(AndroidHost.ToHomeScreen(server.Url).Concat(new[]
+                {
+                    "tap routeListView 0", "wait 10", "tap work_items_list 4", "wait 3", "tap Open", "wait 5", "tap bottom_order_details_next_button", "wait 2",
+                    "type containerSerialNo SN-NEW-1", "tap next", "wait 2", "type editTextSerialNumber SN-OLD-2", "tap button_next", "wait 2",
+                    "tap productivityCompleteButton", "wait 2", "tap button_complete", "wait 5", "menu action_sync", "wait 15", "quit"
+                }).ToArray());
+
+                Assert.Contains("RouteJobCollection_Container TextView \"6yd skip\"", output);
+                var uploads = server.Uploads;
+                Assert.Contains("<JobReference>J8009</JobReference>", uploads);
+                Assert.Contains("<SerialNumber>SN-NEW-1</SerialNumber>", uploads);
+                Assert.Contains("<SerialNumber>SN-OLD-2</SerialNumber>", uploads);
             }
         }
 

@@ -71,5 +71,23 @@ namespace GarvoTra.Tests
                     xml.Contains("<ContainerJobEntity>") && xml.Contains("<SendStatus>Complete</SendStatus>") && xml.Contains("SK-NEW-77"));
             }
         }
+
+        [Fact]
+        public void CrewReclassifiesAnExchangeJobItReopensWithTheActionAndReachesTheServer()
+        {
+            using (var server = ServerStandIn.WithTestData("Schedules", "Schedules/Reclassify"))
+            {
+                var output = AndroidHost.Run(OpenSchedule(server, 1)
+                    .Concat(new[] { "tap reclassifyContainerJobButton", "wait 2", "select reclassifyDialog_spinner 1", "tap Ok", "wait 4", "screen" })
+                    .Concat(new[] { "tap container_overview_next_button", "wait 2", "type barcodeSerialNumberEditText SK-6301", "tap containerNextButton", "wait 2", "type barcodeSerialNumberEditText SK-NEW-78", "tap containerNextButton", "wait 2" })
+                    .Concat(new[] { "tap containerSignatureNextButton", "wait 2", "tap containerSignatureNextButton", "wait 2", "tap containerReviewCompleteButton", "wait 3", "back", "wait 2", "menu action_force_sync", "wait 10", "quit" }).ToArray());
+
+                var reopened = output.Substring(output.LastIndexOf("> screen"));
+                Assert.StartsWith("== ExchangeContainerJobEditorView", reopened.Substring(reopened.IndexOf('\n') + 1));
+                Assert.Contains("action_description TextView \"Wait and load\"", reopened);
+                Assert.Contains("<JobId>6301</JobId>", server.Uploads);
+                Assert.Contains("<ActionId>19</ActionId>", server.Uploads);
+            }
+        }
     }
 }

@@ -390,6 +390,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.VehicleCheck
                                 }
 
                                 entity.Pictures.Add(pictureEntity);
+                                this.broadcast.Broadcast(new SaveDataMessage(pictureEntity.Filename, this.SerializePictureEntity(pictureEntity)));
                                 photoId++;
                             }
                         }

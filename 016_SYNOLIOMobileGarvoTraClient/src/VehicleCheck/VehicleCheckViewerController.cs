@@ -76,6 +76,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.VehicleCheck
             Thread t = new Thread(() =>
             {
                 this.View.SetVehicleCheck(this.VehicleCheck);
+                this.photos = this.checkHelper.LoadCheckImages(this.VehicleCheck);
+                this.View.SetPhotos(this.photos);
             })
             { Priority = ThreadPriority.Normal };
             t.Start();

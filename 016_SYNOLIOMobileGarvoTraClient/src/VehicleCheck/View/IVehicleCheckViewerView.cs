@@ -9,5 +9,6 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.VehicleCheck.View
         void SetVehicle(VehicleEntity vehicle);
         void SetPersistedVehicleChecks(IList<VehicleCheckEntity> persistedVehicleChecks);
         void SetVehicleCheck(VehicleCheckEntity vehicleCheck);
+        void SetPhotos(IList<SYNOLIO.Mobile.Client.IO.ImageFile> photos);
     }
 }
