@@ -89,6 +89,7 @@ namespace AndroidHost
             foreach (var toast in Screen.Toasts) sb.AppendLine("toast " + Q(toast));
             Screen.ClearToasts();
             if (activity?.OptionsMenu != null && activity.OptionsMenu.Items.Any(i => i.IsVisible)) sb.AppendLine("menu: " + MenuText(activity.OptionsMenu));
+            foreach (var view in ActionViews()) Node(view, 1, sb);
             return sb.ToString();
         }
 
@@ -182,8 +183,13 @@ namespace AndroidHost
             var top = Shown().LastOrDefault();
             if (top is Dialog dialog) yield return dialog.Window.DecorView;
             else if (top is PopupWindow window) yield return window.ContentView;
-            else if (top == null && Screen.CurrentActivity != null) yield return Screen.CurrentActivity.Window.DecorView;
+            else if (top == null && Screen.CurrentActivity != null)
+                foreach (var view in ActionViews().Prepend(Screen.CurrentActivity.Window.DecorView)) yield return view;
         }
+
+        // The action views of the options menu's items, shown in the action bar.
+        private static IEnumerable<View> ActionViews() =>
+            Screen.CurrentActivity?.OptionsMenu?.Items.Where(i => i.IsVisible && i.ActionView != null).Select(i => i.ActionView) ?? Enumerable.Empty<View>();
 
         public View Find(string name, Func<View, bool> unnamed = null)
         {

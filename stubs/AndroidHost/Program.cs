@@ -8,6 +8,7 @@
 //     tap ID [ROW]      click a view, a list row, or the view ID inside row ROW of a list
 //     hold ID SECONDS   press and hold a view (touch down, wait, touch up)
 //     type ID TEXT      set the text of a text field        check ID    tap a check box / switch / radio button
+//     type ID ROW TEXT  set the text of the text field ID inside row ROW of a list
 //     select ID ROW     choose a spinner item, list row, radio group button or pager page; `select tabs ROW` picks a tab,
 //                       `select - ROW` an item of the first spinner with no id
 //     enter ID [ACTION] the keyboard's Enter key (no ACTION) or action key (search, go, done, next, send) on a text field
@@ -92,7 +93,7 @@ namespace AndroidHost
             Console.Write(display.Print());
 
             string line;
-            while ((line = Console.ReadLine()) != null)
+            while ((line = ReadLine()) != null)
             {
                 line = line.Trim();
                 if (line.Length == 0 || line.StartsWith('#')) continue;
@@ -138,8 +139,10 @@ namespace AndroidHost
                     held.DispatchTouchEvent(new MotionEvent(MotionEventActions.Up, 0, 0));
                     break;
                 case "type":
-                    var field = display.Find(Arg(0));
+                    var inRow = words.Length > 2 && int.TryParse(words[1], out _) && TryFind(words[0]) == null;
+                    var field = inRow ? display.FindInRow(words[0], Number(words[1])) : display.Find(Arg(0));
                     var text = rest.Length > words[0].Length ? rest.Substring(words[0].Length + 1) : "";
+                    if (inRow) text = text.Substring(words[1].Length + 1);
                     if (field is SearchView search) { search.SetQuery(text, false); break; }
                     if (field is not TextView textView) throw new HostError($"{words[0]} is not a text field");
                     if (!textView.Enabled) throw new HostError($"{words[0]} is disabled");
@@ -264,6 +267,14 @@ namespace AndroidHost
             if (!item.IsEnabled) throw new HostError($"menu item {name} is disabled");
             if (popup != null) popup.PerformItemClick(item);
             else activity.OnOptionsItemSelected(item);
+        }
+
+        // Reads the next line on another thread while the UI loop runs on: the device goes on while a person thinks.
+        private static string ReadLine()
+        {
+            var next = Task.Run(Console.ReadLine);
+            while (!next.IsCompleted) UiLoop.Pump(TimeSpan.FromMilliseconds(50), TimeSpan.Zero);
+            return next.Result;
         }
 
         // Runs the UI loop until no work comes for the settle time (at most ten seconds).

@@ -14,7 +14,7 @@ namespace GarvoTra.Tests
             using (var server = ServerStandIn.WithTestData("SiteAudit"))
             {
                 // The wizard of an ad-hoc job, from its action through the pages given to Complete.
-                string[] Wizard(params string[] pages) => new[] { "wait 4", "select action_spinner 0", "tap container_overview_next_button", "wait 2" }.Concat(pages)
+                string[] Wizard(params string[] pages) => new[] { "wait 4", "tap container_overview_next_button", "wait 2" }.Concat(pages)
                     .Concat(new[] { "tap containerSignatureNextButton", "wait 2", "tap containerSignatureNextButton", "wait 2", "tap containerReviewCompleteButton", "wait 3" }).ToArray();
                 var output = AndroidHost.Run(AndroidHost.ToHomeScreen(server.Url).Concat(new[]
                 {
@@ -73,7 +73,7 @@ namespace GarvoTra.Tests
                     .Concat(new[]
                     {
                         "tap scheduleListView 1", "wait 3", "menu neworder", "wait 3", "location 51.506 -0.145", "wait 2",
-                        "type editSearch Quay", "enter editSearch search", "wait 3", "tap searchResults 1", "wait 1", "tap buttonSelect", "wait 5",
+                        "type editSearch Quay", "enter editSearch search", "wait 3", "tap searchResults 0", "wait 1", "tap buttonSelect", "wait 5",
                         "select view_order_service_agreement 1", "wait 3", "select view_order_service 1", "wait 3", "tap view_order_job_prices 0",
                         "type view_order_notes Side gate", "menu menu_order_local_save", "wait 2", "button positive", "wait 30", "quit"
                     }).ToArray());

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace GarvoTra.Tests
 {
-    // Disposal trip, time events, a vehicle check with a photo before its schedule, and a load inspection, run under
+    // Disposal trip, time events and a break, a vehicle check with a photo before its schedule, and a load inspection, run under
     // the host; each asserts on what reaches the server stand-in.
     public class TripAndEventTests
     {
@@ -39,7 +39,7 @@ namespace GarvoTra.Tests
         }
 
         [Fact]
-        public void MiscellaneousEventAndWaitingTimeReachTheServer()
+        public void MiscellaneousEventWaitingTimeAndABreakAtTheTypedLocationReachTheServer()
         {
             using (var server = new ServerStandIn(ServerStandIn.ExampleData))
             {
@@ -47,7 +47,8 @@ namespace GarvoTra.Tests
                 {
                     "menu recordMiscEvent", "wait 3", "type timed_event_description_box Bin lift jammed", "tap timedEventSaveButton", "wait 3",
                     "tap work_items_list 2", "wait 2", "menu waiting_time_record", "wait 3", "screen", "tap timedEventSaveButton", "wait 3",
-                    "tap Unspecified", "wait 3", "back", "wait 2", "menu action_sync", "wait 10", "quit"
+                    "tap Unspecified", "wait 3", "back", "wait 2", "location 51.5005 -0.1415", "wait 2", "menu breaks_lunch", "wait 3",
+                    "tap btn_end_break", "wait 3", "menu action_sync", "wait 10", "quit"
                 }).ToArray());
 
                 var waiting = output.IndexOf("== WaitingTimeEventView");
@@ -58,6 +59,7 @@ namespace GarvoTra.Tests
                 Assert.Contains("Bin lift jammed", uploads);
                 Assert.Contains("<EventType>WaitingTimeEnd</EventType>", uploads);
                 Assert.Contains("1 Mill Lane", uploads);
+                Assert.Matches("<SysUserBreakEntity>.*<Latitude>51.5005</Latitude><Longitude>-0.1415</Longitude>", uploads);
             }
         }
 
@@ -96,7 +98,7 @@ namespace GarvoTra.Tests
                 {
                     "tap work_items_list 2", "wait 1", "tap work_items_list 0", "wait 1", "menu recordInspectionEvent", "wait 3",
                     "tap routeItemImageGalleryView_captureButton", "wait 3", "tap routeItemImageGalleryView_captureButton", "wait 3", "screen", "tap routeItemImageGalleryView_doneButton", "wait 3",
-                    "tap LoadinspectionButtonPlus 0", "tap LoadinspectionButtonPlus 0", "menu saveBtn", "wait 3", "menu action_sync", "wait 10", "quit"
+                    "type LoadInspectionTextViewValue 0 40", "tap LoadinspectionButtonPlus 1", "menu saveBtn", "wait 3", "menu action_sync", "wait 10", "quit"
                 }).ToArray());
 
                 var wizard = output.IndexOf("> screen");
@@ -104,7 +106,8 @@ namespace GarvoTra.Tests
                 Assert.Contains("routeItemImageGalleryView_imagePager ViewPager pages: *0 | 1", output.Substring(wizard));
                 var uploads = server.Uploads;
                 Assert.Contains("<EventType>LoadInspection</EventType>", uploads);
-                Assert.Contains("\"Material\":\"Cardboard\",\"Composition\":2", uploads);
+                Assert.Contains("\"Material\":\"Cardboard\",\"Composition\":40", uploads);
+                Assert.Contains("\"Material\":\"Plastic film\",\"Composition\":1", uploads);
                 Assert.Equal(2, uploads.Split("<OwnerTypeName>RouteJobEntity</OwnerTypeName>").Length - 1);
             }
         }

@@ -145,7 +145,8 @@ namespace Android.Gms.Location
                 var period = Math.Max(1, request.Interval);
                 timers[callback] = new Timer(_ =>
                 {
-                    var location = Screen.Location;
+                    // A fix of the host's location taken now, as a receiver's fix carries the time of its update.
+                    var location = Screen.Location is { } typed ? new Location(typed.Provider) { Latitude = typed.Latitude, Longitude = typed.Longitude } : null;
                     if (location != null)
                     {
                         UiLoop.Post(() => callback.OnLocationResult(LocationResult.Create(new[] { location })));

@@ -132,8 +132,15 @@ namespace Android.Views
         public IMenuItem SetIcon(Drawable icon) { Icon = icon; return this; }
         public IMenuItem SetTitle(string value) { title = value; return this; }
         public IMenuItem SetTitle(int value) { title = context.GetString(value); return this; }
-        public IMenuItem SetActionView(View view) { ActionView = view; return this; }
-        public IMenuItem SetActionView(int resId) { ActionView = LayoutInflater.From(context).Inflate(resId, null); return this; }
+        // As on Android, an action view without an id takes the item's.
+        public IMenuItem SetActionView(View view)
+        {
+            if (view != null && view.Id <= 0) view.Id = ItemId;
+            ActionView = view;
+            return this;
+        }
+
+        public IMenuItem SetActionView(int resId) => SetActionView(LayoutInflater.From(context).Inflate(resId, null));
         public void SetShowAsAction(ShowAsAction actionEnum) => ShowAsAction = actionEnum;
         public IMenuItem SetShowAsActionFlags(ShowAsAction actionEnum) { ShowAsAction = actionEnum; return this; }
     }

@@ -333,13 +333,19 @@ namespace Android.Widget
 
         public void SetSelection(int position, bool animate) => SetSelection(position);
 
+        // As on Android, only a position >= 0 is applied.
+        public override void SetSelection(int position)
+        {
+            if (position >= 0) base.SetSelection(position);
+        }
+
         public void SetPopupBackgroundResource(int resId) { }
 
         internal override void OnDataChanged()
         {
             base.OnDataChanged();
             if (SelectedItemPosition < 0 && Count > 0) SetSelection(0);
-            else if (SelectedItemPosition >= Count) SetSelection(Count - 1);
+            else if (SelectedItemPosition >= Count) base.SetSelection(Count - 1);
         }
     }
 
