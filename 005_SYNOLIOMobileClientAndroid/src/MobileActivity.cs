@@ -52,9 +52,13 @@ namespace SYNOLIO.Mobile.Client.Android
             IController controller = null;
             Broadcast(new GetControllerInstanceForViewTypeMessage(GetType(), c => controller = c));
 
+            // A title the controller sets while it is joined stays over the one the view sets as it is built.
+            var label = Title;
             AssociateWithController(controller);
             request?.SetControllerInstance(controller);
+            var controllerTitle = Title;
             OnCreateActivity(savedInstanceState);
+            if (controllerTitle != label) Title = controllerTitle;
         }
 
         protected virtual void OnCreateActivity(Bundle bundle)

@@ -8,6 +8,7 @@ using SYNOLIO.Mobile.Client.Request.Dialog;
 using SYNOLIO.Mobile.GarvoTra.Client.Collection.Route;
 using SYNOLIO.Mobile.GarvoTra.Client.Controller;
 using SYNOLIO.Mobile.GarvoTra.Client.Util;
+using SYNOLIO.Mobile.GarvoTra.Client.Extensions;
 using SYNOLIO.Mobile.GarvoTra.Entity;
 using SYNOLIO.Mobile.Entity;
 using SYNOLIO.Mobile.Entity.Util;
@@ -176,14 +177,29 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
             void UpdateRouteItems()
             {
                 // A route group with no reason, or reason id 0, only closes the open groups; any
-                // other reason rejects every open visit and job first.
+                // other reason rejects this group's incomplete items, then the group.
                 if (routeGroup.IsRouteGroup() && (reason == null || reason.ReasonId == 0))
                 {
                     DoRouteGroupRejection(reason);
                     return;
                 }
 
-                DoRouteRejection(reason);
+                lock (routeVisitsLock)
+                {
+                    // Only route visits that are not yet complete take the group signature. Every
+                    // incomplete item, visit or not, gets the reject reason in the next step.
+                    incompleteItems?.OfType<RouteVisitEntity>().Where(rv => !rv.IsComplete).ForEach(rv => { rv.Signature = routeGroup.Signature; });
+
+                    incompleteItems?.ForEach(ri =>
+                    {
+                        ri.IsParentGroupComplete = true;
+                        ri.RejectReasonId = reason.ReasonId;
+                        ri.RejectReasonDescription = reason.Description;
+                        UpdateRouteItem(ri, true);
+                    });
+                }
+
+                DoRouteGroupRejection(routeGroup, reason.ReasonId);
             }
 
             // The signature screen is shown only when a signature is required and not yet

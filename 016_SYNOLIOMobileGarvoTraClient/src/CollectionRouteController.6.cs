@@ -440,9 +440,9 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
         {
             void onReasonSelected(ReasonEntity reason)
             {
-                // The reason is cleared whenever status change is not enabled at the time this
+                // The reason is cleared whenever status change is enabled at the time this
                 // callback runs.
-                if ((GetWorkItems(workItems => workItems?.IsStatusChangeEnabled) ?? false) == false)
+                if ((GetWorkItems(workItems => workItems?.IsStatusChangeEnabled) ?? false) == true)
                 {
                     reason = null;
                 }

@@ -35,7 +35,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 			routeListView = routesView.FindViewById<ListView>(Resource.Id.routeListView);
 			routeListView.ChoiceMode = ChoiceMode.Single;
 			routeListView.Adapter = ViewModel.Routes.GetAdapter(new RouteListAdapter(Activity).GetView);
-			routeListView.ItemClick += (s, e) => ViewModel.SelectedRoute = ViewModel.Routes[e.Position];
+			// Cleared first, so tapping the route left last opens it again.
+			routeListView.ItemClick += (s, e) => { ViewModel.SelectedRoute = null; ViewModel.SelectedRoute = ViewModel.Routes[e.Position]; };
 
 			var vehicleButton = routesView.FindViewById<Button>(Resource.Id.routeSelectVehicleButton);
 			vehicleBinding = this.SetBinding(() => ViewModel.SelectedVehicle).WhenSourceChanges(() =>

@@ -18,7 +18,7 @@ namespace GarvoTra.Tests
                     "tap routeListView 0", "wait 5", "menu complete_route", "wait 2", "button positive", "wait 5", "quit"
                 }).ToArray());
 
-                Assert.Contains("== RouteView", output);
+                Assert.Contains("== RouteView \"Route number 2 Skip deliveries South\"", output);
                 Assert.Contains("message \"Are you sure\"", output);
                 var last = output.Substring(output.LastIndexOf("\n== ") + 1);
                 Assert.StartsWith("== WorkItemContainerSelectionView", last);
@@ -91,6 +91,7 @@ namespace GarvoTra.Tests
                 Assert.Contains("matchedLiftEventsCount TextView \"1\"", output.Substring(started, output.IndexOf("> tap work_items_list 4") - started));
                 var dialog = output.Substring(output.LastIndexOf("> screen"));
                 Assert.Contains("btnComplete Button\n", dialog.Replace("\r", ""));
+                Assert.DoesNotContain("ManualLiftZero", dialog);
                 var lifts = Directory.GetFiles(Path.Combine(server.DataFolder, "uploads")).Select(File.ReadAllText).Where(u => u.Contains("<LiftEventEntity>")).ToList();
                 Assert.Contains(lifts, u => u.Contains("<RouteVisitId>7003</RouteVisitId>") && u.Contains("<IsManual>true</IsManual>"));
             }

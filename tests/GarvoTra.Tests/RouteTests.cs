@@ -21,7 +21,7 @@ namespace GarvoTra.Tests
                     .Concat(new[] { "tap work_items_list 2", "wait 2", "tap AcceptDefault", "wait 3", "screen" })
                     .Concat(new[] { "menu action_messages", "wait 3", "tap messages_listview 0", "wait 2", "back", "wait 2", "back", "wait 2" })
                     .Concat(new[] { "back", "hold completeButton 4", "wait 2", "tap reasonSelector_ListView 0", "wait 5" }).Concat(vehicleCheck)
-                    .Concat(new[] { "quit" }).ToArray());
+                    .Concat(new[] { "menu action_force_sync", "wait 10", "quit" }).ToArray());
 
                 var route = output.IndexOf("== CollectionRouteView");
                 var completed = output.IndexOf("> tap AcceptDefault");
@@ -33,6 +33,7 @@ namespace GarvoTra.Tests
                 var last = output.Substring(output.LastIndexOf("\n== ") + 1);
                 Assert.StartsWith("== WorkItemContainerSelectionView", last);
                 Assert.DoesNotContain("Domestic collection North", last);
+                Assert.Contains("<RejectReasonDescription>Out of time</RejectReasonDescription>", server.Uploads);
             }
         }
     }

@@ -39,6 +39,25 @@ namespace GarvoTra.Tests
         }
 
         [Fact]
+        public void RejectingATripRejectsOnlyItsJobs()
+        {
+            using (var server = ServerStandIn.WithTestData("TripReject"))
+            {
+                AndroidHost.Run(AndroidHost.ToHomeScreen(server.Url).Concat(RouteAfterCheck).Concat(new[]
+                {
+                    "tap trip_start_button 3", "wait 2", "button positive", "wait 3", "tap trip_reject_button 3", "wait 3",
+                    "tap reasonSelector_ListView 0", "wait 5", "menu action_sync", "wait 10", "quit"
+                }).ToArray());
+
+                var uploads = server.Uploads;
+                Assert.Equal(2, uploads.Split("<RejectReasonDescription>Tip site closed</RejectReasonDescription>").Length - 1);
+                Assert.DoesNotContain("<RouteVisitEntity>", uploads);
+                Assert.Equal(1, uploads.Split("<OwnerType>ScheduleGroup</OwnerType>").Length - 1);
+                Assert.DoesNotContain("<OwnerType>RouteGroup</OwnerType>", uploads);
+            }
+        }
+
+        [Fact]
         public void MiscellaneousEventAndWaitingTimeReachTheServer()
         {
             using (var server = new ServerStandIn(ServerStandIn.ExampleData))
