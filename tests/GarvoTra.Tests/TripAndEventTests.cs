@@ -3,8 +3,8 @@ using Xunit;
 
 namespace GarvoTra.Tests
 {
-    // Disposal trip, time events and a break, a vehicle check with a photo before its schedule, and a load inspection, run under
-    // the host; each asserts on what reaches the server stand-in.
+    // Disposal trip, time events and a break, a vehicle check with photos before its schedule (and in the viewer), and a load
+    // inspection, run under the host; each asserts on what reaches the server stand-in.
     public class TripAndEventTests
     {
         private static readonly string[] RouteAfterCheck =
@@ -83,21 +83,23 @@ namespace GarvoTra.Tests
         }
 
         [Fact]
-        public void VehicleCheckWithAPhotoOpensItsSchedule()
+        public void VehicleCheckWithPhotosOpensItsScheduleAndShowsInTheViewer()
         {
             using (var server = new ServerStandIn(ServerStandIn.ExampleData))
             {
                 var output = AndroidHost.Run(AndroidHost.ToHomeScreen(server.Url).Concat(new[]
                 {
                     "select tabs 1", "wait 3", "tap scheduleListView 1", "wait 5", "type vehicle_check_general_notes Schedule check",
-                    "tap vehicle_check_next", "wait 1", "tap vehicle_check_take_photo", "wait 3", "tap vehicle_check_signature_capture_button",
-                    "wait 2", "tap SignatureCaptureView_sigArea", "tap SignatureCaptureView_btnSave", "wait 2", "tap vehicle_check_submit",
-                    "wait 8", "screen", "quit"
+                    "tap vehicle_check_next", "wait 1", "tap vehicle_check_take_photo", "wait 3", "tap vehicle_check_take_photo", "wait 3",
+                    "tap vehicle_check_signature_capture_button", "wait 2", "tap SignatureCaptureView_sigArea", "tap SignatureCaptureView_btnSave",
+                    "wait 2", "tap vehicle_check_submit", "wait 8", "screen", "back", "wait 3", "menu action_vehicle_check", "wait 4", "screen", "quit"
                 }).ToArray());
 
                 Assert.Contains("vehicle_check_photo_count TextView \"1\"", output);
-                var last = output.Substring(output.LastIndexOf("> screen"));
-                Assert.Contains("== StreetScheduleView", last);
+                Assert.Contains("== StreetScheduleView", output.Substring(output.IndexOf("> screen")));
+                var viewer = output.Substring(output.LastIndexOf("> screen"));
+                Assert.Contains("imagesViewPager ViewPager pages: *0 | 1", viewer);
+                Assert.Contains("vehicleCheckInspName TextView \"Vehicle check type routine supervisor\"", viewer);
                 var uploads = server.Uploads;
                 Assert.Contains("Schedule check", uploads);
                 Assert.Contains("<Filename>Schedule_6001_MidCheck_101_driver1_Photo_0.vehiclecheckimage</Filename>", uploads);

@@ -241,7 +241,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.VehicleCheck
                     Checks = results["Checks"].ToObject<List<VehicleCheckVehicleSafetyCheckEntity>>()
                 };
                 var ownerTypeId = results["CheckType"].ToObject<Int32>();
-                // The stored number is mapped explicitly, and any value other than 1 or 2 becomes
+                // The stored number is mapped explicitly, and any value other than 1, 2 or 3 becomes
                 // Unknown.
                 if (ownerTypeId == 1)
                 {
@@ -250,6 +250,10 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.VehicleCheck
                 else if (ownerTypeId == 2)
                 {
                     entity.CheckType = VehicleCheckEntity.VehicleCheckType.Post;
+                }
+                else if (ownerTypeId == 3)
+                {
+                    entity.CheckType = VehicleCheckEntity.VehicleCheckType.Operational;
                 }
                 else
                 {
