@@ -21,7 +21,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
             BusinessSpecific = Exchange,
             DeliveryAndCollection = Exchange,
             ExchangeExisting = 11,
-            Reclassify = 12,
+            Reclassify = Repair,
             Tip = 13,
             TransferAssetNo = 14,
             Removal = Remove,

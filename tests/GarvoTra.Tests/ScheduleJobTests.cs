@@ -80,13 +80,19 @@ namespace GarvoTra.Tests
                 var output = AndroidHost.Run(OpenSchedule(server, 1)
                     .Concat(new[] { "tap reclassifyContainerJobButton", "wait 2", "select reclassifyDialog_spinner 1", "tap Ok", "wait 4", "screen" })
                     .Concat(new[] { "tap container_overview_next_button", "wait 2", "type barcodeSerialNumberEditText SK-6301", "tap containerNextButton", "wait 2", "type barcodeSerialNumberEditText SK-NEW-78", "tap containerNextButton", "wait 2" })
-                    .Concat(new[] { "tap containerSignatureNextButton", "wait 2", "tap containerSignatureNextButton", "wait 2", "tap containerReviewCompleteButton", "wait 3", "back", "wait 2", "menu action_force_sync", "wait 10", "quit" }).ToArray());
+                    .Concat(new[] { "tap containerSignatureNextButton", "wait 2", "tap containerSignatureNextButton", "wait 2", "tap containerReviewCompleteButton", "wait 3" })
+                    // The repair job (6302) next: its editor offers the Reclassify action (22) and reopens with it.
+                    .Concat(new[] { "tap lvJobs 0", "wait 4", "tap reclassifyContainerJobButton", "wait 2", "select reclassifyDialog_spinner 1", "tap Ok", "wait 4", "screen" })
+                    .Concat(new[] { "back", "wait 2", "back", "wait 2", "menu action_force_sync", "wait 10", "quit" }).ToArray());
 
-                var reopened = output.Substring(output.LastIndexOf("> screen"));
+                var reopened = output.Substring(output.IndexOf("> screen"));
                 Assert.StartsWith("== ExchangeContainerJobEditorView", reopened.Substring(reopened.IndexOf('\n') + 1));
                 Assert.Contains("action_description TextView \"Wait and load\"", reopened);
                 Assert.Contains("<JobId>6301</JobId>", server.Uploads);
                 Assert.Contains("<ActionId>19</ActionId>", server.Uploads);
+                var repair = output.Substring(output.LastIndexOf("> screen"));
+                Assert.Matches("^== RepairContainerJobEditorView\n[^=]*action_description TextView \"Reclass: unrepairable, remove\"", repair.Substring(repair.IndexOf('\n') + 1));
+                Assert.DoesNotContain("Select action", repair.Substring(0, repair.IndexOf("> back")));
             }
         }
     }
