@@ -240,6 +240,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
                 if (connected)
                 {
                     Broadcast(new BluetoothWriteMessage(this, data, null));
+                    job.IsDocketPrinted = true;
+                    SaveJob(job);
                 }
                 else
                 {

@@ -48,6 +48,7 @@ namespace GarvoTra.Tests
                 var printed = File.ReadAllText(Directory.GetFiles(device, "00-11-22-33-44-55.bin", SearchOption.AllDirectories).Single());
                 Assert.Contains("vehicle reg: TRK01", printed);
                 Assert.Contains("12 Hospital Road", printed);
+                Assert.Contains("ContextMenu_Button_Print_Text TextView \"Show context menu reprint text\"", output);
                 var last = output.Substring(output.LastIndexOf("\n== ") + 1);
                 Assert.StartsWith("== ManifestJobEditorView", last);
                 Assert.Contains("jobEditorImages", last);
