@@ -49,7 +49,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
         RouteGroupRejection = RouteGroupReject,
         RouteItemRejection = RouteVisitRejection,
         Job = JobRejection,
-        ScheduleGroupRejection = ScheduleRejection,
+        ScheduleGroupRejection = TripRejection,
         DUMP = 16
     }
 }

@@ -51,6 +51,7 @@ namespace GarvoTra.Tests
 
                 var uploads = server.Uploads;
                 Assert.Equal(2, uploads.Split("<RejectReasonDescription>Tip site closed</RejectReasonDescription>").Length - 1);
+                Assert.Equal(2, uploads.Split("<RejectReasonId>5</RejectReasonId><CanDrillDown>").Length - 1);
                 Assert.DoesNotContain("<RouteVisitEntity>", uploads);
                 Assert.Equal(1, uploads.Split("<OwnerType>ScheduleGroup</OwnerType>").Length - 1);
                 Assert.DoesNotContain("<OwnerType>RouteGroup</OwnerType>", uploads);
