@@ -212,7 +212,7 @@ namespace AndroidHost
             return null;
         }
 
-        // The view with this id inside row `row` of a list on the screen.
+        // The view with this id inside row `row` of a list on the screen, else the `row`th (from 0) with this id outside lists.
         public View FindInRow(string name, int row)
         {
             var id = Id(name);
@@ -221,7 +221,7 @@ namespace AndroidHost
                 var found = row < list.ChildCount ? Search(list.GetChildAt(row), id) : null;
                 if (found != null) return found;
             }
-            throw new HostError($"{name} is not in row {row} of a list");
+            return Roots().SelectMany(root => SearchAll(root, id)).ElementAtOrDefault(row) ?? throw new HostError($"{name} is not in row {row} of a list, nor view {row} of that id on the screen");
         }
 
         // Depth-first among visible views; rows of lists are not searched.
@@ -236,6 +236,16 @@ namespace AndroidHost
                 if (found != null) return found;
             }
             return null;
+        }
+
+        // As Search, every match.
+        private static IEnumerable<View> SearchAll(View view, int id)
+        {
+            if (view == null || view.Visibility != ViewStates.Visible) yield break;
+            if (view.Id == id) yield return view;
+            if (view is ViewGroup group && !IsList(view))
+                for (int i = 0; i < group.ChildCount; i++)
+                    foreach (var found in SearchAll(group.GetChildAt(i), id)) yield return found;
         }
 
         private static IEnumerable<ViewGroup> Lists(View view)

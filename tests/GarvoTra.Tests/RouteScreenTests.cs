@@ -5,7 +5,8 @@ using Xunit;
 
 namespace GarvoTra.Tests
 {
-    // The route screen's other paths: a simple route, resequencing the route's jobs, and lifts from the truck's hardware.
+    // The route screen's other paths: a simple route, resequencing the route's jobs, a disposal site picked from the map's
+    // jump list, and lifts from the truck's hardware.
     public class RouteScreenTests
     {
         [Fact]
@@ -40,6 +41,26 @@ namespace GarvoTra.Tests
                 Assert.True(screen > 0, output);
                 Assert.Contains("J8001", output.Substring(screen));
                 Assert.Contains("J8002", output.Substring(screen));
+            }
+        }
+
+        [Fact]
+        public void CrewPicksTheSecondDisposalSiteOfTheMapsJumpList()
+        {
+            using (var server = ServerStandIn.WithTestData("RouteJobs/SYNOLIO.Mobile.GarvoTra.Entity.SystemConfigurationEntity.xml",
+                       "RouteScreen/JumpList-SYNOLIO.Mobile.GarvoTra.Entity.DisposalSupplierSiteEntity.xml"))
+            {
+                var device = AndroidHost.DeviceAtLogin(server.Url, ("IsMapFunctionalityEnabledOnRoutes", "True"));
+                var output = AndroidHost.RunIn(device, AndroidHost.ToHomeScreen(server.Url).Skip(7).Concat(new[]
+                {
+                    "location 51.5005 -0.1415", "tap routeListView 0", "wait 10", "tap filter_map_tab", "wait 4",
+                    "menu navigation_jump_list", "wait 3", "tap jump_icon_btn 1", "wait 3", "quit"
+                }).ToArray());
+
+                var tapped = output.IndexOf("> tap jump_icon_btn 1");
+                Assert.Contains("jump_icon_btn Button \"South Recycling Centre\"", output.Substring(0, tapped));
+                Assert.DoesNotContain("\ndialog ", output.Substring(tapped));
+                Assert.Contains("\"SupplierSiteId\":402", File.ReadAllText(Path.Combine(device, "external/files/mobile/AppData/DisposalTrip")));
             }
         }
 
