@@ -18,7 +18,7 @@ namespace GarvoTra.Tests
             {
                 var target = Path.Combine(DataFolder, Path.GetRelativePath(sourceData, file));
                 Directory.CreateDirectory(Path.GetDirectoryName(target));
-                File.Copy(file, target);
+                CopyDated(file, target);
             }
 
             var listener = new TcpListener(IPAddress.Loopback, 0);
@@ -51,11 +51,15 @@ namespace GarvoTra.Tests
                 foreach (var file in Directory.Exists(full) ? Directory.GetFiles(full) : new[] { full })
                 {
                     var name = Path.GetFileName(file);
-                    File.Copy(file, Path.Combine(server.DataFolder, "entities", name.Substring(name.IndexOf('-') + 1)), true);
+                    CopyDated(file, Path.Combine(server.DataFolder, "entities", name.Substring(name.IndexOf('-') + 1)));
                 }
             }
             return server;
         }
+
+        // The data is written for 2026-12-13 (today's routes, jobs and schedules); it is served as of today.
+        private static void CopyDated(string file, string target) =>
+            File.WriteAllText(target, File.ReadAllText(file).Replace("2026-12-13", DateTime.Today.ToString("yyyy-MM-dd")));
 
         // What the app uploaded, in one text.
         public string Uploads => Directory.Exists(Path.Combine(DataFolder, "uploads"))
