@@ -225,18 +225,7 @@ namespace AndroidHost
         }
 
         // Depth-first among visible views; rows of lists are not searched.
-        private static View Search(View view, int id)
-        {
-            if (view == null || view.Visibility != ViewStates.Visible) return null;
-            if (view.Id == id) return view;
-            if (view is not ViewGroup group || IsList(view)) return null;
-            for (int i = 0; i < group.ChildCount; i++)
-            {
-                var found = Search(group.GetChildAt(i), id);
-                if (found != null) return found;
-            }
-            return null;
-        }
+        private static View Search(View view, int id) => SearchAll(view, id).FirstOrDefault();
 
         // As Search, every match.
         private static IEnumerable<View> SearchAll(View view, int id)
