@@ -88,7 +88,7 @@ namespace SYNOLIO.CommsServer.Policies
 
                     return true;
                 }
-                catch (TaskCanceledException)
+                catch (TaskCanceledException) when (cancellationToken.IsCancellationRequested)
                 {
                     break;
                 }
@@ -147,7 +147,7 @@ namespace SYNOLIO.CommsServer.Policies
 
                     return result;
                 }
-                catch (TaskCanceledException)
+                catch (TaskCanceledException) when (cancellationToken.IsCancellationRequested)
                 {
                     break;
                 }
@@ -201,7 +201,7 @@ namespace SYNOLIO.CommsServer.Policies
 
                     return true;
                 }
-                catch (TaskCanceledException)
+                catch (TaskCanceledException) when (cancellationToken.IsCancellationRequested)
                 {
                     break;
                 }
@@ -259,7 +259,7 @@ namespace SYNOLIO.CommsServer.Policies
 
                     return result;
                 }
-                catch (TaskCanceledException)
+                catch (TaskCanceledException) when (cancellationToken.IsCancellationRequested)
                 {
                     break;
                 }
