@@ -7,8 +7,8 @@ namespace SYNOLIO.GPSMatching
     public static class GpsMatchingUtils
     {
         /// <summary>
-        /// Static and shared across calls, so neighbour lists from an earlier run stay in place for
-        /// any item id whose later scan finds no neighbours.
+        /// Static and shared across calls; the entry for any item id whose later scan finds no
+        /// neighbours is removed.
         /// </summary>
         private static Dictionary<int, IList<IGPSMatchableItem>> itemsAndNeighbours = new Dictionary<int, IList<IGPSMatchableItem>>();
 
@@ -241,8 +241,8 @@ namespace SYNOLIO.GPSMatching
                     }
                 }
 
-                // An empty result leaves any earlier entry for this id unchanged.
-                if (neighbours.Count <= 0) {return;}
+                // An empty result removes any earlier entry for this id.
+                if (neighbours.Count <= 0) {itemsAndNeighbours.Remove(itemToInvestigate.GPSMatchableItemId); return;}
                 if (itemsAndNeighbours.ContainsKey(itemToInvestigate.GPSMatchableItemId))
                 {
                     itemsAndNeighbours[itemToInvestigate.GPSMatchableItemId] = neighbours;

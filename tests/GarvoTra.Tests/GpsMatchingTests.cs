@@ -36,5 +36,16 @@ namespace GarvoTra.Tests
             Assert.Same(a, GpsMatchingUtils.MatchToItemWithinRange(At(0, 100).Latitude.Value, 1, stops));
             Assert.Null(GpsMatchingUtils.MatchToItemWithinRange(At(0, -200).Latitude.Value, 1, stops));
         }
+
+        [Fact]
+        public void StopWithNoNeighbourLeftGetsTheFullRangeOnTheNextRun()
+        {
+            var a = At(311, 0);
+            GpsMatchingUtils.PopulateGpsMatchingRanges(new List<Stop> { a, At(312, 300) }, 200, 20);
+
+            GpsMatchingUtils.PopulateGpsMatchingRanges(new List<Stop> { a }, 200, 20);
+
+            Assert.Equal(200, a.GPSMatchingRange.Value, 3);
+        }
     }
 }
