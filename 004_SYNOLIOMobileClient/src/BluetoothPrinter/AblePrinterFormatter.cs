@@ -3,8 +3,8 @@ using System.Text;
 namespace SYNOLIO.Mobile.Client.BluetoothPrinter
 {
 	/// <summary>
-	/// Builds printer command bytes as an escape character followed by code values, encoded to
-	/// bytes with UTF-8.
+	/// Builds printer command bytes as an escape character followed by code values, each sent as
+	/// one byte; text is encoded to bytes with UTF-8.
 	/// </summary>
 	public class AblePrinterFormatter : IPrintFormatter
 	{
@@ -18,7 +18,7 @@ namespace SYNOLIO.Mobile.Client.BluetoothPrinter
 		private static readonly string escape = EncodeChar(27);
 		/// <summary>
 		/// Code page 65001 is UTF-8, so any code value of 128 or more becomes two bytes, not one.
-		/// For example BuildCommand(33, 129) gives 27, 33, 0xC2, 0x81.
+		/// It is used for text only; commands send each code value as a single byte.
 		/// </summary>
 		private readonly Encoding encoding = Encoding.GetEncoding(65001);
 
@@ -68,8 +68,7 @@ namespace SYNOLIO.Mobile.Client.BluetoothPrinter
 		}
 
 		/// <summary>
-		/// Sends the line count as a single character code; it takes the same UTF-8 expansion when
-		/// it is 128 or more.
+		/// Sends the line count as a single character code, as one byte.
 		/// </summary>
 		public byte[] BlankLinesCommand(int lines)
 		{
@@ -110,17 +109,17 @@ namespace SYNOLIO.Mobile.Client.BluetoothPrinter
 		/// </summary>
 		private byte[] BuildCommand(int itemOne)
 		{
-			return this.TextToBytes(string.Format(CommandTemplateSingle, escape, EncodeChar(itemOne)));
+			return this.CommandToBytes(string.Format(CommandTemplateSingle, escape, EncodeChar(itemOne)));
 		}
 
 		private byte[] BuildCommand(int itemOne, int itemTwo)
 		{
-			return this.TextToBytes(string.Format(CommandTemplate, escape, EncodeChar(itemOne), EncodeChar(itemTwo)));
+			return this.CommandToBytes(string.Format(CommandTemplate, escape, EncodeChar(itemOne), EncodeChar(itemTwo)));
 		}
 
 		private byte[] BuildCommand(int itemOne, int itemTwo, int itemThree, int itemFour)
 		{
-			return this.TextToBytes(string.Format(
+			return this.CommandToBytes(string.Format(
 				CommandTemplateNList,
 				escape,
 				EncodeChar(itemOne),
@@ -130,12 +129,23 @@ namespace SYNOLIO.Mobile.Client.BluetoothPrinter
 		}
 
 		/// <summary>
-		/// Casts straight to char, so values outside 0 to 65535 wrap; any value of 128 or more no
-		/// longer maps to a single byte.
+		/// Casts straight to char, so values outside 0 to 65535 wrap; commands keep only the low
+		/// byte of each char.
 		/// </summary>
 		private static string EncodeChar(int charCode)
 		{
 			return ((char)charCode).ToString();
+		}
+
+		private byte[] CommandToBytes(string command)
+		{
+			byte[] bytes = new byte[command.Length];
+			for (int i = 0; i < command.Length; i++)
+			{
+				bytes[i] = (byte)command[i];
+			}
+
+			return bytes;
 		}
 	}
 }
