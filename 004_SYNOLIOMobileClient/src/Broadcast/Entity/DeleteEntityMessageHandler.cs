@@ -20,9 +20,15 @@ namespace SYNOLIO.Mobile.Client.Broadcast.Entity
         {
             // Call our own method using reflection so we can call our own generic method with the correct type
             MethodInfo method = this.GetType().GetMethod(nameof(this.DeleteEntity), BindingFlags.Instance | BindingFlags.NonPublic);
-            // T is taken from the first entity's runtime type, so every entity must be castable to
+            // T is taken from the message's declared type argument, so every entity is castable to
             // that type.
-            MethodInfo generic = method.MakeGenericMethod(message.Entities.FirstOrDefault().GetType());
+            Type messageType = message.GetType();
+            while (!messageType.IsGenericType || messageType.GetGenericTypeDefinition() != typeof(DeleteEntityMessage<>))
+            {
+                messageType = messageType.BaseType;
+            }
+
+            MethodInfo generic = method.MakeGenericMethod(messageType.GetGenericArguments()[0]);
             generic.Invoke(this, new object[] { message });
 
             message.Handled = true;
