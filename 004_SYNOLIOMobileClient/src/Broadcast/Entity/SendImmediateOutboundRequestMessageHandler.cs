@@ -29,9 +29,9 @@ namespace SYNOLIO.Mobile.Client.Broadcast.Entity
                     new object[] { message.Entity, message.Owner, message.Callback }) as SendImmediateOutboundRequestMessage;
             }
 
-            // Dispatch uses the entity's runtime type, matching the typed message's argument.
+            // Dispatch uses the typed message's generic argument, matching the worker's parameter.
             this.GetType().GetMethod("SendImmediateOutboundRequest", BindingFlags.NonPublic | BindingFlags.Instance).
-                MakeGenericMethod(message.Entity.GetType()).Invoke(this, new object[] { message });
+                MakeGenericMethod(message.GetType().GetGenericArguments()[0]).Invoke(this, new object[] { message });
 
             message.Handled = true;
         }
