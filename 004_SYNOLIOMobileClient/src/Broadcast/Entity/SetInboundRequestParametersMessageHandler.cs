@@ -31,7 +31,7 @@ namespace SYNOLIO.Mobile.Client.Broadcast.Entity
 
             // The worker is found by name; renaming it breaks dispatch at run time.
             this.GetType().GetMethod("SetInboundRequestParameters", BindingFlags.NonPublic | BindingFlags.Instance).
-                MakeGenericMethod(message.Entity.GetType()).Invoke(this, new object[] { message });
+                MakeGenericMethod(message.GetType().GetGenericArguments()[0]).Invoke(this, new object[] { message });
 
             message.Handled = true;
         }
