@@ -1,5 +1,7 @@
 using System.IO;
 using System.Text.RegularExpressions;
+using SYNOLIO.Mobile.Client.GPS;
+using SYNOLIO.Mobile.Entity.Mapping;
 using Xunit;
 
 namespace GarvoTra.Tests
@@ -8,6 +10,12 @@ namespace GarvoTra.Tests
     // both jobs sent to the server; a new order from the schedule screen, saved and sent to the server.
     public class SiteAuditTests
     {
+        [Fact]
+        public void SiteAtTheSearchedPositionIsNoDistanceAway()
+        {
+            Assert.Equal(0, GPSMaths.DistanceInKM(new GPSCoordinate(51.0, -2.58), new GPSCoordinate(51.0, -2.58)));
+        }
+
         [Fact]
         public void SiteClearedFromTheDeviceIsFoundOnTheServerAuditedAndItsJobsReachTheServer()
         {

@@ -40,7 +40,7 @@ namespace SYNOLIO.Mobile.Client.GPS
 
         /// <summary>
         /// Spherical law of cosines on a 6371 km sphere; identical points give an Acos argument
-        /// near 1, so rounding can push it above 1 and yield NaN.
+        /// near 1, which is held within -1..1 so rounding cannot yield NaN.
         /// </summary>
         public static double DistanceInKM(GPSCoordinate from, GPSCoordinate target)
         {
@@ -48,9 +48,9 @@ namespace SYNOLIO.Mobile.Client.GPS
             var fromLng = 3.1415926538 * from.Lng / 180.0;
             var targetLat = 3.1415926538 * target.Lat / 180.0;
             var targetLng = 3.1415926538 * target.Lng / 180.0;
-            var angle = Math.Acos(Math.Cos(fromLat) * Math.Cos(targetLat) * Math.Cos(fromLng) * Math.Cos(targetLng)
+            var angle = Math.Acos(Math.Max(-1d, Math.Min(1d, Math.Cos(fromLat) * Math.Cos(targetLat) * Math.Cos(fromLng) * Math.Cos(targetLng)
                                   + Math.Cos(fromLat) * Math.Sin(fromLng) * Math.Cos(targetLat) * Math.Sin(targetLng)
-                                  + Math.Sin(fromLat) * Math.Sin(targetLat));
+                                  + Math.Sin(fromLat) * Math.Sin(targetLat))));
 
             return 6371d * angle;
         }
@@ -93,6 +93,11 @@ namespace SYNOLIO.Mobile.Client.GPS
 
             // Slope and intercept of the edge line in lng/lat space; x is where that line meets
             // the point's latitude.
+            if (aX == bX)
+            {
+                return aX > pX;
+            }
+
             double m = (aY - bY) / (aX - bX);
             double bee = (-aX) * m + aY;
             double x = (pY - bee) / m;
