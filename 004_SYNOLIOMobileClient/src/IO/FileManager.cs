@@ -249,7 +249,7 @@ namespace SYNOLIO.Mobile.Client.IO
                 string searchPattern = template.Prefix + (template.Id == null ? "*" : "*" + template.Id.Value);
                 // Example: prefix "Photo_", id 3 and extension "jpg" give "Photo_*3.jpg"; with no
                 // id the pattern is "Photo_*.jpg". A pattern like "Photo_*3.jpg" also matches ids
-                // such as 13 and 23.
+                // such as 13 and 23, which are skipped below.
                 searchPattern += "." + (string.IsNullOrEmpty(template.Extension) ? "*" : template.Extension);
 
                 // for all files which match search pattern in directory structure based on template properties ...
@@ -271,6 +271,10 @@ namespace SYNOLIO.Mobile.Client.IO
                     if (matchResult.Count >= 2)
                     {
                         int id = int.Parse(matchResult[1].Value);
+                        if (template.Id.HasValue && id != template.Id.Value)
+                        {
+                            continue;
+                        }
 
                         // define a file which represents the properties of our stored file
                         File file = ConstructFileTypeFromPrefix(prefix) ?? this.ConstructFromTemplate(template);
