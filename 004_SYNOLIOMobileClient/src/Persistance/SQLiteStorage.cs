@@ -93,8 +93,7 @@ namespace SYNOLIO.Mobile.Client.Persistance
         }
 
         /// <summary>
-        /// Drops every non-system table inside a single transaction; nothing is committed unless
-        /// Commit is called on the access object.
+        /// Drops every non-system table inside a single transaction, committed once all are dropped.
         /// </summary>
         public void DropTables()
         {
@@ -107,6 +106,8 @@ namespace SYNOLIO.Mobile.Client.Persistance
                     dbAccess.DropTable(tableName);
                     ApplicationManager.Instance.Broadcast(new NotificationMessage($"Deleted Table: {tableName}"));
                 }
+
+                dbAccess.Commit();
             }
         }
 
