@@ -108,9 +108,18 @@ namespace SYNOLIO.Mobile.Client.RFID.ArmReader
 
                 //convert the 4 character checksum in the packet to a checksum number
                 // what the device sent has to equal what is calculated here
-                ushort inputChecksum = Convert.ToUInt16(System.Text.Encoding.Default.GetString(crc, 0, 4), 16);
+                ushort inputChecksum = 0;
+                bool checksumParsed = true;
+                try
+                {
+                    inputChecksum = Convert.ToUInt16(System.Text.Encoding.Default.GetString(crc, 0, 4), 16);
+                }
+                catch (Exception ex) when (ex is FormatException || ex is ArgumentException)
+                {
+                    checksumParsed = false;
+                }
 
-                if (inputChecksum == checksum)
+                if (checksumParsed && inputChecksum == checksum)
                 {
                     // make the data readable
                     ArmReaderMessage message = new ArmReaderMessage
