@@ -36,9 +36,10 @@ namespace SYNOLIO.Mobile.Client.Request.Dialog
 
                 if (this.OwningView == null)
                 {                   
-                    // The return without calling back leaves the request tracked and the
-                    // acknowledgement callback never runs.
+                    // Complete the request so it is no longer tracked and the
+                    // acknowledgement callback still runs.
                     this.Broadcast(new NotificationMessage($"Owning View is Empty atShowMessageDialogRequest", true));
+                    OnRequestExecuted();
                     return;
                 }
 
