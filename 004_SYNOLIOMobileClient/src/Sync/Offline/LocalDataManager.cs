@@ -110,7 +110,7 @@ namespace SYNOLIO.Mobile.Client.Sync.Offline
             {
                 // Strips the directory and the "_type_list.obj" suffix, leaving only the numeric
                 // prefix.
-                int fileId = Convert.ToInt32(filename.Replace(persistPath + Path.DirectorySeparatorChar, string.Empty).Replace("_" + fileTypeName + "_" + listId + FileExtension, string.Empty));
+                int fileId = Convert.ToInt32(Path.GetFileName(filename).Replace("_" + fileTypeName + "_" + listId + FileExtension, string.Empty));
                 if (fileId < initialFileId)
                 {
                     initialFileId = fileId;
