@@ -38,8 +38,8 @@ namespace SYNOLIO.Mobile.Client.Sync.Offline
         private readonly string persistFilePath;
         private readonly XDocument persistDocument;
         /// <summary>
-        /// Dirty flag. Mutators set it and the persist thread clears it only after a save that
-        /// reloads without error. Volatile so the thread sees writes from other threads.
+        /// Dirty flag. Mutators set it and the persist thread clears it before each save and sets
+        /// it again when the save does not reload. Volatile so the thread sees writes from other threads.
         /// </summary>
         private volatile bool isDocumentPersistRequired;
         private readonly Thread persistThread;
@@ -106,6 +106,7 @@ namespace SYNOLIO.Mobile.Client.Sync.Offline
                     {
                         lock (persistDocumentLock)
                         {
+                            isDocumentPersistRequired = false;
                             // Deletes the old backup first because File.Move does not overwrite an
                             // existing target.
                             if (File.Exists(persistFilePath))
@@ -139,12 +140,11 @@ namespace SYNOLIO.Mobile.Client.Sync.Offline
                                     throw new InvalidDataException("Failed to persist XML data to " + persistFilePath, e);
                                 }
 
-                                // Skips clearing the dirty flag so the next pass tries again.
+                                // Sets the dirty flag again so the next pass tries again.
+                                isDocumentPersistRequired = true;
                                 continue;
                             }
                         }
-
-                        isDocumentPersistRequired = false;
                     }
                 }
             });
@@ -190,13 +190,13 @@ namespace SYNOLIO.Mobile.Client.Sync.Offline
         }
 
         /// <summary>
-        /// New numbers go downward: one below the smallest existing "ID_n", starting from 1.
-        /// Existing ID_5 and ID_-2 give -3. An empty list gives 0, and ID_3 alone also gives 0. Any
+        /// New numbers go downward: one below the smallest existing "ID_n", starting from 0.
+        /// Existing ID_5 and ID_-2 give -3. An empty list gives -1, and ID_3 alone also gives -1. Any
         /// name other than "ID_" plus an integer makes Convert.ToInt32 throw.
         /// </summary>
         public int GetNextFileNumber(string listId, string fileTypeName)
         {
-            var maxId = 1;
+            var maxId = 0;
             var fileList = GetFilenamesInList(listId, fileTypeName);
             foreach (var fileName in fileList)
             {
@@ -243,7 +243,10 @@ namespace SYNOLIO.Mobile.Client.Sync.Offline
                 var fileTypeElement = listDoc.Element(filenameType);
                 if (fileTypeElement != null)
                 {
-                    fileTypeElement.Remove();
+                    lock (persistDocumentLock)
+                    {
+                        fileTypeElement.Remove();
+                    }
                     isDocumentPersistRequired = true;
                 }
             }
@@ -267,7 +270,10 @@ namespace SYNOLIO.Mobile.Client.Sync.Offline
             var entityElement = GetEntityElement(listId, typeof(T).Name, item.GetId(), false);
             if (entityElement != null)
             {
-                entityElement.Remove();
+                lock (persistDocumentLock)
+                {
+                    entityElement.Remove();
+                }
                 isDocumentPersistRequired = true;
             }
         }
@@ -281,7 +287,10 @@ namespace SYNOLIO.Mobile.Client.Sync.Offline
             var entityElement = GetEntityElement(listId, fileTypeName, fileNumber, true);
             if (!entityElement.IsEmpty)
             {
-                entityElement.RemoveAll();
+                lock (persistDocumentLock)
+                {
+                    entityElement.RemoveAll();
+                }
                 Broadcast(new NotificationMessage(string.Format(SYNOLIO.Mobile.Client.Resources.strings.EntryAlreadyExistedWasOverwritten,
                                                             listId,
                                                             fileTypeName,
@@ -298,7 +307,10 @@ namespace SYNOLIO.Mobile.Client.Sync.Offline
                 }
 
                 var itemElem = XElement.Parse(stringWriter.ToString());
-                entityElement.Add(itemElem);
+                lock (persistDocumentLock)
+                {
+                    entityElement.Add(itemElem);
+                }
             }
 
             isDocumentPersistRequired = true;
@@ -356,7 +368,10 @@ namespace SYNOLIO.Mobile.Client.Sync.Offline
                             var entityElement = GetEntityElement(listId, fileTypeName, item.Key, false);
                             if (entityElement != null)
                             {
-                                entityElement.Remove();
+                                lock (persistDocumentLock)
+                                {
+                                    entityElement.Remove();
+                                }
                                 Broadcast(new NotificationMessage(
                                     string.Format(SYNOLIO.Mobile.Client.Resources.strings.EntryAlreadyExistedInPathWillBeOverwritten,
                                                   listId,
@@ -379,9 +394,12 @@ namespace SYNOLIO.Mobile.Client.Sync.Offline
                         // A placeholder slot ID_-2147483648 marks the insertion point. The
                         // collected elements go after it and the placeholder is removed, so they
                         // join the list together.
-                        var insertElem = GetEntityElement(listId, fileTypeName, int.MinValue, true);
-                        insertElem.AddAfterSelf(fullElem.Elements());
-                        insertElem.Remove();
+                        lock (persistDocumentLock)
+                        {
+                            var insertElem = GetEntityElement(listId, fileTypeName, int.MinValue, true);
+                            insertElem.AddAfterSelf(fullElem.Elements());
+                            insertElem.Remove();
+                        }
                     }
                 }
             }
@@ -397,7 +415,7 @@ namespace SYNOLIO.Mobile.Client.Sync.Offline
                 var fileNumber = item.GetId();
                 if (fileNumber == 0)
                 {
-                    fileNumber = GetNextFileNumber<T>(listId);
+                    fileNumber = Math.Min(GetNextFileNumber<T>(listId), itemDictionary.Keys.Concat(new[] { 0 }).Min() - 1);
                     item.SetId(fileNumber);
                 }
 
@@ -431,10 +449,9 @@ namespace SYNOLIO.Mobile.Client.Sync.Offline
                     fileNumber = ((MobileEntity)item).GetId();
                     if (fileNumber == 0)
                     {
-                        // The list was just deleted, so this only sees what is already in the
-                        // document. Every unnumbered entity in the loop gets the same number, and
-                        // the Add below throws on the second one.
-                        fileNumber = GetNextFileNumber(listId, fileTypeName);
+                        // The list was just deleted, so numbers already collected in this loop are
+                        // taken into account as well as what is in the document.
+                        fileNumber = Math.Min(GetNextFileNumber(listId, fileTypeName), itemDictionary.Keys.Concat(new[] { 0 }).Min() - 1);
                         ((MobileEntity)item).SetId(fileNumber);
                     }
                 }
@@ -477,7 +494,10 @@ namespace SYNOLIO.Mobile.Client.Sync.Offline
                                               item.Name.LocalName),
                                 true));
 
-                        item.Remove();
+                        lock (persistDocumentLock)
+                        {
+                            item.Remove();
+                        }
                         isDocumentPersistRequired = true;
                     }
                 }
