@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using SYNOLIO.Mobile.Client;
 
@@ -25,13 +26,13 @@ namespace SYNOLIO.Mobile.Client.Zebra
 
         /// <summary>
         /// Integer division: an 832 label gives 1, a 1664 label gives 2, and any width under 832
-        /// gives 0, which turns all scaled values into 0.
+        /// gives 1, the smallest factor, so scaled values never become 0.
         /// </summary>
         public int ScaleFactor
         {
             get
             {
-                return labelWidth / defaultWidth;
+                return Math.Max(1, labelWidth / defaultWidth);
             }
         }
 
@@ -98,8 +99,8 @@ namespace SYNOLIO.Mobile.Client.Zebra
             if (invertColor)
                 command += "^FR";
 
-            // Width and line count are not scaled here, unlike in AddBox and AddBarcode.
-            command += string.Format("^FB{0},{1},0,{2},0^FD{3}^FS", width, maxLines, alignment.ToUpper(), text);
+            // Width is scaled like the other sizes; the line count is not.
+            command += string.Format("^FB{0},{1},0,{2},0^FD{3}^FS", width * ScaleFactor, maxLines, alignment.ToUpper(), text);
 
             commands.Add(command);
         }
