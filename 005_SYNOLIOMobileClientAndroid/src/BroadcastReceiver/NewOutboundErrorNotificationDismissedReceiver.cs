@@ -17,7 +17,7 @@ namespace SYNOLIO.Mobile.Client.Android.BroadcastReceiver
     /// Receiver the broadcast intent when the new outbound error notification was dismissed
     /// </summary>
     [global::Android.Content.BroadcastReceiver(Enabled = true, Exported = false)]
-    public abstract class NewOutboundErrorNotificationDismissedReceiver : NotificationDismissedReceiver
+    public class NewOutboundErrorNotificationDismissedReceiver : NotificationDismissedReceiver
     {
         /// <summary>
         /// This is null unless the received parcel was a NewOutboundErrorNotificationBundle.
