@@ -19,8 +19,8 @@ namespace SYNOLIO.Mobile.Client.Android
             Type webRequestType = typeof(WebRequest);
             Assembly systemAssembly = Assembly.GetAssembly(webRequestType);
             IEnumerable prefixList = webRequestType.GetProperty("PrefixList", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null, null) as IEnumerable;
-            // The removals act on this copy only, so the framework's own list is untouched;
-            // replacing the handler for a prefix relies on RegisterPrefix below.
+            // Matching entries are found on this copy and then removed from the framework's own
+            // list, so RegisterPrefix below can add the replacement handler.
             List<object> prefixes2 = prefixList.Cast<object>().ToList();
             List<object> toBeReplaced = new List<object>();
             foreach (object prefixElement in prefixes2)
@@ -45,6 +45,7 @@ namespace SYNOLIO.Mobile.Client.Android
             foreach (var element in toBeReplaced)
             {
                 prefixes2.Remove(element);
+                (prefixList as IList)?.Remove(element);
             }
 
             var myImplementation = new CompressionEnabledHttpRequestCreator();
