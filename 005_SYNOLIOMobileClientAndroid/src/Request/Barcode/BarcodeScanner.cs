@@ -50,18 +50,22 @@ namespace SYNOLIO.Mobile.Client.Android.Request.Barcode
         }
 
         /// <summary>
-        /// A completed scan with empty or missing text raises no callback at all.
+        /// A completed scan with empty or missing text raises ScanCancelled.
         /// </summary>
         private void OnFinishedScan(Task<Result> result)
         {
             MobileBarcodeScanner.Uninitialize(application);
 
-            if (result.IsCompleted && !result.IsCanceled)
+            if (result.IsCompleted && !result.IsCanceled && !result.IsFaulted)
             {
                 if (!string.IsNullOrEmpty(result.Result?.Text))
                 {
                     // Text is trimmed before it is handed on.
                     ScanSuccess?.Invoke(result.Result.Text.Trim());
+                }
+                else
+                {
+                    ScanCancelled?.Invoke();
                 }
             }
             else if (result.IsCanceled && !result.IsFaulted)
@@ -78,9 +82,15 @@ namespace SYNOLIO.Mobile.Client.Android.Request.Barcode
         {
             var scanner = new MobileBarcodeScanner();
             var result = scanner.Scan();
-            // Wait throws an AggregateException for a faulted or canceled task, so OnFinishedScan
-            // then never runs.
-            result.Wait();
+            // Wait throws an AggregateException for a faulted or canceled task; OnFinishedScan
+            // reports that state.
+            try
+            {
+                result.Wait();
+            }
+            catch (AggregateException)
+            {
+            }
             OnFinishedScan(result);
         }
     }
