@@ -102,8 +102,16 @@ namespace SYNOLIO.Mobile.Client.Android.Request.Bluetooth
                 {
                     // Fires for every activity result, so the request code filter drops unrelated
                     // ones; result codes other than Ok or Canceled do not call back.
-                    EventHandler<ActivityResultEventArgs> eventHandler = (_sender, e) =>
+                    EventHandler<ActivityResultEventArgs> eventHandler = null;
+                    eventHandler = (_sender, e) =>
                     {
+                        if (e.RequestCode == REQUEST_ENABLE_BT)
+                        {
+                            if (activity is MobileActivity ma)
+                                ma.ActivityComplete -= eventHandler;
+                            else if (activity is MobileActionBarActivity mab)
+                                mab.ActivityComplete -= eventHandler;
+                        }
                         if (e.RequestCode == REQUEST_ENABLE_BT && e.ResultCode == Result.Ok)
                         {
                             callback(true);
@@ -223,6 +231,7 @@ namespace SYNOLIO.Mobile.Client.Android.Request.Bluetooth
 
                     // Runs on ConnectingThread, so connectSuccess is called off the caller's
                     // thread; onDataReceived later runs on ConnectedThread.
+                    ConnectingThread connectingThread = null;
                     Action<BluetoothConnectEntity> result = (BluetoothConnectEntity result) =>
                     {
                         if (result.Success)
@@ -243,7 +252,7 @@ namespace SYNOLIO.Mobile.Client.Android.Request.Bluetooth
                         {
                             // Run has already closed the socket; this closes it again and drops
                             // the reference.
-                            if (_connectingThread != null)
+                            if (_connectingThread != null && _connectingThread == connectingThread)
                             {
                                 _connectingThread.Kill();
                                 _connectingThread = null;
@@ -256,7 +265,8 @@ namespace SYNOLIO.Mobile.Client.Android.Request.Bluetooth
 
                     // The socket is created and "Attempting to connect" broadcast on the caller's
                     // thread; only the blocking Connect runs on the new thread.
-                    _connectingThread = new ConnectingThread(broadcaster, device, result);
+                    connectingThread = new ConnectingThread(broadcaster, device, result);
+                    _connectingThread = connectingThread;
                     _connectingThread.Start();
                 }
             }
@@ -434,7 +444,7 @@ namespace SYNOLIO.Mobile.Client.Android.Request.Bluetooth
                 // path.
                 try
                 {
-                    mmSocket.Close();
+                    mmSocket?.Close();
                 }
                 catch (Java.Lang.Exception ex)
                 {
