@@ -226,10 +226,11 @@ namespace SYNOLIO.Mobile.Client.Android.Request.Image
             // Compress/resize to reasonable dimensions
             var resizedBitmap = ScaleBitmap(originalBitmap, MaxAllowedPhotoWidth, MaxAllowedPhotoHeight);
 
-            // ScaleBitmap returns the same instance only when a limit is not positive; with these
-            // positive constants, a new bitmap is always made, so recycling the original here is
-            // safe.
-            originalBitmap.Recycle();
+            // ScaleBitmap can return the same instance, either when a limit is not positive or when
+            // the scaled size equals the decoded size, so the original is recycled only when it
+            // differs.
+            if (!resizedBitmap.Equals(originalBitmap))
+                originalBitmap.Recycle();
 
             byte[] processedPhotoData = null;
 
