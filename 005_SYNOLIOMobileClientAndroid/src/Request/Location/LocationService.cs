@@ -118,10 +118,15 @@ namespace SYNOLIO.Mobile.Client.Android.Request.Location
             {
                 // The callback argument is read before the await, so a restart that replaces
                 // m_locationCallback right after this still removes the old one.
-                await m_fusedClient.RemoveLocationUpdatesAsync(m_locationCallback);
-                this._isRunning = false;
-                // Dropping the queue discards waiting callers without calling them.
-                this._awaitingValidLocationQueue = null;
+                LocationService.MobileLocationCallback removedCallback = m_locationCallback;
+                await m_fusedClient.RemoveLocationUpdatesAsync(removedCallback);
+                // A start made while the removal was pending keeps its own state.
+                if (ReferenceEquals(m_locationCallback, removedCallback))
+                {
+                    this._isRunning = false;
+                    // Dropping the queue discards waiting callers without calling them.
+                    this._awaitingValidLocationQueue = null;
+                }
 
                 if (stoppedCallback is not null)
                 {
