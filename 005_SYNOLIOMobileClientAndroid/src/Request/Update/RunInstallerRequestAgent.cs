@@ -56,7 +56,7 @@ namespace SYNOLIO.Mobile.Client.Android.Request.Update
                         intentUri = FileProvider.GetUriForFile(packageContext, packageContext.PackageName + ".fileprovider", new File(filePath));
                     }
 
-                    intent.SetFlags(ActivityFlags.GrantReadUriPermission);
+                    intent.AddFlags(ActivityFlags.GrantReadUriPermission);
                     // This MIME type is what routes the view intent to the system package
                     // installer.
                     intent.SetDataAndType(intentUri, "application/vnd.android.package-archive");
