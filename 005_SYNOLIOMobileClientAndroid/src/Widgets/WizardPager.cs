@@ -156,8 +156,14 @@ namespace SYNOLIO.Mobile.Client.Android.Widgets
 
         private void OnPageSelected(object sender, PageSelectedEventArgs e)
         {
-            // Assumes a wizard adapter is set and that lastPosition, starting at 0, is still a
-            // valid page index.
+            // Without a wizard adapter only the position is tracked. Assumes lastPosition,
+            // starting at 0, is still a valid page index.
+            if (WizardAdapter == null)
+            {
+                lastPosition = e.Position;
+                return;
+            }
+
             var lastPage = WizardAdapter.GetPage(lastPosition);
 
             if (e.Position != lastPosition && !isSelectingStartPage)
