@@ -121,11 +121,20 @@ namespace SYNOLIO.Mobile
         /// <returns>Text String with Illegal characters removed.</returns>
         private static string RemoveInvalidXmlChars(string text)
         {
-            // Matches a reference such as "&#x1F;" or "&#x1F" (one or two hex digits, with or
-            // without the semicolon); "&#x41;" is removed as well, since the class cannot tell
-            // legal from illegal values.
-            string validXml = "&#x[0-9-A-Fa-f]{1,2};?";//allow both with and without semi colon.
-            return System.Text.RegularExpressions.Regex.Replace(text, validXml, string.Empty);
+            // Matches a reference such as "&#x1F;" (all its hex digits) or "&#x1F" (one or two hex
+            // digits, without the semicolon); only references to control characters not allowed in
+            // XML are removed.
+            string validXml = "&#x([0-9A-Fa-f]+(?=;)|[0-9A-Fa-f]{1,2});?";//allow both with and without semi colon.
+            return System.Text.RegularExpressions.Regex.Replace(text, validXml, m =>
+            {
+                string hex = m.Groups[1].Value.TrimStart('0');
+                if (hex.Length > 2)
+                {
+                    return m.Value;
+                }
+                int value = hex.Length == 0 ? 0 : int.Parse(hex, System.Globalization.NumberStyles.HexNumber);
+                return (value < 0x20 && value != 0x9 && value != 0xA && value != 0xD) ? string.Empty : m.Value;
+            });
         }
 
 

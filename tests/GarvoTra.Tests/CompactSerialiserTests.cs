@@ -19,5 +19,17 @@ namespace GarvoTra.Tests
             var read = Assert.Single(back);
             Assert.Equal((7, 3, "TAG1", 12.5m, lift.CollectionDate), (read.LiftEventId, read.RouteId, read.Tag, read.NetWeight, read.CollectionDate));
         }
+
+        [Fact]
+        public void EscapedLineBreaksAndCharactersAreKeptWhenDeserialising()
+        {
+            var serialiser = new CompactSerialiser(typeof(HardwareLiftEventEntity[]));
+            var xml = serialiser.SerialiseToXmlString(new[] { new HardwareLiftEventEntity { LiftEventId = 7, Tag = "TAG" } })
+                .Replace(">TAG<", ">Bin 1&#xD;&#xA;Gate &#x2116;5<");
+
+            var read = Assert.Single((HardwareLiftEventEntity[])serialiser.DeserializeFromXmlString(xml));
+
+            Assert.Equal("Bin 1\r\nGate \u21165", read.Tag);
+        }
     }
 }
