@@ -27,7 +27,7 @@ namespace SYNOLIO.Mobile.Entity.Util
 
                     // Types are matched by full name, so an int source never feeds a long or
                     // nullable int destination of the same name.
-                    if (currentDestinationProperty != null && currentDestinationProperty.PropertyType.FullName == currentSourceProperty.PropertyType.FullName)
+                    if (currentDestinationProperty != null && currentDestinationProperty.GetSetMethod() != null && currentDestinationProperty.PropertyType.FullName == currentSourceProperty.PropertyType.FullName)
                     {
                         // Reference values are assigned as they are, so both objects then share
                         // the same lists and nested records.
