@@ -136,8 +136,8 @@ namespace SYNOLIO.Mobile.Entity.Util
             // Split the input string into value and unit
             string[] parts = storageString.Trim().Split(' ');
             // Exactly one space must separate number and unit, so "1.5  MB" with two spaces fails.
-            // This parse uses the current culture, unlike the en-US helpers above.
-            if (parts.Length != 2 || !double.TryParse(parts[0].Trim(), out double value) || string.IsNullOrWhiteSpace(parts[1]))
+            // This parse uses the en-US culture, like the helpers above.
+            if (parts.Length != 2 || !double.TryParse(parts[0].Trim(), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.GetCultureInfo("en-US"), out double value) || string.IsNullOrWhiteSpace(parts[1]))
                 throw new FormatException("Input string is not in the correct format.");
 
             // Convert the value to bytes based on the unit
