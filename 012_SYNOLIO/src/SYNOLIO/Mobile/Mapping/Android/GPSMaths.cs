@@ -42,8 +42,8 @@ public class GPSMaths
     }
 
     /// <summary>
-    /// Great-circle distance by the spherical law of cosines on a 6371 km sphere. Acos returns NaN
-    /// if rounding lifts its argument above 1, which can happen for two nearly identical points.
+    /// Great-circle distance by the spherical law of cosines on a 6371 km sphere. The argument of
+    /// Acos is held within -1..1, so rounding cannot yield NaN for two nearly identical points.
     /// </summary>
     public static double DistanceInKM(Entity.Mapping.GPSCoordinate from, Entity.Mapping.GPSCoordinate target)
     {
@@ -53,11 +53,11 @@ public class GPSMaths
         double lat2 = (3.1415926538 * target.Lat) / 180.0;
         double lon2 = (3.1415926538 * target.Lng) / 180.0;
 
-        double distx = Math.Acos(
+        double distx = Math.Acos(Math.Max(-1d, Math.Min(1d,
             (Math.Cos(lat1) * Math.Cos(lat2) * Math.Cos(lon1) * Math.Cos(lon2)) +
             (Math.Cos(lat1) * Math.Sin(lon1) * Math.Cos(lat2) * Math.Sin(lon2)) +
             (Math.Sin(lat1) * Math.Sin(lat2))
-        );
+        )));
 
         return 6371 * distx;
     }
@@ -97,8 +97,11 @@ public class GPSMaths
             return false; // a and b can't both be above or below pt.y, and a or b must be east of pt.x
         }
 
-        // Vertical edges (aX == bX) give an infinite slope and horizontal edges give m of zero, so
+        // Vertical edges (aX == bX) are decided directly; horizontal edges give m of zero, so
         // x comes out as infinity or NaN here.
+        if (aX == bX)
+            return aX > pX;
+
         double m = (aY - bY) / (aX - bX); // Rise over run
         double bee = (-aX) * m + aY; // y = mx + b
         double x = (pY - bee) / m; // algebra is neat!
