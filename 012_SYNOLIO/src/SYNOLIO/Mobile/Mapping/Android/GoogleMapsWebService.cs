@@ -242,9 +242,9 @@ namespace SYNOLIO.Mobile.Mapping.Android
                 //Get overview polyline if accuracy set to high or if no points included in current step bounds for the RoutePolyline accuracy of low
                 if (accuracy == RoutePolylineAccuracy.High || points.Count() == 0)
                 {
-                    // This can be null when the overview string is empty, because the decoder
-                    // returns null for empty input.
-                    points = DecodePolylinePoints(root.routes[0].overview_polyline.points).ToList();
+                    // The decoder returns null for an empty overview string, so an empty list is
+                    // used then.
+                    points = (DecodePolylinePoints(root.routes[0].overview_polyline.points) ?? new List<LatLng>()).ToList();
                 }
             }
 
