@@ -345,13 +345,6 @@ public class GuidedNavigationHelper
                 });
         }
 
-        // Every field is reset after each utterance, so the next Speak call builds and initialises
-        // a new TextToSpeech instance. The old instance is not shut down here.
-        this.ttsInitialisationLock = new object();
-        this.ttsInitialised = false;
-        this.ttsAvailable = false;
-        this.ttsInitialisedEvent = new ManualResetEvent(false);
-
         return true;
     }
     
