@@ -70,7 +70,7 @@ namespace SYNOLIO.Mobile.Mapping.Android
                 // and at its end.
                 iMarker.MapCoordinate.Lat = args.Marker.Position.Latitude;
                 iMarker.MapCoordinate.Lng = args.Marker.Position.Longitude;
-                MarkerDragStart(sender, iMarker);
+                MarkerDragStart?.Invoke(sender, iMarker);
             }
         }
 
@@ -81,7 +81,7 @@ namespace SYNOLIO.Mobile.Mapping.Android
             {
                 iMarker.MapCoordinate.Lat = args.Marker.Position.Latitude;
                 iMarker.MapCoordinate.Lng = args.Marker.Position.Longitude;
-                MarkerDragging(sender, iMarker);
+                MarkerDragging?.Invoke(sender, iMarker);
             }
         }
 
@@ -92,7 +92,7 @@ namespace SYNOLIO.Mobile.Mapping.Android
             {
                 iMarker.MapCoordinate.Lat = args.Marker.Position.Latitude;
                 iMarker.MapCoordinate.Lng = args.Marker.Position.Longitude;
-                MarkerDragEnd(sender, iMarker);
+                MarkerDragEnd?.Invoke(sender, iMarker);
             }
         }
 
