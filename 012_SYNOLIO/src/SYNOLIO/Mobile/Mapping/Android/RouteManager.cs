@@ -55,6 +55,8 @@ namespace SYNOLIO.Mobile.Mapping.Android
 
         private RootObject CurrentRootObject;
 
+        private readonly object _segmentLock = new object();
+
         private readonly MarkerManager _markerManager;
 
         private readonly GoogleMapsWebService _webService;
@@ -145,8 +147,11 @@ namespace SYNOLIO.Mobile.Mapping.Android
                                     // Clearing this forces RenderSegment to request a fresh
                                     // directions object for every batch instead of reusing the
                                     // previous one.
-                                    CurrentRootObject = null;
-                                    RenderSegment(segment, route, i == route.Waypoints.Count - 1, routeMapping);
+                                    lock (_segmentLock)
+                                    {
+                                        CurrentRootObject = null;
+                                        RenderSegment(segment, route, i == route.Waypoints.Count - 1, routeMapping);
+                                    }
 
                                     // If google routes api is reaching the rate limit we lower further requests by 0.5 second
                                     Thread.Sleep(SEGMENT_REQUEST_DELAY_MS);
@@ -475,6 +480,11 @@ namespace SYNOLIO.Mobile.Mapping.Android
 
                             lock (_routesLock)
                             {
+                                if (GetRouteMapping(route) != routeMapping)
+                                {
+                                    return;
+                                }
+
                                 Polyline newLine = _map.AddPolyline(lineOptions);
                                 routeMapping.Polylines.Add(newLine);
                             }
@@ -807,8 +817,9 @@ namespace SYNOLIO.Mobile.Mapping.Android
                     }
 
                     // The toast and endedCallback run in every case: on normal completion, on
-                    // stop, and on a missing entry. On normal completion the simulation entry is
-                    // not removed here.
+                    // stop, and on a missing entry. The simulation entry is removed in every case.
+                    RemoveRouteSimulation(route);
+
                     _context.RunOnUiThread(() =>
                     {
                         Toast.MakeText(this._context, "Route simulation has stopped", ToastLength.Long).Show();
