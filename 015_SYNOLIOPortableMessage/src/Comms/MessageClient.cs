@@ -261,12 +261,12 @@ namespace SYNOLIO.Portable.Message.Comms
 		{
 			attemptCount++;
 			// Takes the place of args.OnDeliveryFailed for this attempt, so the caller hears of a
-			// failure once, after the last attempt, while acknowledged and complete callbacks pass
-			// straight through.
+			// failure once, after the last attempt or once the client is no longer connected, while
+			// acknowledged and complete callbacks pass straight through.
 			EventHandler<MessageTransferFailureEventArgs> retryHandler = (s, e) =>
 			{
 				Log.Exception(e.Fault, "SendWithRetry attempt " + attemptCount + "/" + maxAttempts + " threw exception.", LogEntryLevel.Error);
-				if (attemptCount < maxAttempts)
+				if (attemptCount < maxAttempts && IsConnected)
 					this.SendWithRetry<TEnvelope>(args, attemptCount, maxAttempts);
 				else if (args.OnDeliveryFailed != null)
 					args.OnDeliveryFailed(s, e);
