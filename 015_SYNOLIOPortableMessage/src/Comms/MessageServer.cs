@@ -97,7 +97,6 @@ namespace SYNOLIO.Portable.Message.Comms
             // Open the message channel in the message centre.
             this.MessageCentre.OpenChannel(messageChannel);
             Log.Debug("MessageServer.AcceptConnection('" + name + "'): Channel Open.");
-            OnClientConnected(messageChannel);
         }
 
         protected virtual void OnClientConnected(IMessageChannel channel)
