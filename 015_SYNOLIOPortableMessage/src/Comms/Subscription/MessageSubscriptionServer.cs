@@ -198,25 +198,36 @@ namespace SYNOLIO.Portable.Message.Comms.Subscription
         }
 
         /// <summary>
-        /// This takes no lock of its own; each DeleteSubscription call takes it. The list is copied
-        /// with ToArray because DeleteSubscription removes items from it while the loop runs.
+        /// This holds the lock only to read and change the channel map; each DeleteSubscription call
+        /// takes it itself. The list is copied with ToArray because DeleteSubscription removes items
+        /// from it while the loop runs.
         /// </summary>
         private void DeleteChannelSubscriptions(string channelName)
         {
-            if (_channelSubscriptions.ContainsKey(channelName))
+            bool found;
+            ISubscription[] subs = null;
+            lock (_subscriptionLock)
+            {
+                found = _channelSubscriptions.ContainsKey(channelName);
+                if (found && _channelSubscriptions[channelName] != null)
+                    subs = _channelSubscriptions[channelName].ToArray();
+            }
+            if (found)
             {
                 Log.Debug("DeleteChannelSubscriptions: Removing subscriptions for '" + channelName + "'");
-                var subs = _channelSubscriptions[channelName];
                 if (subs != null)
                 {
-                    foreach (ISubscription subscription in subs.ToArray())
+                    foreach (ISubscription subscription in subs)
                     {
                         // Called with no unsubscribe message, so Unsubscribed handlers see a
                         // default SubscriptionMessage on disconnect or fault.
                         DeleteSubscription(subscription, default(TUnsubscribeMessage));
                     }
                 }
-                _channelSubscriptions.Remove(channelName);
+                lock (_subscriptionLock)
+                {
+                    _channelSubscriptions.Remove(channelName);
+                }
             }
         }
 
@@ -256,11 +267,17 @@ namespace SYNOLIO.Portable.Message.Comms.Subscription
             if (message == null)
                 throw new ArgumentNullException("message must have a value");
 
-            if (_topicSubscriptions.ContainsKey(topic))
+            // A snapshot, so that subscribing or unsubscribing during delivery does not break
+            // the loop.
+            ISubscription[] subscriptions = null;
+            lock (_subscriptionLock)
             {
-                // A snapshot, so that subscribing or unsubscribing during delivery does not break
-                // the loop.
-                ISubscription[] subscriptions = _topicSubscriptions[topic].ToArray();
+                if (_topicSubscriptions.ContainsKey(topic))
+                    subscriptions = _topicSubscriptions[topic].ToArray();
+            }
+
+            if (subscriptions != null)
+            {
 
                 Stopwatch watch = Stopwatch.StartNew();
 
