@@ -2,8 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Serialization;
 
 namespace SYNOLIO.Portable.Message.Envelope
 {
@@ -108,7 +110,7 @@ namespace SYNOLIO.Portable.Message.Envelope
         /// </summary>
         protected virtual IMessage DeserializeFromJson(string json)
         {
-            var message = JsonConvert.DeserializeObject(json, new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.All }) as IMessage;
+            var message = JsonConvert.DeserializeObject(json, new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.All, SerializationBinder = MessageTypeBinder.Instance }) as IMessage;
             if (message == null) { throw new InvalidOperationException("Unable to deserialize to IMessage the following JSON '" + json + "'"); }
             return message;
         }
@@ -121,6 +123,38 @@ namespace SYNOLIO.Portable.Message.Envelope
         protected override bool CheckIsByteEndOfMessage(byte readByte)
         {
             return readByte == EndOfEnvelope;
+        }
+
+        /// <summary>
+        /// Resolves only message types, types from assemblies that define messages,
+        /// simple values and generic collections of those.
+        /// </summary>
+        private sealed class MessageTypeBinder : DefaultSerializationBinder
+        {
+            public static readonly MessageTypeBinder Instance = new MessageTypeBinder();
+
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                var type = base.BindToType(assemblyName, typeName);
+                if (type == null || !IsAllowed(type)) { throw new JsonSerializationException("Type '" + typeName + "' is not permitted in a JsonEnvelope"); }
+                return type;
+            }
+
+            private static bool IsAllowed(Type type)
+            {
+                if (type.IsArray) { return IsAllowed(type.GetElementType()); }
+                var info = type.GetTypeInfo();
+                var messageInfo = typeof(IMessage).GetTypeInfo();
+                if (info.IsGenericType)
+                {
+                    if (!type.GenericTypeArguments.All(IsAllowed)) { return false; }
+                    var definition = type.GetGenericTypeDefinition();
+                    if (definition == typeof(Nullable<>) || definition.Namespace == "System.Collections.Generic") { return true; }
+                }
+                if (info.IsPrimitive || info.IsEnum || type == typeof(string) || type == typeof(decimal) || type == typeof(DateTime)
+                    || type == typeof(DateTimeOffset) || type == typeof(TimeSpan) || type == typeof(Guid)) { return true; }
+                return messageInfo.IsAssignableFrom(info) || info.Assembly.DefinedTypes.Any(t => messageInfo.IsAssignableFrom(t));
+            }
         }
 
     }
