@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Runtime.Serialization;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Xml;
 using System.Xml.Serialization;
 
@@ -72,7 +73,7 @@ namespace SYNOLIO.Portable.Message.Envelope
 			if (serializedType == null) throw new SerializationException(String.Format("Failed to find type '{0}'", namespaceAttr));
 			if (!typeof(IMessage).IsAssignableFrom(serializedType)) throw new SerializationException(String.Format("Type '{0}' is not a message type", namespaceAttr));
 
-			xmlEnvelopeString = xmlEnvelopeString.Replace("#xA;", "\n");
+			xmlEnvelopeString = Regex.Replace(xmlEnvelopeString, "(?<!&)#xA;", "\n");
 
 			using (var stream = new System.IO.MemoryStream())
 			{
