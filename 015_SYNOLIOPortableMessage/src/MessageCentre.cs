@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.ExceptionServices;
 using SYNOLIO.Portable.Message.Comms;
 using SYNOLIO.Portable.Message.Transaction;
 
@@ -364,7 +365,19 @@ namespace SYNOLIO.Portable.Message
                     channel.Received += OnMessageReceived;
                     channel.Closed += OnChannelClosed;
 
-                    channel.Open();
+                    try
+                    {
+                        channel.Open();
+                    }
+                    catch
+                    {
+                        channel.Faulted -= OnChannelFaulted;
+                        channel.Received -= OnMessageReceived;
+                        channel.Closed -= OnChannelClosed;
+                        _openChannels.Remove(channel.Name);
+                        _channelTransactionCoordinators.Remove(channel.Name);
+                        throw;
+                    }
                 }
             }
 
@@ -385,6 +398,7 @@ namespace SYNOLIO.Portable.Message
                 throw new ArgumentException("channelName must have a value");
 
             IMessageChannel channel = null;
+            ExceptionDispatchInfo abortFailure = null;
 
             lock (_openChannelsLock)
             {
@@ -431,7 +445,7 @@ namespace SYNOLIO.Portable.Message
                         {
 
                             if (throwExceptions)
-                                throw;
+                                abortFailure = ExceptionDispatchInfo.Capture(e);
 
                             try
                             {
@@ -458,6 +472,9 @@ namespace SYNOLIO.Portable.Message
             if (ChannelClosed != null)
                 ChannelClosed.Invoke(this, new MessageChannelEventArgs(channel));
             Log.Debug("MessageCentre.CloseChannel: Channel {0} closed", channelName);
+
+            if (abortFailure != null)
+                abortFailure.Throw();
         }
 
         public void CloseAllChannels(bool throwExceptions)
