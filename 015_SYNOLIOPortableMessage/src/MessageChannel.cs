@@ -354,10 +354,11 @@ namespace SYNOLIO.Portable.Message
                             }
                             else if (IsOpen)
                             {
-                                // No hook is set again on this branch, so the channel stops
-                                // reading even though IsOpen stays true.
+                                // No hook is set again on this branch, so the channel is
+                                // faulted rather than left open without a reader.
                                 Log.Warning("MessageChannel: New Envelope Arrived is empty but this channel still believes stream should be open so was unexpectedly closed by other side.");
                                 // Dont treat this as a closed operation
+                                fault = new IOException("Stream was unexpectedly closed by the remote host.");
                             }
                             else
                             {

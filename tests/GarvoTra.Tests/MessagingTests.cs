@@ -57,6 +57,22 @@ namespace GarvoTra.Tests
         }
 
         [Fact]
+        public async Task StreamEndingWithoutEndOfTransmissionFaultsTheChannel()
+        {
+            var wire = new MemoryStream();
+            var sender = new MessageChannel("out", new DefaultEnvelopeFactory(), Stream.Null, wire);
+            sender.Open();
+            sender.Send<JsonEnvelope>(new RouteChanged { RouteId = 7 });
+
+            var receiver = new MessageChannel("in", new DefaultEnvelopeFactory(), new MemoryStream(wire.ToArray()));
+            var faulted = new TaskCompletionSource();
+            receiver.Faulted += (s, e) => faulted.TrySetResult();
+            receiver.Open();
+
+            await faulted.Task.WaitAsync(Timeout);
+        }
+
+        [Fact]
         public async Task SubscriberReceivesWhatTheServerPublishesToItsTopic()
         {
             var server = new TcpSubscriptionServer(Centre());
