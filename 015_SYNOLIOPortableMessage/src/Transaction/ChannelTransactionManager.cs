@@ -97,7 +97,12 @@ namespace SYNOLIO.Portable.Message.Transaction
 			});
 
             var timer = System.Diagnostics.Stopwatch.StartNew();
-            var transaction = _transactionFactory.Create<TEnvelope>(message, _channel, onDeliveryAcknowledged, onTransferCompleteHandler, OnTransactionAborted);
+			EventHandler<MessageTransactionEventArgs> onAbortedHandler = OnTransactionAborted;
+			if (onTransferCompleteHandler == null) onAbortedHandler = (s, e) =>
+			{
+				if (_onTransactionAborted != null) _onTransactionAborted(this, e);
+			};
+            var transaction = _transactionFactory.Create<TEnvelope>(message, _channel, onDeliveryAcknowledged, onTransferCompleteHandler, onAbortedHandler);
             timer.Stop();
             Log.Trace("ChannelTransactionManager.NewTransaction:  _transactionFactory.Create took " + timer.ElapsedMilliseconds + "ms.");
 			if (onTransferCompleteHandler != null)
