@@ -220,7 +220,10 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
                         IsChecked = jp.IsChecked,
                         JobPriceId = jp.JobPriceId,
                         PriceId = jp.PriceId,
-                        IsChangedByDriver = jp.IsChangedByDriver
+                        IsChangedByDriver = jp.IsChangedByDriver,
+                        PricingBasisId = jp.PricingBasisId,
+                        UnitOfMeasurementId = jp.UnitOfMeasurementId,
+                        Qunatity = jp.Qunatity
                     }));
                     Broadcast(new SaveEntityMessage<RouteJobEntity>(routeJob, null, null));
                 }));
