@@ -45,8 +45,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
         protected override async void OnInitialised(object sender, EventArgs e)
         {
             base.OnInitialised(sender, e);
-            // The configuration arrives asynchronously, so OnFirstActivated may read it before
-            // this assignment completes.
+            // The configuration arrives asynchronously, so OnFirstActivated loads it itself if
+            // this assignment has not completed yet.
             systemConfiguration = await SystemConfigurationProvider.GetConfigurationAsync();
         }
 
@@ -107,6 +107,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
 
             if (RouteItem.WorkItemType.Equals(SYNOLIO.Mobile.GarvoTra.Entity.WorkItemType.RouteJob))
             {
+                systemConfiguration = systemConfiguration ?? await SystemConfigurationProvider.GetConfigurationAsync();
                 // For route jobs, capture is locked once a valid customer signature exists and the
                 // configuration requires it.
                 View.DisableButtons = ((RouteItem as RouteJobEntity).IsCustomerSignatureValid && systemConfiguration.LockPhotoCaptureAfterSignatureCapture);
