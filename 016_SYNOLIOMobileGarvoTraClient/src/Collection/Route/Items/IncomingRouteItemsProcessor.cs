@@ -196,8 +196,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Collection.Route.Items;
         incomingRouteGroup.RejectedItems = existingGroupInfo.RejectedItems;
         incomingRouteGroup.AcceptedCalloutItems = existingGroupInfo.AcceptedCalloutItems;
         incomingRouteGroup.RejectedCalloutItems = existingGroupInfo.RejectedCalloutItems;
-        // The stored signature flag overrides any flag set while processing visits in this run.
-        incomingRouteGroup.IsSignatureRequired = existingGroupInfo.IsSignatureRequired;
+        // A signature flag set while processing visits in this run is kept alongside the stored flag.
+        incomingRouteGroup.IsSignatureRequired = incomingRouteGroup.IsSignatureRequired || existingGroupInfo.IsSignatureRequired;
       }
 
       incomingRouteGroup.PendingItems = pendingItems;
