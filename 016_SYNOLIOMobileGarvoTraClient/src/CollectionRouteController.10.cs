@@ -56,7 +56,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
 
             var eventEntity = new EventEntity
             {
-                Timestamp = DateTime.Now,
+                Timestamp = DateTime.UtcNow,
                 OwnerId = waitingTimeEntity.OwnerId,
                 OwnerType = waitingTimeEntity.OwnerType == WorkItemType.RouteVisit
                     ? EntityOwnerType.RouteVisit : EntityOwnerType.RouteJob,
