@@ -76,7 +76,7 @@ public partial class CollectionRouteController : GarvoTraBaseController<ICollect
             // that item is not among the matchable visits.
             if (Route.IsProximityOrderedVisits || (SelectedWorkItem?.WorkItemType == WorkItemType.RouteVisit && Route.LastMatchedRouteVisit == null))
             {
-                dictionary.Add("SelectedVisit", activeUnSuccessfulVisits.FirstOrDefault(x => x.WorkItemId == SelectedWorkItem.WorkItemId));
+                dictionary.Add("SelectedVisit", activeUnSuccessfulVisits.FirstOrDefault(x => x.WorkItemId == SelectedWorkItem?.WorkItemId));
             }
             else if (Route.LastMatchedRouteVisit != null)
             {
@@ -435,10 +435,9 @@ public partial class CollectionRouteController : GarvoTraBaseController<ICollect
             {
                 // Once the thread exits, for example after KillProximityThread was set, it is not
                 // alive any more, so a later call starts a fresh thread. A thread that is still
-                // alive is reused, so two sort loops never run at once from here. The lambda is
-                // async, so the Thread itself ends at the first await; the loop then carries on
-                // through continuations.
-                proximitySortThread = new Thread(async () =>
+                // alive is reused, so two sort loops never run at once from here. The loop runs
+                // on the Thread itself, which stays alive until the loop ends.
+                proximitySortThread = new Thread(() =>
                        {
                            while (!proximitySettings.KillProximityThread)
                            {
@@ -447,7 +446,7 @@ public partial class CollectionRouteController : GarvoTraBaseController<ICollect
                                // again.
                                if (!isProxSortBusy)
                                {
-                                   await proximitySortSemaphore.WaitAsync();
+                                   proximitySortSemaphore.Wait();
                                    try
                                    {
 
@@ -463,7 +462,7 @@ public partial class CollectionRouteController : GarvoTraBaseController<ICollect
 
                                            if (updateProximitySettings)
                                            {
-                                               await RecalculateRouteItemProximities(fullSortCalculation);
+                                               RecalculateRouteItemProximities(fullSortCalculation).GetAwaiter().GetResult();
                                            }
                                        }
                                    }
