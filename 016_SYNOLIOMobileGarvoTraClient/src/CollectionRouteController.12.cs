@@ -147,7 +147,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
                             SelectedWorkItem = PresentedWorkItems.FirstOrDefault();
                             isFirstProximityCalculationComplete = true;
                         }
-                        if (GarvoTraConfigurationCollection.Instance.CollectionRouteProximityHighlightDistanceMeters > 0)
+                        if (GarvoTraConfigurationCollection.Instance.CollectionRouteProximityHighlightDistanceMeters > 0 && !manualInteractionInProgress)
                         {
                             try
                             {
