@@ -225,11 +225,13 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
         {
             base.OnInitialised(sender, e);
 
-            // Route.RouteId is read here, but Route is null-checked only afterwards. A null Route
-            // therefore fails on this line.
-            this.routeStatsHelper = new JsonRouteStatisticPersister(this, Route.RouteId);
-            this.CollectionStats = new CollectionStatisticsViewModel(this.MessengerInstance)
-                                       .Populate(this.routeStatsHelper.LoadStatistics());
+            // Route statistics are loaded only when a route is present.
+            if (Route != null)
+            {
+                this.routeStatsHelper = new JsonRouteStatisticPersister(this, Route.RouteId);
+                this.CollectionStats = new CollectionStatisticsViewModel(this.MessengerInstance)
+                                           .Populate(this.routeStatsHelper.LoadStatistics());
+            }
 
             // Showing only the top work item is not combined with auto-completing visits or
             // ordering visits by proximity. Both are switched off and saved before the route is
