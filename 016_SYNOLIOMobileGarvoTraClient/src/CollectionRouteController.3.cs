@@ -335,6 +335,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
             // Only one pass runs at a time. A second caller waits here until the first pass has
             // finished completing its visits.
             await this.autoCompleteVisitsSemaphore.WaitAsync();
+            try
+            {
             // The loop works on a snapshot, because the source collection is changed while it
             // runs. If the source is null or empty, nothing is completed.
             var visits = visitsToAutoComplete?.ToList();
@@ -345,11 +347,15 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
                     await CompleteRouteItem(visit.RouteVisitId, WorkItemType.Visit, false);
                     // A visit is removed only after its completion has been awaited. If
                     // CompleteRouteItem throws, the visit stays queued, and the semaphore below is
-                    // not released.
+                    // still released.
                     visitsToAutoComplete.Remove(visit);
                 }
             }
-            this.autoCompleteVisitsSemaphore.Release();
+            }
+            finally
+            {
+                this.autoCompleteVisitsSemaphore.Release();
+            }
         }
 
         private void OnManualMobileMatchingOpened(object sender, ControllerShownEventArgs e)
@@ -396,10 +402,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
                     Route.LastMatchedRouteVisit = closedVisit as RouteVisitEntity;
                 }
 
-                // This casts SelectedWorkItem, which may be an item that was already selected
-                // before, not the closed visit. If that item is not a RouteVisitEntity, this
-                // throws.
-                var closedVisitGroupId = (SelectedWorkItem as RouteVisitEntity).RouteGroupId;
+                // The group is taken from the closed visit itself, whatever item is selected.
+                var closedVisitGroupId = (closedVisit as RouteVisitEntity).RouteGroupId;
                 if (ActiveRouteGroupId != closedVisitGroupId)
                 {
                     // The flag is set only around the group opening, so OnOpenRouteGroup can tell
