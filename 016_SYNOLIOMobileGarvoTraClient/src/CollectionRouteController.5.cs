@@ -149,7 +149,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
                             // wasNotComplete is false for them and no marker, stats or history
                             // record is added.
                             itemsToBeSaved.AddRange(routeItems.Where(rv => rv.RouteGroupId.HasValue && rv.IsComplete && rv.IsParentGroupComplete
-                                                                && ((int)(DateTime.Now - (DateTime)rv.QueuedByDriverTimestamp).TotalSeconds > queuedItemGracePeriod || saveAndPostImmediately)));
+                                                                && ((rv.QueuedByDriverTimestamp != null && (int)(DateTime.Now - (DateTime)rv.QueuedByDriverTimestamp).TotalSeconds > queuedItemGracePeriod) || saveAndPostImmediately)));
                         }
                     });
                 }
