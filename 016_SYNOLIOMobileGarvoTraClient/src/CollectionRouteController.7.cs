@@ -94,8 +94,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
                     OwnerId = Route.RouteId,
                     OwnerGUID = Route.GUID,
                     OwnerType = Route.RouteSpecification == RouteSpecification.Lift 
-                        ? EntityOwnerType.CollectionRoute 
-                        : EntityOwnerType.LiftRoute,
+                        ? EntityOwnerType.LiftRoute 
+                        : EntityOwnerType.CollectionRoute,
                     EventType = Route.RejectedReasonId != null
                         ? EventEntityTypeEnum.RouteRejected
                         : EventEntityTypeEnum.RouteCompleted,
@@ -323,7 +323,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
             BreakControllerHelper.CreateBreakControllerMessage(
                 this,
                 breakType,
-                Route.RouteSpecification == RouteSpecification.Lift ? EntityOwnerType.CollectionRoute : EntityOwnerType.LiftRoute,
+                Route.RouteSpecification == RouteSpecification.Lift ? EntityOwnerType.LiftRoute : EntityOwnerType.CollectionRoute,
                 Route.RouteId);
         }
 

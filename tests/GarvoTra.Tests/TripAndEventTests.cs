@@ -84,6 +84,20 @@ namespace GarvoTra.Tests
         }
 
         [Fact]
+        public void ABreakOnACollectionRouteIsOwnedByTheCollectionRoute()
+        {
+            using (var server = new ServerStandIn(ServerStandIn.ExampleData))
+            {
+                AndroidHost.Run(AndroidHost.ToHomeScreen(server.Url).Concat(RouteAfterCheck).Concat(new[]
+                {
+                    "menu breaks_lunch", "wait 3", "tap btn_end_break", "wait 3", "menu action_sync", "wait 10", "quit"
+                }).ToArray());
+
+                Assert.Matches("<SysUserBreakEntity>((?!</SysUserBreakEntity>).)*<OwnerType>9</OwnerType>", server.Uploads);
+            }
+        }
+
+        [Fact]
         public void VehicleCheckWithPhotosOpensItsScheduleAndShowsInTheViewer()
         {
             using (var server = new ServerStandIn(ServerStandIn.ExampleData))
