@@ -334,9 +334,9 @@ public partial class CollectionRouteController : GarvoTraBaseController<ICollect
 
             uiDispatcher.CheckBeginInvokeOnUI(() => View.UpdateViewData());
 
-            // Read back through the getter so the map value follows the tab's stored selection,
-            // which is null when a trip group was assigned.
-            selectedMapValue = SelectedWorkItem;
+            // The map value follows the newly stored selection, which is null when a trip group was
+            // assigned.
+            selectedMapValue = valueToSet;
 
             // Without an active group the map shows the selected group's items, so it is rebuilt
             // only when a group is selected or deselected; with an active group the map stays on
