@@ -55,6 +55,11 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Container
         /// </summary>
         private bool _killBluetoothConnectionThread;
         /// <summary>
+        /// The polling thread most recently started. An older thread that is no longer this one
+        /// leaves its loop at its next check.
+        /// </summary>
+        private volatile Thread _bluetoothConnectionThread;
+        /// <summary>
         /// Previous tag seen by the Bluetooth reader. Together with _lastTagDate it tells a
         /// repeated read of one tag apart from a second, different tag read within 700 ms.
         /// </summary>
@@ -779,12 +784,13 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Container
             // A background thread, so it never keeps the process alive on exit.
             var thread = new Thread(() => this.CheckBluetoothConnectionThread());
             thread.IsBackground = true;
+            this._bluetoothConnectionThread = thread;
             thread.Start();
         }
 
         private void CheckBluetoothConnectionThread()
         {
-            while (this._killBluetoothConnectionThread == false)
+            while (this._killBluetoothConnectionThread == false && this._bluetoothConnectionThread == Thread.CurrentThread)
             {
                 try
                 {
