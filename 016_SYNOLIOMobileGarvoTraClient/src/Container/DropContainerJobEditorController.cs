@@ -118,7 +118,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Container
             // pairing it with the selected material, so a material must be selected first. Without
             // a site, every type passes.
             return CustomerSite == null || CustomerSite.SiteOrders.Any(p => p.IsValidCollection && p.SiteOrderItems.Any(t =>
-                       t.ContainerTypeId == containerTypeEntity.ContainerTypeId && t.MaterialId == SelectedMaterial.MaterialId));
+                       t.ContainerTypeId == containerTypeEntity.ContainerTypeId && SelectedMaterial != null && t.MaterialId == SelectedMaterial.MaterialId));
         }
 
         private void SelectedMaterialChanged(MaterialEntity material)
