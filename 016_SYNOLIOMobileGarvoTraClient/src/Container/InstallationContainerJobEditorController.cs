@@ -19,7 +19,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Container
 {
     public class InstallationContainerJobEditorController : PartsEditableContainerJobEditorController<IInstallationContainerJobEditorView>
     {
-        private bool isPrinting;
+        private volatile bool isPrinting;
         protected List<JobChargeEntity> Charges { get; private set; }
         protected List<SupplierSiteEntity> Sites { get; private set; }
 
@@ -249,7 +249,14 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Container
             isPrinting = true;
             Thread printThread = new Thread(() =>
             {
-                SupplierSiteEntity site = Sites.FirstOrDefault(s => s.GetId() == ContainerJob.SupplierSiteId.Value);
+                try
+                {
+                    SupplierSiteEntity site = Sites.FirstOrDefault(s => s.GetId() == ContainerJob.SupplierSiteId.Value);
+                }
+                finally
+                {
+                    isPrinting = false;
+                }
             });
             printThread.Priority = ThreadPriority.Normal; // need to be thread safe as not to interfere with the rest of the application
             printThread.Start();
