@@ -92,7 +92,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Controller.AdhocAudit
 
         private IRFIDReader _rfidReader;
         private HIDReader hidReader;
-        private bool _killBluetoothConnectionThread;
+        private volatile bool _killBluetoothConnectionThread;
+        private volatile Thread _bluetoothConnectionThread;
         private DateTime _lastTagDate = DateTime.MinValue;
         private string _lastTag;
 
@@ -272,6 +273,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Controller.AdhocAudit
             searchCriteria = View.GetSearchCriteria();
             selectedSite = View.GetSelectedCustomerSite();
             LocationManager.LocationUpdated -= LocationUpdated;
+            tagReadHelper.TagRead -= OnSetTagView;
 
             base.OnDeactivated(sender, e);
         }
@@ -688,13 +690,15 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Controller.AdhocAudit
         private void StartBluetoothConnectionThread()
         {
             _killBluetoothConnectionThread = false;
-            new Thread((ThreadStart)delegate
+            Thread thread = new Thread((ThreadStart)delegate
             {
                 CheckBluetoothConnectionThread();
             })
             {
                 IsBackground = true
-            }.Start();
+            };
+            _bluetoothConnectionThread = thread;
+            thread.Start();
         }
 
         /// <summary>
@@ -703,7 +707,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Controller.AdhocAudit
         /// </summary>
         private void CheckBluetoothConnectionThread()
         {
-            while (!_killBluetoothConnectionThread)
+            while (!_killBluetoothConnectionThread && Thread.CurrentThread == _bluetoothConnectionThread)
             {
                 try
                 {
