@@ -19,13 +19,15 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Controller
 
         /// <summary>
         /// The scan handler is attached only while the scanner is inactive, and detached under the
-        /// same condition in OnDeactivated, so attach and detach stay paired.
+        /// same condition in OnDeactivated; any earlier attachment is removed first, so the handler
+        /// is never attached twice.
         /// </summary>
         protected override void OnActivated(object sender, EventArgs e)
         {
             base.OnActivated(sender, e);
             if (!View.IsScannerActive)
             {
+                View.ScanQrResult -= OnScanQrResult;
                 View.ScanQrResult += OnScanQrResult;
             }
         }
