@@ -93,6 +93,9 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
         {
             // Looks the selection up again by GUID in the route job's own list, so the instance
             // that is opened and flagged is the one held by RouteJob.
+            if (selectedItem == null)
+                return;
+
             var item = RouteJob.ExpectedScannedItems.FirstOrDefault(x => x.GUID.Equals(selectedItem.GUID));
 
             OpenScannedItemController(item);
