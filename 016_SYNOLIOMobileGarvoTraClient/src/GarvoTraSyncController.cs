@@ -180,9 +180,9 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
                     string xmlScheduleParams = CollectionScheduleEntityHandlerParamHelper.PrepareInboundParams(vehicle.VehicleId, mobileConfiguration.CollectionSchedulesByVehicle);
                     // Jobs are sent only after the schedule request completes, and the next screen
                     // opens after that. ContinueWith runs even if an earlier step faulted. The
-                    // outer await only waits for the first task.
+                    // outer await waits for the whole chain.
                     await asyncBroadcaster.BroadcastAsync(new SendImmediateInboundRequestMessage<CollectionScheduleEntity>(new CollectionScheduleEntity(), this, xmlScheduleParams))
-                    .ContinueWith(_ => asyncBroadcaster.BroadcastAsync(new SendImmediateInboundRequestMessage<CollectionJobEntity>(new CollectionJobEntity(), this, xmlScheduleParams))).ContinueWith(_ =>
+                    .ContinueWith(_ => asyncBroadcaster.BroadcastAsync(new SendImmediateInboundRequestMessage<CollectionJobEntity>(new CollectionJobEntity(), this, xmlScheduleParams))).Unwrap().ContinueWith(_ =>
                     {
                         ShowWorkItemContainerSelectorController();
                     });
