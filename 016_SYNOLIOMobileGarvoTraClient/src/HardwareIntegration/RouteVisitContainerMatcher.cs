@@ -76,9 +76,9 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.HardwareIntegration
 
                 #region GPS matching
 
-                // The GPS latitude and longitude are read with .Value before the visit list is
-                // checked. The trailing == true turns a null count into false.
-                if (matchCriteria.GPSMatchingEnabled && CoordinateHelper.ValidateCoordinate(matchCriteria.GPSLatitude.Value, matchCriteria.GPSLongitude.Value) && matchCriteria.GPSMatchableVisits?.Count > 0 == true)
+                // The GPS latitude and longitude must both be present and valid before the visit
+                // list is checked. The trailing == true turns a null count into false.
+                if (matchCriteria.GPSMatchingEnabled && matchCriteria.GPSLatitude.HasValue && matchCriteria.GPSLongitude.HasValue && CoordinateHelper.ValidateCoordinate(matchCriteria.GPSLatitude.Value, matchCriteria.GPSLongitude.Value) && matchCriteria.GPSMatchableVisits?.Count > 0 == true)
                 {
                     var matchedVisit = GpsMatchingUtils.MatchToItemWithinRange<RouteVisitEntity>(
                         matchCriteria.GPSLatitude.Value,
