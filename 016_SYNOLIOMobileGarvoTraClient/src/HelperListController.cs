@@ -52,6 +52,11 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
 
         private void OkClick()
         {
+            if (SelectedHelper == null)
+            {
+                return;
+            }
+
             var param = new Dictionary<string, object>();
             param.Add("RouteId", RouteId);
             // The name is shown as forename and surname joined by a single space.
@@ -105,7 +110,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
                     return Helpers;
                 }
 
-                return Helpers
+                return (Helpers ?? new List<SysUserEntity>())
                     .Where(h => (h.Forename + ' ' + h.Surname).ToLower().Contains(SearchText.ToLower()))
                     .ToList();
             }

@@ -55,6 +55,18 @@ namespace GarvoTra.Tests
         }
 
         [Fact]
+        public void OkAndASearchOnTheHelperListBeforeAHelperIsChosenOrLoadedLeaveTheListAsItIs()
+        {
+            var controller = new SYNOLIO.Mobile.GarvoTra.Client.HelperListController(null, null, null);
+
+            controller.OkClickCommand.Execute(null);
+            controller.SearchText = "Dan";
+            controller.RefreshFilteredHelpers.Execute(null);
+
+            Assert.Empty(controller.FilteredHelpers);
+        }
+
+        [Fact]
         public void TheSettingsPasswordOfTheShippedTemplateUnlocksTheSettings()
         {
             using (var server = new ServerStandIn(ServerStandIn.ExampleData))
