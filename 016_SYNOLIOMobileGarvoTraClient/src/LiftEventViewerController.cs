@@ -197,11 +197,10 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
             }
             else
             {
-                //Find next lift event in the list and confirm it has new collection date time.
+                //Find next lift event in the time-ordered list.
                 nextLiftEvent = LiftEvents
-                    .Where(le => le.LiftEventId != SelectedLiftEvent.LiftEventId      
-                                 && (le.CollectionTimeStamp >= SelectedLiftEvent.CollectionTimeStamp))
-                    .OrderBy(le => le.CollectionTimeStamp)
+                    .SkipWhile(le => le.LiftEventId != SelectedLiftEvent.LiftEventId)
+                    .Skip(1)
                     .FirstOrDefault();
 
                 // When nothing comes later, paging wraps back to the earliest event.
@@ -240,11 +239,12 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
             }
             else
             {
-                //Find previous lift event in the list and confirm it has new collection date time.
+                //Find previous lift event in the time-ordered list.
                 previousLiftEvent = LiftEvents
-                    .Where(le => le.LiftEventId != SelectedLiftEvent.LiftEventId      
-                                 && (le.CollectionTimeStamp <= SelectedLiftEvent.CollectionTimeStamp))
-                    .OrderByDescending(le => le.CollectionTimeStamp)
+                    .AsEnumerable()
+                    .Reverse()
+                    .SkipWhile(le => le.LiftEventId != SelectedLiftEvent.LiftEventId)
+                    .Skip(1)
                     .FirstOrDefault();
                 // When nothing comes earlier, paging wraps round to the latest event, which is the
                 // last one in the time-ordered list.
