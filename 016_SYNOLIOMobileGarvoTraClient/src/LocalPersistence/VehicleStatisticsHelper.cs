@@ -119,7 +119,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.LocalPersistence
         public void IncrementCumulativeWeight(decimal weightToAdd)
         {
             // The lock is held only inside Load and Save, not across this whole read-modify-write.
-            var stats = LoadStatistics();
+            var stats = LoadStatistics() ?? new VehicleStatistics { VehicleId = ApplicationManager.Instance.LoggedInVehicle.VehicleId };
             stats.CumulativeWeight += weightToAdd;
             SaveStatistics(stats);
         }
@@ -129,7 +129,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.LocalPersistence
         /// </summary>
         public void DecrementCumulativeWeight(decimal weightToSubtract)
         {
-            var stats = LoadStatistics();
+            var stats = LoadStatistics() ?? new VehicleStatistics { VehicleId = ApplicationManager.Instance.LoggedInVehicle.VehicleId };
             stats.CumulativeWeight -= weightToSubtract;
             // Clamped at zero: a load of 10 minus 15 stores 0, not -5.
             if (stats.CumulativeWeight < 0)
@@ -144,7 +144,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.LocalPersistence
         /// </summary>
         public void ResetCumulativeWeight()
         {
-            var stats = LoadStatistics();
+            var stats = LoadStatistics() ?? new VehicleStatistics { VehicleId = ApplicationManager.Instance.LoggedInVehicle.VehicleId };
             stats.CumulativeWeight = 0;
             // Stored in local time.
             stats.LastDisposalTimestamp = DateTime.Now;
@@ -166,7 +166,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.LocalPersistence
         public DateTime GetLastDisposalTimestamp()
         {
             var stats = LoadStatistics();
-            return stats.LastDisposalTimestamp;
+            return stats?.LastDisposalTimestamp ?? DateTime.MinValue;
         }
     }
 }
