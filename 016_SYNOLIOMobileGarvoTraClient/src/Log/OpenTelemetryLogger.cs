@@ -165,9 +165,9 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Log
                 .AddOtlpExporter(opt =>
                 {
                     opt.Protocol = OtlpExportProtocol.HttpProtobuf;
-                    // Trace export is given the base endpoint as configured, while log export
+                    // Trace export appends "/v1/traces" to the configured endpoint, as log export
                     // below appends "/v1/logs" itself.
-                    opt.Endpoint = new Uri(applicationBootstrapper.GetConfiguration().OpenTelemetryEndpoint);
+                    opt.Endpoint = new Uri(applicationBootstrapper.GetConfiguration().OpenTelemetryEndpoint + "/v1/traces");
                     opt.HttpClientFactory = CreateTelemetryHttpClient;
                 })
                 .Build();
