@@ -40,6 +40,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Manifest
         private Action NextActivateAction;
         private IList<ManifestLabelEntity> manifestLabels = new List<ManifestLabelEntity>();
         private Boolean _killBluetoothConnectionThread;
+        private volatile Thread? _bluetoothConnectionThread;
 
         public ManifestJobEditorController(IBroadcastController broadcastController, IToaster toaster) : base(broadcastController, toaster)
         {
@@ -93,8 +94,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Manifest
             this.KillBluetoothConnection();
 
             // Gives the disconnect and the old loop time to wind down before a new loop starts.
-            // The old loop may still be sleeping, so for up to ten seconds two loops can both see
-            // the flag as false.
+            // The old loop may still be sleeping; it exits when it wakes, as it is no longer the
+            // current loop.
             Thread.Sleep(500);
 
             if (GarvoTraConfigurationCollection.Instance.BluetoothBarcodeDeviceEnabled)
@@ -290,8 +291,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Manifest
 
         private void StartBluetoothConnectionThread()
         {
-            // Resetting the flag here would also revive an earlier loop that has not yet seen the
-            // stop request.
+            // Resetting the flag here does not revive an earlier loop, because only the current
+            // loop thread keeps running.
             this._killBluetoothConnectionThread = false;
 
             Thread t;
@@ -301,13 +302,14 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Manifest
             }));
 
             t.IsBackground = true;
+            this._bluetoothConnectionThread = t;
             t.Start();
         }
 
         private void CheckBluetoothConnectionThread()
         {
             // The flag is checked once per ten-second cycle, so stopping can take up to that long.
-            while (!this._killBluetoothConnectionThread)
+            while (!this._killBluetoothConnectionThread && Thread.CurrentThread == this._bluetoothConnectionThread)
             {
                 try
                 {
