@@ -214,18 +214,20 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
 
         void OnPrint()
         {
-            // Container type is read without a null check. Its id is written into the selected
-            // profile object itself, and SaveLabelEntity later copies it to each label.
+            // The selected container type's id is written into the selected profile object
+            // itself, and SaveLabelEntity later copies it to each label.
             var count = View.GetCount();
             var profile = View.GetMaterialProfile();
             var containerType = View.GetContainerType();
-            if (profile != null)
+            if (profile != null && containerType != null)
             {
                 profile.ContainerTypeId = containerType.ContainerTypeId;
             }
-            // A count of zero or less shows an error and nothing is printed.
+            // A count of zero or less shows an error and nothing is printed; without a profile
+            // nothing is printed either.
             if (count > 0)
             {
+                if (profile == null) return;
                 Broadcast(new BluetoothConnectedMessage(this, (isConnected) =>
                 {
                     if (!isConnected)
@@ -304,7 +306,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
                         // June, copy 3 gives "42" + "20240601140509" + "3". Copy 10 of site 4 and
                         // copy 0 of site 41 could not collide, but separator-free ids from
                         // different sites can.
-                        string uniqueid = string.Format("{0}{1}{2}", Job.CustomerSiteId, DateTime.Now.ToString("yyyyMMddHHmmss"), i + 1);
+                        int number = i + 1;
+                        string uniqueid = string.Format("{0}{1}{2}", Job.CustomerSiteId, DateTime.Now.ToString("yyyyMMddHHmmss"), number);
                         zpl = zpl.Replace(ZPLToken_Barcode, uniqueid);
 
                         // If the printer is not connected here, the copy is skipped with no error
@@ -319,7 +322,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
                                     if (success)
                                     {
                                         // save label
-                                        var entity = new ManifestLabelEntity() { LabelId = uniqueid, Number = (i + 1) };
+                                        var entity = new ManifestLabelEntity() { LabelId = uniqueid, Number = number };
                                         SaveLabelEntity(entity, profile);
                                     }
                                     else
