@@ -204,8 +204,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
             // Trim runs before the empty check, so a barcode of only spaces is rejected as
             // missing.
             string barcode = View.GetBarcode().Trim();
-            // The profile is not checked for null here, but SaveLabelEntity reads its fields, so
-            // saving with no profile selected would throw.
+            // The profile is not checked for null here; SaveLabelEntity copies its fields only
+            // when one is selected.
             CustomerSiteManifestMaterialProfileEntity profile = View.GetMaterialProfile();
 
             if (string.IsNullOrEmpty(barcode))
@@ -273,12 +273,15 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
             label.SiteName = Job.SiteName;
             // The profile's values are copied onto the label, so a later edit to the profile does
             // not change labels already saved.
-            label.ManifestMaterialProfile = profile.Description;
-            label.ManifestMaterialProfileId = profile.ManifestMaterialProfileId;
-            label.ContainerType = profile.ContainerType;
-            label.ContainerTypeId = profile.ContainerTypeId;
-            label.Material = profile.Material;
-            label.MaterialId = profile.MaterialId;
+            if (profile is not null)
+            {
+                label.ManifestMaterialProfile = profile.Description;
+                label.ManifestMaterialProfileId = profile.ManifestMaterialProfileId;
+                label.ContainerType = profile.ContainerType;
+                label.ContainerTypeId = profile.ContainerTypeId;
+                label.Material = profile.Material;
+                label.MaterialId = profile.MaterialId;
+            }
 
             Broadcast(new SaveEntityMessage<ManifestLabelEntity>(label));
         }
