@@ -99,8 +99,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
                 VehicleIdleHelper.Instance.Reset();
             }
 
-            // Matching runs only after the save completes. The callback uses liftEventProcessor
-            // without a null check, so it throws if the route has not loaded yet.
+            // Matching runs only after the save completes. The callback skips matching and
+            // statistics when the route has not loaded yet.
             if (RouteVisit is not null)
             {
                 // Construct a match object for the new lift event
@@ -112,6 +112,11 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
 
                 Broadcast(new SaveEntityMessage<LiftEventEntity>(liftEventEntity, () =>
                 {
+                    if (liftEventProcessor is null)
+                    {
+                        return;
+                    }
+
                     liftEventProcessor.MatchEventToItem(liftEventEntity, match);
 
                     var summary = liftEventProcessor.GetLatestStatistics();
