@@ -32,9 +32,11 @@ public class RouteController : GarvoTraBaseController<IRouteView>
 
     public RouteController(IBroadcastController broadcastController, IToaster toaster) : base(broadcastController, toaster)
     {
-        // Also refreshes messages whenever application data is refreshed, including while the
-        // screen is inactive.
-        ApplicationManager.Instance.AppDataRefreshed += (s, e) => RefreshMessages();
+    }
+
+    private void OnAppDataRefreshed(object sender, EventArgs e)
+    {
+        RefreshMessages();
     }
 
     public override void AttachView(IRouteView viewType)
@@ -129,6 +131,10 @@ public class RouteController : GarvoTraBaseController<IRouteView>
         // view while this screen is active.
         LocationManager.LocationUpdated += LocationUpdated;
 
+        // Also refreshes messages whenever application data is refreshed while the screen is
+        // active.
+        ApplicationManager.Instance.AppDataRefreshed += OnAppDataRefreshed;
+
         View.TrackingEnabled = _isTrackingEnabled;
             View.CommuteRouteEnabled = _isCommuteRouteEnabled;
             View.SetRouteSegments(_routeSegments);
@@ -141,6 +147,7 @@ public class RouteController : GarvoTraBaseController<IRouteView>
         base.OnDeactivated(sender, e);
 
         LocationManager.LocationUpdated -= LocationUpdated;
+        ApplicationManager.Instance.AppDataRefreshed -= OnAppDataRefreshed;
 
         // Tracking and commute toggles are read back here so OnActivated can restore them after
         // another screen has been shown.
