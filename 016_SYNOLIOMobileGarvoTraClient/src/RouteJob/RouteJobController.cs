@@ -136,6 +136,11 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.RouteJob
         /// </summary>
         private bool killBluetoothConnectionThread;
 
+        /// <summary>
+        /// The current bluetooth connection monitoring thread. Older monitor threads exit when replaced.
+        /// </summary>
+        private volatile Thread bluetoothConnectionThread;
+
         private string lastTag;
 
         private bool multipleTagErrorDialogVisible;
@@ -639,6 +644,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.RouteJob
                 }
                 catch (Exception ex)
                 {
+                    View.HideLoadingDialog();
                     Broadcast(new NotificationMessage(ex, $"{nameof(OnCaptureCustomerSignature)}"));
                     Broadcast(new ShowMessageDialogMessage(this, CoreStrings.ConnectionErrorHeader, ex.Message));
                     returnResult = false;
@@ -1677,6 +1683,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.RouteJob
             killBluetoothConnectionThread = false;
             Thread processThread = new Thread(new ThreadStart(() => CheckBluetoothConnectionThread()));
             processThread.IsBackground = true;
+            bluetoothConnectionThread = processThread;
             processThread.Start();
         }
 
@@ -1687,7 +1694,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.RouteJob
         {
             // The loop checks the stop flag once per pass, so after it is set the thread can run
             // up to 10 more seconds before exiting.
-            while (!killBluetoothConnectionThread)
+            while (!killBluetoothConnectionThread && bluetoothConnectionThread == Thread.CurrentThread)
             {
                 try
                 {
