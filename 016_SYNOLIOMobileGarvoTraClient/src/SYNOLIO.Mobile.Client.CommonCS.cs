@@ -103,7 +103,10 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
                                 // Only these new job ids are recorded, so CleanUp deletes the
                                 // added jobs. The Notes change on the existing job is saved and
                                 // stays.
-                                GetIdList().Add(newId);
+                                lock (readLock)
+                                {
+                                    GetIdList().Add(newId);
+                                }
 
                                 routeJob.Notes = $"Thread[{i}] Test";
 
@@ -202,8 +205,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
         }
 
         /// <summary>
-        /// The lock covers only fetching the reference. The Add calls from the threads and the
-        /// iteration in CleanUp run after it has been released.
+        /// The lock covers only fetching the reference. The iteration in CleanUp runs after it
+        /// has been released.
         /// </summary>
         private List<int> GetIdList()
         {
