@@ -142,11 +142,6 @@ namespace SYNOLIO.Mobile.Client.Controller
         protected override void OnFirstActivated(object sender, EventArgs e)
         {
             base.OnFirstActivated(sender, e);
-
-            // Handlers are registered on first activation only, but OnDeactivated unregisters them
-            // on every deactivation.
-            BroadcastController.RegisterHandler(progressMessageHandler);
-            BroadcastController.RegisterHandler(clientUpdateStateHandler);
         }
 
         /// <summary>
@@ -158,6 +153,11 @@ namespace SYNOLIO.Mobile.Client.Controller
             try
             {
                 base.OnActivated(sender, e);
+
+                // Handlers are registered on every activation, because OnDeactivated unregisters
+                // them on every deactivation.
+                BroadcastController.RegisterHandler(progressMessageHandler);
+                BroadcastController.RegisterHandler(clientUpdateStateHandler);
 
                 // With speed tracking enabled, login first runs the location-service check through
                 // PreLogin.
@@ -325,8 +325,8 @@ namespace SYNOLIO.Mobile.Client.Controller
         }
 
         /// <summary>
-        /// Returns false only for empty credentials or a missing map app. A rejected login through
-        /// CanLogin or an exception both fall through to the final return true.
+        /// Returns true only for a completed login. A rejected login through CanLogin or an
+        /// exception both fall through to the final return false.
         /// </summary>
         private async Task<bool> Login(string username, string password, bool showProgress = true)
         {
@@ -391,7 +391,7 @@ namespace SYNOLIO.Mobile.Client.Controller
                 }
             }
 
-            return true;
+            return false;
         }
 
         private async Task<bool> CanLogin(string username, string password)
@@ -641,8 +641,7 @@ namespace SYNOLIO.Mobile.Client.Controller
 
         /// <summary>
         /// Completes once the stored user data has been handled, whether or not a login was
-        /// attempted. An exception inside the callback prevents SetResult, and the task then never
-        /// completes.
+        /// attempted. An exception inside the callback faults the task.
         /// </summary>
         private Task AutoLogon()
         {
@@ -652,26 +651,33 @@ namespace SYNOLIO.Mobile.Client.Controller
                     strings.LastKnownUser,
                     async (loadedData) =>
                     {
-                        if (loadedData != null)
+                        try
                         {
-                            var autoLogonSummary = JsonConvert.DeserializeObject<AutoLogonSummary>(loadedData);
-
-                            // Expiry is in hours and converted to seconds. For example, 24 hours
-                            // allows a saved login up to 86400 seconds old.
-                            if ((DateTime.UtcNow - autoLogonSummary.CreationTimestamp).TotalSeconds <
-                                ApplicationManager.Instance.GetConfiguration().AutoLogonExpiryPeriodInHours * 3600)
+                            if (loadedData != null)
                             {
-                                var username = autoLogonSummary.Username;
-                                var password = ((IStringEncryptor)new StringEncryptor()).Decrypt(autoLogonSummary.Password);
-                                isAutoLoginAttempt = true;
-                                ApplicationManager.Instance.IsAutoLoginAttempt = true;
-                                // Runs without the progress toggle because OnActivated already
-                                // disabled interaction around the AutoLogon call.
-                                await Login(username, password, false);
-                            }
-                        }
+                                var autoLogonSummary = JsonConvert.DeserializeObject<AutoLogonSummary>(loadedData);
 
-                        taskCompletionSource.SetResult(true);
+                                // Expiry is in hours and converted to seconds. For example, 24 hours
+                                // allows a saved login up to 86400 seconds old.
+                                if ((DateTime.UtcNow - autoLogonSummary.CreationTimestamp).TotalSeconds <
+                                    ApplicationManager.Instance.GetConfiguration().AutoLogonExpiryPeriodInHours * 3600)
+                                {
+                                    var username = autoLogonSummary.Username;
+                                    var password = ((IStringEncryptor)new StringEncryptor()).Decrypt(autoLogonSummary.Password);
+                                    isAutoLoginAttempt = true;
+                                    ApplicationManager.Instance.IsAutoLoginAttempt = true;
+                                    // Runs without the progress toggle because OnActivated already
+                                    // disabled interaction around the AutoLogon call.
+                                    await Login(username, password, false);
+                                }
+                            }
+
+                            taskCompletionSource.SetResult(true);
+                        }
+                        catch (Exception exception)
+                        {
+                            taskCompletionSource.TrySetException(exception);
+                        }
                     }));
 
             return taskCompletionSource.Task;
