@@ -165,6 +165,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Collection
                 var newCombination = new ContainerTypeMaterialCombinationEntity()
                 {
                     ContainerTypeMaterialCombinationId = containerJobCombination.ContainerTypeMaterialCombinationId,
+                    ContainerTypeId = containerJobCombination.ContainerTypeId,
+                    MaterialId = containerJobCombination.MaterialId,
                     ExpectedQuantity = containerJobCombination.ExpectedQuantity,
                     ActualQuantity = containerJobCombination.ActualQuantity
                 };
