@@ -172,7 +172,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
 
             int oldPosition = JobsCopy.IndexOf(job);
             // The first job cannot move up, and a job whose position is zero or less never moves.
-            if ((oldPosition > 0) && ((int)JobsCopy[oldPosition].Position > 0))
+            if ((oldPosition > 0) && ((int)JobsCopy[oldPosition].Position > 0) && ((int)JobsCopy[oldPosition - 1].Position > 0))
             {
                 int oldPos = (int)JobsCopy[oldPosition].Position;
                 JobsCopy[oldPosition].Position = JobsCopy[oldPosition - 1].Position;
