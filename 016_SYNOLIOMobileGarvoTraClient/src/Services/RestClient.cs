@@ -59,6 +59,10 @@ public class RestClient : IRestClient
             // Error bodies are expected as recorder JSON; a body that is not JSON makes
             // deserialization fail before the request exception is built.
             var dvrResponse = JsonConvert.DeserializeObject<DvrResponse>(errorMessage);
+            if (dvrResponse == null)
+            {
+                throw new DvrRequestException(responseMessage.ReasonPhrase);
+            }
             
             throw new DvrRequestException(dvrResponse.Description)
             {
