@@ -210,11 +210,11 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Services
                 { }));
             }
 
-            // First() throws on an empty list; the visit takes its rejection reason from the first
-            // lift.
-            var firstLiftEvent = this.routeVisitLiftEvents.First();
-            this.RouteVisit.RejectReasonId = firstLiftEvent.RejectedReasonId;
-            this.RouteVisit.RejectReasonDescription = firstLiftEvent.RejectedReasonDescription;
+            // The visit takes its rejection reason from the first lift; with no lifts the reason
+            // stays empty.
+            var firstLiftEvent = this.routeVisitLiftEvents.FirstOrDefault();
+            this.RouteVisit.RejectReasonId = firstLiftEvent?.RejectedReasonId;
+            this.RouteVisit.RejectReasonDescription = firstLiftEvent?.RejectedReasonDescription;
             this.RouteVisit.NonBillableLiftEvents += this.liftsToCreate > 0 ? this.liftsToCreate : 0;
 
             if (!this.RouteVisit.AssociatedContainers.Exists(c => c.MatchedLiftEventIds != null && c.MatchedLiftEventIds.Count > 0 && c.ContainerTypeId == this.RouteVisit.ContainerTypeId))
