@@ -156,5 +156,31 @@ namespace GarvoTra.Tests
             Assert.Contains(url, File.ReadAllText(Path.Combine(device, "external/files/mobile/AppDemos/__Current__/application.config")));
             Assert.Contains("*0: TRK01", output.Substring(output.IndexOf("== VehicleSelectorView")));
         }
+
+        // Answers the vehicle list, the vehicle-code identifier mode and the configured fixed-mount vehicle.
+        public class FixedMountStandIn : System.Reflection.DispatchProxy
+        {
+            protected override object Invoke(System.Reflection.MethodInfo method, object[] args) => method.Name switch
+            {
+                "BroadcastAsync" => System.Threading.Tasks.Task.FromResult<System.Collections.Generic.IList<SYNOLIO.Mobile.GarvoTra.Entity.VehicleEntity>>(new[]
+                {
+                    new SYNOLIO.Mobile.GarvoTra.Entity.VehicleEntity { VehicleId = 1 },
+                    new SYNOLIO.Mobile.GarvoTra.Entity.VehicleEntity { VehicleId = 2, VehicleCode = "TRK02" },
+                }),
+                "get_FixedMountVehicle" => "TRK02",
+                _ => method.ReturnType.IsValueType ? System.Activator.CreateInstance(method.ReturnType) : null,
+            };
+        }
+
+        [Fact]
+        public void AFixedMountVehicleIsFoundPastAStoredVehicleWithoutACode()
+        {
+            T StandIn<T>() => System.Reflection.DispatchProxy.Create<T, FixedMountStandIn>();
+            var vehicle = new SYNOLIO.Mobile.GarvoTra.Client.Services.VehicleService().LoadFixedMountVehicle(
+                StandIn<SYNOLIO.Mobile.Client.Broadcast.IAsyncBroadcaster>(), StandIn<SYNOLIO.Mobile.Client.IApplicationManager>(),
+                StandIn<SYNOLIO.Mobile.GarvoTra.Client.Services.IMobileConfiguration>()).Result;
+
+            Assert.Equal(2, vehicle.VehicleId);
+        }
     }
 }

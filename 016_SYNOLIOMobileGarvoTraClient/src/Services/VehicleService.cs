@@ -52,8 +52,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Services
                 // Matched with the same identifier mode used when saving; a mode change between
                 // save and load finds no vehicle.
                 return applicationManager.VehicleIdentifier.Equals(VehicleIdentifier.RegistrationNo)
-                    ? vehicles.FirstOrDefault(v => v.RegistrationNo.Equals(mobileConfiguration.FixedMountVehicle))
-                    : vehicles.FirstOrDefault(v => v.VehicleCode.Equals(mobileConfiguration.FixedMountVehicle));
+                    ? vehicles.FirstOrDefault(v => v.RegistrationNo?.Equals(mobileConfiguration.FixedMountVehicle) == true)
+                    : vehicles.FirstOrDefault(v => v.VehicleCode?.Equals(mobileConfiguration.FixedMountVehicle) == true);
             }
 
             return null;
