@@ -49,8 +49,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Settings
         }
 
         /// <summary>
-        /// Returns the stored key or makes and stores a new one; a read error is treated as absent,
-        /// which replaces any existing key.
+        /// Returns the stored key or makes and stores a new one; a read error is logged and passed
+        /// to the caller, so any existing key is kept.
         /// </summary>
         public async Task<string> GetEncryptionKey()
         {
@@ -64,6 +64,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Settings
             catch (Exception ex)
             {
                 ApplicationManager.Instance.Broadcast(new NotificationMessage("#SDS: Error while getting key: " + this.loginTokenStorageKey, ex));
+                throw;
             }
 
 
