@@ -206,18 +206,17 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
 			};
 
 			// The job link is posted only once the order post completes, because it refers to the
-			// order by SiteOrderGuid. The success dialog below does not wait for either post.
+			// order by SiteOrderGuid. The success dialog is shown once both posts complete.
 			Broadcast(new PostEntityMessage<SiteOrderEntity>(Order, () =>
 			{
 				Broadcast(new PostEntityMessage<ServiceAgreementPricesForNewJobsEntity>(jobsToAttachToOrder, () =>
 				{
+					Broadcast(new ShowMessageDialogMessage(this, strings.Success, string.Format(strings.NewOrderSubmitted, selectedJobs.Count, CustomerSite.CustomerName), false, () =>
+					{	
+						Close();
+					}, true));
 				}));
 			}));
-
-            Broadcast(new ShowMessageDialogMessage(this, strings.Success, string.Format(strings.NewOrderSubmitted, selectedJobs.Count, CustomerSite.CustomerName), false, () =>
-			{	
-				Close();
-			}, true));
         }
 
 

@@ -153,9 +153,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Street
         /// </summary>
         private void OnSubmitJobs()
         {
-            // A null SiteOrderId compares false here, so it passes this check; the id is then left
-            // unset on the posted data.
-            if (Job.SiteOrderId < 1)
+            // A null or non-positive SiteOrderId is rejected here.
+            if (Job.SiteOrderId == null || Job.SiteOrderId < 1)
             {
                 this.BroadcastController.BroadcastMessage(new ShowMessageDialogMessage(this, strings.Invalid, strings.JobHasInvalidReferenceToParentOrder));
                 return;
@@ -181,18 +180,17 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Street
 
                     data.SiteOrderId = (int)Job.SiteOrderId;
 
-                // The post's callback is empty and the success dialog is shown right away, so the
-                // dialog does not wait on the post's outcome.
+                // The success dialog is shown from the post's callback, once the post completes.
                 Broadcast(new PostEntityMessage<ServiceAgreementPricesForNewJobsEntity>(data, () =>
                 {
+                    //Informs the user that the jobs have been successfully submitted
+                    Broadcast(new ShowMessageDialogMessage(this,
+                        strings.SubmitJobs,
+                        string.Format(strings.NumberOfJobsSubmittedForSite, data.ServiceAgreementPriceIds.Count().ToString(), Job.SiteName),
+                        false, () =>
+                        {
+                        }, true));
                 }));
-                //Informs the user that the jobs have been successfully submitted
-                Broadcast(new ShowMessageDialogMessage(this,
-                    strings.SubmitJobs,
-                    string.Format(strings.NumberOfJobsSubmittedForSite, data.ServiceAgreementPriceIds.Count().ToString(), Job.SiteName),
-                    false, () =>
-                    {
-                    }, true));
             }
             catch (Exception ex)
             {
