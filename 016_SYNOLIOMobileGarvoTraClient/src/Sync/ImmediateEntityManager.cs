@@ -69,17 +69,18 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Sync
         }
 
         /// <summary>
-        /// The returned task finishes once the broadcast has been sent, not when the save succeeds
-        /// or fails; the completion source's result is never observed here.
+        /// The returned task finishes once the save succeeds or fails, and faults when the save
+        /// reports an error.
         /// </summary>
-        public Task Save<T>(T data) where T : IMobileEntity, new()
+        public async Task Save<T>(T data) where T : IMobileEntity, new()
         {
             var taskCompletionSource = new TaskCompletionSource<bool>();
             var saveMessage = new SaveEntityMessage<T>(data, 
             () => taskCompletionSource.SetResult(true),
             message => taskCompletionSource.SetException(new System.Exception(message)));
 
-            return Task.Run(() => owner.Broadcast(saveMessage));
+            await Task.Run(() => owner.Broadcast(saveMessage));
+            await taskCompletionSource.Task;
         }
     }
 }
