@@ -31,6 +31,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Sync
         private const string LastExecutedDeviceCommandFileName = "LastExecutedDeviceCommand.json";
 
         private string lastExecutedUserCommandId = string.Empty;
+        private string lastExecutedUserCommandFilePath = string.Empty;
         private string lastExecutedDeviceCommandId = string.Empty;
 
         public RemoteCommandProcessor(IRemoteCommandFactory commandFactory, IAppStorageAccess internalAppStorage, IUserService userService)
@@ -104,10 +105,11 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Sync
         {
             // The in-memory Id is set only after a successful save; until then the file is read on
             // every call.
-            if (!string.IsNullOrEmpty(lastExecutedUserCommandId))
+            var userCommandFilePath = GetLastExecutedUserCommandFilePath();
+            if (!string.IsNullOrEmpty(lastExecutedUserCommandId) && userCommandFilePath == lastExecutedUserCommandFilePath)
                 return lastExecutedUserCommandId;
 
-            return GetLastExecutedCommandId(GetLastExecutedUserCommandFilePath());
+            return GetLastExecutedCommandId(userCommandFilePath);
         }
 
         private string GetLastExecutedDeviceCommandId()
@@ -155,7 +157,10 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Sync
                 if (command.IsDeviceCommand)
                     lastExecutedDeviceCommandId = command.Id;
                 else
+                {
                     lastExecutedUserCommandId = command.Id;
+                    lastExecutedUserCommandFilePath = GetLastExecutedUserCommandFilePath();
+                }
             }
             catch (Exception ex)
             {
