@@ -239,9 +239,12 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Sync
                 }
 
                 //Transfer container work item photos
-                foreach(var containerWork in entity.ContainerWorkItems)
+                if (entity.ContainerWorkItems != null)
                 {
-                    TransferContainerWorkItemPhotos(containerWork);
+                    foreach(var containerWork in entity.ContainerWorkItems)
+                    {
+                        TransferContainerWorkItemPhotos(containerWork);
+                    }
                 }
 
                 // The callback runs once the container photo loads have been broadcast, even if
