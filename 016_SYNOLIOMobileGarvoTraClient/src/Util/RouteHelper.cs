@@ -111,7 +111,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Util
                 // Matches on both RouteId and RouteVisitId so that lift events belonging to
                 // another route's visit with the same visit id are excluded.
                 foreach (var liftEvent in liftEvents?.Where(le => le.RouteId != null && le.RouteVisitId != null
-                                        && le.RouteId == routeVisit.RouteId && le.RouteVisitId == routeVisit.RouteVisitId))
+                                        && le.RouteId == routeVisit.RouteId && le.RouteVisitId == routeVisit.RouteVisitId) ?? Enumerable.Empty<LiftEventEntity>())
                                                                                         {
                     liftEvent.IsAccepted = true;
 
@@ -242,7 +242,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Util
                 // is lost when an expired route is removed.
                 broadcaster.Broadcast(new GetAllEntitiesMessage<LiftEventEntity>(true, liftEvents =>
                 {
-            foreach (var liftEvent in liftEvents?.Where(le => le.RouteId != null && le.RouteId == route.RouteId))
+            foreach (var liftEvent in liftEvents?.Where(le => le.RouteId != null && le.RouteId == route.RouteId) ?? Enumerable.Empty<LiftEventEntity>())
                 {
                 broadcaster.Broadcast(new PostEntityMessage<LiftEventEntity>(liftEvent, () =>
                 {
