@@ -581,12 +581,11 @@ using System.Linq;
 
                 if (VehicleCheckType == VehicleCheckEntity.VehicleCheckType.StartOfShift)
                 {
-                    if (NewVehicleCheck.StartShiftTime.HasValue)
+                    if (NewVehicleCheck.StartShiftTime.HasValue && Route != null)
                     {
                         // Shift events belong to the route. OwnerType is Route only for a Single
-                        // route specification and Schedule otherwise. Route is dereferenced
-                        // without a null check here, so a schedule-only check that has a shift
-                        // time depends on Route being set.
+                        // route specification and Schedule otherwise. A schedule-only check with
+                        // no Route sends no shift event.
                         this.startShiftEvent = new EventEntity()
                         {
                             Timestamp = NewVehicleCheck.StartShiftTime.Value.ToUniversalTime(),
@@ -619,7 +618,7 @@ using System.Linq;
 
                 if (VehicleCheckType == VehicleCheckEntity.VehicleCheckType.EndOfShift)
                 {
-                    if (NewVehicleCheck.EndShiftTime.HasValue)
+                    if (NewVehicleCheck.EndShiftTime.HasValue && Route != null)
                     {
                         this.endShiftEvent = new EventEntity()
                         {
