@@ -85,7 +85,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.VehicleCheck
             fileSearchPattern += (SYNOLIO.Mobile.Client.ApplicationManager.Instance.LoggedInVehicle.VehicleId).ToString("0") + "_";
             fileSearchPattern += SYNOLIO.Mobile.Client.ApplicationManager.Instance.LoggedInUsername;
             var fileExtention = "." + VehicleCheckFileExtension;
-            var latestFile = localDataDir.GetFileSystemInfos().Where(f => f.Extension == fileExtention && f.Name.Contains(fileSearchPattern)).OrderByDescending(f => f.CreationTime).FirstOrDefault();
+            var latestFile = localDataDir.GetFileSystemInfos().Where(f => f.Extension == fileExtention && f.Name.EndsWith("_" + fileSearchPattern + fileExtention)).OrderByDescending(f => f.CreationTime).FirstOrDefault();
             if (latestFile != null && !string.IsNullOrEmpty(latestFile.Name))
             {
                 string loadedJson = null;
@@ -190,7 +190,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.VehicleCheck
                 fileSearchPattern += (SYNOLIO.Mobile.Client.ApplicationManager.Instance.LoggedInVehicle.VehicleId).ToString("0") + "_";
                 fileSearchPattern += SYNOLIO.Mobile.Client.ApplicationManager.Instance.LoggedInUsername;
                 var fileExtention = "." + VehicleCheckFileExtension;
-                var VehicleCheckFiles = localDataDir.GetFileSystemInfos().Where(f => f.Extension == fileExtention && f.Name.Contains(fileSearchPattern)).OrderByDescending(f => f.CreationTime).ToList();
+                var VehicleCheckFiles = localDataDir.GetFileSystemInfos().Where(f => f.Extension == fileExtention && f.Name.EndsWith("_" + fileSearchPattern + fileExtention)).OrderByDescending(f => f.CreationTime).ToList();
 
                 if (VehicleCheckFiles.Count > GarvoTraConfigurationCollection.Instance.PersistentVehicleChecks)
                 {
@@ -201,7 +201,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.VehicleCheck
                         // Photos are removed before their check file and are found by the check's
                         // name prefix followed by "_Photo_".
                         string search = VehicleCheckFiles[i].Name.Replace(fileExtention, "_Photo_");
-                        foreach (var f in localDataDir.GetFileSystemInfos().Where(f => f.Extension == "." + ImageFileExtension && f.Name.Contains(search)).ToList())
+                        foreach (var f in localDataDir.GetFileSystemInfos().Where(f => f.Extension == "." + ImageFileExtension && f.Name.StartsWith(search)).ToList())
                         {
                             this.fileManager.LocalData.Delete(f.Name);
                         }
