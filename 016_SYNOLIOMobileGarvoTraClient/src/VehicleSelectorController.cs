@@ -175,9 +175,9 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
                 // whatever the filters remove.
                 vehicles = vehicles.OrderBy(x => x.VehicleCode).ToList();
 
-                // SystemConfiguration is assigned in OnInitialised after an await, so this line
-                // depends on that load having finished before the first activation refreshes the
-                // list.
+                // SystemConfiguration is assigned in OnInitialised after an await; if that load
+                // has not finished before the first activation refreshes the list, it is loaded here.
+                SystemConfiguration = SystemConfiguration ?? await systemConfigurationProvider.GetConfigurationAsync();
                 if (SystemConfiguration.FilterVehiclesByLinkedOutlets && loggedInUser != null)
                 {
                     if (loggedInUser.LinkedOutletIds?.Count > 0)
@@ -304,16 +304,12 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
                     // Retrieve schedules
                     var xmlScheduleParams = CollectionScheduleEntityHandlerParamHelper
                             .PrepareInboundParams(vehicle.VehicleId, mobileConfiguration.CollectionSchedulesByVehicle);
-                    // ContinueWith chains each step without awaiting its inner task, so the job
-                    // request may still be running when the work-item selector is shown; faults in
-                    // either request do not reach the catch below.
+                    // Each request is awaited in turn, so the work-item selector is shown only after
+                    // both complete; faults in either request reach the catch below.
                     await asyncBroadcaster.BroadcastAsync(
-                            new SendImmediateInboundRequestMessage<CollectionScheduleEntity>(new CollectionScheduleEntity(), this, xmlScheduleParams))
-                            .ContinueWith((_) => asyncBroadcaster.BroadcastAsync(new SendImmediateInboundRequestMessage<CollectionJobEntity>(new CollectionJobEntity(), this, xmlScheduleParams)))
-                            .ContinueWith((_) =>
-                            {
-                                asyncBroadcaster.BroadcastAndForget(new ShowControllerMessage<WorkItemContainerSelectorController>(this));
-                            });
+                            new SendImmediateInboundRequestMessage<CollectionScheduleEntity>(new CollectionScheduleEntity(), this, xmlScheduleParams));
+                    await asyncBroadcaster.BroadcastAsync(new SendImmediateInboundRequestMessage<CollectionJobEntity>(new CollectionJobEntity(), this, xmlScheduleParams));
+                    asyncBroadcaster.BroadcastAndForget(new ShowControllerMessage<WorkItemContainerSelectorController>(this));
                 }
                 else
                 {
@@ -322,8 +318,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
                     asyncBroadcaster.BroadcastAndForget(new ShowControllerMessage<WorkItemContainerSelectorController>(this));
                 }
 
-                // Runs right after the schedule chain is awaited, which may be before the nested
-                // job request completes.
+                // Runs after the schedule and job requests, when enabled, have completed.
                 View.CompleteLoadingUI();
 
             }
