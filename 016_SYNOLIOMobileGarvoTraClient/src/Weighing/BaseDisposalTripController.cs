@@ -209,15 +209,18 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Weighing
                 if (OwnerType == EntityOwnerType.Route && LinkedItemId != null && LinkedItemId.Value > 0)
                 {
                     View.IsRouteJobDisposal = true;
-                    // This assumes the route job is found. A null result here would throw when
-                    // CustomerSiteName is read.
+                    // The route job may not be found, for example for a container work item, so
+                    // its fields are read only when it exists.
                     var job = GetRouteJobById(LinkedItemId.Value);
-                    View.SetCustomerSite(job.CustomerSiteName);
-                    View.IsRouteJobTransfer = job.JobType == JobType.BrokerageTransfer;
-                    // Zero weights are allowed only for route jobs. Every other owner case resets
-                    // the flag to false.
-                    disposalTrip.AllowZeroWeightsOnMobile = job.AllowZeroWeightsOnMobile;
-                    View.IsRouteJobEBAEnabled = job.IsWasteTransferEnabled;
+                    if (job != null)
+                    {
+                        View.SetCustomerSite(job.CustomerSiteName);
+                        View.IsRouteJobTransfer = job.JobType == JobType.BrokerageTransfer;
+                        // Zero weights are allowed only for route jobs. Every other owner case resets
+                        // the flag to false.
+                        disposalTrip.AllowZeroWeightsOnMobile = job.AllowZeroWeightsOnMobile;
+                        View.IsRouteJobEBAEnabled = job.IsWasteTransferEnabled;
+                    }
                 }
                 else
                 {
@@ -264,6 +267,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Weighing
                     }));
                 }
             }
+
+            SystemConfiguration ??= await systemConfigurationProvider.GetConfigurationAsync();
 
             if (maxExpectedNetWeight == null)
             {
@@ -848,9 +853,9 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Weighing
                 DisplayAllMaterials();
             }
 
-            // This assumes a site was selected, since a null site would fail here. The second
+            // This runs only when a site is selected. The second
             // switch runs after the first, so its Complete state is the one that wins.
-            if (CanEnterWeightsOnSite())
+            if (CanEnterWeightsOnSite() && selectedSite != null)
             {
                 switch (selectedSite.SiteSignatureRequirement)
                 {
@@ -1300,9 +1305,9 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Weighing
                 {
                     RefreshRouteJobDisposalSites(job);
                 }
-                else
+                else if (disposalSites != null)
                 {
-                    // If the loader returns null, this receives null.
+                    // This runs only when the loader returned sites.
                     RefreshSiteMaterials(disposalSites);
                 }
             }
@@ -1365,8 +1370,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Weighing
                 photos.ForEach(photo => Broadcast(new DeleteFileMessage(photo)));
                 RefreshPhotos();
 
-                bool isPhotoRequired = selectedSite.SitePhotoRequirement == RequirementLevelEnum.NotRequired || disposalTrip.IsPhotoCaptured;
-                bool isSignatureRequired = selectedSite.SiteSignatureRequirement == RequirementLevelEnum.NotRequired || disposalTrip.IsSignatureCaptured;
+                bool isPhotoRequired = selectedSite.SitePhotoRequirement != RequirementLevelEnum.Mandatory || disposalTrip.IsPhotoCaptured;
+                bool isSignatureRequired = selectedSite.SiteSignatureRequirement != RequirementLevelEnum.Mandatory || disposalTrip.IsSignatureCaptured;
                 var areMandatoryFieldsComplete = isPhotoRequired && isSignatureRequired;
 
                 View.DisableOrEnableComplete(areMandatoryFieldsComplete, false, false, disposalTrip.IsSignatureCaptured, selectedSite.SitePhotoRequirement == RequirementLevelEnum.Mandatory, selectedSite.SiteSignatureRequirement == RequirementLevelEnum.Mandatory);
