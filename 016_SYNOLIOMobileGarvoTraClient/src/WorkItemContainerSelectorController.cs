@@ -622,7 +622,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
                         (newRoute) =>
                         {
                             //When re-downloading a captive route, the worked qty total has been included. The values passed in this way will override the values contained in the database.
-                            route = newRoute;
+                            if (newRoute != null)
+                                route = newRoute;
                         }));
 
                     var additionalValues = new Dictionary<string, object>
@@ -1386,7 +1387,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
 
                     if (todaysRoutes.Count == 1 && !isAutoReloading)
                     {
-                        View.ShowAutoReloadRouteDialog(Routes.FirstOrDefault() as CollectionRouteEntity,
+                        View.ShowAutoReloadRouteDialog(todaysRoutes[0] as CollectionRouteEntity,
                             title: strings.AutoOpenRoute_Title,
                             message: strings.AutoOpenRoute_Message);
                     }
