@@ -178,18 +178,26 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Adapter
             {
                 var checkableView = convertView as CheckableLinearLayout;
                 this.childCheckableViews.Add(checkableView);
-                checkableView.SetTag(Resource.Id.customer_content_parent_position, position);
 
-                // The first check state seen for a position is remembered and reapplied when that
-                // position is drawn again.
+                // The check state of the position a recycled view last showed is remembered, and the
+                // stored state of the new position is reapplied when that position is drawn again.
+                var previousPosition = checkableView.GetTag(Resource.Id.customer_content_parent_position);
+                if (previousPosition != null)
+                {
+                    this._checkedIds[(int)previousPosition] = checkableView.Checked;
+                }
+
                 if (this._checkedIds.ContainsKey(position))
                 {
                     checkableView.Checked = this._checkedIds[position];
                 }
                 else
                 {
-                    this._checkedIds.Add(position, checkableView.Checked);
+                    checkableView.Checked = false;
+                    this._checkedIds.Add(position, false);
                 }
+
+                checkableView.SetTag(Resource.Id.customer_content_parent_position, position);
             }
 
             var more = convertView.FindViewById<View>(Resource.Id.more_button);
