@@ -85,6 +85,10 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Adapter
                 {
                     convertView.FindViewById<TextView>(Resource.Id.WorkItem_PlannedQuantity).Text = $"{visitItem.PlannedQuantity}*{visitItem.ContainerTypeDescription} ({visitItem.MaterialDescription})";
                 }
+                else
+                {
+                    convertView.FindViewById<TextView>(Resource.Id.WorkItem_PlannedQuantity).Text = string.Empty;
+                }
 
                 // Visits hide the service, action and job reference fields.
                 convertView.FindViewById<TextView>(Resource.Id.WorkItem_Service).Visibility = ViewStates.Gone;
@@ -98,6 +102,9 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Adapter
                 convertView.FindViewById<TextView>(Resource.Id.WorkItem_Service).Text = jobItem.ServiceDescription;
                 convertView.FindViewById<TextView>(Resource.Id.WorkItem_Action).Text = jobItem.ActionDescription;
                 convertView.FindViewById<TextView>(Resource.Id.WorkItem_JobReference).Text = jobItem.JobReference;
+                convertView.FindViewById<TextView>(Resource.Id.WorkItem_Service).Visibility = ViewStates.Visible;
+                convertView.FindViewById<TextView>(Resource.Id.WorkItem_Action).Visibility = ViewStates.Visible;
+                convertView.FindViewById<LinearLayout>(Resource.Id.WorkItem_JobAction_Reference).Visibility = ViewStates.Visible;
             }
 
             return convertView;
