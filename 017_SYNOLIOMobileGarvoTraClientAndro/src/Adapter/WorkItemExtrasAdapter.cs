@@ -161,7 +161,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Adapter
                         {
                             // Setting Text here raises TextChanged again; the restored value
                             // matches the pattern, so the handler runs once more and stops.
-                            quantity.Text = workItemExtras.ElementAt(position).ChargesTobeCreatedCount.ToString();
+                            quantity.Text = workItemExtras.ElementAt(position).ChargesTobeCreatedCount.ToString(CultureInfo.GetCultureInfo("en-US"));
                         }
                         quantity.SetSelection(quantity.Text.Length, quantity.Text.Length);
                     }
