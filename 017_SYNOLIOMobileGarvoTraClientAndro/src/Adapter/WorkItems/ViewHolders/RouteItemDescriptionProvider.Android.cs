@@ -92,6 +92,10 @@ public class RouteItemDescriptionProvider
                     workItemDescription = GetContainerWorkDescription(routeJobItem, ContainerWorkType.BlockoutContainer);
                     break;
 
+                case JobType.Withdraw:
+                    workItemDescription = GetContainerWorkDescription(routeJobItem, ContainerWorkType.Primary);
+                    break;
+
                 case JobType.Exchange:
                     workItemDescription = GetExchangeContainerWorkDescription(routeJobItem);
                     break;
