@@ -215,7 +215,11 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Adapter.WorkItems.ViewHolders
 
             RequestButton.Visibility = IsRequestButtonVisible(routeItem).ToVisibility();
 
-            RequestButton.SetClickCommand(new RelayCommand(() => OnRequestJobClicked(viewModel)));
+            RequestButton.SetClickCommand(new RelayCommand(() =>
+            {
+                viewModel.SelectedWorkItem = routeItem;
+                OnRequestJobClicked(viewModel);
+            }));
 
             if (!IsHelperMode)
             {
@@ -298,8 +302,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Adapter.WorkItems.ViewHolders
                 })
                 .Start();
 
-            // The dialog is built from the controller's SelectedWorkItem, not from the item bound
-            // to this row.
+            // The dialog is built from the controller's SelectedWorkItem, which the click handler
+            // sets to the item bound to this row.
             var routeItem = viewModel.SelectedWorkItem as RouteJobEntity;
             var collectionRouteView = (CollectionRouteView)Context;
             var requestJobDialog = RequestJobDialog.NewInstance(collectionRouteView, routeItem.RouteJobId,
@@ -341,12 +345,12 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Adapter.WorkItems.ViewHolders
 
             var workingAccessTimes = accessTimes ?? new List<AccessTime>();
 
-            // Keeps only today's entries, then one entry per window length: entries whose closing
-            // minus opening span is equal are collapsed to the first seen, even if their start
-            // times differ. An empty or null input gives an empty list.
+            // Keeps only today's entries, then one entry per window: entries with the same
+            // opening and closing times are collapsed to the first seen. An empty or null input
+            // gives an empty list.
             return workingAccessTimes
                     .Where(p => p.DayOfWeek == todayDayOfWeek)
-                    .GroupBy(p => p.UtcClosingTime - p.UtcOpeningTime)
+                    .GroupBy(p => new { p.UtcOpeningTime, p.UtcClosingTime })
                     .Select(g => g.First())
                     .ToList();
         }
