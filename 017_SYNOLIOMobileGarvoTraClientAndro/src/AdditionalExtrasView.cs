@@ -21,6 +21,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
         private ListView extrasListList;
         private ListView secondaryJobsList;
         private TextView errorText;
+        private EventHandler saveClickHandler;
+        private EventHandler cancelClickHandler;
 
         /// <summary>
         /// Both lists and the Save callback must be set before OnResume runs, because OnResume
@@ -123,9 +125,10 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
             }
 
             var saveButton = FindViewById<Button>(Resource.Id.button_save);
-            // This handler, like the cancel handler below, is added on every resume without being
-            // removed, so after several resumes one tap runs it more than once.
-            saveButton.Click += (s, e) =>
+            // This handler, like the cancel handler below, replaces the one added on the previous
+            // resume, so one tap runs it once.
+            saveButton.Click -= saveClickHandler;
+            saveClickHandler = (s, e) =>
             {
                 List<JobPriceEntity> secondaryJobChecked = new List<JobPriceEntity>();
                 if (secondaryJobsAdapter != null)
@@ -141,9 +144,11 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 
                 Save?.Invoke(extrasSelected, secondaryJobChecked);
             };
+            saveButton.Click += saveClickHandler;
 
             var cancelButton = FindViewById<Button>(Resource.Id.button_cancel);
-            cancelButton.Click += (s, e) =>
+            cancelButton.Click -= cancelClickHandler;
+            cancelClickHandler = (s, e) =>
             {
                 WorkItemExtras?.ForEach(x =>
                 {
@@ -152,6 +157,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 
                 Close();
             };
+            cancelButton.Click += cancelClickHandler;
 
             if(WorkItemExtras?.Count > 0)
             {
