@@ -59,12 +59,12 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.AdhocAudit
                 return null;
             }
             
-            // CheckedItemPosition is an adapter position that counts the header view, but it is
-            // used directly as an index into siteOrderItems, so the bounds check only guards
-            // against running past the end.
-            if (list.CheckedItemCount > 0 && list.CheckedItemPosition >= 0 && list.CheckedItemPosition < siteOrderItems.Count)
+            // CheckedItemPosition is an adapter position that counts the header view, so the
+            // header count is subtracted to get an index into siteOrderItems.
+            var dataIndex = list.CheckedItemPosition - list.HeaderViewsCount;
+            if (list.CheckedItemCount > 0 && dataIndex >= 0 && dataIndex < siteOrderItems.Count)
             {
-                return siteOrderItems[list.CheckedItemPosition];
+                return siteOrderItems[dataIndex];
             }
             
             return null;
@@ -213,10 +213,10 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.AdhocAudit
                 if (selectedSiteOrderItem != null)
                 {
                     // IndexOf is a data index with no header offset, and gives -1 when the
-                    // selected item is not in the new list; SetItemChecked is then called with
-                    // that value as is.
+                    // selected item is not in the new list; then nothing is checked.
                     var selectedIndex = siteOrderItems.IndexOf(selectedSiteOrderItem);
-                    list.SetItemChecked(selectedIndex, true);
+                    if (selectedIndex >= 0)
+                        list.SetItemChecked(selectedIndex + list.HeaderViewsCount, true);
                 }
 
                 InvalidateOptionsMenu();
@@ -235,13 +235,13 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.AdhocAudit
                 {
                     this.selectedSiteOrderItem = selectedSiteOrderItem;
                     var list = FindViewById<ListView>(Resource.Id.lstVwExistingItem);
-                    // The position here is a data index into siteOrderItems, not offset for the
+                    // The position here is a data index into siteOrderItems, offset below for the
                     // header view added to the list.
                     var position = siteOrderItems.IndexOf(selectedSiteOrderItem);
                     if (position >= 0)
                     {
-                        list.SetItemChecked(position, true);
-                        list.SmoothScrollToPosition(position);
+                        list.SetItemChecked(position + list.HeaderViewsCount, true);
+                        list.SmoothScrollToPosition(position + list.HeaderViewsCount);
                     }
                 });
            }
