@@ -322,8 +322,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.AdhocAudit
         }
 
         /// <summary>
-        /// This returns null when there is no pane view, no adapter, no checked row, or a checked
-        /// position outside searchResults.
+        /// This returns null when there is no pane view, no adapter, no results, no checked row, or
+        /// a checked position outside the shown list.
         /// </summary>
         public CustomerSiteAuditEntity GetSelectedCustomerSite()
         {
@@ -337,9 +337,10 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.AdhocAudit
 
                 // CheckedItemCount > 0 is needed because CheckedItemPosition can still hold a
                 // position after the checks have been cleared with SetItemChecked(-1, ...).
-                if (listview.CheckedItemCount > 0 && listview.CheckedItemPosition >= 0 && listview.CheckedItemPosition < searchResults.Count)
+                var adapter = (listview.Adapter as AdhocCustomerSiteSearchListAdapter) ?? ((listview.Adapter as HeaderViewListAdapter)?.WrappedAdapter as AdhocCustomerSiteSearchListAdapter);
+                if (adapter != null && searchResults != null && listview.CheckedItemCount > 0 && listview.CheckedItemPosition >= 0 && listview.CheckedItemPosition < adapter.Count)
                 {
-                    return searchResults[listview.CheckedItemPosition];
+                    return adapter.GetEntity(listview.CheckedItemPosition);
                 }
             }
 
@@ -1155,12 +1156,12 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.AdhocAudit
                         mapLayout.Visibility = ViewStates.Visible;
                         break;
                     case CustomerSiteAuditSearchViewLayoutGroupEnum.ShowMapOnly:
-                        searchLayout.Visibility = ViewStates.Visible;
-                        mapLayout.Visibility = ViewStates.Gone;
-                        break;
-                    case CustomerSiteAuditSearchViewLayoutGroupEnum.ShowSearchOnly:
                         searchLayout.Visibility = ViewStates.Gone;
                         mapLayout.Visibility = ViewStates.Visible;
+                        break;
+                    case CustomerSiteAuditSearchViewLayoutGroupEnum.ShowSearchOnly:
+                        searchLayout.Visibility = ViewStates.Visible;
+                        mapLayout.Visibility = ViewStates.Gone;
                         break;
                     default:
                         searchLayout.Visibility = ViewStates.Visible;
