@@ -23,12 +23,13 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
         }
 
         /// <summary>
-        /// The old list is cleared before it is replaced, so a caller still holding that list sees
+        /// The old list, unless it is the same instance, is cleared before it is replaced, so a caller still holding that list sees
         /// it emptied. This method does not call NotifyDataSetChanged.
         /// </summary>
         public void SetItems(IList<LiftEventEntity> items)
         {
-            _items.Clear();
+            if (!ReferenceEquals(_items, items))
+                _items.Clear();
             _items = items;
         }
 
