@@ -151,6 +151,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 
         private IMenu menu;
 
+        private bool isCreatingMenu;
+
         public override bool OnOptionsItemSelected(IMenuItem item)
         {
             switch (item.ItemId)
@@ -937,14 +939,14 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
             if (view is EditText)
             {
                 var screenCoordinates = new int[2];
-                this.CurrentFocus.GetLocationOnScreen(screenCoordinates);
+                view.GetLocationOnScreen(screenCoordinates);
 
                 // This converts the raw screen point into the focused view's parent coordinates,
                 // so it can be compared with Left, Right, Top and Bottom.
-                var x = ev.RawX + this.CurrentFocus.Left - screenCoordinates[0];
-                var y = ev.RawY + this.CurrentFocus.Top - screenCoordinates[1];
+                var x = ev.RawX + view.Left - screenCoordinates[0];
+                var y = ev.RawY + view.Top - screenCoordinates[1];
 
-                if (ev.Action == MotionEventActions.Up && x < this.CurrentFocus.Left || x >= this.CurrentFocus.Right || y < this.CurrentFocus.Top || y > this.CurrentFocus.Bottom)
+                if (ev.Action == MotionEventActions.Up && x < view.Left || x >= view.Right || y < view.Top || y > view.Bottom)
                 {
                     HideKeyboard();
                 }
@@ -961,7 +963,9 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
             // The menu is kept so the waste-transfer indicators can be changed later through
             // ModifyEBAIndicators.
             this.menu = menu;
+            isCreatingMenu = true;
             RefreshMenuItems();
+            isCreatingMenu = false;
             return base.OnCreateOptionsMenu(menu);
         }
 
@@ -999,7 +1003,10 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
                 ModifyEBAIndicators();
 
                 // This asks Android to rebuild the menu, which calls OnCreateOptionsMenu again.
-                this.InvalidateOptionsMenu();
+                if (!isCreatingMenu)
+                {
+                    this.InvalidateOptionsMenu();
+                }
 
             }
         }
