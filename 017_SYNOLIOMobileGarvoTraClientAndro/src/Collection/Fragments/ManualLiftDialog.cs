@@ -217,7 +217,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Collection.Fragments
             var calcButton = view.FindViewById<Button>(Resource.Id.ManualliftCalcButton);
             // Weight entry stays on only while the visit has no lifts, or only manual ones. The
             // result is written back to State, so after re-creation it stays off.
-            PromptForWeightOnManualLifts = PromptForWeightOnManualLifts && ((LiftEvents.Count <= 0) || LiftEvents.All(l => l.IsManual));
+            PromptForWeightOnManualLifts = PromptForWeightOnManualLifts && (((LiftEvents?.Count ?? 0) <= 0) || LiftEvents.All(l => l.IsManual));
 
             weightValue = view.FindViewById<EditText>(Resource.Id.ManualLiftWeightValue);
             actualWeightValue = 0;
