@@ -113,7 +113,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Collection.Fragments
             var instance = new ManualLiftListDialog() {
                 Title = context.Resources.GetString(Resource.String.manual_lifts),
                 uom = uom,
-                RouteVisitId = routeVisitId
+                RouteVisitId = routeVisitId,
+                PromptForWeightOnManualLifts = promptForWeightOnManualLifts
             };
             return instance;
         }
