@@ -117,10 +117,10 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Collection.Fragments
                     // already has two buttons.
                     if (k == 0)
                     {
-                        // Adds an invisible placeholder in that case so a lone last button would
-                        // keep half the width; with three sites, the last has index 2 and gets no
+                        // Adds an invisible placeholder when the index is even so a lone last button
+                        // keeps half the width; with three sites, the last has index 2 and gets a
                         // placeholder.
-                        if (NavigationJumpListDialogContext.GetUiDisposalSites().IndexOf(site) % 2 != 0)
+                        if (NavigationJumpListDialogContext.GetUiDisposalSites().IndexOf(site) % 2 == 0)
                         {
                             View view2 = inflater.Inflate(Resource.Layout.dispoal_site_button_layout, null);
                             Button jumpIconBlankBtn = view2.FindViewById<Button>(Resource.Id.jump_icon_btn);
