@@ -22,7 +22,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Collection.Fragments
 
         /// <summary>
         /// Public field set only by NewInstance; it is not saved, so after recreation it is null
-        /// and a tap would throw.
+        /// and a tap only closes the dialog.
         /// </summary>
         public Action<bool> NavigateToSite;
 
@@ -60,14 +60,14 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Collection.Fragments
 
             navigateToCargolyButton.Click += (object s, EventArgs e) => {
                 // false means the built-in map, true the default map app.
-                NavigateToSite.Invoke(false);
+                NavigateToSite?.Invoke(false);
                 Dismiss();
             };
 
             var navigateToDefaultAppButton = dialogView.FindViewById<LinearLayout>(Resource.Id.layoutDefaultMapApp);
 
             navigateToDefaultAppButton.Click += (object s, EventArgs e) => {
-                NavigateToSite.Invoke(true);
+                NavigateToSite?.Invoke(true);
                 Dismiss();
             };
 
