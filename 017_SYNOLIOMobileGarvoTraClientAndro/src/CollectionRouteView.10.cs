@@ -440,8 +440,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
             var tippingEventsMenu = menu.FindItem(Resource.Id.TippingEvents);
             var resource = tippingEventsMenu.Icon;
 
-            // The badge is set up only when the count is above zero. Nothing here hides a badge
-            // that was shown earlier.
+            // The badge is set up only when the count is above zero. At zero, a badge that was
+            // shown earlier is hidden.
             if (count > 0)
             {
                 // Create notification icon for TE Indicator:
@@ -461,6 +461,11 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 
                 // Show menu item on the ActionBar:
                 tippingEventsMenu.SetShowAsAction(ShowAsAction.Always);
+            }
+            else if (tippingEventsMenu.ActionView != null)
+            {
+                tippingEventsMenu.ActionView.FindViewById(Resource.Id.teiAlertBadgeImageView).Visibility = ViewStates.Gone;
+                tippingEventsMenu.ActionView.FindViewById(Resource.Id.teiAlertTextView).Visibility = ViewStates.Gone;
             }
 
             if (isEventTriggered)
