@@ -576,7 +576,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 		}
 
 		/// <summary>
-		/// The marker is hidden on the map, not removed from liftEventMarkers.
+		/// The marker is removed from the map and from liftEventMarkers.
 		/// </summary>
 		public void Remove(MappedLift lift)
 		{
@@ -587,11 +587,12 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 				if (IsMapReady())
 				{
 					IMarker marker = liftEventMarkers.FirstOrDefault(x => ((LiftEventMapMarker)x).ExportReference == lift.ExportReference);
+					liftEventMarkers.Remove(marker);
 					RunOnUiThread(() =>
 					{
 						if (marker != null)
 						{
-							mapHelper.HideMarker(marker);
+							mapHelper.RemoveMarker(marker);
 						}
 					});
 				}
