@@ -413,6 +413,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
                 ApplicationManager.Instance.Broadcast(new NotificationMessage(
                     new Exception($"CollectionRouteView.OnResume -" +
                         $"IsNull ViewModel: {ViewModel == null} "), "OnResume"));
+                return;
             }
             else
             {
@@ -431,7 +432,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
                         $"IsNull SystemConfiguration: {ViewModel.SystemConfiguration == null}"), "OnResume"));
             }
 
-            if (Route.IsGeofenceEnabled || ViewModel.SystemConfiguration.MobileGeoFenceEnabled)
+            if (Route?.IsGeofenceEnabled == true || ViewModel.SystemConfiguration?.MobileGeoFenceEnabled == true)
             {
                 RefreshGeofenceData();
             }
