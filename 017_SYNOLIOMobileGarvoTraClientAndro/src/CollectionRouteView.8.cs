@@ -379,6 +379,14 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
                                     mapHelper.AddRoute(mapRoute);
                                 }
                             }
+                            else
+                            {
+                                if (oldRoute != null)
+                                {
+                                    mapHelper.RemoveRoute(oldRoute);
+                                }
+                                mapRoute = null;
+                            }
                         }
                     });
                 }
