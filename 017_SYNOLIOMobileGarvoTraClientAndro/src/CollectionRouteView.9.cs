@@ -139,11 +139,16 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
             {
                 nextIndex = 0;
             }
-            // Guards against toggleCount being larger than the presented list. An empty list still
-            // reaches the indexer below.
+            // Guards against toggleCount being larger than the presented list. An empty list
+            // returns below without changing the selection.
             if (nextIndex > ViewModel.PresentedWorkItems.Count - 1)
             {
                 nextIndex = 0;
+            }
+
+            if (ViewModel.PresentedWorkItems.Count == 0)
+            {
+                return;
             }
 
             HideMapMarkerInfowWindow();
@@ -387,9 +392,9 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 
                         rejectButton.Click += (sender, e) =>
                         {
-                            // The return here happens when AnimateClick returns true, which is the
-                            // opposite of the accept and configurable button handlers.
-                            if (AnimateClick(rejectButton))
+                            // The return here happens when AnimateClick returns false, the same as
+                            // in the accept and configurable button handlers.
+                            if (!AnimateClick(rejectButton))
                                 return;
 
                             ActionedWorkItemId = ViewModel.SelectedWorkItem.WorkItemId;
