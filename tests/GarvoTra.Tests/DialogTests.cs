@@ -60,6 +60,36 @@ namespace GarvoTra.Tests
             });
         }
 
+        public class ChargeActivity : AppCompatActivity, SYNOLIO.Mobile.GarvoTra.Client.Android.Container.Dialog.ChargeEditorDialog.IEditJobChargeContext
+        {
+            public List<(int, decimal?)> Updated { get; } = new List<(int, decimal?)>();
+            public void UpdateJobCharge(int jobChargeId, decimal? quantity) => Updated.Add((jobChargeId, quantity));
+        }
+
+        [Fact]
+        public void ChargeEditorKeepsAFractionalQuantityOnACommaDecimalDevice()
+        {
+            OnUiThread(() =>
+            {
+                Thread.CurrentThread.CurrentCulture = System.Globalization.CultureInfo.GetCultureInfo("de-DE");
+                Screen.AppAssembly = typeof(PasswordInputDialog).Assembly;
+                if (Screen.Application == null) Screen.StartApplication(typeof(Application));
+                Screen.StartActivity(typeof(ChargeActivity));
+                Pump();
+                var activity = Assert.IsType<ChargeActivity>(Screen.CurrentActivity);
+
+                var charge = new SYNOLIO.Mobile.GarvoTra.Entity.JobChargeEntity { JobChargeId = 7, Name = "Extra bag", ExpectedQuantity = 1m, ActualQuantity = 1.5m };
+                SYNOLIO.Mobile.GarvoTra.Client.Android.Container.Dialog.ChargeEditorDialog.NewInstance(activity, charge).Show(activity.SupportFragmentManager, "charge");
+                Pump();
+                var dialog = Assert.IsAssignableFrom<Dialog>(Screen.Dialogs.Last());
+                Assert.True(Find<Button>(dialog.Window.DecorView, b => b.Text == "OK").PerformClick());
+                Pump();
+                Assert.Equal(new[] { (7, (decimal?)1.5m) }, activity.Updated);
+                activity.Finish();
+                Pump();
+            });
+        }
+
         private static void Pump() => UiLoop.Pump(TimeSpan.FromMilliseconds(200), TimeSpan.FromMilliseconds(50));
 
         private static T Find<T>(View view, Func<T, bool> match) where T : View =>

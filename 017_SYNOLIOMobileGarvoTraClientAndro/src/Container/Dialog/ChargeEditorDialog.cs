@@ -93,7 +93,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Container.Dialog
             d.ExpectedQuantity = charge.ExpectedQuantity.ToString();
             // When there is no actual quantity yet, the expected quantity is shown as the starting
             // value. For example, an expected 3 with no actual shows "3".
-            d.ActualQuantity = (charge.ActualQuantity.HasValue ? charge.ActualQuantity.Value.ToString() : charge.ExpectedQuantity.ToString());
+            d.ActualQuantity = (charge.ActualQuantity.HasValue ? charge.ActualQuantity.Value.ToString(CultureInfo.GetCultureInfo("en-US")) : charge.ExpectedQuantity.ToString(CultureInfo.GetCultureInfo("en-US")));
 
             return d;
         }
@@ -155,7 +155,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Container.Dialog
                     {
                         // The stored value is the re-formatted decimal, not the typed text. For
                         // example, typing "1,5" under en-US parses to 15.
-                        ActualQuantity = result.ToString();
+                        ActualQuantity = result.ToString(CultureInfo.GetCultureInfo("en-US"));
                     }
                     else
                     {
