@@ -187,11 +187,11 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Container.Dialog
 
 
             // Zero shows as an empty box, so a fresh dialog displays blanks rather than "0".
-            editCashAmountText.Text = CashAmount != decimal.Zero ? CashAmount.ToString() : string.Empty;
+            editCashAmountText.Text = CashAmount != decimal.Zero ? CashAmount.ToString(CultureInfo.GetCultureInfo("en-US")) : string.Empty;
             editChequeOneNumber.Text = ChequeOneNumber;
-            editChequeOneAmountText.Text = ChequeOneAmount != decimal.Zero ? ChequeOneAmount.ToString() : string.Empty;
+            editChequeOneAmountText.Text = ChequeOneAmount != decimal.Zero ? ChequeOneAmount.ToString(CultureInfo.GetCultureInfo("en-US")) : string.Empty;
             editChequeTwoNumber.Text = ChequeTwoNumber;
-            editChequeTwoAmountText.Text = ChequeTwoAmount != decimal.Zero ? ChequeTwoAmount.ToString() : string.Empty;
+            editChequeTwoAmountText.Text = ChequeTwoAmount != decimal.Zero ? ChequeTwoAmount.ToString(CultureInfo.GetCultureInfo("en-US")) : string.Empty;
 
             // A payment type counts as selected only when its amount is non-zero, so a cheque with
             // a number but a zero amount reopens unchecked.
@@ -220,7 +220,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Container.Dialog
                     ShowSoftInput(editCashAmountText);
                 }
 
-                editCashAmountText.Text = CashAmount == decimal.Zero ? string.Empty : CashAmount.ToString();
+                editCashAmountText.Text = CashAmount == decimal.Zero ? string.Empty : CashAmount.ToString(CultureInfo.GetCultureInfo("en-US"));
             };
 
             
@@ -245,7 +245,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Container.Dialog
                     {
                         // On unparsable text the box is reset to the last good value. This
                         // assignment fires TextChanged again with parsable text.
-                        editCashAmountText.Text = CashAmount.ToString();
+                        editCashAmountText.Text = CashAmount.ToString(CultureInfo.GetCultureInfo("en-US"));
 
                     }
                 }
@@ -277,7 +277,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Container.Dialog
                     ShowSoftInput(editChequeOneAmountText);
                 }
 
-                editChequeOneAmountText.Text = ChequeOneAmount == decimal.Zero ? string.Empty : ChequeOneAmount.ToString();
+                editChequeOneAmountText.Text = ChequeOneAmount == decimal.Zero ? string.Empty : ChequeOneAmount.ToString(CultureInfo.GetCultureInfo("en-US"));
             };
 
             editChequeOneNumber.TextChanged += (s, e) =>
@@ -297,7 +297,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Container.Dialog
                     }
                     else
                     {
-                        editChequeOneAmountText.Text = ChequeOneAmount.ToString();
+                        editChequeOneAmountText.Text = ChequeOneAmount.ToString(CultureInfo.GetCultureInfo("en-US"));
 
                     }
                 }
@@ -328,7 +328,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Container.Dialog
                     ShowSoftInput(editChequeTwoAmountText);
                 }
 
-                editChequeTwoAmountText.Text = ChequeTwoAmount == decimal.Zero ? string.Empty : ChequeTwoAmount.ToString();
+                editChequeTwoAmountText.Text = ChequeTwoAmount == decimal.Zero ? string.Empty : ChequeTwoAmount.ToString(CultureInfo.GetCultureInfo("en-US"));
 
             };
 
@@ -349,7 +349,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Container.Dialog
                     }
                     else
                     {
-                        editChequeTwoAmountText.Text = ChequeTwoAmount.ToString();
+                        editChequeTwoAmountText.Text = ChequeTwoAmount.ToString(CultureInfo.GetCultureInfo("en-US"));
 
                     }
                 }
