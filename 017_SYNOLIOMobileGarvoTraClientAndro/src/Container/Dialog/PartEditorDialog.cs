@@ -84,7 +84,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Container.Dialog
             };
 
             partEditor.MessageView.FindViewById<TextView>(Resource.Id.txt_PlannedQuantity).Text = partEditor.PlannedQuantity.ToString();
-            partEditor.MessageView.FindViewById<EditText>(Resource.Id.txt_Quantity).Text = partEditor.Quantity.ToString();
+            partEditor.MessageView.FindViewById<EditText>(Resource.Id.txt_Quantity).Text = partEditor.Quantity.ToString(CultureInfo.GetCultureInfo("en-US"));
             partEditor.MessageView.FindViewById<EditText>(Resource.Id.txt_Quantity).TextChanged += (s, e) =>
             {
                 double quantity = 0;
@@ -112,31 +112,31 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Container.Dialog
                 partEditor.Quantity--;
                 // Writing the new value back fires TextChanged, which parses it and stores the
                 // same number again.
-                partEditor.MessageView.FindViewById<EditText>(Resource.Id.txt_Quantity).Text = partEditor.Quantity.ToString();
+                partEditor.MessageView.FindViewById<EditText>(Resource.Id.txt_Quantity).Text = partEditor.Quantity.ToString(CultureInfo.GetCultureInfo("en-US"));
             };
 
             partEditor.MessageView.FindViewById<Button>(Resource.Id.btn_Increment).Click += (s, e) =>
             {
                 partEditor.Quantity++;
-                partEditor.MessageView.FindViewById<EditText>(Resource.Id.txt_Quantity).Text = partEditor.Quantity.ToString();
+                partEditor.MessageView.FindViewById<EditText>(Resource.Id.txt_Quantity).Text = partEditor.Quantity.ToString(CultureInfo.GetCultureInfo("en-US"));
             };
 
             partEditor.MessageView.FindViewById<Button>(Resource.Id.btn_Plus2).Click += (s, e) =>
             {
                 partEditor.Quantity += 2;
-                partEditor.MessageView.FindViewById<EditText>(Resource.Id.txt_Quantity).Text = partEditor.Quantity.ToString();
+                partEditor.MessageView.FindViewById<EditText>(Resource.Id.txt_Quantity).Text = partEditor.Quantity.ToString(CultureInfo.GetCultureInfo("en-US"));
             };
 
             partEditor.MessageView.FindViewById<Button>(Resource.Id.btn_Plus5).Click += (s, e) =>
             {
                 partEditor.Quantity += 5;
-                partEditor.MessageView.FindViewById<EditText>(Resource.Id.txt_Quantity).Text = partEditor.Quantity.ToString();
+                partEditor.MessageView.FindViewById<EditText>(Resource.Id.txt_Quantity).Text = partEditor.Quantity.ToString(CultureInfo.GetCultureInfo("en-US"));
             };
 
             partEditor.MessageView.FindViewById<Button>(Resource.Id.btn_Plus10).Click += (s, e) =>
             {
                 partEditor.Quantity += 10;
-                partEditor.MessageView.FindViewById<EditText>(Resource.Id.txt_Quantity).Text = partEditor.Quantity.ToString();
+                partEditor.MessageView.FindViewById<EditText>(Resource.Id.txt_Quantity).Text = partEditor.Quantity.ToString(CultureInfo.GetCultureInfo("en-US"));
             };
 
             return partEditor;
