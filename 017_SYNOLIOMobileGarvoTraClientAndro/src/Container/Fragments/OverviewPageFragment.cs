@@ -17,6 +17,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Container.Fragments
 	{
 		private View OverviewContent;
 
+		private bool IsPageEntered;
+
         private Spinner ContainerTypeSpinner => OverviewContent?.FindViewById<Spinner>(Resource.Id.ContainerTypeSpinner);
 
         private ObjectToStringArrayAdapter<ContainerTypeEntity> ContainerTypeSpinnerAdapter => ContainerTypeSpinner?.Adapter as ObjectToStringArrayAdapter<ContainerTypeEntity>;
@@ -327,10 +329,12 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Container.Fragments
             // made during OnResume setup do not get pushed to the data context before the user
             // reaches this page.
             ContainerTypeSpinner.ItemSelected += OnContainerTypeSpinnerItemSelectedNotifyDataContext;
+			IsPageEntered = true;
 		}
 
 		public override void OnExited()
 		{
+			IsPageEntered = false;
             // ContainerTypeSpinner is null once the view is gone, so the detach is guarded here;
             // OnEntered is not guarded.
             if (ContainerTypeSpinner != null)
@@ -343,7 +347,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Container.Fragments
 		{
 			// The handler is detached while the spinner is moved to match the data context, so
 			// SetSelection does not call SetSelectedContainerType again and loop back into this
-			// method; it is reattached at the end.
+			// method; it is reattached at the end while the page is entered.
 			ContainerTypeSpinner.ItemSelected -= OnContainerTypeSpinnerItemSelectedNotifyDataContext;
 
 			// When the new type is not in the cached list, the list is reloaded from the data
@@ -368,7 +372,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Container.Fragments
 				ContainerTypeSpinner.SetSelection(index);
 			}
 
-			ContainerTypeSpinner.ItemSelected += OnContainerTypeSpinnerItemSelectedNotifyDataContext;
+			if (IsPageEntered)
+				ContainerTypeSpinner.ItemSelected += OnContainerTypeSpinnerItemSelectedNotifyDataContext;
 		}
 
 		private void OnContainerTypeSpinnerItemSelectedNotifyDataContext(object sender, AdapterView.ItemSelectedEventArgs e)
@@ -388,7 +393,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Container.Fragments
 			var materials = DataContext.GetMaterials().ToList();
 			Materials.Clear();
 			Materials.AddRange(materials);
-			MaterialSpinnerAdapter.NotifyDataSetChanged();
+			MaterialSpinnerAdapter?.NotifyDataSetChanged();
 
 			if (Materials.Count > 0)
 				MaterialSpinner.SetSelection(0);
