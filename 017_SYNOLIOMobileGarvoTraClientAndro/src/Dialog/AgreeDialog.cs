@@ -113,7 +113,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog
             {
                 // The task completes before OnAgree and Dismiss, so awaiters see true even if
                 // those later steps throw. The task never completes false.
-                taskCompletionSource?.SetResult(true);
+                taskCompletionSource?.TrySetResult(true);
                 AgreeContext?.OnAgree();
                 this.Dismiss();
             }
