@@ -130,6 +130,16 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog
             base.OnSaveInstanceState(outState);
         }
 
+        public override void OnResume()
+        {
+            base.OnResume();
+            if (timer != null)
+            {
+                timer.Elapsed -= OnTimedEvent;
+                timer.Elapsed += OnTimedEvent;
+            }
+        }
+
         public override void OnCreate(Bundle savedInstanceState)
         {           
             // Restores the saved bundle so the remaining seconds, message and serialized data
@@ -160,7 +170,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog
         {
             // Timers.Timer fires on a pool thread, so the countdown and view access are moved onto
             // the UI thread.
-            Activity.RunOnUiThread(() =>
+            Activity?.RunOnUiThread(() =>
             {
                 TimerCountSeconds--;
                 if (View != null && View.FindViewById<TextView>(Resource.Id.dialogmessage_textview) != null)
