@@ -106,6 +106,16 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog
             base.OnSaveInstanceState(outState);
         }
 
+        public override void OnResume()
+        {
+            base.OnResume();
+            if (timer != null)
+            {
+                timer.Elapsed -= OnTimedEvent;
+                timer.Elapsed += OnTimedEvent;
+            }
+        }
+
         public override void OnCreate(Bundle savedInstanceState)
         {
             if (savedInstanceState != null)
@@ -141,7 +151,12 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog
 
         private void OnTimedEvent(Object sender, ElapsedEventArgs e)
         {
-            Activity.RunOnUiThread(() =>
+            var activity = Activity;
+            if (activity == null)
+            {
+                return;
+            }
+            activity.RunOnUiThread(() =>
             {
                 // The count drops even when the view is gone, but the reload fires only while the
                 // view exists.
