@@ -98,7 +98,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog
             {
                 // The null check covers the dialog being shown without ShowDialog, where no task
                 // exists to complete.
-                TaskCompletionSource?.SetResult(false);
+                TaskCompletionSource?.TrySetResult(false);
                 Dismiss();
             };
 

@@ -128,14 +128,14 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog
 
         protected virtual void OnOkClicked()
         {
-            // Throws if ShowDialog was not used, since the task is only created there.
-            this.TaskCompletionSource.SetResult(true);
+            // Sets no result if ShowDialog was not used, since the task is only created there.
+            this.TaskCompletionSource?.TrySetResult(true);
             this.Dismiss();
         }
 
         protected virtual void OnCancelClicked()
         {
-            this.TaskCompletionSource.SetResult(false);
+            this.TaskCompletionSource?.TrySetResult(false);
             this.Dismiss();
         }
 

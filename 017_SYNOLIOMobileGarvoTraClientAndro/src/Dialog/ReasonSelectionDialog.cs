@@ -138,7 +138,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog
                 // Cancel clears the choice, so a caller that reads SelectedReason after a false
                 // result gets null.
                 SelectedReason = null;
-                TaskCompletionSource?.SetResult(false);
+                TaskCompletionSource?.TrySetResult(false);
                 Dismiss();
             };
 
@@ -147,7 +147,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog
                 // The choice is read from the adapter only on confirm, and it is null if no row
                 // was tapped.
                 SelectedReason = (lvReason.Adapter as ReasonListAdapter).SelectedReason;
-                TaskCompletionSource?.SetResult(true);
+                TaskCompletionSource?.TrySetResult(true);
                 Dismiss();
             };
 
