@@ -90,6 +90,29 @@ namespace GarvoTra.Tests
             });
         }
 
+        // Back on a yes/no question answers no, so the code awaiting the answer goes on.
+        [Fact]
+        public void ConfirmDialogClosedWithBackAnswersNo()
+        {
+            OnUiThread(() =>
+            {
+                Screen.AppAssembly = typeof(PasswordInputDialog).Assembly;
+                if (Screen.Application == null) Screen.StartApplication(typeof(Application));
+                Screen.StartActivity(typeof(PasswordActivity));
+                Pump();
+                var activity = Assert.IsType<PasswordActivity>(Screen.CurrentActivity);
+
+                var answer = SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog.DialogExtensions.ShowConfirmDialog(activity, "Delete the photo?");
+                Pump();
+                Screen.Back();
+                Pump();
+                Assert.True(answer.IsCompleted, "the answer is still pending after Back");
+                Assert.False(answer.Result);
+                activity.Finish();
+                Pump();
+            });
+        }
+
         private static void Pump() => UiLoop.Pump(TimeSpan.FromMilliseconds(200), TimeSpan.FromMilliseconds(50));
 
         private static T Find<T>(View view, Func<T, bool> match) where T : View =>

@@ -59,11 +59,11 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog
                 alertDialogBuilder.SetNeutralButton(cancelButtonResourceId.Value, (sender, e) => result.SetDialogResult(false));
             }
 
-            // The dialog is cancellable, and no cancel handler is set, so dismissing it without a
-            // button leaves the task pending.
+            // The dialog is cancellable; dismissing it without a button completes the task with false.
             alertDialogBuilder.SetCancelable(true);
             alertDialogBuilder.Create();
-            alertDialogBuilder.Show();
+            var dialog = alertDialogBuilder.Show();
+            dialog.CancelEvent += (sender, e) => result.SetDialogResult(false);
 
             return result.Task;
         }
