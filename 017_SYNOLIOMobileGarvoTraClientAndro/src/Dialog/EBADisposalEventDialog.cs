@@ -220,7 +220,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog
 
 						// Only route events carry a GUID; job events are identified by OwnerId
 						// alone.
-						if (!IsJobDisposal)
+						if (!IsJobDisposal && this.State.ContainsKey("Data"))
 							ebaEvent.OwnerGUID = GetGuid();
 
 						// The send is queued on the thread pool, so the indicators are updated and
