@@ -372,6 +372,11 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog
                             {
                                 //Set Container Type Id
                                 var selectedContainer = Containers[e.Position];
+                                if (selectedContainer.ContainerTypeId != ContainerTypeId)
+                                {
+                                    MaterialId = 0;
+                                    CombinationId = 0;
+                                }
                                 ContainerTypeId = selectedContainer.ContainerTypeId;
 
                                 //Filter Materials only to those in Combination
@@ -686,13 +691,13 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog
             }
 
             // In summary mode the actual quantity always comes from the entry panel. Otherwise the
-            // actual field is used, with EnteredQuantity as a fallback when it does not parse as a
-            // whole number.
+            // actual field is used, with EnteredQuantity as a fallback when it is empty; any other
+            // value that does not parse as a whole number leaves the actual unset.
             if (!IsRecordSummaryQuantity && int.TryParse(ActualQuantity, out int actual))
             {
                 parsedActual = actual;
             }
-            else
+            else if (IsRecordSummaryQuantity || string.IsNullOrWhiteSpace(ActualQuantity))
             {
                 // no actual
                 if (int.TryParse(EnteredQuantity, out int _actual))
