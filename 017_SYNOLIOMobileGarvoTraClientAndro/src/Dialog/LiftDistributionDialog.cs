@@ -57,6 +57,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog
             {
                 Dismiss();
                 taskCompletionSource?.SetResult(false);
+                base.OnResume();
                 return;
             }
 
@@ -73,6 +74,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog
             View view = inflater.Inflate(Resource.Layout.fragment_lift_distribution, null, false);
             Dialog.SetCanceledOnTouchOutside(false);
             Dialog.Window.SetBackgroundDrawableResource(Resource.Drawable.dialog_content_background);
+            if (ViewModel == null)
+                return view;
 
             ListView listView = view.FindViewById<ListView>(Resource.Id.Dialog_List_RouteVisitsContainers);
             listView.Adapter = new RouteVisitContainersAdapter(Context, ViewModel);
@@ -82,6 +85,9 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog
             // ShowDialog sees the saved state.
             btnConfirm.Click += async delegate
             {
+                if (!btnConfirm.Enabled)
+                    return;
+                btnConfirm.Enabled = false;
                 await ViewModel.SaveChanges();
                 taskCompletionSource.SetResult(true);
                 Dismiss();
@@ -95,7 +101,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog
             TextView btnCancel = view.FindViewById<TextView>(Resource.Id.Dialog_TextView_Cancel);
             btnCancel.Click += delegate
             {
-                taskCompletionSource.SetResult(false);
+                taskCompletionSource.TrySetResult(false);
                 Dismiss();
             };
             return view;
