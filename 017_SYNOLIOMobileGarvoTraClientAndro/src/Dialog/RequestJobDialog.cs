@@ -188,9 +188,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog
                 containerList.SetItemChecked(0, true);
                 filteredActions = this.ContainerTypes[0].Actions;
 
-                // Set to 1, not to the first entry's id; OK only succeeds if some container type
-                // has id 1, unless the user taps an entry.
-                ContainerTypeId = 1;
+                // Set to the first entry's id so it matches the preselected entry.
+                ContainerTypeId = this.ContainerTypes[0].ContainerTypeId;
 
                 actionList.Adapter = new RequestJobDialog_ActionAdapter(this.ParentContext, filteredActions);
 
