@@ -243,6 +243,11 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
             // and falls through to the error message.
             var documentHeader= System.Text.Encoding.ASCII.GetString(content, 0, Math.Min(10, content.Length));
             DocumentExtension = documentHeader.ToUpper();
+            // JPEG and BMP headers do not contain their names, so their signature bytes are checked.
+            if (content.Length >= 3 && content[0] == 0xFF && content[1] == 0xD8 && content[2] == 0xFF)
+                DocumentExtension = "JPEG";
+            else if (content.Length >= 2 && content[0] == (byte)'B' && content[1] == (byte)'M')
+                DocumentExtension = "BMP";
 
             // Page count is read only for PDFs; for images and unknown content TotalPageCount
             // keeps the value set by ResetSelectionIfChanged until DisplayImage or DisplayDocument
