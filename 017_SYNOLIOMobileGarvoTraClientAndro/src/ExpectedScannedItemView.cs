@@ -97,11 +97,13 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
                 if (isError)
                 {
                     MediaPlayer player = MediaPlayer.Create(this, Resource.Raw.fail);
+                    player.Completion += (s, e) => player.Release();
                     player.Start();
                 }
                 else
                 {
                     MediaPlayer player = MediaPlayer.Create(this, Resource.Raw.success);
+                    player.Completion += (s, e) => player.Release();
                     player.Start();
                 }
             });

@@ -295,7 +295,9 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 
         public void PlayTagReadSoundNotification()
         {
-            MediaPlayer.Create(this, Resource.Raw.success).Start();
+            MediaPlayer player = MediaPlayer.Create(this, Resource.Raw.success);
+            player.Completion += (s, e) => player.Release();
+            player.Start();
         }
 
         public void PrintJobFromZebra(RouteJobEntity routeJob, string customerSignatureTermsAndConditions, string driverSignatureTermsAndConditions, CollectionRouteEntity route, SupplierSiteEntity supplierSite)

@@ -116,7 +116,9 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Container
 
         public void PlayTagReadSoundNotification()
         {
-            MediaPlayer.Create(this, Resource.Raw.success).Start();
+            MediaPlayer player = MediaPlayer.Create(this, Resource.Raw.success);
+            player.Completion += (s, e) => player.Release();
+            player.Start();
         }
 
         public IList<ContainerTypeEntity> GetContainerTypes() => ContainerTypes;

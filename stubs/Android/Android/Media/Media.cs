@@ -37,7 +37,10 @@ namespace Android.Media
     public class MediaPlayer : Java.Lang.Object
     {
         public static MediaPlayer Create(Context context, int resid) => new MediaPlayer();
-        public void Start() { }
+        public event EventHandler Completion;
+        // The stand-in plays no sound: it completes at once.
+        public void Start() => Completion?.Invoke(this, EventArgs.Empty);
+        public void Release() { }
     }
 
     public class Ringtone : Java.Lang.Object
