@@ -142,8 +142,10 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Fragments
 		{
 			if (buttonTag == OkButtonTag)
 			{
-				// Error is only set by the TextChanged handler, so a field never typed in has no
-				// error and is accepted as is.
+				// The TextChanged handler never runs for a field never typed in, so a blank field
+				// gets the required-field error here.
+				if (string.IsNullOrWhiteSpace(barcode.Text))
+					barcode.Error = ParentContext.Resources.GetString(Resource.String.required_field);
 				if (barcode.Error == null)
 				{
 					DataContext.BarcodeEntered?.Invoke(barcode.Text);
