@@ -34,9 +34,9 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Fragments
 			// Bounds are stored as ints and compared against decimal values.
 			dialog.MinValue = 0;
 			dialog.MaxValue = 100000;
-			// Formatted to one decimal with the current culture, while later parsing uses en-US;
+			// Formatted to one decimal with en-US, matching the later parsing;
 			// e.g. 12.5 becomes "12.5".
-			dialog.OriginalWeight = item.Weight.ToString("0.0");
+			dialog.OriginalWeight = item.Weight.ToString("0.0", CultureInfo.GetCultureInfo("en-US"));
 			dialog.Description = description;
 
 			return dialog;
@@ -118,7 +118,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Fragments
 							{
 								// Weight is the last valid value; unparsable text is replaced with
 								// it below.
-								Weight = decimalValue.ToString("0.0");
+								Weight = decimalValue.ToString("0.0", CultureInfo.GetCultureInfo("en-US"));
 
 								// At or past a bound the matching step button is disabled, e.g.
 								// 100000.0 disables +1.
@@ -181,8 +181,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Fragments
 					w = Weight;
 				}
 
-				// Parsed with the current culture, unlike the en-US parsing elsewhere.
-				DataContext.WeightEntered?.Invoke(decimal.Parse(w));
+				// Parsed with en-US, like the parsing elsewhere.
+				DataContext.WeightEntered?.Invoke(decimal.Parse(w, CultureInfo.GetCultureInfo("en-US")));
 
 				HideKeyboard(view);
 
@@ -223,7 +223,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Fragments
 				if (decimalValue > MaxValue)
 					weight.Text = Weight;
 				else
-					weight.Text = decimalValue.ToString("0.0");
+					weight.Text = decimalValue.ToString("0.0", CultureInfo.GetCultureInfo("en-US"));
 			}
 		}
 
@@ -244,7 +244,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Fragments
 				if (decimalValue < MinValue)
 					weight.Text = Weight;
 				else
-					weight.Text = decimalValue.ToString("0.0");
+					weight.Text = decimalValue.ToString("0.0", CultureInfo.GetCultureInfo("en-US"));
 			}
 		}
 	}
