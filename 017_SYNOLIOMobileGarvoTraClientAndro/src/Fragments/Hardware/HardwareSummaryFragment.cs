@@ -86,7 +86,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Fragments.Hardware
                     this.defaultUOM = defaultUOM;
 
                     // Set the UI property for whether the calvaria section is enabled or not
-                    llWakeUpWeighingSystem.Visibility = hardwareLiftEventStatisticSummary.WakeUpCalvariaEnabled.ToVisibility();
+                    Activity.RunOnUiThread(() => llWakeUpWeighingSystem.Visibility = hardwareLiftEventStatisticSummary.WakeUpCalvariaEnabled.ToVisibility());
                     
                     FillStatistics();
                 }
