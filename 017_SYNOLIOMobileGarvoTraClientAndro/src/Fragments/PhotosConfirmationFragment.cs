@@ -346,19 +346,25 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Fragments
         /// <summary>
         /// Jumps to the last photo, so a new one is shown after it is taken.
         /// </summary>
-        private void RefreshScreen()
+        private async void RefreshScreen()
         {
-            this.RefreshPhotos();
-            this.RefreshHeaderText();
-            // This runs before the async reload has finished, so the position and header may use
-            // the old list; with none it passes -1.
+            await this.LoadPhotos();
+            // This runs after the reload has finished; with no photos it passes -1.
             this.SetViewPagerPossition(this.photos.Count - 1);
+            this.RefreshHeaderText();
         }
 
         /// <summary>
         /// Async void so the constructor can start it; callers go on before the photos are loaded.
         /// </summary>
         private async void RefreshPhotos()
+        {
+            await this.LoadPhotos();
+            this.SetComponentsVisibility();
+            this.RefreshHeaderText();
+        }
+
+        private async Task LoadPhotos()
         {
             this.photos = await this.routeVisitConfirmationService.GetPhotos();
 
