@@ -227,7 +227,10 @@ namespace GarvoTra.Client.Android
                     this.TextView.SetTextColor(Resources.GetColor(value ? Resource.Color.SYNOLIO_GREEN : Resource.Color.LIGHT_GREEN, null));
                     // Writes the state back to the TabItem so that it survives when the headers
                     // are rebuilt from Tabs.
-                    this.TabItem.IsSelected = value;
+                    if (this.TabItem != null)
+                    {
+                        this.TabItem.IsSelected = value;
+                    }
                 }
             }
         }
@@ -283,8 +286,8 @@ namespace GarvoTra.Client.Android
             this.TextView.SetTextAppearance(this.Context, Resource.Style.TabComponentView);
             this.TextView.SetTextColor(Resources.GetColor((this.TabItem?.IsSelected ?? false) ? Resource.Color.SYNOLIO_GREEN : Resource.Color.LIGHT_GREEN, null));
 
-            var selectedParams = new LayoutParams(LayoutParams.MatchParent, (int)(Math.Round(this.Context.ToDp(2))));
-            ((selectedParams as MarginLayoutParams)).SetMargins(0, (int)(Math.Round(this.Context.ToDp(3))), 0, 0);
+            var selectedParams = new LayoutParams(LayoutParams.MatchParent, (int)(Math.Round(this.Context.ToPx(2))));
+            ((selectedParams as MarginLayoutParams)).SetMargins(0, (int)(Math.Round(this.Context.ToPx(3))), 0, 0);
             this.SelectedIndicator = new global::Android.Views.View(this.Context)
             {
                 LayoutParameters = selectedParams,
