@@ -31,13 +31,13 @@ public class GarvoTraPermissionsView : AppPermissionsView
             permissions.Add(global::Android.Manifest.Permission.AccessBackgroundLocation);
         }
         // WriteExternalStorage is asked for only below API 33; the Bluetooth runtime permissions
-        // below are requested from 33 on.
+        // below are requested from 31 on.
         if ((int)Build.VERSION.SdkInt < 33)
         {
             permissions.Add(global::Android.Manifest.Permission.WriteExternalStorage);
         }
         
-        if ((int)Build.VERSION.SdkInt >= 33)
+        if ((int)Build.VERSION.SdkInt >= 31)
         {
             permissions.Add(global::Android.Manifest.Permission.BluetoothConnect);
             permissions.Add(global::Android.Manifest.Permission.BluetoothScan);
