@@ -180,13 +180,12 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
                                 {
                                     if (previousEnterEvents[eventMetadata.Id].DwellTimestamp.HasValue)
                                     {
-                                        // An exit only counts after a confirmed dwell. An exit
-                                        // with only an enter leaves the cache entry in place.
+                                        // An exit only counts after a confirmed dwell.
                                         CreateEvent(eventMetadata, eventType, location, DateTime.UtcNow);
-                                        // The entry is removed only after a dwell and an exit,
-                                        // which resets this geofence for its next visit.
-                                        previousEnterEvents.Remove(eventMetadata.Id);
                                     }
+                                    // The entry is removed on any exit, which resets this
+                                    // geofence for its next visit.
+                                    previousEnterEvents.Remove(eventMetadata.Id);
                                 }
                                 else
                                 {
@@ -346,13 +345,12 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 
                     if (metadata.GeofenceEventType == GeofenceEventType.Dwell)
                     {
-                        // This throws if no route matches the job's RouteId, because route would
-                        // be null here.
-                        OnCustomerSiteDwell(routeJob, routeJobTripStarted, routeJobNotTripButStarted, route.TimeTracking != 0, eventService);
+                        // If no route matches the job's RouteId, time tracking is treated as off.
+                        OnCustomerSiteDwell(routeJob, routeJobTripStarted, routeJobNotTripButStarted, route != null && route.TimeTracking != 0, eventService);
                     }
                     else if (metadata.GeofenceEventType == GeofenceEventType.Exit)
                     {
-                        OnCustomerSiteExit(routeJob, routeJobTripStarted, routeJobNotTripButStarted, route.TimeTracking != 0, eventService);
+                        OnCustomerSiteExit(routeJob, routeJobTripStarted, routeJobNotTripButStarted, route != null && route.TimeTracking != 0, eventService);
                     }
                 }));
             }
