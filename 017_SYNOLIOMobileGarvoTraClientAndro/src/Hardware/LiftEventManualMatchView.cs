@@ -328,15 +328,20 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Hardware
             {
                 // Check which to check, last match visit or the visit in the list.
                 if(visit != null &&
-                    (IsLastCompletedVisitSelected || (ViewModel.Route.LastCompletedRouteVisit != null && visit.RouteVisitId == ViewModel.Route.LastCompletedRouteVisit?.RouteVisitId))){
+                    (ViewModel.Route.LastCompletedRouteVisit != null && visit.RouteVisitId == ViewModel.Route.LastCompletedRouteVisit?.RouteVisitId)){
                     //Select the last completed visit.
-                    SelectLastCompletedVisit();
+                    lastMatchedVisitLayout.SetBackgroundResource(Resource.Drawable.cutom_btn_radius_selected);
+                    FindViewById<ListView>(Resource.Id.routeVisits).ClearChoices();
+                    FindViewById<ListView>(Resource.Id.routeVisits).RequestLayout();
+                    IsLastCompletedVisitSelected = true;
                     return;
                 }
 
 
                 if(visit != null)
                 {
+                    IsLastCompletedVisitSelected = false;
+                    lastMatchedVisitLayout.SetBackgroundResource(Resource.Drawable.cutom_btn_radius);
                     var visitView = FindViewById<ListView>(Resource.Id.routeVisits);
                     var availableVisitsAdapter = visitView.Adapter as RouteVisitMatchListAdapter;
                     if (availableVisitsAdapter != null)
