@@ -94,11 +94,11 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
         private void SelectSingleLineHelper()
         {
             // Select a line the listview if there is only 1
-            if (ViewModel.FilteredHelpers.Count == 1 || ViewModel.SelectedHelper == null)
+            if (ViewModel.FilteredHelpers.Count == 1)
             {
                 // Simulates a tap on the first row so the ItemClick binding sets SelectedHelper
-                // exactly as a real tap would. With no selection and several rows this still picks
-                // row 0. On an empty list row 0 does not exist and the click does nothing useful.
+                // exactly as a real tap would. Lists with several rows or none are left for the
+                // user to choose from.
                 helperList.PerformItemClick(helperList, 0, helperList.GetItemIdAtPosition(0));
             }
         }
