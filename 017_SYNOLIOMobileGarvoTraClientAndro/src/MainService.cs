@@ -22,6 +22,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
         private const string NOTIFICATION_CHANNEL_ID = "1000";
         private const string NOTIFICATION_CHANNEL_NAME = "synolio_mobile_service_notification";
         private const string LogTag = "SYNOLIO.Mobile.GarvoTra.Client.Android";
+        private System.Timers.Timer autoStartTimer;
 
         public static Intent GetIntent(Context context)
         {
@@ -47,7 +48,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 
         /// <summary>
         /// Sticky makes Android recreate the service after it is killed. Every start command runs
-        /// Service_OnStart again, so each restart adds another timer.
+        /// Service_OnStart again, so each restart replaces the previous timer.
         /// </summary>
         public override StartCommandResult OnStartCommand(Intent intent, StartCommandFlags flags, int startId)
         {
@@ -113,7 +114,10 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
             var autoStartupEnabled = true;
             // The timer first fires after 10 seconds, then uses the configured timeout once
             // configuration is available.
+            this.autoStartTimer?.Stop();
+            this.autoStartTimer?.Dispose();
             var countdownTimer = new System.Timers.Timer();
+            this.autoStartTimer = countdownTimer;
             countdownTimer.Interval = 10000;
             countdownTimer.Elapsed += (s, e) =>
             {
