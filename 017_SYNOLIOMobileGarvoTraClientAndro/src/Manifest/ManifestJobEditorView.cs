@@ -27,6 +27,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Manifest
         private const string TABNAME_MANIFEST = "manifest";
 
         List<char> _scannerKeyBuffer = new List<char>();
+        readonly object _scannerKeyLock = new object();
+        Thread _scannerKeyboardThread;
         bool _killScannerKeyboardThread = false;
         DateTime? _lastScannerKeyEvent = null;
         protected bool IsManifestRequired = false;
@@ -72,6 +74,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Manifest
             {
                 IsBackground = true
             };
+            _scannerKeyboardThread = thread;
             thread.Start();
         }
 
@@ -131,7 +134,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Manifest
         public void OnClick(AndroidView v)
         {
             // A view that has already handled a tap is ignored, so a double tap cannot edit or
-            // delete twice; it is not set clickable again here.
+            // delete twice; a delete button is clickable again once its confirmation dialog is shown.
             if (!v.Clickable)
                 return;
 
@@ -149,6 +152,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Manifest
             else if (v.Id == Resource.Id.joe_row_delete)
             {
                 DeleteConfirmation(manifestLabel);
+                v.Clickable = true;
             }
         }
 
@@ -231,8 +235,17 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Manifest
                 // second, or an empty buffer all mean there is nothing to send.
                 if (_lastScannerKeyEvent != null && _lastScannerKeyEvent.Value < DateTime.UtcNow.AddSeconds(-1) && _scannerKeyBuffer.Count > 0)
                 {
+                    List<char> keys;
+                    lock (_scannerKeyLock)
+                    {
+                        keys = _scannerKeyBuffer;
+                        // Clearing the timestamp and starting a new buffer makes the next key begin a
+                        // new barcode.
+                        _lastScannerKeyEvent = null;
+                        _scannerKeyBuffer = new List<char>();
+                    }
                     StringBuilder sb = new StringBuilder();
-                    foreach (var c in _scannerKeyBuffer)
+                    foreach (var c in keys)
                     {
                         sb.AppendFormat("{0}", c);
                     }
@@ -252,10 +265,6 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Manifest
                         // scan.
                         BarcodeScanComplete(barcode, false);
                     }
-                    // Clearing the timestamp and starting a new buffer makes the next key begin a
-                    // new barcode.
-                    _lastScannerKeyEvent = null;
-                    _scannerKeyBuffer = new List<char>();
                 }
                 // The sleep also sets how quickly the loop notices the stop flag, at most about
                 // 500 ms after OnStop.
@@ -268,22 +277,36 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Manifest
             // Keys are read as if NumLock were on so a scanner's numeric keys give digits; keys
             // without a character give '\0'.
             char pressedKey = (char)e.GetUnicodeChar(MetaKeyStates.NumLockOn);
-            if (pressedKey != '\0')
+            lock (_scannerKeyLock)
             {
-                _scannerKeyBuffer.Add(pressedKey);
+                if (pressedKey != '\0')
+                {
+                    _scannerKeyBuffer.Add(pressedKey);
+                }
+                // The timestamp is refreshed for every key, including ones not buffered, so any key
+                // activity delays sending the current read.
+                _lastScannerKeyEvent = DateTime.UtcNow;
             }
-            // The timestamp is refreshed for every key, including ones not buffered, so any key
-            // activity delays sending the current read.
-            _lastScannerKeyEvent = DateTime.UtcNow;
             return base.OnKeyDown(keyCode, e);
         }
 
         protected override void OnStop()
         {
             // Ends the keyboard scanner loop at its next poll; the flag is reset to false when the
-            // thread is started in OnCreateActivity.
+            // thread is started in OnCreateActivity or OnRestart.
             _killScannerKeyboardThread = true;
             base.OnStop();
+        }
+
+        protected override void OnRestart()
+        {
+            base.OnRestart();
+            _killScannerKeyboardThread = false;
+            if (_scannerKeyboardThread == null || !_scannerKeyboardThread.IsAlive)
+            {
+                _scannerKeyboardThread = new Thread(BarcodeScannerKeyboardThread) { IsBackground = true };
+                _scannerKeyboardThread.Start();
+            }
         }
 
         protected void DeleteConfirmation(ManifestLabelEntity manifestLabel)
