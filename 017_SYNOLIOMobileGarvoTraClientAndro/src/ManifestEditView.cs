@@ -74,7 +74,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
                 manifestLabel.ContainerType = containerType.Description;
                 manifestLabel.ManifestContainerTypeCode = manifestContainerType.Code;
                 manifestLabel.TrackingQuantity = GetTrackingQuantity();
-                manifestLabel.UnitOfMeasurement = GetUnitOfMeasure();
+                var unitOfMeasure = GetUnitOfMeasure();
+                manifestLabel.UnitOfMeasurement = ReferenceEquals(unitOfMeasure, unitsOfMeasure.FirstOrDefault()) ? null : unitOfMeasure;
 
                 // Passed through with the label so the Save handler decides what "check all"
                 // means.

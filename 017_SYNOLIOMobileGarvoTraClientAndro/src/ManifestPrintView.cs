@@ -206,7 +206,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
                 Code = string.Empty
             };
             // The caller's list is changed in place with a blank Weight/Other entry at index 0;
-            // GetUnitOfMeasure at position 0 returns this placeholder, not null.
+            // GetUnitOfMeasure at position 0 returns null, not this placeholder.
             unitsOfMeasure.Insert(0, emptyUnitOfMeasurement);
 
             this.unitsOfMeasure = unitsOfMeasure;
@@ -262,7 +262,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
         {
             var list = FindViewById<Spinner>(Resource.Id.ManifestPrintView_UnitOfMeasure);
             var selectedIndex = list.SelectedItemPosition;
-            if (selectedIndex >= 0 && selectedIndex < unitsOfMeasure.Count)
+            if (selectedIndex > 0 && selectedIndex < unitsOfMeasure.Count)
             {
                 var item = unitsOfMeasure[selectedIndex];
                 return item;
