@@ -106,7 +106,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.MapEntity
                         switch (flag.Level)
                         {
                             case FlagLevel.Orange:
-                                MarkerOptions.Color = MapColor.AppColorMapBlue;
+                                MarkerOptions.Color = MapColor.Orange;
                                 break;
                             case FlagLevel.Red:
                                 MarkerOptions.Color = MapColor.Red;
