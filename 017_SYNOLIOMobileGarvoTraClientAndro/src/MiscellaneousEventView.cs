@@ -154,6 +154,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
             EditText timedEventText = FindViewById<EditText>(Resource.Id.timed_event_description_box);
             timedEventText.TextChanged += (s, e) =>
                 {
+                    hasChanged = true;
                     (TimedEvent as MiscTimeSinkEntity).Description = e.Text.ToString();
                 };
 
