@@ -140,7 +140,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
                 _vehicleMarker.MapCoordinate = _currentPosition;
                 RefreshVehicleMarker();
 
-                if (_trackingEnabled)
+                if (_trackingEnabled && _mapHelper != null && _mapHelper.IsMapReady)
                 {
                     RefreshCamera(false);
                 }
