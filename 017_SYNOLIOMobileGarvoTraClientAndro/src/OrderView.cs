@@ -39,15 +39,12 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
             Title = Resources.GetString(Resource.String.title_view_order);
 
             var datePicker = FindViewById<TextView>(Resource.Id.view_order_process_from);
-            // The picker opens only when a date was supplied through SetProcessFrom. When none is
-            // shown, today's date is only a display value.
+            // The picker opens on the date supplied through SetProcessFrom, or on today's date
+            // when none was supplied.
             datePicker.Click += (s, e) =>
             {
-                if (_processFrom.HasValue)
-                {
-                    var frag = new DatePickerFragment(_processFrom.Value, datePicker);
-                    frag.Show(SupportFragmentManager, DateFragmentTag);
-                }
+                var frag = new DatePickerFragment(_processFrom ?? DateTime.Now, datePicker);
+                frag.Show(SupportFragmentManager, DateFragmentTag);
             };
 
             FindViewById<Spinner>(Resource.Id.view_order_service_agreement).ItemSelected += (s, e) =>
