@@ -27,6 +27,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
         Button zeroButton;
         EditText quantityText;
         TextView errorText;
+        EventHandler<TextChangedEventArgs> quantityTextChangedHandler;
         public override IRouteJobContext DataContext => ( IRouteJobContext ) ParentFragment.Activity;
 
         public override void DoPageBackSpecificOperations()
@@ -180,9 +181,11 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 
             if ( View != null && routeJob != null )
             {
-                // This handler is attached every time Refresh runs, including on each OnResume, so
-                // earlier copies stay attached and run again on later edits.
-                quantityText.TextChanged += (s, e) =>
+                // Refresh runs on each OnResume, so the previously attached handler is detached
+                // before the new one is attached.
+                if (quantityTextChangedHandler != null)
+                    quantityText.TextChanged -= quantityTextChangedHandler;
+                quantityTextChangedHandler = (s, e) =>
                 {
                     // Removes only the last character when the text contains a non-digit. This
                     // covers a single typed character but not a multi-character paste.
@@ -217,6 +220,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 
                     RefreshButtons();
                 };
+                quantityText.TextChanged += quantityTextChangedHandler;
 
                 // Picks which container work item to describe: replenishment uses Destination,
                 // removal uses Source, and every other job type uses Service.
