@@ -62,7 +62,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 			otherView.Text = item.CustomerSiteName;
 
             // Only route visits fill the quantity and address fields; for other item types a
-            // recycled row keeps whatever text it had before.
+            // recycled row has them cleared.
             if (item.WorkItemType == WorkItemType.RouteVisit)
             {
 				var routeView = item as RouteVisitEntity;
@@ -73,6 +73,11 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 
 				var tvAddress = convertView.FindViewById<global::Android.Widget.TextView>(Resource.Id.IRejecttvAddressBlockLines);
 				tvAddress.Text = routeView.AddressBlockOne;
+			}
+			else
+			{
+				convertView.FindViewById<global::Android.Widget.TextView>(Resource.Id.IRejecttvQuantity).Text = string.Empty;
+				convertView.FindViewById<global::Android.Widget.TextView>(Resource.Id.IRejecttvAddressBlockLines).Text = string.Empty;
 			}
 
             return convertView;
