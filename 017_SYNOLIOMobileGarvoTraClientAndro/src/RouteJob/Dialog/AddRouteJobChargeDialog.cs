@@ -72,7 +72,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Dialog
                 Names[index] = entities[index].Name;
                 // The decimal is stored as a string because the bundle has no decimal array;
                 // GetData converts it back.
-                ExpectedQty[index] = entities[index].ExpectedQuantity.ToString(); ;
+                ExpectedQty[index] = entities[index].ExpectedQuantity.ToString(System.Globalization.CultureInfo.GetCultureInfo("en-US")); ;
                 Expected[index] = entities[index].IsExpected;
                 charges.Add(entities[index]);
             }
@@ -179,7 +179,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Dialog
                 // When a filter was saved, the first QueryTextChange event does not filter.
                 // Instead it puts the saved text back with SetQuery, and that raises the event
                 // again, which then filters.
-                var isInitialTigger = string.IsNullOrEmpty(FilteredText);
+                var isInitialTigger = !string.IsNullOrEmpty(FilteredText);
                 var searchView = view.FindViewById<global::Android.Widget.SearchView>(Resource.Id.charge_search);
                 searchView.QueryTextChange += (s, e) =>
                 {
@@ -189,6 +189,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Dialog
                         // Filtering is a lowercase substring match over all charges, sorted by
                         // name in the same order as the first unfiltered list.
                         filteredCharges = charges.Where(n => n.Name.ToLower().Contains(FilteredText)).OrderBy(o => o.Name).ToList();
+                        list.ClearChoices();
                         adapter.SetItems(filteredCharges.ToList());
                     }
                     else
