@@ -116,7 +116,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Dialog
                         // rolled back to the last good value, which re-raises TextChanged with
                         // valid text.
                         if (decimal.TryParse(e.Text.ToString(), NumberStyles.Any, CultureInfo.GetCultureInfo("en-US"), out val))
-                            Actual = val.ToString();
+                            Actual = val.ToString(CultureInfo.GetCultureInfo("en-US"));
                         else
                             actualQuantity.Text = Actual.ToString();
                     }
@@ -137,7 +137,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Dialog
                         {
                             // Decrement stops at zero: 0.5 stays 0.5, while 3 becomes 2.
                             if (val >= 1)
-                                actualQuantity.Text = (val - 1).ToString();
+                                actualQuantity.Text = (val - 1).ToString(CultureInfo.GetCultureInfo("en-US"));
                         }
                         else // actual is negative-sign or nothing so it needs to default to 0.
                         {
@@ -152,7 +152,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Dialog
                     plusOne.Click += (s, e) =>
                     {
                         if (decimal.TryParse(Actual, NumberStyles.Any, CultureInfo.GetCultureInfo("en-US"), out var val))
-                            actualQuantity.Text = (val + 1).ToString();
+                            actualQuantity.Text = (val + 1).ToString(CultureInfo.GetCultureInfo("en-US"));
                         else // actual is negative-sign or nothing so it needs to default to positive.
                             actualQuantity.Text = "1"; 
                     };
@@ -173,7 +173,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Dialog
                     plusTwo.Click += (s, e) =>
                     {
                         if (decimal.TryParse(Actual, NumberStyles.Any, CultureInfo.GetCultureInfo("en-US"), out var val))
-                            actualQuantity.Text = (val + 2).ToString();
+                            actualQuantity.Text = (val + 2).ToString(CultureInfo.GetCultureInfo("en-US"));
                         else // actual is negative-sign or nothing so it needs to default to positive.
                             actualQuantity.Text = "2";
 
@@ -186,7 +186,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Dialog
                     plusFive.Click += (s, e) =>
                     {
                         if (decimal.TryParse(Actual, NumberStyles.Any, CultureInfo.GetCultureInfo("en-US"), out var val))
-                            actualQuantity.Text = (val + 5).ToString();
+                            actualQuantity.Text = (val + 5).ToString(CultureInfo.GetCultureInfo("en-US"));
                         else // actual is negative-sign or nothing so it needs to default to positive.
                             actualQuantity.Text = "5";
 
@@ -199,7 +199,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Dialog
                     plusTen.Click += (s, e) =>
                     {
                         if (decimal.TryParse(Actual, NumberStyles.Any, CultureInfo.GetCultureInfo("en-US"), out var val))
-                            actualQuantity.Text = (val + 10).ToString();
+                            actualQuantity.Text = (val + 10).ToString(CultureInfo.GetCultureInfo("en-US"));
                         else // actual is negative-sign or nothing so it needs to default to positive.
                             actualQuantity.Text = "10";
 
@@ -243,7 +243,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Dialog
             result.Planned = consumable.Planned.ToString();
             // With no actual recorded yet the editor starts from the planned quantity, e.g.
             // planned 4 and no actual shows 4.
-            result.Actual = (consumable.Actual.HasValue) ? consumable.Actual.ToString() : consumable.Planned.ToString();
+            result.Actual = (consumable.Actual.HasValue) ? Convert.ToString(consumable.Actual, CultureInfo.GetCultureInfo("en-US")) : Convert.ToString(consumable.Planned, CultureInfo.GetCultureInfo("en-US"));
 
             return result;
         }
