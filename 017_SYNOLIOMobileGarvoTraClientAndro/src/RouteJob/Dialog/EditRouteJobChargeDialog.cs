@@ -100,7 +100,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Dialog
             result.IsExpected = charge.IsExpected;
             result.ExpectedQuantity = charge.ExpectedQuantity.ToString();
             // With no actual recorded the editor starts at the expected quantity.
-            result.ActualQuantity = (charge.ActualQuantity.HasValue) ? charge.ActualQuantity.Value.ToString() : charge.ExpectedQuantity.ToString();
+            result.ActualQuantity = (charge.ActualQuantity.HasValue) ? charge.ActualQuantity.Value.ToString(CultureInfo.GetCultureInfo("en-US")) : charge.ExpectedQuantity.ToString(CultureInfo.GetCultureInfo("en-US"));
 
             return result;
         }
@@ -165,7 +165,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Dialog
                         // en-US parsing regardless of device locale; invalid text reverts to the
                         // last stored value.
                         if (decimal.TryParse(e.Text.ToString(), NumberStyles.Any, CultureInfo.GetCultureInfo("en-US"), out val))
-                            ActualQuantity = val.ToString();
+                            ActualQuantity = val.ToString(CultureInfo.GetCultureInfo("en-US"));
                         else
                             quantity.Text = ActualQuantity;
                     }
