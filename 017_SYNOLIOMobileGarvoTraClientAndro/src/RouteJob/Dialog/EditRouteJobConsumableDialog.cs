@@ -101,7 +101,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Dialog
                         // en-US parsing regardless of device locale; unparseable text is reverted,
                         // which fires TextChanged again with valid text.
                         if (decimal.TryParse(e.Text.ToString(), NumberStyles.Any, CultureInfo.GetCultureInfo("en-US"), out val))
-                            ActualQuantity = val.ToString();
+                            ActualQuantity = val.ToString(CultureInfo.GetCultureInfo("en-US"));
                         else
                             actualQuantity.Text = ActualQuantity.ToString();
                     }
@@ -122,7 +122,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Dialog
                         {
                             // Decrement never goes below zero: 0.5 stays 0.5, 2 becomes 1.
                             if (val >= 1)
-                                actualQuantity.Text = (val - 1).ToString();
+                                actualQuantity.Text = (val - 1).ToString(CultureInfo.GetCultureInfo("en-US"));
                         }
                         else // actual is negative-sign or nothing so it needs to default to 0.
                         {
@@ -137,7 +137,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Dialog
                     plusOne.Click += (s, e) =>
                     {
                         if (decimal.TryParse(ActualQuantity, NumberStyles.Any, CultureInfo.GetCultureInfo("en-US"), out var val))
-                            actualQuantity.Text = (val + 1).ToString();
+                            actualQuantity.Text = (val + 1).ToString(CultureInfo.GetCultureInfo("en-US"));
                         else // actual is negative-sign or nothing so it needs to default to positive.
                             actualQuantity.Text = "1";  
                     };
@@ -158,7 +158,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Dialog
                     plusTwo.Click += (s, e) =>
                     {
                         if (decimal.TryParse(ActualQuantity, NumberStyles.Any, CultureInfo.GetCultureInfo("en-US"), out var val))
-                            actualQuantity.Text = (val + 2).ToString();
+                            actualQuantity.Text = (val + 2).ToString(CultureInfo.GetCultureInfo("en-US"));
                         else // actual is negative-sign or nothing so it needs to default to positive.
                             actualQuantity.Text = "2";
 
@@ -171,7 +171,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Dialog
                     plusFive.Click += (s, e) =>
                     {
                         if (decimal.TryParse(ActualQuantity, NumberStyles.Any, CultureInfo.GetCultureInfo("en-US"), out var val))
-                            actualQuantity.Text = (val + 5).ToString();
+                            actualQuantity.Text = (val + 5).ToString(CultureInfo.GetCultureInfo("en-US"));
                         else // actual is negative-sign or nothing so it needs to default to positive.
                             actualQuantity.Text = "5";
 
@@ -184,7 +184,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Dialog
                     plusTen.Click += (s, e) =>
                     {
                         if (decimal.TryParse(ActualQuantity, NumberStyles.Any, CultureInfo.GetCultureInfo("en-US"), out var val))
-                            actualQuantity.Text = (val + 10).ToString();
+                            actualQuantity.Text = (val + 10).ToString(CultureInfo.GetCultureInfo("en-US"));
                         else // actual is negative-sign or nothing so it needs to default to positive.
                             actualQuantity.Text = "10";
 
@@ -225,7 +225,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Dialog
             result.Name = consumable.Name;
             result.ExpectedQuantity = consumable.ExpectedQuantity.ToString();
             // Without a recorded actual the editor starts at the expected quantity.
-            result.ActualQuantity = (consumable.ActualQuantity.HasValue) ? consumable.ActualQuantity.ToString() : consumable.ExpectedQuantity.ToString();
+            result.ActualQuantity = (consumable.ActualQuantity.HasValue) ? consumable.ActualQuantity.Value.ToString(CultureInfo.GetCultureInfo("en-US")) : consumable.ExpectedQuantity.ToString(CultureInfo.GetCultureInfo("en-US"));
 
             return result;
         }
