@@ -40,8 +40,8 @@ public class RouteJobReclassifyDialog : MobileDialogFragment, MobileDialogFragme
     private const string OkButtonTag = "BUTTON_OK";
     private const string StateKey = "RouteJobReclassifyDialog_State";
     /// <summary>
-    /// Only Delivery and Pickup get a description. For any other type JobDescriptions stays null,
-    /// and OnCreateContentView would fail when it concatenates that null array.
+    /// Delivery and Pickup get a localized description. Any other type is described by its name,
+    /// so JobDescriptions is never null when OnCreateContentView concatenates it.
     /// </summary>
     public static RouteJobReclassifyDialog NewInstance(Activity context, JobType jobType)
     {
@@ -67,6 +67,10 @@ public class RouteJobReclassifyDialog : MobileDialogFragment, MobileDialogFragme
                 {
                     context.Resources.GetString(Resource.String.Job_Type_Pickup)
                 };
+                break;
+
+            default:
+                dialog.JobDescriptions = new[] { jobType.ToString() };
                 break;
         }
 
