@@ -138,7 +138,10 @@ public class RouteJobTimeOffDialog : MobileDialogFragment, MobileDialogFragment.
                         if (((TimeActualValue.Value.AddMinutes(-1) >= TimeOnValue)))
                             timeActualValue.Text = TimeActualValue.Value.AddMinutes(-1).ToShortTimeString();
                         else
+                        {
                             timeActualValue.Text = TimeOnValue.Value.ToShortTimeString();
+                            TimeActualValue = TimeOnValue;
+                        }
                         Refresh();
                     };
                 }
@@ -151,7 +154,10 @@ public class RouteJobTimeOffDialog : MobileDialogFragment, MobileDialogFragment.
                         if (((TimeActualValue.Value.AddMinutes(-5) >= TimeOnValue)))
                             timeActualValue.Text = TimeActualValue.Value.AddMinutes(-5).ToShortTimeString();
                         else
+                        {
                             timeActualValue.Text = TimeOnValue.Value.ToShortTimeString();
+                            TimeActualValue = TimeOnValue;
+                        }
                         Refresh();
                     };
                 }
@@ -164,7 +170,10 @@ public class RouteJobTimeOffDialog : MobileDialogFragment, MobileDialogFragment.
                         if (((TimeActualValue.Value.AddMinutes(-10) >= TimeOnValue)))
                             timeActualValue.Text = TimeActualValue.Value.AddMinutes(-10).ToShortTimeString();
                         else
+                        {
                             timeActualValue.Text = TimeOnValue.Value.ToShortTimeString();
+                            TimeActualValue = TimeOnValue;
+                        }
                         Refresh();
                     };
                 }
