@@ -177,5 +177,25 @@ namespace GarvoTra.Tests
                 Assert.Contains("<OwnerTypeName>RouteVisitEntity</OwnerTypeName>", uploads);
             }
         }
+
+        [Fact]
+        public void DriverStepsTheTimeOnBackPastMidnightAndTheJobKeepsThePreviousDay()
+        {
+            using (var server = ServerStandIn.WithTestData("RouteJobs/SYNOLIO.Mobile.GarvoTra.Entity.SystemConfigurationEntity.xml"))
+            {
+                var yesterday = DateTime.Now.AddDays(-1);
+                AndroidHost.Run(AndroidHost.ToHomeScreen(server.Url).Concat(new[]
+                {
+                    "tap routeListView 0", "wait 10", "tap Open", "wait 5", "tap bottom_order_details_next_button", "wait 2",
+                    "tap signaturePadView", "type editTextPrintedName Jane Baker", "tap button_routejob_details_next", "wait 2", "button positive",
+                    "tap timeonsite", "wait 2", "type editText_routejob_time 00:05", "tap button_time_minus_ten", "tap Save", "wait 2",
+                    "tap productivityCompleteButton", "wait 2",
+                    "tap signaturePadView", "tap button_routejob_details_next", "wait 3",
+                    "tap button_complete", "wait 5", "menu action_sync", "wait 15", "quit"
+                }).ToArray());
+
+                Assert.Contains($"<StartTime>{yesterday:yyyy-MM-dd}T23:55:00", server.Uploads);
+            }
+        }
     }
 }

@@ -96,25 +96,29 @@ public class RouteJobTimeOffDialog : MobileDialogFragment, MobileDialogFragment.
             if (timeActualValue is not null)
             {
                 // Only the short time is shown. Parsing the text back gives that time on the
-                // current date, with seconds dropped.
+                // stored date, with seconds dropped.
                 timeActualValue.Text = TimeActualValue.Value.ToShortTimeString();
                 timeActualValue.TextChanged += (s, e) =>
                 {
                     if (e.Text.ToString() != string.Empty)
                     {
                         var newDate = DateTime.Now;
-                        // Text that does not parse is reset to the last valid value. That reset
-                        // fires TextChanged again, this time with parsable text.
+                        // Text that does not parse is kept while the user types; the field shows
+                        // the last valid value again when it loses focus.
                         if (DateTime.TryParse(e.Text.ToString(), out newDate))
                         {
-                            TimeActualValue = newDate;
+                            TimeActualValue = TimeActualValue.Value.Date + newDate.TimeOfDay;
                         }
-                        else
-                            timeActualValue.Text = TimeActualValue.Value.ToShortTimeString();
                     }
                     // Runs on every change, including empty text, so the button states and the
                     // error follow the text.
                     Refresh();
+                };
+
+                timeActualValue.FocusChange += (s, e) =>
+                {
+                    if (!e.HasFocus && timeActualValue.Text != string.Empty && !DateTime.TryParse(timeActualValue.Text, out _))
+                        timeActualValue.Text = TimeActualValue.Value.ToShortTimeString();
                 };
 
                 reload = view.FindViewById<ImageButton>(Resource.Id.reload_image);
@@ -123,6 +127,7 @@ public class RouteJobTimeOffDialog : MobileDialogFragment, MobileDialogFragment.
                     reload.Click += (s, e) =>
                     {
                         // Restores the finish time the dialog was opened with.
+                        TimeActualValue = TimeOriginalValue;
                         timeActualValue.Text = TimeOriginalValue.Value.ToShortTimeString();
                         Refresh();
                     };
@@ -136,7 +141,10 @@ public class RouteJobTimeOffDialog : MobileDialogFragment, MobileDialogFragment.
                         // Clamps at the start time. For example, with start 10:03 and finish
                         // 10:05, minus 5 gives 10:03, not 10:00.
                         if (((TimeActualValue.Value.AddMinutes(-1) >= TimeOnValue)))
-                            timeActualValue.Text = TimeActualValue.Value.AddMinutes(-1).ToShortTimeString();
+                        {
+                            TimeActualValue = TimeActualValue.Value.AddMinutes(-1);
+                            timeActualValue.Text = TimeActualValue.Value.ToShortTimeString();
+                        }
                         else
                         {
                             timeActualValue.Text = TimeOnValue.Value.ToShortTimeString();
@@ -152,7 +160,10 @@ public class RouteJobTimeOffDialog : MobileDialogFragment, MobileDialogFragment.
                     subtract5.Click += (s, e) =>
                     {
                         if (((TimeActualValue.Value.AddMinutes(-5) >= TimeOnValue)))
-                            timeActualValue.Text = TimeActualValue.Value.AddMinutes(-5).ToShortTimeString();
+                        {
+                            TimeActualValue = TimeActualValue.Value.AddMinutes(-5);
+                            timeActualValue.Text = TimeActualValue.Value.ToShortTimeString();
+                        }
                         else
                         {
                             timeActualValue.Text = TimeOnValue.Value.ToShortTimeString();
@@ -168,7 +179,10 @@ public class RouteJobTimeOffDialog : MobileDialogFragment, MobileDialogFragment.
                     subtract10.Click += (s, e) =>
                     {
                         if (((TimeActualValue.Value.AddMinutes(-10) >= TimeOnValue)))
-                            timeActualValue.Text = TimeActualValue.Value.AddMinutes(-10).ToShortTimeString();
+                        {
+                            TimeActualValue = TimeActualValue.Value.AddMinutes(-10);
+                            timeActualValue.Text = TimeActualValue.Value.ToShortTimeString();
+                        }
                         else
                         {
                             timeActualValue.Text = TimeOnValue.Value.ToShortTimeString();
@@ -178,14 +192,14 @@ public class RouteJobTimeOffDialog : MobileDialogFragment, MobileDialogFragment.
                     };
                 }
 
-                // Adding has no upper limit. Because only hh:mm is shown and parsed, going past
-                // midnight comes back as earlier on today's date.
+                // Adding has no upper limit; the stored time carries the date past midnight.
                 var add1 = view.FindViewById<Button>(Resource.Id.add_1_min);
                 if (add1 is not null)
                 {
                     add1.Click += (s, e) =>
                     {
-                        timeActualValue.Text = TimeActualValue.Value.AddMinutes(1).ToShortTimeString();
+                        TimeActualValue = TimeActualValue.Value.AddMinutes(1);
+                        timeActualValue.Text = TimeActualValue.Value.ToShortTimeString();
                         Refresh();
                     };
                 }
@@ -195,7 +209,8 @@ public class RouteJobTimeOffDialog : MobileDialogFragment, MobileDialogFragment.
                 {
                     add5.Click += (s, e) =>
                     {
-                        timeActualValue.Text = TimeActualValue.Value.AddMinutes(5).ToShortTimeString();
+                        TimeActualValue = TimeActualValue.Value.AddMinutes(5);
+                        timeActualValue.Text = TimeActualValue.Value.ToShortTimeString();
                         Refresh();
                     };
                 }
@@ -205,7 +220,8 @@ public class RouteJobTimeOffDialog : MobileDialogFragment, MobileDialogFragment.
                 {
                     add10.Click += (s, e) =>
                     {
-                        timeActualValue.Text = TimeActualValue.Value.AddMinutes(10).ToShortTimeString();
+                        TimeActualValue = TimeActualValue.Value.AddMinutes(10);
+                        timeActualValue.Text = TimeActualValue.Value.ToShortTimeString();
                         Refresh();
                     };
                 }

@@ -110,18 +110,27 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Dialog
 
                             if (DateTime.TryParse(e.Text.ToString(), out timeActualValue))
                             {
-                                TimeActualValue = timeActualValue;
+                                TimeActualValue = TimeActualValue.Value.Date + timeActualValue.TimeOfDay;
                             }
                             else
                             {
-                                // Unparseable text is replaced by the last good time. Setting Text
-                                // raises TextChanged again, but the new text parses, so it does
-                                // not loop.
-                                this.timeActualValue.Text = TimeActualValue.Value.ToShortTimeString();
+                                // Unparseable text is kept while the user types; TimeActualValue
+                                // keeps the last good time, and the field shows it again when it
+                                // loses focus.
                             }
 
                         }
                         Refresh();
+                    };
+
+                    timeActualValue.FocusChange += (s, e) =>
+                    {
+                        DateTime parsedValue;
+                        if (!e.HasFocus && this.timeActualValue.Text != string.Empty
+                            && !DateTime.TryParse(this.timeActualValue.Text, out parsedValue))
+                        {
+                            this.timeActualValue.Text = TimeActualValue.Value.ToShortTimeString();
+                        }
                     };
 
                     reload = view.FindViewById<ImageButton>(Resource.Id.button_routejob_time_reload);
@@ -132,6 +141,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Dialog
                         {
                             // Writing the text goes through the TextChanged handler, which parses
                             // it and stores TimeActualValue.
+                            TimeActualValue = TimeOriginalValue;
                             this.timeActualValue.Text = TimeOriginalValue.Value.ToShortTimeString();
                             Refresh();
                         };
@@ -142,11 +152,12 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Dialog
                     {
                         minusOneButton.Click += (s, e) =>
                         {
-                            // Each step button adds to the stored time and writes the short time
-                            // string; the handler then parses it back. Example: 09:59 plus 1 gives
-                            // 10:00, and 23:59 plus 1 shows 00:00, which parses back onto the
-                            // current date.
-                            this.timeActualValue.Text = TimeActualValue.Value.AddMinutes(-1).ToShortTimeString();
+                            // Each step button adds to the stored time, date included, and writes
+                            // the short time string; the handler then parses it back onto the
+                            // stored date. Example: 09:59 plus 1 gives 10:00, and 23:59 plus 1
+                            // gives 00:00 on the next day.
+                            TimeActualValue = TimeActualValue.Value.AddMinutes(-1);
+                            this.timeActualValue.Text = TimeActualValue.Value.ToShortTimeString();
                             Refresh();
                         };
                     }
@@ -156,7 +167,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Dialog
                     {
                         minusOneButton.Click += (s, e) =>
                         {
-                            this.timeActualValue.Text = TimeActualValue.Value.AddMinutes(-5).ToShortTimeString();
+                            TimeActualValue = TimeActualValue.Value.AddMinutes(-5);
+                            this.timeActualValue.Text = TimeActualValue.Value.ToShortTimeString();
                             Refresh();
                         };
                     }
@@ -166,7 +178,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Dialog
                     {
                         minusOneButton.Click += (s, e) =>
                         {
-                            this.timeActualValue.Text = TimeActualValue.Value.AddMinutes(-10).ToShortTimeString();
+                            TimeActualValue = TimeActualValue.Value.AddMinutes(-10);
+                            this.timeActualValue.Text = TimeActualValue.Value.ToShortTimeString();
                             Refresh();
                         };
                     }
@@ -176,7 +189,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Dialog
                     {
                         plusOneButton.Click += (s, e) =>
                         {
-                            this.timeActualValue.Text = TimeActualValue.Value.AddMinutes(1).ToShortTimeString();
+                            TimeActualValue = TimeActualValue.Value.AddMinutes(1);
+                            this.timeActualValue.Text = TimeActualValue.Value.ToShortTimeString();
                             Refresh();
                         };
                     }
@@ -186,7 +200,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Dialog
                     {
                         plusOneButton.Click += (s, e) =>
                         {
-                            this.timeActualValue.Text = TimeActualValue.Value.AddMinutes(5).ToShortTimeString();
+                            TimeActualValue = TimeActualValue.Value.AddMinutes(5);
+                            this.timeActualValue.Text = TimeActualValue.Value.ToShortTimeString();
                             Refresh();
                         };
                     }
@@ -196,7 +211,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Dialog
                     {
                         plusOneButton.Click += (s, e) =>
                         {
-                            this.timeActualValue.Text = TimeActualValue.Value.AddMinutes(10).ToShortTimeString();
+                            TimeActualValue = TimeActualValue.Value.AddMinutes(10);
+                            this.timeActualValue.Text = TimeActualValue.Value.ToShortTimeString();
                             Refresh();
                         };
                     }
