@@ -109,9 +109,12 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Fragments
                     if (selectedDisposalItem != null)
                     {
                         // FindIndex returns -1 when no group name matches the selected item's
-                        // GroupName, and that -1 is passed straight to ExpandGroup.
+                        // GroupName, and no group is expanded in that case.
                         var groupIndex = groups.FindIndex(x => x.Name == selectedDisposalItem.GroupName);
-                        list.ExpandGroup(groupIndex);
+                        if (groupIndex >= 0)
+                        {
+                            list.ExpandGroup(groupIndex);
+                        }
                     }
                     EnableOrDisableButtons();
                     // Runs after the selected item's group is expanded, so both that group and any
