@@ -127,6 +127,16 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Fragments
             Refresh();
         }
 
+        public override void OnDestroyView()
+        {
+            if (ParentFragment?.Activity is IRouteJobContext context)
+            {
+                context.ModifyEBAIndicatorAction -= OnModifyEBAIndicator;
+            }
+
+            base.OnDestroyView();
+        }
+
         public override void Refresh()
         {
             // Refresh can run before the view exists or after the fragment is detached, and every
