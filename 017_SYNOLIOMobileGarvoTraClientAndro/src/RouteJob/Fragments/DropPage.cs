@@ -50,7 +50,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Fragments
                             // The change is only reported when the type really differs, because
                             // SetSelection during Refresh fires this event too and would otherwise
                             // loop through RefreshFragment.
-                            if (selectedContainer.ContainerTypeId != container.ContainerTypeId)
+                            if (container != null && selectedContainer.ContainerTypeId != container.ContainerTypeId)
                             {
                                 this.DataContext?.DeliveredContainerTypeChanged(selectedContainer);
                                 this.RefreshFragment();
