@@ -71,8 +71,9 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Fragments
                 // Replaces whatever adapter the base view set up, so later lookups through the
                 // adapter field read this new instance.
                 list.Adapter = new QuantityPrePricedContainerTypeMaterialCombinationAdapter(ParentFragment.Activity);
-                // Adds this handler on top of any the base view already attached, so if both are
-                // attached one tap fires it more than once.
+                // Detaches this handler if the base view already attached it before adding it,
+                // so one tap fires it only once.
+                list.ItemClick -= OnListItemClick;
                 list.ItemClick += OnListItemClick;
             }
         }
