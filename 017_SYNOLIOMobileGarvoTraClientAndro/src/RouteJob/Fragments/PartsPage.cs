@@ -129,12 +129,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Fragments
         private void RefreshList()
         {
             this.parts = this.DataContext?.GetParts();
-            // An empty or null result leaves the adapter's previous items in place rather than
-            // clearing them.
-            if (this.parts?.Count > 0)
-            {
-                this.adapter.SetItems(this.parts);
-            }
+            // An empty or null result clears the adapter's previous items.
+            this.adapter.SetItems(this.parts ?? new List<IConsumable>());
         }
         #endregion
 
