@@ -66,7 +66,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Fragments
                             // calls SetContainerType, which sets the spinner selection again and
                             // raises ItemSelected, so without this comparison the two would keep
                             // triggering each other.
-                            if (containerType.ContainerTypeId != containerWorkEntity.ContainerTypeId)
+                            if (containerWorkEntity != null && containerType.ContainerTypeId != containerWorkEntity.ContainerTypeId)
                             {
                                 DataContext?.RemovedContainerTypeChanged(containerType);
                                 RefreshFragment();
@@ -140,6 +140,10 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Fragments
 
                         ShowKeyboard(tagTextBox);
                     }
+                    else
+                    {
+                        e.Handled = false;
+                    }
                 };
 
                 tagTextBox.FocusChange += (s, e) =>
@@ -170,6 +174,10 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Fragments
                         serialTextBox.RequestFocus();
 
                         ShowKeyboard(serialTextBox);
+                    }
+                    else
+                    {
+                        e.Handled = false;
                     }
                 };
 
