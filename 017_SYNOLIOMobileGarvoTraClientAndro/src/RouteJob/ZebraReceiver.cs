@@ -15,10 +15,10 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob
         public void Register(Activity activity)
         {
             // Android 14 and later require an exported flag for receivers registered at runtime;
-            // NotExported limits delivery to broadcasts the app can receive privately.
+            // Exported lets the separate DataWedge app deliver its scan broadcasts.
             if ((int)Build.VERSION.SdkInt > 33)
             {
-                activity.RegisterReceiver(this, new IntentFilter("com.brirodor.garvotra.ACTION"), ReceiverFlags.NotExported);
+                activity.RegisterReceiver(this, new IntentFilter("com.brirodor.garvotra.ACTION"), ReceiverFlags.Exported);
             }
             else
             {
