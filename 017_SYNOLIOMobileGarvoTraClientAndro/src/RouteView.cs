@@ -298,6 +298,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
             // A null list leaves the earlier segments in place.
             if (routeSegments == null) return;
             _routeSegments = routeSegments.ToList();
+            RefreshRouteSegments();
         }
 
         public void UpdateVehiclePosition(Position coordinate, double? bearing)
@@ -519,6 +520,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
                     // Drawn with the blue, markerless route mode; start and end are shown by the
                     // markers above.
                     _mapHelper.AddRoute(route, false);
+                    _sweeperRoute = route;
                     _mapHelper.ZoomToRoute(route);
                 }
             });
