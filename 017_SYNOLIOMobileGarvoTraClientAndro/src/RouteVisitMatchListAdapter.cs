@@ -98,8 +98,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
                 if (GroupBySite)
                 {
                     // In grouped mode the per-visit columns are hidden because one row stands for
-                    // several visits. The else branch does not set them back to Visible, so a
-                    // recycled view keeps whatever visibility it had.
+                    // several visits. The else branch sets them back to Visible for recycled views.
                     convertView.FindViewById<TextView>(Resource.Id.txtContainer).Visibility = ViewStates.Gone;
                     convertView.FindViewById<TextView>(Resource.Id.txtPlannedQuantity).Visibility = ViewStates.Gone;
                     convertView.FindViewById<TextView>(Resource.Id.txtMatchedEvents).Visibility = ViewStates.Gone;
@@ -108,12 +107,15 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
                 {
                     var txtContainer = convertView.FindViewById<TextView>(Resource.Id.txtContainer);
                     txtContainer.Text = visit.ContainerTypeDescription;
+                    txtContainer.Visibility = ViewStates.Visible;
 
                     var txtPlannedQuantity = convertView.FindViewById<TextView>(Resource.Id.txtPlannedQuantity);
                     txtPlannedQuantity.Text = visit.PlannedQuantity.ToString();
+                    txtPlannedQuantity.Visibility = ViewStates.Visible;
 
                     var txtMatchedEvents = convertView.FindViewById<TextView>(Resource.Id.txtMatchedEvents);
                     txtMatchedEvents.Text = visit.MatchedLiftEvents.ToString();
+                    txtMatchedEvents.Visibility = ViewStates.Visible;
                 }
             }
 
