@@ -225,7 +225,7 @@ namespace SYNOLIO.Mobile.Client.Android
                     result.Append("null");
                 }
 
-                else if (typeof(IEnumerable<>).IsAssignableFrom(prop.PropertyType))
+                else if (value is IEnumerable && prop.PropertyType.IsGenericType)
                 {
                     IEnumerable enumerable = value as IEnumerable;
 
