@@ -271,6 +271,8 @@ namespace AndroidX.Fragment.App
 
         public int BackStackEntryCount => backStack.Count;
 
+        public event EventHandler BackStackChanged;
+
         public FragmentTransaction BeginTransaction() => new FragmentTransaction(this);
 
         public Fragment FindFragmentById(int id) => fragments.LastOrDefault(f => f.Id == id && !f.detached) ?? fragments.LastOrDefault(f => f.Id == id);
@@ -317,6 +319,7 @@ namespace AndroidX.Fragment.App
             var transaction = backStack[backStack.Count - 1];
             backStack.RemoveAt(backStack.Count - 1);
             transaction.Run(true);
+            BackStackChanged?.Invoke(this, EventArgs.Empty);
             return true;
         }
 
@@ -326,7 +329,11 @@ namespace AndroidX.Fragment.App
             UiLoop.Post(() => ExecutePendingTransactions());
         }
 
-        internal void PushBackStack(FragmentTransaction transaction) => backStack.Add(transaction);
+        internal void PushBackStack(FragmentTransaction transaction)
+        {
+            backStack.Add(transaction);
+            BackStackChanged?.Invoke(this, EventArgs.Empty);
+        }
 
         internal ViewGroup FindContainer(int id)
         {

@@ -123,6 +123,8 @@ namespace SYNOLIO.Mobile.Client.Android
 
             FindViewById<Button>(Resource.Id.StartupWizardView_Button_Back).Click += OnBack;
             FindViewById<Button>(Resource.Id.StartupWizardView_Button_Next).Click += OnNext;
+            // The system back key pops a page; the current page follows the one shown again.
+            SupportFragmentManager.BackStackChanged += (s, e) => { CurrentPage = SupportFragmentManager.FindFragmentById(Resource.Id.StartupWizardView_FragmentContainer) as StartupWizardPage; RefreshWizardNavigation(); };
         }
 
         protected override void UpdateStatus(string message)
@@ -201,7 +203,8 @@ namespace SYNOLIO.Mobile.Client.Android
             var transaction = SupportFragmentManager.BeginTransaction();
             transaction.SetCustomAnimations(global::Android.Resource.Animation.SlideInLeft, global::Android.Resource.Animation.SlideOutRight);
             transaction.Replace(Resource.Id.StartupWizardView_FragmentContainer, page, page.GetType().Name);
-            transaction.AddToBackStack(null);
+            if (nextPageIndex > 0)
+                transaction.AddToBackStack(null);
             transaction.Commit();
             SupportFragmentManager.ExecutePendingTransactions();
 
