@@ -132,9 +132,10 @@ namespace SYNOLIO.Mobile.GarvoTra.Widgets
 		/// </summary>
 		private void AnimatedTimerOnElapsed(Object sender, ElapsedEventArgs e)
 		{
-			if (_pressTime.HasValue)
+			var pressTime = _pressTime;
+			if (pressTime.HasValue)
 			{
-				if ((DateTime.Now - _pressTime.Value).TotalSeconds < _longPressLengthInSeconds)
+				if ((DateTime.Now - pressTime.Value).TotalSeconds < _longPressLengthInSeconds)
 				{
 					_context.RunOnUiThread(() =>
 					{
@@ -150,8 +151,11 @@ namespace SYNOLIO.Mobile.GarvoTra.Widgets
 				{
 					_context.RunOnUiThread(() =>
 					{
-						_animatedTimer.Stop();
-						Press?.Invoke(this, new EventArgs());
+						if (_animatedTimer.Enabled)
+						{
+							_animatedTimer.Stop();
+							Press?.Invoke(this, new EventArgs());
+						}
 					});
 				}
 			}
@@ -183,7 +187,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Widgets
 					_animatedTimer.Start();
 				}
 			}
-			else if (e.Action == MotionEventActions.Up)
+			else if (e.Action == MotionEventActions.Up || e.Action == MotionEventActions.Cancel)
 			{
 				_pressTime = null;
 				_animatedTimer.Stop();
