@@ -35,6 +35,10 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
         /// </summary>
         private ZXing.Mobile.ZXingScannerFragment scannerFragment = null;
         /// <summary>
+        /// Incremented by StopScanning so that a pending restart started earlier does not run.
+        /// </summary>
+        private volatile int scanGeneration = 0;
+        /// <summary>
         /// This tag is given to the fragment placed in the zxingfragment container.
         /// </summary>
         private const string ZxingTag = "ZXING_SCAN";
@@ -597,8 +601,11 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
         {
             // The continuations run on thread-pool threads. Scanning starts about 1.5 s after this
             // call, and until then scannerFragment may still be null.
+            int generation = scanGeneration;
             Task.Delay(1000).ContinueWith(t =>
             {
+                if (generation != scanGeneration)
+                    return;
                 // ZXing.Net.Mobile's scanner is initialized with the application before its
                 // fragment is created.
                 ZXing.Mobile.MobileBarcodeScanner.Initialize(this.Application);
@@ -608,7 +615,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
                 SupportFragmentManager.BeginTransaction().Replace(Resource.Id.zxingfragment, scannerFragment, ZxingTag)
                     .CommitAllowingStateLoss();
                 // The commit is asynchronous, so Scan waits for the new fragment before starting.
-                Task.Delay(500).ContinueWith(s => { Scan(); });
+                Task.Delay(500).ContinueWith(s => { if (generation == scanGeneration) Scan(); });
             });
         }
 
@@ -616,6 +623,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
         {
             // Scanning stops before the torch is turned off and the fragment is removed. Clearing
             // the field afterwards makes later torch and scan calls do nothing.
+            scanGeneration++;
             scannerFragment?.StopScanning();
 
             if (scannerFragment != null)
