@@ -484,6 +484,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 
         private static BackgroundWorker backgroundWorker;
 
+        private Timer queuedJobsTimer;
+
         private Button pendingJobsButton;
 
         private Button queuedJobsButton;
@@ -1050,6 +1052,10 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
             // Setting this flag stops any marker loop that is still running in RefreshMap from
             // adding more markers.
             _killMapping = true;
+
+            queuedJobsTimer?.Stop();
+            queuedJobsTimer?.Dispose();
+            queuedJobsTimer = null;
 
             mapFrag?.Dispose();
             _mapHelper?.Dispose();
@@ -1706,16 +1712,20 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
                 var listAdapter = list.Adapter as ScheduleJobListAdapter;
 
                 // Band Aid for setting a timer
-                Timer timer = new Timer { Interval = 1000, Enabled = false };
-                timer.Elapsed += (s, e) =>
+                Timer timer = queuedJobsTimer ?? new Timer { Interval = 1000, Enabled = false };
+                if (queuedJobsTimer == null)
                 {
-                    // RunWorkerAsync throws if the worker is already running. The IsBusy check
-                    // skips that tick so the next second can try again.
-                    if (!backgroundWorker.IsBusy)
+                    queuedJobsTimer = timer;
+                    timer.Elapsed += (s, e) =>
                     {
-                        backgroundWorker.RunWorkerAsync();
-                    }
-                };
+                        // RunWorkerAsync throws if the worker is already running. The IsBusy check
+                        // skips that tick so the next second can try again.
+                        if (!backgroundWorker.IsBusy)
+                        {
+                            backgroundWorker.RunWorkerAsync();
+                        }
+                    };
+                }
                 timer.AutoReset = true;
 
                 if (listAdapter == null)
@@ -1736,6 +1746,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
                         {
                             timer.Stop();
                             timer.Dispose();
+                            queuedJobsTimer = null;
                         }
                     }
 
@@ -1797,6 +1808,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
                         {
                             timer.Stop();
                             timer.Dispose();
+                            queuedJobsTimer = null;
                         }
                     }
                 }
@@ -2075,12 +2087,12 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
             {
                 if (marker is JobEntityMapMarker)
                 {
-                    // Any marker that is not a job marker is assumed to be a destination marker.
-                    // That includes the disposal site marker, where the cast would fail.
+                    // Destination markers are handled separately below. Other markers, such as
+                    // the disposal site marker, are ignored.
                     var job = PendingJobs.FirstOrDefault(x => x.JobId == ((JobEntityMapMarker)marker).JobId);
                     UpdateMarkerClick(job);
                 }
-                else
+                else if (marker is JobDestinationEntityMapMarker)
                 {
                     var job = PendingJobs.FirstOrDefault(x => x.JobId == ((JobDestinationEntityMapMarker)marker).JobId);
                     UpdateMarkerClick(job);
