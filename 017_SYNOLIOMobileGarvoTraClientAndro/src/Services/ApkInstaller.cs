@@ -90,12 +90,13 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Services
                 }
                 catch (System.Exception ex)
                 {
+                    _taskCompletionSource.TrySetResult(false);
                     ApplicationManager.Instance.Broadcast(new NotificationMessage(ex, "Install"));
                 }
             }
 
             // Reached when there is no activity or launching the installer failed; the pending
-            // task stays incomplete in the latter case.
+            // task is completed with false in the latter case.
             return Task.FromResult(false);
 
         }
