@@ -76,7 +76,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Services
         {
 	        // Completed by OnResume when the user comes back from the activation screen, or with
 	        // false if launching fails.
-	        hereMapsActivationSource = new TaskCompletionSource<bool>();
+	        var activationSource = new TaskCompletionSource<bool>();
 			
 	        //start activation intent
 	        try
@@ -87,6 +87,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Services
 				// The explanation dialog is awaited first so the user reads it before leaving for
 				// HERE WeGo.
 				await hereMapsActivationDialog.ShowDialog(context.SupportFragmentManager);
+				hereMapsActivationSource = activationSource;
 				var intent =  new HereMapsIntentBuilder(HereMapsIntentType.ActivateAppIntent)
 					.AddActiviationKey(settingsService.MobileSettings.HereMapsActivationKey)
 					.Build();
@@ -95,9 +96,10 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Services
 	        catch (Exception e)
 	        {
 		        context.Broadcast(new NotificationMessage(e, "EnsureHereMapsActivated"));
-				hereMapsActivationSource.SetResult(false);
+				hereMapsActivationSource = null;
+				activationSource.TrySetResult(false);
 			}
-			var activated = await hereMapsActivationSource.Task;
+			var activated = await activationSource.Task;
 			return activated;
         }
         private async Task<bool> EnsureHereMapsExists()
