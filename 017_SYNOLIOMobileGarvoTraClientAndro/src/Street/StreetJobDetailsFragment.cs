@@ -159,7 +159,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Street
 
             // Both quantity views are filled first, and the flags below decide which one is shown.
             quantityStatic.Text = StreetJob.Quantity.ToString();
-            quantityEditable.Text = StreetJob.Quantity.ToString();
+            quantityEditable.Text = Convert.ToString(StreetJob.Quantity, CultureInfo.GetCultureInfo("en-US"));
 
             // Amending takes priority over viewing. A view-only quantity of 0 or less hides the
             // whole row.
@@ -213,7 +213,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Street
                 // is here.
                 var trimmedWeight = Math.Round((double)StreetJob.DeviceWeight, 2);
                 weightStatic.Text = trimmedWeight.ToString();
-                weightEditable.Text = trimmedWeight.ToString();
+                weightEditable.Text = trimmedWeight.ToString(CultureInfo.GetCultureInfo("en-US"));
             }
 
             if (StreetJob.CanAmendWeight)
@@ -240,7 +240,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Street
                         ((global::Android.App.Activity)this.Activity).RunOnUiThread(() =>
                         {
                             weightEditable.Text = StreetJob.DeviceWeight != null
-                                ? Math.Round((double)StreetJob.DeviceWeight, 2).ToString()
+                                ? Math.Round((double)StreetJob.DeviceWeight, 2).ToString(CultureInfo.GetCultureInfo("en-US"))
                                 : String.Empty;
                         });
                     }
@@ -394,6 +394,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Street
         public override void OnResume()
         {
             base.OnResume();
+            if (StreetJob == null) return;
 
             // Materials are loaded before ItemSelected is hooked, so the SetSelection in
             // SetMaterials runs before this fragment's spinner handler is attached.
