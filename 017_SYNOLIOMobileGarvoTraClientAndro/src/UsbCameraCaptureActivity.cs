@@ -40,6 +40,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
         /// later resume can start again.
         /// </summary>
         private volatile bool _cameraStarting;
+        private readonly object _cameraLock = new object();
+        private int _cameraGeneration;
 
         protected override void OnCreate(Bundle savedInstanceState)
         {
@@ -133,6 +135,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 
             // Opening and streaming run off the UI thread, so every failure path posts back with
             // RunOnUiThread before touching views or finishing.
+            int generation = _cameraGeneration;
             System.Threading.Tasks.Task.Run(() =>
             {
                 try
@@ -152,11 +155,21 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
                     camera.OnStatus += msg => { Log.Info(LogTag, "USB Camera: " + msg); };
                     // Set before Open so StopCamera can dispose the camera even if the screen
                     // pauses while it is still opening.
-                    _uvcCamera = camera;
+                    lock (_cameraLock)
+                    {
+                        if (generation != _cameraGeneration)
+                        {
+                            camera.OnNewFrame -= OnNewFrame;
+                            camera.Dispose();
+                            return;
+                        }
+                        _uvcCamera = camera;
+                    }
                     if (!camera.Open())
                     {
                         RunOnUiThread(() =>
                         {
+                            if (generation != _cameraGeneration) return;
                             Log.Warn(LogTag, "Failed to open USB camera");
                             Toast.MakeText(this, "Failed to open USB camera. Please reconnect the camera and try again.",
                                 ToastLength.Long).Show();
@@ -165,12 +178,18 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
                         });
                         return;
                     }
-                    camera.StartStreaming();
+                    lock (_cameraLock)
+                    {
+                        // StopCamera may have disposed the camera before Open set up its connection.
+                        if (generation != _cameraGeneration) { camera.Dispose(); return; }
+                        camera.StartStreaming();
+                    }
                 }
                 catch (Exception ex)
                 {
                     RunOnUiThread(() =>
                     {
+                        if (generation != _cameraGeneration) return;
                         Log.Error(LogTag, $"USB camera error: {ex}");
                         Toast.MakeText(this, "USB camera error. Please reconnect the camera and try again.",
                             ToastLength.Long).Show();
@@ -293,10 +312,15 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
         {
             // Cleared first so a later StartUsbCamera is not blocked by a start that was stopped.
             _cameraStarting = false;
-            if (_uvcCamera != null)
+            SYNOLIO.Mobile.GarvoTra.Client.Android.Widgets.UvcCamera camera;
+            lock (_cameraLock)
             {
-                var camera = _uvcCamera;
+                _cameraGeneration++;
+                camera = _uvcCamera;
                 _uvcCamera = null;
+            }
+            if (camera != null)
+            {
                 // Unsubscribed before Dispose so no frame reaches this screen after it lets go of
                 // the camera.
                 camera.OnNewFrame -= OnNewFrame;
