@@ -30,9 +30,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Util
        
         if (dest.ToString() != string.Empty)
         {
-          // Deletion: this removes every copy of the deleted character, not only the one at
-          // dstart, before the range check.
-          data = dest.ToString().Replace(dest.CharAt(dstart).ToString(), source.ToString());
+          // Deletion: this removes only the text between dstart and dend before the range check.
+          data = dest.ToString().Remove(dstart, dend - dstart);
           if (decimal.TryParse(data, System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.GetCultureInfo("en-US"), out value))
           {
 
@@ -42,8 +41,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Util
             }
             else
             {
-              // Out-of-range deletes put "." in place of the removed text.
-              return new Java.Lang.String(".");
+              // Out-of-range deletes keep the removed text in place.
+              return dest.SubSequenceFormatted(dstart, dend);
             }
           }
         }
@@ -53,7 +52,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Util
       else// when entering the number.
       {
         // Builds the text as it would be after the insert, so the whole value is checked.
-        data = dest.ToString().Insert(dstart, source.ToString());
+        data = dest.ToString().Remove(dstart, dend - dstart).Insert(dstart, source.ToString().Substring(start, end - start));
         if (decimal.TryParse(data, System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.GetCultureInfo("en-US"), out value) && isInRange(minValue, maxValue, value))
         {
           // The text is parsed as en-US, so only "." counts as the decimal point.
