@@ -80,8 +80,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Util
             IZebraPrinter printer = null;
             var printerFormatter = new ZebraPrinter();
 
-            // The catch only rethrows. The connection is closed only when the try block reaches
-            // its end.
+            // The catch closes the connection and rethrows. On success the connection is closed
+            // at the end of the try block.
             try
             {
                 // Get driver name
@@ -394,6 +394,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Util
             }
             catch (Exception)
             {
+                bluetoothConnection?.Close();
                 throw;
             }
         }
@@ -463,8 +464,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Util
                 // This starts at zero, not null, so adding the quantities gives a number even when
                 // none are recorded.
                 decimal? totalTotalQuantity = 0;
-                // The guard tests ExpectedCharges, but the loop below reads ActualCharges.
-                if (routeJob.ExpectedCharges?.Count > 0)
+                // The guard and the loop below both read ActualCharges.
+                if (routeJob.ActualCharges?.Count > 0)
                 {
                     // Seperate charges from the ActualCharges list into their respective categories
                     var categorizedCharges = new List<PrintMetadata>();
@@ -658,6 +659,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Util
             }
             catch (Exception)
             {
+                bluetoothConnection?.Close();
                 throw;
             }
         }
