@@ -1,3 +1,4 @@
+using System;
 using Android.Widget;
 using SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Dialog;
 using SYNOLIO.Mobile.GarvoTra.Client.VehicleCheck.View;
@@ -10,16 +11,23 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.VehicleCheck.Fragments
     /// </summary>
     public class GeneralHelper
     {
+        private EventHandler mileageClickHandler;
+
         public void Resume(FragmentActivity activity, IVehicleCheckContext dataContext)
         {
             TextView mileageView = activity.FindViewById<TextView>(Resource.Id.vehicle_vehicle_check_general_mileage);
             mileageView.Text = dataContext.VehicleCheck.Mileage.ToString();
             // Mileage is not typed here; tapping opens the odometer dialog with the current and
             // original readings.
-            mileageView.Click += (s, e) =>
+            if (mileageClickHandler != null)
+            {
+                mileageView.Click -= mileageClickHandler;
+            }
+            mileageClickHandler = (s, e) =>
             {
                 ShowOdometerDataDialog(activity, dataContext);
             };
+            mileageView.Click += mileageClickHandler;
 
             EditText ticketNumberView = activity.FindViewById<EditText>(Resource.Id.vehicle_check_general_tickets);
             ticketNumberView.Text = dataContext.VehicleCheck.TicketNumber;
