@@ -64,9 +64,9 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.VehicleCheck.Fragments
             {
                 if (DataContext.LoggedInUser.StartShift.HasValue || AllowDriverTimeEdit)
                 {
-                    // Starts at the current time; once the field has been filled above, this is
-                    // the value the step buttons count from until the first edit is accepted.
-                    timeRouteValue = DateTime.Now;
+                    // Starts at the stored end time, or the current time when none is stored; this
+                    // is the value the step buttons count from until the first edit is accepted.
+                    timeRouteValue = DataContext.Route.ExplicitEndRouteTime.HasValue ? DataContext.Route.ExplicitEndRouteTime.Value.ToLocalTime() : DateTime.Now;
 
                     if (timeStartValue != null)
                         timeStartValue.Text = GetStartTime().ToLocalTime().ToShortTimeString();
@@ -77,7 +77,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.VehicleCheck.Fragments
                         if (DataContext.Route.ExplicitEndRouteTime.HasValue)
                         {
                             if (DataContext.Route.ExplicitEndRouteTime.Value.ToLocalTime() < GetStartTime())
-                                timeEndValue.Text = DataContext.Route.ExplicitStartRouteTime.Value.ToLocalTime().ToShortTimeString();
+                                timeEndValue.Text = GetStartTime().ToShortTimeString();
                             // Always overwrites the text set just above, so a stored end before
                             // the start is shown as stored and flagged through Error below.
                             timeEndValue.Text = DataContext.Route.ExplicitEndRouteTime.Value.ToLocalTime().ToShortTimeString();
@@ -113,12 +113,15 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.VehicleCheck.Fragments
                             if (e.Text.ToString() != string.Empty)
                             {
                                 DateTime timeChanged = DateTime.UtcNow;
-                                // DateTime.TryParse on a short time string puts the time on
-                                // today's date. Example: start 22:00 yesterday and "06:15" typed
-                                // gives today 06:15, which passes the check.
+                                // A time-only string parses to that time on today's date; it
+                                // is moved onto the start's date, and a time before the start
+                                // is taken as the next day.
                                 if (DateTime.TryParse(e.Text.ToString(), out timeChanged))
                                 {
                                     DateTime refTime = GetStartTime();
+                                    timeChanged = refTime.Date + timeChanged.TimeOfDay;
+                                    if (timeChanged < refTime)
+                                        timeChanged = timeChanged.AddDays(1);
 
                                     if (timeChanged < refTime)
                                     {
@@ -191,8 +194,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.VehicleCheck.Fragments
                         add1Button.Enabled = AllowDriverTimeEdit;
                         add1Button.Click += (s, e) =>
                         {
-                            // Steps forward have no upper limit; with a short time format an hour
-                            // past midnight reads back as an earlier time on today's date.
+                            // Steps forward have no upper limit.
                             DateTime tempTime = timeRouteValue.AddMinutes(1);
                             timeEndValue.Text = tempTime.ToShortTimeString();
                         };
