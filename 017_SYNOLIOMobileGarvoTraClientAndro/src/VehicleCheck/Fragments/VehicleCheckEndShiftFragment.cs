@@ -116,14 +116,18 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.VehicleCheck.Fragments
                                 if (e.Text.ToString() != string.Empty)
                                 {
                                     DateTime timeChanged = DateTime.UtcNow;
-                                    // A time-only string parses to that time on today's date, so
-                                    // an end after midnight compares as today.
+                                    // A time-only string parses to that time on today's date; it
+                                    // is moved onto the start's date, and a time before the start
+                                    // is taken as the next day.
                                     if (DateTime.TryParse(e.Text.ToString(), out timeChanged))
                                     {
                                         // The typed value is checked against GetStartTime, while
                                         // the buttons and Refresh use the user's StartShift; the
                                         // two can differ.
                                         DateTime refTime = GetStartTime();
+                                        timeChanged = refTime.Date + timeChanged.TimeOfDay;
+                                        if (timeChanged < refTime)
+                                            timeChanged = timeChanged.AddDays(1);
 
                                         if (timeChanged < refTime)
                                         {
