@@ -24,7 +24,15 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.VehicleCheck.Fragments
         /// </summary>
         static VehicleCheckSafetyChecksAndSignatureFragment Fragment;
        
-        public VehicleCheckSafetyChecksAndSignatureFragment() { }
+        public VehicleCheckSafetyChecksAndSignatureFragment()
+        {
+            if (Fragment == null)
+            {
+                checksHelper = new ChecksHelper();
+                signatureHelper = new SignatureHelper();
+                Fragment = this;
+            }
+        }
         protected VehicleCheckSafetyChecksAndSignatureFragment(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
         public override void OnAttach(Context context)
