@@ -24,6 +24,11 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.VehicleCheck.Fragments
 
         public VehicleCheckSafetyChecksFragment()
         {
+            if (Fragment == null)
+            {
+                helper = new ChecksHelper();
+                Fragment = this;
+            }
         }
 
         protected VehicleCheckSafetyChecksFragment(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
