@@ -22,6 +22,11 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.VehicleCheck.Fragments
 
         public VehicleCheckSignatureFragment()
         {
+            if (Fragment == null)
+            {
+                helper = new SignatureHelper();
+                Fragment = this;
+            }
         }
 
         protected VehicleCheckSignatureFragment(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
