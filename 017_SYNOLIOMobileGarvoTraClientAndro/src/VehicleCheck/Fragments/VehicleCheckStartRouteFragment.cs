@@ -96,14 +96,20 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.VehicleCheck.Fragments
                             // new time.
                             if (e.Text.ToString() != string.Empty)
                             {
-                                // Parsing a time alone gives today's date, so "23:50" typed just
-                                // after midnight counts as in the future and becomes now.
+                                // A time alone is placed on the day nearest the last accepted
+                                // value, so steps across midnight keep the right date.
                                 DateTime enteredDateTime = DateTime.UtcNow;
 
                                 // try parse to make sure what is entered is the correct format.
                                 if (DateTime.TryParse(e.Text.ToString(), out enteredDateTime))
                                 {
                                     var now = DateTime.Now;
+
+                                    enteredDateTime = timeRouteValue.Date + enteredDateTime.TimeOfDay;
+                                    if (enteredDateTime - timeRouteValue > TimeSpan.FromHours(12))
+                                        enteredDateTime = enteredDateTime.AddDays(-1);
+                                    else if (timeRouteValue - enteredDateTime > TimeSpan.FromHours(12))
+                                        enteredDateTime = enteredDateTime.AddDays(1);
 
                                     // Check arrival time is not in the future
                                     if (enteredDateTime > now)
