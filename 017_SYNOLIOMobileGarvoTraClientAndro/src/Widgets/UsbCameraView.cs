@@ -333,9 +333,10 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Widgets
 
         private void HandleCameraOpenFailure(UvcCamera camera)
         {
-            camera.Dispose();
             if (_uvcCamera == camera)
-                _uvcCamera = null;
+                StopUsbCamera();
+            else
+                camera.Dispose();
             IsStreamReady = false;
             ShowMessage("Failed to open USB camera.");
             FeedDisconnected?.Invoke(this, new FeedDisconnectedEventArgs(1));
@@ -344,7 +345,6 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Widgets
         private void HandleCameraError(Exception ex, UvcCamera camera)
         {
             IsStreamReady = false;
-            ShowMessage($"USB camera error: {ex.Message}");
             _context.Broadcast(new NotificationMessage("StartUsbCameraPreview", ex));
 
             // A camera is disposed only if it is still current, or if nothing is current. If a
@@ -352,11 +352,13 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Widgets
             // covers StartUvcCamera failing after _uvcCamera was assigned and later cleared.
             if (camera != null && (_uvcCamera == camera || _uvcCamera == null))
             {
-                try { camera.Dispose(); } catch (Exception e) { Log.Warn(LogTag, $"UvcCamera dispose failed: {e.Message}"); }
                 if (_uvcCamera == camera)
-                    _uvcCamera = null;
+                    StopUsbCamera();
+                else
+                    try { camera.Dispose(); } catch (Exception e) { Log.Warn(LogTag, $"UvcCamera dispose failed: {e.Message}"); }
             }
 
+            ShowMessage($"USB camera error: {ex.Message}");
             FeedDisconnected?.Invoke(this, new FeedDisconnectedEventArgs(1));
         }
 
