@@ -87,6 +87,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Widgets
         /// IntPtr.Size and reapPtr must hold at least that many bytes.
         /// </summary>
         static uint USBDEVFS_REAPURB => IOW(12, IntPtr.Size);
+        static uint USBDEVFS_REAPURBNDELAY => IOW(13, IntPtr.Size);
         static uint USBDEVFS_DISCARDURB => IO(11);
 
         // URB field offsets differ slightly between 32/64-bit
@@ -480,9 +481,18 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Widgets
                 int ret = ioctl(fd, USBDEVFS_SUBMITURB, urbPtr);
                 if (ret == 0)
                 {
-                    int reapRet = ioctl(fd, USBDEVFS_REAPURB, reapPtr);
+                    int reapRet;
+                    do
+                    {
+                        reapRet = ioctl(fd, USBDEVFS_REAPURB, reapPtr);
+                    } while (reapRet < 0 && Marshal.GetLastWin32Error() == 4 /* EINTR */);
                     if (reapRet < 0)
+                    {
                         OnStatus?.Invoke($"Test REAPURB failed errno={Marshal.GetLastWin32Error()}");
+                        // The kernel may still own the URB, so its memory is left allocated.
+                        urbPtr = IntPtr.Zero;
+                        dataPtr = IntPtr.Zero;
+                    }
                     // Submission alone counts as success, even if the reap then fails.
                     return true;
                 }
@@ -518,15 +528,24 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Widgets
                 int ret = ioctl(fd, USBDEVFS_SUBMITURB, urbPtr);
                 if (ret == 0)
                 {
-                    int reapRet = ioctl(fd, USBDEVFS_REAPURB, reapPtr);
+                    int reapRet;
+                    do
+                    {
+                        reapRet = ioctl(fd, USBDEVFS_REAPURB, reapPtr);
+                    } while (reapRet < 0 && Marshal.GetLastWin32Error() == 4 /* EINTR */);
                     if (reapRet < 0)
+                    {
                         OnStatus?.Invoke($"Scale-up REAPURB failed errno={Marshal.GetLastWin32Error()}");
+                        // The kernel may still own the URB, so its memory is left allocated.
+                        urbPtr = IntPtr.Zero;
+                        dataPtr = IntPtr.Zero;
+                    }
                     result = tryPktCount;
                     OnStatus?.Invoke($"Iso scaled up pktsPerUrb={tryPktCount}");
                 }
                 Marshal.FreeHGlobal(urbPtr);
                 Marshal.FreeHGlobal(dataPtr);
-                // After a successful submit, the URB was reaped before being freed; on failure the
+                // After a successful submit, the URB is freed only if it was reaped; on failure the
                 // kernel never took it.
                 if (ret != 0) break;
             }
@@ -674,6 +693,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Widgets
 
         private static void FreeIsoResources(int fd, nint[] urbPtrs, nint[] dataPtrs, nint reapPtr)
         {
+            bool[] pending = new bool[NumUrbs];
+            int pendingCount = 0;
             for (int i = 0; i < NumUrbs; i++)
             {
                 if (urbPtrs[i] != IntPtr.Zero)
@@ -686,6 +707,30 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Widgets
                         int err = Marshal.GetLastWin32Error();
                         Log.Warn("UsbCamera", $"DISCARDURB failed for URB {i}: errno={err}");
                     }
+                    else
+                    {
+                        pending[i] = true;
+                        pendingCount++;
+                    }
+                }
+            }
+            // Discarded URBs still complete and are reaped here, along with any already completed.
+            while (pendingCount > 0)
+            {
+                if (ioctl(fd, USBDEVFS_REAPURB, reapPtr) < 0)
+                {
+                    if (Marshal.GetLastWin32Error() == 4 /* EINTR */) continue;
+                    break;
+                }
+                int idx = FindReapedUrbIndex(urbPtrs, Marshal.ReadIntPtr(reapPtr));
+                if (idx >= 0 && pending[idx]) { pending[idx] = false; pendingCount--; }
+            }
+            while (ioctl(fd, USBDEVFS_REAPURBNDELAY, reapPtr) == 0 || Marshal.GetLastWin32Error() == 4) { }
+            for (int i = 0; i < NumUrbs; i++)
+            {
+                // A URB that could not be reaped may still be owned by the kernel and stays allocated.
+                if (urbPtrs[i] != IntPtr.Zero && !pending[i])
+                {
                     Marshal.FreeHGlobal(urbPtrs[i]);
                     if (dataPtrs[i] != IntPtr.Zero) Marshal.FreeHGlobal(dataPtrs[i]);
                 }
