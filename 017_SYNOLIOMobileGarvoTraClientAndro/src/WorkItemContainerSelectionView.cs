@@ -706,15 +706,14 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 			{
 				if (scheduleTabFragment != null)
 				{
-					// Tabs are identified by their title text. This relies on the formatted count
-					// titles still containing the raw format string, and breaks if titles are
-					// localised without it.
-					if (tab.Text.Contains(Resources.GetString(Resource.String.work_item_container_schedule_default_title)))
+					// Tabs are identified by their content description, which holds the TabEnum
+					// name set when the tab was created and is unaffected by title text changes.
+					if (string.Equals(tab.ContentDescription, TabEnum.Schedules.ToString()))
 					{
 						ft.Replace(Resource.Id.containerFrame, scheduleTabFragment);
 						currentTab = TabEnum.Schedules;
 					}
-					else if (tab.Text.Contains(Resources.GetString(Resource.String.work_item_container_route_default_title)))
+					else if (string.Equals(tab.ContentDescription, TabEnum.Routes.ToString()))
 					{
 						ft.Replace(Resource.Id.containerFrame, routeTabFragment);
 						currentTab = TabEnum.Routes;
