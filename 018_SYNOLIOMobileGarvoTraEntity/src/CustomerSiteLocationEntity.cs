@@ -134,8 +134,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
         /// <param name="encryptor">A sensitive data encryptor object.</param>
         public void Encrypt(ISensitiveDataStringEncryptor encryptor)
         {
-            // HouseNumber and PostCode are not encrypted here or decrypted below, so those values
-            // are not restored from the encrypted fields.
+            // HouseNumber and PostCode are encrypted here and decrypted below with the address lines.
             CustomerNameEncrypted = encryptor.Encrypt(CustomerName);
             SiteNameEncrypted = encryptor.Encrypt(SiteName);
             Address1Encrypted = encryptor.Encrypt(Address1);
@@ -143,6 +142,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
             Address3Encrypted = encryptor.Encrypt(Address3);
             Address4Encrypted = encryptor.Encrypt(Address4);
             Address5Encrypted = encryptor.Encrypt(Address5);
+            HouseNumberEncrypted = encryptor.Encrypt(HouseNumber);
+            PostCodeEncrypted = encryptor.Encrypt(PostCode);
 
             // Always encrypted, even when the coordinates are 0 because they were never set.
             LatitudeEncrypted = encryptor.Encrypt(Latitude.ToLanguageInvarientString());
@@ -162,6 +163,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
             Address3 = encryptor.Decrypt(Address3Encrypted);
             Address4 = encryptor.Decrypt(Address4Encrypted);
             Address5 = encryptor.Decrypt(Address5Encrypted);
+            HouseNumber = encryptor.Decrypt(HouseNumberEncrypted);
+            PostCode = encryptor.Decrypt(PostCodeEncrypted);
 
             // If either encrypted coordinate is blank, both plain coordinates keep their current
             // values.

@@ -58,6 +58,28 @@ namespace GarvoTra.Tests
         }
 
         [Fact]
+        public void SiteIsFoundByItsPostCodeAndShownWithItsHouseNumber()
+        {
+            using (var server = ServerStandIn.WithTestData("SiteAudit"))
+            {
+                // The sites are received and stored in a first run; the restarted app reads them from its store.
+                var device = AndroidHost.DeviceAtLogin(server.Url, ("NewOrderEnabled", "True"));
+                AndroidHost.RunIn(device, AndroidHost.ToHomeScreen(server.Url).Skip(7).Append("quit").ToArray());
+                var output = AndroidHost.RunIn(device, AndroidHost.ToHomeScreen(server.Url).Skip(7).Concat(new[]
+                {
+                    "select tabs 1", "wait 2", "tap scheduleListView 1", "wait 3", "tap vehicle_check_next", "wait 1",
+                    "tap vehicle_check_signature_capture_button", "wait 2", "tap SignatureCaptureView_sigArea", "tap SignatureCaptureView_btnSave", "wait 2",
+                    "tap vehicle_check_submit", "wait 5", "tap scheduleListView 1", "wait 3", "menu neworder", "wait 3", "location 51.506 -0.145", "wait 2",
+                    "type editSearch GV2", "enter editSearch search", "wait 3", "screen", "quit"
+                }).ToArray());
+
+                var browser = output.IndexOf("== CustomerBrowserView");
+                Assert.True(browser > 0, output);
+                Assert.Contains("2,Quay Street,GV2 1QS", output.Substring(browser));
+            }
+        }
+
+        [Fact]
         public void NewOrderStartsForASiteFoundFromTheScheduleScreen()
         {
             using (var server = ServerStandIn.WithTestData("SiteAudit"))
