@@ -62,7 +62,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
         {
             get
             {
-                var address = Address1;
+                var address = Address1 ?? string.Empty;
 
                 if (!string.IsNullOrWhiteSpace(Address2))
                 {
