@@ -42,7 +42,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
                     _Content = value;
 
                     // Content Preview
-                    _ContentPreview = Content.Replace("\r", "");
+                    _ContentPreview = (Content ?? string.Empty).Replace("\r", "");
                     // Line breaks are flattened so the preview fits on one row: "a\r\nb" becomes
                     // "a b".
                     _ContentPreview = _ContentPreview.Replace("\n", " ");

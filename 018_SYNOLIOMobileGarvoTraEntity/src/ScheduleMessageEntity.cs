@@ -26,12 +26,12 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
             get => _Content;
             set
             {
-                // The preview is rebuilt only when the text changes. Setting null throws here,
-                // because Replace is called on the new value.
+                // The preview is rebuilt only when the text changes. Setting null gives an empty
+                // preview.
                 if (_Content != value)
                 {
                     _Content = value;
-                    _ContentPreview = Content.Replace("\r", "");
+                    _ContentPreview = (Content ?? string.Empty).Replace("\r", "");
                     _ContentPreview = _ContentPreview.Replace("\n", " ");
 
                     // Previews over 50 characters are cut to 48 plus "...", so a 60-character
