@@ -8,7 +8,7 @@ namespace GarvoTra.Tests
 {
     public class ConfigurationTests
     {
-        // IConfigurationCollection has no implementation in the framework; the app's lives in part 016.
+        // IConfigurationCollection has no implementation in the framework; the app's lives in SYNOLIO.Mobile.GarvoTra.Client.
         class Settings : IConfigurationCollection
         {
             public string ApplicationName { get; set; } public string ServerAddress { get; set; } public int PollingPeriod { get; set; }
