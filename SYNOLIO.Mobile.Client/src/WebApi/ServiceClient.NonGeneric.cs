@@ -51,7 +51,7 @@ namespace SYNOLIO.Mobile.Client.WebApi
 
         public void Dispose()
         {
-            ((IDisposable)Client).Dispose();
+            Client.Dispose();
         }
     }
 }

@@ -41,7 +41,7 @@ namespace SYNOLIO.Mobile.Client.Sync.Handler
 
         public virtual void Complete(T item)
         {
-            Broadcast(new NotificationMessage(string.Format(strings.CompletingItemOfTypeWithId, item.GetType().Name, ((MobileEntity)item).GetId().ToString())));
+            Broadcast(new NotificationMessage(string.Format(strings.CompletingItemOfTypeWithId, item.GetType().Name, item.GetId().ToString())));
             item.SendStatus = SendStatusEnum.Completed;
             MoveFromInboundToOutbound(item);
         }
@@ -53,7 +53,7 @@ namespace SYNOLIO.Mobile.Client.Sync.Handler
 
         public virtual void Reject(T item)
         {
-            Broadcast(new NotificationMessage(string.Format(strings.RejectingItemOfTypeWithId, item.GetType().Name, ((MobileEntity)item).GetId().ToString())));
+            Broadcast(new NotificationMessage(string.Format(strings.RejectingItemOfTypeWithId, item.GetType().Name, item.GetId().ToString())));
             item.SendStatus = SendStatusEnum.Rejected;
             MoveFromInboundToOutbound(item);
         }
@@ -65,7 +65,7 @@ namespace SYNOLIO.Mobile.Client.Sync.Handler
 
         public virtual void ConfirmCancel(T item)
         {
-            Broadcast(new NotificationMessage(string.Format(strings.ConfirmingCancelForItemWithIt, item.GetType().Name, ((MobileEntity)item).GetId().ToString())));
+            Broadcast(new NotificationMessage(string.Format(strings.ConfirmingCancelForItemWithIt, item.GetType().Name, item.GetId().ToString())));
             item.SendStatus = SendStatusEnum.Cancelled;
             MoveFromInboundToOutbound(item);
         }
