@@ -187,12 +187,11 @@ namespace SYNOLIO.Mobile.Client.Persistance
 
             public bool DeleteItem(string listId, string fileTypeName, int fileNumber)
             {
-                var result = this.ExecuteNonQuery(SQLiteUtils.DeleteItemFromTableScript(storage.CurrentTableName),
+                return this.ExecuteNonQuery(SQLiteUtils.DeleteItemFromTableScript(storage.CurrentTableName),
                                       true,
                                       new SqliteParameter("@list_id", listId),
                                       new SqliteParameter("@fileTypeName_id", fileTypeName),
                                       new SqliteParameter("@fileNumber_id", fileNumber)) > 0;
-                return result;
             }
 
             /// <summary>

@@ -117,8 +117,7 @@ namespace SYNOLIO.Mobile.Client.RFID
                 return num;
 
             // reverse each half, then put the reversed lower half on top
-            int ret = Reverse_bits_recursive(num >> (numBits / 2), numBits / 2) | Reverse_bits_recursive((num & mask), numBits / 2) << (numBits / 2);
-            return ret;
+            return Reverse_bits_recursive(num >> (numBits / 2), numBits / 2) | Reverse_bits_recursive((num & mask), numBits / 2) << (numBits / 2);
         }
 
         /// <summary>
@@ -296,35 +295,35 @@ namespace SYNOLIO.Mobile.Client.RFID
                         // place. For example 0x12 (0001 0010) gives 0x84 (1000 0100).
                         for (int j = 0; j < 8; j++)
                         {
-                            Byte num = (Byte)Math.Pow((Double)2, (Double)j);
+                            Byte num = (Byte)Math.Pow(2, j);
                             if ((num & val) == num)
                             {
 
                                 switch (j)
                                 {
                                     case 0:
-                                        result = (Byte)(result + (Byte)Math.Pow((Double)2, (Double)3));
+                                        result = (Byte)(result + (Byte)Math.Pow(2, 3));
                                         break;
                                     case 1:
-                                        result = (Byte)(result + (Byte)Math.Pow((Double)2, (Double)2));
+                                        result = (Byte)(result + (Byte)Math.Pow(2, 2));
                                         break;
                                     case 2:
-                                        result = (Byte)(result + (Byte)Math.Pow((Double)2, (Double)1));
+                                        result = (Byte)(result + (Byte)Math.Pow(2, 1));
                                         break;
                                     case 3:
-                                        result = (Byte)(result + (Byte)Math.Pow((Double)2, (Double)0));
+                                        result = (Byte)(result + (Byte)Math.Pow(2, 0));
                                         break;
                                     case 4:
-                                        result = (Byte)(result + (Byte)Math.Pow((Double)2, (Double)7));
+                                        result = (Byte)(result + (Byte)Math.Pow(2, 7));
                                         break;
                                     case 5:
-                                        result = (Byte)(result + (Byte)Math.Pow((Double)2, (Double)6));
+                                        result = (Byte)(result + (Byte)Math.Pow(2, 6));
                                         break;
                                     case 6:
-                                        result = (Byte)(result + (Byte)Math.Pow((Double)2, (Double)5));
+                                        result = (Byte)(result + (Byte)Math.Pow(2, 5));
                                         break;
                                     case 7:
-                                        result = (Byte)(result + (Byte)Math.Pow((Double)2, (Double)4));
+                                        result = (Byte)(result + (Byte)Math.Pow(2, 4));
                                         break;
                                 }
                             }

@@ -342,10 +342,8 @@ namespace SYNOLIO.Mobile.Client.Sync.Handler
 
         public IList<MobileEntity> GetInboundQueueCopy()
         {
-            var inboundQueueCopy = new List<MobileEntity>(
+            return new List<MobileEntity>(
                 (PreformThreadSafeInboundQueueAction(queue => queue.ToArray())));
-            
-            return inboundQueueCopy;
         }
 
         public T GetDownloadEntityById(int id, bool throwExceptionIfAbsent)
