@@ -267,7 +267,7 @@ namespace SYNOLIO.Mobile.Client.Sync
         {
             if (entityHandlers?.Count > 0)
             {
-                UnregisterHandler(entityHandlers[0]); // Remove list is modified during unregisterHnadler
+                UnregisterHandler(entityHandlers[0]); // Remove list is modified during UnregisterHandler
                 UnregisterAllHandlers();
             }
         }

@@ -22,7 +22,7 @@ namespace SYNOLIO.Mobile.Client.Sync.Handler
         void MoveFromOutboundErrorToOutbound(T entity);
 
         void RemoveFromOutboundQueue(T entity);
-        void InitiateChildOutboundHandler(IChildOutboundEntityHnadler<T> childOutboundEntityHnadler);
+        void InitiateChildOutboundHandler(IChildOutboundEntityHnadler<T> childOutboundEntityHandler);
         void AddToOutboundErrorQueue(T entity);
     }
 }

@@ -231,8 +231,8 @@ namespace SYNOLIO.Mobile.Client.Sync.Handler
                 {
                     // The event receives snapshot lists, so a subscriber that removes items from
                     // NewInboundEntities leaves the live download queue untouched.
-                    var downloadQueue = PreformThreadSafeDownloadQueueAction(queue => queue.ToList());
-                    var inboundQueue = PreformThreadSafeInboundQueueAction(queue => queue.ToList());
+                    var downloadQueue = PerformThreadSafeDownloadQueueAction(queue => queue.ToList());
+                    var inboundQueue = PerformThreadSafeInboundQueueAction(queue => queue.ToList());
 
                     var args = new MovingDownloadToInboundQueueEventArgs<T>(downloadQueue, inboundQueue);
 
@@ -327,12 +327,12 @@ namespace SYNOLIO.Mobile.Client.Sync.Handler
 
         public IList<T> GetDownloadQueue()
         {
-            return PreformThreadSafeDownloadQueueAction(queue => queue.ToList());
+            return PerformThreadSafeDownloadQueueAction(queue => queue.ToList());
         }
 
         public IList<T> GetInboundQueue()
         {
-            return PreformThreadSafeInboundQueueAction(queue => queue.ToList());
+            return PerformThreadSafeInboundQueueAction(queue => queue.ToList());
         }
 
         public IList<T> GetInboundQueueAsCopy()
@@ -343,12 +343,12 @@ namespace SYNOLIO.Mobile.Client.Sync.Handler
         public IList<MobileEntity> GetInboundQueueCopy()
         {
             return new List<MobileEntity>(
-                (PreformThreadSafeInboundQueueAction(queue => queue.ToArray())));
+                (PerformThreadSafeInboundQueueAction(queue => queue.ToArray())));
         }
 
         public T GetDownloadEntityById(int id, bool throwExceptionIfAbsent)
         {
-            var entity = PreformThreadSafeDownloadQueueAction(queue => queue.FirstOrDefault(de => de.GetId() == id));
+            var entity = PerformThreadSafeDownloadQueueAction(queue => queue.FirstOrDefault(de => de.GetId() == id));
 
             if (entity == null && throwExceptionIfAbsent)
             {
@@ -360,7 +360,7 @@ namespace SYNOLIO.Mobile.Client.Sync.Handler
 
         public T GetInboundEntityById(int id, bool throwExceptionIfAbsent)
         {
-            var entity = PreformThreadSafeInboundQueueAction(queue => queue.FirstOrDefault(ie => ie.GetId() == id));
+            var entity = PerformThreadSafeInboundQueueAction(queue => queue.FirstOrDefault(ie => ie.GetId() == id));
 
             if (entity == null && throwExceptionIfAbsent)
             {
@@ -372,12 +372,12 @@ namespace SYNOLIO.Mobile.Client.Sync.Handler
 
         public IList<T> GetInboundEntities(params int[] ids)
         {
-            return PreformThreadSafeInboundQueueAction(queue => queue.Where(p => ids.Contains(p.GetId())).ToList());
+            return PerformThreadSafeInboundQueueAction(queue => queue.Where(p => ids.Contains(p.GetId())).ToList());
         }
 
         public T GetInboundEntityByIdAsCopy(int id, bool throwExceptionIfAbsent)
         {
-            var entity = PreformThreadSafeInboundQueueAction(queue => queue.ToList().FirstOrDefault(ie => ie.GetId() == id));
+            var entity = PerformThreadSafeInboundQueueAction(queue => queue.ToList().FirstOrDefault(ie => ie.GetId() == id));
 
             if (entity == null && throwExceptionIfAbsent)
             {
@@ -557,7 +557,7 @@ namespace SYNOLIO.Mobile.Client.Sync.Handler
 
                 if (downloadQueue.Count > 0)
                 {
-                    var temporaryDownloadQueue = PreformThreadSafeDownloadQueueAction(queue => queue.ToList()); //create a copy incase the sync collection locks while adding the items to local db
+                    var temporaryDownloadQueue = PerformThreadSafeDownloadQueueAction(queue => queue.ToList()); //create a copy incase the sync collection locks while adding the items to local db
 
                     // The single-file store writes the whole batch in one call and appends without
                     // removing same-id items already queued; other stores go through the per-id
@@ -587,7 +587,7 @@ namespace SYNOLIO.Mobile.Client.Sync.Handler
                 // subscriber ends empty.
                 ClearDownloadQueue();
 
-                var existingInboundEntities = PreformThreadSafeInboundQueueAction(queue => queue.ToList()); //use ToList to deep copy the collection after values are added
+                var existingInboundEntities = PerformThreadSafeInboundQueueAction(queue => queue.ToList()); //use ToList to deep copy the collection after values are added
 
                 //fire off the event
                 OnInboundSyncComplete(
@@ -633,7 +633,7 @@ namespace SYNOLIO.Mobile.Client.Sync.Handler
         /// Each overload holds the collection's SyncRoot while the callback runs, so a ToList
         /// snapshot is consistent; a null callback gives null.
         /// </summary>
-        T PreformThreadSafeInboundQueueAction(Func<SynchronizedCollection<T>, T> callback)
+        T PerformThreadSafeInboundQueueAction(Func<SynchronizedCollection<T>, T> callback)
         {
             T result;
 
@@ -645,7 +645,7 @@ namespace SYNOLIO.Mobile.Client.Sync.Handler
             return result;
         }
 
-        IList<T> PreformThreadSafeInboundQueueAction(Func<SynchronizedCollection<T>, IList<T>> callback)
+        IList<T> PerformThreadSafeInboundQueueAction(Func<SynchronizedCollection<T>, IList<T>> callback)
         {
             IList<T> result;
 
@@ -657,7 +657,7 @@ namespace SYNOLIO.Mobile.Client.Sync.Handler
             return result;
         }
 
-        T PreformThreadSafeDownloadQueueAction(Func<SynchronizedCollection<T>, T> callback)
+        T PerformThreadSafeDownloadQueueAction(Func<SynchronizedCollection<T>, T> callback)
         {
             T result;
 
@@ -669,7 +669,7 @@ namespace SYNOLIO.Mobile.Client.Sync.Handler
             return result;
         }
 
-        IList<T> PreformThreadSafeDownloadQueueAction(Func<SynchronizedCollection<T>, IList<T>> callback)
+        IList<T> PerformThreadSafeDownloadQueueAction(Func<SynchronizedCollection<T>, IList<T>> callback)
         {
             IList<T> result;
 

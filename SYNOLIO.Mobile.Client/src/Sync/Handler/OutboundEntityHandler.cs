@@ -34,7 +34,7 @@ namespace SYNOLIO.Mobile.Client.Sync.Handler
 
         protected int EntitySendFailMaxResendLimit { get; set; }
 
-        private IChildOutboundEntityHnadler<T> ChildOutboundEntityHnadler { get; set; }
+        private IChildOutboundEntityHnadler<T> ChildOutboundEntityHandler { get; set; }
 
         private bool sendOutboundItemsIndividually = false;
 
@@ -117,7 +117,7 @@ namespace SYNOLIO.Mobile.Client.Sync.Handler
 
                     if (sentItems.Count > 0)
                     {
-                        ChildOutboundEntityHnadler?.SendChildEntitiesToOutbound(sentItems);
+                        ChildOutboundEntityHandler?.SendChildEntitiesToOutbound(sentItems);
                         OnOutboundQueueSent(this, new QueueEventArgs<T>(sentItems));
                     }
                 }
@@ -131,9 +131,9 @@ namespace SYNOLIO.Mobile.Client.Sync.Handler
             }
         }
 
-        public void InitiateChildOutboundHandler(IChildOutboundEntityHnadler<T> childOutboundEntityHnadler)
+        public void InitiateChildOutboundHandler(IChildOutboundEntityHnadler<T> childOutboundEntityHandler)
         {
-            ChildOutboundEntityHnadler = childOutboundEntityHnadler;
+            ChildOutboundEntityHandler = childOutboundEntityHandler;
         }
 
         /// <summary>
@@ -229,9 +229,9 @@ namespace SYNOLIO.Mobile.Client.Sync.Handler
 
                     // The child handler, when set, gets each failed parent so its related records
                     // follow it to the error queue.
-                    if (ChildOutboundEntityHnadler != null)
+                    if (ChildOutboundEntityHandler != null)
                     {
-                        ChildOutboundEntityHnadler.SendChildEntityToOutboundError(failedItem);
+                        ChildOutboundEntityHandler.SendChildEntityToOutboundError(failedItem);
                     }
 
                     Broadcast(new NotificationMessage(string.Format("#OutboundErrorQueue Outbound item {0} #{1} moved to OutboundErrorQueue because it exceeded EntitySendFailMaxResendLimit {2} - will no longer be automatically resent",

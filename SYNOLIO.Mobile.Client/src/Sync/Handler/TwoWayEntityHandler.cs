@@ -461,9 +461,9 @@ namespace SYNOLIO.Mobile.Client.Sync.Handler
         /// <summary>
         /// Forwards the child outbound handler to the outbound side only.
         /// </summary>
-        public void InitiateChildOutboundHandler(IChildOutboundEntityHnadler<T> childOutboundEntityHnadler)
+        public void InitiateChildOutboundHandler(IChildOutboundEntityHnadler<T> childOutboundEntityHandler)
         {
-            OutboundEntityHandler.InitiateChildOutboundHandler(childOutboundEntityHnadler);
+            OutboundEntityHandler.InitiateChildOutboundHandler(childOutboundEntityHandler);
         }
     }
 }
