@@ -97,9 +97,8 @@ namespace SYNOLIO.Mobile.Client.HardwareIntegration
 
                         if (localAddr != null)
                         {
-                            byte[] testLocalAddr = localAddr.GetAddressBytes();
-                            string localAddr2 = testLocalAddr[0].ToString() + "." + testLocalAddr[1].ToString() + "." + testLocalAddr[2].ToString() + ".1";
-                            serverAddress = localAddr2;
+                            byte[] localAddrBytes = localAddr.GetAddressBytes();
+                            serverAddress = localAddrBytes[0].ToString() + "." + localAddrBytes[1].ToString() + "." + localAddrBytes[2].ToString() + ".1";
                         }
 
                         break;

@@ -231,10 +231,10 @@ namespace SYNOLIO.Mobile.Client.Sync.Handler
                 {
                     // The event receives snapshot lists, so a subscriber that removes items from
                     // NewInboundEntities leaves the live download queue untouched.
-                    var downloadQueue = PerformThreadSafeDownloadQueueAction(queue => queue.ToList());
-                    var inboundQueue = PerformThreadSafeInboundQueueAction(queue => queue.ToList());
+                    var downloadQueueSnapshot = PerformThreadSafeDownloadQueueAction(queue => queue.ToList());
+                    var inboundQueueSnapshot = PerformThreadSafeInboundQueueAction(queue => queue.ToList());
 
-                    var args = new MovingDownloadToInboundQueueEventArgs<T>(downloadQueue, inboundQueue);
+                    var args = new MovingDownloadToInboundQueueEventArgs<T>(downloadQueueSnapshot, inboundQueueSnapshot);
 
                     MovingDownloadQueueToInboundQueue(this, args);
 
@@ -496,21 +496,21 @@ namespace SYNOLIO.Mobile.Client.Sync.Handler
         /// </summary>
         public bool RemoveFromInboundQueueById(int id, bool removeFromDb = true)
         {
-            var q = GetInboundEntityById(id, false);
+            var queuedEntity = GetInboundEntityById(id, false);
 
             var removed = false;
 
-            while (q != null)
+            while (queuedEntity != null)
             {
                 if (removeFromDb)
                 {
-                    RemoveFromInboundQueue(q);
+                    RemoveFromInboundQueue(queuedEntity);
                 }
                 else
                 {
-                    inboundQueue.Remove(q);
+                    inboundQueue.Remove(queuedEntity);
                 }
-                q = GetInboundEntityById(id, false);
+                queuedEntity = GetInboundEntityById(id, false);
                 removed = true;
             }
 
