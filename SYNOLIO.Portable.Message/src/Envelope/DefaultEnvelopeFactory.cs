@@ -38,7 +38,7 @@ namespace SYNOLIO.Portable.Message.Envelope
 		{
 			switch (typeIdentificationByte)
 			{
-				case 0x1E:
+				case JsonEnvelope.StartOfEnvelope:
 					return new JsonEnvelope();
 				case XmlEnvelope.StartOfEnvelope:
 					return new XmlEnvelope();

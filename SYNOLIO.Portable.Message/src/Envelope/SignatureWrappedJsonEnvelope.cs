@@ -55,9 +55,9 @@ namespace SYNOLIO.Portable.Message.Envelope
 			var wrapperStr = wrapper.ToString(Formatting.None);
 
 			var bytes = new List<byte>();
-			bytes.Add(0x1E);
+			bytes.Add(StartOfEnvelope);
 			bytes.AddRange(Encoding.UTF8.GetBytes(wrapperStr));
-			bytes.Add(0x0A);
+			bytes.Add(EndOfEnvelope);
 			return bytes.ToArray();
 		}
 
@@ -65,7 +65,7 @@ namespace SYNOLIO.Portable.Message.Envelope
 		{
 			if (encodedEnvelope == null) throw new ArgumentNullException("encodedEnvelope cannot be null");
 			if (encodedEnvelope.Length < MinLength) throw new FormatException(String.Concat("A valid encoded JsonEnvelope cannot be less than ", MinLength, " bytes long"));
-			if (encodedEnvelope[0] != 0x1E) throw new FormatException("encodedEnvelope must begin with 0x1E in order to be valid RFC7464 JavaScript Object Notation (JSON) Text Sequences member");
+			if (encodedEnvelope[0] != StartOfEnvelope) throw new FormatException("encodedEnvelope must begin with 0x1E in order to be valid RFC7464 JavaScript Object Notation (JSON) Text Sequences member");
 			if (encodedEnvelope[encodedEnvelope.Length - 1] != '\n') throw new FormatException("encodedEnvelope must end with 0x0A in order to be valid RFC7464 JavaScript Object Notation (JSON) Text Sequences member");
 
 			var wrapperStr = Encoding.UTF8.GetString(encodedEnvelope, 1, encodedEnvelope.Length - 2);

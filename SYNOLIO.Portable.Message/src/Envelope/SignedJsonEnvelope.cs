@@ -57,7 +57,7 @@ namespace SYNOLIO.Portable.Message.Envelope
 		{
 			if (encodedEnvelope == null) throw new ArgumentNullException("encodedEnvelope cannot be null");
 			if (encodedEnvelope.Length < 8) throw new FormatException("A valid encoded SignedJsonEnvelope cannot be less than 8 bytes long");
-			if (encodedEnvelope[0] != 0x1E) throw new FormatException("encodedEnvelope must begin with 0x1E in order to be valid RFC7464 JavaScript Object Notation (JSON) Text Sequences member");
+			if (encodedEnvelope[0] != StartOfEnvelope) throw new FormatException("encodedEnvelope must begin with 0x1E in order to be valid RFC7464 JavaScript Object Notation (JSON) Text Sequences member");
 			if (encodedEnvelope[encodedEnvelope.Length - 1] != '\n') throw new FormatException("encodedEnvelope must end with 0x0A in order to be valid RFC7464 JavaScript Object Notation (JSON) Text Sequences member");
 
             var timer = System.Diagnostics.Stopwatch.StartNew();
