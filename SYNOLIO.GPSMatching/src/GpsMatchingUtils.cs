@@ -18,11 +18,11 @@ namespace SYNOLIO.GPSMatching
         /// </summary>
         public static void PopulateGpsMatchingRanges<T>(IList<T> itemsToPopulate, double maxRange, double minProximity) where T : IGPSMatchableItem
         {
-            foreach (var itp in itemsToPopulate)
+            foreach (var item in itemsToPopulate)
             {
-                itp.GPSMatchingRange = null;
-                itp.DistanceToNeighbour = null;
-                itp.GPSMatchingRangeStatus = GPSMatchingRangeStatusEnum.NotSet;
+                item.GPSMatchingRange = null;
+                item.DistanceToNeighbour = null;
+                item.GPSMatchingRangeStatus = GPSMatchingRangeStatusEnum.NotSet;
             }
 
             // The limits must be positive with maxRange at least minProximity; otherwise every
@@ -31,22 +31,22 @@ namespace SYNOLIO.GPSMatching
 
             IList<T> itemsToUseForGPSMatching= new List<T>();
 
-            foreach (var itp in itemsToPopulate)
+            foreach (var item in itemsToPopulate)
             {
-                if (CoordinateHelper.ValidateCoordinate(itp.Latitude, itp.Longitude))
+                if (CoordinateHelper.ValidateCoordinate(item.Latitude, item.Longitude))
                 {
-                    itemsToUseForGPSMatching.Add(itp);
+                    itemsToUseForGPSMatching.Add(item);
                 }
             }
 
-            foreach (var itp in itemsToUseForGPSMatching)
+            foreach (var item in itemsToUseForGPSMatching)
             {
                 try
                 {
-                    var gpsMatchingRange = GetGPSMatchingRanges(itp, itemsToUseForGPSMatching, 0, maxRange, minProximity);
+                    var gpsMatchingRange = GetGPSMatchingRanges(item, itemsToUseForGPSMatching, 0, maxRange, minProximity);
                     // A failed or null calculation falls back to minProximity. Otherwise the range
                     // is clamped to [minProximity, maxRange].
-                    itp.GPSMatchingRange = !gpsMatchingRange.HasValue || gpsMatchingRange < minProximity ? minProximity :
+                    item.GPSMatchingRange = !gpsMatchingRange.HasValue || gpsMatchingRange < minProximity ? minProximity :
                         (gpsMatchingRange > maxRange ? maxRange : gpsMatchingRange);
                 }
                 catch (Exception)
@@ -55,45 +55,45 @@ namespace SYNOLIO.GPSMatching
             }
 
             //the itemsAndNeighbours dictionary is used to determine if newly calculated gpsmatchingranges need to be considered in the calculation for already existing items in the dictionary
-            foreach (var nwr in itemsToUseForGPSMatching)
+            foreach (var item in itemsToUseForGPSMatching)
             {
                // Each call overwrites the DistanceToNeighbour of the shared neighbour objects, so
-               // the distances read below are always relative to nwr.
-               PopulateNeighboursDictionary(nwr, itemsToUseForGPSMatching, maxRange);
+               // the distances read below are always relative to item.
+               PopulateNeighboursDictionary(item, itemsToUseForGPSMatching, maxRange);
 
                 IList<IGPSMatchableItem> allNeighbours;
-                if (itemsAndNeighbours.TryGetValue(nwr.GPSMatchableItemId, out allNeighbours))
+                if (itemsAndNeighbours.TryGetValue(item.GPSMatchableItemId, out allNeighbours))
                 {
                     if (allNeighbours.Count > 1)
                     {
                         foreach (var neighbourItem in allNeighbours)
                         {
                             {
-                                IGPSMatchableItem neighbourItemAgain = itemsToUseForGPSMatching.FirstOrDefault(itp => itp.GPSMatchableItemId == neighbourItem.GPSMatchableItemId);
+                                IGPSMatchableItem neighbourItemAgain = itemsToUseForGPSMatching.FirstOrDefault(x => x.GPSMatchableItemId == neighbourItem.GPSMatchableItemId);
                                 if (neighbourItemAgain != null)
                                 {
                                     // The overlap is the sum of the two ranges minus their
                                     // distance. For example, ranges 300 and 250 at 400 m overlap
                                     // by 150.
                                     double? gpsMatchingRangeMin =
-                                        (nwr.GPSMatchingRange + neighbourItemAgain.GPSMatchingRange) - neighbourItem.DistanceToNeighbour;
+                                        (item.GPSMatchingRange + neighbourItemAgain.GPSMatchingRange) - neighbourItem.DistanceToNeighbour;
                                     if (gpsMatchingRangeMin > 0)
                                     {
-                                        if (neighbourItemAgain.GPSMatchingRange > minProximity && nwr.GPSMatchingRange > minProximity)
+                                        if (neighbourItemAgain.GPSMatchingRange > minProximity && item.GPSMatchingRange > minProximity)
                                         {
                                             // When both ranges are above the minimum, each one
                                             // gives up half the overlap. For example, an overlap
                                             // of 150 takes 75 off each.
                                             double? modifiedValue = gpsMatchingRangeMin / 2;
-                                            nwr.GPSMatchingRange = nwr.GPSMatchingRange > modifiedValue
-                                                ? nwr.GPSMatchingRange - modifiedValue
-                                                : nwr.GPSMatchingRange;
+                                            item.GPSMatchingRange = item.GPSMatchingRange > modifiedValue
+                                                ? item.GPSMatchingRange - modifiedValue
+                                                : item.GPSMatchingRange;
                                             neighbourItemAgain.GPSMatchingRange = neighbourItemAgain.GPSMatchingRange >
                                                                                   modifiedValue
                                                 ? neighbourItemAgain.GPSMatchingRange - modifiedValue
                                                 : neighbourItemAgain.GPSMatchingRange;
                                         }
-                                        else if (neighbourItemAgain.GPSMatchingRange > minProximity && nwr.GPSMatchingRange <= minProximity)
+                                        else if (neighbourItemAgain.GPSMatchingRange > minProximity && item.GPSMatchingRange <= minProximity)
                                         {
                                             // When only the neighbour is above the minimum, it
                                             // gives up the whole overlap.
@@ -102,25 +102,25 @@ namespace SYNOLIO.GPSMatching
                                                 ? neighbourItemAgain.GPSMatchingRange - gpsMatchingRangeMin
                                                 : neighbourItemAgain.GPSMatchingRange;
                                         }
-                                        else if (neighbourItemAgain.GPSMatchingRange <= minProximity && nwr.GPSMatchingRange > minProximity)
+                                        else if (neighbourItemAgain.GPSMatchingRange <= minProximity && item.GPSMatchingRange > minProximity)
                                         {
-                                            nwr.GPSMatchingRange = nwr.GPSMatchingRange > gpsMatchingRangeMin
-                                                ? nwr.GPSMatchingRange - gpsMatchingRangeMin
-                                                : nwr.GPSMatchingRange;
+                                            item.GPSMatchingRange = item.GPSMatchingRange > gpsMatchingRangeMin
+                                                ? item.GPSMatchingRange - gpsMatchingRangeMin
+                                                : item.GPSMatchingRange;
                                         }
                                         else
                                         {
                                             // When neither range is above the minimum, both are
                                             // pinned to minProximity even if they still overlap.
                                             neighbourItemAgain.GPSMatchingRange = minProximity;
-                                            nwr.GPSMatchingRange = minProximity;
+                                            item.GPSMatchingRange = minProximity;
                                         }
 
-                                        nwr.GPSMatchingRange = (nwr.GPSMatchingRange < minProximity
+                                        item.GPSMatchingRange = (item.GPSMatchingRange < minProximity
                                             ? minProximity
-                                            : (nwr.GPSMatchingRange > maxRange ? maxRange : nwr.GPSMatchingRange));
+                                            : (item.GPSMatchingRange > maxRange ? maxRange : item.GPSMatchingRange));
 
-                                        var neighbourItemAgainAgain = itemsToUseForGPSMatching.FirstOrDefault(itp => itp.GPSMatchableItemId == neighbourItem.GPSMatchableItemId);
+                                        var neighbourItemAgainAgain = itemsToUseForGPSMatching.FirstOrDefault(x => x.GPSMatchableItemId == neighbourItem.GPSMatchableItemId);
                                         neighbourItemAgainAgain.GPSMatchingRange =
                                             (neighbourItemAgain.GPSMatchingRange < minProximity
                                                 ? minProximity
@@ -134,24 +134,24 @@ namespace SYNOLIO.GPSMatching
                     }
                     else if (allNeighbours.Count == 1)
                     {
-                        // With a single neighbour, any gap between the two ranges is given to nwr,
+                        // With a single neighbour, any gap between the two ranges is given to item,
                         // capped at maxRange. For example, ranges 100 and 100 at 500 m leave a gap
-                        // of 300, so nwr grows to 400.
+                        // of 300, so item grows to 400.
                         var neighbourItem = allNeighbours.FirstOrDefault();
                         if (neighbourItem != null)
                         {
-                            IGPSMatchableItem neighbourItemAgain = itemsToUseForGPSMatching.FirstOrDefault(itp => itp.GPSMatchableItemId == neighbourItem.GPSMatchableItemId);
+                            IGPSMatchableItem neighbourItemAgain = itemsToUseForGPSMatching.FirstOrDefault(x => x.GPSMatchableItemId == neighbourItem.GPSMatchableItemId);
                             if (neighbourItemAgain != null)
                             {
                                 double? gpsMatchingRangeMin = (neighbourItem.DistanceToNeighbour -
-                                                                (nwr.GPSMatchingRange + neighbourItemAgain.GPSMatchingRange));
+                                                                (item.GPSMatchingRange + neighbourItemAgain.GPSMatchingRange));
 
                                 if (gpsMatchingRangeMin > 0)
                                 {
-                                    nwr.GPSMatchingRange =
-                                        (nwr.GPSMatchingRange + gpsMatchingRangeMin > maxRange
+                                    item.GPSMatchingRange =
+                                        (item.GPSMatchingRange + gpsMatchingRangeMin > maxRange
                                             ? maxRange
-                                            : nwr.GPSMatchingRange + gpsMatchingRangeMin);
+                                            : item.GPSMatchingRange + gpsMatchingRangeMin);
                                 }
                             }
                         }
@@ -159,7 +159,7 @@ namespace SYNOLIO.GPSMatching
                 }
                 // The status is set after this item's adjustment. A later item may still change
                 // this range without updating the status.
-                PopulateGpsMatchingStatus(nwr, maxRange, minProximity);
+                PopulateGpsMatchingStatus(item, maxRange, minProximity);
             }
         }
 
@@ -271,9 +271,9 @@ namespace SYNOLIO.GPSMatching
             if (CoordinateHelper.ValidateCoordinate(latitudeA, longitudeA) && CoordinateHelper.ValidateCoordinate(latitudeB, longitudeB)) 
             {
                 return Math.Pow(
-                           Math.Pow(69.1 * ((double)latitudeA.Value - (double)latitudeB.Value), 2) +
-                           Math.Pow(69.1 * ((double)longitudeA.Value - (double)longitudeB.Value)
-                                    * Math.Cos((double)latitudeB.Value / (57.3)), 2),
+                           Math.Pow(69.1 * (latitudeA.Value - latitudeB.Value), 2) +
+                           Math.Pow(69.1 * (longitudeA.Value - longitudeB.Value)
+                                    * Math.Cos(latitudeB.Value / (57.3)), 2),
                            0.5)
                        * 1609.344;
             }
