@@ -133,7 +133,7 @@ namespace SYNOLIO.Mobile.Hardware.Services.Integration.Client.Messaging.v1
             return (response != null);
         }
 
-        public StoplistUpdateResponseMessage StoplistUpdateCommand(string fileData, System.Guid listId, int crc, int cycleIde, TimeSpan? waitForConfirmation = null, string deviceId = "")
+        public StoplistUpdateResponseMessage StoplistUpdateCommand(string fileData, System.Guid listId, int crc, int cycleId, TimeSpan? waitForConfirmation = null, string deviceId = "")
         {
             EnsureClientReady();
 
@@ -145,8 +145,7 @@ namespace SYNOLIO.Mobile.Hardware.Services.Integration.Client.Messaging.v1
                 DeviceId = deviceId
             };
 
-            var response = SubmitRequest<StoplistUpdateRequestMessage, StoplistUpdateResponseMessage>(command, waitForConfirmation);
-            return response;
+            return SubmitRequest<StoplistUpdateRequestMessage, StoplistUpdateResponseMessage>(command, waitForConfirmation);
         }
 
         private string GetSubscriptionTopic(Subscription subscription)

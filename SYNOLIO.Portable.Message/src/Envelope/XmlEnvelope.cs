@@ -114,8 +114,7 @@ namespace SYNOLIO.Portable.Message.Envelope
 				{
 					var xmlString = reader.ReadToEnd();
 					xmlString = xmlString.Replace("\n", "#xA;") + "\n";
-					var bytes = Encoding.UTF8.GetBytes(xmlString);
-					return bytes;
+					return Encoding.UTF8.GetBytes(xmlString);
 				}
 			}
 		}
