@@ -123,7 +123,7 @@ namespace SYNOLIO.Mobile.Hardware.Services.Integration.Client.Messaging.v1
         protected void Send<TMessage>(TMessage message, TimeSpan? waitForDeliveryConfirmation = null)
             where TMessage : Message
         {
-            BasicAuthMessage undyingToken = this.CreateAuthorizedMessage(message);
+            BasicAuthMessage authorizedMessage = this.CreateAuthorizedMessage(message);
 
             try
             {
@@ -141,7 +141,7 @@ namespace SYNOLIO.Mobile.Hardware.Services.Integration.Client.Messaging.v1
                     {
                         // send
                         MessageClientSendArgs args = new MessageClientSendArgs(
-                            undyingToken,
+                            authorizedMessage,
                             null,
                             (object s, MessageTransferEventArgs e) =>
                             {
@@ -200,7 +200,7 @@ namespace SYNOLIO.Mobile.Hardware.Services.Integration.Client.Messaging.v1
                 else
                 {
                     // don't wait, just send and return
-                    this.Messenger.Send<TEnvelope>(undyingToken);
+                    this.Messenger.Send<TEnvelope>(authorizedMessage);
                 }
             }
             catch (Exception ex)
@@ -238,7 +238,7 @@ namespace SYNOLIO.Mobile.Hardware.Services.Integration.Client.Messaging.v1
             ManualResetEvent waitForResponse = new ManualResetEvent(false);
             lock (this.connectionWaitHandlesLock)
                 connectionWaitHandles.Add(waitForResponse);
-            Exception fault_ = null;
+            Exception fault = null;
             bool wasDisconnected = false;
             bool responded = false;
 
@@ -288,7 +288,7 @@ namespace SYNOLIO.Mobile.Hardware.Services.Integration.Client.Messaging.v1
                     // This runs on a messenger thread and may fire after the method has returned
                     // and disposed the handle. That is why ObjectDisposedException is swallowed
                     // rather than logged.
-                    fault_ = e.Fault;
+                    fault = e.Fault;
                     waitForResponse.Set();
                 }
                 catch (ObjectDisposedException)
@@ -331,7 +331,7 @@ namespace SYNOLIO.Mobile.Hardware.Services.Integration.Client.Messaging.v1
                 //dispatch message
                 MessageClientSendArgs messageClientSendArgs = new MessageClientSendArgs(authRequest, AckArgs, ResponseArgs, FaultArgs);
                 // The acknowledgement, response and failure callbacks are local functions declared
-                // below. They capture `fault_` and `waitForResponse` from this call.
+                // below. They capture `fault` and `waitForResponse` from this call.
                 this.Messenger.Send<TEnvelope>(messageClientSendArgs);
 
                 //define behaviours
@@ -355,7 +355,7 @@ namespace SYNOLIO.Mobile.Hardware.Services.Integration.Client.Messaging.v1
                     // notify
                     try
                     {
-                        fault_ = e.Fault;
+                        fault = e.Fault;
                         waitForResponse.Set();
                     }
                     // handle exceptions from events happening after this method has returned
@@ -412,9 +412,9 @@ namespace SYNOLIO.Mobile.Hardware.Services.Integration.Client.Messaging.v1
             }
 
             // throw exception within caller's stack frame
-            if (fault_ != null)
+            if (fault != null)
             {
-                throw new Exception($"Request cancelled as a fault occurred. See inner exception for details.", fault_);
+                throw new Exception($"Request cancelled as a fault occurred. See inner exception for details.", fault);
             }
 
             if (wasDisconnected)
@@ -465,12 +465,12 @@ namespace SYNOLIO.Mobile.Hardware.Services.Integration.Client.Messaging.v1
             // The envelope type is closed over the message's runtime type, not the static type.
             // That type needs a public constructor taking the message. If the created object does
             // not derive from BasicAuthMessage, the `as` gives null and the next line throws.
-            BasicAuthMessage undyingToken = Activator.CreateInstance(type.MakeGenericType(paramTypes), message) as BasicAuthMessage;
+            BasicAuthMessage authorizedMessage = Activator.CreateInstance(type.MakeGenericType(paramTypes), message) as BasicAuthMessage;
             // Credentials are attached to every outgoing envelope, so each message is signed
             // individually rather than once per connection.
-            undyingToken.SetAuthorization(this.username, this.password);
-            undyingToken.SetVersions();
-            return undyingToken;
+            authorizedMessage.SetAuthorization(this.username, this.password);
+            authorizedMessage.SetVersions();
+            return authorizedMessage;
         }
 
         protected virtual BasicAuthCommsMessage<TMessage> CreateAuthorizedCommsMessage<TMessage>(TMessage message)
@@ -478,10 +478,10 @@ namespace SYNOLIO.Mobile.Hardware.Services.Integration.Client.Messaging.v1
         {
             // Unlike CreateAuthorizedMessage, this closes the generic over the compile-time type
             // TMessage.
-            BasicAuthCommsMessage<TMessage> undyingToken = new BasicAuthCommsMessage<TMessage>(message);
-            undyingToken.SetAuthorization(this.username, this.password);
-            undyingToken.SetVersions();
-            return undyingToken;
+            BasicAuthCommsMessage<TMessage> authorizedMessage = new BasicAuthCommsMessage<TMessage>(message);
+            authorizedMessage.SetAuthorization(this.username, this.password);
+            authorizedMessage.SetVersions();
+            return authorizedMessage;
         }
 
 

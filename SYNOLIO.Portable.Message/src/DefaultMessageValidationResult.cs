@@ -24,14 +24,14 @@ namespace SYNOLIO.Portable.Message
         /// <summary>
         /// Passing any reason, even null or empty, marks the result as failed.
         /// </summary>
-        public DefaultMessageValidationResult(string failedReson)
-            : this(true, failedReson)
+        public DefaultMessageValidationResult(string failedReason)
+            : this(true, failedReason)
         {
         }
-        private DefaultMessageValidationResult(bool failed, string failedReson)
+        private DefaultMessageValidationResult(bool failed, string failedReason)
         {
             Failed = failed;
-            FailedReason = failedReson;
+            FailedReason = failedReason;
         }
     }
 }

@@ -280,9 +280,9 @@ namespace SYNOLIO.Portable.Message
 
                 Log.Debug("MessageCentre: JoinTransaction complete on channel '" + e.Receipt.Channel.Name + "' for message TransactionId='" + e.Receipt.Message.TransactionId + "' type '" + e.Receipt.Message.GetType().FullName + "'");
             }
-            catch (Exception e2)
+            catch (Exception ex)
             {
-                Log.Exception(e2, "MessageCentre.OnMessageReceived: Threw unhandled exception.", LogEntryLevel.Error);
+                Log.Exception(ex, "MessageCentre.OnMessageReceived: Threw unhandled exception.", LogEntryLevel.Error);
                 // The exception is rethrown to whatever raised Received on the channel.
                 throw;
             }
