@@ -28,7 +28,7 @@ namespace SYNOLIO.Mobile
 
             // The serializer is shared through XmlSerializers, so repeated calls for one type
             // reuse a single instance.
-            System.Xml.Serialization.XmlSerializer aXmlSerializer = XmlSerializers.Get(this.type);
+            System.Xml.Serialization.XmlSerializer xmlSerializer = XmlSerializers.Get(this.type);
 
             using (memoryStream = new System.IO.MemoryStream())
             {
@@ -36,7 +36,7 @@ namespace SYNOLIO.Mobile
                 // the XML declaration would otherwise carry.
                 using (System.Xml.XmlTextWriter xmlTextWriter = new System.Xml.XmlTextWriter(memoryStream, System.Text.Encoding.UTF8))
                 {
-                    aXmlSerializer.Serialize(xmlTextWriter, obj);
+                    xmlSerializer.Serialize(xmlTextWriter, obj);
                     // The writer was built over memoryStream, so its base stream is that same
                     // stream; the cast cannot fail here.
                     memoryStream = ((System.IO.MemoryStream)xmlTextWriter.BaseStream); //always returns a memory stream back
@@ -124,8 +124,8 @@ namespace SYNOLIO.Mobile
             // Matches a reference such as "&#x1F;" (all its hex digits) or "&#x1F" (one or two hex
             // digits, without the semicolon); only references to control characters not allowed in
             // XML are removed.
-            string validXml = "&#x([0-9A-Fa-f]+(?=;)|[0-9A-Fa-f]{1,2});?";//allow both with and without semi colon.
-            return System.Text.RegularExpressions.Regex.Replace(text, validXml, m =>
+            string characterReferencePattern = "&#x([0-9A-Fa-f]+(?=;)|[0-9A-Fa-f]{1,2});?";//allow both with and without semi colon.
+            return System.Text.RegularExpressions.Regex.Replace(text, characterReferencePattern, m =>
             {
                 string hex = m.Groups[1].Value.TrimStart('0');
                 if (hex.Length > 2)
