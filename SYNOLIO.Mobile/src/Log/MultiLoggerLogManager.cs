@@ -278,8 +278,8 @@ namespace SYNOLIO.Mobile.Log
                             }
 
                             // we want to excute every X minutes if the client runs for that loong - probably not, but hey.
-                            var sleepTimeInMinutes = this.performCleanupPeriodMinutes*60;
-                            for (var i = 0; i < sleepTimeInMinutes && !this.IsDisposed; i++)
+                            var sleepTimeInSeconds = this.performCleanupPeriodMinutes*60;
+                            for (var i = 0; i < sleepTimeInSeconds && !this.IsDisposed; i++)
                             {
                                 Thread.Sleep(1000);
                             }
