@@ -340,8 +340,7 @@ namespace SYNOLIO.Portable.Message
                 {
                     try
                     {
-                        // The extra semicolon is an empty statement and has no effect.
-                        var read = ((Stream)asyncResult.AsyncState).EndRead(asyncResult); ;
+                        var read = ((Stream)asyncResult.AsyncState).EndRead(asyncResult);
                         if (read == 0)
                         {   // A zero byte read indicates that this channel should be Closed
 
