@@ -71,9 +71,9 @@ namespace SYNOLIO.Mobile.Hardware.Services.Integration.Client.Messaging.v1
         /// <returns>An empty instance of IEnvelope.Tinstance not serialized</returns>
         public override IEnvelope Create(byte typeIdentificationByte)
         {
-            // Only type identification byte 30 is recognised; every other byte is rejected with
+            // Only the JSON envelope's start byte is recognised; every other byte is rejected with
             // ArgumentException.
-            if (typeIdentificationByte == 30)
+            if (typeIdentificationByte == JsonEnvelope.StartOfEnvelope)
             {
                 EnsurePrerequisitesAvailable();
                 var serializerSettings = SerializerSettingsFactory.Invoke(defaultEnvelopeEnvelopeSerializerSettings);
