@@ -136,7 +136,7 @@ namespace SYNOLIO.Portable.Message.Transaction
 
 					// Waits for the ack on a pool thread. The out parameter captures the local
 					// ack, so it is read only after finishedWaitingForAckReset is signalled.
-					ThreadPool.QueueUserWorkItem(cb2 => WaitForAck(Channel, Message, startedWaitingForAckReset,
+					ThreadPool.QueueUserWorkItem(state => WaitForAck(Channel, Message, startedWaitingForAckReset,
                             finishedWaitingForAckReset, out ack));
 
 					// Sending before the listener is subscribed could let a fast ack arrive
