@@ -480,11 +480,11 @@ namespace SYNOLIO.Portable.Message
         public void CloseAllChannels(bool throwExceptions)
         {
             // Copy the keys into an array, because it's gonna change at the same time we iterate this collection
-            foreach (string channel in _openChannels.Keys.ToArray<string>())
+            foreach (string channelName in _openChannels.Keys.ToArray<string>())
             {
                 // With throwExceptions true, the first failing channel stops the loop and the rest
                 // stay open.
-                CloseChannel(channel, throwExceptions);
+                CloseChannel(channelName, throwExceptions);
             }
         }
 
