@@ -145,12 +145,12 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
 			{
 				if (loadedData == null)
 				{
-					AutoReloadRouteSummary obj = new AutoReloadRouteSummary
+					AutoReloadRouteSummary routeSummary = new AutoReloadRouteSummary
 					{
 						RouteId = Route.RouteId,
 						CreationTimestamp = DateTime.UtcNow
 					};
-					string dataToSave = JsonConvert.SerializeObject(obj);
+					string dataToSave = JsonConvert.SerializeObject(routeSummary);
 					Broadcast(new SaveDataMessage(strings.LastKnownRoute, dataToSave));
 				}
 			}));
@@ -170,9 +170,9 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
 		/// </summary>
 		private void UpdateAllStatistics()
 		{
-			IEnumerable<IRouteItemEntity> obj = ((ActiveRouteGroup == null) ? GetRouteItemsForRouteStatistics() : GetRouteItemsForActiveGroupStatistics());
-			CollectionStats.RecalculatePendingFigures(from x in obj
-				where !(x is RouteVisitEntity routeVisitEntity2) || !routeVisitEntity2.IsDeallocated
+			IEnumerable<IRouteItemEntity> routeItems = ((ActiveRouteGroup == null) ? GetRouteItemsForRouteStatistics() : GetRouteItemsForActiveGroupStatistics());
+			CollectionStats.RecalculatePendingFigures(from x in routeItems
+				where !(x is RouteVisitEntity routeVisitEntity) || !routeVisitEntity.IsDeallocated
 				select x);
 			// TotalItemCount is set only once, from the first pending total, while
 			// PendingItemsCount is refreshed on every call.
@@ -270,9 +270,9 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
 				// when the group is pending.
 				if (!ActiveRouteGroupId.HasValue)
 				{
-					if (topRouteItem is IRouteItemEntity topRouteItem2 && topRouteItem2.RouteGroupId.HasValue)
+					if (topRouteItem is IRouteItemEntity topRouteItemEntity && topRouteItemEntity.RouteGroupId.HasValue)
 					{
-						IWorkItemEntity topWorkItemGroup = routeGroups.FirstOrDefault((IWorkItemEntity x) => x.WorkItemId == topRouteItem2.RouteGroupId.Value);
+						IWorkItemEntity topWorkItemGroup = routeGroups.FirstOrDefault((IWorkItemEntity x) => x.WorkItemId == topRouteItemEntity.RouteGroupId.Value);
 						if (topWorkItemGroup != null)
 						{
 							topRouteItem = topWorkItemGroup;

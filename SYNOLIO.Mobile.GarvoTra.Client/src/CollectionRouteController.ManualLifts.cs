@@ -373,9 +373,9 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
         private void OnShowTruckMovingDialog()
         {
             bool isDemoFeaturesActive = GarvoTraConfigurationCollection.Instance.IsDemoFeaturesActive;
-            var planDetails = "lat, long";
+            var locationText = "lat, long";
 
-            DisplayTruckMovingDialog(planDetails, isDemoFeaturesActive);
+            DisplayTruckMovingDialog(locationText, isDemoFeaturesActive);
         }
 
         private void OnClose()

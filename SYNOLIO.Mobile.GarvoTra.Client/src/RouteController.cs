@@ -87,10 +87,10 @@ public class RouteController : GarvoTraBaseController<IRouteView>
                 {
                     // Each segment is copied so edits made on the map work on copies rather than
                     // on the entities returned by the broadcast.
-                    var r2 = new RouteSegmentEntity();
-                    SYNOLIO.Mobile.Entity.Util.CopyHelper.CopyEntity(routeSegment, r2);
+                    var segmentCopy = new RouteSegmentEntity();
+                    SYNOLIO.Mobile.Entity.Util.CopyHelper.CopyEntity(routeSegment, segmentCopy);
 
-                    _routeSegments.Add(r2);
+                    _routeSegments.Add(segmentCopy);
                 }
             });
 

@@ -380,10 +380,10 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
                         {
                             if (target.HouseNumber != null)
                             {
-                                int num;
-                                if (int.TryParse(target.HouseNumber, out num))
+                                int houseNumber;
+                                if (int.TryParse(target.HouseNumber, out houseNumber))
                                 {
-                                    if (num % 2 == 1)
+                                    if (houseNumber % 2 == 1)
                                     {
                                         items.Add(target);
                                     }
@@ -397,10 +397,10 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
                         {
                             if (target.HouseNumber != null)
                             {
-                                int num;
-                                if (int.TryParse(target.HouseNumber, out num))
+                                int houseNumber;
+                                if (int.TryParse(target.HouseNumber, out houseNumber))
                                 {
-                                    if (num % 2 == 0)
+                                    if (houseNumber % 2 == 0)
                                     {
                                         items.Add(target);
                                     }
