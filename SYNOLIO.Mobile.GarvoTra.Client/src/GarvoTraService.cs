@@ -55,14 +55,10 @@ public class GarvoTraService : WcfServiceCommunicator<IGarvoTraService>
                                 CurrentVersion = currentVersion
                             };
 
-        var getRequestParameters = getParameters;
-
         // The list comes back as a string from the service call run through PerformOperation. The
         // parameter object is captured by the lambda, so it must be fully filled in before this
         // call.
-        var httpWebResponse = PerformOperation(client => client.GetInventoryValidationList(authToken, getRequestParameters));
-
-        return httpWebResponse;
+        return PerformOperation(client => client.GetInventoryValidationList(authToken, getParameters));
     }
     
     /// <summary>

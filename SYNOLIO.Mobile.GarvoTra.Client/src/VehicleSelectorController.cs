@@ -159,8 +159,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
 
         private VehicleEntity GetVehicle(int vehicleId)
         {
-            var vehicleEnt = Vehicles?.FirstOrDefault(v => v.VehicleId == vehicleId);
-            return vehicleEnt;
+            return Vehicles?.FirstOrDefault(v => v.VehicleId == vehicleId);
         }
 
 

@@ -573,7 +573,7 @@ namespace SYNOLIO.Mobile.Client.Controller
                                 }
                                 else
                                 {
-                                    Broadcast(new ShowMessageDialogMessage(this, strings.Error, string.Format(strings.UploadFailedDueToUnknownError, (object) e.Message)));
+                                    Broadcast(new ShowMessageDialogMessage(this, strings.Error, string.Format(strings.UploadFailedDueToUnknownError, e.Message)));
                                     Broadcast(new NotificationMessage(e, "UploadLog"));
                                 }
                             }
