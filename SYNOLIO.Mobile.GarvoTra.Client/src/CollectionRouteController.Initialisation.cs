@@ -83,7 +83,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
             viewType.RecordDisposalEvent += this.OnRecordDisposalEvent;
             viewType.RecordGeofenceDisposalEvent += this.OnRecordGeofenceDisposalEvent;
             viewType.RecordRefuelEvent += this.OnRecordRefuelEvent;
-            viewType.RecordRoadBlockageEvent += this.OnRecordRoadBloackageEvent;
+            viewType.RecordRoadBlockageEvent += this.OnRecordRoadBlockageEvent;
             viewType.RecordMiscEvent += this.OnRecordMiscEvent;
             viewType.LoadInspectionEvent += this.OnLoadInspectionEvent;
             viewType.WaitingTimeEvent += this.OnWaitingTimeEvent;

@@ -52,7 +52,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
             LiftProcessorHelper.Instance.UpdateHardwareSummary -= HandleUpdateHardwareSummary;
             LiftProcessorHelper.Instance.OnAutoComplete -= HandleAutoComplete;
             LiftProcessorHelper.Instance.DisplayMessage -= HandleDisplayMessage;
-            LiftProcessorHelper.Instance.ConsecutiveNoMatchedLiftCountEvent -= OnHWServicesConsecutivetNoMatchedLiftCountEvent;
+            LiftProcessorHelper.Instance.ConsecutiveNoMatchedLiftCountEvent -= OnHWServicesConsecutiveNoMatchedLiftCountEvent;
             LiftProcessorHelper.Instance.OnLiftChanged -= HandleLiftChanged;
             LiftProcessorHelper.Instance.OnLiftDeleted -= HandleLiftDeleted;
         }

@@ -240,7 +240,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
             Broadcast(new ShowControllerMessage(this, typeof(RefuelEventController), parameters));
         }
 
-        private void OnRecordRoadBloackageEvent()
+        private void OnRecordRoadBlockageEvent()
         {
             var parameters = new Dictionary<string, object>
             {

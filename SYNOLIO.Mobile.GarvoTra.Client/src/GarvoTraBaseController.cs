@@ -250,7 +250,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
 
 		protected
 		void
-		OnHWServicesConsecutivetNoMatchedLiftCountEvent(
+		OnHWServicesConsecutiveNoMatchedLiftCountEvent(
 			object sender,
 			EventArgs e
 		)
