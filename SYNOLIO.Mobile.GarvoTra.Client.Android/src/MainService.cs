@@ -61,8 +61,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 
         public override IBinder OnBind(Intent intent)
         {
-            var binder = new MainServiceBinder(this);
-            return binder;
+            return new MainServiceBinder(this);
         }
 
         public override void OnLowMemory()

@@ -206,8 +206,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 
             if (index >= 0 && index < containerTypes.Count)
             {
-                var ct = containerTypes[index];
-                return ct;
+                return containerTypes[index];
             }
 
             return null;
@@ -220,8 +219,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 
             if (index >= 0 && index < manifestContainerTypes.Count)
             {
-                var mct = manifestContainerTypes[index];
-                return mct;
+                return manifestContainerTypes[index];
             }
 
             return null;
@@ -234,8 +232,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 
             if (index >= 0 && index < unitsOfMeasure.Count)
             {
-                var ct = unitsOfMeasure[index];
-                return ct;
+                return unitsOfMeasure[index];
             }
 
             return null;

@@ -120,8 +120,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
             var selectedIndex = list.SelectedItemPosition;
             if (selectedIndex >= 0 && selectedIndex < _profiles.Count)
             {
-                var profile = _profiles[selectedIndex];
-                return profile;
+                return _profiles[selectedIndex];
             }
             return null;
         }
@@ -240,8 +239,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
             var selectedIndex = list.SelectedItemPosition;
             if (selectedIndex >= 0 && selectedIndex < containerTypes.Count)
             {
-                var type = containerTypes[selectedIndex];
-                return type;
+                return containerTypes[selectedIndex];
             }
             return null;
         }
@@ -252,8 +250,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
             var selectedIndex = list.SelectedItemPosition;
             if (selectedIndex >= 0 && selectedIndex < manifestContainerTypes.Count)
             {
-                var type = manifestContainerTypes[selectedIndex];
-                return type;
+                return manifestContainerTypes[selectedIndex];
             }
             return null;
         }
@@ -264,8 +261,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
             var selectedIndex = list.SelectedItemPosition;
             if (selectedIndex > 0 && selectedIndex < unitsOfMeasure.Count)
             {
-                var item = unitsOfMeasure[selectedIndex];
-                return item;
+                return unitsOfMeasure[selectedIndex];
             }
             return null;
         }

@@ -110,8 +110,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
             var selectedIndex = list.SelectedItemPosition;
             if (selectedIndex >= 0 && selectedIndex < _profiles.Count)
             {
-                var profile = _profiles[selectedIndex];
-                return profile;
+                return _profiles[selectedIndex];
             }
             return null;
         }

@@ -96,8 +96,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
             // index, so both cases return null.
             if (selectedIndex >= 0 && selectedIndex < _devices.Count)
             {
-                var selectedDevice = _devices[selectedIndex];
-                return selectedDevice;
+                return _devices[selectedIndex];
             }
 
             return null;

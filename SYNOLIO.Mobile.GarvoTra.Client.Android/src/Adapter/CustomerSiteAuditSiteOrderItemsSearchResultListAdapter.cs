@@ -47,8 +47,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Adapter
             get
             {
                 // Returns the first checked item, or null when nothing is checked.
-                var v = SelectedItems.DefaultIfEmpty().FirstOrDefault();
-                return v;
+                return SelectedItems.DefaultIfEmpty().FirstOrDefault();
             }
         }
 
