@@ -18,7 +18,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
     public class AdditionalExtrasView : global::SYNOLIO.Mobile.Client.Android.MobileActivity, global::SYNOLIO.Mobile.Client.View.IView, global::SYNOLIO.Mobile.Client.View.ITruckMovingDialog, global::SYNOLIO.Mobile.Client.View.ILoadingDialog, global::SYNOLIO.Mobile.GarvoTra.Client.View.IAdditionalExtrasView
     {
         protected TabComponent tabComponent;
-        private ListView extrasListList;
+        private ListView extrasList;
         private ListView secondaryJobsList;
         private TextView errorText;
         private EventHandler saveClickHandler;
@@ -88,12 +88,12 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 
             errorText = FindViewById<TextView>(Resource.Id.tv_error_message);
 
-            extrasListList = FindViewById<ListView>(Resource.Id.workitem_extras_list);
+            extrasList = FindViewById<ListView>(Resource.Id.workitem_extras_list);
             secondaryJobsList = FindViewById<ListView>(Resource.Id.secondary_jobs_list);
 
             // The existing adapters are reused when present, so returning to the screen refreshes
             // the items instead of replacing the adapters.
-            WorkItemExtrasAdapter extrasAdapter = extrasListList.Adapter as WorkItemExtrasAdapter;
+            WorkItemExtrasAdapter extrasAdapter = extrasList.Adapter as WorkItemExtrasAdapter;
             SecondaryChargeAdapter secondaryJobsAdapter = secondaryJobsList.Adapter as SecondaryChargeAdapter;
 
             // An empty or null extras list gets no adapter, and Save then sends an empty extras
@@ -103,7 +103,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
                 if (extrasAdapter == null)
                 {
                     extrasAdapter = new WorkItemExtrasAdapter(this, WorkItemExtras);
-                    extrasListList.Adapter = extrasAdapter;
+                    extrasList.Adapter = extrasAdapter;
                 }
                 else
                 {
@@ -161,11 +161,11 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 
             if(WorkItemExtras?.Count > 0)
             {
-                extrasListList.Visibility = global::Android.Views.ViewStates.Visible;
+                extrasList.Visibility = global::Android.Views.ViewStates.Visible;
             }
             else
             {
-                extrasListList.Visibility = global::Android.Views.ViewStates.Gone;
+                extrasList.Visibility = global::Android.Views.ViewStates.Gone;
                 errorText.Visibility = global::Android.Views.ViewStates.Visible;
                 errorText.Text = this.Resources.GetString(Resource.String.workitem_extras_no_extras);
             }
@@ -183,19 +183,19 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
                 secondaryJobsList.Visibility = global::Android.Views.ViewStates.Gone;
                 if (WorkItemExtras?.Count > 0)
                 {
-                    extrasListList.Visibility = global::Android.Views.ViewStates.Visible;
+                    extrasList.Visibility = global::Android.Views.ViewStates.Visible;
                     errorText.Visibility = global::Android.Views.ViewStates.Gone;
                 }
                 else
                 {
-                    extrasListList.Visibility = global::Android.Views.ViewStates.Gone;
+                    extrasList.Visibility = global::Android.Views.ViewStates.Gone;
                     errorText.Visibility = global::Android.Views.ViewStates.Visible;
                     errorText.Text = this.Resources.GetString(Resource.String.workitem_extras_no_extras);
                 }
             }
             else if (e == tabComponent.Tabs[1])
             {
-                extrasListList.Visibility = global::Android.Views.ViewStates.Gone;
+                extrasList.Visibility = global::Android.Views.ViewStates.Gone;
                 if (SecondaryJobs?.Count > 0)
                 {
                     secondaryJobsList.Visibility = global::Android.Views.ViewStates.Visible;

@@ -202,7 +202,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 
         private void OnMarkerClick(object sender, IMarker marker)
         {
-            HideMapMarkerInfowWindow();
+            HideMapMarkerInfoWindow();
 
             if (marker is RouteItemEntityMapMarker routeItemMarker) // normal stop marker has been selected
             {
@@ -251,7 +251,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 
         private void OnGuidedNavigationWorkItemMarkerClicked(string markerId)
         {
-            HideMapMarkerInfowWindow();
+            HideMapMarkerInfoWindow();
 
             var workItem = ViewModel.WorkItems.FirstOrDefault(x => x.MarkerGuid.ToString() == markerId);
 

@@ -59,7 +59,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
         /// Sets Enabled on every child of the work-item action bar from the selected work item, the
         /// tab and the collection mode. Outside the Route and Jobs tabs every button is disabled.
         /// </summary>
-        void SetWorkItemActonBarState()
+        void SetWorkItemActionBarState()
         {
             if(ViewModel.SelectedTab == SelectedTab.Route ||
                ViewModel.SelectedTab == SelectedTab.Jobs)
@@ -581,7 +581,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
             return destination;
         }
 
-        private void HideMapMarkerInfowWindow()
+        private void HideMapMarkerInfoWindow()
         {
             if (IsGoogleMapsEnabled && mapHelper != null)
             {

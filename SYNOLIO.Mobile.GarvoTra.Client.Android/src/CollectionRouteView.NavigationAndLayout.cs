@@ -411,7 +411,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 					}
 				}
 
-				HideMapMarkerInfowWindow();
+				HideMapMarkerInfoWindow();
 
 				await ViewModel.HideActiveRouteGroup();
 

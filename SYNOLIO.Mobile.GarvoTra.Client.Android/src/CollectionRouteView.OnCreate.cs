@@ -163,15 +163,15 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 
                 //Bottom WorkItems - Tabbed NavBar - Pending
                 WorkItemsListView = FindViewById<ExtendedRecyclerView>(2131362059);
-                FilterQuedLayout = FindViewById<LinearLayout>(2131362051);
-                FilterQuedCount = FindViewById<TextView>(2131362049);
+                FilterQueuedLayout = FindViewById<LinearLayout>(2131362051);
+                FilterQueuedCount = FindViewById<TextView>(2131362049);
                 FilterPendingImage = FindViewById<ImageView>(2131362055);
                 FilterPendingCheckbox = FindViewById<CheckBox>(2131362053);
                 FilterPendingLayout = FindViewById<LinearLayout>(2131362048);
                 FilterPendingCount = FindViewById<TextView>(2131362054);
                 FilterCalloutLayout = FindViewById<LinearLayout>(2131362040);
                 FilterCalloutCount = FindViewById<TextView>(2131362038);
-                FilterQeuedImage = FindViewById<ImageView>(2131362050);
+                FilterQueuedImage = FindViewById<ImageView>(2131362050);
                 HomeTabLayout = FindViewById<ImageView>(2131362056);
                 FilterCalloutImage = FindViewById<ImageView>(2131362039);
                 FilterExclusionLayout = FindViewById<LinearLayout>(2131362045);
@@ -210,7 +210,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
                 // and the visibility of the exclusions content.
                 Bindings.Add(this.SetBinding(() => ViewModel.SelectedTab).WhenSourceChanges(() =>
                 {
-                    SetWorkItemActonBarState();
+                    SetWorkItemActionBarState();
                     SetTabStyle(ViewModel.SelectedTab);
                     UpdateExclusionsContentVisibility(ViewModel.SelectedTab);
                 }));
@@ -233,7 +233,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
                 }));
                 Bindings.Add(this.SetBinding(() => ViewModel.CollectionMode).WhenSourceChanges(() =>
                 {
-                    SetWorkItemActonBarState();
+                    SetWorkItemActionBarState();
                 }));
 
                 Bindings.Add(this.SetBinding(() => ViewModel.IsNotesViewVisible)
@@ -275,8 +275,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
                                 {
                                     RunOnUiThread(() =>
                                     {
-                                        FilterQuedLayout.Visibility = Convert.ToBoolean(ViewModel.QueuedItemsCount).ToVisibility();
-                                        FilterQuedCount.Text = ViewModel.QueuedItemsCount.ToString();
+                                        FilterQueuedLayout.Visibility = Convert.ToBoolean(ViewModel.QueuedItemsCount).ToVisibility();
+                                        FilterQueuedCount.Text = ViewModel.QueuedItemsCount.ToString();
                                         // Changes to the queued count also force a full UI
                                         // refresh, not only the tab badge.
                                         ForceUiRefresh();
@@ -332,7 +332,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
                     FilterExclusionLayout.Click += async (object sender, EventArgs e) => await DoOperationOnExclusionTabClicked();
                 }
                 
-                FilterQuedLayout.Click += async (object sender, EventArgs e) => await DoOperationOnQueuedTabClicked();
+                FilterQueuedLayout.Click += async (object sender, EventArgs e) => await DoOperationOnQueuedTabClicked();
                 FilterMapLayout.Click += async (object sender, EventArgs e) => await DoOperationOnMapTabClicked();
                 CameraTabLayout.Click += async (object sender, EventArgs e) => await DoOperationOnCameraTabClicked();
 

@@ -67,7 +67,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
                         ? Resource.Drawable.tab_proximity_pending
                         : Resource.Drawable.tab_pending;
                     SetBackgroundAndForeGroundOfTab(FilterPendingLayout, FilterPendingImage, pendingImage, Resource.Color.sidebar_text, FilterPendingCount, Resource.Color.main_text);
-                    SetBackgroundAndForeGroundOfTab(FilterQuedLayout, FilterQeuedImage, Resource.Drawable.tab_queued, Resource.Color.sidebar_text, FilterQuedCount, Resource.Color.main_text);
+                    SetBackgroundAndForeGroundOfTab(FilterQueuedLayout, FilterQueuedImage, Resource.Drawable.tab_queued, Resource.Color.sidebar_text, FilterQueuedCount, Resource.Color.main_text);
                     SetBackgroundAndForeGroundOfTab(FilterCalloutLayout, FilterCalloutImage, Resource.Drawable.tab_callout, Resource.Color.sidebar_text, FilterCalloutCount, Resource.Color.main_text);
                     // The exclusion tab is only restyled while it is visible.
                     if (FilterExclusionLayout?.Visibility == ViewStates.Visible)
@@ -122,7 +122,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
                     {
                         HomeTabLayout.SetBackgroundColor(new Color(ContextCompat.GetColor(this, Resource.Color.pendingTabDarkBlue)));
                     }
-                    SetBackgroundAndForeGroundOfTab(FilterQuedLayout, FilterQeuedImage, Resource.Drawable.tab_queued, Resource.Color.darkBlue, FilterQuedCount, Resource.Color.white);
+                    SetBackgroundAndForeGroundOfTab(FilterQueuedLayout, FilterQueuedImage, Resource.Drawable.tab_queued, Resource.Color.darkBlue, FilterQueuedCount, Resource.Color.white);
                     break;
                 case SelectedTab.Callout:
                     if (!IsLandscapeMode)
@@ -424,11 +424,11 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
                     //Add Completed Work items
                     if (Route.CompletedRouteItems != null)
                     {
-                        var items1 = Route.CompletedRouteItems.ToList();
+                        var completedItems = Route.CompletedRouteItems.ToList();
 
                         // Only completed service stops are drawn. Other completed item types get
                         // no marker.
-                        foreach (var completedRouteItem in items1.Where(cri => cri.IsServiceRouteStopType))
+                        foreach (var completedRouteItem in completedItems.Where(cri => cri.IsServiceRouteStopType))
                         {
                             AddMarkerForCompletedItem(completedRouteItem);
                         }

@@ -50,7 +50,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
             }
 
             ManualInteraction?.Invoke();
-            HideMapMarkerInfowWindow();
+            HideMapMarkerInfoWindow();
             var position = e.Position;
             var presentedWorkItem = ViewModel.PresentedWorkItems[position];
             var selectedWorkItem = ViewModel.SelectedWorkItem;
@@ -208,7 +208,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 
         private async Task DoOperationOnQueuedTabClicked()
         {
-            if (!AnimateClick(FilterQuedLayout))
+            if (!AnimateClick(FilterQueuedLayout))
                 return;
 
             HideMapContainerIfPortrait();

@@ -59,9 +59,9 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
         private TextView FilterPendingCount;
         private ImageView FilterPendingImage;
         private CheckBox FilterPendingCheckbox;
-        private LinearLayout FilterQuedLayout;
-        private TextView FilterQuedCount;
-        private ImageView FilterQeuedImage;
+        private LinearLayout FilterQueuedLayout;
+        private TextView FilterQueuedCount;
+        private ImageView FilterQueuedImage;
         private LinearLayout FilterCalloutLayout;
         private TextView FilterCalloutCount;
         private ImageView FilterCalloutImage;

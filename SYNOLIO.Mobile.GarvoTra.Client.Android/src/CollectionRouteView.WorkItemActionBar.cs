@@ -151,7 +151,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
                 return;
             }
 
-            HideMapMarkerInfowWindow();
+            HideMapMarkerInfoWindow();
             ViewModel.SelectedWorkItem = ViewModel.PresentedWorkItems[nextIndex];
 
             // In portrait, list refresh is switched off and the selection is stored locally so the
@@ -416,7 +416,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
                     CreateOpenButton(workItemActionBarOrientation);
                 }
 
-                SetWorkItemActonBarState();
+                SetWorkItemActionBarState();
 
                 // actionBarNeedsCamera is only ever set to true here and never cleared, so a later
                 // rebuild without photo buttons leaves it set.
@@ -547,7 +547,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
                 WorkItemsListView.ScrollToPosition(workItemListAdapter.SelectedPosition);
             }
 
-            SetWorkItemActonBarState();
+            SetWorkItemActionBarState();
 
             IRouteItemEntity selectedWorkItem = ViewModel.SelectedWorkItem as IRouteItemEntity;
 

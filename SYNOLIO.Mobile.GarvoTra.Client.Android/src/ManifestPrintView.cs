@@ -345,10 +345,10 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
                     var type = containerTypes[selectedIndex];
                     if (type.ContainerTypeId == profile.ContainerTypeId)
                     {
-                        var list1 = FindViewById<Spinner>(Resource.Id.ManifestPrintView_ContainerType);
+                        var containerTypeSpinner = FindViewById<Spinner>(Resource.Id.ManifestPrintView_ContainerType);
                         // SetSelection can raise OnItemSelected for the container spinner, and
                         // that then resets the tracking quantity to the container Size.
-                        list1.SetSelection(selectedIndex);
+                        containerTypeSpinner.SetSelection(selectedIndex);
                         break;
                     }
                 }

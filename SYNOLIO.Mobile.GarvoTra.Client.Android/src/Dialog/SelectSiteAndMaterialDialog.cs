@@ -191,8 +191,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog
                     }
                 }
 
-                var materialList1 = SelectedDisposalSite?.SiteMaterials?.OrderBy(o => o.SearchText).ToList() ?? new List<MaterialEntity>();
-                materialListAdapter = new SiteMaterialsAdapter(ParentContext, materialList1);
+                var sortedMaterials = SelectedDisposalSite?.SiteMaterials?.OrderBy(o => o.SearchText).ToList() ?? new List<MaterialEntity>();
+                materialListAdapter = new SiteMaterialsAdapter(ParentContext, sortedMaterials);
                 materialList.Adapter = materialListAdapter;
 
                 siteListAdapter = new DisposalSiteAdapter(ParentContext, disposalSites);

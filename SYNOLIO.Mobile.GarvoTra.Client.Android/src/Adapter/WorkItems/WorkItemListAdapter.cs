@@ -20,7 +20,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Adapter.WorkItems
     {
         private object _locker = new object();
         readonly IViewHolderFactory _viewHolderFactory;
-        private Activity _contex;
+        private Activity _context;
         private List<IWorkItemEntity> data = new List<IWorkItemEntity>();
         private AndroidX.RecyclerView.Widget.LinearLayoutManager _linearLayoutManager;
         RouteEntity route;
@@ -37,7 +37,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Adapter.WorkItems
                 {
                     data.Clear();
                     data.AddRange(value);
-                    _contex?.RunOnUiThread(NotifyItemsChanged);
+                    _context?.RunOnUiThread(NotifyItemsChanged);
                 }
             }
         }
@@ -116,7 +116,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Adapter.WorkItems
                 if (WorkItemAdapterParameters.SelectedPosition != value)
                 {
                     WorkItemAdapterParameters.SelectedPosition = value;
-                    _contex?.RunOnUiThread(() => NotifyDataSetChanged());
+                    _context?.RunOnUiThread(() => NotifyDataSetChanged());
                 }
             }
         }
@@ -193,7 +193,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Adapter.WorkItems
             base.OnAttachedToRecyclerView(recyclerView);
             // The activity and layout manager are taken here, so UI-thread refreshes and scrolling
             // work only after attachment.
-            _contex = recyclerView.Context as Activity;
+            _context = recyclerView.Context as Activity;
             _linearLayoutManager = recyclerView.GetLayoutManager() as LinearLayoutManager;
         }
 
