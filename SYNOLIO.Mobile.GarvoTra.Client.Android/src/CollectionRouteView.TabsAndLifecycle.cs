@@ -262,7 +262,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
             layout.Clickable = false;
             layout.Animate()
                 .SetStartDelay(0)
-                .SetDuration(800)
+                .SetDuration(MinClickInterval)
                 .SetListener(new SYNOLIO.Mobile.Client.Android.Animation.AnimatorListener
                 {
                     OnEnd = _ => layout.Clickable = true

@@ -467,7 +467,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
                 openOverflowButton.Clickable = false;
                 openOverflowButton.Animate()
                     .SetStartDelay(0)
-                    .SetDuration(800)
+                    .SetDuration(MinClickInterval)
                     .SetListener(new AnimatorListener { OnEnd = a => { openOverflowButton.Clickable = true; } })
                     .Start();
 
@@ -494,7 +494,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
                 rejectOverflowButton.Clickable = false;
                 rejectOverflowButton.Animate()
                     .SetStartDelay(0)
-                    .SetDuration(800)
+                    .SetDuration(MinClickInterval)
                     .SetListener(new AnimatorListener { OnEnd = a => { rejectOverflowButton.Clickable = true; } })
                     .Start();
 
