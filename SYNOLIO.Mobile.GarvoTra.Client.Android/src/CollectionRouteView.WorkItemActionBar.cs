@@ -43,7 +43,6 @@ using System.Threading.Tasks;
 using AlertDialog = AndroidX.AppCompat.App.AlertDialog;
 using Color = Android.Graphics.Color;
 using Console = System.Console;
-using GalaAlertDialog = Android.App.AlertDialog;
 using IList = System.Collections.IList;
 using IMarker = SYNOLIO.Mobile.Entity.Mapping.IMarker;
 using IView = SYNOLIO.Mobile.Client.View.IView;

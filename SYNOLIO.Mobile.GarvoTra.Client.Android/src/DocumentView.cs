@@ -19,7 +19,6 @@ using GalaSoft.MvvmLight.Command;
 using Java.IO;
 using System.Text;
 using System.Threading.Tasks;
-using Appcompat = Android.Graphics.Drawables;
 using AndroidWidget = global::Android.Widget;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android

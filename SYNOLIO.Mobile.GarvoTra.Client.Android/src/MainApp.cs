@@ -24,7 +24,6 @@ using SYNOLIO.Broadcast;
 using Microsoft.Maui.ApplicationModel;
 
 
-using AQMobileApp = SYNOLIO.Mobile.Client.ApplicationManager;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 {

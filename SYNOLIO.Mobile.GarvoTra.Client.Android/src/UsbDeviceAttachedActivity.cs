@@ -5,7 +5,6 @@ using Android.OS;
 using SYNOLIO.Mobile.Broadcast.Notification;
 using SYNOLIO.Mobile.Client;
 using System.Collections.Generic;
-using UsbDeviceQGIS = Android.Hardware.Usb.UsbDevice;
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 {
@@ -21,7 +20,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 
             // Intent and device can both be null; the message then shows the name "unknown" and
             // blank vendor and product IDs.
-            var device = (UsbDeviceQGIS)Intent?.GetParcelableExtra(UsbManager.ExtraDevice);
+            var device = (UsbDevice)Intent?.GetParcelableExtra(UsbManager.ExtraDevice);
             var name = device?.ProductName ?? device?.DeviceName ?? "unknown";
 
             ApplicationManager.Instance.Broadcast(
