@@ -113,7 +113,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
                 var isActionable = routeItem?.IsActionable ?? false;
                 // Items that are not route jobs, or route jobs with no group, default to true, so
                 // only a group that exists and is not started blocks the buttons.
-                var isRouteGrupActive = (routeItem as RouteJobEntity)?.RouteGroup?.IsStarted ?? true;
+                var isRouteGroupActive = (routeItem as RouteJobEntity)?.RouteGroup?.IsStarted ?? true;
 
                 // Button state is written on the UI thread because this method may be called from
                 // elsewhere. The flags above are captured before the post.
@@ -130,7 +130,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
                         bool canEnableButton =
                             ((isAcceptAction && isRouteJobWithCriteria && !isCreditHold && !hasWasteTransferNote) ||  // If the button is accept AND work item is a route job with accept criteria...
                             (isEnabled && (isActionable || isCreditHold) && ViewModel.CollectionMode == CollectionMode.Collect)) // OR work item is enabled AND (actionable OR on credit hold) AND collection mode is Collect
-                            && isRouteGrupActive;                                                                     // AND route group IS started (if any)
+                            && isRouteGroupActive;                                                                     // AND route group IS started (if any)
 
                         // This test is the same as isAcceptAction; the two flags always match.
                         bool isQuickJobAccept = view is WorkItemActionBarImageButton wi && wi.ActionType == WorkItemActionBarButtonEntity.ActionType.Accept;
@@ -149,7 +149,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
                                 ? canEnableButton
                                 : IsQuickAcceptJobEnabledWithCriteria()
                                   && isAcceptActionable
-                                  && isRouteGrupActive;
+                                  && isRouteGroupActive;
                         else if (view is WorkItemActionBarImageButton imageBtn
                                  && imageBtn.ActionType == WorkItemActionBarButtonEntity.ActionType.OldItems)
                             view.Enabled = isEnabled && routeItem.WorkItemType == WorkItemType.Job;

@@ -82,8 +82,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
             {
                 LayoutInflater inflater = LayoutInflater.From(this);
                 var view = inflater.Inflate(2131558823, null);
-                var lotParms = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
-                view.LayoutParameters = lotParms;
+                var layoutParams = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
+                view.LayoutParameters = layoutParams;
                 safetySurveyLayout.AddView(view);
             }
 
@@ -223,8 +223,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
             {
                 LayoutInflater inflater = LayoutInflater.From(this);
                 var view = inflater.Inflate(2131558650, null);
-                var lotParms = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
-                view.LayoutParameters = lotParms;
+                var layoutParams = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
+                view.LayoutParameters = layoutParams;
                 mapNotesLayout.AddView(view);
             }
 

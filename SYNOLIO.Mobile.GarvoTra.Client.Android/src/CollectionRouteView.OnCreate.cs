@@ -409,10 +409,10 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
                 if (messageTicker == null)
                 {
                     messageTicker = new MessageTickerFragment();
-                    var tickertranscation =
+                    var tickerTransaction =
                         this.SupportFragmentManager.BeginTransaction();
-                    tickertranscation.Add(2131362020, messageTicker, "messageTicker");
-                    tickertranscation.Commit();
+                    tickerTransaction.Add(2131362020, messageTicker, "messageTicker");
+                    tickerTransaction.Commit();
                 }
                 RefreshMessageTicker();
 
@@ -425,10 +425,10 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
                     if (hardwareSummaryFragment == null)
                     {
                         hardwareSummaryFragment = new Fragments.Hardware.HardwareSummaryFragment();
-                        var tickertranscation =
+                        var hardwareSummaryTransaction =
                             this.SupportFragmentManager.BeginTransaction();
-                        tickertranscation.Add(2131362528, hardwareSummaryFragment, "HardwareSummaryFragment");
-                        tickertranscation.Commit();
+                        hardwareSummaryTransaction.Add(2131362528, hardwareSummaryFragment, "HardwareSummaryFragment");
+                        hardwareSummaryTransaction.Commit();
                     }
                     UpdateHardwareSummaryViewerFragment();
                 }

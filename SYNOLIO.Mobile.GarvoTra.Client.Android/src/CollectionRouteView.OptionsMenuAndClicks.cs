@@ -462,7 +462,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 
             var callCentreNotesLabel = new TextView(this);
             var callCentreNotes = new TextView(this);
-            var visitInstructionsHeadler = new TextView(this);
+            var visitInstructionsHeader = new TextView(this);
             var visitInstructions = new TextView(this);
             var driverFeedbackLabel = new TextView(this);
             var driverFeedback = new TextView(this);
@@ -488,10 +488,10 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
             {
                 var driverInstructions = getNotesContentFromHTMLSource(((RouteVisitEntity)routeItem).DriverInstructions);
 
-                visitInstructionsHeadler.SetText(Resource.String.visit_instructions);
-                visitInstructionsHeadler.SetTextAppearance(this, Resource.Style.DialogListTitle);
-                visitInstructionsHeadler.SetTextSize(ComplexUnitType.Dip, 24);
-                visitInstructionsHeadler.SetPadding(4, 4, 4, 4);
+                visitInstructionsHeader.SetText(Resource.String.visit_instructions);
+                visitInstructionsHeader.SetTextAppearance(this, Resource.Style.DialogListTitle);
+                visitInstructionsHeader.SetTextSize(ComplexUnitType.Dip, 24);
+                visitInstructionsHeader.SetPadding(4, 4, 4, 4);
 
                 visitInstructions.SetText(driverInstructions, TextView.BufferType.Spannable);
                 visitInstructions.SetPadding(4, 4, 4, 0);
@@ -558,7 +558,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
             LinearLayout.LayoutParams visitInstructionsView = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
             if (!string.IsNullOrWhiteSpace((routeItem as RouteVisitEntity)?.DriverInstructions))
             {
-                notes.AddView(visitInstructionsHeadler, new LinearLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent));
+                notes.AddView(visitInstructionsHeader, new LinearLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent));
                 notes.AddView(visitInstructions, visitInstructionsView);
             }
             visitInstructionsView.SetMargins(4, 0, 4, 0);

@@ -94,10 +94,10 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
             // Uses the matrix's own size when filling the bitmap, because the encoder may return
             // dimensions different from those requested.
             var bitMatrixWidth = bitMatrix.Width;
-            var bitMatriHeight = bitMatrix.Height;
-            int[] pixels = new int[bitMatrixWidth * bitMatriHeight];
+            var bitMatrixHeight = bitMatrix.Height;
+            int[] pixels = new int[bitMatrixWidth * bitMatrixHeight];
 
-            for (int i = 0; i < bitMatriHeight; i++)
+            for (int i = 0; i < bitMatrixHeight; i++)
             {
                 for (int j = 0; j < bitMatrixWidth; j++)
                 {
@@ -114,8 +114,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
                 }
             }
 
-            Bitmap bitmap = Bitmap.CreateBitmap(bitMatrixWidth, bitMatriHeight, Bitmap.Config.Argb8888);
-            bitmap.SetPixels(pixels, 0, bitMatrixWidth, 0, 0, bitMatrixWidth, bitMatriHeight);
+            Bitmap bitmap = Bitmap.CreateBitmap(bitMatrixWidth, bitMatrixHeight, Bitmap.Config.Argb8888);
+            bitmap.SetPixels(pixels, 0, bitMatrixWidth, 0, 0, bitMatrixWidth, bitMatrixHeight);
 
             FindViewById<ImageView>(Resource.Id.imageViewQrCode).SetImageBitmap(bitmap);
         }

@@ -122,9 +122,9 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
                     itemCnt.Text = string.Format(this.Resources.GetString(Resource.String.RouteItemsRejectView_ItemCount), items.Count.ToString());
                    
                     // The Actual list of Resources
-                    var erl = this.FindViewById<ListView>(Resource.Id.RouteItemsRejectView_resourceList);
+                    var resourceListView = this.FindViewById<ListView>(Resource.Id.RouteItemsRejectView_resourceList);
                     // The cast fails if the list view holds an adapter of another type.
-                    var adapter = (RouteItemsRejectListAdapter)erl.Adapter;
+                    var adapter = (RouteItemsRejectListAdapter)resourceListView.Adapter;
                     if (adapter == null)
                     {
                         adapter = new RouteItemsRejectListAdapter(this, items);
@@ -136,7 +136,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 
                     // Reassigning the adapter to the list view is harmless when it is already set,
                     // and it covers the first call.
-                    erl.Adapter = adapter;
+                    resourceListView.Adapter = adapter;
                     adapter.NotifyDataSetChanged();
                 }
             });

@@ -195,7 +195,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
     void SaveInspection()
     {
       // Materials left at zero share are not sent; only non-zero compositions become gradings.
-      var materailGradings = routeJobLoadInspectionAdapter
+      var materialGradings = routeJobLoadInspectionAdapter
       .MaterialCompositions
       .Where(t => t.Compostition != 0)
       .Select(t => new MaterialGrading(t.Name, t.Compostition)).ToList();
@@ -209,7 +209,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
         EventType = EventEntityTypeEnum.LoadInspection,
         VehicleCode = ApplicationManager.Instance.LoggedInVehicle.VehicleCode,
         Pictures = photos.Select(CreatePictureEntity).ToList(),
-        AdditionalInfo = new VehicleInspectionData(materailGradings).ToJsonString(),
+        AdditionalInfo = new VehicleInspectionData(materialGradings).ToJsonString(),
         VehicleId = ApplicationManager.Instance.LoggedInVehicle.VehicleId,
         DriverId = ApplicationManager.Instance.LoggedInUserId,
         DriverName = ApplicationManager.Instance.LoggedInUsername

@@ -59,10 +59,10 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Adapter
         /// </summary>
         public int GetItemPosition(int containerId)
         {
-            var conainer = containers.FirstOrDefault(c => c.ContainerTypeId == containerId);
-            if (conainer != null)
+            var container = containers.FirstOrDefault(c => c.ContainerTypeId == containerId);
+            if (container != null)
             {
-                return containers.IndexOf(conainer);
+                return containers.IndexOf(container);
             }
 
             return -1;

@@ -148,11 +148,11 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog
                 var filterSiteTextView = view.FindViewById<SearchView>(Resource.Id.filterSiteSearchView);
                 var cancelButton = view.FindViewById<Button>(Resource.Id.cancelButton);
                 var saveButton = view.FindViewById<Button>(Resource.Id.saveButton);
-                var cancleSearchicon = view.FindViewById<ImageView>(Resource.Id.imgCancelEntityList);
+                var cancelSearchIcon = view.FindViewById<ImageView>(Resource.Id.imgCancelEntityList);
 
                 IsKeboardAddedFromTheChild = true;
 
-                cancleSearchicon.Click += delegate { HideKeyboard((Activity)Activity, view); };
+                cancelSearchIcon.Click += delegate { HideKeyboard((Activity)Activity, view); };
 
                 // After recreation, the restored filter texts must be pushed back into the search
                 // views. These flags make the first QueryTextChange of each view re-apply the
