@@ -159,8 +159,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Controller.AdhocAudit
         protected override void OnFirstActivated(object sender, EventArgs e)
         {
             base.OnFirstActivated(sender, e);
-            bool flag = !string.IsNullOrEmpty(GarvoTraConfigurationCollection.Instance.BluetoothRFIDDevice) && (GarvoTraConfigurationCollection.Instance.BluetoothRFIDDeviceType == GarvoTraConfigurationCollection.BluetoothRFIDDeviceTypes.SerialUpTo6000 || GarvoTraConfigurationCollection.Instance.BluetoothRFIDDeviceType == GarvoTraConfigurationCollection.BluetoothRFIDDeviceTypes.TSL);
-            if (flag)
+            bool isRfidReaderUsed = !string.IsNullOrEmpty(GarvoTraConfigurationCollection.Instance.BluetoothRFIDDevice) && (GarvoTraConfigurationCollection.Instance.BluetoothRFIDDeviceType == GarvoTraConfigurationCollection.BluetoothRFIDDeviceTypes.SerialUpTo6000 || GarvoTraConfigurationCollection.Instance.BluetoothRFIDDeviceType == GarvoTraConfigurationCollection.BluetoothRFIDDeviceTypes.TSL);
+            if (isRfidReaderUsed)
             {
                 Broadcast(new EnableBluetoothMessage(this, delegate (bool success)
                 {
@@ -185,8 +185,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Controller.AdhocAudit
             View.SetSearchCriteria(searchCriteria);
 
             // If using ARM or TSL RFID reader
-            bool flag = !string.IsNullOrEmpty(GarvoTraConfigurationCollection.Instance.BluetoothRFIDDevice) && (GarvoTraConfigurationCollection.Instance.BluetoothRFIDDeviceType == GarvoTraConfigurationCollection.BluetoothRFIDDeviceTypes.SerialUpTo6000 || GarvoTraConfigurationCollection.Instance.BluetoothRFIDDeviceType == GarvoTraConfigurationCollection.BluetoothRFIDDeviceTypes.TSL);
-            if (flag)
+            bool isRfidReaderUsed = !string.IsNullOrEmpty(GarvoTraConfigurationCollection.Instance.BluetoothRFIDDevice) && (GarvoTraConfigurationCollection.Instance.BluetoothRFIDDeviceType == GarvoTraConfigurationCollection.BluetoothRFIDDeviceTypes.SerialUpTo6000 || GarvoTraConfigurationCollection.Instance.BluetoothRFIDDeviceType == GarvoTraConfigurationCollection.BluetoothRFIDDeviceTypes.TSL);
+            if (isRfidReaderUsed)
             {
                 // Any previous polling thread and connection are stopped before a new reader is
                 // created. The pause gives the disconnect time to settle before reconnecting.
@@ -201,7 +201,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Controller.AdhocAudit
             // results and street list kept from the previous activation are shown again.
             if (searchCriteria != null)
             {
-                OnSearch(false, UetSelectedSearchType);
+                OnSearch(false, SetSelectedSearchType);
             }
             else
             {
@@ -210,7 +210,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Controller.AdhocAudit
                 View.SetSelectedStreet(lastSelectedStreet);
                 View.SetStreets(Streets);
 
-                UetSelectedSearchType();
+                SetSelectedSearchType();
             }
 
             // Without a Bluetooth reader, or with an HID reader, tags arrive through
@@ -229,7 +229,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Controller.AdhocAudit
             View.SetLayout(currentLayout);
         }
 
-        private void UetSelectedSearchType()
+        private void SetSelectedSearchType()
         {
             // Reapplies a search type the user chose but did not search with, so it is not lost
             // when the saved criteria are restored.
@@ -336,15 +336,15 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Controller.AdhocAudit
                         {
                             // Waits up to 20 x 100 ms (about 2 s) for the first GPS fix before
                             // giving up. This blocks the calling thread.
-                            int num = 0;
-                            while (num < 20)
+                            int waitAttempts = 0;
+                            while (waitAttempts < 20)
                             {
                                 if (vehicleLocation != null)
                                 {
                                     break;
                                 }
 
-                                num++;
+                                waitAttempts++;
                                 Thread.Sleep(100);
                             }
 
@@ -389,7 +389,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Controller.AdhocAudit
 
         private void OnSearch(bool serverSearch)
         {
-            OnSearch(serverSearch, (Action)null);
+            OnSearch(serverSearch, null);
         }
 
         private void OnSearch(bool serverSearch, Action action = null)
@@ -528,12 +528,12 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Controller.AdhocAudit
                             // km, hence the * 1000.
                             if (CoordinateHelper.ValidateCoordinate(criteria.GPSLocation_Latitude, criteria.GPSLocation_Longitude) && criteria.GPSRadiusInMetres > 0)
                             {
-                                list = sites.Where((CustomerSiteAuditEntity s) => s.Latitude.HasValue && s.Longitude.HasValue && (double)criteria.GPSRadiusInMetres >= GPSMaths.DistanceInKM(new GPSCoordinate(criteria.GPSLocation_Latitude, criteria.GPSLocation_Longitude), new GPSCoordinate((double)s.Latitude, (double)s.Longitude)) * 1000.0).ToList();
-                                foreach (CustomerSiteAuditEntity item2 in list)
+                                list = sites.Where((CustomerSiteAuditEntity s) => s.Latitude.HasValue && s.Longitude.HasValue && criteria.GPSRadiusInMetres >= GPSMaths.DistanceInKM(new GPSCoordinate(criteria.GPSLocation_Latitude, criteria.GPSLocation_Longitude), new GPSCoordinate((double)s.Latitude, (double)s.Longitude)) * 1000.0).ToList();
+                                foreach (CustomerSiteAuditEntity matchingSite in list)
                                 {
                                     // Distance is stored on each matching entity so the results
                                     // can show it. This changes the shared entity objects.
-                                    item2.DistanceInKM = GPSMaths.DistanceInKM(new GPSCoordinate(criteria.GPSLocation_Latitude, criteria.GPSLocation_Longitude), new GPSCoordinate((double)item2.Latitude, (double)item2.Longitude));
+                                    matchingSite.DistanceInKM = GPSMaths.DistanceInKM(new GPSCoordinate(criteria.GPSLocation_Latitude, criteria.GPSLocation_Longitude), new GPSCoordinate((double)matchingSite.Latitude, (double)matchingSite.Longitude));
                                 }
                             }
 
@@ -622,8 +622,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Controller.AdhocAudit
                     {
                         _multipleTagErrorDialogVisible = false;
                     };
-                    string text = string.Format(SYNOLIO.Mobile.GarvoTra.Client.Resources.strings.ErrorMultipleTagsScanned, _lastTag, tag);
-                    Broadcast(new ShowMessageDialogMessage(this, SYNOLIO.Mobile.GarvoTra.Client.Resources.strings.Error, text, true, onClosed, true));
+                    string message = string.Format(SYNOLIO.Mobile.GarvoTra.Client.Resources.strings.ErrorMultipleTagsScanned, _lastTag, tag);
+                    Broadcast(new ShowMessageDialogMessage(this, SYNOLIO.Mobile.GarvoTra.Client.Resources.strings.Error, message, true, onClosed, true));
                     _multipleTagErrorDialogVisible = true;
                     searchCriteria.Tag = string.Empty;
                     View.SetSearchCriteria(searchCriteria);
@@ -730,7 +730,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Controller.AdhocAudit
 
         private void KillBluetoothConnection()
         {
-            Broadcast(new BluetoothDisconnectMessage(this, (Action<bool>)null));
+            Broadcast(new BluetoothDisconnectMessage(this, null));
         }
 
         public void KillBluetoothConnectionThread()
