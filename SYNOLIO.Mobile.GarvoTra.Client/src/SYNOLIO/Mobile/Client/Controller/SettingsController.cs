@@ -34,7 +34,7 @@ namespace SYNOLIO.Mobile.Client.Controller
 		protected SettingsController(IBroadcastController broadcastController, IToaster toaster, IConfigurationHelper<GroupedConfigurationSetting> configHelper = null) : base(broadcastController, toaster)
 		{
 			// When no helper is injected, a SettingConfigurationHelper is created.
-			this.configHelper = (IConfigurationHelper<GroupedConfigurationSetting>)configHelper ?? new SettingConfigurationHelper();
+			this.configHelper = configHelper ?? new SettingConfigurationHelper();
 		}
 
 		public override void AttachView(T view)
