@@ -109,7 +109,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.HardwareIntegration
 			{
 				this.isLiftAccumulationEnabled = true;
 
-				// We don't want to auto-complete visits when we are doing lift accumulation (#38875)
+				// We don't want to auto-complete visits when we are doing lift accumulation
 				this.liftEventProcessingContext.Route.AutoCompleteVisits = false;
 			}
 
@@ -503,7 +503,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.HardwareIntegration
 									}
 
 									// Containers for the visits used to be saved to the LiftEventContainerMatcher however there is
-									// an issue if there is a stale-mate (#34430). As a work around for now, we always find the correct
+									// an issue if there is a stale-mate. As a work around for now, we always find the correct
 									// containers in the visits:
 									var matchingItem = this.liftEventContainerMatcher.Match(containerMatchCriteria);
 
