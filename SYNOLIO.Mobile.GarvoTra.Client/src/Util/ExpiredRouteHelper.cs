@@ -41,8 +41,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Util
         {
             // The loop runs over a copy, so changes to the caller's list during the loop cannot
             // break the enumeration.
-            var inactivewRouteItems = routeItems.ToList();
-            foreach (var routeItem in inactivewRouteItems)
+            var routeItemsCopy = routeItems.ToList();
+            foreach (var routeItem in routeItemsCopy)
             {
                 if (!routeItem.IsComplete && !routeItem.RejectReasonId.HasValue)
                 {
