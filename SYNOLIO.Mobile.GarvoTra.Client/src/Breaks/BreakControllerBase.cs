@@ -103,17 +103,17 @@ public abstract class BreakControllerBase<VT> : GarvoTraBaseController<VT> where
     if (fileData != null)
     {
       // Fields are read by name one at a time; a missing field throws rather than defaulting.
-      var obj = JsonConvert.DeserializeObject<JObject>(fileData);
+      var json = JsonConvert.DeserializeObject<JObject>(fileData);
 
       breakData = new TempBreakData
       {
-        StartTimestamp = obj["StartTimestamp"].ToObject<DateTime>(),
-        OwnerType = obj["OwnerType"].ToObject<EntityOwnerType>(),
-        OwnerId = obj["OwnerId"].ToObject<int>(),
-        BreakType = obj["BreakType"].ToObject<BreakTypeEnum>(),
-        Latitude = obj["Latitude"].ToObject<double>(),
-        Longitude = obj["Longitude"].ToObject<double>(),
-        VehicleId = obj["VehicleId"].ToObject<int>()
+        StartTimestamp = json["StartTimestamp"].ToObject<DateTime>(),
+        OwnerType = json["OwnerType"].ToObject<EntityOwnerType>(),
+        OwnerId = json["OwnerId"].ToObject<int>(),
+        BreakType = json["BreakType"].ToObject<BreakTypeEnum>(),
+        Latitude = json["Latitude"].ToObject<double>(),
+        Longitude = json["Longitude"].ToObject<double>(),
+        VehicleId = json["VehicleId"].ToObject<int>()
       };
     }
 

@@ -278,13 +278,13 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.RouteJob
                 }
                 else
                 {
-                    var temp = new ContainerWorkGroup
+                    var newGroup = new ContainerWorkGroup
                     {
                         Name = groupName,
                         Items = RouteJob.ContainerWorkItems.Where(x => x.GroupName == groupName).ToList(),
                         IsExpanded = true
                     };
-                    RouteJob.ServiceWorkGroups.Add(temp);   
+                    RouteJob.ServiceWorkGroups.Add(newGroup);   
                 }
             }
             
@@ -317,13 +317,13 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.RouteJob
                 }
                 else
                 {
-                    var temp = new ContainerWorkGroup
+                    var newGroup = new ContainerWorkGroup
                     {
                         Name = groupName,
                         Items = localItems.Where(x => x.GroupName == groupName).ToList(),
                         IsExpanded = true
                     };
-                    RouteJob.DisposalWorkGroups.Add(temp);   
+                    RouteJob.DisposalWorkGroups.Add(newGroup);   
                 }
             }
         }
