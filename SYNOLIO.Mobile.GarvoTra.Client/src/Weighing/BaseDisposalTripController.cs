@@ -1433,11 +1433,11 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Weighing
                 {
                     if (disposalUom.UnitOfMeasure != UnitOfMeasureType.Undefined)
                     {
-                        var x = UOMs.FirstOrDefault(x => x.UnitOfMeasure == disposalUom.UnitOfMeasure);
-                        if (x != null)
+                        var matchingUom = UOMs.FirstOrDefault(x => x.UnitOfMeasure == disposalUom.UnitOfMeasure);
+                        if (matchingUom != null)
                         {
-                            x.IsDefault = disposalUom.IsDefault;
-                            uoms.Add(x);
+                            matchingUom.IsDefault = disposalUom.IsDefault;
+                            uoms.Add(matchingUom);
                         }
                     }
                 }

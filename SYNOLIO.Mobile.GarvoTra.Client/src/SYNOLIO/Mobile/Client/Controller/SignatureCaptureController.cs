@@ -55,8 +55,8 @@ namespace SYNOLIO.Mobile.Client.Controller
                 ModalResult = ModalResult.OK;
                 // True only when the bitmap is a non-empty byte array; this flag is reported in
                 // the driver-activity notification.
-                var isValidSingautre = CloseResult is byte[] samples && samples.Length > 0;
-                this.Broadcast(new NotificationMessage($"#DriverActivity: {this.GetType()}.{nameof(this.Save)} method called, IsValidSingautre : {isValidSingautre}"));
+                var isValidSignature = CloseResult is byte[] samples && samples.Length > 0;
+                this.Broadcast(new NotificationMessage($"#DriverActivity: {this.GetType()}.{nameof(this.Save)} method called, IsValidSingautre : {isValidSignature}"));
                 this.Close();
             }
             else
