@@ -50,13 +50,13 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Manifest
         {
             base.AttachView(viewType);
 
-            viewType.BarcodeScanning = (Action)System.Delegate.Combine(viewType.BarcodeScanning, new Action(this.OnBarcodeScanning));
-            viewType.ResetScannedLabel = (Action<ManifestLabelEntity>)System.Delegate.Combine(viewType.ResetScannedLabel, new Action<ManifestLabelEntity>(this.OnResetScannedLabel));
-            viewType.LabelClicked = (Action<ManifestLabelEntity>)System.Delegate.Combine(viewType.LabelClicked, new Action<ManifestLabelEntity>(this.OnLabelClicked));
-            viewType.EditLabel = (Action<ManifestLabelEntity>)System.Delegate.Combine(viewType.EditLabel, new Action<ManifestLabelEntity>(this.OnEditLabel));
-            viewType.DeleteLabel = (Action<ManifestLabelEntity>)System.Delegate.Combine(viewType.DeleteLabel, new Action<ManifestLabelEntity>(this.OnDeleteLabel));
-            viewType.PrintLabels = (Action)System.Delegate.Combine(viewType.PrintLabels, new Action(this.OnPrintLabels));
-            viewType.BarcodeScanComplete = (Action<string, bool>)System.Delegate.Combine(viewType.BarcodeScanComplete, new Action<string, bool>(this.OnBarcodeScanComplete));
+            viewType.BarcodeScanning += this.OnBarcodeScanning;
+            viewType.ResetScannedLabel += this.OnResetScannedLabel;
+            viewType.LabelClicked += this.OnLabelClicked;
+            viewType.EditLabel += this.OnEditLabel;
+            viewType.DeleteLabel += this.OnDeleteLabel;
+            viewType.PrintLabels += this.OnPrintLabels;
+            viewType.BarcodeScanComplete += this.OnBarcodeScanComplete;
         }
 
         protected override void OnFirstActivated(object sender, EventArgs e)

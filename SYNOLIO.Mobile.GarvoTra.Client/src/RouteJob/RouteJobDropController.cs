@@ -36,13 +36,13 @@ public class RouteJobDropController : RouteJobController<IRouteJobDropView>
             base.AttachView(viewType);
 
             // deliveredTag changed
-            viewType.DeliveredTagChanged = (Action<string>)Delegate.Combine(viewType.DeliveredTagChanged, new Action<string>(OnDeliveredTagChanged));
+            viewType.DeliveredTagChanged += OnDeliveredTagChanged;
             // DeliveredSerialNumberChanged changed
-            viewType.DeliveredSerialNumberChanged = (Action<string>)Delegate.Combine(viewType.DeliveredSerialNumberChanged, new Action<string>(OnDeliveredSerialNumberChanged));
+            viewType.DeliveredSerialNumberChanged += OnDeliveredSerialNumberChanged;
             // deliveredContainerNotesChanged changed
-            viewType.DeliveredContainerNotesChanged = (Action<string>)Delegate.Combine(viewType.DeliveredContainerNotesChanged, new Action<string>(OnDeliveredContainerNotesChanged));
+            viewType.DeliveredContainerNotesChanged += OnDeliveredContainerNotesChanged;
             // deliveregContainerType changed
-            viewType.DeliveredContainerTypeChanged = (Action<ContainerTypeEntity>)Delegate.Combine(viewType.DeliveredContainerTypeChanged, new Action<ContainerTypeEntity>(OnDeliveredContainerTypeChanged));
+            viewType.DeliveredContainerTypeChanged += OnDeliveredContainerTypeChanged;
         }
 
         protected override void OnActivated(object sender, EventArgs e)

@@ -34,22 +34,22 @@ public class RouteJobExchangeController : RouteJobController<IRouteJobExchangeVi
             base.AttachView(viewType);
 
             // deliveredTag changed
-            viewType.DeliveredTagChanged = (Action<string>)Delegate.Combine(viewType.DeliveredTagChanged, new Action<string>(OnDeliveredTagChanged));
+            viewType.DeliveredTagChanged += OnDeliveredTagChanged;
             // DeliveredSerialNumberChanged changed
-            viewType.DeliveredSerialNumberChanged = (Action<string>)Delegate.Combine(viewType.DeliveredSerialNumberChanged, new Action<string>(OnDeliveredSerialNumberChanged));
+            viewType.DeliveredSerialNumberChanged += OnDeliveredSerialNumberChanged;
             // deliveredContainerNotesChanged changed
-            viewType.DeliveredContainerNotesChanged = (Action<string>)Delegate.Combine(viewType.DeliveredContainerNotesChanged, new Action<string>(OnDeliveredContainerNotesChanged));
+            viewType.DeliveredContainerNotesChanged += OnDeliveredContainerNotesChanged;
             // deliveregContainerType changedS
-            viewType.DeliveredContainerTypeChanged = (Action<ContainerTypeEntity>)Delegate.Combine(viewType.DeliveredContainerTypeChanged, new Action<ContainerTypeEntity>(OnDeliveredContainerTypeChanged));
+            viewType.DeliveredContainerTypeChanged += OnDeliveredContainerTypeChanged;
 
             // removedTag changed
-            viewType.RemovedTagChanged = (Action<string>)Delegate.Combine(viewType.RemovedTagChanged, new Action<string>(OnRemovedTagChanged));
+            viewType.RemovedTagChanged += OnRemovedTagChanged;
             // RemovedSerialNumber changed
-            viewType.RemovedSerialNumberChanged = (Action<string>)Delegate.Combine(viewType.RemovedSerialNumberChanged, new Action<string>(OnRemovedSerialNumberChanged));
+            viewType.RemovedSerialNumberChanged += OnRemovedSerialNumberChanged;
             // removedContainerNotesChanged changed
-            viewType.RemovedContainerNotesChanged = (Action<string>)Delegate.Combine(viewType.RemovedContainerNotesChanged, new Action<string>(OnRemovedContainerNotesChanged));
+            viewType.RemovedContainerNotesChanged += OnRemovedContainerNotesChanged;
             // removedContainerType changed
-            viewType.RemovedContainerTypeChanged = (Action<ContainerTypeEntity>)Delegate.Combine(viewType.RemovedContainerTypeChanged, new Action<ContainerTypeEntity>(OnRemovedContainerTypeChanged));
+            viewType.RemovedContainerTypeChanged += OnRemovedContainerTypeChanged;
         }
 
         protected override void OnActivated(object sender, EventArgs e)

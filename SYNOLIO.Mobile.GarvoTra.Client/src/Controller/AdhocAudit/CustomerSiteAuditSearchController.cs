@@ -147,13 +147,13 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Controller.AdhocAudit
 
         public override void AttachView(ICustomerSiteAuditSearchView viewType)
         {
-            viewType.Search = (Action<bool>)System.Delegate.Combine(viewType.Search, new Action<bool>(OnSearch));
-            viewType.OpenSiteFromSearchResult = (Action<CustomerSiteAuditEntity>)System.Delegate.Combine(viewType.OpenSiteFromSearchResult, new Action<CustomerSiteAuditEntity>(OnOpenSiteFromSearchResult));
-            viewType.Cancel = (Action)System.Delegate.Combine(viewType.Cancel, new Action(OnCancel));
-            viewType.SelectStreet = (Action<string>)System.Delegate.Combine(viewType.SelectStreet, new Action<string>(OnStreetSelected));
-            viewType.ClearLocalAuditData = (Action)System.Delegate.Combine(viewType.ClearLocalAuditData, new Action(OnClearLocalAuditData));
-            viewType.ToggleLayout = (Action)System.Delegate.Combine(viewType.ToggleLayout, new Action(OnToggleLayout));
-            viewType.OnSelectedSearchTypeChanged = (Action<CustomerSiteAuditSearchTypeEnum>)System.Delegate.Combine(viewType.OnSelectedSearchTypeChanged, new Action<CustomerSiteAuditSearchTypeEnum>(OnSelectedSearchTypeChanged));
+            viewType.Search += OnSearch;
+            viewType.OpenSiteFromSearchResult += OnOpenSiteFromSearchResult;
+            viewType.Cancel += OnCancel;
+            viewType.SelectStreet += OnStreetSelected;
+            viewType.ClearLocalAuditData += OnClearLocalAuditData;
+            viewType.ToggleLayout += OnToggleLayout;
+            viewType.OnSelectedSearchTypeChanged += OnSelectedSearchTypeChanged;
         }
 
         protected override void OnFirstActivated(object sender, EventArgs e)
@@ -646,8 +646,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Controller.AdhocAudit
 
             // Callbacks are combined, not assigned, so any handlers already on a new reader are
             // kept.
-            _rfidReader.SendData = (Action<byte[]>)System.Delegate.Combine(_rfidReader.SendData, sendDataCallback);
-            _rfidReader.TagRead = (Action<string>)System.Delegate.Combine(_rfidReader.TagRead, tagReadCallback);
+            _rfidReader.SendData += sendDataCallback;
+            _rfidReader.TagRead += tagReadCallback;
         }
 
         private void InitBluetoothConnection()
