@@ -29,10 +29,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Container
             base.AttachView(viewType);
 
             // Combined rather than assigned so handlers already attached to the view keep firing.
-            viewType.SelectedMaterialChanged = Delegate.Combine(viewType.SelectedMaterialChanged, (Action<MaterialEntity>)SelectedMaterialChanged)
-                as Action<MaterialEntity>;
-            viewType.SelectedContainerTypeChanged = Delegate.Combine(viewType.SelectedContainerTypeChanged, (Action<ContainerTypeEntity>)SelectedContainerTypeChanged)
-                as Action<ContainerTypeEntity>;
+            viewType.SelectedMaterialChanged += SelectedMaterialChanged;
+            viewType.SelectedContainerTypeChanged += SelectedContainerTypeChanged;
         }
 
         protected override void SetViewSerialNumber(string serialNumber)
