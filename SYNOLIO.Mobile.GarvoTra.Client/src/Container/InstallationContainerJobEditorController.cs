@@ -213,27 +213,27 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Container
 
         private bool BluetoothEnabled()
         {
-            bool bluetotthEnabled = false;
+            bool bluetoothEnabled = false;
 
             // The result is read right after Broadcast returns, so it is only true if the handler
             // runs the callback before returning; otherwise this reports false.
             Broadcast(new BluetoothEnabledMessage(this, enabled =>
             {
-                bluetotthEnabled = enabled;
+                bluetoothEnabled = enabled;
             }));
 
-            return bluetotthEnabled;
+            return bluetoothEnabled;
         }
 
         private void OnPrintJobDetails()
         {
             string deviceAddress = GarvoTraConfigurationCollection.Instance.BluetoothPrinterDeviceAddress;
 
-            bool bluetotthEnabled = BluetoothEnabled();
+            bool bluetoothEnabled = BluetoothEnabled();
 
             // Both checks run before isPrinting is set, so an early return leaves the flag
             // unchanged.
-            if (!bluetotthEnabled)
+            if (!bluetoothEnabled)
             {
                 Broadcast(new ShowMessageDialogMessage(this, strings.Error, strings.BluetoothNotEnabled));
                 return;

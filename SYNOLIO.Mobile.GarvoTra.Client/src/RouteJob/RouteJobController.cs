@@ -2083,15 +2083,15 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.RouteJob
         /// Generic function to check Bluetooth Enabled or not
         /// current solution for check the current Bluetooth state with the help of a Messenger
         /// </summary>
-        /// <returns>bluetotthEnabled</returns>
+        /// <returns>bluetoothEnabled</returns>
         private bool BluetoothEnabled()
         {
-            bool bluetotthEnabled = false;
+            bool bluetoothEnabled = false;
             Broadcast(new BluetoothEnabledMessage(this, enabled =>
             {
-                bluetotthEnabled = enabled;
+                bluetoothEnabled = enabled;
             }));
-            return bluetotthEnabled;
+            return bluetoothEnabled;
         }
 
         /// <summary>

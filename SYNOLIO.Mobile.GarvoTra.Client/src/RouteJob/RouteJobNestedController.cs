@@ -366,10 +366,10 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.RouteJob
         {
             // A container type missing on the device raises a notification, and the item's
             // Description stays as it was.
-            var cont = ContainerTypes.FirstOrDefault(x => x.GetId() == item.ContainerTypeId);
-            if (cont != null)
+            var containerType = ContainerTypes.FirstOrDefault(x => x.GetId() == item.ContainerTypeId);
+            if (containerType != null)
             {
-                item.Description = cont.Description;   
+                item.Description = containerType.Description;   
             }
             else
             {

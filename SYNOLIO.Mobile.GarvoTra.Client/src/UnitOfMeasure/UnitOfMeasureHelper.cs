@@ -176,10 +176,10 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.UnitOfMeasure
 				{
 					// Fallback depends only on the display setting: imperial gives Ton, otherwise
 					// Kilogram, taken from the built-in list rather than the synced units.
-					var imperalUnit = GarvoTraConfigurationCollection.Instance.IsUnitsDisplayedAsImperial ? UnitOfMeasureType.Ton : UnitOfMeasureType.Kilogram;
+					var fallbackUnit = GarvoTraConfigurationCollection.Instance.IsUnitsDisplayedAsImperial ? UnitOfMeasureType.Ton : UnitOfMeasureType.Kilogram;
 					// First throws if the built-in list lacks the chosen type, so Ton and Kilogram
 					// must stay in the switch above.
-					defaultWeighingUnitOfMeasure = UOMs.First(x => x.UnitOfMeasure == imperalUnit);
+					defaultWeighingUnitOfMeasure = UOMs.First(x => x.UnitOfMeasure == fallbackUnit);
 				}
 				callback(defaultWeighingUnitOfMeasure);
 			}));
@@ -207,8 +207,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.UnitOfMeasure
 			}
 			if (defaultWeighingUnitOfMeasure is null)
 			{
-				var imperalUnit = GarvoTraConfigurationCollection.Instance.IsUnitsDisplayedAsImperial ? UnitOfMeasureType.Ton : UnitOfMeasureType.Kilogram;
-				defaultWeighingUnitOfMeasure = UOMs.First(x => x.UnitOfMeasure == imperalUnit);
+				var fallbackUnit = GarvoTraConfigurationCollection.Instance.IsUnitsDisplayedAsImperial ? UnitOfMeasureType.Ton : UnitOfMeasureType.Kilogram;
+				defaultWeighingUnitOfMeasure = UOMs.First(x => x.UnitOfMeasure == fallbackUnit);
 			}
 			return defaultWeighingUnitOfMeasure;
 		}

@@ -240,18 +240,18 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.VehicleCheck
                     Crew = results["Crew"].ToObject<List<VehicleCheckCrewMemberEntity>>(),
                     Checks = results["Checks"].ToObject<List<VehicleCheckVehicleSafetyCheckEntity>>()
                 };
-                var ownerTypeId = results["CheckType"].ToObject<Int32>();
+                var checkTypeId = results["CheckType"].ToObject<Int32>();
                 // The stored number is mapped explicitly, and any value other than 1, 2 or 3 becomes
                 // Unknown.
-                if (ownerTypeId == 1)
+                if (checkTypeId == 1)
                 {
                     entity.CheckType = VehicleCheckEntity.VehicleCheckType.Pre;
                 }
-                else if (ownerTypeId == 2)
+                else if (checkTypeId == 2)
                 {
                     entity.CheckType = VehicleCheckEntity.VehicleCheckType.Post;
                 }
-                else if (ownerTypeId == 3)
+                else if (checkTypeId == 3)
                 {
                     entity.CheckType = VehicleCheckEntity.VehicleCheckType.Operational;
                 }

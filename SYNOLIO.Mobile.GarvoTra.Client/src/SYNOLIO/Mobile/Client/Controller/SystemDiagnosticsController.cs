@@ -284,7 +284,7 @@ namespace SYNOLIO.Mobile.Client.Controller
 
                 #region Web Server Diagnostics
 
-                bool mobileServiceDiagnosticsSer = false;
+                bool mobileServiceDiagnosticsSucceeded = false;
                 // Server-side diagnostics are attempted only when the web service answered with
                 // 200.
                 if (mobileServiceTest.Result == TestResultEnum.Pass)
@@ -311,7 +311,7 @@ namespace SYNOLIO.Mobile.Client.Controller
                                 sdte.TestType = TestTypeEnum.Webservice;
                                 this.diagnostics.Add(sdte);
                             }
-                            mobileServiceDiagnosticsSer = true;
+                            mobileServiceDiagnosticsSucceeded = true;
                         }
                         catch (Exception ex)
                         {
@@ -339,7 +339,7 @@ namespace SYNOLIO.Mobile.Client.Controller
                 #region ERP Service Diagnostics
                 // The ERP checks need both a reachable web service and successful server
                 // diagnostics.
-                if (mobileServiceTest.Result == TestResultEnum.Pass && mobileServiceDiagnosticsSer)
+                if (mobileServiceTest.Result == TestResultEnum.Pass && mobileServiceDiagnosticsSucceeded)
                 {
                     #region ERP Diagnostics
 
