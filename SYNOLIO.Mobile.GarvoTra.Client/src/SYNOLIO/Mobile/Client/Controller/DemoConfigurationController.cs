@@ -31,7 +31,7 @@ namespace SYNOLIO.Mobile.Client.Controller
             {
                 // Built from the root outside any running demo, so the list stays the same while a
                 // demo's working directory is active.
-                return Path.Combine(GetRootFileDirectoryDirectory(), "AppDemos");
+                return Path.Combine(GetRootFileDataDirectory(), "AppDemos");
             }
         }
 
@@ -268,7 +268,7 @@ namespace SYNOLIO.Mobile.Client.Controller
             this.Broadcast(new ShowControllerMessage(this, this.GetControllerTypeToLoadOnFinish(), null, true));
         }
 
-        private string GetRootFileDirectoryDirectory()
+        private string GetRootFileDataDirectory()
         {
             var currentWorkingDirectory = ApplicationManager.Instance.GetFileDataDirectory();
 
