@@ -544,17 +544,17 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Controller.AdhocAudit
                                 // them, with the digit runs compared as ints, so "2" sorts before
                                 // "10" and "10" before "10A". Spaces are removed first, so "10 A"
                                 // sorts as "10A".
-                                IOrderedEnumerable<CustomerSiteAuditEntity> first = sites
+                                IOrderedEnumerable<CustomerSiteAuditEntity> sitesWithHouseNumber = sites
                                     .Where(x => x.StreetName == criteria.SearchText && x.HouseNumber != null)
                                     .OrderBy(x => Regex.Split(x.HouseNumber.Replace(" ", ""), "([0-9]+)").Select(convertToInt), new EnumerableComparer<object>());
                                 // Sites with no house number follow the numbered ones. All of them
                                 // share the searched street name, so the orderby leaves their
                                 // order unchanged.
-                                IOrderedEnumerable<CustomerSiteAuditEntity> second = from x in sites
-                                                                                     where x.StreetName == criteria.SearchText && x.HouseNumber == null
-                                                                                     orderby x.StreetName
-                                                                                     select x;
-                                list = first.Concat(second).ToList();
+                                IOrderedEnumerable<CustomerSiteAuditEntity> sitesWithoutHouseNumber = from x in sites
+                                                                                                      where x.StreetName == criteria.SearchText && x.HouseNumber == null
+                                                                                                      orderby x.StreetName
+                                                                                                      select x;
+                                list = sitesWithHouseNumber.Concat(sitesWithoutHouseNumber).ToList();
                                 break;
                             }
                     }
