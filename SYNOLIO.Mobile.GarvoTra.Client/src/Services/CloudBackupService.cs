@@ -156,9 +156,9 @@ public class CloudBackupService : ICloudBackupService
         {
             if (Directory.Exists(this.appStorageAccess.BackupLocationPath))
             {
-                foreach (var filePaths in Directory.EnumerateFiles(this.appStorageAccess.BackupLocationPath))
+                foreach (var filePath in Directory.EnumerateFiles(this.appStorageAccess.BackupLocationPath))
                 {
-                    File.Delete(filePaths);
+                    File.Delete(filePath);
                 }
             }
         }
@@ -170,14 +170,14 @@ public class CloudBackupService : ICloudBackupService
 
     private static string GetEnvPrefix(string serviceAddress)
     {
-        var scheme = serviceAddress;
+        var hostAddress = serviceAddress;
 
         if (serviceAddress.Contains("://"))
         {
-            scheme = serviceAddress.Split(new[] {"://"}, StringSplitOptions.None)[1];
+            hostAddress = serviceAddress.Split(new[] {"://"}, StringSplitOptions.None)[1];
         }
 
-        return scheme.Split('.').FirstOrDefault();
+        return hostAddress.Split('.').FirstOrDefault();
     }
 
     private string GetLastLoginUser()
