@@ -48,7 +48,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Services
             // Null when the visit has no associated containers; the placeholders then carry no
             // container or site order item and take the visit's container type.
             this.container = routeVisit.AssociatedContainers.FirstOrDefault();
-            this.CreateMatchPlannedQuantiyLifts();
+            this.CreateMatchPlannedQuantityLifts();
             this.reasonsProvider = new ReasonHelper(new SYNOLIO.Mobile.Client.Broadcast.AsyncBroadcaster(
                 ApplicationManager.Instance.BroadcastController));
         }
@@ -232,7 +232,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Services
             ApplicationManager.Instance.Broadcast(new SaveEntityMessage<RouteVisitEntity>(this.RouteVisit));
         }
 
-        private void CreateMatchPlannedQuantiyLifts()
+        private void CreateMatchPlannedQuantityLifts()
         {
             // The cast drops any fraction of the planned quantity; when the result is zero or
             // negative the loop adds nothing.

@@ -100,7 +100,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Util
                                             // The server is told of receipt only after the list
                                             // has been replaced and listeners notified, and it
                                             // reports the version just saved.
-                                            NotifyInventoryValidationListReveived(client, cancellationToken);
+                                            NotifyInventoryValidationListReceived(client, cancellationToken);
                                         }
                                     }));
                                 }));
@@ -217,7 +217,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Util
         /// A failure to confirm receipt is reported as a notification and not rethrown, so the list
         /// already published stays in place.
         /// </summary>
-        private void NotifyInventoryValidationListReveived(GarvoTraService client, CancellationToken cancellationToken)
+        private void NotifyInventoryValidationListReceived(GarvoTraService client, CancellationToken cancellationToken)
         {
             try
             {
