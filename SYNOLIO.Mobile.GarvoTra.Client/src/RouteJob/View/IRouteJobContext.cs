@@ -1,55 +1,150 @@
-using SYNOLIO.Mobile.GarvoTra.Client.View;
 using SYNOLIO.Mobile.GarvoTra.Entity;
+using SYNOLIO.Mobile.Client.Controller;
+using SYNOLIO.Mobile.Client.IO;
+using SYNOLIO.Mobile.Entity;
+using GalaSoft.MvvmLight.Command;
+using PhotoFile = SYNOLIO.Mobile.Client.IO.ImageFile;
+
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+
 
 namespace SYNOLIO.Mobile.GarvoTra.Client.RouteJob.View
 {
     /// <summary>
-    /// Charge editing context; changes are raised through these actions, and CalculateCosts comes
-    /// from IRouteJobCalculateCostsContext.
+    /// Contract between a route job screen and its controller. Action and Func properties are set
+    /// by the controller and invoked by the view; the methods are called by the controller on the
+    /// view.
     /// </summary>
-    public interface IRouteJobChargeContext : IRouteJobContext, IRouteJobCalculateCostsContext
+    public interface IRouteJobContext
     {
-        Action ChargesChanged { get; set; }
-        Action<List<int>> AddRouteJobCharges { get; set; }
-        Action<int> RemoveRouteJobCharge { get; set; }
+        RouteJobEntity RouteJob { get; }
         /// <summary>
-        /// Takes the charge id and a new value; null is allowed.
+        /// Which input field the job form shows: None, Serial or Tag.
         /// </summary>
-        Action<int, decimal?> UpdateRouteJobCharge { get; set; }
+        RouteJobInputFieldMode RouteJobInputField { get; set; }
+        CompanyOutletEntity RouteJobCompanyOutlet { get; }
+        List<PhotoFile> Photos { get; }
+        /// <summary>
+        /// Actions below stay null until the controller assigns them, so a view calling one before
+        /// wiring must guard against null.
+        /// </summary>
+        Action<ContainerTypeEntity> ContainerTypeSelected { get; set; }
+        Action<TipLocationEntity> TipLocationSelected { get; set; }
+        Action<TipLocationEntity> ReturnToLocationSelected { get; set; }
+        Action<ReasonEntity> JobReasonSelected { get; set; }
+        Action<string> TrackedPageNext { get; set; }
 
-        void SetCharges(List<RouteJobCharge> charges);
-        List<RouteJobCharge> GetRouteJobCharges();
-        List<RouteJobCharge> GetExtraCharges();
+        /// <summary>
+        /// Called to update the driver's notes
+        /// </summary>
+        Action<string> DriverNotesChanged { get; set; }
 
-        void ShowEditChargeDialog(RouteJobCharge charge);
-    }
+        /// <summary>
+        /// Called to update the driver's feedback
+        /// </summary>
+        Action<string> DriverFeedbackChanged { get; set; }
 
-    /// <summary>
-    /// The consumables counterpart of the charge context, with the same add, update and remove
-    /// pattern.
-    /// </summary>
-    public interface IRouteJobConsumablesContext : IRouteJobContext, IRouteJobCalculateCostsContext
-    {
-        Action ConsumablesChanged { get; set; }
-        Action<List<int>> AddRouteJobConsumables { get; set; }
-        Action<int, decimal?> UpdateRouteJobConsumable { get; set; }
-        Action<int> RemoveRouteJobConsumable { get; set; }
+        /// <summary>
+        /// Called to update the entered quantity
+        /// </summary>
+        Action<double?> QuantityChanged { get; set; }
+        Action StartDisposal { get; set; }
 
-        void SetConsumables(List<RouteJobConsumable> consumables);
-        List<RouteJobConsumable> GetConsumables();
-        List<RouteJobConsumable> GetExtraConsumables();
-    }
+        /// <summary>
+        /// Receives the captured signature image bytes; the task result reports whether the capture
+        /// was accepted.
+        /// </summary>
+        Func<byte[], Task<bool>> CaptureCustomerSignature { get; set; }
+        Func<byte[], Task<bool>> CaptureDriverSignature { get; set; }
 
-    /// <summary>
-    /// Shared by the charge and consumable contexts so both can trigger the same recalculation.
-    /// </summary>
-    public interface IRouteJobCalculateCostsContext
-    {
-        Action CalculateCosts { get; set; }
-    }
+        /// <summary>
+        /// Called when the view has a new <see cref="ReasonEntity"/> selected pertaining to the absence of a customer's signature
+        /// </summary>
+        Action<ReasonEntity> CustomerNoSignatureReasonSelected { get; set; }
 
-    public interface IEditConsumableContext
-    {
-        Action<int, decimal?> UpdateConsumable { get; set; }
+        /// <summary>
+        /// Called when the view has a new <see cref="ReasonEntity"/> selected pertaining to the absence of a driver's signature
+        /// </summary>
+        Action<ReasonEntity> DriverNoSignatureReasonSelected { get; set; }
+        Action Complete { get; set; }
+        Action ClearCustomerSignature { get; set; }
+        Action Reclassify { get; set; }
+        Action Print { get; set; }
+        /// <summary>
+        /// Called when the view has a new <see cref="DateTime"/> set for the time on
+        /// </summary>
+        Action<DateTime?> SetTimeOnData { get; set; }
+
+        /// <summary>
+        /// Called when the view has a new <see cref="DateTime"/> set for the time off
+        /// </summary>
+        Action<DateTime?> SetTimeOffData { get; set; }
+
+        /// <summary>
+        /// Called when barcode scanning is complete
+        /// </summary>
+        Action<string> BarcodeScanComplete { get; set; }
+        /// <summary>
+        /// Called when a diagnostic needs to be logged
+        /// </summary>
+        Action<string> LogDiagnostic { get; set; }
+
+        /// <summary>
+        /// Passes the new state of the indicator that the view toggles.
+        /// </summary>
+        Action<bool> ModifyEBAIndicatorAction { get; set; }
+        /// <summary>
+        /// Raised so the view can reload its bound data after the job changes.
+        /// </summary>
+        event EventHandler<EventArgs> OnDataChanged;
+        List<ContainerTypeEntity> GetContainerTypes();
+        List<MaterialEntity> GetMaterials();
+
+        List<ReasonEntity> GetJobReasons();
+
+        /// <summary>
+        /// Gets a listing of valid reasons to be selectable by the user when no signature was captured
+        /// </summary>
+        /// <returns>List of reasons in which a <see cref="ReasonEntity"/> pertains to capturing signatures</returns>
+        List<ReasonEntity> GetNoSignatureReasons();
+
+        List<CustomerMaterialEntity> GetCustomerMaterials();
+
+        List<TermsAndConditionsEntity> GetTermsAndConditions();
+        List<TipLocationEntity> GetTipLocations();
+
+        Action UpdateContainerLocationAction { get; set; }
+        /// <summary>
+        /// Invoked with the newly chosen mode when the user switches between the serial and tag
+        /// input fields.
+        /// </summary>
+        Action<RouteJobInputFieldMode> OnRouteJobRadioButtonChanged { get; set; }
+        void RefreshJobStatus();
+        void CompleteDisposal();
+        void StartBarcodeScanning();
+        bool GetPrintingEnabled();
+        void PlayTagReadSoundNotification();
+        bool GetInventoryValidationEnabled();
+        RequirementLevelEnum GetOdometerCaptureRequirementLevel();
+        TimeTrackingLevel GetTimeTrackingLevel();
+        IList<DisposalSupplierSiteEntity> GetDisposalSites();
+        IList<PaymentTypeEntity> GetPaymentTypes();
+        /// <summary>
+        /// Bound to the waste transfer control; the controller assigns it together with
+        /// AllowWasteTransfer.
+        /// </summary>
+        RelayCommand ShowWasteTransferCommand { get; set; }
+        bool HideCSRNotes { get; set; }
+        bool AllowWasteTransfer { get; set; }
+        void EBADrivingToDisposal();
+        void EBACancelDisposal();
+        void HideRouteJobKeyboard();
+        /// <summary>
+        /// Returns nothing, so the result is exposed through RouteJobCompanyOutlet rather than by
+        /// return value.
+        /// </summary>
+        void GetRouteJobCompanyOutlet();
     }
 }
