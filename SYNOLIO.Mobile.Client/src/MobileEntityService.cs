@@ -16,18 +16,18 @@ namespace SYNOLIO.Mobile.Client
     public class MobileEntityService : WcfServiceCommunicator<IMobileEntityService>, IMobileEntityServiceCommunicator
     {
         /// <summary>
-        /// Uses DefaultTimeut (120000 ms, two minutes) for all four base timeouts and for every
+        /// Uses DefaultTimeout (120000 ms, two minutes) for all four base timeouts and for every
         /// binding timeout.
         /// </summary>
         public MobileEntityService(string webServiceUrl)
-            : base(webServiceUrl, DefaultTimeut, DefaultTimeut, DefaultTimeut, DefaultTimeut, new EndpointAddress(webServiceUrl))
+            : base(webServiceUrl, DefaultTimeout, DefaultTimeout, DefaultTimeout, DefaultTimeout, new EndpointAddress(webServiceUrl))
         {
             // The binding timeouts are set after the base constructor runs, so these values
             // replace whatever the base put on WebServiceBinding.
-            WebServiceBinding.ReceiveTimeout = TimeSpan.FromMilliseconds(DefaultTimeut);
-            WebServiceBinding.SendTimeout = TimeSpan.FromMilliseconds(DefaultTimeut);
-            WebServiceBinding.CloseTimeout = TimeSpan.FromMilliseconds(DefaultTimeut);
-            WebServiceBinding.OpenTimeout = TimeSpan.FromMilliseconds(DefaultTimeut);
+            WebServiceBinding.ReceiveTimeout = TimeSpan.FromMilliseconds(DefaultTimeout);
+            WebServiceBinding.SendTimeout = TimeSpan.FromMilliseconds(DefaultTimeout);
+            WebServiceBinding.CloseTimeout = TimeSpan.FromMilliseconds(DefaultTimeout);
+            WebServiceBinding.OpenTimeout = TimeSpan.FromMilliseconds(DefaultTimeout);
             WebServiceBinding.Name = "MobileEntityServiceBinding";
         }
 
@@ -54,7 +54,7 @@ namespace SYNOLIO.Mobile.Client
         /// <summary>
         /// Milliseconds: 120000 ms is two minutes.
         /// </summary>
-        public const int DefaultTimeut = 120000;
+        public const int DefaultTimeout = 120000;
 
         /// <summary>
         /// Builds request parameters with only the device identity; application version is left

@@ -574,12 +574,12 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
                 RunOnUiThread(() => this.ShowErrorDialog(Resources.GetString(Resource.String.CollectionRouteView_RouteVisitManuallyRejected)));
         }
 
-        public Task<bool> CompleteConfrmation(RouteVisitEntity routeVisitEntity)
+        public Task<bool> CompleteConfirmation(RouteVisitEntity routeVisitEntity)
         {
             return ConfirmRouteVisitDialog.NewInstance(routeVisitEntity, ViewModel).ShowDialog(SupportFragmentManager);
         }
 
-        public Task<bool> RejectConfrmation(RouteVisitEntity routeVisitEntity)
+        public Task<bool> RejectConfirmation(RouteVisitEntity routeVisitEntity)
         {
             return RejectRouteVisitDialog.NewInstance(routeVisitEntity, ViewModel).ShowDialog(SupportFragmentManager);
         }

@@ -79,7 +79,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
            }
            else
            {
-               var confirmed = await View.RejectConfrmation(routeItemEntity as RouteVisitEntity);
+               var confirmed = await View.RejectConfirmation(routeItemEntity as RouteVisitEntity);
                if (confirmed)
                {
                    UpdateRouteItem(routeItemEntity, false);

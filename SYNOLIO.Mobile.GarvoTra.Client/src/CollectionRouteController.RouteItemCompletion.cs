@@ -307,7 +307,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
 
             if (lifts.Count > 0)
             {
-                return await View.CompleteConfrmation(routeVisitEntity);
+                return await View.CompleteConfirmation(routeVisitEntity);
             }
 
             return !await View.ShowWarningDialog(Client.Resources.strings.CannotCompleteJobWithNoLifts); ;

@@ -53,7 +53,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
 
         public override void AttachView(ViewType viewType)
         {
-            viewType.Cancel += OnCanel;
+            viewType.Cancel += OnCancel;
             viewType.Save += OnSave;
             viewType.TakePhoto += OnTakePhoto;
             viewType.CaptureCustomerSignature += OnCaptureCustomerSignature;
@@ -120,7 +120,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
             base.OnDeactivated(sender, e);
         }
 
-        protected virtual void OnCanel()
+        protected virtual void OnCancel()
         {
             // Restores only times and notes; signatures, no-signature reasons and photos changed
             // in this session are not rolled back.

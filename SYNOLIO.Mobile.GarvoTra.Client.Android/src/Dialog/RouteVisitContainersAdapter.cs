@@ -93,7 +93,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog
             {
                 parameter.ContainerCount = 0;
             }
-            viewModel.RiseContainerQuantityChanged();
+            viewModel.RaiseContainerQuantityChanged();
             this.NotifyDataSetChanged();
         }
     }

@@ -147,7 +147,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Container
                                         // Take a copy of the original container job incase job editor is cancelled.
                                         this.OriginalContainerJob = new ContainerJobEntity();
                                         // A new entity receives a copy of the fields, so later
-                                        // edits to ContainerJob leave the copy untouched. OnCanel
+                                        // edits to ContainerJob leave the copy untouched. OnCancel
                                         // uses it to restore a scheduled job.
                                         this.OriginalContainerJob.OverwriteWith(this.ContainerJob);
                                     };
@@ -291,7 +291,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Container
         /// <summary>
         /// Handles on cancel event
         /// </summary>
-        protected override void OnCanel()
+        protected override void OnCancel()
         {
             if (ContainerJob.IsAdhoc)
             {
@@ -316,7 +316,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Container
                 this.ContainerJob.OverwriteWith(this.OriginalContainerJob);
             }
 
-            base.OnCanel();
+            base.OnCancel();
         }
 
         /// <summary>

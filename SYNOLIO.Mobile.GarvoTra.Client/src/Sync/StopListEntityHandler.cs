@@ -36,7 +36,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Sync
             WorkingDirectory = workingDirectory;
         }
 
-        protected override void PersistInboundEnties(IList<StopListEntity> newObjs)
+        protected override void PersistInboundEntities(IList<StopListEntity> newObjs)
         {
             // Only the first entity's Content is used; a null list, an empty list or blank content
             // does nothing at all, not even the stats notification.

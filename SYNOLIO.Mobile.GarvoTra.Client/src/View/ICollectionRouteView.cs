@@ -154,9 +154,9 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.View
         void RestartCameraPreview();
         void RefreshGPSMatchingRanges();
         void Complete(CompletedRouteItem routeItem);
-        Task<bool> RejectConfrmation(RouteVisitEntity routeVisitEntity);
+        Task<bool> RejectConfirmation(RouteVisitEntity routeVisitEntity);
         Task<bool> ShowShreddingDialog();
-        Task<bool> CompleteConfrmation(RouteVisitEntity routeVisitEntity);
+        Task<bool> CompleteConfirmation(RouteVisitEntity routeVisitEntity);
         List<GeofenceEventMetadata> GeofenceEventMetadata { get; set; }
         void RefreshGeofenceData();
         void RefreshVisibleMapMarkers();

@@ -70,7 +70,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.ViewModels
             TotalWeight = Convert.ToDouble(liftEventEntities.Sum(p => p.NetWeight));
         }
 
-        public void RiseContainerQuantityChanged()
+        public void RaiseContainerQuantityChanged()
         {
             OnContainerQuantityChanged?.Invoke(this, EventArgs.Empty);
         }

@@ -143,7 +143,7 @@ namespace SYNOLIO.Mobile.Client.Sync.Handler
                         // Persisting comes before the arrival notice, so the server only hears
                         // about items that reached the local store; a failure here skips the
                         // notice.
-                        PersistInboundEnties(newObjs);
+                        PersistInboundEntities(newObjs);
 
                         OnRequestToNotifyServerOfReceived(this, new EventArgs());
 
@@ -190,7 +190,7 @@ namespace SYNOLIO.Mobile.Client.Sync.Handler
         /// Loads the pulled items into the download queue, records arrival ids, lets a subscriber
         /// filter or take over the move, then moves what is left into the inbound queue.
         /// </summary>
-        protected virtual void PersistInboundEnties(IList<T> newObjs)
+        protected virtual void PersistInboundEntities(IList<T> newObjs)
         {
             try
             {

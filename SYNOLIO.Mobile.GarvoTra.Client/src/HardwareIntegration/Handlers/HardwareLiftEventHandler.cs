@@ -105,13 +105,13 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.HardwareIntegration.Handlers
                     {
                         // The list holds exactly one event, so index 0 is the lift built above.
                         mobileLiftEvents[0].Image = p;
-                        PersistInboundEnties(mobileLiftEvents);
+                        PersistInboundEntities(mobileLiftEvents);
                     }
                 });
             }
             else
             {
-                PersistInboundEnties(mobileLiftEvents);
+                PersistInboundEntities(mobileLiftEvents);
             }
         }
         #endregion

@@ -133,7 +133,7 @@ namespace SYNOLIO.Mobile.Broadcast.Notification
         /// </summary>
         public IReadOnlyList<string> Attachments => this.attachments.AsReadOnly();
 
-        public void AddAttacment(string content)
+        public void AddAttachment(string content)
         {
             // Null or empty entries are ignored.
             if (!string.IsNullOrEmpty(content))

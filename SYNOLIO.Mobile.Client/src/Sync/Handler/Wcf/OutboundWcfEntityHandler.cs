@@ -131,7 +131,7 @@ namespace SYNOLIO.Mobile.Client.Sync.Handler.Wcf
             // count has reached the limit; the batch path passes null and never attaches.
             if (logFailedRecordInLogs && entity != null && entity.GetMetadata().SendFailCount >= ApplicationManager.Instance.GetConfiguration().EntitySendFailMaxResendLimit)
             {
-                notificationMessage.AddAttacment(content);
+                notificationMessage.AddAttachment(content);
             }
 
             Broadcast(notificationMessage);
