@@ -81,14 +81,14 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Collection.Fragments
                     this.printedName.Hint = this.Resources.GetString(Resource.String.driver_name_hint);
                 }
 
-                ((Button)layout.FindViewById<Button>(Resource.Id.ButtonNext)).Click += (s, e) =>
+                layout.FindViewById<Button>(Resource.Id.ButtonNext).Click += (s, e) =>
                 {
                     if (this.IsNextValid())
                     {
                         this.Next();
                     }
                 };
-                ((Button)layout.FindViewById<Button>(Resource.Id.ButtonBack)).Click += (s, e) =>
+                layout.FindViewById<Button>(Resource.Id.ButtonBack).Click += (s, e) =>
                 {
                     if (this.IsBackValid())
                     {

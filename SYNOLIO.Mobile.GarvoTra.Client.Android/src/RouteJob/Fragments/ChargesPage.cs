@@ -65,14 +65,14 @@ public class ChargesPage : RouteJobDetailsPage
             {
                 ShowAddChargeDialog();
             };
-            ((Button)view.FindViewById<Button>(Resource.Id.page_move_next_button)).Click += delegate
+            view.FindViewById<Button>(Resource.Id.page_move_next_button).Click += delegate
             {
                 if (IsNextValid())
                 {
                     Next();
                 }
             };
-            ((Button)view.FindViewById<Button>(Resource.Id.page_move_back_button)).Click += delegate
+            view.FindViewById<Button>(Resource.Id.page_move_back_button).Click += delegate
             {
                 if (IsBackValid())
                 {

@@ -62,12 +62,12 @@ public class CollectionPage : RouteJobDetailsPage
                 DataContext?.AddExpectedItem();
             };
 
-            ((Button)view.FindViewById<Button>(Resource.Id.page_move_back_button)).Click += delegate
+            view.FindViewById<Button>(Resource.Id.page_move_back_button).Click += delegate
             {
                 if (IsBackValid()) { Back(); }
             };
 
-            ((Button)view.FindViewById<Button>(Resource.Id.page_move_next_button)).Click += delegate
+            view.FindViewById<Button>(Resource.Id.page_move_next_button).Click += delegate
             {
                 if (IsNextValid()) { Next(); }
             };

@@ -25,7 +25,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Fragments
 		/// The parent fragment's activity must implement IRouteJobNestedContext; otherwise the cast
 		/// throws.
 		/// </summary>
-		public Client.RouteJob.View.IRouteJobNestedContext DataContext => (Client.RouteJob.View.IRouteJobNestedContext)(object)ParentFragment.Activity;
+		public Client.RouteJob.View.IRouteJobNestedContext DataContext => (Client.RouteJob.View.IRouteJobNestedContext)ParentFragment.Activity;
 
 		public ServicePage()
 		{

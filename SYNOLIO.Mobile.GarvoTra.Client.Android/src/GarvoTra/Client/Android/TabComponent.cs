@@ -125,7 +125,7 @@ namespace GarvoTra.Client.Android
 
             // Turns 1 dp into whole pixels for the divider, for example a density of 2.75 gives
             // 2.75, rounded to 3 px.
-            var density = (float)this.Context.Resources.DisplayMetrics.Density;
+            var density = this.Context.Resources.DisplayMetrics.Density;
             var px = Math.Round(1f * density);
             borderLine.LayoutParameters = new LayoutParams(global::Android.Views.ViewGroup.LayoutParams.MatchParent, (int)px);
             borderLine.SetBackgroundColor(Resources.GetColor(Resource.Color.LIGHT_GREEN, null));

@@ -448,10 +448,10 @@ namespace SYNOLIO.Mobile.Client.Android
 		/// </summary>
 		async private void btnLoginClick(object sender, EventArgs e)
 		{
-			EditText usernameField = (EditText)FindViewById<EditText>(Resource.Id.LoginView_txtUsername);
+			EditText usernameField = FindViewById<EditText>(Resource.Id.LoginView_txtUsername);
 			string username = usernameField.Text;
 
-			EditText passwordField = (EditText)FindViewById<EditText>(Resource.Id.LoginView_txtPassword);
+			EditText passwordField = FindViewById<EditText>(Resource.Id.LoginView_txtPassword);
 			string password = passwordField.Text;
 			if (Login != null)
 			{
