@@ -16,8 +16,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.MapEntity
             {
                 // The id joins the class name, container id and container type id, so two types on
                 // the same container get separate pins.
-                string markerId = $"{this.GetType().Name}_{ContainerId.ToString()}_{ContainerTypeId.ToString()}";
-                return markerId;
+                return $"{this.GetType().Name}_{ContainerId.ToString()}_{ContainerTypeId.ToString()}";
             }
         }
 

@@ -16,8 +16,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.MapEntity
             {
                 // The id depends on ExportReference, which stays null if the lift was null, so
                 // such markers share one id.
-                string markerId = this.GetType().Name + "_" + ExportReference;
-                return markerId;
+                return this.GetType().Name + "_" + ExportReference;
             }
         }
 

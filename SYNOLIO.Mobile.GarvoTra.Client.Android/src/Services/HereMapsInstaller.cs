@@ -64,8 +64,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Services
 				{
 					settingsService.MobileSettings.IsHereMapsActivated = true;
 					// Success is reported only if the saved flag could be persisted.
-					var saved = await settingsService.SaveSettings();
-					return saved;
+					return await settingsService.SaveSettings();
 				}
 				return false;
 			}
@@ -99,8 +98,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Services
 				hereMapsActivationSource = null;
 				activationSource.TrySetResult(false);
 			}
-			var activated = await activationSource.Task;
-			return activated;
+			return await activationSource.Task;
         }
         private async Task<bool> EnsureHereMapsExists()
         {
@@ -111,8 +109,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Services
 	        await settingsService.SaveSettings();
 	        
 	        hereWeGoInstallationDialog = AppInstallationDialog.NewInstance(HereWeGoAppName, HereWeGoPackageName);
-	        var result = await hereWeGoInstallationDialog.ShowDialog(context.SupportFragmentManager);
-	        return result;
+	        return await hereWeGoInstallationDialog.ShowDialog(context.SupportFragmentManager);
         }
 
         public void OnResume()

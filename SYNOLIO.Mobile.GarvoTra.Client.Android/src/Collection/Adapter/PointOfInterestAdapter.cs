@@ -56,8 +56,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Collection.Adapter
 			View view = LayoutInflater.From(parent.Context).Inflate(Resource.Layout.itempointofinterest, parent, false);
 			// The holder is given OnClick so a tap maps its position back to the current item
 			// here.
-			var holder = new PointOfInterestViewHolder(view, OnClick);
-			return holder;
+			return new PointOfInterestViewHolder(view, OnClick);
 		}
 	}
 }

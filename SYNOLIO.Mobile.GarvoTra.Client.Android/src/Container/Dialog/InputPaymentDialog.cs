@@ -36,8 +36,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Container.Dialog
             {
                 // Amounts are kept as strings in the bundle and parsed back on every read, so each
                 // getter reparses the stored text.
-                decimal amount = state.GetString("CashAmount").TryParseToDecimal();
-                return amount;
+                return state.GetString("CashAmount").TryParseToDecimal();
             }
             set { state.PutString("CashAmount", value.ToString()); }
         }
@@ -46,8 +45,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Container.Dialog
         {
             get
             {
-                decimal amount = state.GetString("ChequeOneAmount").TryParseToDecimal();
-                return amount;
+                return state.GetString("ChequeOneAmount").TryParseToDecimal();
             }
             set { state.PutString("ChequeOneAmount", value.ToString()); }
         }
@@ -63,8 +61,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Container.Dialog
         {
             get
             {
-                decimal amount = state.GetString("ChequeTwoAmount").TryParseToDecimal();
-                return amount;
+                return state.GetString("ChequeTwoAmount").TryParseToDecimal();
             }
             set { state.PutString("ChequeTwoAmount", value.ToString()); }
         }
@@ -79,8 +76,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Container.Dialog
         {
             get
             {
-                decimal amount = state.GetString("TotalReceived").TryParseToDecimal();
-                return amount;
+                return state.GetString("TotalReceived").TryParseToDecimal();
             }
             set { state.PutString("TotalReceived", value.ToString()); }
         }
@@ -89,8 +85,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Container.Dialog
         {
             get
             {
-                decimal amount = state.GetString("TotalCharge").TryParseToDecimal();
-                return amount;
+                return state.GetString("TotalCharge").TryParseToDecimal();
             }
             set { state.PutString("TotalCharge", value.ToString()); }
         }
@@ -99,8 +94,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Container.Dialog
         {
             get
             {
-                decimal amount = state.GetString("Balance").TryParseToDecimal();
-                return amount;
+                return state.GetString("Balance").TryParseToDecimal();
             }
             set { state.PutString("Balance", value.ToString()); }
         }

@@ -39,8 +39,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Container.Fragments
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
-            var view = base.OnCreateView(inflater, container, savedInstanceState);
-            return view;
+            return base.OnCreateView(inflater, container, savedInstanceState);
         }
 
         #endregion
