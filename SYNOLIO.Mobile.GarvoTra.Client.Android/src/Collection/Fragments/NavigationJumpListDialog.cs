@@ -79,11 +79,11 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Collection.Fragments
             // same as an empty one.
             if (NavigationJumpListDialogContext.GetUiDisposalSites()?.Count > 0)
             {
-                var tl = dialogView.FindViewById<LinearLayout>(Resource.Id.tableLayout1);
+                var tableLayout = dialogView.FindViewById<LinearLayout>(Resource.Id.tableLayout1);
 
-                // i counts buttons in the current row, k counts the sites still to place.
-                int i = 0;
-                int k = NavigationJumpListDialogContext.GetUiDisposalSites().Count;
+                // Counts the buttons in the current row and the sites still to place.
+                int buttonsInRow = 0;
+                int sitesLeft = NavigationJumpListDialogContext.GetUiDisposalSites().Count;
                 LinearLayout linearLayout = new LinearLayout((Activity)NavigationJumpListDialogContext)
                 {
                     LayoutParameters = new LinearLayout.LayoutParams(global::Android.Views.ViewGroup.LayoutParams.MatchParent, global::Android.Views.ViewGroup.LayoutParams.WrapContent),
@@ -111,19 +111,19 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Collection.Fragments
                         Dismiss();
                     };
                     linearLayout.AddView(jumpIconButton);
-                    i++;
-                    k--;
+                    buttonsInRow++;
+                    sitesLeft--;
                     // On the last site, an odd IndexOf means the site count is even, so the row
                     // already has two buttons.
-                    if (k == 0)
+                    if (sitesLeft == 0)
                     {
                         // Adds an invisible placeholder when the index is even so a lone last button
                         // keeps half the width; with three sites, the last has index 2 and gets a
                         // placeholder.
                         if (NavigationJumpListDialogContext.GetUiDisposalSites().IndexOf(site) % 2 == 0)
                         {
-                            View view2 = inflater.Inflate(Resource.Layout.dispoal_site_button_layout, null);
-                            Button jumpIconBlankBtn = view2.FindViewById<Button>(Resource.Id.jump_icon_btn);
+                            View blankButtonView = inflater.Inflate(Resource.Layout.dispoal_site_button_layout, null);
+                            Button jumpIconBlankBtn = blankButtonView.FindViewById<Button>(Resource.Id.jump_icon_btn);
                             var blankLayout = new LinearLayout.LayoutParams(global::Android.Views.ViewGroup.LayoutParams.MatchParent, global::Android.Views.ViewGroup.LayoutParams.MatchParent, weight: 1.0f);
                             blankLayout.RightMargin = 8;
                             blankLayout.LeftMargin = 8;
@@ -133,14 +133,14 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Collection.Fragments
                             jumpIconBlankBtn.Visibility = ViewStates.Invisible;
                             jumpIconBlankBtn.Text = "Blank button";
                             linearLayout.AddView(jumpIconBlankBtn);
-                            i++;
+                            buttonsInRow++;
                         }
                     }
                     // Once a row holds two buttons it is attached and a new empty row is started.
-                    if (i > 1)
+                    if (buttonsInRow > 1)
                     {
-                        i = 0;
-                        tl.AddView(linearLayout);
+                        buttonsInRow = 0;
+                        tableLayout.AddView(linearLayout);
                         linearLayout = new LinearLayout(ParentContext)
                         {
                             LayoutParameters = new LinearLayout.LayoutParams(global::Android.Views.ViewGroup.LayoutParams.MatchParent, global::Android.Views.ViewGroup.LayoutParams.WrapContent),

@@ -175,25 +175,25 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Fragments
 
                             foreach (var consumable in this.consumables)
                             {
-                                var detaileRow = new LinearLayout(this.Context);
-                                detaileRow.LayoutParameters = layoutParams;
+                                var detailRow = new LinearLayout(this.Context);
+                                detailRow.LayoutParameters = layoutParams;
 
-                                var text1 = new TextView(this.Context);
-                                text1.Text = consumable.Name;
+                                var nameText = new TextView(this.Context);
+                                nameText.Text = consumable.Name;
                                 // Width 0 with weight 1 splits the row evenly between name and
                                 // quantity.
-                                text1.LayoutParameters = new LinearLayout.LayoutParams(0, ViewGroup.LayoutParams.WrapContent, 1f);
-                                text1.SetTextAppearance(this.Context, Resource.Style.Type_SubhenmeringBlack);
-                                detaileRow.AddView(text1);
+                                nameText.LayoutParameters = new LinearLayout.LayoutParams(0, ViewGroup.LayoutParams.WrapContent, 1f);
+                                nameText.SetTextAppearance(this.Context, Resource.Style.Type_SubhenmeringBlack);
+                                detailRow.AddView(nameText);
 
-                                var text2 = new TextView(this.Context);
+                                var quantityText = new TextView(this.Context);
                                 // A missing quantity is shown as 0.
-                                text2.Text = consumable.ActualQuantity.HasValue ? consumable.ActualQuantity.Value.ToString() : "0";
-                                text2.LayoutParameters = new LinearLayout.LayoutParams(0, ViewGroup.LayoutParams.WrapContent, 1f);
-                                text2.Gravity = GravityFlags.Right;
-                                detaileRow.AddView(text2);
+                                quantityText.Text = consumable.ActualQuantity.HasValue ? consumable.ActualQuantity.Value.ToString() : "0";
+                                quantityText.LayoutParameters = new LinearLayout.LayoutParams(0, ViewGroup.LayoutParams.WrapContent, 1f);
+                                quantityText.Gravity = GravityFlags.Right;
+                                detailRow.AddView(quantityText);
 
-                                consumables.AddView(detaileRow);
+                                consumables.AddView(detailRow);
                             }
                         }
                     }
