@@ -287,7 +287,7 @@ namespace GarvoTra.Client.Android
             this.TextView.SetTextColor(Resources.GetColor((this.TabItem?.IsSelected ?? false) ? Resource.Color.SYNOLIO_GREEN : Resource.Color.LIGHT_GREEN, null));
 
             var selectedParams = new LayoutParams(LayoutParams.MatchParent, (int)(Math.Round(this.Context.ToPx(2))));
-            ((selectedParams as MarginLayoutParams)).SetMargins(0, (int)(Math.Round(this.Context.ToPx(3))), 0, 0);
+            selectedParams.SetMargins(0, (int)(Math.Round(this.Context.ToPx(3))), 0, 0);
             this.SelectedIndicator = new global::Android.Views.View(this.Context)
             {
                 LayoutParameters = selectedParams,
