@@ -398,12 +398,12 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Street
 
             // Materials are loaded before ItemSelected is hooked, so the SetSelection in
             // SetMaterials runs before this fragment's spinner handler is attached.
-            SetMaterials(((IMaterialView)DataContext).GetMaterials());
-            ((IMaterialView)DataContext).SelectedMaterialChanged += OnSelectedMaterialChanged;
+            SetMaterials(DataContext.GetMaterials());
+            DataContext.SelectedMaterialChanged += OnSelectedMaterialChanged;
             MaterialSpinner.ItemSelected += OnMaterialSelected;
 
             SetNoWeightReasons(GetNoWeightReasons());
-            ((INoWeightReasonView)DataContext).SelectedNoWeightReasonChanged += OnSelectedNoWeightReasonChanged;
+            DataContext.SelectedNoWeightReasonChanged += OnSelectedNoWeightReasonChanged;
             NoWeightReasonSpinner.ItemSelected += OnNoWeightReasonSelected;
             // This sets the reason panel's initial state for the current weight once the spinners
             // are ready.
@@ -412,10 +412,10 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Street
 
         public override void OnPause()
         {
-            ((IMaterialView)DataContext).SelectedMaterialChanged -= OnSelectedMaterialChanged;
+            DataContext.SelectedMaterialChanged -= OnSelectedMaterialChanged;
             MaterialSpinner.ItemSelected -= OnMaterialSelected;
 
-            ((INoWeightReasonView)DataContext).SelectedNoWeightReasonChanged -= OnSelectedNoWeightReasonChanged;
+            DataContext.SelectedNoWeightReasonChanged -= OnSelectedNoWeightReasonChanged;
             NoWeightReasonSpinner.ItemSelected -= OnNoWeightReasonSelected;
             base.OnPause();
         }
@@ -441,7 +441,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Street
                 (MaterialSpinner.Adapter as ObjectToStringArrayAdapter<MaterialEntity>).NotifyDataSetChanged();
             }
 
-            var selected = ((IMaterialView)DataContext).GetSelectedMaterial();
+            var selected = DataContext.GetSelectedMaterial();
             // With no chosen material, the job's own material is preselected only when exactly one
             // entry matches it. Otherwise index 0 is selected.
             if (selected == null)
@@ -490,11 +490,11 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Street
             if (e.Position >= 0)
             {
                 var material = Materials[e.Position];
-                ((IMaterialView)DataContext).SetSelectedMaterial(material);
+                DataContext.SetSelectedMaterial(material);
             }
             else
             {
-                ((IMaterialView)DataContext).SetSelectedMaterial(null);
+                DataContext.SetSelectedMaterial(null);
             }
         }
 
@@ -506,17 +506,17 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Street
 
         public void SetSelectedMaterial(MaterialEntity material)
         {
-            ((IMaterialView)DataContext).SetSelectedMaterial(material);
+            DataContext.SetSelectedMaterial(material);
         }
 
         public MaterialEntity GetSelectedMaterial()
         {
-            return ((IMaterialView)DataContext).GetSelectedMaterial();
+            return DataContext.GetSelectedMaterial();
         }
 
         public IList<MaterialEntity> GetMaterials()
         {
-            return ((IMaterialView)DataContext).GetMaterials();
+            return DataContext.GetMaterials();
         }
 
         private void ToggleNoWeightReasonsVisibility()
@@ -542,12 +542,12 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Street
 
         public IList<ReasonEntity> GetNoWeightReasons()
         {
-            return ((INoWeightReasonView)DataContext).GetNoWeightReasons();
+            return DataContext.GetNoWeightReasons();
         }
 
         public ReasonEntity GetSelectedNoWeightReason()
         {
-            return ((INoWeightReasonView)DataContext).GetSelectedNoWeightReason();
+            return DataContext.GetSelectedNoWeightReason();
         }
 
         public void SetNoWeightReasons(IList<ReasonEntity> reasons)
@@ -601,11 +601,11 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Street
             if (e.Position >= 0)
             {
                 var noWeightReason = NoWeightReasons[e.Position];
-                ((INoWeightReasonView)DataContext).SetSelectedNoWeightReason(noWeightReason);
+                DataContext.SetSelectedNoWeightReason(noWeightReason);
             }
             else
             {
-                ((INoWeightReasonView)DataContext).SetSelectedNoWeightReason(null);
+                DataContext.SetSelectedNoWeightReason(null);
             }
         }
     }

@@ -125,7 +125,7 @@ public class ChargesPage : RouteJobDetailsPage
     {
         // Charges are locked before the job starts, when it is not actionable, once the customer
         // signature is valid, or when the route group is read-only.
-        return !((IRouteJobContext)DataContext).RouteJob.StartTime.HasValue || !((IRouteJobContext)DataContext).RouteJob.IsActionable || ((IRouteJobContext)DataContext).RouteJob.IsCustomerSignatureValid || ((IRouteJobContext)DataContext).RouteJob.IsRouteGroupReadonly;
+        return !DataContext.RouteJob.StartTime.HasValue || !DataContext.RouteJob.IsActionable || DataContext.RouteJob.IsCustomerSignatureValid || DataContext.RouteJob.IsRouteGroupReadonly;
     }
 
     /// <summary>

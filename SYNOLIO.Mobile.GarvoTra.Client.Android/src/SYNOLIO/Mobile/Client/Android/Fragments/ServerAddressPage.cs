@@ -47,7 +47,7 @@ namespace SYNOLIO.Mobile.Client.Android.Fragments
 
             // Next stays disabled until the user responds to a connection test dialog.
             textView.RequestFocus();
-            ((Activity)Activity).FindViewById<Button>(Resource.Id.StartupWizardView_Button_Next).Enabled = false;
+            Activity.FindViewById<Button>(Resource.Id.StartupWizardView_Button_Next).Enabled = false;
 
             var testConnectionButton = fragmentView.FindViewById<Button>(Resource.Id.StartupWizardView_ServerAddress_Button_TestConnection);
             testConnectionButton.Click += (s, e) =>
@@ -76,7 +76,7 @@ namespace SYNOLIO.Mobile.Client.Android.Fragments
                             builder.SetIcon(global::Android.Resource.Drawable.IcMenuInfoDetails);
                             builder.SetTitle(Resource.String.StartupWizardView_ServerAddress_Dialog_TestConnection_Success_Title);
                             builder.SetMessage(Resource.String.StartupWizardView_ServerAddress_Dialog_TestConnection_Success_Message);
-                            builder.SetPositiveButton(Resource.String.Dialog_Ok, (_s, _e) => { ((Activity)Activity).FindViewById<Button>(Resource.Id.StartupWizardView_Button_Next).Enabled = true; });
+                            builder.SetPositiveButton(Resource.String.Dialog_Ok, (_s, _e) => { Activity.FindViewById<Button>(Resource.Id.StartupWizardView_Button_Next).Enabled = true; });
                         }
                         else
                         {
@@ -85,8 +85,8 @@ namespace SYNOLIO.Mobile.Client.Android.Fragments
                             builder.SetMessage(string.Format(Resources.GetString(Resource.String.StartupWizardView_ServerAddress_Dialog_TestConnection_Failed_Message), serverAddressTextView.Text));
                             // After a failed test the user can still choose Yes to go on, which
                             // enables Next anyway.
-                            builder.SetPositiveButton(Resource.String.Dialog_Yes, (_s, _e) => { ((Activity)Activity).FindViewById<Button>(Resource.Id.StartupWizardView_Button_Next).Enabled = true; });
-                            builder.SetNegativeButton(Resource.String.Dialog_No, (_s, _e) => { ((Activity)Activity).FindViewById<Button>(Resource.Id.StartupWizardView_Button_Next).Enabled = false; });
+                            builder.SetPositiveButton(Resource.String.Dialog_Yes, (_s, _e) => { Activity.FindViewById<Button>(Resource.Id.StartupWizardView_Button_Next).Enabled = true; });
+                            builder.SetNegativeButton(Resource.String.Dialog_No, (_s, _e) => { Activity.FindViewById<Button>(Resource.Id.StartupWizardView_Button_Next).Enabled = false; });
                         }
 
                         builder.SetCancelable(false);
