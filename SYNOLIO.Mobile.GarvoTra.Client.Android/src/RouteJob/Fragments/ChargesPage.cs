@@ -134,7 +134,7 @@ public class ChargesPage : RouteJobDetailsPage
     /// </summary>
     public override void DoPageNextSpecificOperations()
     {
-        ((IRouteJobCalculateCostsContext)DataContext)?.CalculateCosts?.Invoke();
+        DataContext?.CalculateCosts?.Invoke();
     }
 
     public override void DoPageBackSpecificOperations()

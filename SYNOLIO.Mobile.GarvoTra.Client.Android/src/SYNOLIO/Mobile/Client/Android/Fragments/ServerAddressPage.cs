@@ -54,7 +54,7 @@ namespace SYNOLIO.Mobile.Client.Android.Fragments
             {
                 var serverAddressTextView = fragmentView.FindViewById<TextView>(Resource.Id.StartupWizardView_ServerAddress);
 
-                var parentActivity = Activity as FragmentActivity;
+                var parentActivity = Activity;
                 var progress = new ProgressDialog(parentActivity);
                 progress.SetTitle(Resource.String.StartupWizardView_ServerAddress_Dialog_TestConnection_InProgress_Title);
                 progress.SetMessage(Resources.GetString(Resource.String.StartupWizardView_ServerAddress_Dialog_TestConnection_InProgress_Message));
