@@ -179,8 +179,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Fragments
 			// Matches any character outside ASCII letters and digits, so accented letters and
 			// spaces fail.
 			var r = new Regex("[^a-zA-Z0-9]");
-			var m = r.IsMatch(text);
-			return !m;
+			return !r.IsMatch(text);
 		}
 
 	}

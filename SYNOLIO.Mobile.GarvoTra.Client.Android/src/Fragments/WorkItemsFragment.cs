@@ -19,9 +19,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Fragments
         {
             base.OnCreateView(inflater, container, savedInstanceState);
 
-            var view = inflater.Inflate(Resource.Layout.fragment_work_items, container, false);
-
-            return view;
+            return inflater.Inflate(Resource.Layout.fragment_work_items, container, false);
         }
 
         public override void OnViewCreated(View view, Bundle savedInstanceState)
