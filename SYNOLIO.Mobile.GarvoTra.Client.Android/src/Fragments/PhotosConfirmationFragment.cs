@@ -84,12 +84,12 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Fragments
 
             this.tvPrevious = view.FindViewById<TextView>(Resource.Id.tvPrevious);
             // The pager bounds the index, and the arrow is hidden at either end.
-            this.tvPrevious.Click += (s, e) => { this.SetViewPagerPossition(this.viewPager.CurrentItem - 1); };
+            this.tvPrevious.Click += (s, e) => { this.SetViewPagerPosition(this.viewPager.CurrentItem - 1); };
 
             this.tvNext = view.FindViewById<TextView>(Resource.Id.tvNext);
-            this.tvNext.Click += (s, e) => { this.SetViewPagerPossition(this.viewPager.CurrentItem + 1); };
+            this.tvNext.Click += (s, e) => { this.SetViewPagerPosition(this.viewPager.CurrentItem + 1); };
 
-            this.SetViewPagerPossition(0);
+            this.SetViewPagerPosition(0);
             this.RefreshHeaderText();
 
             return view;
@@ -294,11 +294,11 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Fragments
             }
         }
 
-        private void SetViewPagerPossition(int possition)
+        private void SetViewPagerPosition(int position)
         {
             if (this.viewPager != null)
             {
-                this.viewPager.SetCurrentItem(possition, false);
+                this.viewPager.SetCurrentItem(position, false);
                 this.SetComponentsVisibility();
             }
         }
@@ -350,7 +350,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Fragments
         {
             await this.LoadPhotos();
             // This runs after the reload has finished; with no photos it passes -1.
-            this.SetViewPagerPossition(this.photos.Count - 1);
+            this.SetViewPagerPosition(this.photos.Count - 1);
             this.RefreshHeaderText();
         }
 

@@ -22,7 +22,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Hardware
         private RouteVisitEntity matchedRouteVisit;
         private int liftPosition, totalCount ;
         private IMenu menu;
-        private bool showMaualLiftButton;
+        private bool showManualLiftButton;
         /// <summary>
         /// Produces, for example, "Gross:120 , Tare:20 , Net:100", with localized labels.
         /// </summary>
@@ -67,7 +67,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Hardware
         {
             // This only stores the flag. It is applied when the options menu is created, so a
             // later change needs the menu to be created again.
-            showMaualLiftButton = showButton;
+            showManualLiftButton = showButton;
         }
 
         public override bool OnCreateOptionsMenu(IMenu menu)
@@ -76,7 +76,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Hardware
             this.menu = menu;
 
             var mi = menu.FindItem(Resource.Id.lifteventviewer_manuallink);
-            mi?.SetVisible(showMaualLiftButton);
+            mi?.SetVisible(showManualLiftButton);
 
             // The menu now exists, so the position title can be filled in.
             UpdateUI();

@@ -406,11 +406,11 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Manifest
                 TextView profileText = fragmentView.FindViewById<TextView>(Resource.Id.joe_ManifestLabelProfileSummary);
                 profileText.Click += (s, e) =>
                 {
-                    LinearLayout profileSummarPanel = fragmentView.FindViewById<LinearLayout>(Resource.Id.joe_ManifestLabelProfileSummaryPanel);
-                    if (profileSummarPanel.Visibility == ViewStates.Visible)
-                        profileSummarPanel.Visibility = ViewStates.Gone;
+                    LinearLayout profileSummaryPanel = fragmentView.FindViewById<LinearLayout>(Resource.Id.joe_ManifestLabelProfileSummaryPanel);
+                    if (profileSummaryPanel.Visibility == ViewStates.Visible)
+                        profileSummaryPanel.Visibility = ViewStates.Gone;
                     else
-                        profileSummarPanel.Visibility = ViewStates.Visible;
+                        profileSummaryPanel.Visibility = ViewStates.Visible;
                 };
 
                 // Labels may have arrived before this view existed; they are taken from the

@@ -52,9 +52,9 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Services
                 // If we're targeting API 24, FileProvider won't work... so fall back to old API
                 if (Build.VERSION.SdkInt <= BuildVersionCodes.N)
                 {
-	                string[] commandArguements = {"chmod", "777", filePath };
+	                string[] commandArguments = {"chmod", "777", filePath };
 
-					ProcessBuilder pb = new ProcessBuilder(commandArguements);
+					ProcessBuilder pb = new ProcessBuilder(commandArguments);
                     try
                     {
                         pb.Start();

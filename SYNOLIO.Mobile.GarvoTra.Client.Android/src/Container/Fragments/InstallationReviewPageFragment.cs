@@ -104,13 +104,13 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Container.Fragments
                     // OnEntered can run several times for the same view, so the rows are cleared
                     // first; otherwise each visit would append another copy of every part.
                     partsView.RemoveAllViews();
-                    var layoutParans = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
+                    var layoutParams = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
 
                     foreach (var part in parts)
                     {
                         var itemView = new LinearLayout(Context)
                         {
-                            LayoutParameters = layoutParans
+                            LayoutParameters = layoutParams
                         };
 
                         var itemNameView = new TextView(Context)

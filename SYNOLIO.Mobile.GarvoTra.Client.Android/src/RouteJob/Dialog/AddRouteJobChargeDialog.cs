@@ -179,11 +179,11 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Dialog
                 // When a filter was saved, the first QueryTextChange event does not filter.
                 // Instead it puts the saved text back with SetQuery, and that raises the event
                 // again, which then filters.
-                var isInitialTigger = !string.IsNullOrEmpty(FilteredText);
+                var isInitialTrigger = !string.IsNullOrEmpty(FilteredText);
                 var searchView = view.FindViewById<global::Android.Widget.SearchView>(Resource.Id.charge_search);
                 searchView.QueryTextChange += (s, e) =>
                 {
-                    if (!isInitialTigger)
+                    if (!isInitialTrigger)
                     {
                         FilteredText = searchView.Query.ToLower();
                         // Filtering is a lowercase substring match over all charges, sorted by
@@ -194,7 +194,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Dialog
                     }
                     else
                     {
-                        isInitialTigger = false;
+                        isInitialTrigger = false;
                         searchView.SetQuery(FilteredText, true);
                     }
                 };

@@ -704,8 +704,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Fragments
             if (routeJob.ContainerWorkItems?.Count > 0)
             {
                 var container = routeJob.ContainerWorkItems[0];
-                var cotainerType = containerTypes.FirstOrDefault(x => x.GetId() == container.ContainerTypeId);
-                containerTypeDescription.Text = cotainerType != null ? cotainerType.Description : container.Description;
+                var containerType = containerTypes.FirstOrDefault(x => x.GetId() == container.ContainerTypeId);
+                containerTypeDescription.Text = containerType != null ? containerType.Description : container.Description;
 
                 var index = containerTypes.FindIndex(x => x.GetId() == container.ContainerTypeId);
                 if (index >= 0 && index < containerTypes.Count)

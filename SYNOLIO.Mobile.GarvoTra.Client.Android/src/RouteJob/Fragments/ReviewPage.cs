@@ -727,19 +727,19 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Fragments
                 }
 
                 var warrantyLayout = repaired.FindViewById<LinearLayout>(Resource.Id.warrantyLayout);
-                var warantyCheckBox = repaired.FindViewById<CheckBox>(Resource.Id.warrantyCheckBox);
+                var warrantyCheckBox = repaired.FindViewById<CheckBox>(Resource.Id.warrantyCheckBox);
 
                 if (warrantyLayout != null)
                 {
                     warrantyLayout.Visibility = ViewStates.Visible;
                 }
 
-                if (warantyCheckBox != null)
+                if (warrantyCheckBox != null)
                 {
                     // A null warranty value leaves the checkbox in its current state.
                     if (containerWork.IsInWarranty.HasValue)
                     {
-                        warantyCheckBox.Checked = containerWork.IsInWarranty.Value;
+                        warrantyCheckBox.Checked = containerWork.IsInWarranty.Value;
                     }
                 }
 

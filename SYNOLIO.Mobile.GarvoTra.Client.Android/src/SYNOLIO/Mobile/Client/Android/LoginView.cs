@@ -80,7 +80,7 @@ namespace SYNOLIO.Mobile.Client.Android
 
 		private const string HereWeGoPackageName = "com.here.app.wego";
 		private const string HereWeGoAppName = "HERE WeGo";
-		private TaskCompletionSource<bool> hereMapActiviationSource;
+		private TaskCompletionSource<bool> hereMapActivationSource;
 
 		private ProgressDialog _loginProgress;
 		/// <summary>
@@ -401,8 +401,8 @@ namespace SYNOLIO.Mobile.Client.Android
 				Button buttonUploadLog = FindViewById<Button>(Resource.Id.LoginView_btnUploadLog);
 				buttonUploadLog.Enabled = isEnabled;
 
-				Button buttonSystemDiagnositcs = FindViewById<Button>(Resource.Id.LoginView_btnSystemDiagnostics);
-				buttonSystemDiagnositcs.Enabled = isEnabled;
+				Button buttonSystemDiagnostics = FindViewById<Button>(Resource.Id.LoginView_btnSystemDiagnostics);
+				buttonSystemDiagnostics.Enabled = isEnabled;
 			});
 		}
 

@@ -38,7 +38,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Widgets
 		/// _totalParts is 60.
 		/// </summary>
 		const int _longPressLengthInSeconds = 3;
-		const int _uiRefreshTimerInMiliseconds = 50;
+		const int _uiRefreshTimerInMilliseconds = 50;
 		private int _totalParts = 60; // divides between incrementer updates
 
 		protected LongPressButton(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
@@ -100,7 +100,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Widgets
 			SetOnTouchListener(this);
 			// System.Timers.Timer raises Elapsed on a thread-pool thread, so every view change in
 			// the handler is posted through RunOnUiThread.
-			_animatedTimer = new Timer(_uiRefreshTimerInMiliseconds);
+			_animatedTimer = new Timer(_uiRefreshTimerInMilliseconds);
 			_animatedTimer.Elapsed += new ElapsedEventHandler(AnimatedTimerOnElapsed);
 			Progress = 0;
 		}
