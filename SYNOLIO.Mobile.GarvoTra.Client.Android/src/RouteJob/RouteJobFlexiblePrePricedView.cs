@@ -43,10 +43,10 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob
         protected List<JobContainerTypeMaterialCombination> DeliveryCombinations { get; private set; }
         protected List<JobContainerTypeMaterialCombination> DeliveryExtraCombinations { get; private set; }
 
-        //Property to store the FlaxiblePrePriced Containers Available
+        //Property to store the FlexiblePrePriced Containers Available
         protected List<ContainerTypeEntity> FlexiblePrePricedContainerTypes { get; private set; }
 
-        //Property to store the FlaxiblePrePriced Materials Available
+        //Property to store the FlexiblePrePriced Materials Available
         protected List<MaterialEntity> FlexiblePrePricedMaterials { get; private set; }
         /// <summary>
         /// Only stored here for callers; nothing in this class reads it.

@@ -157,7 +157,6 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Fragments
 
         public override bool IsNextValid()
         {
-            var retVal = false;
             if (DataContext.RouteJob.DisposalRequirementLevel == RequirementLevelEnum.Mandatory)
             {
                 // A null Disposals list does not equal zero, so a mandatory disposal is only
@@ -166,12 +165,11 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Fragments
                     && !IsReadOnly())
                 {
                     ShowToast(this.Resources.GetString(Resource.String.message_disposal_select_disposal), IToastDuration.Medium, IToastType.Error);
-                    return retVal;
+                    return false;
                 }
             }
 
-            retVal = true;
-            return retVal;
+            return true;
         }
 
         public override bool IsReadOnly()
