@@ -268,16 +268,16 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Container.Fragments
 			// configuration switch; otherwise the whole payment layout is hidden.
 			if (job.ShowPaymentDetails && job.PriceIntendedIncVAT != null && ApplicationManager.Instance.GetConfiguration().ShowPaymentInfoOnMobile)
 			{
-				var layoutPaymentDetals = OverviewContent.FindViewById<LinearLayout>(Resource.Id.layoutPaymentDetails);
+				var layoutPaymentDetails = OverviewContent.FindViewById<LinearLayout>(Resource.Id.layoutPaymentDetails);
 
 				if (job.IsPaid)
-					layoutPaymentDetals
+					layoutPaymentDetails
 						.FindViewById<ImageView>(Resource.Id.imagePaid).SetImageResource(Resource.Drawable.successful);
 				else
-					layoutPaymentDetals
+					layoutPaymentDetails
 						.FindViewById<ImageView>(Resource.Id.imagePaid).SetImageResource(Resource.Drawable.error);
 
-				layoutPaymentDetals.FindViewById<TextView>(Resource.Id.paymentAmount).Text =
+				layoutPaymentDetails.FindViewById<TextView>(Resource.Id.paymentAmount).Text =
 					((double)job.Balance).ToString("C", CultureInfo.CurrentCulture);
 
 				if (job.PaymentTypeId != null)
@@ -286,18 +286,18 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Container.Fragments
 					var selectedPaymentType = PaymentTypes.FirstOrDefault(m => m.PaymentTypeId == job.PaymentTypeId);
 					if (selectedPaymentType != null)
 					{
-						layoutPaymentDetals
+						layoutPaymentDetails
 							.FindViewById<TextView>(Resource.Id.paymentTypeDescription).Text = selectedPaymentType.Description;
 					}
 					else
 					{
-						layoutPaymentDetals
+						layoutPaymentDetails
 							.FindViewById<TextView>(Resource.Id.paymentTypeDescription).Text = GetString(Resource.String.container_Overview_cash);
 					}
 				}
 				else
 				{
-					layoutPaymentDetals
+					layoutPaymentDetails
 						.FindViewById<TextView>(Resource.Id.paymentTypeDescription).Text = GetString(Resource.String.container_Overview_cash);
 				}
 			}

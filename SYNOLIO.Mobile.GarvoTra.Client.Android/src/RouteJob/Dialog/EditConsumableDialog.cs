@@ -94,10 +94,10 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Dialog
         {
             view = inflater.Inflate(Resource.Layout.EditConsumableDialog, null);
 
-            var planedQuantity = view.FindViewById<TextView>(Resource.Id.consumablePlannedQuantity);
-            if (planedQuantity != null)
+            var plannedQuantity = view.FindViewById<TextView>(Resource.Id.consumablePlannedQuantity);
+            if (plannedQuantity != null)
             {
-                planedQuantity.Text = Planned.ToString();
+                plannedQuantity.Text = Planned.ToString();
             }
 
             var actualQuantity = view.FindViewById<TextView>(Resource.Id.consumableActualQuantity);
@@ -128,10 +128,10 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Dialog
                
                 // All quick-adjust buttons read Actual, not the box text, and write the box text;
                 // the TextChanged handler then stores the new value.
-                var minumButton = view.FindViewById<Button>(Resource.Id.btnMinus);
-                if (minumButton != null)
+                var minusButton = view.FindViewById<Button>(Resource.Id.btnMinus);
+                if (minusButton != null)
                 {
-                    minumButton.Click += (s, e) =>
+                    minusButton.Click += (s, e) =>
                     {
                         if (decimal.TryParse(Actual, NumberStyles.Any, CultureInfo.GetCultureInfo("en-US"), out var val))
                         {

@@ -82,10 +82,10 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Dialog
         {
             view = inflater.Inflate(Resource.Layout.EditConsumableDialog, null);
 
-            var planedQuantity = view.FindViewById<TextView>(Resource.Id.consumablePlannedQuantity);
-            if (planedQuantity != null)
+            var plannedQuantity = view.FindViewById<TextView>(Resource.Id.consumablePlannedQuantity);
+            if (plannedQuantity != null)
             {
-                planedQuantity.Text = ExpectedQuantity.ToString();
+                plannedQuantity.Text = ExpectedQuantity.ToString();
             }
 
             var actualQuantity = view.FindViewById<TextView>(Resource.Id.consumableActualQuantity);
@@ -113,10 +113,10 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Dialog
                
                 // Quick-adjust buttons read the stored ActualQuantity and write the box text,
                 // letting TextChanged persist the result.
-                var minumButton = view.FindViewById<Button>(Resource.Id.btnMinus);
-                if (minumButton != null)
+                var minusButton = view.FindViewById<Button>(Resource.Id.btnMinus);
+                if (minusButton != null)
                 {
-                    minumButton.Click += (s, e) =>
+                    minusButton.Click += (s, e) =>
                     {
                         if (decimal.TryParse(ActualQuantity, NumberStyles.Any, CultureInfo.GetCultureInfo("en-US"), out var val))
                         {

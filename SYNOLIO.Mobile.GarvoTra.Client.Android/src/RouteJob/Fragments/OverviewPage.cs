@@ -154,10 +154,10 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Fragments
                     view.FindViewById<TextView>(Resource.Id.notesTextButton).SetTextColor(Resources.GetColor(Resource.Color.inactiveButtonTextColor));
                     view.FindViewById<TextView>(Resource.Id.driverNotesTextButton).SetTextColor(Resources.GetColor(Resource.Color.inactiveButtonTextColor));
                     view.FindViewById<TextView>(Resource.Id.feedbackTextButton).SetTextColor(Resources.GetColor(Resource.Color.inactiveButtonTextColor));
-                    var andBottomMForDetails = view.FindViewById<View>(Resource.Id.detailsIndicator);
-                    if (andBottomMForDetails != null)
+                    var detailsIndicator = view.FindViewById<View>(Resource.Id.detailsIndicator);
+                    if (detailsIndicator != null)
                     {
-                        andBottomMForDetails.Visibility = ViewStates.Visible;
+                        detailsIndicator.Visibility = ViewStates.Visible;
                         view.FindViewById<View>(Resource.Id.paymentIndicator).Visibility = ViewStates.Gone;
                         view.FindViewById<View>(Resource.Id.summaryIndicator).Visibility = ViewStates.Gone;
                         view.FindViewById<View>(Resource.Id.notesIndicator).Visibility = ViewStates.Gone;
@@ -185,10 +185,10 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Fragments
                     view.FindViewById<TextView>(Resource.Id.notesTextButton).SetTextColor(Resources.GetColor(Resource.Color.inactiveButtonTextColor));
                     view.FindViewById<TextView>(Resource.Id.driverNotesTextButton).SetTextColor(Resources.GetColor(Resource.Color.inactiveButtonTextColor));
                     view.FindViewById<TextView>(Resource.Id.feedbackTextButton).SetTextColor(Resources.GetColor(Resource.Color.inactiveButtonTextColor));
-                    var andBottomMForDetails = view.FindViewById<View>(Resource.Id.detailsIndicator);
-                    if (andBottomMForDetails != null)
+                    var detailsIndicator = view.FindViewById<View>(Resource.Id.detailsIndicator);
+                    if (detailsIndicator != null)
                     {
-                        andBottomMForDetails.Visibility = ViewStates.Gone;
+                        detailsIndicator.Visibility = ViewStates.Gone;
                         view.FindViewById<View>(Resource.Id.paymentIndicator).Visibility = ViewStates.Visible;
                         view.FindViewById<View>(Resource.Id.summaryIndicator).Visibility = ViewStates.Gone;
                         view.FindViewById<View>(Resource.Id.notesIndicator).Visibility = ViewStates.Gone;
@@ -216,10 +216,10 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Fragments
                     view.FindViewById<TextView>(Resource.Id.notesTextButton).SetTextColor(Resources.GetColor(Resource.Color.inactiveButtonTextColor));
                     view.FindViewById<TextView>(Resource.Id.driverNotesTextButton).SetTextColor(Resources.GetColor(Resource.Color.inactiveButtonTextColor));
                     view.FindViewById<TextView>(Resource.Id.feedbackTextButton).SetTextColor(Resources.GetColor(Resource.Color.inactiveButtonTextColor));
-                    var andBottomMForDetails = view.FindViewById<View>(Resource.Id.detailsIndicator);
-                    if (andBottomMForDetails != null)
+                    var detailsIndicator = view.FindViewById<View>(Resource.Id.detailsIndicator);
+                    if (detailsIndicator != null)
                     {
-                        andBottomMForDetails.Visibility = ViewStates.Gone;
+                        detailsIndicator.Visibility = ViewStates.Gone;
                         view.FindViewById<View>(Resource.Id.paymentIndicator).Visibility = ViewStates.Gone;
                         view.FindViewById<View>(Resource.Id.summaryIndicator).Visibility = ViewStates.Visible;
                         view.FindViewById<View>(Resource.Id.notesIndicator).Visibility = ViewStates.Gone;
@@ -247,10 +247,10 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Fragments
                     view.FindViewById<TextView>(Resource.Id.notesTextButton).SetTextColor(Resources.GetColor(Resource.Color.emptLinkColor));
                     view.FindViewById<TextView>(Resource.Id.driverNotesTextButton).SetTextColor(Resources.GetColor(Resource.Color.inactiveButtonTextColor));
                     view.FindViewById<TextView>(Resource.Id.feedbackTextButton).SetTextColor(Resources.GetColor(Resource.Color.inactiveButtonTextColor));
-                    var andBottomMForDetails = view.FindViewById<View>(Resource.Id.detailsIndicator);
-                    if (andBottomMForDetails != null)
+                    var detailsIndicator = view.FindViewById<View>(Resource.Id.detailsIndicator);
+                    if (detailsIndicator != null)
                     {
-                        andBottomMForDetails.Visibility = ViewStates.Gone;
+                        detailsIndicator.Visibility = ViewStates.Gone;
                         view.FindViewById<View>(Resource.Id.paymentIndicator).Visibility = ViewStates.Gone;
                         view.FindViewById<View>(Resource.Id.summaryIndicator).Visibility = ViewStates.Gone;
                         view.FindViewById<View>(Resource.Id.notesIndicator).Visibility = ViewStates.Visible;
@@ -278,10 +278,10 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Fragments
                     view.FindViewById<TextView>(Resource.Id.notesTextButton).SetTextColor(Resources.GetColor(Resource.Color.inactiveButtonTextColor));
                     view.FindViewById<TextView>(Resource.Id.driverNotesTextButton).SetTextColor(Resources.GetColor(Resource.Color.emptLinkColor));
                     view.FindViewById<TextView>(Resource.Id.feedbackTextButton).SetTextColor(Resources.GetColor(Resource.Color.inactiveButtonTextColor));
-                    var andBottomMForDetails = view.FindViewById<View>(Resource.Id.detailsIndicator);
-                    if (andBottomMForDetails != null)
+                    var detailsIndicator = view.FindViewById<View>(Resource.Id.detailsIndicator);
+                    if (detailsIndicator != null)
                     {
-                        andBottomMForDetails.Visibility = ViewStates.Gone;
+                        detailsIndicator.Visibility = ViewStates.Gone;
                         view.FindViewById<View>(Resource.Id.paymentIndicator).Visibility = ViewStates.Gone;
                         view.FindViewById<View>(Resource.Id.summaryIndicator).Visibility = ViewStates.Gone;
                         view.FindViewById<View>(Resource.Id.notesIndicator).Visibility = ViewStates.Gone;
@@ -309,10 +309,10 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Fragments
                     view.FindViewById<TextView>(Resource.Id.notesTextButton).SetTextColor(Resources.GetColor(Resource.Color.inactiveButtonTextColor));
                     view.FindViewById<TextView>(Resource.Id.driverNotesTextButton).SetTextColor(Resources.GetColor(Resource.Color.inactiveButtonTextColor));
                     view.FindViewById<TextView>(Resource.Id.feedbackTextButton).SetTextColor(Resources.GetColor(Resource.Color.emptLinkColor));
-                    var andBottomMForDetails = view.FindViewById<View>(Resource.Id.detailsIndicator);
-                    if (andBottomMForDetails != null)
+                    var detailsIndicator = view.FindViewById<View>(Resource.Id.detailsIndicator);
+                    if (detailsIndicator != null)
                     {
-                        andBottomMForDetails.Visibility = ViewStates.Gone;
+                        detailsIndicator.Visibility = ViewStates.Gone;
                         view.FindViewById<View>(Resource.Id.paymentIndicator).Visibility = ViewStates.Gone;
                         view.FindViewById<View>(Resource.Id.summaryIndicator).Visibility = ViewStates.Gone;
                         view.FindViewById<View>(Resource.Id.notesIndicator).Visibility = ViewStates.Gone;
