@@ -58,17 +58,17 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Adapter
 
             var item = items[position];
 
-            var chargeCodeTextView = convertView.FindViewById<TextView>(Resource.Id.addconsumableCodeTextView);
-            chargeCodeTextView.Text = item.Name;
+            var consumableCodeTextView = convertView.FindViewById<TextView>(Resource.Id.addconsumableCodeTextView);
+            consumableCodeTextView.Text = item.Name;
 
-            var chargeExpendedTextView = convertView.FindViewById<TextView>(Resource.Id.addconsumableExpendedTextView);
-            if (chargeExpendedTextView != null)
+            var consumableExpendedTextView = convertView.FindViewById<TextView>(Resource.Id.addconsumableExpendedTextView);
+            if (consumableExpendedTextView != null)
             {
                 // Uses the charge expected and collected labels for consumables as well.
                 if (item.IsExpected)
-                    chargeExpendedTextView.Text = context.Resources.GetString(Resource.String.Option_Charge_Type_Expected);
+                    consumableExpendedTextView.Text = context.Resources.GetString(Resource.String.Option_Charge_Type_Expected);
                 else
-                    chargeExpendedTextView.Text = context.Resources.GetString(Resource.String.Option_Charge_Type_Collected);
+                    consumableExpendedTextView.Text = context.Resources.GetString(Resource.String.Option_Charge_Type_Collected);
             }
             return convertView;
         }

@@ -155,16 +155,16 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Dialog
                 if (checkedStates.Size() > 0)
                 {
                     var adapter = (AddRouteJobConsumableDialogAdapter)list.Adapter;
-                    var charges = new List<int>();
+                    var consumableIds = new List<int>();
                     for (int i = 0; i < checkedStates.Size(); i++)
                     {
                         if (checkedStates.ValueAt(i))
                         {
                             int key = checkedStates.KeyAt(i);
-                            charges.Add(adapter[key].ConsumableId);
+                            consumableIds.Add(adapter[key].ConsumableId);
                         }
                     }
-                    DataContext.AddRouteJobConsumables?.Invoke(charges);
+                    DataContext.AddRouteJobConsumables?.Invoke(consumableIds);
                 }
                 Dismiss();
             }
