@@ -745,13 +745,13 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.AdhocAudit
                 LayoutParameters = new AbsListView.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent)
             };
             searchFooterView.Gravity = GravityFlags.Center;
-            var spanString = Resources.GetString(Resource.String.search_server_prompt);
-            var ss = new SpannableString(spanString);
+            var promptText = Resources.GetString(Resource.String.search_server_prompt);
+            var promptSpan = new SpannableString(promptText);
             var blueColorFG = new Color(ContextCompat.GetColor(this, Resource.Color.link_bg_color));
-            ss.SetSpan(new ForegroundColorSpan(blueColorFG), 0, spanString.Length, 0);
-            ss.SetSpan(new StyleSpan(TypefaceStyle.BoldItalic), 0, spanString.Length, 0);
-            ss.SetSpan(new UnderlineSpan(), 0, spanString.Length, 0);
-            searchFooterView.SetText(ss, TextView.BufferType.Spannable);
+            promptSpan.SetSpan(new ForegroundColorSpan(blueColorFG), 0, promptText.Length, 0);
+            promptSpan.SetSpan(new StyleSpan(TypefaceStyle.BoldItalic), 0, promptText.Length, 0);
+            promptSpan.SetSpan(new UnderlineSpan(), 0, promptText.Length, 0);
+            searchFooterView.SetText(promptSpan, TextView.BufferType.Spannable);
             searchFooterView.SetPadding(8, 32, 8, 32);
             searchFooterView.Visibility = ViewStates.Gone;
             searchFooterView.Click += SearchServerClick;
