@@ -80,9 +80,9 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Collection.Fragments
         {
             var dialog = new RouteItemFlagDialog();
             dialog.Title = routeItem.CustomerSiteName + " - " + string.Format(context.Resources.GetString(Resource.String.ShowFlagDetailsTitle));
-            dialog.Critical = context.Resources.GetString(Resource.String.ShowFlagDetailsLevel2); ;
-            dialog.Important = context.Resources.GetString(Resource.String.ShowFlagDetailsLevel1); ;
-            dialog.Information = context.Resources.GetString(Resource.String.ShowFlagDetailsLevel0); ;
+            dialog.Critical = context.Resources.GetString(Resource.String.ShowFlagDetailsLevel2);
+            dialog.Important = context.Resources.GetString(Resource.String.ShowFlagDetailsLevel1);
+            dialog.Information = context.Resources.GetString(Resource.String.ShowFlagDetailsLevel0);
             // The lists are added to through the Levels, Descriptions and PreventsActions getters.
             // This assumes each getter returns the same list instance that was stored.
             dialog.Levels = new List<string>();

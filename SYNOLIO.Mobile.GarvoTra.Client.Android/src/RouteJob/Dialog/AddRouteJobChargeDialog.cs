@@ -72,7 +72,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Dialog
                 Names[index] = entities[index].Name;
                 // The decimal is stored as a string because the bundle has no decimal array;
                 // GetData converts it back.
-                ExpectedQty[index] = entities[index].ExpectedQuantity.ToString(System.Globalization.CultureInfo.GetCultureInfo("en-US")); ;
+                ExpectedQty[index] = entities[index].ExpectedQuantity.ToString(System.Globalization.CultureInfo.GetCultureInfo("en-US"));
                 Expected[index] = entities[index].IsExpected;
                 charges.Add(entities[index]);
             }

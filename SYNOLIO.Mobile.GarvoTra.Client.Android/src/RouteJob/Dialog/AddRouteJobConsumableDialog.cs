@@ -59,7 +59,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Dialog
                 Names[index] = entities[index].Name;
                 // Saved as text because the bundle has no decimal array; GetData converts it back
                 // with ConvertToDecimal.
-                ExpectedQty[index] = entities[index].ExpectedQuantity.ToString(System.Globalization.CultureInfo.GetCultureInfo("en-US")); ;
+                ExpectedQty[index] = entities[index].ExpectedQuantity.ToString(System.Globalization.CultureInfo.GetCultureInfo("en-US"));
                 Expected[index] = entities[index].IsExpected;
                 consumables.Add(entities[index]);
             }

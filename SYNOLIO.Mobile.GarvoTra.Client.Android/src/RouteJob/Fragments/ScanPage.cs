@@ -75,7 +75,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Fragments
             var asterisk = new SpannableString(Resources.GetString(Resource.String.Fragment_RouteJobCollection_RequiredField));
             asterisk.SetSpan(new ForegroundColorSpan(global::Android.Graphics.Color.Red), 0, asterisk.Length(), 0);
             var normalSerialSpanString = new SpannableString(Resources.GetString(Resource.String.Fragment_RouteJobCollection_SerialNo));
-            var normalTagSpanString = new SpannableString(Resources.GetString(Resource.String.Fragment_RouteJobCollection_Tag)); ;
+            var normalTagSpanString = new SpannableString(Resources.GetString(Resource.String.Fragment_RouteJobCollection_Tag));
 
             if (DataContext != null)
             {
