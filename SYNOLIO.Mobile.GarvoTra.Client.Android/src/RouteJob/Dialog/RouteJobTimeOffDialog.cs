@@ -140,7 +140,7 @@ public class RouteJobTimeOffDialog : MobileDialogFragment, MobileDialogFragment.
                     {
                         // Clamps at the start time. For example, with start 10:03 and finish
                         // 10:05, minus 5 gives 10:03, not 10:00.
-                        if (((TimeActualValue.Value.AddMinutes(-1) >= TimeOnValue)))
+                        if (TimeActualValue.Value.AddMinutes(-1) >= TimeOnValue)
                         {
                             TimeActualValue = TimeActualValue.Value.AddMinutes(-1);
                             timeActualValue.Text = TimeActualValue.Value.ToShortTimeString();
@@ -159,7 +159,7 @@ public class RouteJobTimeOffDialog : MobileDialogFragment, MobileDialogFragment.
                 {
                     subtract5.Click += (s, e) =>
                     {
-                        if (((TimeActualValue.Value.AddMinutes(-5) >= TimeOnValue)))
+                        if (TimeActualValue.Value.AddMinutes(-5) >= TimeOnValue)
                         {
                             TimeActualValue = TimeActualValue.Value.AddMinutes(-5);
                             timeActualValue.Text = TimeActualValue.Value.ToShortTimeString();
@@ -178,7 +178,7 @@ public class RouteJobTimeOffDialog : MobileDialogFragment, MobileDialogFragment.
                 {
                     subtract10.Click += (s, e) =>
                     {
-                        if (((TimeActualValue.Value.AddMinutes(-10) >= TimeOnValue)))
+                        if (TimeActualValue.Value.AddMinutes(-10) >= TimeOnValue)
                         {
                             TimeActualValue = TimeActualValue.Value.AddMinutes(-10);
                             timeActualValue.Text = TimeActualValue.Value.ToShortTimeString();
