@@ -80,9 +80,8 @@ namespace SYNOLIO.Mobile.Client.Android.Request.Image
             {
                 if (e.RequestCode == requestCode)
                 {
-                    // -1 is Result.Ok. A cancelled pick, or one without a content URI, yields
-                    // null.
-                    if (((int)e.ResultCode) == -1 && e.Data.Data != null)
+                    // A cancelled pick, or one without a content URI, yields null.
+                    if (e.ResultCode == Result.Ok && e.Data.Data != null)
                     {
 #pragma warning disable CA1422 // Validate platform compatibility
                         var bitmap = MediaStore.Images.Media.GetBitmap(contextActivity.ContentResolver, e.Data.Data);

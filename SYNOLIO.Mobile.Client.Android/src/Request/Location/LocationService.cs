@@ -459,7 +459,7 @@ namespace SYNOLIO.Mobile.Client.Android.Request.Location
 
             // The LocationMode setting is read from SDK 19 onward; older versions only expose the
             // allowed-providers list.
-            if ((int)Android.OS.Build.VERSION.SdkInt >= 19)  //Android KitKat
+            if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.Kitkat)
             {
                 var locMode = (Android.Provider.SecurityLocationMode)Android.Provider.Settings.Secure.GetInt(activity.ContentResolver, Android.Provider.Settings.Secure.LocationMode);
 

@@ -42,8 +42,8 @@ namespace SYNOLIO.Mobile.Client.Android.Request.Map
                 throw new Exception("RequestLocationwas called without a valid context which must be an Android Activity!");
             }
 
-            // Request codes must fit in 16 bits; Next(32767) gives 0 to 32766.
-            var requestCode = new Random().Next(32767);
+            // Request codes must fit in 16 bits; Next(Int16.MaxValue) gives 0 to 32766.
+            var requestCode = new Random().Next(Int16.MaxValue);
             // This stays empty unless both coordinates are set, and then the URI ends in "cbll="
             // with no position. For example, 51.5 and -0.12 give "51.5,-0.12".
             var latLong = string.Empty;

@@ -40,8 +40,8 @@ namespace SYNOLIO.Mobile.Client.Android.Request.Map
                 throw new Exception("RequestNavigation was called without a valid context which must be an Android Activity!");
             }
 
-            // Request codes must fit in 16 bits; Next(32767) gives 0 to 32766.
-            var requestCode = new Random().Next(32767);
+            // Request codes must fit in 16 bits; Next(Int16.MaxValue) gives 0 to 32766.
+            var requestCode = new Random().Next(Int16.MaxValue);
             var packageManager = activity.PackageManager;
             if (packageManager != null)
             {
