@@ -88,7 +88,7 @@ public class AboutDialog : MobileDialogFragment, MobileDialogFragment.IMobileDia
 
     public override View OnCreateContentView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState) {
         View view = inflater.Inflate(Resource.Layout.Empty, null);
-        ViewGroup layout = (ViewGroup)(view.FindViewById<LinearLayout>(Resource.Id.Empty_Layout));
+        ViewGroup layout = view.FindViewById<LinearLayout>(Resource.Id.Empty_Layout);
 
         //Setting the content view means it doesnt go back into the Parent View on orientation change - easier to just manually adjust
         layout.RemoveAllViews();

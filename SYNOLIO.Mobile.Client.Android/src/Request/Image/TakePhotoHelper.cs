@@ -280,8 +280,7 @@ namespace SYNOLIO.Mobile.Client.Android.Request.Image
                     resizedHeight = (int)(maxWidth / initialRatio);
                 }
 
-                var scaledPhotoBitmap = Bitmap.CreateScaledBitmap(bitmap, resizedWidth, resizedHeight, true);
-                return scaledPhotoBitmap;
+                return Bitmap.CreateScaledBitmap(bitmap, resizedWidth, resizedHeight, true);
             }
 
             // Non-positive limits return the same instance, so a caller that recycles the original
