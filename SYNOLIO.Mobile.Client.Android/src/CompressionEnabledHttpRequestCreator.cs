@@ -21,9 +21,9 @@ namespace SYNOLIO.Mobile.Client.Android
             IEnumerable prefixList = webRequestType.GetProperty("PrefixList", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null, null) as IEnumerable;
             // Matching entries are found on this copy and then removed from the framework's own
             // list, so RegisterPrefix below can add the replacement handler.
-            List<object> prefixes2 = prefixList.Cast<object>().ToList();
+            List<object> prefixListCopy = prefixList.Cast<object>().ToList();
             List<object> toBeReplaced = new List<object>();
-            foreach (object prefixElement in prefixes2)
+            foreach (object prefixElement in prefixListCopy)
             {
                 Type prefixElementType = prefixElement.GetType();
                 if (prefixElementType.Name.Equals("WebRequestPrefixElement"))
@@ -44,7 +44,7 @@ namespace SYNOLIO.Mobile.Client.Android
             }
             foreach (var element in toBeReplaced)
             {
-                prefixes2.Remove(element);
+                prefixListCopy.Remove(element);
                 (prefixList as IList)?.Remove(element);
             }
 

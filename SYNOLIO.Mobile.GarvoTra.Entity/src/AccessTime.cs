@@ -55,14 +55,14 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
         /// </summary>
         public override bool Equals(object obj)
         {
-            AccessTime obj2 = obj as AccessTime;
-            if (obj2 != null)
+            AccessTime other = obj as AccessTime;
+            if (other != null)
             {
-                if (UtcOpeningTime.Equals(obj2.UtcOpeningTime))
+                if (UtcOpeningTime.Equals(other.UtcOpeningTime))
                 {
-                    if (UtcClosingTime.Equals(obj2.UtcClosingTime) && DayOfWeek == obj2.DayOfWeek)
+                    if (UtcClosingTime.Equals(other.UtcClosingTime) && DayOfWeek == other.DayOfWeek)
                     {
-                        return IsFromExclusion == obj2.IsFromExclusion;
+                        return IsFromExclusion == other.IsFromExclusion;
                     }
                 }
                 return false;

@@ -1165,7 +1165,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
             {
                 try
                 {
-                    var tmp = new[]
+                    var searchParts = new[]
                     {
                         CustomerInfo?.ToLower(),
                         HouseNumber?.ToLower(),
@@ -1176,7 +1176,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
                         ActionDescription?.ToLower(),
                         JobReference?.ToLower()
                     };
-                    return String.Join(" ", tmp);
+                    return String.Join(" ", searchParts);
                 }
                 catch (Exception)
                 {
