@@ -664,7 +664,7 @@ namespace SYNOLIO.Mobile.Mapping.Android
                     // The title is wrapped in strong tags and parsed as HTML so the info window
                     // shows it in bold; the text is inserted as it stands, so any markup
                     // characters in the title are parsed too.
-                    headerTv.TextFormatted = (Java.Lang.ICharSequence)global::Android.Text.Html.FromHtml(boldTitle);
+                    headerTv.TextFormatted = global::Android.Text.Html.FromHtml(boldTitle);
 #pragma warning restore CS0618 // Type or member is obsolete
                 }
             }
