@@ -117,8 +117,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
         {
             if (typeof(T) == typeof(int))
             {
-                if (int.TryParse(Value, out int w))
-                    return (T)Convert.ChangeType(w, typeof(T));
+                if (int.TryParse(Value, out int parsedValue))
+                    return (T)Convert.ChangeType(parsedValue, typeof(T));
                 else
                     return defaultValue;
             }

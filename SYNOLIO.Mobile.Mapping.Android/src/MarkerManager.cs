@@ -676,7 +676,7 @@ namespace SYNOLIO.Mobile.Mapping.Android
         /// Null tells the map to draw its own window frame and then ask GetInfoContents for the
         /// inner view.
         /// </summary>
-        public View GetInfoWindow(Marker p0)
+        public View GetInfoWindow(Marker marker)
         {
             return null;
         }

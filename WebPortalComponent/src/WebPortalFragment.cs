@@ -26,9 +26,9 @@ namespace WebPortalComponent
         /// </summary>
         public interface IGateway
         {
-            void SetMapCenter(Action<object> value1, SetMapCenterInput centerInput, Action<string> value2);
-            void SetMapExternalOrders(Action<object> value1, List<ExternalOrder> externalOrders, Action<string> value2);
-            void ZoomAndHighlightOrder(Action<object> value1, ZoomAndHighlightOrderInput zoomAndHighlightOrderInput, Action<string> value2);
+            void SetMapCenter(Action<object> onSuccess, SetMapCenterInput centerInput, Action<string> onError);
+            void SetMapExternalOrders(Action<object> onSuccess, List<ExternalOrder> externalOrders, Action<string> onError);
+            void ZoomAndHighlightOrder(Action<object> onSuccess, ZoomAndHighlightOrderInput zoomAndHighlightOrderInput, Action<string> onError);
         }
 
         /// <summary>
