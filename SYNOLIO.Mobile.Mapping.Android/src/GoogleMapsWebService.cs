@@ -280,11 +280,11 @@ namespace SYNOLIO.Mobile.Mapping.Android
                 // Compares by reference, so any middle point that is the same object as the start
                 // or end is left out too.
                 List<LatLng> mids = waypoints.Where(x => x != start && x != end).ToList();
-                string mides = GetWaypointsCSV(mids);
+                string waypointsCsv = GetWaypointsCSV(mids);
                 string routeMode = mode == RouteMode.Driving ? "driving" : "walking";
                 url = string.Format(ukLocale,
                     "/maps/api/directions/json?origin={0},{1}&destination={2},{3}&waypoints={4}&sensor=false&units=metric&mode={5}",
-                    start.Latitude, start.Longitude, end.Latitude, end.Longitude, mides, routeMode);
+                    start.Latitude, start.Longitude, end.Latitude, end.Longitude, waypointsCsv, routeMode);
             }
 
             if (url.Length > 0)

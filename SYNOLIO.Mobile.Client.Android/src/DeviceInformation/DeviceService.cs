@@ -116,18 +116,18 @@ namespace SYNOLIO.Mobile.Client.Android.DeviceInformation
             {
                 using (var reader = new RandomAccessFile("/proc/meminfo", "r"))
                 {
-                    string load = string.Empty;
+                    string line = string.Empty;
 
-                    while ((load = reader.ReadLine()) != null)
+                    while ((line = reader.ReadLine()) != null)
                     {
                         // This is a substring match, so the first matching line wins; MemTotal
                         // appears before lines whose names merely contain it.
-                        if (load.Contains(propertyName))
+                        if (line.Contains(propertyName))
                         {
-                            var keys = load.Split($":", StringSplitOptions.None);
+                            var parts = line.Split(":", StringSplitOptions.None);
                             // A line such as "MemTotal:  3809164 kB" splits into exactly two
                             // parts; any other shape yields "N/A".
-                            return keys.Length == 2 ? keys[1].ToDataStorageUnit() : "N/A";
+                            return parts.Length == 2 ? parts[1].ToDataStorageUnit() : "N/A";
                         }
                     }
                 }
