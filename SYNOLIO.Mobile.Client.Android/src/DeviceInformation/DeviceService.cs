@@ -148,9 +148,7 @@ namespace SYNOLIO.Mobile.Client.Android.DeviceInformation
 
             // Bytes are divided by 1073741824 (2^30) and rounded to four places, so 34359738368
             // bytes gives "32 GB".
-            var totalInternalMemory = $"{Math.Round((double)path.TotalSpace / 1073741824, 4)} GB";
-
-            return totalInternalMemory;
+            return $"{Math.Round((double)path.TotalSpace / 1073741824, 4)} GB";
         }
 
         private string GetAvailableSpace()

@@ -66,9 +66,7 @@ namespace SYNOLIO.Mobile.Client.Android.Request.Notification
 
             // With flags 0, an equal PendingIntent that already exists is returned as it is.
             // Extras are not part of that equality.
-            PendingIntent pendingIntent = PendingIntent.GetBroadcast(context.ApplicationContext, notificationId, intent, 0);
-
-            return pendingIntent;
+            return PendingIntent.GetBroadcast(context.ApplicationContext, notificationId, intent, 0);
         }
     }
 }
