@@ -28,9 +28,8 @@ namespace SYNOLIO.Mobile.Client.Android.Request.Controller
                 // Fire the intent to start the controller activity
                 var intent = new Intent(global::Android.App.Application.Context, viewType);
 
-                // The started activity finds its request under the "RequestId" key, so the key
-                // must match there.
-                intent.PutExtra("RequestId", requestId);
+                // The started activity finds its request under this key.
+                intent.PutExtra(MobileActivity.RequestIdExtra, requestId);
 
                 // Starting an activity from the application context requires NewTask. Android
                 // throws without it.

@@ -159,7 +159,7 @@ namespace SYNOLIO.Mobile.Client.Android.Request.Image
 
                     if (bytes == null)
                     {
-                        Broadcast(new NotificationMessage("Camera returned no decodable image bytes"));
+                        Broadcast(new NotificationMessage(TakePhotoHelper.CameraDecodeFailedMessage));
 
                         callback.Invoke(null);
                         return;

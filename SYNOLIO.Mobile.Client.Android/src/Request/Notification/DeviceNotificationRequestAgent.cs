@@ -62,7 +62,7 @@ namespace SYNOLIO.Mobile.Client.Android.Request.Notification
             var intent = new Intent(context, typeof(NotificationDismissedReceiver));
             NotificationDismissedReceiver.NotificationDismissedBundle bundle = new NotificationDismissedReceiver.NotificationDismissedBundle { NotificationId = notificationId };
             // This key must match the one NotificationDismissedReceiver reads the bundle with.
-            intent.PutExtra("NotificationDismissedReceiverBundle", bundle);
+            intent.PutExtra(NotificationDismissedReceiver.BundleKey, bundle);
 
             // With flags 0, an equal PendingIntent that already exists is returned as it is.
             // Extras are not part of that equality.
