@@ -110,13 +110,13 @@ namespace SYNOLIO.Mobile.Client.Android.Adapter
 
             TextView textView = view.FindViewById<TextView>(Resource.Id.SettingListItem_Text);
             TextView subTextView = view.FindViewById<TextView>(Resource.Id.SettingListItem_SubText);
-            TextView decriptionView = view.FindViewById<TextView>(Resource.Id.SettingListItem_Description);
+            TextView descriptionView = view.FindViewById<TextView>(Resource.Id.SettingListItem_Description);
             ToggleButton toggle = view.FindViewById<ToggleButton>(Resource.Id.SettingListItem_ToggleButton);
             ImageButton scanButton = view.FindViewById<ImageButton>(Resource.Id.SettingListItem_ScanButton);
             ImageButton clearButton = view.FindViewById<ImageButton>(Resource.Id.SettingListItem_ClearButton);
 
             textView.Text = item.Name;
-            decriptionView.Text = item.Description;
+            descriptionView.Text = item.Description;
 
             // Every optional control is hidden first, because a reused view may still show
             // controls from another setting.
