@@ -232,7 +232,7 @@ namespace SYNOLIO.Mobile.Client.Android.Request.Bluetooth
                     // Runs on ConnectingThread, so connectSuccess is called off the caller's
                     // thread; onDataReceived later runs on ConnectedThread.
                     ConnectingThread connectingThread = null;
-                    Action<BluetoothConnectEntity> result = (BluetoothConnectEntity result) =>
+                    Action<BluetoothConnectEntity> connectResult = (BluetoothConnectEntity result) =>
                     {
                         if (result.Success)
                         {
@@ -265,7 +265,7 @@ namespace SYNOLIO.Mobile.Client.Android.Request.Bluetooth
 
                     // The socket is created and "Attempting to connect" broadcast on the caller's
                     // thread; only the blocking Connect runs on the new thread.
-                    connectingThread = new ConnectingThread(broadcaster, device, result);
+                    connectingThread = new ConnectingThread(broadcaster, device, connectResult);
                     _connectingThread = connectingThread;
                     _connectingThread.Start();
                 }
