@@ -73,8 +73,7 @@ namespace SYNOLIO.Mobile.Client.Android.Request.Bluetooth
         /// </summary>
         public void IsBluetoothEnabled(object owner, Action<bool> callback)
         {
-            var result = CheckEnabled();
-            callback(result);
+            callback(CheckEnabled());
         }
 
         /// <summary>
@@ -286,8 +285,7 @@ namespace SYNOLIO.Mobile.Client.Android.Request.Bluetooth
         {
             if (_connectedThread != null)
             {
-                var result = _connectedThread.Write(data);
-                callback(result);
+                callback(_connectedThread.Write(data));
             }
             else
             {

@@ -20,8 +20,7 @@ namespace SYNOLIO.Mobile.Client.Android.Request.Bluetooth
         /// </summary>
         public void GetPairedDevices(object owner, Action<IList<BluetoothDevice>> callback)
         {
-            var result = BluetoothService.Instance.GetPairedDevices(owner);
-            callback(result);
+            callback(BluetoothService.Instance.GetPairedDevices(owner));
         }
     }
 }

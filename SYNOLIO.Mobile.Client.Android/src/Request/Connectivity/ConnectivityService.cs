@@ -115,8 +115,7 @@ namespace SYNOLIO.Mobile.Client.Android.Request.Connectivity
         {
             var context = owner as Context;
 
-            var result = CheckWifiEnabled(context);
-            callback.Invoke(result);
+            callback.Invoke(CheckWifiEnabled(context));
         }
 
         private bool CheckWifiEnabled(Context context)
