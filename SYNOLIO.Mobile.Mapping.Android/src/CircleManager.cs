@@ -28,7 +28,7 @@ internal class CircleManager : IDisposable
     private void AddToDictionary(SYNOLIO.Mobile.Entity.Mapping.Circle domainCircle, global::Android.Gms.Maps.Model.Circle gmapCircle)
     {
         // If the key is already present, TryAdd leaves the existing entry and returns false.
-        bool result = _circlesLookup.TryAdd(domainCircle, gmapCircle);
+        _circlesLookup.TryAdd(domainCircle, gmapCircle);
     }
 
     private void RemoveFromDictionary(SYNOLIO.Mobile.Entity.Mapping.Circle domainCircle)
@@ -36,7 +36,7 @@ internal class CircleManager : IDisposable
         if (_circlesLookup.ContainsKey(domainCircle))
         {
             global::Android.Gms.Maps.Model.Circle gmapCircle;
-            bool result = _circlesLookup.TryRemove(domainCircle, out gmapCircle);
+            _circlesLookup.TryRemove(domainCircle, out gmapCircle);
         }
     }
 
