@@ -60,19 +60,19 @@ namespace SYNOLIO.Mobile.Mapping.Android
         public double lng { get; set; }
     }
 
-    internal class Distance2
+    internal class StepDistance
     {
         public string text { get; set; }
         public int value { get; set; }
     }
 
-    internal class Duration2
+    internal class StepDuration
     {
         public string text { get; set; }
         public int value { get; set; }
     }
 
-    internal class EndLocation2
+    internal class StepEndLocation
     {
         public double lat { get; set; }
         public double lng { get; set; }
@@ -83,7 +83,7 @@ namespace SYNOLIO.Mobile.Mapping.Android
         public string points { get; set; }
     }
 
-    internal class StartLocation2
+    internal class StepStartLocation
     {
         public double lat { get; set; }
         public double lng { get; set; }
@@ -91,12 +91,12 @@ namespace SYNOLIO.Mobile.Mapping.Android
 
     internal class Step
     {
-        public Distance2 distance { get; set; }
-        public Duration2 duration { get; set; }
-        public EndLocation2 end_location { get; set; }
+        public StepDistance distance { get; set; }
+        public StepDuration duration { get; set; }
+        public StepEndLocation end_location { get; set; }
         public string html_instructions { get; set; }
         public DirectionsPolyline polyline { get; set; }
-        public StartLocation2 start_location { get; set; }
+        public StepStartLocation start_location { get; set; }
         public string travel_mode { get; set; }
         public string maneuver { get; set; }
     }
