@@ -816,9 +816,9 @@ namespace SYNOLIO.Mobile.Mapping.Android
         /// <param name="isAnimated"></param>
         public void MoveCamera(GPSCoordinate targetPosition, float bearing, float zoomLevel, float tiltAngle, bool isAnimated)
         {
-			using (var lngLat = new LatLng(targetPosition.Lat, targetPosition.Lng))
+			using (var latLng = new LatLng(targetPosition.Lat, targetPosition.Lng))
 			{ 
-				_cameraManager.SetCamera(lngLat, zoomLevel, bearing, tiltAngle, isAnimated);
+				_cameraManager.SetCamera(latLng, zoomLevel, bearing, tiltAngle, isAnimated);
 			}
         }
 

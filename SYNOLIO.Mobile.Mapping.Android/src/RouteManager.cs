@@ -585,17 +585,17 @@ namespace SYNOLIO.Mobile.Mapping.Android
 
         public IList<Route> GetRoutes()
         {
-            IList<Route> lines = new List<Route>();
+            IList<Route> routes = new List<Route>();
 
             lock (_routesLock)
             {
                 foreach (RouteMapping item in _routeMappings)
                 {
-                    lines.Add(item.Route);
+                    routes.Add(item.Route);
                 }
             }
 
-            return lines;
+            return routes;
         }
 
         /// <summary>
@@ -699,15 +699,15 @@ namespace SYNOLIO.Mobile.Mapping.Android
                                         double directionNorth = latNorth / mag;
                                         double directionEast = lonEast / mag;
 
-                                        double mdx = 1;
+                                        double speedMultiplier = 1;
 
                                         switch (speed)
                                         {
                                             case RouteSimulationSpeed.Slow:
-                                                mdx = 0.5;
+                                                speedMultiplier = 0.5;
                                                 break;
                                             case RouteSimulationSpeed.Fast:
-                                                mdx = 2;
+                                                speedMultiplier = 2;
                                                 break;
                                         }
 
@@ -727,11 +727,11 @@ namespace SYNOLIO.Mobile.Mapping.Android
                                         // degrees per second at 30 ticks. Slow halves this, Fast
                                         // doubles it, and being near a waypoint multiplies it by
                                         // 0.15.
-                                        simCurrentLoc.Lat += directionNorth * ROUTE_SIM_SPEED_ADJUSTMENT * mdx * slowness;
-                                        simCurrentLoc.Lng += directionEast * ROUTE_SIM_SPEED_ADJUSTMENT * mdx * slowness;
+                                        simCurrentLoc.Lat += directionNorth * ROUTE_SIM_SPEED_ADJUSTMENT * speedMultiplier * slowness;
+                                        simCurrentLoc.Lng += directionEast * ROUTE_SIM_SPEED_ADJUSTMENT * speedMultiplier * slowness;
 
                                         // Every 0.5 seconds we recalculate the speed
-                                        double bearings = GPSMaths.Bearing(simCurrentLoc, new GPSCoordinate(destinationLocation.Latitude, destinationLocation.Longitude));
+                                        double bearing = GPSMaths.Bearing(simCurrentLoc, new GPSCoordinate(destinationLocation.Latitude, destinationLocation.Longitude));
 
                                         // Speed is measured from the distance actually covered
                                         // over at least 0.5 s. It stays 0 until the second sample,
@@ -759,7 +759,7 @@ namespace SYNOLIO.Mobile.Mapping.Android
                                                 {
                                                     Latitude = simCurrentLoc.Lat,
                                                     Longitude = simCurrentLoc.Lng,
-                                                    Bearing = (float)bearings,
+                                                    Bearing = (float)bearing,
                                                     Speed = (float)metresPerSecond
                                                 });
                                             }
