@@ -103,9 +103,8 @@ namespace SYNOLIO.Mobile.Client.Android.Request.Image
                     if (photoToOverlay == null)
                         return data;
 
-                    // This is an ugly workaround for the issue identified by WXM-12879, Android OS does not
-                    // know where to correctly align-center the text on a same-size photo file size, this is a
-                    // basic workaround to resize the photo by minus 1px, Android handles the rest for us
+                    // Android OS does not know where to correctly align-center the text on a same-size
+                    // photo, so the photo is first resized by minus 1px and Android handles the rest
                     var photoToOverlayResized = Bitmap.CreateScaledBitmap(photoToOverlay, photoToOverlay.Width - 1, photoToOverlay.Height - 1, false);
                     
                     // The source bitmap is released as soon as the scaled copy exists, so only one
