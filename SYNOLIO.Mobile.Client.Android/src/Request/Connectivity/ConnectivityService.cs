@@ -51,7 +51,7 @@ namespace SYNOLIO.Mobile.Client.Android.Request.Connectivity
             try
             {
                 // This uses the application context, so no caller context is needed.
-                var connectivityManager = (ConnectivityManager)global::Android.App.Application.Context.GetSystemService("connectivity");
+                var connectivityManager = (ConnectivityManager)global::Android.App.Application.Context.GetSystemService(Context.ConnectivityService);
                 var networks = connectivityManager.GetAllNetworkInfo();
 
                 var wifi = false;
@@ -125,7 +125,7 @@ namespace SYNOLIO.Mobile.Client.Android.Request.Connectivity
             // Without ACCESS_WIFI_STATE the result is false, the same as Wi-Fi being off.
             if (IsWifiStatePermission(context))
             {
-                var wifiManager = (WifiManager)context.GetSystemService("wifi");
+                var wifiManager = (WifiManager)context.GetSystemService(Context.WifiService);
                 if (wifiManager != null)
                 {
                     result = wifiManager.IsWifiEnabled;
@@ -161,7 +161,7 @@ namespace SYNOLIO.Mobile.Client.Android.Request.Connectivity
         {
             if (IsWifiStatePermission(Application.Context))
             {
-                var wifiManager = Application.Context.GetSystemService("wifi") as WifiManager;
+                var wifiManager = Application.Context.GetSystemService(Context.WifiService) as WifiManager;
                 bool state = wifiManager?.ConnectionInfo?.SupplicantState == SupplicantState.Completed;
                 var ssid = wifiManager?.ConnectionInfo?.SSID ?? string.Empty;
 
@@ -180,7 +180,7 @@ namespace SYNOLIO.Mobile.Client.Android.Request.Connectivity
             // Gated on INTERNET. Without it the result is false and additionalInfo stays null.
             if (IsInternetPermission(context))
             {
-                var connectivityManager = (ConnectivityManager)context.GetSystemService("connectivity");
+                var connectivityManager = (ConnectivityManager)context.GetSystemService(Context.ConnectivityService);
 
                 if (connectivityManager != null)
                 {
@@ -230,7 +230,7 @@ namespace SYNOLIO.Mobile.Client.Android.Request.Connectivity
 
             if (IsInternetPermission(context))
             {
-                ConnectivityManager connectivityManager = (ConnectivityManager)context.GetSystemService("connectivity");
+                ConnectivityManager connectivityManager = (ConnectivityManager)context.GetSystemService(Context.ConnectivityService);
 
                 if (connectivityManager != null)
                 {
@@ -328,7 +328,7 @@ namespace SYNOLIO.Mobile.Client.Android.Request.Connectivity
 
             if (IsInternetPermission(context))
             {
-                ConnectivityManager connectivityManager = (ConnectivityManager)context.GetSystemService("connectivity");
+                ConnectivityManager connectivityManager = (ConnectivityManager)context.GetSystemService(Context.ConnectivityService);
 
                 if (connectivityManager != null)
                 {
