@@ -592,7 +592,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 
                     if (marker != null)
                     {
-                        mapHelper.HideMarkerInfowWindow(marker);
+                        mapHelper.HideMarkerInfoWindow(marker);
                     }
                 }
             }

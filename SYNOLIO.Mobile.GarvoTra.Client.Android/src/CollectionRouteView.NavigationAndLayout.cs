@@ -145,7 +145,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 						mapHelper.ZoomToMarker(routeItemMarker);
 					}
 
-					mapHelper.ShowMarkerInfowWindow(routeItemMarker);
+					mapHelper.ShowMarkerInfoWindow(routeItemMarker);
 
 					return;
 				}
@@ -211,7 +211,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 					}
 
 					mapHelper.ShowMarker(marker);
-					mapHelper.ShowMarkerInfowWindow(marker);
+					mapHelper.ShowMarkerInfoWindow(marker);
 				}
 			}
 			catch (System.Exception exception)
@@ -268,7 +268,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 					}
 
 					mapHelper.ShowMarker(marker);
-					mapHelper.ShowMarkerInfowWindow(marker);
+					mapHelper.ShowMarkerInfoWindow(marker);
 				}
 			}
 			catch (System.Exception exception)
@@ -407,7 +407,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 
 					if (mapMarker != null)
 					{
-						mapHelper.HideMarkerInfowWindow(mapMarker);
+						mapHelper.HideMarkerInfoWindow(mapMarker);
 					}
 				}
 

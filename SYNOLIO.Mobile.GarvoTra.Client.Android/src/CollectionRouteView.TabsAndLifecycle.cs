@@ -227,7 +227,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
                 var marker = FindMapMarkerById(ViewModel.SelectedWorkItem.WorkItemId, ViewModel.SelectedWorkItem.WorkItemType, false);
                 if (marker != null)
                 {
-                    mapHelper.ShowMarkerInfowWindow(marker);
+                    mapHelper.ShowMarkerInfoWindow(marker);
                 }
             }
             

@@ -178,7 +178,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 			IMarker marker = markers.FirstOrDefault(m => ((ContainerWorkEntityMapMarker)m).MarkerId == $"{nameof(ContainerWorkEntityMapMarker)}_{selectedItem.ContainerWorkId}");
 			if (marker != null)
 			{
-				mapHelper.ShowMarkerInfowWindow(marker);
+				mapHelper.ShowMarkerInfoWindow(marker);
 			}
 
 			RunOnUiThread(() =>

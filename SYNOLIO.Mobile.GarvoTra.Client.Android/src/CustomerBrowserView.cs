@@ -598,7 +598,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 						RunOnUiThread(() =>
 						{
 							_mapHelper.ZoomToMarker(marker, true);
-							_mapHelper.ShowMarkerInfowWindow(marker); 
+							_mapHelper.ShowMarkerInfoWindow(marker); 
 						});
 					}
 				}

@@ -691,7 +691,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
                 RunOnUiThread(() =>
                 {
                     _mapHelper.ZoomToMarker(marker, true);
-                    _mapHelper.ShowMarkerInfowWindow(marker);
+                    _mapHelper.ShowMarkerInfoWindow(marker);
                     if (forceMapToDisplay)
                     {
                         TogglePhoneLayout?.Invoke(PhoneLayoutEnum.MapFull);
@@ -1571,7 +1571,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
                 {
                     _mapHelper.AddMarker(disposalSiteMarker);
                     _mapHelper.ZoomToMarker(disposalSiteMarker, true);
-                    _mapHelper.ShowMarkerInfowWindow(disposalSiteMarker);
+                    _mapHelper.ShowMarkerInfoWindow(disposalSiteMarker);
                     TogglePhoneLayout?.Invoke(PhoneLayoutEnum.MapFull);
                 });
             }

@@ -446,7 +446,7 @@ namespace SYNOLIO.Mobile.Mapping.Android
         /// Displays a given IMarker's information window
         /// </summary>
         /// <param name="markerInfo"></param>
-        public void ShowMarkerInfowWindow(IMarker markerInfo)
+        public void ShowMarkerInfoWindow(IMarker markerInfo)
         {
             _markerManager.ShowInfoWindow(markerInfo);
         }
@@ -455,7 +455,7 @@ namespace SYNOLIO.Mobile.Mapping.Android
         /// Hides a given IMarker's information window
         /// </summary>
         /// <param name="markerInfo"></param>
-        public void HideMarkerInfowWindow(IMarker markerInfo)
+        public void HideMarkerInfoWindow(IMarker markerInfo)
         {
             _markerManager.HideInfoWindow(markerInfo);
         }

@@ -99,7 +99,7 @@ namespace SYNOLIO.Mobile.Client.Android.DeviceInformation
                 {
                     ManagedMemory = GC.GetTotalMemory(forceFullCollection: false),
                     UnmanagedMemory = runtimeInfo.TotalPss * 1024L,
-                    DalvikMemroy = runtimeInfo.DalvikPss * 1024L,
+                    DalvikMemory = runtimeInfo.DalvikPss * 1024L,
                     NativePss = runtimeInfo.NativePss * 1024L,
                     OtherPss = runtimeInfo.OtherPss * 1024L
                 };

@@ -44,7 +44,7 @@ namespace SYNOLIO.Mobile.Client.Android.Widgets
         /// <summary>
         /// Set when the dialog opens the keyboard itself; otherwise the keyboard is kept hidden.
         /// </summary>
-        public bool IsKeboardAddedFromTheChild { get; set; }
+        public bool IsKeyboardAddedFromTheChild { get; set; }
 
         protected Context ParentContext => Activity;
 
@@ -99,7 +99,7 @@ namespace SYNOLIO.Mobile.Client.Android.Widgets
         public override void OnResume()
         {
             base.OnResume();
-            if (!IsKeboardAddedFromTheChild)
+            if (!IsKeyboardAddedFromTheChild)
             {
                 Dialog?.Window?.SetSoftInputMode(SoftInput.StateAlwaysHidden);
             }

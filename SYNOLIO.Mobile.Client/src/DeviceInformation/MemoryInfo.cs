@@ -20,7 +20,7 @@ namespace SYNOLIO.Mobile.Client.DeviceInformation
             }
         }
 
-        public long DalvikMemroy { get; set; }
+        public long DalvikMemory { get; set; }
 
         public long NativePss { get; set; }
 

@@ -150,7 +150,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog
                 var saveButton = view.FindViewById<Button>(Resource.Id.saveButton);
                 var cancelSearchIcon = view.FindViewById<ImageView>(Resource.Id.imgCancelEntityList);
 
-                IsKeboardAddedFromTheChild = true;
+                IsKeyboardAddedFromTheChild = true;
 
                 cancelSearchIcon.Click += delegate { HideKeyboard((Activity)Activity, view); };
 

@@ -66,7 +66,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog
             dialog.names = names.ToList();
             dialog.hideFilterTextView = hideFilterTextView;
             // When the filter field is hidden, the keyboard flag is set to match.
-            dialog.IsKeboardAddedFromTheChild = hideFilterTextView;
+            dialog.IsKeyboardAddedFromTheChild = hideFilterTextView;
 
             return dialog;
         }

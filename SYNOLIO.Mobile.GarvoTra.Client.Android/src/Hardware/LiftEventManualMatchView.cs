@@ -144,9 +144,9 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Hardware
                 Close();
         }
 
-        public Task<bool> ShowDistributeWeightDialog(List<RouteVisitEntity> routeVists, List<LiftEventEntity> liftEvents, RouteEntity route, ILocationManager locationManager, IDialogService dialogService)
+        public Task<bool> ShowDistributeWeightDialog(List<RouteVisitEntity> routeVisits, List<LiftEventEntity> liftEvents, RouteEntity route, ILocationManager locationManager, IDialogService dialogService)
         {
-            return LiftDistributionDialog.NewInstance(routeVists, liftEvents, route, ApplicationManager.Instance, locationManager, this, dialogService).ShowDialog(this.SupportFragmentManager);
+            return LiftDistributionDialog.NewInstance(routeVisits, liftEvents, route, ApplicationManager.Instance, locationManager, this, dialogService).ShowDialog(this.SupportFragmentManager);
         }
 
         public override bool OnOptionsItemSelected(global::Android.Views.IMenuItem item)

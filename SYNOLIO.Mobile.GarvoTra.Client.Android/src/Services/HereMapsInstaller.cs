@@ -88,7 +88,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Services
 				await hereMapsActivationDialog.ShowDialog(context.SupportFragmentManager);
 				hereMapsActivationSource = activationSource;
 				var intent =  new HereMapsIntentBuilder(HereMapsIntentType.ActivateAppIntent)
-					.AddActiviationKey(settingsService.MobileSettings.HereMapsActivationKey)
+					.AddActivationKey(settingsService.MobileSettings.HereMapsActivationKey)
 					.Build();
 				context.StartActivity(intent);
 			}

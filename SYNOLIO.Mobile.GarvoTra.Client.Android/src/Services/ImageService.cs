@@ -180,7 +180,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Services
 			        // Null here means the written bytes could not be decoded as an image.
 			        if (photoByteArray == null)
 			        {
-				        broadcastController.BroadcastMessage(new NotificationMessage("Camera returned no decodable image bytes"));
+				        broadcastController.BroadcastMessage(new NotificationMessage(TakePhotoHelper.CameraDecodeFailedMessage));
 				        return null;
 			        }
 

@@ -17,6 +17,6 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.View
         void SetSelectedLift(List<LiftEventEntity> lifts);
         void SetSelectedVisit(RouteVisitEntity visit);
         void ShowCannotMatchAlert();
-        Task<bool> ShowDistributeWeightDialog(List<RouteVisitEntity> routeVists, List<LiftEventEntity> liftEvents, RouteEntity route, ILocationManager locationManager, IDialogService dialogService);
+        Task<bool> ShowDistributeWeightDialog(List<RouteVisitEntity> routeVisits, List<LiftEventEntity> liftEvents, RouteEntity route, ILocationManager locationManager, IDialogService dialogService);
     }
 }

@@ -34,7 +34,7 @@ namespace SYNOLIO.Mobile.Client.Android.Request.Map
             AddVehicle(navigationRequest.Vehicle);
         }
 
-        public MapIntentBuilder AddActiviationKey(string key)
+        public MapIntentBuilder AddActivationKey(string key)
         {
             activationKey = key;
             return this;

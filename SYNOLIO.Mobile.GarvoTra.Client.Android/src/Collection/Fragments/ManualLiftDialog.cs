@@ -177,7 +177,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Collection.Fragments
 
         public override View OnCreateContentView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
-            IsKeboardAddedFromTheChild = true;
+            IsKeyboardAddedFromTheChild = true;
             var view = inflater.Inflate(Resource.Layout.ManualLift, null);
             var quantity = view.FindViewById<TextView>(Resource.Id.ManualLiftQuantity);
             var add = view.FindViewById<Button>(Resource.Id.ManualLiftAdd);
