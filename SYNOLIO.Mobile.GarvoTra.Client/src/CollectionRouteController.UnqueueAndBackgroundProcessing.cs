@@ -143,7 +143,7 @@ public partial class CollectionRouteController : GarvoTraBaseController<ICollect
                     }
                 });
 
-                // FP-2118 Reset services for the unqueued route if previously queued
+                // Reset services for the unqueued route if previously queued
                 UncompleteRouteGroupIfAnyItemIsUnqueued(routeItem, out parentGroupId);
 
 
@@ -155,7 +155,7 @@ public partial class CollectionRouteController : GarvoTraBaseController<ICollect
                 routeItem.IsModifiedByDriver = true;
 
 
-                // FP-3202 : Reset the rejection on unqueue
+                // Reset the rejection on unqueue
                 if (routeItem.RejectReasonId.HasValue)
                 {
                     routeItem.RejectReasonId = null;
@@ -245,7 +245,7 @@ public partial class CollectionRouteController : GarvoTraBaseController<ICollect
         }
 
 
-        // FP-2118 Uncomplete the group if route group eba item is unqueued after completing
+        // Uncomplete the group if route group eba item is unqueued after completing
         private void UncompleteRouteGroupIfAnyItemIsUnqueued(IRouteItemEntity routeItem, out int? parentGroupId)
         {
             parentGroupId = default;

@@ -32,7 +32,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Util
 
         public ILiftMetricsService LiftMetricsService => liftMetricsService;
 
-        // Bug 84312: Local lift metrics service instance
+        // Local lift metrics service instance
         private ILiftMetricsService liftMetricsService = new LiftMetricsService();
 
         #region Lift Events
@@ -108,7 +108,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Util
         public bool IsManualMatchingControllerOpen { get; set; }
         public bool AreWeRecalculatingGPS { get; set; } = false;
 
-        // Bug 82963: Making processing frequency configurable
+        // Processing frequency is configurable
         public int ProcessingFrequencyInSeconds => GarvoTraConfigurationCollection.Instance.HardwareIntegrationProcessingFrequencyInSeconds;
 
 
@@ -121,7 +121,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Util
         {
             this.owner = owner;
             this.settingsService = settingsService;
-            // Bug 84312: Allow injecting lift metrics service, with backward-compatible fallback.
+            // Allow injecting lift metrics service, with backward-compatible fallback.
             this.liftMetricsService = liftMetricsService ?? this.liftMetricsService ?? new LiftMetricsService();
             if (ApplicationManager.Instance.LoggedInVehicle != null)
             {
@@ -613,7 +613,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Util
                         liftEventProcessingContext.HardwareEventProcessingScheme = HardwareEventProcessingScheme.Unattached;
                     }
 
-                    // Reuse the tag index (when one is attached) rather than rebuilding it - Bug 80352 TMC-2163.
+                    // Reuse the tag index (when one is attached) rather than rebuilding it.
                     liftEventProcessor = new LiftEventProcessor(liftEventProcessingContext, owner, settingsService, liftMetricsService, liftEventProcessor?.liftEventContainerMatcher);
                     // ResetEvents is called before this class's handlers are attached, so each
                     // rebuild ends up with exactly one subscription per event.

@@ -188,7 +188,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Container.Charges
                     }
             }
 
-            //CDTH-14913:Minimum Charge can be 0
+            //Minimum Charge can be 0
             switch (quantityType)
             {
                 case 0:
