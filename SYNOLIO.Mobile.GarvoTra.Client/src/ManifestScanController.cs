@@ -65,12 +65,12 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
         /// <param name="viewType">The type of labelView to attach.</param>
         public override void AttachView(IManifestScanView viewType)
         {
-            // Delegate.Combine appends to any handler already on the view, so attaching twice
+            // += appends to any handler already on the view, so attaching twice
             // would run each handler twice.
-            View.Cancel = (Action)Delegate.Combine(View.Cancel, new Action(OnCancel));
-            View.BarcodeScanned = (Action)Delegate.Combine(View.BarcodeScanned, new Action(OnBarcodeScanned));
-            View.SaveAndClose = (Action)Delegate.Combine(View.SaveAndClose, new Action(OnSaveAndClose));
-            View.SaveAndReset = (Action)Delegate.Combine(View.SaveAndReset, new Action(OnSaveAndReset));
+            View.Cancel += OnCancel;
+            View.BarcodeScanned += OnBarcodeScanned;
+            View.SaveAndClose += OnSaveAndClose;
+            View.SaveAndReset += OnSaveAndReset;
         }
 
         protected override void OnActivated(object sender, EventArgs e)

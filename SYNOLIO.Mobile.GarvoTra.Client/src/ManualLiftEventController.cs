@@ -41,8 +41,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
 
         public override void AttachView(IManualLiftEventView viewType)
         {
-            viewType.Save = (Action)Delegate.Combine(viewType.Save, new Action(OnSave));
-            viewType.Cancel = (Action)Delegate.Combine(viewType.Cancel, new Action(OnCancel));
+            viewType.Save += OnSave;
+            viewType.Cancel += OnCancel;
         }
 
         protected override void OnInitialised(object sender, EventArgs e)

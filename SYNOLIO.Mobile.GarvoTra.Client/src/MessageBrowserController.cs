@@ -22,7 +22,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
         public override void AttachView(T viewType)
         {
             // Plain assignment replaces any handler already on the view, unlike the
-            // Delegate.Combine used in other controllers.
+            // += used in other controllers.
             viewType.NewMessage = OnNewMessage;
             viewType.OpenMessage = OnOpenMessage;
             viewType.MarkAsRead = OnMarkAsRead;

@@ -32,8 +32,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
 
         public override void AttachView(T viewType)
         {
-            viewType.Send = (Action)Delegate.Combine(viewType.Send, new Action(OnSend));
-            viewType.MarkAsRead = (Action)Delegate.Combine(viewType.MarkAsRead, new Action(OnMarkAsRead));
+            viewType.Send += OnSend;
+            viewType.MarkAsRead += OnMarkAsRead;
         }
 
         protected override void OnActivated(object sender, System.EventArgs e)

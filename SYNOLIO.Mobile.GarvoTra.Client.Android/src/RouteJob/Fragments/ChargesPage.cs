@@ -91,7 +91,7 @@ public class ChargesPage : RouteJobDetailsPage
         {
             // Subscribing on resume and removing on pause keeps only visible pages reacting to
             // charge changes and avoids stacking handlers on each resume.
-            DataContext!.ChargesChanged = (Action)System.Delegate.Combine(DataContext!.ChargesChanged, (Action)OnChargesChanged);
+            DataContext!.ChargesChanged += OnChargesChanged;
         }
         Refresh();
     }
@@ -100,7 +100,7 @@ public class ChargesPage : RouteJobDetailsPage
     {
         if (DataContext != null)
         {
-            DataContext!.ChargesChanged = (Action)System.Delegate.Remove(DataContext!.ChargesChanged, (Action)OnChargesChanged);
+            DataContext!.ChargesChanged -= OnChargesChanged;
         }
         base.OnPause();
     }
