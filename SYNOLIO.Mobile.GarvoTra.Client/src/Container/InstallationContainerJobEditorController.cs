@@ -94,7 +94,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Container
             };
 
             Broadcast(new ShowControllerMessage<SignatureCaptureController>(this, setup, false, null,
-            new EventHandler<ControllerClosedEventArgs>((s, e) =>
+            (s, e) =>
             {
                 // A null or non-byte[] result leaves the job unchanged, so closing the capture
                 // screen without a signature keeps any earlier signature and reason.
@@ -109,7 +109,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Container
                     // The view is refreshed so it shows the newly captured signature.
                     View.SetJob(Job);
                 }
-            })));
+            }));
         }
 
 	protected override void OnComplete()

@@ -1681,7 +1681,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.RouteJob
         private void StartBluetoothConnectionThread()
         {
             killBluetoothConnectionThread = false;
-            Thread processThread = new Thread(new ThreadStart(() => CheckBluetoothConnectionThread()));
+            Thread processThread = new Thread(() => CheckBluetoothConnectionThread());
             processThread.IsBackground = true;
             bluetoothConnectionThread = processThread;
             processThread.Start();
@@ -1904,7 +1904,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.RouteJob
             isPrinting = true;
             // Printing runs on its own thread, so the connection and print calls do not block the
             // screen.
-            Thread workerThread = new Thread(new ThreadStart(() =>
+            Thread workerThread = new Thread(() =>
             {
                 try
                 {
@@ -2004,7 +2004,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.RouteJob
 
                     Broadcast(new ShowMessageDialogMessage(this, Resources.strings.Error, message));
                 }
-            }))
+            })
             {
                 Priority = ThreadPriority.Normal
             };

@@ -98,7 +98,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.RouteJob
 			{
 				Broadcast(new ShowChoiceDialogMessage(this, 
 					strings.PrintJobDocket_Header, strings.PrintJobDocket_Text, false,
-					new Action<DialogChoice>((choice) =>
+					(choice) =>
 					{
 						if (choice == DialogChoice.Yes)
 						{
@@ -135,7 +135,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.RouteJob
 							// unprinted.
 							base.OnComplete();
 						}
-					}), true));
+					}, true));
 			}
 			else
 			{

@@ -31,7 +31,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.VehicleCheck.Fragments
             // count each check twice.
             if (crewSelector != null)
             {
-                crewSelector.ItemChecked -= new EventHandler<CheckableEntityListView.CheckableEntityCheckedChangeEventArgs>(OnCrewSelectorItemChecked);
+                crewSelector.ItemChecked -= OnCrewSelectorItemChecked;
             }
         }
 
@@ -96,7 +96,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.VehicleCheck.Fragments
             if (ShowCrewMembersOnVehicleCheck())
             {
                 crewSelector = activity.FindViewById<CheckableEntityListView>(Resource.Id.vehicle_check_crew_selector);
-                crewSelector.ItemChecked += new EventHandler<CheckableEntityListView.CheckableEntityCheckedChangeEventArgs>(OnCrewSelectorItemChecked);
+                crewSelector.ItemChecked += OnCrewSelectorItemChecked;
                 crewSelector.RequestFocus();
 
                 SetCrewAvailable(GetCrewAvailable());
