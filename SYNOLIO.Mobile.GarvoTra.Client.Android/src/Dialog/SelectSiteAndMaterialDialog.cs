@@ -351,7 +351,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog
             if (view.FindFocus() != null)
             {
                 var imm = (global::Android.Views.InputMethods.InputMethodManager)Activity.GetSystemService(Context.InputMethodService);
-                imm.HideSoftInputFromWindow(view.WindowToken, 0);
+                imm.HideSoftInputFromWindow(view.WindowToken, global::Android.Views.InputMethods.HideSoftInputFlags.None);
             }
             base.Dismiss();
         }
