@@ -1842,13 +1842,13 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.RouteJob
 
             Broadcast(new GetAllEntitiesMessage<SystemConfigurationEntity>(true, sysconfigs =>
             {
-                foreach (SystemConfigurationEntity syscptn in sysconfigs)
+                foreach (SystemConfigurationEntity sysconfig in sysconfigs)
                 {
                     // The configuration name is trimmed before comparison and the value is
                     // compared ignoring case against "true".
-                    if (syscptn.Name.Trim() == SystemConfigurationEntity.Key_MobileJobDocketPrinting)
+                    if (sysconfig.Name.Trim() == SystemConfigurationEntity.Key_MobileJobDocketPrinting)
                     {
-                        isPrintingEnabled = syscptn.Value.ToLower() == Boolean.TrueString.ToLower();
+                        isPrintingEnabled = sysconfig.Value.ToLower() == Boolean.TrueString.ToLower();
                         break;
                     }
                 }
@@ -1864,15 +1864,15 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.RouteJob
         {
             Broadcast(new GetAllEntitiesMessage<SystemConfigurationEntity>(true, sysconfigs =>
             {
-                foreach (SystemConfigurationEntity syscptn in sysconfigs)
+                foreach (SystemConfigurationEntity sysconfig in sysconfigs)
                 {
                     // Only a value that parses as a boolean changes the flag. Otherwise it keeps
                     // its current value, which starts as false.
-                    if (syscptn.Name == SystemConfigurationEntity.Key_EnableVehicleChecks && !string.IsNullOrEmpty(syscptn.Value))
+                    if (sysconfig.Name == SystemConfigurationEntity.Key_EnableVehicleChecks && !string.IsNullOrEmpty(sysconfig.Value))
                     {
                         bool isEnabled;
 
-                        if (!bool.TryParse(syscptn.Value, out isEnabled))
+                        if (!bool.TryParse(sysconfig.Value, out isEnabled))
                         {
                             break;
                         }

@@ -105,7 +105,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.RouteJob
 							// Printing and the wait for it run on a separate thread so the dialog
 							// callback returns at once and the polling loop does not block the
 							// caller.
-							var t = new Thread(() =>
+							var printThread = new Thread(() =>
 							{
 								this.OnPrintRouteJobDetails();
 
@@ -127,7 +127,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.RouteJob
 								Priority = ThreadPriority.Normal
 							};
 
-							t.Start();
+							printThread.Start();
 						}
 						else
 						{

@@ -143,16 +143,16 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Util
         /// </summary>
         private static void CompleteRouteGroups(IBroadcaster broadcaster, CollectionRouteEntity route, ILocationManager locationManager)
         {
-            foreach (var rg in route.RouteGroups)
+            foreach (var routeGroup in route.RouteGroups)
             {
-                if (!rg.IsComplete)
+                if (!routeGroup.IsComplete)
                 {
-                    rg.IsComplete = true;
+                    routeGroup.IsComplete = true;
 
                     var completeEvent = new EventEntity
                     {
                         Timestamp = DateTime.UtcNow,
-                        OwnerId = rg.RouteGroupId,
+                        OwnerId = routeGroup.RouteGroupId,
                         OwnerType = EntityOwnerType.RouteGroup,
                         EventType = EventEntityTypeEnum.Completed,
                         Latitude = locationManager.GetCurrentLocation()?.IsLocationValid == true ? locationManager.GetCurrentLocation().Location.Latitude : null,

@@ -788,11 +788,11 @@ using System.Linq;
 
             Broadcast(new GetAllEntitiesMessage<SystemConfigurationEntity>(true, sysconfigs =>
             {
-                foreach (var key in sysconfigs)
+                foreach (var config in sysconfigs)
                 {
-                    if (key.Name == SystemConfigurationEntity.Key_EnablePassFailOptionsOnVehicleSafetyChecks && !string.IsNullOrEmpty(key.Value))
+                    if (config.Name == SystemConfigurationEntity.Key_EnablePassFailOptionsOnVehicleSafetyChecks && !string.IsNullOrEmpty(config.Value))
                     {
-                        if (!bool.TryParse(key.Value, out var keyValue))
+                        if (!bool.TryParse(config.Value, out var keyValue))
                         {
                             break;
                         }

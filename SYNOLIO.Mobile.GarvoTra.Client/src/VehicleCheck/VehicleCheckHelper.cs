@@ -40,13 +40,13 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.VehicleCheck
             fileSearchPattern += (SYNOLIO.Mobile.Client.ApplicationManager.Instance.LoggedInVehicle.VehicleId).ToString("0") + "_";
             fileSearchPattern += SYNOLIO.Mobile.Client.ApplicationManager.Instance.LoggedInUsername;
 
-            var fileExtention = "." + VehicleCheckFileExtension;
+            var fileExtension = "." + VehicleCheckFileExtension;
             string loadedJson = null;
 
             var localDataDir = new DirectoryInfo(this.fileManager.LocalData.GetLocalDataDirectoryPath());
             // Files are matched on the logged-in vehicle id and username, so another driver's or
             // vehicle's checks stay hidden; newest creation time comes first.
-            var files = localDataDir.GetFileSystemInfos().Where(f => f.Extension == fileExtention && f.Name.Contains(fileSearchPattern)).OrderByDescending(f => f.CreationTime).ToList();
+            var files = localDataDir.GetFileSystemInfos().Where(f => f.Extension == fileExtension && f.Name.Contains(fileSearchPattern)).OrderByDescending(f => f.CreationTime).ToList();
             foreach (var file in files)
             {
                 // The load reply is taken to arrive before Broadcast returns; loadedJson is never
@@ -84,8 +84,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.VehicleCheck
             var fileSearchPattern = String.Empty;
             fileSearchPattern += (SYNOLIO.Mobile.Client.ApplicationManager.Instance.LoggedInVehicle.VehicleId).ToString("0") + "_";
             fileSearchPattern += SYNOLIO.Mobile.Client.ApplicationManager.Instance.LoggedInUsername;
-            var fileExtention = "." + VehicleCheckFileExtension;
-            var latestFile = localDataDir.GetFileSystemInfos().Where(f => f.Extension == fileExtention && f.Name.EndsWith("_" + fileSearchPattern + fileExtention)).OrderByDescending(f => f.CreationTime).FirstOrDefault();
+            var fileExtension = "." + VehicleCheckFileExtension;
+            var latestFile = localDataDir.GetFileSystemInfos().Where(f => f.Extension == fileExtension && f.Name.EndsWith("_" + fileSearchPattern + fileExtension)).OrderByDescending(f => f.CreationTime).FirstOrDefault();
             if (latestFile != null && !string.IsNullOrEmpty(latestFile.Name))
             {
                 string loadedJson = null;
@@ -189,8 +189,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.VehicleCheck
                 var fileSearchPattern = String.Empty;
                 fileSearchPattern += (SYNOLIO.Mobile.Client.ApplicationManager.Instance.LoggedInVehicle.VehicleId).ToString("0") + "_";
                 fileSearchPattern += SYNOLIO.Mobile.Client.ApplicationManager.Instance.LoggedInUsername;
-                var fileExtention = "." + VehicleCheckFileExtension;
-                var VehicleCheckFiles = localDataDir.GetFileSystemInfos().Where(f => f.Extension == fileExtention && f.Name.EndsWith("_" + fileSearchPattern + fileExtention)).OrderByDescending(f => f.CreationTime).ToList();
+                var fileExtension = "." + VehicleCheckFileExtension;
+                var VehicleCheckFiles = localDataDir.GetFileSystemInfos().Where(f => f.Extension == fileExtension && f.Name.EndsWith("_" + fileSearchPattern + fileExtension)).OrderByDescending(f => f.CreationTime).ToList();
 
                 if (VehicleCheckFiles.Count > GarvoTraConfigurationCollection.Instance.PersistentVehicleChecks)
                 {
@@ -200,7 +200,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.VehicleCheck
                     {
                         // Photos are removed before their check file and are found by the check's
                         // name prefix followed by "_Photo_".
-                        string search = VehicleCheckFiles[i].Name.Replace(fileExtention, "_Photo_");
+                        string search = VehicleCheckFiles[i].Name.Replace(fileExtension, "_Photo_");
                         foreach (var f in localDataDir.GetFileSystemInfos().Where(f => f.Extension == "." + ImageFileExtension && f.Name.StartsWith(search)).ToList())
                         {
                             this.fileManager.LocalData.Delete(f.Name);
