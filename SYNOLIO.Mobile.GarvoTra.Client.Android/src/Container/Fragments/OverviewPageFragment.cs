@@ -171,25 +171,25 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Container.Fragments
             // Populate the container type spinner
             if (ContainerTypeSpinner.Adapter == null)
             {
-                var ctSpinnerAdapter = new ObjectToStringArrayAdapter<ContainerTypeEntity>(ParentFragment.Activity,
+                var containerTypeSpinnerAdapter = new ObjectToStringArrayAdapter<ContainerTypeEntity>(ParentFragment.Activity,
                     global::Android.Resource.Layout.SimpleSpinnerItem, ContainerTypes, ct => ct.Description);
-                ctSpinnerAdapter.SetDropDownViewResource(global::Android.Resource.Layout.SimpleSpinnerDropDownItem);
-                ContainerTypeSpinner.Adapter = ctSpinnerAdapter;
+                containerTypeSpinnerAdapter.SetDropDownViewResource(global::Android.Resource.Layout.SimpleSpinnerDropDownItem);
+                ContainerTypeSpinner.Adapter = containerTypeSpinnerAdapter;
             }
 
-            var ctIndex = ContainerTypes.FindIndex(ct => ct.ContainerTypeId == DataContext.ContainerJob.ContainerTypeId);
+            var containerTypeIndex = ContainerTypes.FindIndex(ct => ct.ContainerTypeId == DataContext.ContainerJob.ContainerTypeId);
             // If the job's container type is missing, the first entry is selected; with an empty
             // list this is SetSelection(0) on an empty spinner.
-            ContainerTypeSpinner.SetSelection(ctIndex > -1 ? ctIndex : 0);
+            ContainerTypeSpinner.SetSelection(containerTypeIndex > -1 ? containerTypeIndex : 0);
 
             // Populate the repair reason spinner
 
             if (RepairReasonSpinner.Adapter == null)
             {
-                var rrSpinnerAdapter = new ObjectToStringArrayAdapter<ReasonEntity>(ParentFragment.Activity,
+                var repairReasonSpinnerAdapter = new ObjectToStringArrayAdapter<ReasonEntity>(ParentFragment.Activity,
                     global::Android.Resource.Layout.SimpleSpinnerItem, RepairReasons, rr => rr.Description);
-                rrSpinnerAdapter.SetDropDownViewResource(global::Android.Resource.Layout.SimpleSpinnerDropDownItem);
-                RepairReasonSpinner.Adapter = rrSpinnerAdapter;
+                repairReasonSpinnerAdapter.SetDropDownViewResource(global::Android.Resource.Layout.SimpleSpinnerDropDownItem);
+                RepairReasonSpinner.Adapter = repairReasonSpinnerAdapter;
             }
 
             // FindIndex returns -1 when the job's repair reason is not in the list, and that -1 is
@@ -239,10 +239,10 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Container.Fragments
 
                 if (ActionSpinner.Adapter == null)
                 {
-                    var aSpinnerAdapter = new ObjectToStringArrayAdapter<ActionEntity>(ParentFragment.Activity,
+                    var actionSpinnerAdapter = new ObjectToStringArrayAdapter<ActionEntity>(ParentFragment.Activity,
                         global::Android.Resource.Layout.SimpleSpinnerItem, Actions, a => a.Description);
-                    aSpinnerAdapter.SetDropDownViewResource(global::Android.Resource.Layout.SimpleSpinnerDropDownItem);
-                    ActionSpinner.Adapter = aSpinnerAdapter;
+                    actionSpinnerAdapter.SetDropDownViewResource(global::Android.Resource.Layout.SimpleSpinnerDropDownItem);
+                    ActionSpinner.Adapter = actionSpinnerAdapter;
                 }
 
                 ActionSpinner.SetSelection(Actions.FindIndex(a => a.ActionId == DataContext.ContainerJob.ActionId));
@@ -254,13 +254,13 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Container.Fragments
 
                     if (MaterialSpinner.Adapter == null)
                     {
-                        var mSpinnerAdapter = new ObjectToStringArrayAdapter<MaterialEntity>(ParentFragment.Activity,
+                        var materialSpinnerAdapter = new ObjectToStringArrayAdapter<MaterialEntity>(ParentFragment.Activity,
                             global::Android.Resource.Layout.SimpleSpinnerItem, Materials, m => m.Description);
-                        mSpinnerAdapter.SetDropDownViewResource(global::Android.Resource.Layout.SimpleSpinnerDropDownItem);
-                        MaterialSpinner.Adapter = mSpinnerAdapter;
+                        materialSpinnerAdapter.SetDropDownViewResource(global::Android.Resource.Layout.SimpleSpinnerDropDownItem);
+                        MaterialSpinner.Adapter = materialSpinnerAdapter;
                     }
-                    var mIndex = Materials.FindIndex(m => m.MaterialId == DataContext.ContainerJob.MaterialId);
-                    MaterialSpinner.SetSelection(mIndex > -1 ? mIndex : 0);
+                    var materialIndex = Materials.FindIndex(m => m.MaterialId == DataContext.ContainerJob.MaterialId);
+                    MaterialSpinner.SetSelection(materialIndex > -1 ? materialIndex : 0);
                 }
             }
 
@@ -442,11 +442,11 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Container.Fragments
 
 		protected virtual void OnSelectedRepairReasonChanged(ReasonEntity newRepairReason)
 		{
-			var index = RepairReasons.FindIndex(ct => ct.GetId() == newRepairReason.GetId());
+			var index = RepairReasons.FindIndex(r => r.GetId() == newRepairReason.GetId());
 			if (index < 0)
 			{
 				var reasons = DataContext.GetRepairReasons().ToList();
-				var newIndex = reasons.FindIndex(ct => ct.GetId() == newRepairReason.GetId());
+				var newIndex = reasons.FindIndex(r => r.GetId() == newRepairReason.GetId());
 				if (newIndex >= 0)
 				{
 					RepairReasons.Clear();
@@ -464,11 +464,11 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Container.Fragments
 
 		protected virtual void OnSelectedMaterialChanged(MaterialEntity newMaterialEntity)
 		{
-			var index = Materials.FindIndex(a => a.GetId() == newMaterialEntity.GetId());
+			var index = Materials.FindIndex(m => m.GetId() == newMaterialEntity.GetId());
 			if (index < 0)
 			{
 				var materials = DataContext.GetMaterials().ToList();
-				var newIndex = materials.FindIndex(a => a.GetId() == newMaterialEntity.GetId());
+				var newIndex = materials.FindIndex(m => m.GetId() == newMaterialEntity.GetId());
 				if (newIndex >= 0)
 				{
 					Materials.Clear();
