@@ -498,13 +498,13 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog
                     {
                         SetUncollectedActualQuantityListeners();
 
-                        var preprice = view.FindViewById<LinearLayout>(Resource.Id.flexiblePrePriceComboActualAmountContainer);
-                        var uncollected = view.FindViewById<LinearLayout>(Resource.Id.flexiblePrePriceComboUncollectedAmountContainer);
-                        var uncollectedEntry = view.FindViewById<LinearLayout>(Resource.Id.flexiblePrePriceComboUncollectedContainer);
+                        var actualAmountContainer = view.FindViewById<LinearLayout>(Resource.Id.flexiblePrePriceComboActualAmountContainer);
+                        var uncollectedAmountContainer = view.FindViewById<LinearLayout>(Resource.Id.flexiblePrePriceComboUncollectedAmountContainer);
+                        var uncollectedContainer = view.FindViewById<LinearLayout>(Resource.Id.flexiblePrePriceComboUncollectedContainer);
 
-                        preprice.Visibility = ViewStates.Gone;
-                        uncollected.Visibility = ViewStates.Gone;
-                        uncollectedEntry.Visibility = ViewStates.Visible;
+                        actualAmountContainer.Visibility = ViewStates.Gone;
+                        uncollectedAmountContainer.Visibility = ViewStates.Gone;
+                        uncollectedContainer.Visibility = ViewStates.Visible;
                     }
                     else if (HideActualQuantityField)
                     {
