@@ -14,7 +14,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Util
     {
         public static void GetMaterials(IBroadcaster broadcaster, bool insertPlaceholder, bool insertNoMaterialsEntry, System.Action<IList<MaterialEntity>> callback)
         {
-            List<MaterialEntity> materialstoReturn = new List<MaterialEntity>();
+            List<MaterialEntity> materialsToReturn = new List<MaterialEntity>();
 
             // The callback sees whatever the message handler has filled in by the time Broadcast
             // returns; if the handler runs later, an empty list is passed on.
@@ -22,10 +22,10 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Util
                 if (materials != null && materials.Count > 0) {
                     // Records with MaterialId 0 are dropped, so 0 stays free for the placeholder
                     // rows added below.
-                    materialstoReturn = materials.Where(x => x.MaterialId != 0).ToList();
+                    materialsToReturn = materials.Where(x => x.MaterialId != 0).ToList();
 
                     if (materials.Count > 0) {
-                        materialstoReturn = materialstoReturn.OrderBy(rv => rv.Description).ToList();
+                        materialsToReturn = materialsToReturn.OrderBy(m => m.Description).ToList();
 
                         // The placeholder goes first after sorting, so it stays at the top
                         // whatever its description.
@@ -34,7 +34,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Util
                             materialPlaceholderEntity.MaterialId = 0;
                             materialPlaceholderEntity.Description = "Please select a material";
 
-                            materialstoReturn.Insert(0, materialPlaceholderEntity);
+                            materialsToReturn.Insert(0, materialPlaceholderEntity);
                         }
                     }
                 } else if (insertNoMaterialsEntry) {
@@ -42,10 +42,10 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Util
                     materialPlaceholderEntity.MaterialId = 0;
                     materialPlaceholderEntity.Description = "No materials found";
 
-                    materialstoReturn.Insert(0, materialPlaceholderEntity);
+                    materialsToReturn.Insert(0, materialPlaceholderEntity);
                 }
             }));
-            callback.Invoke(materialstoReturn);
+            callback.Invoke(materialsToReturn);
         }
 
         /// <summary>

@@ -38,13 +38,13 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Util
 
                         if (reasonsToReturn != null && reasonsToReturn.Count > 0)
                         {
-                            reasonsToReturn = reasonsToReturn.OrderBy(rv => rv.Priority).ThenBy(rv => rv.Description).ToList();
+                            reasonsToReturn = reasonsToReturn.OrderBy(r => r.Priority).ThenBy(r => r.Description).ToList();
                         }
                     }
                     else
                     {
                         // With category None, every reason is returned, including deleted ones.
-                        reasonsToReturn = reasons.OrderBy(rv => rv.Priority).ThenBy(rv => rv.Description).ToList();
+                        reasonsToReturn = reasons.OrderBy(r => r.Priority).ThenBy(r => r.Description).ToList();
                     }
                 }
             }));
@@ -72,10 +72,10 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Util
                         }
 
                         if (reasonsList.Count > 0) {
-                            reasonsList = reasonsList.OrderBy(rv => rv.Priority).ThenBy(rv => rv.Description).ToList();
+                            reasonsList = reasonsList.OrderBy(r => r.Priority).ThenBy(r => r.Description).ToList();
                         }
                     } else {
-                        reasonsList = reasons.OrderBy(rv => rv.Priority).ThenBy(rv => rv.Description).ToList();
+                        reasonsList = reasons.OrderBy(r => r.Priority).ThenBy(r => r.Description).ToList();
                     }
                 }
 

@@ -283,7 +283,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Container.Fragments
 				if (job.PaymentTypeId != null)
 				{
 					// An unknown payment type id is shown as cash, the same as a missing one.
-					var selectedPaymentType = PaymentTypes.FirstOrDefault(m => m.PaymentTypeId == job.PaymentTypeId);
+					var selectedPaymentType = PaymentTypes.FirstOrDefault(p => p.PaymentTypeId == job.PaymentTypeId);
 					if (selectedPaymentType != null)
 					{
 						layoutPaymentDetails
