@@ -56,9 +56,9 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog
 			// bind all the widgets
 
 			var rlProgress = view.FindViewById<RelativeLayout>(Resource.Id.rlProgress);
-			// Visibility is driven by the view model; SetVisiblityBinding sets the starting value
+			// Visibility is driven by the view model; SetVisibilityBinding sets the starting value
 			// before the binding takes over.
-			SetVisiblityBinding(rlProgress, () => ViewModel.IsProgressVisible, targetPropertyExpression: () => rlProgress.Visibility);
+			SetVisibilityBinding(rlProgress, () => ViewModel.IsProgressVisible, targetPropertyExpression: () => rlProgress.Visibility);
 
 			pbDownloadProgress = view.FindViewById<ProgressBar>(Resource.Id.pbDownloadProgress);
 			tvDownloadProgressText = view.FindViewById<TextView>(Resource.Id.tvDownloadProgressText);
@@ -71,13 +71,13 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog
 			this.SetBinding(() => ViewModel.Progress).WhenSourceChanges(() => UpdateProgress()).DisposeWith(Bindings);
 
 			var btnInstall = view.FindViewById<Button>(Resource.Id.btnInstall);
-			SetVisiblityBinding(btnInstall, () => ViewModel.IsInstallVisible, targetPropertyExpression: () => btnInstall.Visibility);
+			SetVisibilityBinding(btnInstall, () => ViewModel.IsInstallVisible, targetPropertyExpression: () => btnInstall.Visibility);
 
 			var btnSkip = view.FindViewById<Button>(Resource.Id.btnSkip);
-			SetVisiblityBinding(btnSkip, () => ViewModel.IsSkipVisible, targetPropertyExpression: () => btnSkip.Visibility);
+			SetVisibilityBinding(btnSkip, () => ViewModel.IsSkipVisible, targetPropertyExpression: () => btnSkip.Visibility);
 
 			btnDownload = view.FindViewById<Button>(Resource.Id.btnDownload);
-			SetVisiblityBinding(btnDownload, () => ViewModel.IsDownloadVisible, targetPropertyExpression: () => btnDownload.Visibility);
+			SetVisibilityBinding(btnDownload, () => ViewModel.IsDownloadVisible, targetPropertyExpression: () => btnDownload.Visibility);
 
 			btnDownload.Click += async (s, e) => { await this.ViewModel.Download(); };
 			btnInstall.Click += async (s, e) => 
@@ -98,7 +98,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog
 			return view;
 		}
 
-		private void SetVisiblityBinding(
+		private void SetVisibilityBinding(
 		   View component,
 		   Expression<Func<bool>> sourcePropertyExpression,
 		   Expression<Func<ViewStates>> targetPropertyExpression = null

@@ -471,7 +471,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Util
                         // vehicle is signed in with a positive id.
                         if (ApplicationManager.Instance.LoggedInVehicle?.VehicleId > 0)
                         {
-                            ProcessLiftEventsNotAssociateToRoute();
+                            ProcessLiftEventsNotAssociatedToRoute();
                         }
                     }
 
@@ -489,7 +489,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Util
             #endregion
         }
 
-        private void ProcessLiftEventsNotAssociateToRoute()
+        private void ProcessLiftEventsNotAssociatedToRoute()
         {
             lock (liftProcessingLock)
             {
