@@ -22,15 +22,15 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.VehicleCheck
 
         private const String ImageFileExtension = "vehiclecheckimage";
 
-        private readonly IBroadcaster broadcast;
+        private readonly IBroadcaster broadcaster;
 
         private readonly FileManager fileManager;
 
-        public VehicleCheckHelper(IBroadcaster broadcast)
+        public VehicleCheckHelper(IBroadcaster broadcaster)
         {
-            this.broadcast = broadcast;
+            this.broadcaster = broadcaster;
             // Setup File Manager
-            this.fileManager = new FileManager(broadcast.BroadcastController, ApplicationManager.Instance.GetFileDataDirectory(), ApplicationManager.Instance.GetWorkingDirectory());
+            this.fileManager = new FileManager(broadcaster.BroadcastController, ApplicationManager.Instance.GetFileDataDirectory(), ApplicationManager.Instance.GetWorkingDirectory());
         }
 
         public IList<VehicleCheckEntity> LoadPersistedChecks()
@@ -51,7 +51,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.VehicleCheck
             {
                 // The load reply is taken to arrive before Broadcast returns; loadedJson is never
                 // reset, so an empty reply leaves the previous file's text in place.
-                this.broadcast.Broadcast(new LoadDataMessage(file.Name, (string json) => loadedJson = json));
+                this.broadcaster.Broadcast(new LoadDataMessage(file.Name, (string json) => loadedJson = json));
                 if (!string.IsNullOrWhiteSpace(loadedJson))
                 {
                     vehicleChecks.Add(this.DeserializeEntity(loadedJson));
@@ -67,7 +67,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.VehicleCheck
             var filename = this.GetVehicleCheckFilename(ownerType, ownerId, checkType);
             string loadedJson = null;
 
-            this.broadcast.Broadcast(new LoadDataMessage(filename, (string json) => loadedJson = json));
+            this.broadcaster.Broadcast(new LoadDataMessage(filename, (string json) => loadedJson = json));
             if (!string.IsNullOrWhiteSpace(loadedJson))
             {
                 vehicleCheck = this.DeserializeEntity(loadedJson);
@@ -89,7 +89,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.VehicleCheck
             if (latestFile != null && !string.IsNullOrEmpty(latestFile.Name))
             {
                 string loadedJson = null;
-                this.broadcast.Broadcast(new LoadDataMessage(latestFile.Name, (string json) => loadedJson = json));
+                this.broadcaster.Broadcast(new LoadDataMessage(latestFile.Name, (string json) => loadedJson = json));
                 if (!string.IsNullOrWhiteSpace(loadedJson))
                 {
                     vehicleCheck = this.DeserializeEntity(loadedJson);
@@ -117,7 +117,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.VehicleCheck
                 // A new PhotoFile is passed only to pick the "Photo_" part of the name, so
                 // signature images are never loaded here.
                 var photoFilename = filename + this.GetCheckImageFileName(new PhotoFile(), id);
-                this.broadcast.Broadcast(new LoadDataMessage(photoFilename, (string json) => loadedJson = json));
+                this.broadcaster.Broadcast(new LoadDataMessage(photoFilename, (string json) => loadedJson = json));
                 if (loadedJson != null)
                 {
                     var pictureEntity = this.DeserializePictureEntity(loadedJson);
@@ -143,7 +143,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.VehicleCheck
             var filename = this.GetVehicleCheckFilename(check.CheckOwner, check.OwnerId.Value, check.CheckType);
             // The steps run in a chain of callbacks: the check file is saved, then pictures are
             // copied onto the entity, then the entity is stored and sent.
-            this.broadcast.Broadcast(new SaveDataMessage(filename, this.SerializeEntity(check), () =>
+            this.broadcaster.Broadcast(new SaveDataMessage(filename, this.SerializeEntity(check), () =>
             {
                 filename = filename.Replace("." + VehicleCheckFileExtension, "_");
                 this.TransferPictures(check, filename, () =>
@@ -162,13 +162,13 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.VehicleCheck
                     // The signature is cleared only after being copied into a picture, so the
                     // stored and sent entity does not also carry the raw bytes.
                     check.Signature = null;
-                    this.broadcast.Broadcast(new SaveEntityMessage<VehicleCheckEntity>(check));
+                    this.broadcaster.Broadcast(new SaveEntityMessage<VehicleCheckEntity>(check));
 
                     // Sending runs on a worker so that callback() is not held up by the network
                     // call.
                     Task.Run(() =>
                     {
-                        this.broadcast.Broadcast(new SendImmediateOutboundRequestMessage<VehicleCheckEntity>(check, owner));
+                        this.broadcaster.Broadcast(new SendImmediateOutboundRequestMessage<VehicleCheckEntity>(check, owner));
                     });
 
                     callback();
@@ -365,7 +365,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.VehicleCheck
         /// </summary>
         private void TransferPictures(VehicleCheckEntity entity, String fileName, Action callback)
         {
-            this.broadcast.Broadcast(
+            this.broadcaster.Broadcast(
                 new LoadFileMessage<ImageFile>(
                     new ImageFile(entity.GetType().Name, entity.GetId()),
                     (IList<ImageFile> images) =>
@@ -394,7 +394,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.VehicleCheck
                                 }
 
                                 entity.Pictures.Add(pictureEntity);
-                                this.broadcast.Broadcast(new SaveDataMessage(pictureEntity.Filename, this.SerializePictureEntity(pictureEntity)));
+                                this.broadcaster.Broadcast(new SaveDataMessage(pictureEntity.Filename, this.SerializePictureEntity(pictureEntity)));
                                 photoId++;
                             }
                         }
