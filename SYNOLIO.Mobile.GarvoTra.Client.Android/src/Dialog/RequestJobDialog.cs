@@ -97,10 +97,10 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog
                 if (!string.IsNullOrEmpty(stateContainerTypes))
                 {
 
-                    var jsonToList = JsonConvert.DeserializeObject<List<JObject>>(stateContainerTypes);
-                    if (jsonToList != null)
+                    var containerTypeObjects = JsonConvert.DeserializeObject<List<JObject>>(stateContainerTypes);
+                    if (containerTypeObjects != null)
                     {
-                        foreach (var ct in jsonToList)
+                        foreach (var ct in containerTypeObjects)
                         {
                             var containerType = new ContainerTypeEntity();
                             // Every element must carry ContainerTypeId, Description and Actions
@@ -130,8 +130,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog
             }
             set
             {
-                var containerTypes = JsonConvert.SerializeObject(value);
-                this.state.PutString("ContainerTypes", containerTypes);
+                var containerTypesJson = JsonConvert.SerializeObject(value);
+                this.state.PutString("ContainerTypes", containerTypesJson);
             }
         }
 
