@@ -217,16 +217,16 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.RouteJob
                             }
                             return false;
                         } ).ToList();
-                        int countFillLevel = pickedItems.Count;
+                        int pickedCount = pickedItems.Count;
 
                         // Without summary entry, the recorded quantity is replaced by the number
                         // of Pick items for this combination, so the scanned list, not the stored
                         // value, decides the count.
-                        combination.ActualQuantity = countFillLevel;
+                        combination.ActualQuantity = pickedCount;
                         // Integer division: picks with fill levels 1, 1 and 0 give 2 / 3 = 0, so
                         // the average is truncated toward zero. A pick with no fill level counts
                         // as 0 but still counts toward the divisor.
-                        combination.FillLevel = countFillLevel > 0 ? ( pickedItems.Sum( x => x.FillLevel ?? 0 ) ) / countFillLevel : 0;
+                        combination.FillLevel = pickedCount > 0 ? ( pickedItems.Sum( x => x.FillLevel ?? 0 ) ) / pickedCount : 0;
 
                         var containerTypeMaterialCombination = RouteJob.ContainerTypeMaterialCombinations.FirstOrDefault( cm => cm.ContainerTypeMaterialCombinationId == combination.ContainerTypeMaterialCombinationId );
 
@@ -284,15 +284,15 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.RouteJob
             // nothing and saves nothing.
             if ( RouteJob.ContainerTypeMaterialCombinations.Any( e => e.ContainerTypeMaterialCombinationId.Equals( containerJobCombinationId ) ) )
             {
-                var combination = RouteJob.ContainerTypeMaterialCombinations.Where( e => e.ContainerTypeMaterialCombinationId.Equals( containerJobCombinationId ) );
+                var combinations = RouteJob.ContainerTypeMaterialCombinations.Where( e => e.ContainerTypeMaterialCombinationId.Equals( containerJobCombinationId ) );
                 
-                foreach( var c in combination)
+                foreach( var combination in combinations)
                 {
                     // A null quantity, not 0, marks the combination as not collected. It then
                     // drops out of the actual list on the next refresh.
-                    c.ActualQuantity = null;
+                    combination.ActualQuantity = null;
 
-                    var item = RouteJob.ExpectedScannedItems.FirstOrDefault( ex => ex.Id.Equals( c.ContainerTypeMaterialCombinationId )
+                    var item = RouteJob.ExpectedScannedItems.FirstOrDefault( ex => ex.Id.Equals( combination.ContainerTypeMaterialCombinationId )
                                                                                          && ex.ItemType.Equals( ScannedItemType.ContainerTypeMaterialCombination ) );
                     if ( item != null )
                         item.IsAdded = false;
