@@ -346,8 +346,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.RouteJob
             // descriptions, container type or material.
             if ( RouteJob.ContainerTypeMaterialCombinations.Any( e => e.ContainerTypeMaterialCombinationId.Equals( containerJobCombination.ContainerTypeMaterialCombinationId ) ) )
             {
-                var combination = RouteJob.ContainerTypeMaterialCombinations.Where( e => e.ContainerTypeMaterialCombinationId.Equals( containerJobCombination.ContainerTypeMaterialCombinationId ) );
-                foreach ( var expectedCombination in combination )
+                var combinations = RouteJob.ContainerTypeMaterialCombinations.Where( e => e.ContainerTypeMaterialCombinationId.Equals( containerJobCombination.ContainerTypeMaterialCombinationId ) );
+                foreach ( var expectedCombination in combinations )
                 {
                     expectedCombination.ActualQuantity = containerJobCombination.ActualQuantity;
 
@@ -458,8 +458,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.RouteJob
         {
             if ( RouteJob.ContainerTypeMaterialUncollectedCombinations.Any( e => e.ContainerTypeMaterialCombinationId.Equals( containerJobCombination.ContainerTypeMaterialCombinationId ) ) )
             {
-                var combination = RouteJob.ContainerTypeMaterialUncollectedCombinations.Where( e => e.ContainerTypeMaterialCombinationId.Equals( containerJobCombination.ContainerTypeMaterialCombinationId ) );
-                foreach ( var expectedCombination in combination )
+                var combinations = RouteJob.ContainerTypeMaterialUncollectedCombinations.Where( e => e.ContainerTypeMaterialCombinationId.Equals( containerJobCombination.ContainerTypeMaterialCombinationId ) );
+                foreach ( var expectedCombination in combinations )
                 {
                     expectedCombination.ActualQuantity = containerJobCombination.ActualQuantity;
 
@@ -515,8 +515,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.RouteJob
         {
             if ( RouteJob.ContainerTypeMaterialDeliveryCombinations.Any( e => e.ContainerTypeMaterialCombinationId.Equals( containerJobCombination.ContainerTypeMaterialCombinationId ) ) )
             {
-                var combination = RouteJob.ContainerTypeMaterialDeliveryCombinations.Where( e => e.ContainerTypeMaterialCombinationId.Equals( containerJobCombination.ContainerTypeMaterialCombinationId ) );
-                foreach ( var expectedCombination in combination )
+                var combinations = RouteJob.ContainerTypeMaterialDeliveryCombinations.Where( e => e.ContainerTypeMaterialCombinationId.Equals( containerJobCombination.ContainerTypeMaterialCombinationId ) );
+                foreach ( var expectedCombination in combinations )
                 {
                     expectedCombination.ActualQuantity = containerJobCombination.ActualQuantity;
 
