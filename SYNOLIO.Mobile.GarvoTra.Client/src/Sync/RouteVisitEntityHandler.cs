@@ -185,17 +185,17 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Sync
                         {
                             if (entity.ActualQuantity > 0 || entity.NonBillableLiftEvents > 0)
                             {
-                                var filterdLifts = lifts?.Where(lift => lift.RouteVisitId == entity.RouteVisitId).ToList();
-                                if (filterdLifts != null && filterdLifts.Any())
+                                var filteredLifts = lifts?.Where(lift => lift.RouteVisitId == entity.RouteVisitId).ToList();
+                                if (filteredLifts != null && filteredLifts.Any())
                                 {
-                                    filterdLifts.ForEach(filterdLift =>
+                                    filteredLifts.ForEach(filteredLift =>
                                     {
                                         // Each lift event is deleted locally only after its post
                                         // completes, so a failed post leaves it in place to be
                                         // sent again.
-                                        Broadcast(new PostEntityMessage<LiftEventEntity>(filterdLift, () =>
+                                        Broadcast(new PostEntityMessage<LiftEventEntity>(filteredLift, () =>
                                         {
-                                            Broadcast(new DeleteEntityMessage<LiftEventEntity>(filterdLift, null,false));
+                                            Broadcast(new DeleteEntityMessage<LiftEventEntity>(filteredLift, null,false));
                                         }
                                         ));
                                     });

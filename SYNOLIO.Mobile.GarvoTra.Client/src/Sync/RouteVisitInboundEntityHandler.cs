@@ -76,67 +76,67 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Sync
                             // Items are matched by RouteVisitId only. When stored items share an
                             // id, the first one wins. New items with no stored match keep all
                             // server values.
-                            var matchedExisitingItem = existingRouteItems.FirstOrDefault(rv => rv.RouteVisitId == newItem.RouteVisitId);
+                            var matchedExistingItem = existingRouteItems.FirstOrDefault(rv => rv.RouteVisitId == newItem.RouteVisitId);
 
-                            if (matchedExisitingItem != null)
+                            if (matchedExistingItem != null)
                             {
                                 // A stop that can no longer be worked keeps the site, address,
                                 // location and service data already on the device in place of the
                                 // server's. Actionable stops take these fields from the server.
                                 if (!newItem.IsActionable)
                                 {
-                                    newItem.RouteVisitId = matchedExisitingItem.RouteVisitId;
-                                    newItem.RouteId = matchedExisitingItem.RouteId;
-                                    newItem.Position = matchedExisitingItem.Position;
+                                    newItem.RouteVisitId = matchedExistingItem.RouteVisitId;
+                                    newItem.RouteId = matchedExistingItem.RouteId;
+                                    newItem.Position = matchedExistingItem.Position;
 
                                     // Location
-                                    newItem.Latitude = matchedExisitingItem.Latitude;
-                                    newItem.Longitude = matchedExisitingItem.Longitude;
+                                    newItem.Latitude = matchedExistingItem.Latitude;
+                                    newItem.Longitude = matchedExistingItem.Longitude;
 
                                     // CustomerSite
-                                    newItem.CustomerSiteId = matchedExisitingItem.CustomerSiteId;
-                                    newItem.CustomerName = matchedExisitingItem.CustomerName;
-                                    newItem.CustomerSiteName = matchedExisitingItem.CustomerSiteName;
-                                    newItem.AddressLine1 = matchedExisitingItem.AddressLine1;
-                                    newItem.AddressLine2 = matchedExisitingItem.AddressLine2;
-                                    newItem.AddressLine3 = matchedExisitingItem.AddressLine3;
-                                    newItem.AddressLine4 = matchedExisitingItem.AddressLine4;
-                                    newItem.AddressLine5 = matchedExisitingItem.AddressLine5;
-                                    newItem.AddressLine6 = matchedExisitingItem.AddressLine6;
-                                    newItem.PostCode = matchedExisitingItem.PostCode;
-                                    newItem.ContactName = matchedExisitingItem.ContactName;
-                                    newItem.ContactPhone = matchedExisitingItem.ContactPhone;
-                                    newItem.ContainerTypeId = matchedExisitingItem.ContainerTypeId;
-                                    newItem.IsContainerBased = matchedExisitingItem.IsContainerBased;
-                                    newItem.IsCallout = matchedExisitingItem.IsCallout;
+                                    newItem.CustomerSiteId = matchedExistingItem.CustomerSiteId;
+                                    newItem.CustomerName = matchedExistingItem.CustomerName;
+                                    newItem.CustomerSiteName = matchedExistingItem.CustomerSiteName;
+                                    newItem.AddressLine1 = matchedExistingItem.AddressLine1;
+                                    newItem.AddressLine2 = matchedExistingItem.AddressLine2;
+                                    newItem.AddressLine3 = matchedExistingItem.AddressLine3;
+                                    newItem.AddressLine4 = matchedExistingItem.AddressLine4;
+                                    newItem.AddressLine5 = matchedExistingItem.AddressLine5;
+                                    newItem.AddressLine6 = matchedExistingItem.AddressLine6;
+                                    newItem.PostCode = matchedExistingItem.PostCode;
+                                    newItem.ContactName = matchedExistingItem.ContactName;
+                                    newItem.ContactPhone = matchedExistingItem.ContactPhone;
+                                    newItem.ContainerTypeId = matchedExistingItem.ContainerTypeId;
+                                    newItem.IsContainerBased = matchedExistingItem.IsContainerBased;
+                                    newItem.IsCallout = matchedExistingItem.IsCallout;
                                     newItem.IsCalloutAccepted = false;
 
                                     // PlannedQuantity
-                                    newItem.PlannedQuantity = matchedExisitingItem.PlannedQuantity;
+                                    newItem.PlannedQuantity = matchedExistingItem.PlannedQuantity;
 
                                     // ContainerType
-                                    newItem.ContainerTypeDescription = matchedExisitingItem.ContainerTypeDescription;
+                                    newItem.ContainerTypeDescription = matchedExistingItem.ContainerTypeDescription;
 
                                     // Material
-                                    newItem.MaterialDescription = matchedExisitingItem.MaterialDescription;
+                                    newItem.MaterialDescription = matchedExistingItem.MaterialDescription;
 
                                     // Service
-                                    newItem.ServiceId = matchedExisitingItem.ServiceId;
+                                    newItem.ServiceId = matchedExistingItem.ServiceId;
                                 }
 
                                 // From here on, device-recorded fields are copied for every
                                 // matched item, actionable or not, so driver work is never
                                 // overwritten by a download.
-                                newItem.AccessTimes = matchedExisitingItem.AccessTimes;
-                                newItem.DriverNotes = matchedExisitingItem.DriverNotes;
-                                newItem.DriverFeedback = matchedExisitingItem.DriverFeedback;
-                                newItem.IsCalloutAccepted = matchedExisitingItem.IsCalloutAccepted;
-                                newItem.IsComplete = matchedExisitingItem.IsComplete;
-                                newItem.IsUnservicedOnComplete = matchedExisitingItem.IsUnservicedOnComplete;
+                                newItem.AccessTimes = matchedExistingItem.AccessTimes;
+                                newItem.DriverNotes = matchedExistingItem.DriverNotes;
+                                newItem.DriverFeedback = matchedExistingItem.DriverFeedback;
+                                newItem.IsCalloutAccepted = matchedExistingItem.IsCalloutAccepted;
+                                newItem.IsComplete = matchedExistingItem.IsComplete;
+                                newItem.IsUnservicedOnComplete = matchedExistingItem.IsUnservicedOnComplete;
 
                                 // The stored reject reason always wins. A differing server value
                                 // is only logged, never applied.
-                                var retainedRejectReasonId = matchedExisitingItem.RejectReasonId;
+                                var retainedRejectReasonId = matchedExistingItem.RejectReasonId;
                                 if (retainedRejectReasonId != newItem.RejectReasonId)
                                 {
                                     this.Broadcast(new NotificationMessage($"Invalid RejectReasonId, RouteVisitId {newItem.RouteVisitId}, Status: {newItem.SendStatus}, NewRejectReasonId: {newItem.RejectReasonId}, OldRejectReasonId: {retainedRejectReasonId}", null));
@@ -145,25 +145,25 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Sync
                                 // that was discarded.
                                 newItem.RejectReasonId = retainedRejectReasonId;
 
-                                newItem.CompletedTimestamp = matchedExisitingItem.CompletedTimestamp;
-                                newItem.ActionedInformation = matchedExisitingItem.ActionedInformation;
-                                newItem.RouteVisitActionSource = matchedExisitingItem.RouteVisitActionSource;
-                                newItem.RejectReasonDescription = matchedExisitingItem.RejectReasonDescription;
-                                newItem.QueuedByDriverTimestamp = matchedExisitingItem.QueuedByDriverTimestamp;
-                                newItem.MatchedLiftEvents = matchedExisitingItem.MatchedLiftEvents;
-                                newItem.HasLiftEventsMatched = matchedExisitingItem.HasLiftEventsMatched;
-                                newItem.AssociatedContainerIds = matchedExisitingItem.AssociatedContainerIds;
-                                newItem.AssociatedContainers = matchedExisitingItem.AssociatedContainers;
-                                newItem.VehicleId = matchedExisitingItem.VehicleId;
-                                newItem.IsSignatureRequired = matchedExisitingItem.IsSignatureRequired;
+                                newItem.CompletedTimestamp = matchedExistingItem.CompletedTimestamp;
+                                newItem.ActionedInformation = matchedExistingItem.ActionedInformation;
+                                newItem.RouteVisitActionSource = matchedExistingItem.RouteVisitActionSource;
+                                newItem.RejectReasonDescription = matchedExistingItem.RejectReasonDescription;
+                                newItem.QueuedByDriverTimestamp = matchedExistingItem.QueuedByDriverTimestamp;
+                                newItem.MatchedLiftEvents = matchedExistingItem.MatchedLiftEvents;
+                                newItem.HasLiftEventsMatched = matchedExistingItem.HasLiftEventsMatched;
+                                newItem.AssociatedContainerIds = matchedExistingItem.AssociatedContainerIds;
+                                newItem.AssociatedContainers = matchedExistingItem.AssociatedContainers;
+                                newItem.VehicleId = matchedExistingItem.VehicleId;
+                                newItem.IsSignatureRequired = matchedExistingItem.IsSignatureRequired;
 
                                 // GPSMatching
-                                newItem.DistanceToNeighbour = matchedExisitingItem.DistanceToNeighbour;
-                                newItem.GPSMatchingRange = matchedExisitingItem.GPSMatchingRange;
-                                newItem.GPSMatchingRangeStatus = matchedExisitingItem.GPSMatchingRangeStatus;
+                                newItem.DistanceToNeighbour = matchedExistingItem.DistanceToNeighbour;
+                                newItem.GPSMatchingRange = matchedExistingItem.GPSMatchingRange;
+                                newItem.GPSMatchingRangeStatus = matchedExistingItem.GPSMatchingRangeStatus;
 
                                 // Signature
-                                newItem.Signature = matchedExisitingItem.Signature;
+                                newItem.Signature = matchedExistingItem.Signature;
                                 // This depends on QueuedByDriverTimestamp having just been copied
                                 // from the stored item, so it must stay after that assignment. Any
                                 // driver-queued stop is marked as resent after completion.
@@ -171,12 +171,12 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Sync
 
                                 // Every matched item is logged, including whether the stored item
                                 // had a signature captured or required.
-                                this.Broadcast(new NotificationMessage($"#DriverActivity item updated, RouteVisitId: {matchedExisitingItem.RouteVisitId}",
+                                this.Broadcast(new NotificationMessage($"#DriverActivity item updated, RouteVisitId: {matchedExistingItem.RouteVisitId}",
                                     new Dictionary<string, string>
                                     {
-                                        { "HasSignautre", matchedExisitingItem.IsSignatureCaptured.ToString() },
-                                        { "IsSignatureRequired", matchedExisitingItem.IsSignatureRequired.ToString() },
-                                        { "EntityId", matchedExisitingItem.GetId().ToString() },
+                                        { "HasSignautre", matchedExistingItem.IsSignatureCaptured.ToString() },
+                                        { "IsSignatureRequired", matchedExistingItem.IsSignatureRequired.ToString() },
+                                        { "EntityId", matchedExistingItem.GetId().ToString() },
                                         { "EntityType", typeof(RouteVisitEntity).Name }
                                     }));
                             }

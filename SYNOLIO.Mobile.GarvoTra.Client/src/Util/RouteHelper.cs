@@ -284,12 +284,12 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Util
                     {
                     // Find all iPad accepted lift events with a RouteVisitId.
                     // These are the lift events currently awaiting route visits to be posted.
-                    var unsendLiftEvents = mobileEntityManager.GetAll<LiftEventEntity>(EntityQueue.Active);
+                    var unsentLiftEvents = mobileEntityManager.GetAll<LiftEventEntity>(EntityQueue.Active);
                     // Only lift events in the Active queue that still carry a RouteVisitId are
                     // candidates; the null branch in the Select never runs because of the Where
                     // before it, and Distinct keeps each visit id once for the Contains lookups
                     // below.
-                    var routeVisitIds = unsendLiftEvents.Where(p => p.RouteVisitId != null).Select(p => p.RouteVisitId == null ? 0 : (int)p.RouteVisitId).Distinct().ToList();
+                    var routeVisitIds = unsentLiftEvents.Where(p => p.RouteVisitId != null).Select(p => p.RouteVisitId == null ? 0 : (int)p.RouteVisitId).Distinct().ToList();
 
                     if (routeVisitIds.Count > 0)
                         {
@@ -298,7 +298,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Util
                         // IsComplete; events whose visit has not been sent or completed stay held
                         // back for a later call.
                         foreach (var liftEvent in routeVisits.Where(p => routeVisitIds.Contains(p.RouteVisitId) && p.IsComplete)
-                                                                            .SelectMany(p => unsendLiftEvents.Where(l => l.RouteVisitId == p.RouteVisitId)))
+                                                                            .SelectMany(p => unsentLiftEvents.Where(l => l.RouteVisitId == p.RouteVisitId)))
                             {
                             // Post the lift event
                             broadcaster.BroadcastMessage(new PostEntityMessage<LiftEventEntity>(liftEvent, () =>

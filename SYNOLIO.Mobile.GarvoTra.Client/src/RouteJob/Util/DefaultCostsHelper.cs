@@ -13,7 +13,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.RouteJob.Util
         /// </summary>
         /// <param name="routeJob">Route Job entity</param>
         /// <param name="charges">Collection line charges</param>
-        /// <param name="consumables">Collecion of consumable items</param>       
+        /// <param name="consumables">Collection of consumable items</param>       
         public List<ChargeBreakdownEntity> CalculateCosts(RouteJobEntity routeJob, List<RouteJobCharge> charges, List<RouteJobConsumable> consumables)
         {
             // Always returns null, so the "ELEMOS" and "Default" paths announce a total of 0 and

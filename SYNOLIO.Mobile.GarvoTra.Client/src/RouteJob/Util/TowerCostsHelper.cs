@@ -18,7 +18,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.RouteJob.Util
         /// </summary>
         /// <param name="routeJob">Route Job entity</param>
         /// <param name="charges">Collection line charges</param>
-        /// <param name="consumables">Collecion of consumable items</param>
+        /// <param name="consumables">Collection of consumable items</param>
         public List<ChargeBreakdownEntity> CalculateCosts(RouteJobEntity routeJob, List<RouteJobCharge> charges, List<RouteJobConsumable> consumables)
         {
             // Null is returned when the job is missing, has no AdditionalInfo, does not allow
