@@ -41,7 +41,7 @@ public class RouteJobDropController : RouteJobController<IRouteJobDropView>
             viewType.DeliveredSerialNumberChanged += OnDeliveredSerialNumberChanged;
             // deliveredContainerNotesChanged changed
             viewType.DeliveredContainerNotesChanged += OnDeliveredContainerNotesChanged;
-            // deliveregContainerType changed
+            // deliveredContainerType changed
             viewType.DeliveredContainerTypeChanged += OnDeliveredContainerTypeChanged;
         }
 

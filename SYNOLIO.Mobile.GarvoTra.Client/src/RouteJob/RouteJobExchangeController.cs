@@ -39,7 +39,7 @@ public class RouteJobExchangeController : RouteJobController<IRouteJobExchangeVi
             viewType.DeliveredSerialNumberChanged += OnDeliveredSerialNumberChanged;
             // deliveredContainerNotesChanged changed
             viewType.DeliveredContainerNotesChanged += OnDeliveredContainerNotesChanged;
-            // deliveregContainerType changedS
+            // deliveredContainerType changed
             viewType.DeliveredContainerTypeChanged += OnDeliveredContainerTypeChanged;
 
             // removedTag changed
