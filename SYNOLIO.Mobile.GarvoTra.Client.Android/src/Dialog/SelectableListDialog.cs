@@ -122,8 +122,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog
 
                 if (hideFilterTextView)
                 {
-                    global::Android.Widget.LinearLayout lilay = layout.FindViewById<global::Android.Widget.LinearLayout>(Resource.Id.lilayFilter);
-                    lilay.Visibility = global::Android.Views.ViewStates.Gone;
+                    global::Android.Widget.LinearLayout filterLayout = layout.FindViewById<global::Android.Widget.LinearLayout>(Resource.Id.lilayFilter);
+                    filterLayout.Visibility = global::Android.Views.ViewStates.Gone;
                 }
 
                 filterTextView.TextChanged += (s, e) =>
