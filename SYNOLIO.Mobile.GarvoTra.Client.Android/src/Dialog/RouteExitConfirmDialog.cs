@@ -92,9 +92,9 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog
                             .CommitAllowingStateLoss();
                     }
                 }
-                catch (Exception ex1)
+                catch (Exception removeException)
                 {
-                    (this.Activity as CollectionRouteView)?.Broadcast(new NotificationMessage(ex1, "Close"));
+                    (this.Activity as CollectionRouteView)?.Broadcast(new NotificationMessage(removeException, "Close"));
                 }
             }
         }
