@@ -42,13 +42,13 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Collection.Adapter
 
 		public override void OnBindViewHolder(RecyclerView.ViewHolder holder, int position)
 		{
-			var h = holder as PointOfInterestViewHolder;
-			var data = pointsOfInterest[position];
+			var viewHolder = holder as PointOfInterestViewHolder;
+			var pointOfInterest = pointsOfInterest[position];
 
-			h.Name.Text = data.Description;
+			viewHolder.Name.Text = pointOfInterest.Description;
 			// Distance is shown as stored with a "km" suffix; no rounding or unit conversion is
 			// done.
-			h.Distance.Text = $"{data.DistanceFromPosition} km";
+			viewHolder.Distance.Text = $"{pointOfInterest.DistanceFromPosition} km";
 		}
 
 		public override RecyclerView.ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType)
