@@ -41,7 +41,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Collection.Route
         {
             // Group ordering applies only when at least one route group is a trip; otherwise
             // pending keeps input order.
-            if (workItems.Exists(w => w is RouteGroupEntity a && RouteItemHelper.IsTrip(a)))
+            if (workItems.Exists(w => w is RouteGroupEntity routeGroup && RouteItemHelper.IsTrip(routeGroup)))
             {
                 pendingWorkItems = Order(pendingWorkItems);
             }
@@ -60,8 +60,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Collection.Route
                     .Select(item => new
                     {
                         Entity = item,
-                        Id = item is RouteGroupEntity route
-                            ? (int?)route.RouteGroupId                     // Use RouteGroupId for grouping
+                        Id = item is RouteGroupEntity routeGroup
+                            ? (int?)routeGroup.RouteGroupId                // Use RouteGroupId for grouping
                             : GetWorkItemId(item),                  // Use WorkItemId for non-route groups
                     })
                     .GroupBy(item => item.Id)                              // Step 2: Group by the appropriate ID
@@ -75,7 +75,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Collection.Route
 
             // Route items join their group's bucket; a route item with no group gets a null key
             // and lands in the first bucket.
-            static int? GetWorkItemId(IWorkItemEntity item) => item is IRouteItemEntity route ? route.RouteGroupId : item.WorkItemId;
+            static int? GetWorkItemId(IWorkItemEntity item) => item is IRouteItemEntity routeItem ? routeItem.RouteGroupId : item.WorkItemId;
         }
 
         private static void SetWorkItemsForIndividualTabs(
