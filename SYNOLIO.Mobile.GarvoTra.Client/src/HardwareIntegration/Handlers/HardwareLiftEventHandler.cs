@@ -69,7 +69,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.HardwareIntegration.Handlers
                 // id are taken.
                 if (!System.Enum.GetValues(typeof(ErrorDescription)).OfType<ErrorDescription>().Select(s => (int)s).ToList().Contains(incomingLift.WeighingErrorCode))
                 {
-                    incomingLift.WeighingErrorCode = 10;
+                    incomingLift.WeighingErrorCode = (short)ErrorDescription.Undefined;
                 }
 
                 hardwareLiftEvent.ProblemText = ((ErrorDescription)incomingLift.WeighingErrorCode).ToString();
