@@ -151,13 +151,13 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Sync
                     //For processes with a manifest should we transfer the labels and dispose of any orphaned labels before disposing of the resources
                     if (entity.IsManifestRequired)
                     {
-                        //5. Transfer the manifest labels
+                        //Transfer the manifest labels
                         TransferLabels(entity);
 
                         //Broadcast a notification message
                         Broadcast(new NotificationMessage($"## Complete [Transferred Labels]: {entity.GetType().ToString()} with Id {entity.GetId().ToString()} at {DateTime.Now.ToString()}"));
 
-                        //6. Let of the orphaned labels
+                        //Let of the orphaned labels
                         DisposeOrphanedLabels(entity);
                     }
 
@@ -189,7 +189,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Sync
                     //Broadcast a notification message
                     Broadcast(new NotificationMessage($"## Complete [Transferred Pictures]: {entity.GetType().ToString()} with Id {entity.GetId().ToString()} at {DateTime.Now.ToString()}"));
 
-                    //6. Let of the orphaned labels
+                    //Let of the orphaned labels
                     if (entity.IsManifestRequired)
                     {
                         // Labels are only kept for jobs that need a manifest; other jobs have none
