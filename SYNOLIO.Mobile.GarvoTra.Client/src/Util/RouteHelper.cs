@@ -220,7 +220,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Util
                     // Save a completed travel time for the end of the route
                     var travelTime = new TravelTimeEntity
                                         {
-                                        OwnerType = 1,
+                                        OwnerType = (int)TimeRangeOwnerType.Route,
                                         OwnerId = route.RouteId,
                                         EndTimestamp = DateTime.Now,
                                         OffsetTicks = DateTimeOffset.Now.Offset.Ticks,
