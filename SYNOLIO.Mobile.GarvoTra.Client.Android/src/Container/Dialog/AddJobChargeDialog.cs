@@ -115,12 +115,12 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Container.Dialog
                 throw new System.ArgumentException("context must implement IAddJobChargeContext");
             }
 
-            var d = new AddJobChargeDialog();
+            var dialog = new AddJobChargeDialog();
 
-            d.Title = context.Resources.GetString(Resource.String.DialogTitleAddCharges);
-            d.SetData(entities);
+            dialog.Title = context.Resources.GetString(Resource.String.DialogTitleAddCharges);
+            dialog.SetData(entities);
 
-            return d;
+            return dialog;
         }
 
         public override void OnSaveInstanceState(Bundle outState)

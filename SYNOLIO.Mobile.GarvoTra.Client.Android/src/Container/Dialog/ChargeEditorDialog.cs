@@ -82,20 +82,20 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Container.Dialog
                 throw new System.ArgumentException("context must implement IEditJobChargeContext");
             }
 
-            var d = new ChargeEditorDialog();
+            var dialog = new ChargeEditorDialog();
 
-            d.Title = context.Resources.GetString(Resource.String.editchargescan);
+            dialog.Title = context.Resources.GetString(Resource.String.editchargescan);
 
-            d.JobChargeId = charge.JobChargeId;
-            d.Name = charge.Name;
-            d.UOM = charge.UOMName;
-            d.IsExpected = charge.IsExpected;
-            d.ExpectedQuantity = charge.ExpectedQuantity.ToString();
+            dialog.JobChargeId = charge.JobChargeId;
+            dialog.Name = charge.Name;
+            dialog.UOM = charge.UOMName;
+            dialog.IsExpected = charge.IsExpected;
+            dialog.ExpectedQuantity = charge.ExpectedQuantity.ToString();
             // When there is no actual quantity yet, the expected quantity is shown as the starting
             // value. For example, an expected 3 with no actual shows "3".
-            d.ActualQuantity = (charge.ActualQuantity.HasValue ? charge.ActualQuantity.Value.ToString(CultureInfo.GetCultureInfo("en-US")) : charge.ExpectedQuantity.ToString(CultureInfo.GetCultureInfo("en-US")));
+            dialog.ActualQuantity = (charge.ActualQuantity.HasValue ? charge.ActualQuantity.Value.ToString(CultureInfo.GetCultureInfo("en-US")) : charge.ExpectedQuantity.ToString(CultureInfo.GetCultureInfo("en-US")));
 
-            return d;
+            return dialog;
         }
 
         public override void OnSaveInstanceState(Bundle outState)
