@@ -616,7 +616,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
         /// </summary>
         public void ShowWarningDialog()
         {
-            StartWarningDialog startWarningDialog = StartWarningDialog.NewInstance((StartWarningDialog.IAgreeWarningMessageContext)this);
+            StartWarningDialog startWarningDialog = StartWarningDialog.NewInstance(this);
             startWarningDialog.Show(SupportFragmentManager, "StartWarningDialog");
         }
 
@@ -745,7 +745,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
             // The map is loaded asynchronously. isMapLoading blocks back navigation while the map
             // is visible, and it is cleared in OnMapLoaded, or in OnMapReady when there is no
             // connection.
-            mapFrag.GetMapAsync((IOnMapReadyCallback)this);
+            mapFrag.GetMapAsync(this);
             this.isMapLoading = true;
 
             // The sliding pane only exists in the tablet layout. When it is absent, the phone
@@ -781,7 +781,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
                 {
                     currentTab = instanceState.GetInt(nameof(currentTab));
                 }
-                _listFragment = (JobListFragment)FragmentManager.FindFragmentByTag<JobListFragment>(LIST_FRAGMENT_TAG);
+                _listFragment = FragmentManager.FindFragmentByTag<JobListFragment>(LIST_FRAGMENT_TAG);
             }
 
             // The handler is attached only when none exists, so a restored fragment does not get a
@@ -791,7 +791,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
                 _listFragment.CreateView += OnListPaneViewCreated;
             }
 
-            OnBackPressedDispatcher.AddCallback((global::AndroidX.Lifecycle.ILifecycleOwner)this, new BackPressedCallback(DoBack, true));
+            OnBackPressedDispatcher.AddCallback(this, new BackPressedCallback(DoBack, true));
         }
 
         /// <summary>
@@ -1104,11 +1104,11 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 
                     // The job id is stored under the pslQueuedJobRejectAction tag key on both the
                     // reject and move buttons. Unboxing it to int throws if the tag is missing.
-                    int routeToReject = (int)v.GetTag(Resource.Id.pslQueuedJobRejectAction);
+                    int pendingJobId = (int)v.GetTag(Resource.Id.pslQueuedJobRejectAction);
 
                     // This looks only in PendingJobs. A stale id that is no longer pending does
                     // nothing.
-                    var job = PendingJobs.FirstOrDefault(x => x.JobId == routeToReject);
+                    var job = PendingJobs.FirstOrDefault(x => x.JobId == pendingJobId);
 
                     if (job != null)
                     {
@@ -1127,9 +1127,9 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 
                 else if (v.Id == Resource.Id.ibtnQueuedJobMove)
                 {
-                    int routeToMoveToPending = (int)v.GetTag(Resource.Id.pslQueuedJobRejectAction);
+                    int queuedJobId = (int)v.GetTag(Resource.Id.pslQueuedJobRejectAction);
 
-                    var job = QueuedJobs.FirstOrDefault(x => x.JobId == routeToMoveToPending);
+                    var job = QueuedJobs.FirstOrDefault(x => x.JobId == queuedJobId);
 
                     if (job != null)
                     {
