@@ -204,16 +204,16 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 
             // The trip's stored material is only shown if it is in the new list; otherwise the
             // text is cleared.
-            if (TimedEvent is DisposalTripEntity timeEvent)
+            if (TimedEvent is DisposalTripEntity timedEvent)
             {
-                var material = this.materials.FirstOrDefault(m => m.MaterialId == timeEvent.MaterialId);
+                var material = this.materials.FirstOrDefault(m => m.MaterialId == timedEvent.MaterialId);
 
                 if (material != null)
                 {
                     selectedMaterialName = material.Description;
                     // Example: description "Glass" with waste flow number "WF1" shows "Glass -
                     // WF1"; with no number it shows "Glass".
-                    materialDescription = string.IsNullOrWhiteSpace(timeEvent.WasteFlowNumber) ? material.Description : material.Description + " - " + timeEvent.WasteFlowNumber;
+                    materialDescription = string.IsNullOrWhiteSpace(timedEvent.WasteFlowNumber) ? material.Description : material.Description + " - " + timedEvent.WasteFlowNumber;
                     RunOnUiThread(() => MaterialSelected?.Invoke(material));
                 }
             }
@@ -602,10 +602,10 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
             };
 
             // hide the external reference controls, since this is F22 set-up
-            var fr22ExternalReferenceText = FindViewById<Button>(Resource.Id.fr22_externalreference_button);
-            if (fr22ExternalReferenceText != null)
+            var fr22ExternalReferenceButton = FindViewById<Button>(Resource.Id.fr22_externalreference_button);
+            if (fr22ExternalReferenceButton != null)
             {
-                fr22ExternalReferenceText.Visibility = ViewStates.Gone;
+                fr22ExternalReferenceButton.Visibility = ViewStates.Gone;
             }
 
             #region Button Event Handlers

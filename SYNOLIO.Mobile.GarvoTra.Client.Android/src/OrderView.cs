@@ -236,9 +236,9 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
         {
             // Reads back the text written by ToLongDateString and parses it with the current
             // culture. Unparseable text gives null.
-            string val = FindViewById<TextView>(Resource.Id.view_order_process_from).Text;
+            string processFromText = FindViewById<TextView>(Resource.Id.view_order_process_from).Text;
             DateTime processFrom;
-            if (DateTime.TryParse(val, out processFrom))
+            if (DateTime.TryParse(processFromText, out processFrom))
             {
                 return processFrom;
             }

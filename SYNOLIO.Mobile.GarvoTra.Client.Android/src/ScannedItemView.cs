@@ -425,9 +425,9 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
         /// </summary>
         public void Vibrate()
         {
-            var v = (Vibrator)GetSystemService(Context.VibratorService);
+            var vibrator = (Vibrator)GetSystemService(Context.VibratorService);
             // Vibrates for 250 ms.
-            v.Vibrate(250);
+            vibrator.Vibrate(250);
         }
 
         /// <summary>
