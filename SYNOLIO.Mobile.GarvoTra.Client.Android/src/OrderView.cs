@@ -92,13 +92,13 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
                             Save(); 
                         }
                     });
-                    builder.SetNegativeButton(Resources.GetString(Resource.String.command_no), new EventHandler<DialogClickEventArgs>(delegate
+                    builder.SetNegativeButton(Resources.GetString(Resource.String.command_no), delegate
                     {
                         if (Cancel != null)
                         {
                             Cancel();
                         }
-                    }));
+                    });
                     builder.Create();
                     builder.Show();
                     break;

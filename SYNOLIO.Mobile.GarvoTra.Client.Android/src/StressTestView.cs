@@ -56,7 +56,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
         {
             // PublishResult can be called from the worker thread, so the list and the labels are
             // only touched on the UI thread.
-            RunOnUiThread(new Action(() =>
+            RunOnUiThread(() =>
             {
                 // The lock in GetResults covers only the handout of the list, not this Add, so
                 // adds rely on the UI thread for ordering.
@@ -80,7 +80,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
                 FindViewById<TextView>(Resource.Id.stresstestLblExceptions).Text = $"Exceptions: {failures}";
                 FindViewById<TextView>(Resource.Id.stresstestLblCallsMade).Text = $"Calls Made: {total}";
                 FindViewById<TextView>(Resource.Id.stresstestLblSuccesses).Text = $"Successful: {successes}";
-            }));
+            });
         }
 
         public void Finished()

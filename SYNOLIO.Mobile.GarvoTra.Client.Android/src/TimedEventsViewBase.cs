@@ -145,7 +145,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
             while (!isThreadKilled)
             {
                 // Views can only be changed on the UI thread, so each tick posts its work there.
-                RunOnUiThread(new Action(() =>
+                RunOnUiThread(() =>
                 {
                     if (TimedEvent != null && TimedEvent.StartTimestamp.HasValue)
                     {
@@ -160,7 +160,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
                         // stale.
                         ClearTimer();
                     }
-                }));
+                });
 
                 Thread.Sleep(1000);
             }

@@ -23,7 +23,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Fragments
         /// A new delegate is returned on each access, and each call of it adds more handlers to
         /// printedName.
         /// </summary>
-        public override Action RefreshSignatureNameAction => new Action(SetRefreshSignatureNameAction);
+        public override Action RefreshSignatureNameAction => SetRefreshSignatureNameAction;
 
         public override byte[] SavedSignature => DataContext?.RouteJob?.DriverSignature;
 
@@ -68,7 +68,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Fragments
             }
         }
 
-        public override Action SetReadOnlyModeRules => new Action(SetDriverRulesForReadOnly);
+        public override Action SetReadOnlyModeRules => SetDriverRulesForReadOnly;
 
         private void SetDriverRulesForReadOnly()
         {
