@@ -438,14 +438,14 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
             // Reads the menu without a null check, so this must only run after the options menu
             // exists.
             var tippingEventsMenu = menu.FindItem(Resource.Id.TippingEvents);
-            var resource = tippingEventsMenu.Icon;
+            var tippingEventsIcon = tippingEventsMenu.Icon;
 
             // The badge is set up only when the count is above zero. At zero, a badge that was
             // shown earlier is hidden.
             if (count > 0)
             {
                 // Create notification icon for TE Indicator:
-                ConfigureCustomMenuItem(tippingEventsMenu, (int?)Resource.Drawable.tets_notification_icon);
+                ConfigureCustomMenuItem(tippingEventsMenu, Resource.Drawable.tets_notification_icon);
 
                 // Set up the primary image for triggered event:
                 tippingEventsMenu.ActionView.FindViewById<ImageView>(Resource.Id.tetsImageView).SetColorFilter(Resources.GetColor(Resource.Color.disabled_icon));
@@ -470,20 +470,20 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 
             if (isEventTriggered)
             {
-                if (resource != null)
+                if (tippingEventsIcon != null)
                 {
                     // Mutate lets the tint change this icon without changing other users of the
                     // same drawable.
-                    resource.Mutate();
-                    resource.SetColorFilter(Resources.GetColor(Resource.Color.disabled_icon), PorterDuff.Mode.SrcAtop);
+                    tippingEventsIcon.Mutate();
+                    tippingEventsIcon.SetColorFilter(Resources.GetColor(Resource.Color.disabled_icon), PorterDuff.Mode.SrcAtop);
                 }
             }
             else
             {
-                if (resource != null)
+                if (tippingEventsIcon != null)
                 {
-                    resource.Mutate();
-                    resource.SetColorFilter(Resources.GetColor(Resource.Color.tips_color), PorterDuff.Mode.SrcAtop);
+                    tippingEventsIcon.Mutate();
+                    tippingEventsIcon.SetColorFilter(Resources.GetColor(Resource.Color.tips_color), PorterDuff.Mode.SrcAtop);
                 }
             }
 

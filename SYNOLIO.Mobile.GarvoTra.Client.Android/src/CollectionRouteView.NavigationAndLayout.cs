@@ -471,10 +471,10 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 
 				actionLayout = FindViewById<LinearLayout>(Resource.Id.collectionRoute_actionBar);
 
-				bool fragmentHardwareSummaryVisibency = ApplicationManager.Instance.IsHardwareServicesConfigured 
+				bool isHardwareSummaryVisible = ApplicationManager.Instance.IsHardwareServicesConfigured 
 					&& routeScreenConfiguration.CheckBoxHWServicesEnabled && ViewModel.Route.RouteSpecification == RouteSpecification.AllInOneFlow;
 
-				SetComponentVisibility(Resource.Id.fragment_hardwareInfo, fragmentHardwareSummaryVisibency);
+				SetComponentVisibility(Resource.Id.fragment_hardwareInfo, isHardwareSummaryVisible);
 
 				SetComponentVisibility(Resource.Id.messageTickerInfo, ViewStates.Gone);
 

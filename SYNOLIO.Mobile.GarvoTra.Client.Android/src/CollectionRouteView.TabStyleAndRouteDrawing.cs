@@ -341,21 +341,21 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
                             List<IWorkItemEntity> workItems = ViewModel.WorkItems.ToList();
                             foreach (var workItem in workItems.Where(x => x is IRouteItemEntity))
                             {
-                                var ri = workItem as IRouteItemEntity;
+                                var routeItem = workItem as IRouteItemEntity;
 
                                 // make sure we don't add queued items                    
-                                if (!ri.QueuedByDriverTimestamp.HasValue)
+                                if (!routeItem.QueuedByDriverTimestamp.HasValue)
                                 {
                                     //workItem is a route item and it is not a callout route item or a callout that has been accepted by the user
-                                    if (!ri.IsCallout || ri.IsCalloutAccepted)
+                                    if (!routeItem.IsCallout || routeItem.IsCalloutAccepted)
                                     {
                                         // Items without valid coordinates are skipped, so the
                                         // waypoint count can be lower than the number of eligible
                                         // items.
-                                        var rm = new RouteItemEntityMapMarker(ri, false);
-                                        if (ri.HasValidCoordinates)
+                                        var routeItemMarker = new RouteItemEntityMapMarker(routeItem, false);
+                                        if (routeItem.HasValidCoordinates)
                                         {
-                                            mapRoute.Waypoints.Add(rm);
+                                            mapRoute.Waypoints.Add(routeItemMarker);
                                         }
                                     }
                                 }
@@ -443,10 +443,10 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
                             case WorkItemType.TripBegin:
                             case WorkItemType.TripEnd:
 
-                                var route = FindMapMarkerById(ViewModel.SelectedWorkItem.WorkItemId, ViewModel.SelectedWorkItem.WorkItemType);
-                                if (route != null)
+                                var tripMarker = FindMapMarkerById(ViewModel.SelectedWorkItem.WorkItemId, ViewModel.SelectedWorkItem.WorkItemType);
+                                if (tripMarker != null)
                                 {
-                                    ZoomOnMap(route, false);
+                                    ZoomOnMap(tripMarker, false);
                                 }
                                 break;
                         }
