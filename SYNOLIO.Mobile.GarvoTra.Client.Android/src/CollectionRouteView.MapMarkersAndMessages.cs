@@ -460,20 +460,20 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 
                 if (disposalSite != null)
                 {
-                    DisposalSupplierSiteMapMarker m = new DisposalSupplierSiteMapMarker(disposalSite);
+                    DisposalSupplierSiteMapMarker disposalSiteMarker = new DisposalSupplierSiteMapMarker(disposalSite);
 
                     // Navigation is cleared only when the current two-point route ends at a
                     // disposal site; the id check compares the marker built from the site found by
                     // that same id.
                     if (navigateRoute?.Waypoints.Count == 2
                         && navigateRoute.Waypoints?.Last() is DisposalSupplierSiteMapMarker
-                        && m.GetId() == disposalSiteId)
+                        && disposalSiteMarker.GetId() == disposalSiteId)
                     {
                         ClearNavigateRoute();
                     }
 
                     if (IsMapReady())
-                        mapHelper.HideMarker(m);
+                        mapHelper.HideMarker(disposalSiteMarker);
                 }
             }
         }

@@ -74,7 +74,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
                             // This creates a second dialog from the builder that is never shown,
                             // so dismissing it has no visible effect. The shown dialog closes
                             // through the button press itself.
-                            AlertDialog d = confirmDialog.Create();
+                            AlertDialog createdDialog = confirmDialog.Create();
                             // The photo list may have changed while the dialog was open. The
                             // position is checked again so a stale index cannot go past the end;
                             // with 3 photos, only positions 0 to 2 pass.
@@ -82,18 +82,18 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
                             {
                                 this.DeletePhoto(photos[e.Position]);
                             }
-                            d.Dismiss();
+                            createdDialog.Dismiss();
                         });
                     });
 
                     confirmDialog.SetNegativeButton(Resource.String.no, (a, b) => { return; });
-                    AlertDialog c = confirmDialog.Create();
+                    AlertDialog dialog = confirmDialog.Create();
 
                     // A dialog that was just created is never showing yet, so this check always
                     // passes.
-                    if (!c.IsShowing)
+                    if (!dialog.IsShowing)
                     {
-                        c.Show();
+                        dialog.Show();
                     }
                 });
             }

@@ -148,9 +148,9 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 
             public static HelperDebuggingDialog NewInstance(Activity context)
             {
-                var df = new HelperDebuggingDialog();
+                var dialog = new HelperDebuggingDialog();
 
-                df.Title = "DEBUGGING HELPER MODE SETUP";
+                dialog.Title = "DEBUGGING HELPER MODE SETUP";
                 // Only a HelperLoginView can be passed, because the dialog reuses its ScanQrResult
                 // callback.
                 if (!(context is HelperLoginView))
@@ -159,8 +159,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
                 }
 
                 var loginCtx = (context as HelperLoginView);
-                df.Action = loginCtx.ScanQrResult;
-                return df;
+                dialog.Action = loginCtx.ScanQrResult;
+                return dialog;
             }
 
             public override global::Android.Views.View OnCreateContentView(global::Android.Views.LayoutInflater inflater, global::Android.Views.ViewGroup container, Bundle savedInstanceState)

@@ -100,16 +100,16 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 					{
 						// The loop walks the list without a null check, so setting this before
 						// SetSchedules has run would throw.
-						ScheduleEntity sc = null;
+						ScheduleEntity selectedSchedule = null;
 						foreach (var schedule in schedules)
 						{
 							if (schedule.ScheduleId == value) 
 							{
-								sc = schedule;
+								selectedSchedule = schedule;
 							}
 						}
-						if (sc != null)
-						    OpenSchedule(sc);
+						if (selectedSchedule != null)
+						    OpenSchedule(selectedSchedule);
                     }
                 }
 			}
