@@ -242,8 +242,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
         {
             for (var i = 0; i < containerTypes.Count; i++)
             {
-                var ct = containerTypes[i];
-                if (ct.ContainerTypeId == manifestLabel.ContainerTypeId)
+                var containerType = containerTypes[i];
+                if (containerType.ContainerTypeId == manifestLabel.ContainerTypeId)
                 {
                     var list = FindViewById<Spinner>(Resource.Id.container_type_spinner);
                     list.SetSelection(i);
@@ -260,8 +260,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
                 // SetManifestContainerTypes.
                 for (var i = 1; i < manifestContainerTypes.Count; i++) // set index start to 1 to skip the blank ManifestContainerTypeId
                 {
-                    var mct = manifestContainerTypes[i];
-                    if (mct.ManifestContainerTypeId == manifestLabel.ManifestContainerTypeId)
+                    var manifestContainerType = manifestContainerTypes[i];
+                    if (manifestContainerType.ManifestContainerTypeId == manifestLabel.ManifestContainerTypeId)
                     {
                         var list = FindViewById<Spinner>(Resource.Id.manifest_container_type_spinner);
                         list.SetSelection(i);
@@ -279,8 +279,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
                 // Its placeholder unit type could otherwise match a real label value.
                 for (var i = 1; i < unitsOfMeasure.Count; i++) // set index start to 1 to skip the blank UnitOfMeasure
                 {
-                    var UnitOfMeasure = unitsOfMeasure[i];
-                    if (UnitOfMeasure.UnitOfMeasure == manifestLabel.UnitOfMeasurement.UnitOfMeasure)
+                    var unitOfMeasure = unitsOfMeasure[i];
+                    if (unitOfMeasure.UnitOfMeasure == manifestLabel.UnitOfMeasurement.UnitOfMeasure)
                     {
                         var list = FindViewById<Spinner>(Resource.Id.unit_of_measure);
                         list.SetSelection(i);
@@ -310,9 +310,9 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
         /// </summary>
         public void SetManifestContainerTypes(IList<ManifestContainerTypeEntity> manifestContainerTypes)
         {
-            var mct = new ManifestContainerTypeEntity();
-            mct.Code = string.Empty;
-            manifestContainerTypes.Insert(0, mct);
+            var blankManifestContainerType = new ManifestContainerTypeEntity();
+            blankManifestContainerType.Code = string.Empty;
+            manifestContainerTypes.Insert(0, blankManifestContainerType);
             this.manifestContainerTypes = manifestContainerTypes;
             var manifestContainerTypeCodes = this.manifestContainerTypes.Select(x => x.Code).ToList();
 
