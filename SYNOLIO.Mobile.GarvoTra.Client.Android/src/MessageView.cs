@@ -139,9 +139,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
             {
                 return MessagePriority.Low;
             }
-            MessagePriority priority = GetMessagePriorityFromPosition(selectedItemPosition);
-
-            return priority;
+            return GetMessagePriorityFromPosition(selectedItemPosition);
         }
 
         public void SetMessageContent(string message)

@@ -218,12 +218,12 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
       ApplicationManager.Instance.Broadcast(new PostEntityMessage<EventEntity>(eventEntity));
     }
 
-    private PictureEntity CreatePictureEntity(ImageFile pe)
+    private PictureEntity CreatePictureEntity(ImageFile imageFile)
     {
       var pictureEntity = new PictureEntity
       {
         Filename = $"{RouteItem.CustomerSiteName}{DateTime.Now.Ticks}",
-        ImageContent = pe.Content,
+        ImageContent = imageFile.Content,
         PictureType = PictureTypeEnum.EventPicture,
         OwnerId = RouteItem.WorkItemId,
         OwnerTypeName = RouteItem.GetType().Name
