@@ -107,7 +107,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
             var inflater = _context.GetSystemService(Context.LayoutInflaterService) as LayoutInflater;
             view = inflater.Inflate(Resource.Layout.WorkItemHistoryChildView, parent, false);
 
-            var WorkItemRecord = items[groupPosition];
+            var workItemRecord = items[groupPosition];
             // Job Request Button
             jobRequest = view.FindViewById<global::Android.Widget.ImageView>(Resource.Id.JobRequestImage);
             // The button stays hidden unless the job branch below qualifies it for a request.
@@ -115,51 +115,51 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 
             // A record with neither a visit nor a job has no details, so the layout is returned
             // with nothing filled in.
-            if (WorkItemRecord.RouteJob == null && WorkItemRecord.RouteVisit == null)
+            if (workItemRecord.RouteJob == null && workItemRecord.RouteVisit == null)
             {
                 return view;
             }
 
             // Visit-only record: the job section is hidden and the visit fields are filled in.
             // RouteVisit is non-null here because of the check above.
-            if (WorkItemRecord.RouteJob == null)
+            if (workItemRecord.RouteJob == null)
             {
                 var jobDetails = view.FindViewById<LinearLayout>(Resource.Id.jobDetails);
                 jobDetails.Visibility = ViewStates.Gone;
 
                 var customerSiteNameText = view.FindViewById<TextView>(Resource.Id.customer_name);
-                customerSiteNameText.Text = WorkItemRecord.CustomerSiteName;
+                customerSiteNameText.Text = workItemRecord.CustomerSiteName;
 
                 var addressText = view.FindViewById<TextView>(Resource.Id.address);
-                addressText.Text = WorkItemRecord.Address;
+                addressText.Text = workItemRecord.Address;
 
                 var timeCompletedText = view.FindViewById<TextView>(Resource.Id.time_completed);
-                timeCompletedText.Text = WorkItemRecord.Timestamp.ToString();
+                timeCompletedText.Text = workItemRecord.Timestamp.ToString();
 
                 var actionDescription = view.FindViewById<TextView>(Resource.Id.action);
-                actionDescription.Text = WorkItemRecord.RouteVisit.ActionDescription;
+                actionDescription.Text = workItemRecord.RouteVisit.ActionDescription;
 
                 var containerTypeDescription =
                     view.FindViewById<TextView>(Resource.Id.containerType);
-                containerTypeDescription.Text = WorkItemRecord.RouteVisit.ContainerTypeDescription;
+                containerTypeDescription.Text = workItemRecord.RouteVisit.ContainerTypeDescription;
 
                 var materialDescription = view.FindViewById<TextView>(Resource.Id.material);
-                materialDescription.Text = WorkItemRecord.RouteVisit.MaterialDescription;
+                materialDescription.Text = workItemRecord.RouteVisit.MaterialDescription;
 
                 // The reject reason is shown in the view whose id is timeCompleted, and the
                 // quantity below in the one whose id is stops.
                 var rejectReasonDescription =
                     view.FindViewById<TextView>(Resource.Id.timeCompleted);
-                rejectReasonDescription.Text = WorkItemRecord.RouteVisit.RejectReasonDescription;
+                rejectReasonDescription.Text = workItemRecord.RouteVisit.RejectReasonDescription;
 
                 var quantity = view.FindViewById<TextView>(Resource.Id.stops);
-                quantity.Text = WorkItemRecord.RouteVisit.ActualQuantity.ToString();
+                quantity.Text = workItemRecord.RouteVisit.ActualQuantity.ToString();
 
                 var photoCount = view.FindViewById<TextView>(Resource.Id.photosCount);
-                photoCount.Text = WorkItemRecord.LinkedPhotos.ToString();
+                photoCount.Text = workItemRecord.LinkedPhotos.ToString();
 
                 var driverNotes = view.FindViewById<TextView>(Resource.Id.supervisor_notes);
-                driverNotes.Text = WorkItemRecord.RouteVisit.DriverNotes;
+                driverNotes.Text = workItemRecord.RouteVisit.DriverNotes;
             }
             else
             {
@@ -169,23 +169,23 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
                 visitDetails.Visibility = ViewStates.Gone;
 
                 var jobReference = view.FindViewById<TextView>(Resource.Id.jobReference);
-                jobReference.Text = WorkItemRecord.RouteJob.JobReference;
+                jobReference.Text = workItemRecord.RouteJob.JobReference;
 
                 var customerNameText = view.FindViewById<TextView>(Resource.Id.customerName);
-                customerNameText.Text = WorkItemRecord.CustomerSiteName;
+                customerNameText.Text = workItemRecord.CustomerSiteName;
 
                 var addressText = view.FindViewById<TextView>(Resource.Id.addressBlockOne);
-                addressText.Text = WorkItemRecord.Address;
+                addressText.Text = workItemRecord.Address;
 
                 var timeCompletedText = view.FindViewById<TextView>(Resource.Id.completedAt);
-                timeCompletedText.Text = WorkItemRecord.Timestamp.ToString();
+                timeCompletedText.Text = workItemRecord.Timestamp.ToString();
 
                 var serviceDescriptionText = view.FindViewById<TextView>(Resource.Id.serviceDescription);
-                serviceDescriptionText.Text = WorkItemRecord.RouteJob.ServiceDescription;
+                serviceDescriptionText.Text = workItemRecord.RouteJob.ServiceDescription;
 
                 // A request needs the feature enabled on the job and at least one container type
                 // to offer in the dialog.
-                if (WorkItemRecord.RouteJob.IsRequestJobEnabled && WorkItemRecord.RouteJob.ContainerTypes != null && WorkItemRecord.RouteJob.ContainerTypes.Count > 0)
+                if (workItemRecord.RouteJob.IsRequestJobEnabled && workItemRecord.RouteJob.ContainerTypes != null && workItemRecord.RouteJob.ContainerTypes.Count > 0)
                 {
                     // Show job request button
                     jobRequest.Visibility = ViewStates.Visible;
@@ -209,20 +209,20 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 
                         // The cast assumes the adapter was built with a WorkItemHistoryView
                         // activity; any other activity makes the cast throw at click time.
-                        var requestJobDialog = RequestJobDialog.NewInstance((WorkItemHistoryView)_context, WorkItemRecord.RouteJob.RouteJobId, WorkItemRecord.RouteJob.Details,
-                                    WorkItemRecord.RouteJob.AddressBlockOne, WorkItemRecord.RouteJob.MaterialDescription, WorkItemRecord.RouteJob.ContainerTypes);
+                        var requestJobDialog = RequestJobDialog.NewInstance((WorkItemHistoryView)_context, workItemRecord.RouteJob.RouteJobId, workItemRecord.RouteJob.Details,
+                                    workItemRecord.RouteJob.AddressBlockOne, workItemRecord.RouteJob.MaterialDescription, workItemRecord.RouteJob.ContainerTypes);
                         requestJobDialog.Show(((WorkItemHistoryView)_context).SupportFragmentManager, "RequestJobDialog");
                     };
                 }
                 var containerDescriptionText = view.FindViewById<TextView>(Resource.Id.containerDescription);
                 // Job types with no case here, such as Skip, leave the container description
                 // empty, because the view is always freshly inflated.
-                switch (WorkItemRecord.RouteJob.JobType)
+                switch (workItemRecord.RouteJob.JobType)
                 {
                     case JobType.Bulk:
                         {
                             var containerDescription =
-                                WorkItemRecord.RouteJob.GetContainerWorkItem(ContainerWorkEntity.ContainerWorkType
+                                workItemRecord.RouteJob.GetContainerWorkItem(ContainerWorkEntity.ContainerWorkType
                                     .Bulk)?.Description;
                             containerDescriptionText.Text = containerDescription;
                             break;
@@ -230,7 +230,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
                     case JobType.Collect:
                         {
                             var containerDescription =
-                                WorkItemRecord.RouteJob.GetContainerWorkItem(ContainerWorkEntity.ContainerWorkType
+                                workItemRecord.RouteJob.GetContainerWorkItem(ContainerWorkEntity.ContainerWorkType
                                     .Collect)?.Description;
                             containerDescriptionText.Text = containerDescription;
                             break;
@@ -238,7 +238,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
                     case JobType.Deliver:
                         {
                             var containerDescription =
-                                WorkItemRecord.RouteJob.GetContainerWorkItem(ContainerWorkEntity.ContainerWorkType
+                                workItemRecord.RouteJob.GetContainerWorkItem(ContainerWorkEntity.ContainerWorkType
                                     .Deliver)?.Description;
                             containerDescriptionText.Text = containerDescription;
                             break;
@@ -246,10 +246,10 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
                     case JobType.ExchangeIn:
                         {
                             var deliverContainerDescription =
-                                WorkItemRecord.RouteJob.GetContainerWorkItem(ContainerWorkEntity.ContainerWorkType
+                                workItemRecord.RouteJob.GetContainerWorkItem(ContainerWorkEntity.ContainerWorkType
                                     .Deliver)?.Description;
                             var collectContainerDescription =
-                                WorkItemRecord.RouteJob.GetContainerWorkItem(ContainerWorkEntity.ContainerWorkType
+                                workItemRecord.RouteJob.GetContainerWorkItem(ContainerWorkEntity.ContainerWorkType
                                     .Collect)?.Description;
                             // An exchange shows both containers, for example "8yd EX 6yd". If
                             // either description is missing, the text is left empty rather than
@@ -264,7 +264,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
                     case JobType.Tip:
                         {
                             var containerDescription =
-                                WorkItemRecord.RouteJob.GetContainerWorkItem(ContainerWorkEntity.ContainerWorkType
+                                workItemRecord.RouteJob.GetContainerWorkItem(ContainerWorkEntity.ContainerWorkType
                                     .Tip)?.Description;
                             containerDescriptionText.Text = containerDescription;
                             break;
@@ -272,28 +272,28 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
                 }
 
                 var materialDescriptionText = view.FindViewById<TextView>(Resource.Id.materialDescription);
-                materialDescriptionText.Text = WorkItemRecord.RouteJob.MaterialDescription;
+                materialDescriptionText.Text = workItemRecord.RouteJob.MaterialDescription;
 
                 var rejectReasonDescriptionText = view.FindViewById<TextView>(Resource.Id.rejectReasonDescription);
-                rejectReasonDescriptionText.Text = WorkItemRecord.RouteJob.RejectReasonDescription;
+                rejectReasonDescriptionText.Text = workItemRecord.RouteJob.RejectReasonDescription;
 
                 var photoCountText = view.FindViewById<TextView>(Resource.Id.photoCount);
-                photoCountText.Text = WorkItemRecord.LinkedPhotos.ToString();
+                photoCountText.Text = workItemRecord.LinkedPhotos.ToString();
 
                 var driverNotesText = view.FindViewById<TextView>(Resource.Id.driverNotes);
-                driverNotesText.Text = WorkItemRecord.RouteJob.DriverNotes;
+                driverNotesText.Text = workItemRecord.RouteJob.DriverNotes;
 
                 var ewcCodeText = view.FindViewById<TextView>(Resource.Id.ewcCode);
-                ewcCodeText.Text = WorkItemRecord.RouteJob.EWCCode;
+                ewcCodeText.Text = workItemRecord.RouteJob.EWCCode;
 
                 var actionDescriptionText = view.FindViewById<TextView>(Resource.Id.actionDescription);
-                actionDescriptionText.Text = WorkItemRecord.RouteJob.ActionDescription;
+                actionDescriptionText.Text = workItemRecord.RouteJob.ActionDescription;
 
                 // Disposals is dereferenced without a null check, so a job needs a non-null list,
                 // even if it is empty.
-                if (WorkItemRecord.RouteJob.Disposals.Count > 0)
+                if (workItemRecord.RouteJob.Disposals.Count > 0)
                 {
-                    foreach (var item in WorkItemRecord.RouteJob.Disposals)
+                    foreach (var item in workItemRecord.RouteJob.Disposals)
                     {
                         var inflator = LayoutInflater.From(_context);
                         // Each disposal row is inflated without a parent, then added to the
@@ -304,7 +304,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
                         // Rows are added only while the layout holds fewer children than there are
                         // disposals. With 3 disposals and an empty layout, all 3 are added. Any
                         // children the layout already has from its XML count toward the limit.
-                        if (completionLayout.ChildCount < WorkItemRecord.RouteJob.Disposals.Count)
+                        if (completionLayout.ChildCount < workItemRecord.RouteJob.Disposals.Count)
                         {
                             // There are more disposals than then number of widgets so add disposal to completion while
                             // there are missing widgets
