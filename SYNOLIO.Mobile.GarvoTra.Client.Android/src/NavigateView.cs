@@ -222,10 +222,10 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 
         private bool IsRouteCalculationRequired()
         {
-            TimeSpan time_span = DateTime.UtcNow - _lastRouteCalculation;
+            TimeSpan timeSinceLastCalculation = DateTime.UtcNow - _lastRouteCalculation;
             // _lastRouteCalculation starts at DateTime.MinValue, so the first check always passes.
             // Example: frequency 30, last redraw 31 s ago means recalculate.
-            return time_span.TotalSeconds >= GarvoTraConfigurationCollection.Instance.RouteCalculationUpdateFrequency;
+            return timeSinceLastCalculation.TotalSeconds >= GarvoTraConfigurationCollection.Instance.RouteCalculationUpdateFrequency;
         }
 
         private void OnMapLoaded()

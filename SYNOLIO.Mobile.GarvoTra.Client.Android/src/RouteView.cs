@@ -410,10 +410,10 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
         /// </summary>
         private bool IsCommuteRouteCalculationRequired()
         {
-            var oldTime = DateTime.UtcNow;
-            var result = (oldTime - _lastCommuteRouteCalculation).TotalSeconds;
+            var now = DateTime.UtcNow;
+            var secondsSinceLastCalculation = (now - _lastCommuteRouteCalculation).TotalSeconds;
 
-            return result >= GarvoTraConfigurationCollection.Instance.RouteCalculationUpdateFrequency;
+            return secondsSinceLastCalculation >= GarvoTraConfigurationCollection.Instance.RouteCalculationUpdateFrequency;
         }
 
         private void RefreshCamera(bool isAnimated)
