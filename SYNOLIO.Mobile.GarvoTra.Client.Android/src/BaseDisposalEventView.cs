@@ -1015,7 +1015,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
         /// menu must already exist. This reads menu items, so calling it before OnCreateOptionsMenu
         /// has run throws.
         /// </summary>
-        public void ModifyEBAIndicators(bool isTriggerd = false)
+        public void ModifyEBAIndicators(bool isTriggered = false)
         {
             var startDisposalItem = menu.FindItem(Resource.Id.menu_wastetransfer_eba_start_disposal);
             var startMeetingPointItem = menu.FindItem(Resource.Id.menu_wastetransfer_eba_start_meeting_point);

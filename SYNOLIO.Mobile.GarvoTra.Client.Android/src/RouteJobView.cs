@@ -354,9 +354,9 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
             dialog.Show(SupportFragmentManager, "EBADisposalEventDialog");
         }
 
-        public void ModifyEBAIndicators(bool isTriggerd = false)
+        public void ModifyEBAIndicators(bool isTriggered = false)
         {
-            ModifyEBAIndicatorAction?.Invoke(isTriggerd);
+            ModifyEBAIndicatorAction?.Invoke(isTriggered);
         }
 
         public void ConfirmOdometerValue(int odometerValue, bool isEndOdometer)

@@ -282,7 +282,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Dialog
 
 		public interface IEBADisposalEventDialogContext
 		{
-			void ModifyEBAIndicators(bool isTriggerd = false);
+			void ModifyEBAIndicators(bool isTriggered = false);
 
 		}
 	}
