@@ -217,11 +217,10 @@ namespace SYNOLIO.Mobile.Client.Persistance
                                       new SqliteParameter("@list_id", listId),
                                       new SqliteParameter("@fileTypeName_id", fileTypeName)) != fileNumberIds.Count)
                     {
-                        // These are the ids still present after the batch delete, not ids that
-                        // were absent.
-                        var nonexistantIds = GetItemsByIds(listId, fileTypeName, fileNumberIds);
-                        ApplicationManager.Instance.Broadcast(new NotificationMessage("#DownloadTrace: Failed to delete records: " + string.Join(", ", nonexistantIds)));
-                        foreach (var fileNumberId in nonexistantIds)
+                        // These are the ids still present after the batch delete.
+                        var stillPresentIds = GetItemsByIds(listId, fileTypeName, fileNumberIds);
+                        ApplicationManager.Instance.Broadcast(new NotificationMessage("#DownloadTrace: Failed to delete records: " + string.Join(", ", stillPresentIds)));
+                        foreach (var fileNumberId in stillPresentIds)
                         {
                             if (DeleteItem(listId, fileTypeName, fileNumberId))
                             {
@@ -371,8 +370,8 @@ namespace SYNOLIO.Mobile.Client.Persistance
             {
                 try
                 {
-                    if (item is IEncryptable nonSaveItem)
-                        nonSaveItem.Encrypt(storage.stringEncryptor);
+                    if (item is IEncryptable encryptable)
+                        encryptable.Encrypt(storage.stringEncryptor);
                     // Id 0 is rejected because 0 is the placeholder id in BulkExecuteNonQuery.
                     if (fileNumber == 0)
                         throw new Exception($"Entering a value 0 for entity {fileTypeName} is not allowed");
@@ -395,10 +394,10 @@ namespace SYNOLIO.Mobile.Client.Persistance
                     // to the notification before rethrowing.
                     if (ex.Message.ToLower().Contains("database disk image is malformed"))
                     {
-                        Dictionary<string, string> value = new Dictionary<string, string>();
-                        value.Add("Entity Type", fileTypeName);
-                        value.Add("Entity Content", JsonConvert.SerializeObject(item));
-                        ApplicationManager.Instance.Broadcast(new NotificationMessage(ex, exceptionData: value));
+                        Dictionary<string, string> exceptionData = new Dictionary<string, string>();
+                        exceptionData.Add("Entity Type", fileTypeName);
+                        exceptionData.Add("Entity Content", JsonConvert.SerializeObject(item));
+                        ApplicationManager.Instance.Broadcast(new NotificationMessage(ex, exceptionData: exceptionData));
                     }
                     throw ex;
                 }
@@ -412,9 +411,9 @@ namespace SYNOLIO.Mobile.Client.Persistance
             {
                 if (items.Count == 0) return;
                 if (items.FirstOrDefault()?.Item2 is IEncryptable)
-                    foreach (var nonSaveItem in items)
+                    foreach (var item in items)
                     {
-                        (nonSaveItem.Item2 as IEncryptable)?.Encrypt(storage.stringEncryptor);
+                        (item.Item2 as IEncryptable)?.Encrypt(storage.stringEncryptor);
                     }
                 InsertItems(listId, fileTypeName, items);
             }
@@ -450,7 +449,6 @@ namespace SYNOLIO.Mobile.Client.Persistance
             public bool CheckIfTableExists(string tablename)
             {
                 var result = ExecuteScalar(SQLiteUtils.CheckIfTableExistScript(tablename));
-                result.ToString();
                 bool.TryParse(result.ToString(), out bool exist);
                 return exist;
             }
@@ -538,7 +536,7 @@ namespace SYNOLIO.Mobile.Client.Persistance
                     });
             }
 
-            private int ExecuteNonQuery(string commandText, bool logErrorIfNoRowsAffectd = false, params SqliteParameter[] parameters)
+            private int ExecuteNonQuery(string commandText, bool logErrorIfNoRowsAffected = false, params SqliteParameter[] parameters)
             {
                 using (var cmd = this.storage.connection.CreateCommand())
                 {
@@ -549,7 +547,7 @@ namespace SYNOLIO.Mobile.Client.Persistance
                     // A list id of "nq" marks a statement where zero affected rows is expected, so
                     // nothing is logged for it.
                     var isManualStatement = parameters?.FirstOrDefault(p => p.ParameterName == "@list_id")?.Value as string == "nq";
-                    if (affectedRows == 0 && logErrorIfNoRowsAffectd && !isManualStatement)
+                    if (affectedRows == 0 && logErrorIfNoRowsAffected && !isManualStatement)
                     {
                         LogNoDataUpdateException(commandText, parameters);
                     }
