@@ -619,18 +619,18 @@ namespace SYNOLIO.Mobile.Client.HardwareIntegration
                         // redelivered.
                         if (e.ExportReference != this.lastTriggeredEvent.GetExportReference())
                         {
-                            var update = (IncomingTriggeredEvent)e;
+                            var incomingEvent = (IncomingTriggeredEvent)e;
                             var triggeredEvent = new HardwareTriggeredEventEntity()
                             {
                                 HardwareTriggeredEventId = 0,
-                                Timestamp = update.HardwareTriggeredEventTimestamp,
-                                AdditionalInfo = update.AdditionalInfo,
-                                ExportReference = update.ExportReference,
-                                IType = update.IType,
-                                Latitude = update.Latitude,
-                                Longitude = update.Longitude,
-                                GpsTimestamp = update.GpsTimestamp,
-                                EventType = update.EventType,
+                                Timestamp = incomingEvent.HardwareTriggeredEventTimestamp,
+                                AdditionalInfo = incomingEvent.AdditionalInfo,
+                                ExportReference = incomingEvent.ExportReference,
+                                IType = incomingEvent.IType,
+                                Latitude = incomingEvent.Latitude,
+                                Longitude = incomingEvent.Longitude,
+                                GpsTimestamp = incomingEvent.GpsTimestamp,
+                                EventType = incomingEvent.EventType,
                             };
                             this.HWServicesHardwareTriggeredEventReceived?.Invoke(sender, triggeredEvent);
                             this.lastTriggeredEvent.SaveExportReference(e.ExportReference);

@@ -98,7 +98,7 @@ namespace SYNOLIO.Mobile.Client.Sync.Offline
             // retried on the next pass.
             persistThread = new Thread(() =>
             {
-                int c = 0;
+                int failedSaveCount = 0;
                 while (true)
                 {
                     Thread.Sleep(DataChangedCheckInterval);
@@ -123,7 +123,7 @@ namespace SYNOLIO.Mobile.Client.Sync.Offline
                             try
                             {
                                 XDocument.Load(persistFilePath);
-                                c = 0;
+                                failedSaveCount = 0;
                             }
                             catch (Exception e)
                             {
@@ -135,7 +135,7 @@ namespace SYNOLIO.Mobile.Client.Sync.Offline
 
                                 // Counts consecutive failed saves. The fourth in a row throws on
                                 // this background thread. A good save resets the count to 0.
-                                if (++c > 3)
+                                if (++failedSaveCount > 3)
                                 {
                                     throw new InvalidDataException("Failed to persist XML data to " + persistFilePath, e);
                                 }
