@@ -488,7 +488,6 @@ namespace SYNOLIO.Mobile.Client
                 case SyncTypeEnum.Inbound:
                 case SyncTypeEnum.TwoWay:
                     var inboundEntityHandler = GetInboundEntityHandler<T>();
-                    var tempRequestParams = inboundRequestParameters;
                     if (persistRequestParams)
                     {
                         inboundEntityHandler.InboundRequestParameters = inboundRequestParameters;
@@ -501,8 +500,8 @@ namespace SYNOLIO.Mobile.Client
                     // value afterwards; that value is left stored even when persistRequestParams
                     // is false.
                     inboundEntityHandler.InboundRequestParameters = null;
-                    inboundEntityHandler.OnRequestToRequestInbound(this, new RequestInboundEventArgs(tempRequestParams, true));
-                    inboundEntityHandler.InboundRequestParameters = tempRequestParams;
+                    inboundEntityHandler.OnRequestToRequestInbound(this, new RequestInboundEventArgs(inboundRequestParameters, true));
+                    inboundEntityHandler.InboundRequestParameters = inboundRequestParameters;
                     break;
                 default:
                     throw new ArgumentException("Entity must have an Inbound Sync Type to SendImmediateInboundRequest!");
