@@ -273,12 +273,12 @@ namespace SYNOLIO.Mobile.Client.Log
         /// <param name="properties">The properties.</param>
         public static Dictionary<string, string> EnrichProperties(Dictionary<string, string> properties)
         {
-            var enrichedProperties = (properties?.Take(19).Select(p => (p.Key, DecreaseToMaxLenght(p.Value))).ToList() ?? new List<(string Key, string Value)>());
+            var enrichedProperties = (properties?.Take(19).Select(p => (p.Key, DecreaseToMaxLength(p.Value))).ToList() ?? new List<(string Key, string Value)>());
 
             return enrichedProperties.ToDictionary(p => p.Key, p => p.Item2);
         }
 
-        private static string DecreaseToMaxLenght(string value)
+        private static string DecreaseToMaxLength(string value)
         {
             try
             {
