@@ -200,23 +200,23 @@ namespace SYNOLIO.Mobile.Client.Sync.Handler
 
                 bool notify = false, isFullSync = false;
 
-                foreach (T obj in newObjs)
+                foreach (T entity in newObjs)
                 {
                     if (downloadQueue == null)
                     {
                         downloadQueue = new SynchronizedCollection<T>(new object());
                     }
 
-                    downloadQueue.Add(obj);
+                    downloadQueue.Add(entity);
                     // These flags are overwritten each pass, so only the last item decides whether
                     // the notify list is saved and whether the inbound queue is cleared, e.g.
                     // items marked full, full, incremental give no clear.
-                    notify = obj.NotifyOnArrival();
-                    isFullSync = obj.GetSyncType() == SyncTypeEnum.Full;
+                    notify = entity.NotifyOnArrival();
+                    isFullSync = entity.GetSyncType() == SyncTypeEnum.Full;
 
                     if (notify)
                     {
-                        NotifyQueue.Add(obj.GetId());
+                        NotifyQueue.Add(entity.GetId());
                     }
                 }
 
@@ -400,13 +400,13 @@ namespace SYNOLIO.Mobile.Client.Sync.Handler
         {
             // Lift event items are left out of the id-based removal, so a lift event with an id
             // already queued is added alongside it.
-            var entityClones = entities.Where(p => !(p is HardwareLiftEventEntity)).ToList();
+            var nonLiftEntities = entities.Where(p => !(p is HardwareLiftEventEntity)).ToList();
 
-            RemoveItemsFromInboundQueueById(entityClones);
+            RemoveItemsFromInboundQueueById(nonLiftEntities);
 
-            var existingInboundEntities = entities.Where(p => p.Persist()).ToList();
+            var persistedEntities = entities.Where(p => p.Persist()).ToList();
 
-            DataManager.SaveItems(InboundQueueIdentifier, existingInboundEntities);
+            DataManager.SaveItems(InboundQueueIdentifier, persistedEntities);
 
             foreach (var entity in entities)
             {
