@@ -113,7 +113,7 @@ namespace SYNOLIO.Mobile.Client.Sync
             ExceptionThrown?.Invoke(sender, e);
         }
 
-        private void OnLoadPersitentDataComplete(object sender, EventArgs e)
+        private void OnLoadPersistentDataComplete(object sender, EventArgs e)
         {
             LoadPersistentDataComplete?.Invoke(sender, e);
         }
@@ -415,15 +415,15 @@ namespace SYNOLIO.Mobile.Client.Sync
 
             // This converts minutes to milliseconds, so 15 gives 900000. The int arithmetic holds
             // for periods up to 35791 minutes.
-            int stopListCallPeriodinMilisecond = stopListCallPeriod * 60 * 1000;
-            TimeSpan nowTime = DateTime.Now - StopListSyncTime.Value;
-            int totalMillisec = (int)nowTime.TotalMilliseconds;
+            int stopListCallPeriodInMilliseconds = stopListCallPeriod * 60 * 1000;
+            TimeSpan timeSinceStopListSync = DateTime.Now - StopListSyncTime.Value;
+            int elapsedMilliseconds = (int)timeSinceStopListSync.TotalMilliseconds;
 
             // This is the time left until the period since the last stop-list sync ends. For
             // example, with 15 minutes and a last sync 10 minutes ago, it is 300000 ms, or 300
             // naps of 1000 ms. Once the period has passed, it is 0 and the method returns true
             // straight away.
-            int sleepTime = totalMillisec < stopListCallPeriodinMilisecond ? (int)(StopListSyncTime.Value.AddMilliseconds(stopListCallPeriodinMilisecond) - DateTime.Now).TotalMilliseconds : 0;
+            int sleepTime = elapsedMilliseconds < stopListCallPeriodInMilliseconds ? (int)(StopListSyncTime.Value.AddMilliseconds(stopListCallPeriodInMilliseconds) - DateTime.Now).TotalMilliseconds : 0;
 
             int sleeps = sleepTime / snoozePeriod;
 
