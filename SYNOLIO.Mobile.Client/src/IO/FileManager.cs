@@ -283,7 +283,7 @@ namespace SYNOLIO.Mobile.Client.IO
                         file.Initialise(template.OwnerTypeName, template.OwnerId, id, GetBytes(fileAbsolutePath, false));
 
                         // add file to our list of retrieved files
-                        retVal.Add((T)(object)file);
+                        retVal.Add((T)file);
                     }
                 }
 
@@ -359,7 +359,7 @@ namespace SYNOLIO.Mobile.Client.IO
 
         public T Save<T>(T template) where T : File, new()
         {
-            return (T)(object)Save((File)template);
+            return (T)Save((File)template);
         }
 
         public void Delete(File template)
@@ -435,7 +435,7 @@ namespace SYNOLIO.Mobile.Client.IO
         {
             try
             {
-                return GetFileDirectory((IFile)f);
+                return GetFileDirectory(f);
             }
             catch (DirectoryNotFoundException)
             {
