@@ -468,7 +468,7 @@ namespace SYNOLIO.Mobile.Client.Sync.Offline
 
         public void RefreshList<T>(string listId, IList<T> newItems)
         {
-            RefreshList(listId, typeof(T).Name, (System.Collections.IEnumerable)newItems);
+            RefreshList(listId, typeof(T).Name, newItems);
         }
 
         /// <summary>
