@@ -295,8 +295,8 @@ namespace SYNOLIO.Mobile.Client.RFID
                         // place. For example 0x12 (0001 0010) gives 0x84 (1000 0100).
                         for (int j = 0; j < 8; j++)
                         {
-                            Byte num = (Byte)Math.Pow(2, j);
-                            if ((num & val) == num)
+                            Byte bitMask = (Byte)Math.Pow(2, j);
+                            if ((bitMask & val) == bitMask)
                             {
 
                                 switch (j)
