@@ -186,10 +186,10 @@ namespace SYNOLIO.Mobile.Client.Android
 
             var notification = builder.Build();
 
-            NotificationManager nfm = AppContext.GetSystemService(Context.NotificationService) as NotificationManager;
+            NotificationManager notificationManager = AppContext.GetSystemService(Context.NotificationService) as NotificationManager;
             // A fixed id means a new outbound error replaces the previous notification instead of
             // adding another one.
-            nfm.Notify(ApplicationEntry_AppDataNewOutboundError_NotificationId, notification);
+            notificationManager.Notify(ApplicationEntry_AppDataNewOutboundError_NotificationId, notification);
         }
 
         /// <summary>

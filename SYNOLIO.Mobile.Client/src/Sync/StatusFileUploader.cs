@@ -51,12 +51,12 @@ namespace SYNOLIO.Mobile.Client.Sync
                             {
                                 var bytes = br.ReadBytes((int) tempFileInfo.Length);
 
-                                var mes = new MobileEntityService(configuration.ServerAddress,
+                                var mobileEntityService = new MobileEntityService(configuration.ServerAddress,
                                     ApplicationManager.Instance.GetConfiguration().EntityUploadTimeout < 1
                                         ? -1
                                         : ApplicationManager.Instance.GetConfiguration().EntityUploadTimeout);
 
-                                var response = mes.SaveStatusFile(ApplicationManager.Instance.DeviceName,
+                                var response = mobileEntityService.SaveStatusFile(ApplicationManager.Instance.DeviceName,
                                     ApplicationManager.Instance.ApplicationVersion,
                                     ApplicationManager.Instance.ApplicationName,
                                     bytes);

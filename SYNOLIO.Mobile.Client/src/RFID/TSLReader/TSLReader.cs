@@ -47,13 +47,13 @@ namespace SYNOLIO.Mobile.Client.RFID.TSLReader
 
                 if (startIdx >= 0)
                 {
-                    var tempEnd = dataString.IndexOf("OK:\r\n\r\n", startIdx);
+                    var terminatorIndex = dataString.IndexOf("OK:\r\n\r\n", startIdx);
 
-                    if (startIdx >= 0 && tempEnd >= 0)
+                    if (startIdx >= 0 && terminatorIndex >= 0)
                     {
                         // The extra 7 characters take in the whole "OK:\r\n\r\n" terminator. Any
                         // text after it is discarded when the buffer is reset.
-                        var dataToProcess = dataString.Substring(startIdx, tempEnd - startIdx + 7);
+                        var dataToProcess = dataString.Substring(startIdx, terminatorIndex - startIdx + 7);
                         ProcessData(dataToProcess);
                         incomingData = new StringBuilder();
                     }
@@ -73,11 +73,11 @@ namespace SYNOLIO.Mobile.Client.RFID.TSLReader
 
                 if (startOfTag >= 0)
                 {
-                    var tempIndex = data.IndexOf("\r\n", startOfTag);
+                    var lineEndIndex = data.IndexOf("\r\n", startOfTag);
                     // The tag text starts four characters after "EP:", past the colon and one
                     // separator character. A tag line with no "\r\n" after it makes the length
                     // negative and throws.
-                    var tag = data.Substring(startOfTag + 4, tempIndex - startOfTag - 4);
+                    var tag = data.Substring(startOfTag + 4, lineEndIndex - startOfTag - 4);
 
                     if (TagRead != null)
                     {
