@@ -246,7 +246,7 @@ namespace SYNOLIO.Mobile.Client.Sync.Offline
 
         public void RefreshList<T>(string listId, IList<T> newItems)
         {
-            RefreshList(listId, typeof(T).Name, (System.Collections.IEnumerable)newItems);
+            RefreshList(listId, typeof(T).Name, newItems);
         }
 
         public IList<T> GetList<T>(string listId, Type filenameType)
