@@ -14,7 +14,7 @@ namespace SYNOLIO.Mobile.Client
         /// Major version at which a version step is allowed to go down: moving from a later major
         /// back to this one is not treated as a downgrade.
         /// </summary>
-        private const int BrakingChangeVersion = 9;
+        private const int BreakingChangeVersion = 9;
 
         public VersioningHandler(IBroadcastController broadcastController) : base(broadcastController)
         {
@@ -33,7 +33,7 @@ namespace SYNOLIO.Mobile.Client
             }
             // Going from a major above 9 to exactly 9, e.g. 10.2 to 9.1, returns without error or
             // changes; 10.2 to 8.0 throws below.
-            if (lastRunVersion.Major > BrakingChangeVersion && currentVersion.Major == BrakingChangeVersion)
+            if (lastRunVersion.Major > BreakingChangeVersion && currentVersion.Major == BreakingChangeVersion)
             {
                 return;
             }
@@ -57,7 +57,7 @@ namespace SYNOLIO.Mobile.Client
             }
             // Same rule as in UpdateWorkingDirectory, but here a permitted step back to major 9
             // still goes on to check the data folders.
-            if (lastRunVersion.Major <= BrakingChangeVersion || currentVersion.Major != BrakingChangeVersion)
+            if (lastRunVersion.Major <= BreakingChangeVersion || currentVersion.Major != BreakingChangeVersion)
             {
                 if (currentVersion < lastRunVersion)
                 {
