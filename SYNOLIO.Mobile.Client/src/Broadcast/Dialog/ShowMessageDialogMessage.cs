@@ -24,13 +24,13 @@ namespace SYNOLIO.Mobile.Client.Broadcast.Dialog
 		/// </summary>
 		public new Action Callback { get; set; }
 
-		public ShowMessageDialogMessage(IController owner, string title, string message, bool isError, Action messageAknowledged, bool isCancelable = true)
+		public ShowMessageDialogMessage(IController owner, string title, string message, bool isError, Action messageAcknowledged, bool isCancelable = true)
 		{
 			this.Owner = owner;
 			this.Title = title;
 			this.Message = message;
 			this.IsError = isError;
-			this.Callback = messageAknowledged;
+			this.Callback = messageAcknowledged;
 			this.IsCancelable = isCancelable;
 		}
 

@@ -11,15 +11,15 @@ namespace SYNOLIO.Mobile.Client.Request.Dialog
         private readonly string title;
         private readonly string message;
         private readonly bool isError;
-        private readonly Action messageAknowledgedCallback;
+        private readonly Action messageAcknowledgedCallback;
         private readonly bool isCancelable;
 
-        public ShowMessageDialogRequest(IBroadcastController broadcastController, IController owner, string title, string message, bool isError, Action messageAknowledgedCallback, bool isCancelable = true) : base(broadcastController, owner)
+        public ShowMessageDialogRequest(IBroadcastController broadcastController, IController owner, string title, string message, bool isError, Action messageAcknowledgedCallback, bool isCancelable = true) : base(broadcastController, owner)
         {
             this.title = title;
             this.message = message;
             this.isError = isError;
-            this.messageAknowledgedCallback = messageAknowledgedCallback;
+            this.messageAcknowledgedCallback = messageAcknowledgedCallback;
             this.isCancelable = isCancelable;
         }
 
@@ -55,9 +55,9 @@ namespace SYNOLIO.Mobile.Client.Request.Dialog
 
         public override void CompleteRequest()
         {
-            if (messageAknowledgedCallback != null)
+            if (messageAcknowledgedCallback != null)
             {
-                messageAknowledgedCallback.Invoke();
+                messageAcknowledgedCallback.Invoke();
             }
         }
     }

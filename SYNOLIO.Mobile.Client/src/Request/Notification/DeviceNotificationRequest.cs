@@ -14,16 +14,16 @@ namespace SYNOLIO.Mobile.Client.Request.Notification
         private readonly string message;
         private readonly bool isError;
         private readonly DateTime? timestamp;
-        private readonly Action notificationAknowledgedCallback;
+        private readonly Action notificationAcknowledgedCallback;
 
-        public DeviceNotificationRequest(SYNOLIO.Broadcast.IBroadcastController broadcastController, IController owner, string title, string message, bool isError, DateTime? timestamp, Action notificationAknowledgedCallback) : base(broadcastController, owner)
+        public DeviceNotificationRequest(SYNOLIO.Broadcast.IBroadcastController broadcastController, IController owner, string title, string message, bool isError, DateTime? timestamp, Action notificationAcknowledgedCallback) : base(broadcastController, owner)
         {
             this.owner = owner;
             this.title = title;
             this.message = message;
             this.isError = isError;
             this.timestamp = timestamp;
-            this.notificationAknowledgedCallback = notificationAknowledgedCallback;
+            this.notificationAcknowledgedCallback = notificationAcknowledgedCallback;
         }
 
         public override void ExecuteRequest(IDeviceNotificationRequestAgent agent)
@@ -45,9 +45,9 @@ namespace SYNOLIO.Mobile.Client.Request.Notification
         public override void CompleteRequest()
         {
             // An acknowledgement callback is optional.
-            if (notificationAknowledgedCallback != null)
+            if (notificationAcknowledgedCallback != null)
             {
-                notificationAknowledgedCallback.Invoke();
+                notificationAcknowledgedCallback.Invoke();
             }
         }
     }
