@@ -100,7 +100,7 @@ namespace SYNOLIO.Mobile.Client.Request
 	    }
 
 	    /// <summary>
-		///     Gets the type of the IRequestAgent that is registered to proccess a given type of IRequest
+		///     Gets the type of the IRequestAgent that is registered to process a given type of IRequest
 		///     This allows the IRequestManager to instantiate the correct IRequestAgent implementation when an IRequest is placed
 		/// </summary>
 		/// <param name="requestType"></param>
