@@ -24,11 +24,11 @@ namespace SYNOLIO.Mobile.Client.Broadcast.Map
             // here.
             if (message.OwnerType != null)
             {
-                requestManager.PlaceRequest<ILocationViewRequestAgent>(new LocationViewRequest(BroadcastController, message.NavigationRequestOptions, message.Owner, message.RequestFulfiled));
+                requestManager.PlaceRequest<ILocationViewRequestAgent>(new LocationViewRequest(BroadcastController, message.NavigationRequestOptions, message.Owner, message.RequestFulfilled));
             }
             else
             {
-                requestManager.PlaceRequest<ILocationViewRequestAgent>(new LocationViewRequest(BroadcastController, message.NavigationRequestOptions, message.Owner, message.RequestFulfiled));
+                requestManager.PlaceRequest<ILocationViewRequestAgent>(new LocationViewRequest(BroadcastController, message.NavigationRequestOptions, message.Owner, message.RequestFulfilled));
             }
         }
     }

@@ -14,7 +14,7 @@ namespace SYNOLIO.Mobile.Client.Broadcast.Map
         public IController Owner { get; private set; }
         public Type OwnerType { get; private set; }
         public int OwnerId { get; private set; }
-        public Action RequestFulfiled { get; private set; }
+        public Action RequestFulfilled { get; private set; }
 
 
         public NavigationRequestOptions NavigationRequestOptions { get; set; }
@@ -23,22 +23,22 @@ namespace SYNOLIO.Mobile.Client.Broadcast.Map
         /// <summary>
         /// Owner type and id are stored, though the handler reads only the owner and the options.
         /// </summary>
-        public TurnByTurnNavigationMessage(IController owner, Type ownerType, int ownerId, NavigationRequestOptions navigationRequestOptions, Action requestFulfiled = null)
+        public TurnByTurnNavigationMessage(IController owner, Type ownerType, int ownerId, NavigationRequestOptions navigationRequestOptions, Action requestFulfilled = null)
         {
             Owner = owner;
             OwnerType = ownerType;
             OwnerId = ownerId;
-            RequestFulfiled = requestFulfiled;
+            RequestFulfilled = requestFulfilled;
             NavigationRequestOptions = navigationRequestOptions;
         }
 
         /// <summary>
         /// Leaves OwnerType null and OwnerId zero.
         /// </summary>
-        public TurnByTurnNavigationMessage(IController owner, NavigationRequestOptions navigationRequestOptions, Action requestFulfiled)
+        public TurnByTurnNavigationMessage(IController owner, NavigationRequestOptions navigationRequestOptions, Action requestFulfilled)
         {
             Owner = owner;
-            RequestFulfiled = requestFulfiled;
+            RequestFulfilled = requestFulfilled;
             NavigationRequestOptions = navigationRequestOptions;
         }
     }

@@ -22,11 +22,11 @@ namespace SYNOLIO.Mobile.Client.Broadcast.Map
             // Both branches place the same request, so OwnerType does not change the result.
             if (message.OwnerType != null)
             {
-                requestManager.PlaceRequest<ITurnByTurnNavigationRequestAgent>(new NavigationRequest(BroadcastController, message.NavigationRequestOptions, message.Owner, message.RequestFulfiled));
+                requestManager.PlaceRequest<ITurnByTurnNavigationRequestAgent>(new NavigationRequest(BroadcastController, message.NavigationRequestOptions, message.Owner, message.RequestFulfilled));
             }
             else
             {
-                requestManager.PlaceRequest<ITurnByTurnNavigationRequestAgent>(new NavigationRequest(BroadcastController, message.NavigationRequestOptions, message.Owner, message.RequestFulfiled));
+                requestManager.PlaceRequest<ITurnByTurnNavigationRequestAgent>(new NavigationRequest(BroadcastController, message.NavigationRequestOptions, message.Owner, message.RequestFulfilled));
             }
         }
     }
