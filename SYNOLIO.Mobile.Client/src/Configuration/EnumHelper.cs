@@ -8,11 +8,11 @@ namespace SYNOLIO.Mobile.Client.Configuration
     {
 
 
-        public static object GetEnumFromString(string enumTpyeAssemblyQualifiedName, string enumNameAsString)
+        public static object GetEnumFromString(string enumTypeAssemblyQualifiedName, string enumNameAsString)
         {
             object convertedEnum = null;
 
-            var enumType = Type.GetType(enumTpyeAssemblyQualifiedName);
+            var enumType = Type.GetType(enumTypeAssemblyQualifiedName);
 
             try
             {
@@ -49,13 +49,13 @@ namespace SYNOLIO.Mobile.Client.Configuration
             return enumNameAsInt;
         }
 
-        public static Dictionary<int, string> GetEnumsAsDictionary(string enumTpyeAssemblyQualifiedName)
+        public static Dictionary<int, string> GetEnumsAsDictionary(string enumTypeAssemblyQualifiedName)
         {
             var enumDictionary = new Dictionary<int, string>();
 
             try
             {
-                var enums = Enum.GetValues(Type.GetType(enumTpyeAssemblyQualifiedName));
+                var enums = Enum.GetValues(Type.GetType(enumTypeAssemblyQualifiedName));
 
                 foreach (var anEnum in enums)
                 {

@@ -88,29 +88,29 @@ namespace SYNOLIO.Mobile.Client.Update
         /// <summary>
         /// Moves the file asynchronous.
         /// </summary>
-        /// <param name="sourFilePath">The sour file path.</param>
-        /// <param name="desitnationFilePath">The desitnation file path.</param>
-        public async Task MoveFileAsync(string sourFilePath, string desitnationFilePath)
+        /// <param name="sourceFilePath">The source file path.</param>
+        /// <param name="destinationFilePath">The destination file path.</param>
+        public async Task MoveFileAsync(string sourceFilePath, string destinationFilePath)
         {
             int bufferValue = 131072;
-            if (File.Exists(sourFilePath))
+            if (File.Exists(sourceFilePath))
             {
-                using (FileStream source = File.OpenRead(sourFilePath))
+                using (FileStream source = File.OpenRead(sourceFilePath))
                 {
-                    using (FileStream desitnation = new FileStream(desitnationFilePath, FileMode.Create,
+                    using (FileStream destination = new FileStream(destinationFilePath, FileMode.Create,
                             FileAccess.ReadWrite, FileShare.None, this.bufferSize))
                     {
                         byte[] buffer = new byte[bufferValue];
                         int bytesRead = 0;
                         while ((bytesRead = await source.ReadAsync(buffer, 0, buffer.Length)) != 0)
                         {
-                            await desitnation.WriteAsync(buffer, 0, bytesRead);
+                            await destination.WriteAsync(buffer, 0, bytesRead);
                         }
                     }
                 }
             }
 
-            if (File.Exists(desitnationFilePath))
+            if (File.Exists(destinationFilePath))
             {
                 File.Delete(GetTempApkPath());
             }

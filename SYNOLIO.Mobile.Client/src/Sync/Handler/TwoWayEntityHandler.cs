@@ -208,10 +208,10 @@ namespace SYNOLIO.Mobile.Client.Sync.Handler
         /// <summary>
         /// Add the list of entities to the inbound queue
         /// </summary>
-        /// <param name="entites"></param>
-        public void AddToInboundQueue(IList<T> entites)
+        /// <param name="entities"></param>
+        public void AddToInboundQueue(IList<T> entities)
         {
-            InboundEntityHandler.AddToInboundQueue(entites);
+            InboundEntityHandler.AddToInboundQueue(entities);
         }
 
         /// <summary>
@@ -340,7 +340,7 @@ namespace SYNOLIO.Mobile.Client.Sync.Handler
         /// <summary>
         /// Returns Sent Queue
         /// </summary>
-        /// <returns>A list of entites from the Sent Queue</returns>
+        /// <returns>A list of entities from the Sent Queue</returns>
         public IList<T> GetSentQueue()
         {
             return OutboundEntityHandler.GetSentQueue();
@@ -358,7 +358,7 @@ namespace SYNOLIO.Mobile.Client.Sync.Handler
         /// <summary>
         /// Returns Outbound Error Queue
         /// </summary>
-        /// <returns>A list of entites from the Outbound Error Queue</returns>
+        /// <returns>A list of entities from the Outbound Error Queue</returns>
         public IList<T> GetOutboundErrorQueue()
         {
             return OutboundEntityHandler.GetOutboundErrorQueue();
