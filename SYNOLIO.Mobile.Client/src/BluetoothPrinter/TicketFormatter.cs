@@ -12,14 +12,14 @@ namespace SYNOLIO.Mobile.Client.BluetoothPrinter
 	{
 		public const string PlaceholderMatchingPattern = @"##(\w+)##";
 
-		public byte[] FormatTicketRequest(List<PrinterLine> printerLines, IPrintFormatter pf)
+		public byte[] FormatTicketRequest(List<PrinterLine> printerLines, IPrintFormatter printFormatter)
 		{
 			List<byte> bytes = new List<byte>();
 
 			PrintTextSizeEnum currentTextSize = PrintTextSizeEnum.MEDIUM;
 			// Always starts in medium size, so the printer's earlier state does not carry into
 			// this ticket.
-			this.SetTextSize(bytes, pf, currentTextSize);
+			this.SetTextSize(bytes, printFormatter, currentTextSize);
 
 			// Prints in LineNumber order, not list order; lines with equal numbers keep their list
 			// order because OrderBy is stable.
@@ -37,29 +37,29 @@ namespace SYNOLIO.Mobile.Client.BluetoothPrinter
 				if (line.TextSize != currentTextSize)
 				{
 					currentTextSize = line.TextSize;
-					this.SetTextSize(bytes, pf, currentTextSize);
+					this.SetTextSize(bytes, printFormatter, currentTextSize);
 				}
 
-				bytes.AddRange(pf.TextToBytes(printText + "\n"));
+				bytes.AddRange(printFormatter.TextToBytes(printText + "\n"));
 			}
 
 			return bytes.ToArray();
 		}
 
-		private void SetTextSize(List<byte> bytes, IPrintFormatter pf, PrintTextSizeEnum textSizeEnum)
+		private void SetTextSize(List<byte> bytes, IPrintFormatter printFormatter, PrintTextSizeEnum textSizeEnum)
 		{
 			switch (textSizeEnum)
 			{
 				case PrintTextSizeEnum.SMALL:
-					bytes.AddRange(pf.CompressedTextMode());
+					bytes.AddRange(printFormatter.CompressedTextMode());
 					break;
 				case PrintTextSizeEnum.LARGE:
-					bytes.AddRange(pf.ExpandedTextMode());
+					bytes.AddRange(printFormatter.ExpandedTextMode());
 					break;
 				case PrintTextSizeEnum.MEDIUM:
 				// Any size value not listed falls back to the default mode.
 				default:
-					bytes.AddRange(pf.DefaultTextMode());
+					bytes.AddRange(printFormatter.DefaultTextMode());
 					break;
 			}
 		}
