@@ -155,10 +155,8 @@ namespace SYNOLIO.Mobile.Client.Android.DeviceInformation
         {
             var path = global::Android.OS.Environment.DataDirectory;
 
-            var availableInternalMemory = $"{Math.Round((double)path.FreeSpace / 1073741824, 4)} GB";
             // this is the real hard-disk space available to the system
-
-            return availableInternalMemory;
+            return $"{Math.Round((double)path.FreeSpace / 1073741824, 4)} GB";
         }
 
         /// <summary>
