@@ -24,7 +24,7 @@ namespace SYNOLIO.Mobile.Client.Persistance
 
         public static string GetAllTableNames()
         {
-            return $"SELECT name FROM sqlite_schema WHERE type = 'table' AND name NOT LIKE 'sqlite_%'";
+            return "SELECT name FROM sqlite_schema WHERE type = 'table' AND name NOT LIKE 'sqlite_%'";
         }
 
         /// <summary>
@@ -104,7 +104,7 @@ namespace SYNOLIO.Mobile.Client.Persistance
         public static string SelectNextTableId(string tableName)
         {
             // tableName is not used; the type comes from @fileTypeName_id.
-            return $"select max(next_id) from SEQUENCE_TABLE where table_name = @fileTypeName_id";
+            return "select max(next_id) from SEQUENCE_TABLE where table_name = @fileTypeName_id";
         }
 
         public static string GetListScript(string tableName)

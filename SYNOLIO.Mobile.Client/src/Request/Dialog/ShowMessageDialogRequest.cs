@@ -38,7 +38,7 @@ namespace SYNOLIO.Mobile.Client.Request.Dialog
                 {                   
                     // Complete the request so it is no longer tracked and the
                     // acknowledgement callback still runs.
-                    this.Broadcast(new NotificationMessage($"Owning View is Empty atShowMessageDialogRequest", true));
+                    this.Broadcast(new NotificationMessage("Owning View is Empty atShowMessageDialogRequest", true));
                     OnRequestExecuted();
                     return;
                 }
