@@ -145,13 +145,13 @@ namespace SYNOLIO.Mobile.Client.Sync.Handler
             String stackTrace = "******* Start Exception *******\r\n";
 
             // Only the outermost exception's stack trace is kept, appended after the message list.
-            String errorReason = exception.StackTrace;
+            String outermostStackTrace = exception.StackTrace;
 
             // Walks the inner-exception chain, numbering each level from 0 at the outermost.
             for (int i = 0; exception != null; exception = exception.InnerException, i++)
                 stackTrace += " [Level " + i + "] " + exception.Message + "\r\n";
 
-            stackTrace += "\r\n\r\n" + errorReason + "\r\n";
+            stackTrace += "\r\n\r\n" + outermostStackTrace + "\r\n";
 
             stackTrace += "******* End Exception *******\r\n";
 

@@ -49,7 +49,7 @@ namespace SYNOLIO.Mobile.Client.Sync.Handler.Wcf
 
             using (var client = GetClient())
             {
-                var entityBuilder = new CompactSerialiser(typeof(T[]));
+                var serialiser = new CompactSerialiser(typeof(T[]));
 
                 // Items are consumed from the queue as they are sent; a failed item is reported
                 // but still leaves the queue.
@@ -73,7 +73,7 @@ namespace SYNOLIO.Mobile.Client.Sync.Handler.Wcf
                         // A single entity is wrapped in an array so the serialiser built for T[]
                         // can be reused.
                         var list = new T[] { entity };
-                        content = entityBuilder.SerialiseToXmlString(list);
+                        content = serialiser.SerialiseToXmlString(list);
 
                         client.SaveEntities(authToken, device, appVersion, content);
                         isSuccess = true;
