@@ -148,22 +148,20 @@ public class AboutDialog : MobileDialogFragment, MobileDialogFragment.IMobileDia
 
     #region Private Methods
 
-    private LinearLayout GetRow(string Name, bool isSelectable = false) {
+    private LinearLayout GetRow(string text, bool isSelectable = false) {
         LinearLayout rowLayout = GetRowLayout();
-        rowLayout.AddView(GetTextView(Name, isSelectable));
+        rowLayout.AddView(GetTextView(text, isSelectable));
         return rowLayout;
     }
 
     private LinearLayout GetRowLayout() {
-        LinearLayout layout = new LinearLayout(ParentContext) {
+        return new LinearLayout(ParentContext) {
             LayoutParameters = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent),
             Orientation = Orientation.Horizontal,
         };
-
-        return layout;
     }
 
-    private TextView GetTextView(string Text, bool isSelectable = false) {
+    private TextView GetTextView(string text, bool isSelectable = false) {
 
         TextView textView = new TextView(ParentContext) {
             LayoutParameters = new LinearLayout.LayoutParams(0, ViewGroup.LayoutParams.WrapContent, 1)
@@ -173,7 +171,7 @@ public class AboutDialog : MobileDialogFragment, MobileDialogFragment.IMobileDia
         textView.Gravity = GravityFlags.Left;
         // These padding values are raw pixels, not dp.
         textView.SetPadding(4, 0, 4, 0);
-        textView.Text = Text;
+        textView.Text = text;
 
         if (isSelectable) {
             textView.SetTextIsSelectable(true);
