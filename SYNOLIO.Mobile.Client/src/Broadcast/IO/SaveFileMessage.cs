@@ -69,9 +69,9 @@ namespace SYNOLIO.Mobile.Client.Broadcast.IO
         /// The cast holds because the handler passes back the File it saved. It would fail only if
         /// the saved file were of another type.
         /// </summary>
-        private void OnBaseCallback(File obj)
+        private void OnBaseCallback(File savedFile)
         {
-            Callback?.Invoke((T)obj);
+            Callback?.Invoke((T)savedFile);
         }
 
         public SaveFileMessage(T template) : this(template, null)
