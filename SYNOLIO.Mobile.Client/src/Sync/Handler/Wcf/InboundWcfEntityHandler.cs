@@ -129,8 +129,7 @@ namespace SYNOLIO.Mobile.Client.Sync.Handler.Wcf
                             // The running total sent is used only for the progress message.
                             notifyQueueIndex += size;
 
-                            var count = notifyQueueIndex;
-                            Broadcast(new NotificationMessage(string.Format($"Push Notify Queue for {typeof(T).Name} uploading " + count + " of " + NotifyQueue.Count)));
+                            Broadcast(new NotificationMessage(string.Format($"Push Notify Queue for {typeof(T).Name} uploading " + notifyQueueIndex + " of " + NotifyQueue.Count)));
 
                             var chunkToSend = notifyList.Take(size).Cast<object>().ToArray();
 
