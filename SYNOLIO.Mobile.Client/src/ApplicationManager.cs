@@ -439,9 +439,9 @@ namespace SYNOLIO.Mobile.Client
             HardwareIntegrationManager?.SendHwServicesStoplistSettings(hardwareNoTagStopEnabled, hardwareStoplistEnabled);
         }
 
-        public string UpdateStopList(string fileName, string deviceGuid)
+        public string UpdateStopList(string fileData, string deviceGuid)
         {
-            return HardwareIntegrationManager?.UpdateStopList(fileName, deviceGuid);
+            return HardwareIntegrationManager?.UpdateStopList(fileData, deviceGuid);
         }
 
         public void SendHwServicesTriggeredEventsSettings(int? zeroWeightAlertLimit, int? noRFIDAlertLimit)

@@ -153,7 +153,7 @@ namespace SYNOLIO.Mobile.Client
         /// A null argument leaves that setting unspecified in the message to hardware services.
         /// </summary>
         void SendHwServicesStoplistSettings(bool? hardwareNoTagStopEnabled = null, bool? hardwareStoplistEnabled = null);
-        string UpdateStopList(string fileName, string deviceGuid);
+        string UpdateStopList(string fileData, string deviceGuid);
         /// <summary>
         /// Limits are counts or thresholds sent to hardware services; null leaves that limit
         /// unspecified.

@@ -20,7 +20,7 @@ namespace SYNOLIO.Mobile.Client.HardwareIntegration
         /// <summary>
         /// Returns a string result for the stop list update.
         /// </summary>
-        string UpdateStopList(string filePath, string deviceGuid);
+        string UpdateStopList(string fileData, string deviceGuid);
         event EventHandler<HardwareStatusEventEntity> HWServicesHardwareStatusUpdated;
         event EventHandler<HardwareTriggeredEventEntity> HWServicesHardwareTriggeredEventReceived;
         event EventHandler<StopListTriggeredEvent> StopListStatusUpdated;
