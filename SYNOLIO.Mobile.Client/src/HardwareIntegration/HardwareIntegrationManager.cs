@@ -37,7 +37,7 @@ namespace SYNOLIO.Mobile.Client.HardwareIntegration
         /// This is the time AcknowledgeRecord waits for a response when acknowledging stop-list
         /// updates.
         /// </summary>
-        private TimeSpan defaultTimeoutSecondsForStopList = TimeSpan.FromSeconds(10);
+        private TimeSpan defaultTimeoutForStopList = TimeSpan.FromSeconds(10);
 
         /// <summary>
         /// This is the cycle id sent with every stop-list update. Nothing in this class changes it.
@@ -671,7 +671,7 @@ namespace SYNOLIO.Mobile.Client.HardwareIntegration
                         this.StopListStatusUpdated?.Invoke(this, stoplistTriggeredEvent);
                         // Stop-list updates are acknowledged with the 10-second wait. No
                         // deduplication or error counting is applied to them.
-                        this.AcknowledgeRecord(e, this.defaultTimeoutSecondsForStopList);
+                        this.AcknowledgeRecord(e, this.defaultTimeoutForStopList);
                     }
                     else
                     {
