@@ -47,7 +47,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
                 return;
             }
 
-            IsAnyTripStarted(new Action<bool>(async aTripIsInProgress =>
+            IsAnyTripStarted(async aTripIsInProgress =>
             {
                 // A start is ignored when another trip is already running, when no group was
                 // passed, or when this group was already started. Starting the same group twice
@@ -112,7 +112,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
                 // events in TriggerItemChangeEvent are broadcast as PostEntityMessage.
                 this.SendDataImmediateToTheServer(eventEntity);
 
-            }));
+            });
         }
 
         private void OnAcceptCallout()
@@ -153,7 +153,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
             if (callouts.Count >= SystemConfiguration.AutoAcceptCalloutCount)
             {
                 Broadcast(new ShowChoiceDialogMessage(this, strings.AcceptCallouts, strings.WouldYouLikeToAcceptAllCallouts, false,
-                    new Action<DialogChoice>(choice =>
+                    choice =>
                     {
                         if (choice == DialogChoice.Yes)
                         {
@@ -165,7 +165,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
                         {
                             AcceptCallouts(new List<IRouteItemEntity>{selectedCallout}, callouts.Count, parentGroupId);
                         }
-                    }), true));
+                    }, true));
 
                 return;
             }
@@ -195,13 +195,13 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
             }
 
             Broadcast(new ShowChoiceDialogMessage(this, strings.AcceptCallouts, strings.WouldYouLikeToAcceptAllCallouts, false,
-                new Action<DialogChoice>(choice =>
+                choice =>
                 {
                     if (choice == DialogChoice.Yes)
                     {
                         AcceptCallouts(callouts, callouts.Count, groupId);
                     }
-                }), true));
+                }, true));
         }
 
         private void OnShowRejectCalloutReasonSelector()
@@ -551,13 +551,13 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
 
             Broadcast(new ShowChoiceDialogMessage(this, strings.FinishTrip_Title,
                 routeGroup.IsTrip() ? strings.AreYouSure_CompleteTrip : strings.AreYouSure_CompleteGroup, false,
-                new Action<DialogChoice>(async choice =>
+                async choice =>
                 {
                     if (choice == DialogChoice.Yes)
                     {
                         await OnCompleteRouteGroup(routeGroup.RouteGroupId);
                     }
-                }), true));
+                }, true));
         }
 
         private async Task OnCompleteRouteGroup(int routeGroupId)

@@ -144,8 +144,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
                     {
                         // Incoming data and disconnect events are ignored; the polling loop finds
                         // a lost link on its next pass.
-                        Action<byte[]> read = new Action<byte[]>((data) => { });
-                        Action<bool> onDisconnect = new Action<bool>((isConnected) => { });
+                        Action<byte[]> read = (data) => { };
+                        Action<bool> onDisconnect = (isConnected) => { };
                         Broadcast(new BluetoothConnectMessage(this, deviceAddress, null, onDisconnect, read));
                     }
                 }));
