@@ -349,18 +349,18 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
                 // create new authtoken
                 var tempAuthToken = new AuthenticationToken(username, password, _encryptor);
 
-                var loginToken = WcfUtils.CanLoginWithToken(tempAuthToken, _serverAddress, DeviceName, DeviceFriendlyName);
+                var loginResult = WcfUtils.CanLoginWithToken(tempAuthToken, _serverAddress, DeviceName, DeviceFriendlyName);
 
                 //Set the configuration authentication token if login is succeded
-                if (loginToken.Item1)
+                if (loginResult.Item1)
                 {
                     // The shared configuration token changes only after a successful server check.
                     // A rejected login leaves the previous token in place.
                     GarvoTraConfigurationCollection.Instance.AuthenticationToken = tempAuthToken;
-                    return loginToken;
+                    return loginResult;
                 }
 
-                return new Tuple<bool, string, int>(false, string.Empty, loginToken.Item3);
+                return new Tuple<bool, string, int>(false, string.Empty, loginResult.Item3);
             }
             catch (WebException webException)
             {
@@ -863,7 +863,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
         {
             if (HardwareIntegrationManager != null)
             {
-                Broadcast(new NotificationMessage($"Stopping HardwareIntegrationManager"));
+                Broadcast(new NotificationMessage("Stopping HardwareIntegrationManager"));
                 HardwareIntegrationManager.Stop();
                 HardwareIntegrationManager = null;
             }
@@ -871,20 +871,20 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
             // The handler is removed from the entity manager whether or not a manager was running,
             // and the field is then cleared.
             EntityManager.RemoveHandler(hardwareLiftEventHandler);
-            Broadcast(new NotificationMessage($"HardwareLiftEventHandler is removed..."));
+            Broadcast(new NotificationMessage("HardwareLiftEventHandler is removed..."));
             hardwareLiftEventHandler = null;
         }
 
         public void StartRtspManager(int? photoCaptureDelay)
         {
-            Broadcast(new NotificationMessage($"Start RegisterRtspManager"));
+            Broadcast(new NotificationMessage("Start RegisterRtspManager"));
             // A new manager is built on every call, replacing any earlier one.
             RtspManager = new RtspManager(_connectivityService, GarvoTraConfigurationCollection.Instance.DvrRtspAddress, photoCaptureDelay);
         }
 
         public void StopRtspManager()
         {
-            Broadcast(new NotificationMessage($"Start RegisterRtspManager"));
+            Broadcast(new NotificationMessage("Start RegisterRtspManager"));
             RtspManager = null;
         }
 
@@ -1222,7 +1222,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
         {
             // The versioned-directory check uses PersistentStoragePath, not the working directory
             // passed in.
-            string assemblyPath = PersistentStoragePath;
+            string persistentStoragePath = PersistentStoragePath;
             string currentVersionNumberString = ApplicationVersion;
             // Pull the root Application Version directly from the build version
             Version currentVersion = Version.Parse(currentVersionNumberString);
@@ -1245,7 +1245,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
 
                     Broadcast(new NotificationMessage("Checking if directory exists for current running version (" + currentVersionNumberString + ")."));
 
-                    if (!Directory.Exists(Path.Combine(assemblyPath, currentVersionNumberString)))
+                    if (!Directory.Exists(Path.Combine(persistentStoragePath, currentVersionNumberString)))
                     {
                         throw new InvalidOperationException("Directory does not exists for current running version (" + currentVersionNumberString + "). Something is very wrong. Shutting down...");
                     }
