@@ -532,12 +532,10 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
 
         private bool IsVehicleIdleEventEnabled()
         {
-            bool enabled = (GarvoTraConfigurationCollection.Instance.VehicleIdleDistanceInMetres > 0 &&
+            return (GarvoTraConfigurationCollection.Instance.VehicleIdleDistanceInMetres > 0 &&
                            ApplicationManager.Instance.LoggedInVehicle != null &&
                            ApplicationManager.Instance.LoggedInVehicle.IdleTime != null &&
                            ApplicationManager.Instance.LoggedInVehicle.IdleTime > 0);
-
-            return enabled;
         }
 
         private async void OnAppDataRefreshed(object sender, EventArgs e)
@@ -1185,9 +1183,9 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
         private void LoadLastSelectedVehicle(IBroadcaster broadcaster, IApplicationManager applicationManager,
             GarvoTraConfigurationCollection configurationCollection, Action<VehicleEntity> callback)
         {
-            var result = string.Format(strings.LastSelectedVehicle, applicationManager.LoggedInUsername);
+            var fileName = string.Format(strings.LastSelectedVehicle, applicationManager.LoggedInUsername);
 
-            broadcaster.Broadcast(new LoadDataMessage(result, (loadedData) =>
+            broadcaster.Broadcast(new LoadDataMessage(fileName, (loadedData) =>
             {
                 if (!string.IsNullOrEmpty(loadedData))
                 {
@@ -1212,8 +1210,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
                     }
                     else
                     {
-                        var result = string.Format(strings.LastSelectedVehicle, applicationManager.LoggedInUsername);
-                        broadcaster.Broadcast(new DeleteDataMessage(result));
+                        var fileName = string.Format(strings.LastSelectedVehicle, applicationManager.LoggedInUsername);
+                        broadcaster.Broadcast(new DeleteDataMessage(fileName));
 
                         callback?.Invoke((VehicleEntity)applicationManager.LoggedInVehicle);
                     }
@@ -1232,7 +1230,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
           ? false
           : route.DaysBeforeExpiry != null && route.DaysBeforeExpiry > 0
               ? route.RouteDate == DateTime.MinValue ? false : DateTime.UtcNow.Subtract(route.RouteDate).TotalDays >
-                    (double?)route.DaysBeforeExpiry
+                    route.DaysBeforeExpiry
               : route.RouteDate != DateTime.MinValue &&
                 DateTime.UtcNow.Subtract(route.RouteDate).TotalDays >
                 GarvoTraConfigurationCollection.Instance.DaysBeforeExpiry;
@@ -1317,7 +1315,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
                     foreach (var schedule in collectionSchedule)
                     {
                         var scheduleJobs = await asyncBroadcaster.BroadcastAsync(
-                            new GetEntitiesByParentTemplateMessage<CollectionJobEntity>(schedule as IMobileEntity));
+                            new GetEntitiesByParentTemplateMessage<CollectionJobEntity>(schedule));
                         schedule.JobsCount = scheduleJobs?.Count ?? 0;
 
                         schedules.Add(schedule);
@@ -1332,7 +1330,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
                     foreach (var schedule in containerSchedules)
                     {
                         var scheduleJobs = await asyncBroadcaster.BroadcastAsync(
-                            new GetEntitiesByParentTemplateMessage<ContainerJobEntity>(schedule as IMobileEntity));
+                            new GetEntitiesByParentTemplateMessage<ContainerJobEntity>(schedule));
                         schedule.JobsCount = scheduleJobs?.Count ?? 0;
 
                         schedules.Add(schedule);
