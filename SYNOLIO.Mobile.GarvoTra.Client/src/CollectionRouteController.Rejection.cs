@@ -121,11 +121,11 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
         private void OnShowRejectRouteGroupReasonSelector(int routeGroupId)
         {
             int? missedReasonId = null;
-            var wi = GetWorkItems(workItems => workItems.FindRouteItemById<RouteGroupEntity>(routeGroupId, WorkItemType.RouteGroup));
+            var routeGroup = GetWorkItems(workItems => workItems.FindRouteItemById<RouteGroupEntity>(routeGroupId, WorkItemType.RouteGroup));
 
             // When there are no group rejection reasons at all, a plain route group is rejected
             // straight away with reason id 0 instead of showing an empty selector.
-            if (!RouteGroupRejections.RejectionReasons.Any(x => true) && RouteItemHelper.IsRouteGroup(wi))
+            if (!RouteGroupRejections.RejectionReasons.Any(x => true) && RouteItemHelper.IsRouteGroup(routeGroup))
             {
                 OnRejectRouteGroup(routeGroupId, new ReasonEntity { ReasonId = 0 });
                 return;
@@ -143,7 +143,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
             }
 
             // Trips and route groups draw their reasons from different categories.
-            ShowReasonSelector(ReasonSelectionHandleAction, RouteItemHelper.IsTrip(wi) ? ReasonCategoryEnum.TripRejection : ReasonCategoryEnum.RouteGroupRejection);
+            ShowReasonSelector(ReasonSelectionHandleAction, RouteItemHelper.IsTrip(routeGroup) ? ReasonCategoryEnum.TripRejection : ReasonCategoryEnum.RouteGroupRejection);
         }
 
         private void OnRejectRouteGroup(int routeGroupId, ReasonEntity reason)

@@ -514,12 +514,12 @@ public partial class CollectionRouteController : GarvoTraBaseController<ICollect
             // only run if the route is enabled for prox sorting
             if (Route != null && Route.IsProximityOrderedVisits)
             {
-                DateTime timeOfManualInteraction = DateTime.UtcNow;
+                DateTime currentTime = DateTime.UtcNow;
                 // Manual interaction counts as in progress until frequency times full-sort
                 // intervals seconds after the last interaction. For example, a frequency of 5 with
                 // 4 intervals keeps the state on for 20 seconds. Both times are compared in UTC
                 // ticks.
-                SetManualInteractionState(timeOfManualInteraction.Ticks < manualInteractionTime.AddSeconds(GarvoTraConfigurationCollection.Instance.CollectionRouteProximityFrequency * GarvoTraConfigurationCollection.Instance.CollectionRouteProximityFullSortIntervals).Ticks);
+                SetManualInteractionState(currentTime.Ticks < manualInteractionTime.AddSeconds(GarvoTraConfigurationCollection.Instance.CollectionRouteProximityFrequency * GarvoTraConfigurationCollection.Instance.CollectionRouteProximityFullSortIntervals).Ticks);
             }
         };
 
