@@ -123,7 +123,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
                                     // With a signature this handler gathers an optional photo, blocks
                                     // until the photo step has continued or been cancelled, and then
                                     // stores and saves the signature.
-                                    var waitFor = new WaitForPhotoCapture(); ;
+                                    var waitFor = new WaitForPhotoCapture();
 
                                     if (routeVisitEntity.IsPhotoCaptureRequired && routeVisitEntity.IsPhotoCaptured == false)
                                     {
@@ -310,7 +310,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
                 return await View.CompleteConfirmation(routeVisitEntity);
             }
 
-            return !await View.ShowWarningDialog(Client.Resources.strings.CannotCompleteJobWithNoLifts); ;
+            return !await View.ShowWarningDialog(Client.Resources.strings.CannotCompleteJobWithNoLifts);
         }
 
         private void SetGeofenceSites()
