@@ -406,7 +406,7 @@ public partial class CollectionRouteController : GarvoTraBaseController<ICollect
             RunProximityThread();
             if (Route == null)
             {
-                Broadcast(new NotificationMessage($"Warning: Route is NULL during StartBackgroundProcessing(). This may cause undesired behavior."));
+                Broadcast(new NotificationMessage("Warning: Route is NULL during StartBackgroundProcessing(). This may cause undesired behavior."));
                 return;
             }
             if (Route.RouteSpecification == RouteSpecification.Metrix)

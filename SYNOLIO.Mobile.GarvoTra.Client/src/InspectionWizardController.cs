@@ -18,7 +18,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
 {
     public class InspectionWizardController : BaseItemImageGalleryController<IInspectionWizardView>
     {
-        public override string OwnerType => $"InspectionWizardController";
+        public override string OwnerType => "InspectionWizardController";
 
         public override void AttachView(IInspectionWizardView viewType)
         {
