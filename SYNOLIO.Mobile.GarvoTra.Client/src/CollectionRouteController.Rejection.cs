@@ -69,7 +69,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
                 AdditionalInfo = JsonSerialization.ToJsonString(waitingTimeEventAdditionalInfo),
             };
 
-            ((IBroadcaster)ApplicationManager.Instance).Broadcast(new PostEntityMessage<EventEntity>(eventEntity));
+            ApplicationManager.Instance.Broadcast(new PostEntityMessage<EventEntity>(eventEntity));
             waitingTimes.Remove(waitingTimeEntity);
         }
 
