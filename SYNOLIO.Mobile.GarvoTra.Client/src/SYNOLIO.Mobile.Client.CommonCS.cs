@@ -96,9 +96,9 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
                                 // one run each thread's id differs because i differs. Ids from an
                                 // earlier run may repeat if the last job has not changed.
                                 int newId = tempId + 1000 + i;
-                                var existingRouteJob = new SYNOLIO.Mobile.GarvoTra.Entity.CollectionJobEntity();
-                                existingRouteJob.SetId(newId);
-                                existingRouteJob.JobId = newId;
+                                var newRouteJob = new SYNOLIO.Mobile.GarvoTra.Entity.CollectionJobEntity();
+                                newRouteJob.SetId(newId);
+                                newRouteJob.JobId = newId;
                                 
                                 // Only these new job ids are recorded, so CleanUp deletes the
                                 // added jobs. The Notes change on the existing job is saved and
@@ -110,7 +110,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
 
                                 routeJob.Notes = $"Thread[{i}] Test";
 
-                                this.Broadcast(new SYNOLIO.Mobile.Client.Broadcast.Entity.SaveEntityMessage<SYNOLIO.Mobile.GarvoTra.Entity.CollectionJobEntity>(existingRouteJob, () =>
+                                this.Broadcast(new SYNOLIO.Mobile.Client.Broadcast.Entity.SaveEntityMessage<SYNOLIO.Mobile.GarvoTra.Entity.CollectionJobEntity>(newRouteJob, () =>
                                 {
                                     this.Broadcast(new SYNOLIO.Mobile.Client.Broadcast.Entity.SaveEntityMessage<SYNOLIO.Mobile.GarvoTra.Entity.CollectionJobEntity>(routeJob, () =>
                                     {

@@ -350,8 +350,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
                     // Example: site code "AB" with a length of 10 gives "AB" plus the last 8 tick
                     // digits. Math.Max keeps Substring in range when the tick string is shorter
                     // than the space left.
-                    var totalBarcodeVal = (barcodeLength - siteLength);
-                    newBarcode = RouteJob.SiteScanCode.Trim() + timeStamp.Substring(Math.Max(0, timeStamp.Length - totalBarcodeVal));
+                    var remainingLength = (barcodeLength - siteLength);
+                    newBarcode = RouteJob.SiteScanCode.Trim() + timeStamp.Substring(Math.Max(0, timeStamp.Length - remainingLength));
                     newBarcode = newBarcode.PadRight(barcodeLength, ' ').Substring(0, barcodeLength);
                 }
             }

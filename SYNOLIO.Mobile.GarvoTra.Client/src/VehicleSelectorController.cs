@@ -223,11 +223,11 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
                 if (SelectedVehicle == null)
                 {
                     // Default the previous saved
-                    var vid = await asyncBroadcaster.BroadcastAsync(new LoadDataMessage(applicationManager.LoggedInUsername + "_VehicleId"));
+                    var savedVehicleId = await asyncBroadcaster.BroadcastAsync(new LoadDataMessage(applicationManager.LoggedInUsername + "_VehicleId"));
                     // The saved id is stored per username, so one device remembers a separate
                     // vehicle for each user; a missing or non-numeric value leaves the selection
                     // empty.
-                    if (int.TryParse(vid, out int vehicleId))
+                    if (int.TryParse(savedVehicleId, out int vehicleId))
                     {
                         // A saved vehicle that has since been filtered out is not reselected.
                         var vehicle = vehicles.Any(v => v.VehicleId.Equals(vehicleId)) ? GetVehicle(vehicleId) : null;
