@@ -261,7 +261,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
                 ApplicationManager.Instance.SetLoggedInUserId(loggedInUser.SysUserId);
             }
 
-            // [WP_CarryOver]: Default any previously selected vehicle
+            // Default any previously selected vehicle
             SelectedVehicle = applicationManager.LoggedInVehicle as VehicleEntity;
 
             if (SelectedVehicle != null)
