@@ -338,7 +338,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
             // Post the start time
             var startTimeToPost = new TravelTimeEntity
             {
-                OwnerType = 1, OwnerId = Route.RouteId, IsTravelToWork = true,
+                OwnerType = (int)TimeRangeOwnerType.Route, OwnerId = Route.RouteId, IsTravelToWork = true,
                 StartTimestamp = startTime,
                 OffsetTicks = DateTimeOffset.UtcNow.Offset.Ticks, VehicleId = applicationManager.LoggedInVehicle.VehicleId
             };

@@ -84,13 +84,13 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
 
             Broadcast(new GetAllEntitiesMessage<SystemConfigurationEntity>(true, sysconfigs =>
             {
-                foreach (SystemConfigurationEntity syscptn in sysconfigs)
+                foreach (SystemConfigurationEntity sysconfig in sysconfigs)
                 {
-                    if (syscptn.Name.Trim() == SystemConfigurationEntity.Key_MobileJobDocketPrinting)
+                    if (sysconfig.Name.Trim() == SystemConfigurationEntity.Key_MobileJobDocketPrinting)
                     {
-                        MobileJobDocketPrinting = syscptn.Value.ToLower() == Boolean.TrueString.ToLower();
+                        MobileJobDocketPrinting = sysconfig.Value.ToLower() == Boolean.TrueString.ToLower();
                     }
-                    else if (syscptn.Name.Trim() == SystemConfigurationEntity.Key_MobileAcceptedWorkItemGracePeriod && int.TryParse(syscptn.Value, out var gracePeriod))
+                    else if (sysconfig.Name.Trim() == SystemConfigurationEntity.Key_MobileAcceptedWorkItemGracePeriod && int.TryParse(sysconfig.Value, out var gracePeriod))
                     {
                         View.QueuedJobGracePeriod = gracePeriod;
                     }
