@@ -1,4 +1,10 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
 using SYNOLIO.Broadcast;
+using SYNOLIO.Mobile.Client;
+using SYNOLIO.Mobile.Client.Broadcast.Entity;
+using SYNOLIO.Mobile.GarvoTra.Entity;
 using Xunit;
 
 namespace GarvoTra.Tests
@@ -40,6 +46,25 @@ namespace GarvoTra.Tests
             controller.BroadcastMessage(new Ping());
 
             Assert.Equal((1, 0), (first.Count, second.Count));
+        }
+
+        [Fact]
+        public void EntityHandlersAnswerMailboxAndBaseParameterMessages()
+        {
+            var log = new List<string>();
+            var controller = new BroadcastController();
+            controller.RegisterHandler(new GetMailboxEntriesMessageHandler(Recorder.Create<IMobileEntityManager>("em", null, log)));
+            controller.RegisterHandler(new SetInboundRequestParametersMessageHandler(Recorder.Create<IMobileEntityManager>("em", null, log)));
+
+            var mailbox = new GetMailboxEntriesMessage(GetMailboxEntriesMessage.Mailbox.Outbox, list => log.Add("callback"));
+            controller.BroadcastMessage(mailbox);
+            Assert.True(mailbox.Handled);
+
+            // The non-generic base form, rebuilt by the handler into the typed message.
+            var parameters = (SetInboundRequestParametersMessage)Activator.CreateInstance(typeof(SetInboundRequestParametersMessage),
+                BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] { new RouteVisitEntity(), null, "p", (Action)(() => log.Add("callback")) }, null);
+            controller.BroadcastMessage(parameters);
+            Assert.Equal(new[] { "em:GetOutboxEntries", "callback", "em:SetInboundRequestParameters", "callback" }, log);
         }
     }
 }

@@ -61,6 +61,8 @@ namespace SYNOLIO.Mobile.Client.Broadcast.Entity
                 default:
                     throw new ArgumentException("Unexpected MailboxType supplied");
             }
+
+            message.Handled = true;
         }
     }
 }

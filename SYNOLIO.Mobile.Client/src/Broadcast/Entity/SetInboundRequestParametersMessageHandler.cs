@@ -26,7 +26,7 @@ namespace SYNOLIO.Mobile.Client.Broadcast.Entity
 
                 // Rebinds the base SetInboundRequestParametersMessage to a SetInboundRequestParametersMessage<T> where T is the type of the mobile entity property;
                 message = Activator.CreateInstance(typeof(SetInboundRequestParametersMessage<>).MakeGenericType(entityType),
-                    new object[] { message.Entity, message.Callback }) as SetInboundRequestParametersMessage;
+                    new object[] { message.Entity, message.Owner, message.InboundRequestParameters, message.Callback }) as SetInboundRequestParametersMessage;
             }
 
             // The worker is found by name; renaming it breaks dispatch at run time.
