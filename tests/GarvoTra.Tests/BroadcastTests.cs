@@ -1,9 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Threading;
+using System.Threading.Tasks;
 using SYNOLIO.Broadcast;
 using SYNOLIO.Mobile.Client;
 using SYNOLIO.Mobile.Client.Broadcast.Entity;
+using SYNOLIO.Mobile.Client.Request;
 using SYNOLIO.Mobile.GarvoTra.Entity;
 using Xunit;
 
@@ -65,6 +68,35 @@ namespace GarvoTra.Tests
                 BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] { new RouteVisitEntity(), null, "p", (Action)(() => log.Add("callback")) }, null);
             controller.BroadcastMessage(parameters);
             Assert.Equal(new[] { "em:GetOutboxEntries", "callback", "em:SetInboundRequestParameters", "callback" }, log);
+        }
+
+        public class HeldRequest : IRequest<HeldAgent>
+        {
+            public Barrier Both;
+            private int id;
+#pragma warning disable CS0067
+            public event EventHandler<RequestExecutedEventArgs> RequestExecuted;
+#pragma warning restore CS0067
+            // Waits a moment for the other placing thread, so both take their id at the same time.
+            public int RequestId { get => id; set { id = value; Both.SignalAndWait(500); } }
+            public void ExecuteRequest(HeldAgent agent) { }
+            public void CompleteRequest() { }
+        }
+
+        public class HeldAgent : IRequestAgent<HeldRequest>
+        {
+            public HeldAgent(IBroadcastController broadcastController, IRequestManager requestManager) { }
+        }
+
+        [Fact]
+        public void RequestsPlacedAtTheSameTimeGetTheirOwnIds()
+        {
+            var manager = new RequestManager(new BroadcastController(), typeof(BroadcastTests).Assembly);
+            var both = new Barrier(2);
+            var first = Task.Run(() => manager.PlaceRequest(new HeldRequest { Both = both }));
+            var second = Task.Run(() => manager.PlaceRequest(new HeldRequest { Both = both }));
+
+            Assert.NotEqual(first.Result, second.Result);
         }
     }
 }

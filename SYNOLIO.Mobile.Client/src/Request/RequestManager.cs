@@ -120,12 +120,11 @@ namespace SYNOLIO.Mobile.Client.Request
 		public int PlaceRequest<T>(IRequest<T> request) where T : IRequestAgent
 		{
             if (isDisposed) throw new ObjectDisposedException("RequestManager");
-			// The id is generated and then inserted under separate locks, so two concurrent
-			// callers can get the same id. The ContainsKey guard then leaves only the first one
-			// tracked.
-			request.RequestId = GetNextRequestId();
+			// The id is generated and inserted under one lock, so two concurrent callers
+			// cannot get the same id.
 			lock (lockable)
 			{
+				request.RequestId = GetNextRequestId();
 				if (!Requests.ContainsKey(request.RequestId))
 					Requests.Add(request.RequestId, request);
 			}
