@@ -1,10 +1,14 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using SYNOLIO.Broadcast;
 using SYNOLIO.Mobile.Client;
 using SYNOLIO.Mobile.Client.Sync;
 using SYNOLIO.Mobile.Client.Sync.Handler;
+using SYNOLIO.Mobile.Client.Sync.Offline;
+using SYNOLIO.Mobile.Entity;
 using SYNOLIO.Mobile.GarvoTra.Client;
 using SYNOLIO.Mobile.GarvoTra.Entity;
 using Xunit;
@@ -84,6 +88,22 @@ namespace GarvoTra.Tests
                 Assert.False(Expired(null, 4));
             }
             finally { GarvoTraConfigurationCollection.Instance.DaysBeforeExpiry = configured; }
+        }
+
+        [Fact]
+        public void NextIdOfAFileListIsNoIdStillStoredAfterAnEarlierOneIsDeleted()
+        {
+            var data = new LocalDataManager(new BroadcastController(), Directory.CreateTempSubdirectory("gt-data-").FullName);
+            var lifts = new List<HardwareLiftEventEntity> { new() { LiftEventId = 1 }, new() { LiftEventId = 2 }, new() { LiftEventId = 3 } };
+            data.SaveItems("ibq", lifts);
+            data.DeleteItem("ibq", lifts[0]);
+            Assert.DoesNotContain(data.GetNextId<HardwareLiftEventEntity>("ibq"), new[] { 2, 3 });
+
+            // A handler hands out the negated id, so stored -2 and -3 must not come back either.
+            lifts.ForEach(l => l.LiftEventId = -l.LiftEventId);
+            data.SaveItems("obq", lifts);
+            data.DeleteItem("obq", lifts[0]);
+            Assert.DoesNotContain(-data.GetNextId<HardwareLiftEventEntity>("obq"), new[] { -2, -3 });
         }
     }
 }

@@ -275,12 +275,12 @@ namespace SYNOLIO.Mobile.Client.Sync.Offline
         }
 
         /// <summary>
-        /// Returns the file count plus one: 3 files give 4. This is separate from the negative file
-        /// numbers and can match an existing id.
+        /// Returns the largest file number, taken without its sign, plus one: files 1 and 3 give 4,
+        /// files -2 and -3 give 4. Neither the id nor its negation matches a file still stored.
         /// </summary>
         public int GetNextId<T>(string listId) where T : MobileEntity
         {
-            return (GetFilenamesInList(listId, typeof(T).Name)).Count + 1;
+            return (GetFilenamesInList(listId, typeof(T).Name)).Select(f => Math.Abs(Convert.ToInt32(Path.GetFileName(f).Split('_')[0]))).DefaultIfEmpty().Max() + 1;
         }
         
     }
