@@ -3,10 +3,13 @@ using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.Threading;
+using System.Threading.Tasks;
 using SYNOLIO.Broadcast;
 using SYNOLIO.Mobile.Client;
 using SYNOLIO.Mobile.Client.Sync;
 using SYNOLIO.Mobile.Client.Sync.Handler;
+using SYNOLIO.Mobile.Client.Sync.Handler.TCPIP;
 using SYNOLIO.Mobile.Client.Sync.Offline;
 using SYNOLIO.Mobile.Entity;
 using SYNOLIO.Mobile.GarvoTra.Client;
@@ -104,6 +107,28 @@ namespace GarvoTra.Tests
             data.SaveItems("obq", lifts);
             data.DeleteItem("obq", lifts[0]);
             Assert.DoesNotContain(-data.GetNextId<HardwareLiftEventEntity>("obq"), new[] { -2, -3 });
+        }
+
+        class EmptyPullHandler : InboundConnectedEntityHandler<HardwareLiftEventEntity>
+        {
+            public EmptyPullHandler() : base(new BroadcastController(), new LocalDataManager(new BroadcastController(), Directory.CreateTempSubdirectory("gt-data-").FullName)) { }
+            public override IList<HardwareLiftEventEntity> PullInboundEntities(object requestParameters) => new List<HardwareLiftEventEntity>();
+        }
+
+        [Fact]
+        public void ImmediateInboundRequestRunsWhileAScheduledOneWaitsForThePausedSync()
+        {
+            var handler = new EmptyPullHandler { ManualResetEvent = new ManualResetEvent(false) };
+            handler.OnRequestToRequestInbound(this, new RequestInboundEventArgs("p", true));
+            var scheduled = new Thread(() => handler.OnRequestToRequestInbound(this, new RequestInboundEventArgs())) { IsBackground = true };
+            scheduled.Start();
+            while ((scheduled.ThreadState & ThreadState.WaitSleepJoin) == 0) Thread.Sleep(10);
+            try
+            {
+                Assert.True(Task.Run(() => handler.OnRequestToRequestInbound(this, new RequestInboundEventArgs("p", true))).Wait(5000));
+            }
+            finally { handler.ManualResetEvent.Set(); }
+            Assert.True(scheduled.Join(5000));
         }
     }
 }

@@ -97,6 +97,12 @@ namespace SYNOLIO.Mobile.Client.Sync.Handler
             {
                 return;
             }
+            // Scheduled requests wait on the base class gate, before taking the lock; immediate
+            // requests skip it so the caller is not blocked.
+            if (!e.IsImmediateSyncRequest)
+            {
+                ManualResetEvent.WaitOne();
+            }
             // Locks on the instance, as do the notify and move steps, so a pull, its move into the
             // inbound queue and the arrival notice never interleave with another of these on the
             // same handler.
@@ -104,13 +110,6 @@ namespace SYNOLIO.Mobile.Client.Sync.Handler
             {
                 try
                 {
-                    // Scheduled requests wait on the base class gate; immediate requests skip it
-                    // so the caller is not blocked.
-                    if (!e.IsImmediateSyncRequest)
-                    {
-                        ManualResetEvent.WaitOne();
-                    }
-
                     if (downloadQueue == null)
                     {
                         downloadQueue = new SynchronizedCollection<T>(new object());
