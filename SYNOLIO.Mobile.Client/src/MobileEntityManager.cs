@@ -22,6 +22,11 @@ namespace SYNOLIO.Mobile.Client
         /// </summary>
         private DateTime initialisedTime = DateTime.MinValue;
         private Dictionary<Type, IEntityHandler> typeHandlers = new Dictionary<Type, IEntityHandler>();
+        /// <summary>
+        /// Held by each lookup across the rebuild check, any rebuild and the read of the map, so no
+        /// lookup reads a map that another thread is still rebuilding.
+        /// </summary>
+        private readonly object lookupLock = new object();
 
         public MobileEntityManager(IBroadcastController broadcastController, ISyncManager syncManager) : base(broadcastController)
         {
@@ -118,26 +123,29 @@ namespace SYNOLIO.Mobile.Client
         /// </summary>
         private IEntityHandler GetEntityHandler(Type mobileEntityType)
         {
-            // Handlers are re-read whenever the sync manager reports a later start time, so
-            // handlers it replaces are picked up without explicit re-registration.
-            if (initialisedTime < syncManager.LastStartTime)
+            lock (lookupLock)
             {
-                Initialise(syncManager.GetEntityHandlers());
+                // Handlers are re-read whenever the sync manager reports a later start time, so
+                // handlers it replaces are picked up without explicit re-registration.
+                if (initialisedTime < syncManager.LastStartTime)
+                {
+                    Initialise(syncManager.GetEntityHandlers());
+                }
+                if (!typeof(IMobileEntity).IsAssignableFrom(mobileEntityType))
+                {
+                    throw new ArgumentException($"The type {mobileEntityType.FullName} is not a {typeof(IMobileEntity).FullName}");
+                }
+                if (!typeHandlers.ContainsKey(mobileEntityType))
+                {
+                    throw new Exception($"Could not find {typeof(IEntityHandler).FullName} registered for entity type {mobileEntityType.FullName}");
+                }
+                var entityHandler = typeHandlers[mobileEntityType];
+                if (entityHandler == null)
+                {
+                    throw new Exception($"Cannot return {mobileEntityType.FullName} entities from handlers that are not of type {typeof(IEntityHandler).FullName}");
+                }
+                return entityHandler;
             }
-            if (!typeof(IMobileEntity).IsAssignableFrom(mobileEntityType))
-            {
-                throw new ArgumentException($"The type {mobileEntityType.FullName} is not a {typeof(IMobileEntity).FullName}");
-            }
-            if (!typeHandlers.ContainsKey(mobileEntityType))
-            {
-                throw new Exception($"Could not find {typeof(IEntityHandler).FullName} registered for entity type {mobileEntityType.FullName}");
-            }
-            var entityHandler = typeHandlers[mobileEntityType];
-            if (entityHandler == null)
-            {
-                throw new Exception($"Cannot return {mobileEntityType.FullName} entities from handlers that are not of type {typeof(IEntityHandler).FullName}");
-            }
-            return entityHandler;
         }
 
         /// <summary>
