@@ -85,15 +85,15 @@ namespace SYNOLIO.Mobile.Client.Sync.Handler
                 return;
             }
 
+            if (!e.IsImmediateRequest)
+            {
+                ManualResetEvent.WaitOne();
+            }
+
             lock (this)
             {
                 try
                 {
-                    if (!e.IsImmediateRequest)
-                    {
-                        ManualResetEvent.WaitOne();
-                    }
-
                     MoveUnsentItemsExceedingResendLimitToErrorQueue();
 
                     Queue<T> itemsToSend;
