@@ -1,3 +1,4 @@
+using Newtonsoft.Json;
 using SYNOLIO.Mobile.Client.Persistance.Encryption;
 using SYNOLIO.Mobile.Entity;
 using SYNOLIO.Mobile.Entity.Mapping;
@@ -10,8 +11,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
     using SYNOLIO.GPSMatching;
 
     /// <summary>
-    /// Vehicle-scoped route. The route's own fields are stored unencrypted. Encryption applies only
-    /// to the two embedded visits.
+    /// Vehicle-scoped route. The route's own fields other than the guided navigation password are
+    /// stored unencrypted. Encryption applies to that password and to the two embedded visits.
     /// </summary>
     [Serializable]
     public class RouteEntity : StatusAwareMobileEntity, IGPSMatchableParent, IEncryptable
@@ -88,9 +89,12 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
         public string GuidedNavigationPortalAddress { get; set; }
         public string GuidedNavigationUsername { get; set; }
         /// <summary>
-        /// These credentials are stored in plain form with the route.
+        /// Plain text is never stored; only GuidedNavigationPasswordEncrypted is, so Encrypt must
+        /// run before saving.
         /// </summary>
+        [JsonIgnore]
         public string GuidedNavigationPassword { get; set; }
+        public string GuidedNavigationPasswordEncrypted { get; set; }
         public bool HasNewWorkItems { get; set; }
         public bool IsFirstSyncInProgress { get; set; }
         public bool IsFirstSyncComplete { get; set; }
@@ -184,7 +188,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
         /// </summary>
         public void Encrypt(ISensitiveDataStringEncryptor encryptor)
         {
-            //Route itself doesn't have any sensitive data
+            GuidedNavigationPasswordEncrypted = encryptor.Encrypt(GuidedNavigationPassword);
 
             LastCompletedRouteVisit?.Encrypt(encryptor);
             LastMatchedRouteVisit?.Encrypt(encryptor);
@@ -192,7 +196,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Entity
 
         public void Decrypt(ISensitiveDataStringEncryptor encryptor)
         {
-            //Route itself doesn't have any sensitive data
+            GuidedNavigationPassword = encryptor.Decrypt(GuidedNavigationPasswordEncrypted);
 
             LastCompletedRouteVisit?.Decrypt(encryptor);
             LastMatchedRouteVisit?.Decrypt(encryptor);
