@@ -7,7 +7,8 @@ using Xunit;
 namespace GarvoTra.Tests
 {
     // Ad-hoc site audit: a site no longer on the device is found on the server, opened, its bin repaired and a new bin delivered,
-    // both jobs sent to the server; a new order from the schedule screen, saved and sent to the server.
+    // both jobs sent to the server; a bin delivered to an audited bin's order; a new order from the schedule screen, saved and
+    // sent to the server.
     public class SiteAuditTests
     {
         [Fact]
@@ -54,6 +55,25 @@ namespace GarvoTra.Tests
                 Assert.Contains(jobs, job => job.Contains("<SendStatus>Complete</SendStatus>") && job.Contains("<ActionTypeEnum>Repair</ActionTypeEnum>") && job.Contains("<ContainerSerialNo>SN-9201</ContainerSerialNo>"));
                 Assert.Contains(jobs, job => job.Contains("<SendStatus>Complete</SendStatus>") && job.Contains("<ActionTypeEnum>Drop</ActionTypeEnum>") && job.Contains("<DeliveredSerialNo>SN-NEW-1</DeliveredSerialNo>"));
                 Assert.True(jobs.All(job => job.Contains("<CustomerSiteId>902</CustomerSiteId>")), uploads);
+            }
+        }
+
+        [Fact]
+        public void DeliveryToAnAuditedBinReachesTheServerAsADrop()
+        {
+            using (var server = ServerStandIn.WithTestData("SiteAudit"))
+            {
+                AndroidHost.Run(AndroidHost.ToHomeScreen(server.Url).Concat(new[]
+                {
+                    "menu action_start_adhoc", "wait 3", "type editSearchText Market", "tap btnSearch", "wait 3", "tap listViewSiteResults 0", "wait 8",
+                    "tap notification_layout 1", "menu newBin", "wait 4", "tap container_overview_next_button", "wait 2",
+                    "type barcodeSerialNumberEditText SN-NEW-2", "tap containerNextButton", "wait 2", "tap containerSignatureNextButton", "wait 2",
+                    "tap containerSignatureNextButton", "wait 2", "tap containerReviewCompleteButton", "wait 3",
+                    "back", "wait 2", "back", "wait 2", "menu action_force_sync", "wait 10", "quit"
+                }).ToArray());
+
+                var jobs = Regex.Matches(server.Uploads, "<ContainerJobEntity>.*?</ContainerJobEntity>").Select(m => m.Value).ToList();
+                Assert.Contains(jobs, job => job.Contains("<ActionTypeEnum>Drop</ActionTypeEnum>") && job.Contains("<DeliveredSerialNo>SN-NEW-2</DeliveredSerialNo>") && job.Contains("<SiteOrderItemId>9201</SiteOrderItemId>"));
             }
         }
 

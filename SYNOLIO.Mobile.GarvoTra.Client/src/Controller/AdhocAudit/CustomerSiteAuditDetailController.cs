@@ -126,7 +126,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Controller.AdhocAudit
             var contextParameters = new Dictionary<string, object>();
             contextParameters.Add("Job", newJob);
             contextParameters.Add("InitialPage", "SUMMARY");
-            // The drop editor is the only one also given the whole site, because the drop job has
+            // Only the new bin's drop editor is also given the whole site, because the new bin has
             // no existing container to copy from.
             contextParameters.Add("CustomerSite", this.CustomerSite);
             
@@ -136,13 +136,13 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Controller.AdhocAudit
         void OnDeliverToExisting(SiteOrderItemAuditEntity siteOrderItem)
         {
             var newJob = BuildAdhocJobFromAuditResults(siteOrderItem);
-            newJob.ActionTypeEnum = ActionType.RepairExisting;
-            newJob.ActionDescription = strings.AdhocActionRepairExisting;
+            newJob.ActionTypeEnum = ActionType.Drop;
+            newJob.ActionDescription = strings.AdhocActionDrop;
             var contextParameters = new Dictionary<string, object>();
             contextParameters.Add("Job", newJob);
             contextParameters.Add("InitialPage", "SUMMARY");
 
-            Broadcast(new ShowControllerMessage<RepairContainerJobEditorController>(this, contextParameters));
+            Broadcast(new ShowControllerMessage<DropContainerJobEditorController>(this, contextParameters));
         }
 
         void OnCancel()
