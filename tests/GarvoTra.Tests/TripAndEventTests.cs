@@ -3,8 +3,9 @@ using Xunit;
 
 namespace GarvoTra.Tests
 {
-    // Disposal trip, time events and a break, a vehicle check with photos before its schedule (and in the viewer), and a load
-    // inspection, run under the host; each asserts on what reaches the server stand-in.
+    // Disposal trip (also one weighed when the server has only volume units), time events and a break, a vehicle check with
+    // photos before its schedule (and in the viewer), and a load inspection, run under the host; each asserts on what reaches
+    // the server stand-in.
     public class TripAndEventTests
     {
         private static readonly string[] RouteAfterCheck =
@@ -35,6 +36,22 @@ namespace GarvoTra.Tests
                 Assert.Contains("<GrossWeight>5000</GrossWeight>", uploads);
                 Assert.Contains("<TareWeight>3000</TareWeight>", uploads);
                 Assert.DoesNotContain("<TareWeight>8000</TareWeight>", uploads);
+            }
+        }
+
+        [Fact]
+        public void DisposalTripIsWeighedWhenTheServerHasOnlyVolumeUnits()
+        {
+            using (var server = ServerStandIn.WithTestData("Trips", "TripVolumeUnits"))
+            {
+                AndroidHost.Run(AndroidHost.ToHomeScreen(server.Url).Concat(RouteAfterCheck).Concat(new[]
+                {
+                    "menu disposal_record", "wait 4", "tap disposal_searchbutton", "wait 2", "tap siteList 0", "tap materialList 0",
+                    "tap saveButton", "wait 2", "type disposal_grossweighttextview 5000", "type disposal_tareweighttextview 3000",
+                    "tap disposal_completebutton", "wait 4", "menu action_sync", "wait 10", "quit"
+                }).ToArray());
+
+                Assert.Contains("<GrossWeight>5000</GrossWeight>", server.Uploads);
             }
         }
 

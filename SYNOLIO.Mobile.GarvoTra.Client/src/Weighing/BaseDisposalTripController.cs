@@ -1491,11 +1491,11 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Weighing
                         // imperial display setting.
                         if (mobileConfiguration.IsUnitsDisplayedAsImperial)
                         {
-                            uoms.Add(UOMs.First(x => x.UnitOfMeasure == UnitOfMeasureType.KILOGRAM));
+                            uoms.Add(UOMs.First(x => x.UnitOfMeasure == UnitOfMeasureType.Ton));
                         }
                         else
                         {
-                            uoms.Add(UOMs.First(x => x.UnitOfMeasure == UnitOfMeasureType.LITRE));
+                            uoms.Add(UOMs.First(x => x.UnitOfMeasure == UnitOfMeasureType.KILOGRAM));
                         }
                     }
 
