@@ -113,6 +113,35 @@ namespace GarvoTra.Tests
             });
         }
 
+        public class PartActivity : AppCompatActivity { }
+
+        [Fact]
+        public void PartEditorReportsTheEditedPartAndItsQuantity()
+        {
+            OnUiThread(() =>
+            {
+                Screen.AppAssembly = typeof(PasswordInputDialog).Assembly;
+                if (Screen.Application == null) Screen.StartApplication(typeof(Application));
+                Screen.StartActivity(typeof(PartActivity));
+                Pump();
+                var activity = Assert.IsType<PartActivity>(Screen.CurrentActivity);
+
+                var part = new SYNOLIO.Mobile.GarvoTra.Entity.ContainerJobDetailEntity { JobDetailId = 42, ContainerTypeDescription = "1100L bin", PlannedQuantity = 2, Quantity = 2 };
+                var saved = new List<(double, double)>();
+                var editor = SYNOLIO.Mobile.GarvoTra.Client.Android.Container.Dialog.PartEditorDialog.NewInstance(activity, part);
+                editor.Saved += (s, e) => saved.Add((e.ContainerJobDetailId, e.Quantity));
+                editor.Show(activity.SupportFragmentManager, "part");
+                Pump();
+                var dialog = Assert.IsAssignableFrom<Android.App.AlertDialog>(Screen.Dialogs.Last());
+                Find<EditText>(dialog.Window.DecorView, v => true).Text = "3";
+                Assert.True(dialog.GetButton((int)Android.Content.DialogButtonType.Positive).PerformClick());
+                Pump();
+                Assert.Equal(new[] { (42d, 3d) }, saved);
+                activity.Finish();
+                Pump();
+            });
+        }
+
         private static void Pump() => UiLoop.Pump(TimeSpan.FromMilliseconds(200), TimeSpan.FromMilliseconds(50));
 
         private static T Find<T>(View view, Func<T, bool> match) where T : View =>

@@ -62,8 +62,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Container.Dialog
                 Arguments = new Bundle(),
             };
 
-            // ContainerJobDetailId is never assigned here, so Saved reports the default 0 unless a
-            // caller sets it.
+            partEditor.ContainerJobDetailId = part.JobDetailId;
             partEditor.PartDescription = part.ContainerTypeDescription;
             partEditor.Quantity = part.Quantity;
             partEditor.PlannedQuantity = part.PlannedQuantity;
