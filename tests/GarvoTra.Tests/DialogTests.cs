@@ -142,6 +142,41 @@ namespace GarvoTra.Tests
             });
         }
 
+        // A pager with an ordinary adapter under a wizard tab strip changes page as the pager alone does.
+        [Fact]
+        public void WizardTabStripLetsAPagerWithAnOrdinaryAdapterChangePage()
+        {
+            OnUiThread(() =>
+            {
+                Screen.AppAssembly = typeof(PasswordInputDialog).Assembly;
+                if (Screen.Application == null) Screen.StartApplication(typeof(Application));
+                Screen.StartActivity(typeof(PartActivity));
+                Pump();
+                var activity = Screen.CurrentActivity;
+                var pager = new WizardPager(activity);
+                pager.AddView(new WizardPagerTabStrip(activity));
+                activity.SetContentView(pager);
+                pager.Adapter = new TwoPages();
+                pager.SetCurrentItem(1, false);
+                Assert.Equal(1, pager.CurrentItem);
+                activity.Finish();
+                Pump();
+            });
+        }
+
+        private class TwoPages : AndroidX.ViewPager.Widget.PagerAdapter
+        {
+            public override int Count => 2;
+            public override bool IsViewFromObject(View view, Java.Lang.Object page) => view == page;
+            public override Java.Lang.Object InstantiateItem(ViewGroup container, int position)
+            {
+                var page = new View(container.Context);
+                container.AddView(page);
+                return page;
+            }
+            public override void DestroyItem(ViewGroup container, int position, Java.Lang.Object page) => container.RemoveView((View)page);
+        }
+
         private static void Pump() => UiLoop.Pump(TimeSpan.FromMilliseconds(200), TimeSpan.FromMilliseconds(50));
 
         private static T Find<T>(View view, Func<T, bool> match) where T : View =>

@@ -100,9 +100,10 @@ namespace SYNOLIO.Mobile.Client.Android.Widgets
                     previousPage = WizardPager.GetCurrentPage();
                 }
             }
-            else
+            else if (WizardPager.Adapter is IWizardPagerAdapter)
             {
                 // Reachable when the adapter was set while GetCurrentPage still returned null.
+                // Other adapters have no pages to check, so their page changes pass, as in WizardPager.
                 throw new InvalidOperationException("previousPage should not be null when this is called - if this is the case something is wrong. Do not bury this problem.");
             }
         }
