@@ -32,6 +32,23 @@ namespace GarvoTra.Tests
             }
         }
 
+        // A selected job with no work item extras shows no extras button.
+        [Fact]
+        public void SelectedJobWithoutExtrasHasNoExtrasButton()
+        {
+            using (var server = ServerStandIn.WithTestData("RouteJobs/SYNOLIO.Mobile.GarvoTra.Entity.SystemConfigurationEntity.xml"))
+            {
+                var output = AndroidHost.Run(AndroidHost.ToHomeScreen(server.Url).Concat(new[]
+                {
+                    "tap routeListView 0", "wait 10", "tap work_items_list 1", "wait 3", "tap workitem_extrasButton_layout 1", "wait 3", "quit"
+                }).ToArray());
+
+                Assert.Contains("1: J8002 | Exchange", output);
+                Assert.Contains("! workitem_extrasButton_layout is not in row 1", output);
+                Assert.DoesNotContain("== AdditionalExtrasView", output);
+            }
+        }
+
         [Fact]
         public void DriverScansItemsOfAScanJobIsRefusedWithoutASignatureAndCompletesIt()
         {

@@ -198,12 +198,12 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Adapter.WorkItems.ViewHolders
             // buttons.
             var shouldShowSignOff = routeItem.RouteGroup is { IsStarted: false, IsComplete: false } && routeItem.RouteGroup.RouteGroupType == RouteGroupType.RouteSignOff;
 
+            // Call order matters: setColorWorkItemExtrasButton sets the layout visible, so the
+            // visibility is computed after it.
+            setColorWorkItemExtrasButton(routeItem);
+
             // The ?. and > 0 give false when the extras list is null, so the layout is hidden.
             WorkItemExtrasLayout.Visibility = (!isReadOnly && !shouldShowSignOff && GetAssociatedWorkItemExtras(routeItem)?.Count > 0).ToVisibility();
-
-            // Call order matters: setColorWorkItemExtrasButton sets the layout visible again,
-            // which overrides the visibility computed just above.
-            setColorWorkItemExtrasButton(routeItem);
 
             CameraButton.Visibility = (!isReadOnly && !shouldShowSignOff).ToVisibility();
             setColorCameraButton(routeItem);
