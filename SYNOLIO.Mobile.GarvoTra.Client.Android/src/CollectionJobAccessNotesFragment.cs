@@ -120,9 +120,9 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 				else
 				{
 					view.FindViewById<LinearLayout>(Resource.Id.CollectionJob_AccessNotes_AccessTimes_Layout).Visibility = ViewStates.Visible;
-					view.FindViewById<TextView>(Resource.Id.CollectionJob_AccessNotes_AccessOut).Text =
-						EditorActivity.CollectionJob.AccessStartTime.HasValue ? EditorActivity.CollectionJob.AccessStartTime.Value.ToString("t") : string.Empty;
 					view.FindViewById<TextView>(Resource.Id.CollectionJob_AccessNotes_AccessIn).Text =
+						EditorActivity.CollectionJob.AccessStartTime.HasValue ? EditorActivity.CollectionJob.AccessStartTime.Value.ToString("t") : string.Empty;
+					view.FindViewById<TextView>(Resource.Id.CollectionJob_AccessNotes_AccessOut).Text =
 						EditorActivity.CollectionJob.AccessEndTime.HasValue ? EditorActivity.CollectionJob.AccessEndTime.Value.ToString("t") : string.Empty;
 
 				}
