@@ -310,9 +310,9 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
                   HomeTabLayout.Click +=  (object sender, EventArgs e) => OnHomeTabClicked();
                 }
 
-                Bindings.Add(ViewModel.CollectionStats.SetBinding(()=>ViewModel.CollectionStats.PendingVisits, this, ()=>FilterPendingCount.Text).ConvertSourceToTarget(pendingVisits => $"{pendingVisits}"));
-                // Shows 0 until the first pending-visits value arrives.
+                // Shows 0 until the binding below sets the pending-visits value.
                 FilterPendingCount.Text = "0";
+                Bindings.Add(ViewModel.CollectionStats.SetBinding(()=>ViewModel.CollectionStats.PendingVisits, this, ()=>FilterPendingCount.Text).ConvertSourceToTarget(pendingVisits => $"{pendingVisits}"));
 
                 FilterPendingLayout.Click += async (object sender, EventArgs e) => await OnPendingTabClicked();
                 FilterCalloutLayout.Click += async (object sender, EventArgs e) => await DoOperationOnCalloutTabClicked();
