@@ -527,7 +527,7 @@ namespace SYNOLIO.Mobile.Client.Persistance
                 ExecuteReader(SQLiteUtils.GetUsersLastLoggedIn(ApplicationManager.Instance.GetConfiguration().DefaultSentQueueArchiveInDays, currentUser))
                     .ForEach(user =>
                     {
-                        ExecuteReader(SQLiteUtils.GetAllUserTables(user))
+                        ExecuteReader(SQLiteUtils.GetAllUserTables(), new SqliteParameter("@username", user.Replace(@"\", @"\\").Replace("%", @"\%").Replace("_", @"\_")))
                             .ForEach(table =>
                             {
                                 ExecuteNonQuery(SQLiteUtils.DropTableScript(table));
@@ -569,13 +569,13 @@ namespace SYNOLIO.Mobile.Client.Persistance
                 return result;
             }
 
-            private List<string> ExecuteReader(string commandText)
+            private List<string> ExecuteReader(string commandText, params SqliteParameter[] parameters)
             {
                 var value = new List<string>();
                 using (var cmd = this.storage.connection.CreateCommand())
                 {
 
-                    cmd.PrepareCommand(commandText);
+                    cmd.PrepareCommand(commandText, parameters);
                     cmd.Transaction = this.transaction;
                     // The reader is disposed only together with its command.
                     var rd = cmd.ExecuteReader();

@@ -140,11 +140,10 @@ namespace SYNOLIO.Mobile.Client.Persistance
             return $@"SELECT username FROM UserConfiguration WHERE LOWER(username) != LOWER(""{EscapeQuotes(currentUser)}"") AND last_logged_in <= datetime(""now"", ""-{days} day"")";
         }
 
-        public static string GetAllUserTables(string username)
+        public static string GetAllUserTables()
         {
-            // In LIKE, "_" and "%" inside the username are wildcards, so tables of other usernames
-            // can also match.
-            return $@"SELECT name FROM sqlite_master WHERE type=""table"" AND name LIKE ""user{EscapeQuotes(username)}%""";
+            // "_" and "%" inside @username are passed escaped with "\", so they match only themselves.
+            return @"SELECT name FROM sqlite_master WHERE type=""table"" AND name LIKE ""user"" || @username || ""%"" ESCAPE ""\""";
         }
 
         public static string DeleteOldRecords(string tableName, string listId, int days)
