@@ -5,6 +5,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using SYNOLIO.Broadcast;
 using SYNOLIO.Mobile.Client;
+using SYNOLIO.Mobile.Client.Broadcast;
 using SYNOLIO.Mobile.Client.Broadcast.Entity;
 using SYNOLIO.Mobile.Client.Request;
 using SYNOLIO.Mobile.GarvoTra.Entity;
@@ -68,6 +69,20 @@ namespace GarvoTra.Tests
                 BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] { new RouteVisitEntity(), null, "p", (Action)(() => log.Add("callback")) }, null);
             controller.BroadcastMessage(parameters);
             Assert.Equal(new[] { "em:GetOutboxEntries", "callback", "em:SetInboundRequestParameters", "callback" }, log);
+        }
+
+        [Fact]
+        public void AnAwaitedOutboundSendOfABaseMessageCompletes()
+        {
+            var log = new List<string>();
+            var controller = new BroadcastController();
+            controller.RegisterHandler(new SendImmediateOutboundRequestMessageHandler(Recorder.Create<IMobileEntityManager>("em", null, log)));
+
+            var send = (SendImmediateOutboundRequestMessage)Activator.CreateInstance(typeof(SendImmediateOutboundRequestMessage),
+                BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] { new RouteVisitEntity(), null, null }, null);
+
+            Assert.True(new AsyncBroadcaster(controller).BroadcastAsync(send).Wait(5000));
+            Assert.Equal(new[] { "em:SendImmediateOutboundRequest" }, log);
         }
 
         public class HeldRequest : IRequest<HeldAgent>

@@ -15,7 +15,7 @@ namespace SYNOLIO.Mobile.Client.Broadcast.Entity
         public IController Owner { get; private set; }
 
         /// <summary>
-        /// Settable so it can be attached after construction; the shown handler never invokes it.
+        /// Settable so it can be attached after construction; the handler invokes it after the send.
         /// </summary>
         public Action Callback { get; set; }
 

@@ -43,11 +43,11 @@ namespace SYNOLIO.Mobile.Client.Broadcast.Entity
                 // No connectivity check here, unlike the inbound send; the manager decides what
                 // happens offline.
                 this.entityManager.SendImmediateOutboundRequest<T>(message.Entity);
+                message.Callback?.Invoke();
             }
             catch (Exception ex)
             {
-                // The notice text mentions a callback, but this catch covers the manager call
-                // itself.
+                // A callback failure falls into the same catch as a manager failure.
                 this.BroadcastController.BroadcastMessage(new NotificationMessage("SendImmediateOutboundRequest Broadcast Message Callback threw an exception", true));
                 this.BroadcastController.BroadcastMessage(new NotificationMessage(ex, "SendImmediateOutboundRequest"));
 
