@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
 using System.Threading.Tasks;
 using SYNOLIO.Portable.Message;
 using SYNOLIO.Portable.Message.Comms.Subscription;
@@ -29,6 +30,23 @@ namespace GarvoTra.Tests
             }
 
             protected override void StopAcceptingConnections() => listener.Stop();
+        }
+
+        // A channel whose Received subscription only goes through once Gate is set.
+        class SlowToListenChannel : IMessageChannel
+        {
+            public readonly ManualResetEventSlim Gate = new();
+            public readonly TaskCompletionSource Detached = new();
+            public event EventHandler<MessageReceiptEventArgs> Received { add => Gate.Wait(); remove => Detached.TrySetResult(); }
+            public event EventHandler<MessageChannelFaultEventArgs> Faulted { add { } remove { } }
+            public event EventHandler<MessageChannelEventArgs> Opened { add { } remove { } }
+            public event EventHandler<MessageChannelEventArgs> Closed { add { } remove { } }
+            public string Name => "slow";
+            public bool IsOpen => true;
+            public void Open() { }
+            public void Close() { }
+            public void Dispose() { }
+            public void Send<TEnvelope>(IMessage message) where TEnvelope : IEnvelope { }
         }
 
         static readonly TimeSpan Timeout = TimeSpan.FromSeconds(5);
@@ -70,6 +88,17 @@ namespace GarvoTra.Tests
             receiver.Open();
 
             await faulted.Task.WaitAsync(Timeout);
+        }
+
+        [Fact]
+        public async Task AckListenerThatStartsAfterTheSendGaveUpIsStillDetached()
+        {
+            var channel = new SlowToListenChannel();
+            var transaction = new DefaultSendMessageTransaction<JsonEnvelope>(new RouteChanged(), channel, TimeSpan.FromMilliseconds(200), null, (s, e) => { }, null);
+            Assert.Throws<MessageTransactionAbortException>(() => transaction.Process());
+
+            channel.Gate.Set();
+            await channel.Detached.Task.WaitAsync(Timeout);
         }
 
         [Fact]

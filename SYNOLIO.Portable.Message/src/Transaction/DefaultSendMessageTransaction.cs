@@ -427,11 +427,11 @@ namespace SYNOLIO.Portable.Message.Transaction
                     // Reset before dispose, in case the receive callback sets it again afterwards.
                     innerReset.Reset();
 
-                    // This is signalled before unsubscribing, so Process may resume slightly ahead
-                    // of the handler being removed.
-                    finishedWaitingReset.Set();
-
+                    // Unsubscribed before signalling, as Process may dispose the handle once it
+                    // has given up waiting, and then Set throws.
                     channel.Received -= onReceived;
+
+                    finishedWaitingReset.Set();
                 }
             }
             catch (Exception exc)
