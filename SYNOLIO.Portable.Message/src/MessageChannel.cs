@@ -547,9 +547,9 @@ namespace SYNOLIO.Portable.Message
             else
             {
                 Log.Debug("MessageChannel.ProcessEnvelope(): Envelope already started - resuming envelope initialisation from network stream.");
-                // The byte just read is not passed here; it is used only to wake the reader and is
-                // not handed on to the envelope.
-                isEnvelopeInitialised = currentEnvelope.ResumeInitialiseFromStream(InboundStream);
+                // The byte just read is handed on first, as it is part of the envelope.
+                isEnvelopeInitialised = currentEnvelope.ResumeInitialiseFromStream(new MemoryStream(new[] { firstByte }))
+                    || currentEnvelope.ResumeInitialiseFromStream(InboundStream);
             }
 
             if (!isEnvelopeInitialised)

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -49,6 +50,34 @@ namespace GarvoTra.Tests
             public void Send<TEnvelope>(IMessage message) where TEnvelope : IEnvelope { }
         }
 
+        // Hands out one chunk per read; once a chunk is used up a byte read finds nothing waiting.
+        class ChunkedStream(params byte[][] chunks) : Stream
+        {
+            readonly Queue<byte[]> chunks = new(chunks);
+            byte[] current = [];
+            int at;
+            public override int ReadByte() => at < current.Length ? current[at++] : -1;
+            public override int Read(byte[] buffer, int offset, int count)
+            {
+                if (at == current.Length)
+                {
+                    if (chunks.Count == 0) return 0;
+                    (current, at) = (chunks.Dequeue(), 0);
+                }
+                buffer[offset] = current[at++];
+                return 1;
+            }
+            public override bool CanRead => true;
+            public override bool CanSeek => false;
+            public override bool CanWrite => false;
+            public override long Length => throw new NotSupportedException();
+            public override long Position { get => throw new NotSupportedException(); set => throw new NotSupportedException(); }
+            public override void Flush() { }
+            public override long Seek(long offset, SeekOrigin origin) => throw new NotSupportedException();
+            public override void SetLength(long value) => throw new NotSupportedException();
+            public override void Write(byte[] buffer, int offset, int count) => throw new NotSupportedException();
+        }
+
         static readonly TimeSpan Timeout = TimeSpan.FromSeconds(5);
 
         static MessageCentre Centre() => new(new DefaultMessageTransactionFactory(Timeout));
@@ -72,6 +101,23 @@ namespace GarvoTra.Tests
 
             Assert.Equal(7, ((RouteChanged)await received.Task.WaitAsync(Timeout)).RouteId);
             await closed.Task.WaitAsync(Timeout);
+        }
+
+        [Fact]
+        public async Task EnvelopeArrivingInTwoChunksIsReadBackWhole()
+        {
+            var wire = new MemoryStream();
+            var sender = new MessageChannel("out", new DefaultEnvelopeFactory(), Stream.Null, wire);
+            sender.Open();
+            sender.Send<JsonEnvelope>(new RouteChanged { RouteId = 7 });
+            var bytes = wire.ToArray();
+
+            var receiver = new MessageChannel("in", new DefaultEnvelopeFactory(), new ChunkedStream(bytes[..10], bytes[10..]));
+            var received = new TaskCompletionSource<IMessage>();
+            receiver.Received += (s, e) => received.TrySetResult(e.Receipt.Message);
+            receiver.Open();
+
+            Assert.Equal(7, ((RouteChanged)await received.Task.WaitAsync(Timeout)).RouteId);
         }
 
         [Fact]
