@@ -158,11 +158,8 @@ namespace SYNOLIO.Mobile.Hardware.Services.Integration.Client.Messaging.v1
                     return "IStatus.Updated";
                 case Subscription.HardwareTriggeredEvents:
                     return "IHardwareTriggeredEvents.New";
-                // Heartbeat and hardware-triggered subscriptions map to the same topic, so
-                // subscribing to one also receives the other, and unsubscribing from either
-                // removes both.
                 case Subscription.HeartbeatEvents:
-                    return "IHardwareTriggeredEvents.New";
+                    return "HeartbeatEvents.New";
                 case Subscription.StoplistUpdated:
                     return "IStoplistUpdate.Updated";
                 // Any enum value without a case, including ones added later, throws rather than

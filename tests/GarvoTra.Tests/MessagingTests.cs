@@ -5,12 +5,17 @@ using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
+using GarvoTra.HardwareServices.StandIn;
+using Newtonsoft.Json;
+using SYNOLIO.Mobile.Hardware.Services.Integration.Client.Messaging.v1;
+using SYNOLIO.Mobile.Hardware.Services.Integration.Client.Messaging.Droid.v1;
 using SYNOLIO.Portable.Message;
 using SYNOLIO.Portable.Message.Comms.Subscription;
 using SYNOLIO.Portable.Message.Comms.Subscription.Messages;
 using SYNOLIO.Portable.Message.Envelope;
 using SYNOLIO.Portable.Message.Transaction;
 using Xunit;
+using HardwareSubscription = SYNOLIO.Mobile.Hardware.Services.Integration.Client.Messaging.v1.Subscription;
 
 namespace GarvoTra.Tests
 {
@@ -145,6 +150,31 @@ namespace GarvoTra.Tests
 
             channel.Gate.Set();
             await channel.Detached.Task.WaitAsync(Timeout);
+        }
+
+        [Fact]
+        public async Task HardwareHeartbeatSubscriptionGoesToTheHeartbeatTopic()
+        {
+            var free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            var port = ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            var box = new HardwareServicesServer(port, "user@hws.local", "pass", Centre(), new HardwareServicesEnvelopeFactory(
+                s => new JsonSerializerSettings { Binder = s.Binder, ContractResolver = s.ContractResolver, TypeNameHandling = s.TypeNameHandling }, new Dictionary<Type, Type>()));
+            var topic = new TaskCompletionSource<string>();
+            box.Subscribed += (s, e) => topic.TrySetResult(e.SubscriptionTopic);
+            box.Start();
+            var client = new DroidTcpHardwareServicesClient(new Dictionary<Type, Type>(), "127.0.0.1", "user@hws.local", "pass", port);
+            var connected = new TaskCompletionSource();
+            client.Connected += (s, e) => connected.TrySetResult();
+            client.Connect();
+            await connected.Task.WaitAsync(Timeout);
+
+            client.Subscribe(HardwareSubscription.HeartbeatEvents, Timeout);
+
+            Assert.Equal("HeartbeatEvents.New", await topic.Task.WaitAsync(Timeout));
+            client.Disconnect();
+            box.Stop();
         }
 
         [Fact]
