@@ -55,13 +55,12 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
                         {
                             // Once any container has matched lift events, every container takes
                             // its quantity from its own match count and the planned quantity is
-                            // ignored. A container with a null list would throw here, because only
-                            // the Any check guards against null.
+                            // ignored; a container with a null list counts as 0.
                             if (routeVisitEntity.AssociatedContainers.Any(c => c.MatchedLiftEventIds != null && c.MatchedLiftEventIds.Count > 0))
                             {
                                 foreach (var associatedContainer in routeVisitEntity.AssociatedContainers)
                                 {
-                                    associatedContainer.ActualQuantity = associatedContainer.MatchedLiftEventIds.Count;
+                                    associatedContainer.ActualQuantity = associatedContainer.MatchedLiftEventIds?.Count ?? 0;
                                 }
                             }
                             else
