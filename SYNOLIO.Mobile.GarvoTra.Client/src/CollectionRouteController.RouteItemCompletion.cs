@@ -329,10 +329,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
             }
             Broadcast(new GetAllEntitiesMessage<RefuelSupplierSiteEntity>((sites) =>
             {
-                // Each metadata Id is parsed as an int, so a non-numeric Id throws here. A site is
-                // kept if any entry has a different id, not only when no entry has the same id. An
-                // empty metadata list therefore excludes every site.
-                foreach (var site in sites.Where(s => View.GeofenceEventMetadata.Any(e => int.Parse(e.Id) != s.SupplierSiteId) && s.HasGeofenceValidSiteLocations(SystemConfiguration.MobileGeoFenceDefaultCustomerRadiusMetres)))
+                // A site is added only when no metadata entry has its id yet.
+                foreach (var site in sites.Where(s => !View.GeofenceEventMetadata.Any(e => e.Id == s.SupplierSiteId.ToString()) && s.HasGeofenceValidSiteLocations(SystemConfiguration.MobileGeoFenceDefaultCustomerRadiusMetres)))
                 {
                     var geofenceMetadata = site.SupplierSiteToGeofenceData(SystemConfiguration.MobileGeoFenceDefaultCustomerRadiusMetres, Route, true);
                     geofenceMetadata.RouteGUID = Route.GUID;
