@@ -288,7 +288,9 @@ namespace SYNOLIO.Mobile.GarvoTra.Client
                     }
                     else
                     {
-                        RefreshPresentedWorkItems();
+                        // Run off the UI context and wait, so the refresh finishes inside the view lock
+                        // and its exceptions reach the caller.
+                        Task.Run(() => RefreshPresentedWorkItems()).GetAwaiter().GetResult();
                     }
                 }
             }
