@@ -594,7 +594,8 @@ public partial class CollectionRouteController : GarvoTraBaseController<ICollect
 
         OpenSafetySurveyCommand = new ErrorCommand(OnShowSafetySurvey);
 
-        // The command starts disabled and must be enabled before a trip can be started.
+        // The command is always enabled; the false argument is keepTargetAlive, and the start
+        // trip buttons are shown only when a trip can be started.
         StartTripCommand = new(() => OnStartTrip(SelectedWorkItem, true), false);
         
     }
