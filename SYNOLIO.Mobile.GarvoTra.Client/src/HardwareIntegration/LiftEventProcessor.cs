@@ -416,10 +416,9 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.HardwareIntegration
 							// Skip lifts that belong to a different route
 							if(liftEvent.RouteVisitId.HasValue || liftEvent.RouteId.HasValue)
 							{
-								// Reached when only RouteVisitId is set and RouteId is null, in
-								// which case RouteId.Value throws InvalidOperationException; the
-								// catch below reports it and rethrows.
-								if(liftEvent.RouteId.Value != liftEventProcessingContext.Route.RouteId)
+								// A lift with a RouteVisitId but no RouteId is not known to be on
+								// this route, so it is skipped too.
+								if(liftEvent.RouteId != liftEventProcessingContext.Route.RouteId)
 								{
 									// Record the blocked lift
 									this.liftMetricsService.RecordBlocked();
