@@ -123,6 +123,25 @@ namespace GarvoTra.Tests
             }
         }
 
+        // The payments page's totals show the charge total as charged and the payments as the paid amount.
+        [Fact]
+        public void PaymentsPageShowsTheChargeTotalAsChargedAndAPaymentAsPaid()
+        {
+            using (var server = ServerStandIn.WithTestData("RouteJobs/SYNOLIO.Mobile.GarvoTra.Entity.SystemConfigurationEntity.xml", "RouteJobs/SYNOLIO.Mobile.GarvoTra.Entity.RouteJobEntity.xml"))
+            {
+                var output = AndroidHost.Run(AndroidHost.ToHomeScreen(server.Url).Concat(new[]
+                {
+                    "tap routeListView 0", "wait 10", "tap work_items_list 2", "wait 3", "tap Open", "wait 5",
+                    "tap bottom_order_details_next_button", "wait 2", "tap page_move_next_button", "wait 2", "tap nextButton", "wait 2",
+                    "tap fragmentrouteJobPayments_addButton", "wait 2", "type jobPaymentAmountEditText 25", "tap Ok", "wait 2", "screen", "quit"
+                }).ToArray());
+
+                var totals = output.Substring(output.LastIndexOf("> screen"));
+                Assert.Matches("fragmentroutejobPayments_amountCharged TextView \"[^\"\\d]*0\\.00\"", totals);
+                Assert.Matches("fragmentroutejobPayments_amountDue TextView \"[^\"\\d]*25\\.00\"", totals);
+            }
+        }
+
         [Fact]
         public void DriverCompletesTheServiceItemsOfANestedJobIsRefusedWhileOneIsOpenAndItReachesTheServer()
         {

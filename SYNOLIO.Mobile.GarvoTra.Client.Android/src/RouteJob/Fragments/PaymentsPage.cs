@@ -250,15 +250,13 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob.Fragments
                     var amountCharged = totals.FindViewById<TextView>(Resource.Id.fragmentroutejobPayments_amountCharged);
                     if (amountCharged != null)
                     {
-                        // The "charged" field shows the received total and the "due" field the
-                        // charge total, as the code assigns them.
-                        amountCharged.Text = this.FormatWithCurrency(this.DataContext.RouteJob.TotalReceivedAmount);
+                        amountCharged.Text = this.FormatWithCurrency(this.DataContext.RouteJob.TotalChargeAmount);
                     }
 
                     var amountDue = totals.FindViewById<TextView>(Resource.Id.fragmentroutejobPayments_amountDue);
                     if (amountDue != null)
                     {
-                        amountDue.Text = this.FormatWithCurrency(this.DataContext.RouteJob.TotalChargeAmount);
+                        amountDue.Text = this.FormatWithCurrency(this.DataContext.RouteJob.TotalReceivedAmount);
                     }
 
                     // Positive means overpaid, negative means still owed; for example, charges of
