@@ -203,8 +203,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Collection.Fragments
                         {
                             (NoSignatureReasonSpinner.Adapter as ObjectToStringArrayAdapter<ReasonEntity>).NotifyDataSetChanged();
                         }
-                        // The saved selection comes from the customer's reason id.
-                        int? selectedReasonId = this.DataContext.CollectionJob.CustomerSignatureNotCapturedReasonId;
+                        // The saved selection comes from the driver's reason id.
+                        int? selectedReasonId = this.DataContext.CollectionJob.DriverSignatureNotCapturedReasonId;
                         if (selectedReasonId != null)
                         {
                             // FindIndex gives -1 when the saved id is absent from the list.
