@@ -28,16 +28,13 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
 
         public void RefreshGeofenceData(List<GeofenceEventMetadata> metadata)
         {
+            // Remove any geofence 
+            var remove = currentGeofences.Where(p => !metadata.Any(q => q.Id == p.Id && q.SiteKind == p.SiteKind)).ToList();
+            RemoveGeofence(remove);
+
             // Add new geofences in metadata that are not currently tracked.
             var insert = metadata.Where(p => !currentGeofences.Any(q => q.Id == p.Id && q.SiteKind == p.SiteKind)).ToList();
             InsertGeofence(insert);
-
-            // Remove any geofence 
-            var remove = currentGeofences.Where(p => !metadata.Any(q => q.Id == p.Id && q.SiteKind == p.SiteKind)).ToList();
-            // The remove step runs after the insert and sends only ids. If an id shares its value
-            // with a newly inserted entry whose SiteKind differs, that id is dropped from the
-            // platform geofence set.
-            RemoveGeofence(remove);
         }
 
         public void InsertGeofence(List<GeofenceEventMetadata> metadata)
