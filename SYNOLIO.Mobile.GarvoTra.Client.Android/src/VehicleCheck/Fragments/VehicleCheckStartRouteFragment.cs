@@ -17,8 +17,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.VehicleCheck.Fragments
     public class VehicleCheckStartRouteFragment : VehicleCheckFragmentPage
     {
         /// <summary>
-        /// Local time of the last accepted value; the step buttons count from it and bad input
-        /// rolls back to it.
+        /// Local time of the last accepted value; the step buttons count from it.
         /// </summary>
         private DateTime timeRouteValue;
 
@@ -67,8 +66,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.VehicleCheck.Fragments
 
             if (DataContext.Route != null)
             {
-                // Keeps the local time so the step buttons and the rollback show what the driver
-                // sees.
+                // Keeps the local time so the step buttons show what the driver sees.
                 timeRouteValue = !DataContext.Route.ExplicitStartRouteTime.HasValue ? DateTime.Now : DataContext.Route.ExplicitStartRouteTime.Value.ToLocalTime();
 
                 if (timeActualValue != null)
@@ -137,13 +135,10 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.VehicleCheck.Fragments
 
 													}
 
-                                    // A parsed value ends here; only text that does not parse
-                                    // falls through to the rollback.
+                                    // A parsed value ends here; text that does not parse, such as
+                                    // a time still being typed, stays in the field unstored.
                                     return;
                                 }
-
-                                // return to last valid state.
-                                timeActualValue.Text = timeRouteValue.ToShortTimeString();
                             }
                         };
                 }

@@ -16,8 +16,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.VehicleCheck.Fragments
     public class VehicleCheckStartShiftFragment : VehicleCheckFragmentPage
     {
         /// <summary>
-        /// Local time of the last accepted shift value; the step buttons count from it and bad
-        /// input rolls back to it.
+        /// Local time of the last accepted shift value; the step buttons count from it.
         /// </summary>
         private DateTime timeShiftValue;
 
@@ -126,12 +125,10 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.VehicleCheck.Fragments
                                         DataContext.VehicleCheck.Timestamp = enteredDateTime.ToUniversalTime();
                                     }
 
-                                    // Only text that does not parse reaches the rollback below.
+                                    // Text that does not parse, such as a time still being typed,
+                                    // stays in the field unstored.
                                     return;
                                 }
-
-                                //return to last valid state.
-                                timeActualValue.Text = timeShiftValue.ToShortTimeString();
                             }
                         };
                 }
