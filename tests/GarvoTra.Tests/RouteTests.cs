@@ -1,3 +1,4 @@
+using System.IO;
 using Xunit;
 
 namespace GarvoTra.Tests
@@ -34,6 +35,29 @@ namespace GarvoTra.Tests
                 Assert.StartsWith("== WorkItemContainerSelectionView", last);
                 Assert.DoesNotContain("Domestic collection North", last);
                 Assert.Contains("<RejectReasonDescription>Out of time</RejectReasonDescription>", server.Uploads);
+            }
+        }
+
+        [Fact]
+        public void TimesBeingTypedStayInTheVehicleCheckTimeFields()
+        {
+            using (var server = new ServerStandIn(ServerStandIn.ExampleData))
+            {
+                // Driver time edits allowed and the shift captured: the checks open on their shift and route time pages.
+                File.WriteAllText(Path.Combine(server.DataFolder, "mobile-settings.json"), "{\"TurnByTurnMapProvider\":0,\"AllowDriverTimeEdit\":true}");
+                var route = Path.Combine(server.DataFolder, "entities/SYNOLIO.Mobile.GarvoTra.Entity.CollectionRouteEntity.xml");
+                File.WriteAllText(route, File.ReadAllText(route).Replace("</IsCollectionRoute>", "</IsCollectionRoute><IsShiftCaptureEnabled>true</IsShiftCaptureEnabled>"));
+                var output = AndroidHost.Run(AndroidHost.ToHomeScreen(server.Url)
+                    .Concat(new[] { "tap routeListView 0", "wait 8", "type vehicle_check_start_shift_time_value 1", "tap vehicle_check_next", "type vehicle_check_start_route_time_value 1" })
+                    .Concat(new[] { "tap vehicle_check_next", "tap vehicle_check_next", "wait 1", "tap imgbtn_check_pass 0", "tap imgbtn_check_pass 1", "tap vehicle_check_signature_capture_button", "wait 2" })
+                    .Concat(new[] { "tap SignatureCaptureView_sigArea", "tap SignatureCaptureView_btnSave", "wait 2", "tap vehicle_check_submit", "wait 5", "back", "hold completeButton 4", "wait 2" })
+                    .Concat(new[] { "tap reasonSelector_ListView 0", "wait 5", "type textDriverRouteEndTime 1", "tap vehicle_check_next", "type textDriverRouteEndTime 1", "quit" }).ToArray());
+
+                Assert.Contains("vehicle_check_start_shift_time_value EditText \"1\"", output);
+                Assert.Contains("vehicle_check_start_route_time_value EditText \"1\"", output);
+                var endShift = output.Substring(output.IndexOf("> type textDriverRouteEndTime"));
+                Assert.Contains("textDriverRouteEndTime EditText \"1\"", endShift.Substring(0, endShift.IndexOf("> tap vehicle_check_next")));
+                Assert.Contains("textDriverRouteEndTime EditText \"1\"", output.Substring(output.LastIndexOf("> type textDriverRouteEndTime")));
             }
         }
     }

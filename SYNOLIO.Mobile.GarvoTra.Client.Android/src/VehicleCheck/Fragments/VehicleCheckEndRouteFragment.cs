@@ -19,8 +19,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.VehicleCheck.Fragments
     public class VehicleCheckEndRouteFragment : VehicleCheckFragmentPage
     {
         /// <summary>
-        /// Local time last accepted from the end field; the step buttons count from it, and it is
-        /// shown again when the field holds text that does not parse.
+        /// Local time last accepted from the end field; the step buttons count from it.
         /// </summary>
         private DateTime timeRouteValue;
         TextView timeStartValue;
@@ -141,10 +140,6 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.VehicleCheck.Fragments
                                    
                                     DataContext.VehicleCheck.EndShiftTime = timeChanged.ToUniversalTime();
                                     DataContext.VehicleCheck.Timestamp = timeChanged.ToUniversalTime();
-                                }
-                                else
-                                {
-                                    timeEndValue.Text = timeRouteValue.ToShortTimeString();
                                 }
                             }
                             Refresh();

@@ -20,8 +20,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.VehicleCheck.Fragments
     public class VehicleCheckEndShiftFragment : VehicleCheckFragmentPage
     {
         /// <summary>
-        /// Local end shift time the step buttons count from; it is shown again when the field holds
-        /// text that does not parse.
+        /// Local end shift time the step buttons count from.
         /// </summary>
         private DateTime timeShiftValue;
         TextView timeStartValue;
@@ -142,10 +141,6 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.VehicleCheck.Fragments
                                         timeShiftValue = timeChanged;
                                         DataContext.VehicleCheck.EndShiftTime = timeChanged.ToUniversalTime();
                                         DataContext.VehicleCheck.Timestamp = timeChanged.ToUniversalTime();
-                                    }
-                                    else
-                                    {
-                                        timeEndValue.Text = timeShiftValue.ToShortTimeString();
                                     }
                                 }
                                 Refresh();
