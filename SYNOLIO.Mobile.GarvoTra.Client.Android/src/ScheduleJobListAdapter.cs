@@ -32,8 +32,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
         protected HashSet<CheckableLinearLayout> childCheckableViews = new HashSet<CheckableLinearLayout>();
         /// <summary>
         /// Remembers the checked state per list position. It is filled the first time a position is
-        /// bound and is never cleared, so after the list changes a position keeps the state of
-        /// whatever job sat there before.
+        /// bound, updated when a recycled view leaves a position, and is never cleared, so after the
+        /// list changes a position keeps the state of whatever job sat there before.
         /// </summary>
         protected Dictionary<int, bool> _checkedIds = new Dictionary<int, bool>();
 
@@ -295,17 +295,23 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
             {
                 CheckableLinearLayout checkableLayout = convertView as CheckableLinearLayout;
                 childCheckableViews.Add(checkableLayout);
+                // A recycled view first hands its state back to the position it showed before.
+                if (checkableLayout.GetTag(Resource.Id.JobPosition) != null)
+                {
+                    _checkedIds[(int)checkableLayout.GetTag(Resource.Id.JobPosition)] = checkableLayout.Checked;
+                }
                 checkableLayout.SetTag(Resource.Id.JobPosition, position);
 
-                // The first binding of a position records the view's current state. Later bindings
-                // push the remembered state back onto the recycled view.
+                // The first binding of a position starts unchecked. Later bindings push the
+                // remembered state back onto the recycled view.
                 if (_checkedIds.ContainsKey(position))
                 {
                     checkableLayout.Checked = _checkedIds[position];
                 }
                 else
                 {
-                    _checkedIds.Add(position, checkableLayout.Checked);
+                    _checkedIds.Add(position, false);
+                    checkableLayout.Checked = false;
                 }
             }
             convertView.RequestLayout();
