@@ -415,10 +415,10 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android
             }
 
             var jobTypeImageView = convertView.FindViewById<ImageView>(Resource.Id.jobTypeIcon);
-            // The type icon is set only when both a job and a visit are present, so the null test
-            // inside always picks the job's WorkItemType. In any other case the recycled row's
-            // icon is left unchanged.
-            if (WorkItemRecord.RouteJob != null && WorkItemRecord.RouteVisit != null)
+            // The recycled row's icon is cleared first, so a record whose type has no icon shows
+            // none. The type is the job's when there is a job, else the visit's.
+            jobTypeImageView.SetImageDrawable(null);
+            if (WorkItemRecord.RouteJob != null || WorkItemRecord.RouteVisit != null)
             {
                 var type = WorkItemRecord.RouteJob == null
                     ? WorkItemRecord.RouteVisit.WorkItemType
