@@ -98,6 +98,24 @@ namespace GarvoTra.Tests
         }
 
         [Fact]
+        public void DriverEntersADeliveryQuantityOfAFlexiblePrePricedJobAndItIsKeptOverARestart()
+        {
+            using (var server = ServerStandIn.WithTestData("RouteJobs/SYNOLIO.Mobile.GarvoTra.Entity.SystemConfigurationEntity.xml", "Delivery/SYNOLIO.Mobile.GarvoTra.Entity.RouteJobEntity.xml"))
+            {
+                var device = Directory.CreateTempSubdirectory("gt-app-").FullName;
+                var toDelivery = new[] { "tap routeListView 0", "wait 10", "tap Open", "wait 5", "tap bottom_order_details_next_button", "wait 2" };
+                AndroidHost.RunIn(device, AndroidHost.ToHomeScreen(server.Url).Concat(toDelivery).Concat(new[]
+                {
+                    "tap addNewItem", "wait 2", "tap flexiblePrePriceComboListView1 0", "tap flexiblePrePriceComboListView2 0",
+                    "tap flexiblePrepriceComboRemainingAdd1Button", "tap flexiblePrepriceComboRemainingAdd1Button", "tap OK", "wait 3", "quit"
+                }).ToArray());
+                var output = AndroidHost.RunIn(device, AndroidHost.ToHomeScreen(server.Url).Skip(7).Concat(toDelivery).Append("screen").Append("quit").ToArray());
+
+                Assert.Contains("0: [ContainerMaterialDiscrepancy] | 240L wheelie bin | General waste | 2", output.Substring(output.LastIndexOf("> screen")));
+            }
+        }
+
+        [Fact]
         public void DriverAddsChargesAndAPaymentToAnInstallationJobAndCompletesIt()
         {
             using (var server = ServerStandIn.WithTestData("RouteJobs/SYNOLIO.Mobile.GarvoTra.Entity.SystemConfigurationEntity.xml", "RouteJobs/SYNOLIO.Mobile.GarvoTra.Entity.RouteJobEntity.xml",

@@ -535,12 +535,10 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.RouteJob
 
                 RouteJob.ContainerTypeMaterialDeliveryCombinations.Add( newCombination );
 
-                // On this path the save happens before the scanned items are rebuilt. On the
-                // update path no save is broadcast at all, so persistence waits for a later save.
-                Broadcast( new SaveEntityMessage<RouteJobEntity>( RouteJob, null ) );
-
                 RefreshScannedItems( containerJobCombination.ActualQuantity, newCombination.ContainerTypeMaterialCombinationId, ScannedItemActionType.Delivery );
             }
+
+            Broadcast( new SaveEntityMessage<RouteJobEntity>( RouteJob, null ) );
 
             RefreshDeliveryCombinations();
         }
