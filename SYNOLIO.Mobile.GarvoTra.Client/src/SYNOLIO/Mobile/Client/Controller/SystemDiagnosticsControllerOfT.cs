@@ -234,9 +234,10 @@ namespace SYNOLIO.Mobile.Client.Controller
                         mobileLocationTest.Result = resultEnum;
                         mobileLocationTest.ResultInformation = additionalInfo;
                         diagnostics.Add(mobileLocationTest);
+
+                        testComplete = true;
                     }));
 
-                    testComplete = true;
                     while (!testComplete)
                     {
                         System.Threading.Thread.Sleep(500);
