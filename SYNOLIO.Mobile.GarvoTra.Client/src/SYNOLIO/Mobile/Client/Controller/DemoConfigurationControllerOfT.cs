@@ -119,7 +119,7 @@ namespace SYNOLIO.Mobile.Client.Controller
             {
                 if (this.DemoNames.Contains(this.AutoLoadDemoName))
                 {
-                    this.SelectedDemoName = this.AutoLoadDemoName;
+                    this.View.SetCurrentDemoName(this.AutoLoadDemoName);
                     this.OnStartDemo();
                 }
                 else
