@@ -133,12 +133,20 @@ namespace GarvoTra.Tests
             sender.Open();
             sender.Send<JsonEnvelope>(new RouteChanged { RouteId = 7 });
 
-            var receiver = new MessageChannel("in", new DefaultEnvelopeFactory(), new MemoryStream(wire.ToArray()));
+            // The remote host sends and closes after the channel is open.
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            using var remote = new TcpClient();
+            remote.Connect((IPEndPoint)listener.LocalEndpoint);
+            var receiver = new MessageChannel("in", new DefaultEnvelopeFactory(), listener.AcceptTcpClient().GetStream());
             var faulted = new TaskCompletionSource();
             receiver.Faulted += (s, e) => faulted.TrySetResult();
             receiver.Open();
+            remote.GetStream().Write(wire.ToArray());
+            remote.Close();
 
             await faulted.Task.WaitAsync(Timeout);
+            listener.Stop();
         }
 
         [Fact]
