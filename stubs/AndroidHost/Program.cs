@@ -174,7 +174,7 @@ namespace AndroidHost
                     Screen.Back();
                     break;
                 case "wait":
-                    Pump(Real(Arg(0)));
+                    Pump(Real(Arg(0)), words.Length > 1 ? words[1] : null);
                     break;
                 case "screen":
                     break;
@@ -284,10 +284,14 @@ namespace AndroidHost
             while (UiLoop.Pump(settle, TimeSpan.Zero) > 0 && DateTime.UtcNow < end) { }
         }
 
-        private static void Pump(double seconds)
+        // Given a view's name, the wait ends once that view shows, and for a list, once it has a row.
+        private static void Pump(double seconds, string until = null)
         {
             var end = DateTime.UtcNow.AddSeconds(seconds);
-            for (TimeSpan left; (left = end - DateTime.UtcNow) > TimeSpan.Zero;) UiLoop.Pump(left, TimeSpan.Zero);
+            for (TimeSpan left; (left = end - DateTime.UtcNow) > TimeSpan.Zero && (until == null || !Shows(until));)
+                UiLoop.Pump(until == null ? left : TimeSpan.FromMilliseconds(Math.Min(left.TotalMilliseconds, 100)), TimeSpan.Zero);
         }
+
+        private static bool Shows(string name) => TryFind(name) is View view && (view is not ViewGroup group || !Display.IsList(group) || group.ChildCount > 0);
     }
 }

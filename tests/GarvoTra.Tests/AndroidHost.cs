@@ -13,7 +13,7 @@ namespace GarvoTra.Tests
             $"type StartupWizardView_ServerAddress {serverUrl}",
             "tap StartupWizardView_ServerAddress_Button_TestConnection", "wait 2", "button positive",
             "tap StartupWizardView_Button_Next", "button positive", "wait 2",
-            "type LoginView_txtUsername driver1", "type LoginView_txtPassword collect123", "tap LoginView_btnLogin", "wait 8",
+            "type LoginView_txtUsername driver1", "type LoginView_txtPassword collect123", "tap LoginView_btnLogin", "wait 8", "wait 30 vehiclesListView",
             "tap vehiclesListView 0", "tap okButton", "wait 8"
         };
 

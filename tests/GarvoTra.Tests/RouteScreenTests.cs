@@ -75,7 +75,7 @@ namespace GarvoTra.Tests
                 var output = RunWithHardware(server.Url, hardware, "12121212-1212-4212-8212-121212121212",
                     new[]
                     {
-                        "type LoginView_txtUsername driver1", "type LoginView_txtPassword collect123", "tap LoginView_btnLogin", "wait 10",
+                        "type LoginView_txtUsername driver1", "type LoginView_txtPassword collect123", "tap LoginView_btnLogin", "wait 10", "wait 30 vehiclesListView",
                         "tap vehiclesListView 0", "tap okButton", "wait 10", "tap routeListView 0", "wait 10"
                     },
                     new[] { "lift TAG7001 85.5", "lift TAG7002 60.2", "lift UNKNOWN99 40" },
@@ -100,7 +100,7 @@ namespace GarvoTra.Tests
                 var output = RunWithHardware(server.Url, hardware, "12121212-1212-4212-8212-121212121212",
                     new[]
                     {
-                        "type LoginView_txtUsername driver1", "type LoginView_txtPassword collect123", "tap LoginView_btnLogin", "wait 10",
+                        "type LoginView_txtUsername driver1", "type LoginView_txtPassword collect123", "tap LoginView_btnLogin", "wait 10", "wait 30 vehiclesListView",
                         "tap vehiclesListView 0", "tap okButton", "wait 10", "tap routeListView 0", "wait 10",
                         "location 51.5005 -0.1415", "tap Agree", "wait 3", "button positive", "wait 8"
                     },

@@ -9,7 +9,7 @@ namespace GarvoTra.Tests
     {
         private static string[] Login => new[]
         {
-            "type LoginView_txtUsername driver1", "type LoginView_txtPassword collect123", "tap LoginView_btnLogin", "wait 8"
+            "type LoginView_txtUsername driver1", "type LoginView_txtPassword collect123", "tap LoginView_btnLogin", "wait 8", "wait 30 vehiclesListView"
         };
 
         private static string[] ToLogin(string serverUrl) => AndroidHost.ToHomeScreen(serverUrl).Take(7).ToArray();

@@ -18,7 +18,7 @@ namespace GarvoTra.Tests
                     "tap StartupWizardView_Button_Next", "button positive", "wait 2",
                     "tap LoginView_btnLogin",
                     "type LoginView_txtUsername driver1", "type LoginView_txtPassword wrong", "tap LoginView_btnLogin", "wait 2",
-                    "button positive", "type LoginView_txtPassword collect123", "tap LoginView_btnLogin", "wait 8",
+                    "button positive", "type LoginView_txtPassword collect123", "tap LoginView_btnLogin", "wait 8", "wait 30 vehiclesListView",
                     "tap vehiclesListView 0", "tap okButton", "wait 8", "select tabs 1", "quit");
 
                 Assert.Contains("== GarvoTraLoginView", output);
