@@ -242,30 +242,11 @@ namespace SYNOLIO.Mobile.Hardware.Services.Integration.Client.Messaging.v1
             bool wasDisconnected = false;
             bool responded = false;
 
-            // Published records that arrive while this request is pending are raised on the thread
-            // pool. A slow RecordPublished subscriber therefore cannot block the messenger's
-            // receipt thread. The response to this request ends the wait.
+            // Published records that arrive while this request is pending are raised by
+            // Messenger_Receipt alone. The response to this request ends the wait.
             EventHandler<MessageReceiptEventArgs> receiptHandler = (object s, MessageReceiptEventArgs e) =>
             {
-                if (e.Receipt.Message is PublishedRecordMessage)
-                {
-                    Task.Run(() =>
-                    {
-                        // raise
-                        if (this.RecordPublished != null)
-                        {
-                            PublishedRecordMessage publishedRecordMessage = (PublishedRecordMessage)e.Receipt.Message;
-                            this.RecordPublished(this, publishedRecordMessage.Record);
-                        }
-                    })
-                        .ContinueWith(t =>
-                        {
-                            // log exception if occurred
-                            if (t.IsFaulted)
-                                SYNOLIO.Portable.Message.Log.Exception(t.Exception, $"Exception thrown by {nameof(RecordPublished)} event handler.");
-                        });
-                }
-                else if (e.Receipt.Message is TResponse responseMessage && responseMessage.RequestId == request.RequestId)
+                if (e.Receipt.Message is TResponse responseMessage && responseMessage.RequestId == request.RequestId)
                 {
                     // The response carries the RequestId of the request it answers.
                     try

@@ -7,8 +7,11 @@ using System.Threading;
 using System.Threading.Tasks;
 using GarvoTra.HardwareServices.StandIn;
 using Newtonsoft.Json;
+using SYNOLIO.Mobile.Entity;
 using SYNOLIO.Mobile.Hardware.Services.Integration.Client.Messaging.v1;
 using SYNOLIO.Mobile.Hardware.Services.Integration.Client.Messaging.Droid.v1;
+using SYNOLIO.Mobile.Hardware.Services.Integration.Messaging.Messages.v1;
+using SYNOLIO.Mobile.Hardware.Services.Interface;
 using SYNOLIO.Portable.Message;
 using SYNOLIO.Portable.Message.Comms.Subscription;
 using SYNOLIO.Portable.Message.Comms.Subscription.Messages;
@@ -181,6 +184,34 @@ namespace GarvoTra.Tests
             client.Subscribe(HardwareSubscription.HeartbeatEvents, Timeout);
 
             Assert.Equal("HeartbeatEvents.New", await topic.Task.WaitAsync(Timeout));
+            client.Disconnect();
+            box.Stop();
+        }
+
+        [Fact]
+        public async Task LiftPublishedWhileARequestIsPendingReachesSubscribersOnce()
+        {
+            var free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            var port = ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            HardwareServicesServer box = null;
+            var centre = Centre();
+            // The box publishes a lift while it is still working on the request.
+            centre.Receipt += (s, e) => { if (e.Receipt.Message is BasicAuthMessage { Message: GetLiftsRequestMessage }) { Task.Run(() => box.PublishLift("TAG1", 10, null, null)); Thread.Sleep(1000); } };
+            box = new HardwareServicesServer(port, "user@hws.local", "pass", centre, new HardwareServicesEnvelopeFactory(
+                s => new JsonSerializerSettings { Binder = s.Binder, ContractResolver = s.ContractResolver, TypeNameHandling = s.TypeNameHandling }, new Dictionary<Type, Type>()));
+            box.Start();
+            var client = new DroidTcpHardwareServicesClient(new Dictionary<Type, Type> { { typeof(ILiftRecord), typeof(IncomingLiftRecord) } }, "127.0.0.1", "user@hws.local", "pass", port);
+            var published = 0;
+            client.RecordPublished += (s, e) => Interlocked.Increment(ref published);
+            client.Connect();
+            client.Subscribe(HardwareSubscription.NewLifts, Timeout);
+
+            client.GetLifts(10, null, Timeout);
+            await Task.Delay(1000);
+
+            Assert.Equal(1, published);
             client.Disconnect();
             box.Stop();
         }
