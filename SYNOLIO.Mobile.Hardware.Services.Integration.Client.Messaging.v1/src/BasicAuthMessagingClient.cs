@@ -206,9 +206,9 @@ namespace SYNOLIO.Mobile.Hardware.Services.Integration.Client.Messaging.v1
             catch (Exception ex)
             {
                 // Every exception in this method, including the TimeoutException and the wrapped
-                // send failure above, is passed to OnFaulted. None of them propagates to the
-                // caller.
+                // send failure above, is passed to OnFaulted and then rethrown to the caller.
                 this.OnFaulted(ex);
+                throw;
             }
         }
 
@@ -501,7 +501,7 @@ namespace SYNOLIO.Mobile.Hardware.Services.Integration.Client.Messaging.v1
                         {
                             // The result is false both on timeout and when a disconnect disposed
                             // the handle. Either way the result becomes a TimeoutException, which
-                            // goes to OnFaulted below.
+                            // goes to OnFaulted and then to the caller below.
                             complete = confirmationReceived.WaitOne(waitForConfirmation.Value);
                         }
                         catch (ObjectDisposedException)
@@ -539,8 +539,9 @@ namespace SYNOLIO.Mobile.Hardware.Services.Integration.Client.Messaging.v1
             catch (Exception ex)
             {
                 // Subscription failures, including the timeout, are reported through the Faulted
-                // event and are not rethrown to the caller.
+                // event and rethrown to the caller.
                 this.OnFaulted(ex);
+                throw;
             }
         }        
 
@@ -612,8 +613,9 @@ namespace SYNOLIO.Mobile.Hardware.Services.Integration.Client.Messaging.v1
             }
             catch (Exception ex)
             {
-                // As in Subscribe, failures reach subscribers of Faulted instead of the caller.
+                // As in Subscribe, failures reach subscribers of Faulted and then the caller.
                 this.OnFaulted(ex);
+                throw;
             }
         }
 

@@ -217,6 +217,30 @@ namespace GarvoTra.Tests
         }
 
         [Fact]
+        public void SendSubscribeAndUnsubscribeThatAreNotConfirmedThrow()
+        {
+            // The box takes each connection but never answers; each call gets a client of its own, as a call that
+            // is not confirmed ends its connection.
+            var box = new TcpListener(IPAddress.Loopback, 0);
+            box.Start();
+            var wait = TimeSpan.FromSeconds(1);
+            var clients = new List<DroidTcpHardwareServicesClient>();
+            DroidTcpHardwareServicesClient Connected()
+            {
+                var client = new DroidTcpHardwareServicesClient(new Dictionary<Type, Type>(), "127.0.0.1", "user@hws.local", "pass", ((IPEndPoint)box.LocalEndpoint).Port, null, wait);
+                clients.Add(client);
+                client.Connect();
+                return client;
+            }
+
+            Assert.Throws<TimeoutException>(() => Connected().Subscribe(HardwareSubscription.NewLifts, wait));
+            Assert.Throws<TimeoutException>(() => Connected().Unsubscribe(HardwareSubscription.NewLifts, wait));
+            Assert.ThrowsAny<Exception>(() => Connected().GenerateTestLift(wait));
+            clients.ForEach(c => c.Disconnect());
+            box.Stop();
+        }
+
+        [Fact]
         public async Task SubscriberReceivesWhatTheServerPublishesToItsTopic()
         {
             var server = new TcpSubscriptionServer(Centre());
