@@ -7,12 +7,14 @@ using System.Threading;
 using System.Threading.Tasks;
 using SYNOLIO.Broadcast;
 using SYNOLIO.Mobile.Client;
+using SYNOLIO.Mobile.Client.Broadcast.Entity;
 using SYNOLIO.Mobile.Client.Sync;
 using SYNOLIO.Mobile.Client.Sync.Handler;
 using SYNOLIO.Mobile.Client.Sync.Handler.TCPIP;
 using SYNOLIO.Mobile.Client.Sync.Offline;
 using SYNOLIO.Mobile.Entity;
 using SYNOLIO.Mobile.GarvoTra.Client;
+using SYNOLIO.Mobile.GarvoTra.Client.HardwareIntegration;
 using SYNOLIO.Mobile.GarvoTra.Entity;
 using Xunit;
 
@@ -129,6 +131,22 @@ namespace GarvoTra.Tests
             }
             finally { handler.ManualResetEvent.Set(); }
             Assert.True(scheduled.Join(5000));
+        }
+
+        class Sender : Broadcaster { public Sender(IBroadcastController controller) : base(controller) { } }
+
+        [Fact]
+        public void UnlinkingALiftWhoseVisitIsNoLongerStoredLeavesTheLiftMatched()
+        {
+            var controller = new BroadcastController();
+            controller.RegisterHandler(new GetEntityByIdMessageHandler(Recorder.Create<IMobileEntityManager>("em", null, new List<string>())));
+            var processor = (LiftEventProcessor)RuntimeHelpers.GetUninitializedObject(typeof(LiftEventProcessor));
+            typeof(LiftEventProcessor).GetField("broadcaster", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(processor, new Sender(controller));
+            var lift = new LiftEventEntity { LiftEventId = 1, RouteVisitId = 7001, IsMatched = true };
+
+            processor.UnMatchEventToItem(lift, new LiftEventItemMatchEntity { RouteVisitId = 7001 });
+
+            Assert.True(lift.IsMatched);
         }
     }
 }

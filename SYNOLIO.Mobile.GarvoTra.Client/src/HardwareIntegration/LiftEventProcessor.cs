@@ -785,6 +785,12 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.HardwareIntegration
 			//retrieve the route visit entity
 			this.broadcaster.Broadcast(new GetEntityByIdMessage<RouteVisitEntity>(liftEventItemMatchEntity.RouteVisitId, false, (routeVisit) =>
 			{
+				if (routeVisit == null)
+				{
+					this.broadcaster.Broadcast(new NotificationMessage(String.Format(strings.CouldNotFindRouteVisit, liftEventItemMatchEntity.RouteVisitId), true));
+					return;
+				}
+
 				// The count is lowered without a floor and the visit is treated as driver
 				// modified, which blocks auto-complete for it from then on.
 				routeVisit.MatchedLiftEvents -= 1;
