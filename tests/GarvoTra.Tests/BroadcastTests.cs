@@ -8,6 +8,7 @@ using SYNOLIO.Mobile.Client;
 using SYNOLIO.Mobile.Client.Broadcast;
 using SYNOLIO.Mobile.Client.Broadcast.Entity;
 using SYNOLIO.Mobile.Client.Request;
+using SYNOLIO.Mobile.Client.Android.Request.Update;
 using SYNOLIO.Mobile.GarvoTra.Entity;
 using Xunit;
 
@@ -112,6 +113,16 @@ namespace GarvoTra.Tests
             var second = Task.Run(() => manager.PlaceRequest(new HeldRequest { Both = both }));
 
             Assert.NotEqual(first.Result, second.Result);
+        }
+
+        // The installer agent calls back once it has started the installer, so the run-installer request completes.
+        [Fact]
+        public void InstallerAgentCallsBackOnceItHasStartedTheInstaller()
+        {
+            var calledBack = false;
+            new RunInstallerRequestAgent(new BroadcastController(), null).LaunchInstaller(new Android.Content.ContextWrapper(null), "client-1.2.0.0.apk", () => calledBack = true);
+
+            Assert.True(calledBack);
         }
     }
 }

@@ -73,6 +73,13 @@ namespace SYNOLIO.Mobile.Client.Android.Request.Update
                     }
                 }
             }
+
+            //
+            // Fire the callback.
+            if (callback != null)
+            {
+                callback.Invoke();
+            }
         }
     }
 }
