@@ -97,6 +97,22 @@ namespace GarvoTra.Tests
             }
         }
 
+        // The collected dialog offers the job's collected container types, though the job has no uncollected ones.
+        [Fact]
+        public void DriverAddsACollectedCombinationOfAFlexiblePrePricedJobFromItsContainerTypes()
+        {
+            using (var server = ServerStandIn.WithTestData("RouteJobs/SYNOLIO.Mobile.GarvoTra.Entity.SystemConfigurationEntity.xml", "RouteJobs/SYNOLIO.Mobile.GarvoTra.Entity.RouteJobEntity.xml"))
+            {
+                var output = AndroidHost.Run(AndroidHost.ToHomeScreen(server.Url).Concat(new[]
+                {
+                    "tap routeListView 0", "wait 10", "tap work_items_list 1", "wait 3", "tap Open", "wait 5",
+                    "tap bottom_order_details_next_button", "wait 2", "tap addNewItem", "wait 2", "screen", "quit"
+                }).ToArray());
+
+                Assert.Contains("0: 240L wheelie bin", output.Substring(output.LastIndexOf("> screen")));
+            }
+        }
+
         [Fact]
         public void DriverEntersADeliveryQuantityOfAFlexiblePrePricedJobAndItIsKeptOverARestart()
         {

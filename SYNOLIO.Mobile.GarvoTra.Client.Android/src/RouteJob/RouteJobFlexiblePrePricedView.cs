@@ -91,14 +91,15 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.RouteJob
         //Method to store the ContainerTypes and Materials
         public void SetFlexiblePrePricedContainerTypes(List<ContainerTypeEntity> flexiblePrePricedContainerTypes)
         {
-            // Copies into a new list so later changes to the caller's list do not affect this
-            // view.
-            FlexiblePrePricedContainerTypes = new List<ContainerTypeEntity>();
+            // Copies into this view's own list so later changes to the caller's list do not affect
+            // this view. The collected and uncollected refreshes each send theirs, so the list adds
+            // them up rather than keeping the last; each dialog de-duplicates it by id.
+            FlexiblePrePricedContainerTypes ??= new List<ContainerTypeEntity>();
             FlexiblePrePricedContainerTypes.AddRange(flexiblePrePricedContainerTypes);
         }
         public void SetFlexiblePrePricedMaterials(List<MaterialEntity> flexiblePrePricedMaterials)
         {
-            FlexiblePrePricedMaterials = new List<MaterialEntity>();
+            FlexiblePrePricedMaterials ??= new List<MaterialEntity>();
             FlexiblePrePricedMaterials.AddRange(flexiblePrePricedMaterials);
         }
 

@@ -69,7 +69,7 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.RouteJob
             base.OnActivated( sender, e );
 
             // Collected combinations are refreshed first. The uncollected refresh afterwards sends
-            // its own container type and material lists, replacing the ones set here.
+            // its own container type and material lists, which the view adds to the ones set here.
             RefreshCombinations();
             RefreshUncollectedCombinations();
             RefreshDeliveryCombinations();
