@@ -240,8 +240,7 @@ namespace SYNOLIO.Mobile.Client
         /// <summary>
         /// Reads straight from the sync manager's handler list, not the cached map, and gathers
         /// copies of the queues. A null entityType takes every handler and a null queueType takes
-        /// every queue; InboundAndOutbound never equals a single queue, so it returns only what the
-        /// null case would skip.
+        /// every queue; InboundAndOutbound takes the inbound and outbound queues, as GetAll<T> does.
         /// </summary>
         public IList<IMobileEntity> GetAll(Type entityType=null, EntityQueue? queueType = null)
         {
@@ -255,7 +254,7 @@ namespace SYNOLIO.Mobile.Client
                 if (entityHandler is IInboundEntityHandler)
                 {
                     var inboundEntityHandler = entityHandler as IInboundEntityHandler;
-                    if (!queueType.HasValue || queueType == EntityQueue.Inbound)
+                    if (!queueType.HasValue || queueType == EntityQueue.Inbound || queueType == EntityQueue.InboundAndOutbound)
                     {
                         responseList.AddRange(inboundEntityHandler.GetInboundQueueCopy());
                     }
@@ -263,7 +262,7 @@ namespace SYNOLIO.Mobile.Client
                 if (entityHandler is IOutboundEntityHandler)
                 {
                     var outboundEntityHandler = entityHandler as IOutboundEntityHandler;
-                    if (!queueType.HasValue || queueType == EntityQueue.Outbound)
+                    if (!queueType.HasValue || queueType == EntityQueue.Outbound || queueType == EntityQueue.InboundAndOutbound)
                     {
                         responseList.AddRange(outboundEntityHandler.GetOutboundQueueCopy());
                     }

@@ -43,6 +43,7 @@ namespace GarvoTra.Tests
                 case "get_InboundRequestParameters": return "stored";
             }
             Log.Add(Label + ":" + method.Name);
+            if (method.ReturnType == typeof(IList<MobileEntity>)) return new List<MobileEntity>();
             return method.ReturnType.IsValueType && method.ReturnType != typeof(void) ? Activator.CreateInstance(method.ReturnType) : null;
         }
     }
@@ -74,6 +75,17 @@ namespace GarvoTra.Tests
             Assert.Throws<ArgumentException>(() => manager.Post(new SystemConfigurationEntity()));
             manager.SendImmediateInboundRequest(new SystemConfigurationEntity(), "p");
             Assert.Equal(new[] { "in:set_InboundRequestParameters", "in:OnRequestToRequestInbound", "in:set_InboundRequestParameters" }, log);
+        }
+
+        [Fact]
+        public void GetAllOfTheInboundAndOutboundQueuesReadsBoth()
+        {
+            var log = new List<string>();
+            var handlers = new List<IEntityHandler> { Recorder.Create<ITwoWayEntityHandler<RouteMessageEntity>>("two", typeof(RouteMessageEntity), log) };
+            var manager = new MobileEntityManager(null, Recorder.Create<ISyncManager>("sync", null, log, handlers));
+
+            manager.GetAll(typeof(RouteMessageEntity), EntityQueue.InboundAndOutbound);
+            Assert.Equal(new[] { "two:GetInboundQueueCopy", "two:GetOutboundQueueCopy" }, log);
         }
 
         [Fact]
