@@ -242,11 +242,15 @@ namespace SYNOLIO.Mobile.Client.Controller
                            var pin = ApplicationManager.Instance.GetDataAccess().GetAppTypeData(AppData.AppTypeData)[0].DevicePin.Trim();
                            var errorMessage = string.Empty;
 
-                           // When login fails nothing else happens: the progress view stays and
-                           // the working directory is unchanged.
+                           // When login fails its error is shown and the working directory is
+                           // unchanged.
                            if (ApplicationManager.Instance.LoginWithPin(username, password, pin, ref errorMessage) == LoginStatus.Success)
                            {
                                onComplete();
+                           }
+                           else
+                           {
+                               this.Broadcast(new ShowMessageDialogMessage(this, strings.Error, errorMessage));
                            }
                        }) { Priority = ThreadPriority.BelowNormal }.Start();
         }
