@@ -31,8 +31,8 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Adapter
         /// </summary>
         protected HashSet<CheckableLinearLayout> childCheckableViews = new HashSet<CheckableLinearLayout>();
         /// <summary>
-        /// Checked flag keyed by list position, recorded the first time a position is bound and
-        /// reapplied when the row is bound again.
+        /// Checked flag keyed by list position, recorded the first time a position is bound, updated
+        /// when a reused view leaves a position, and reapplied when the row is bound again.
         /// </summary>
         protected Dictionary<int, bool> _checkedIds = new Dictionary<int, bool>();
 
@@ -128,17 +128,22 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Adapter
             {
                 var v = convertView as CheckableLinearLayout;
                 childCheckableViews.Add(v);
+                // A reused view first hands its checked flag back to the position it showed before.
+                if (v.GetTag(Resource.Id.tag_recordId) != null)
+                {
+                    _checkedIds[(int)v.GetTag(Resource.Id.tag_recordId)] = v.Checked;
+                }
                 v.SetTag(Resource.Id.tag_recordId, position);
 
-                // A position seen before gets its stored checked flag; a new one records the flag
-                // the reused view currently has.
+                // A position seen before gets its stored checked flag; a new one starts unchecked.
                 if (_checkedIds.ContainsKey(position))
                 {
                     v.Checked = _checkedIds[position];
                 }
                 else
                 {
-                    _checkedIds.Add(position, v.Checked);
+                    _checkedIds.Add(position, false);
+                    v.Checked = false;
                 }
             }
 
