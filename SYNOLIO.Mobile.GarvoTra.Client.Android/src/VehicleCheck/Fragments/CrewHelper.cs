@@ -141,12 +141,12 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.VehicleCheck.Fragments
 
         private void RefreshCrewAvailable()
         {
-            // Items are bound only once; later calls keep the existing adapter and only re-apply
-            // the checked state.
-            if (crewSelector.Adapter == null)
+            // Items are bound again only when the list differs from the rows shown, clearing the
+            // old rows' checks; then the checked state is re-applied by index into this list.
+            if (crewSelector.Adapter == null || crewSelector.Count != crewAvailable.Count || crewAvailable.Where((c, i) => crewSelector.GetPositionOf(c) != i).Any())
             {
                 crewSelector.ChoiceMode = ChoiceMode.Multiple;
-              crewSelector.SetItems(activity, crewAvailable.ToArray<IMobileEntity>(), "Surname", "Forename", null, null, false);
+              crewSelector.SetItems(activity, crewAvailable.ToArray<IMobileEntity>(), "Surname", "Forename", null, null, true);
             }
 
             UpdateSelectedCrew();
