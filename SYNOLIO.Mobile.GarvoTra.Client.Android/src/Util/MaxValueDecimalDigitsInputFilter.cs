@@ -92,11 +92,12 @@ namespace SYNOLIO.Mobile.GarvoTra.Client.Android.Util
     }
 
     /// <summary>
-    /// When max is not above min, every value is out of range.
+    /// When max is not above min, every value is out of range. A partial value below a positive min
+    /// passes, as typing or deleting digits goes through such values; only a negative one is refused.
     /// </summary>
     private bool isInRange(int min, int max, decimal value)
     {
-      return max > min && (value >= min && value <= max);
+      return max > min && (value >= System.Math.Min(min, 0) && value <= max);
     }
 
   }
