@@ -4,6 +4,9 @@ using Android.Widget;
 using Android.StandIn;
 using AndroidX.AppCompat.App;
 using SYNOLIO.Mobile.Client.Android.Widgets;
+using SYNOLIO.Mobile.GarvoTra.Client.Android;
+using SYNOLIO.Mobile.GarvoTra.Client.Android.Adapter;
+using SYNOLIO.Mobile.GarvoTra.Entity;
 using Xunit;
 using View = Android.Views.View;
 using ViewGroup = Android.Views.ViewGroup;
@@ -162,6 +165,20 @@ namespace GarvoTra.Tests
                 activity.Finish();
                 Pump();
             });
+        }
+
+        // A site audit item row the user checked keeps its check when its view is bound to it again; the view reused for
+        // another row brings no check there.
+        [Fact]
+        public void SiteOrderItemRowKeepsItsCheckWhenItsViewIsBoundAgainOrReused()
+        {
+            Screen.AppAssembly = typeof(CustomerSiteAuditSiteOrderItemsSearchResultListAdapter).Assembly;
+            var adapter = new CustomerSiteAuditSiteOrderItemsSearchResultListAdapter(new Activity(), new List<SiteOrderItemAuditEntity> { new SiteOrderItemAuditEntity(), new SiteOrderItemAuditEntity() });
+            var row = (CheckableLinearLayout)adapter.GetView(0, null, null);
+            row.Checked = true;
+            Assert.True(((CheckableLinearLayout)adapter.GetView(0, row, null)).Checked);
+            Assert.False(((CheckableLinearLayout)adapter.GetView(1, row, null)).Checked);
+            Assert.True(((CheckableLinearLayout)adapter.GetView(0, row, null)).Checked);
         }
 
         private class TwoPages : AndroidX.ViewPager.Widget.PagerAdapter

@@ -1,12 +1,7 @@
 using System.IO;
 using System.Text.RegularExpressions;
-using Android.App;
-using Android.StandIn;
 using SYNOLIO.Mobile.Client.GPS;
 using SYNOLIO.Mobile.Entity.Mapping;
-using SYNOLIO.Mobile.GarvoTra.Client.Android;
-using SYNOLIO.Mobile.GarvoTra.Client.Android.Adapter;
-using SYNOLIO.Mobile.GarvoTra.Entity;
 using Xunit;
 
 namespace GarvoTra.Tests
@@ -14,27 +9,12 @@ namespace GarvoTra.Tests
     // Ad-hoc site audit: a site no longer on the device is found on the server, opened, its bin repaired and a new bin delivered,
     // both jobs sent to the server; a bin delivered to an audited bin's order; a new order from the schedule screen, saved and
     // sent to the server.
-    [Collection(nameof(AndroidScreen))]
     public class SiteAuditTests
     {
         [Fact]
         public void SiteAtTheSearchedPositionIsNoDistanceAway()
         {
             Assert.Equal(0, GPSMaths.DistanceInKM(new GPSCoordinate(51.0, -2.58), new GPSCoordinate(51.0, -2.58)));
-        }
-
-        [Fact]
-        public void SiteOrderItemRowKeepsItsCheckWhenItsViewIsBoundAgainOrReused()
-        {
-            // A row the user checked keeps its check when its view is bound to it again; the view reused for another row
-            // brings no check there.
-            Screen.AppAssembly = typeof(CustomerSiteAuditSiteOrderItemsSearchResultListAdapter).Assembly;
-            var adapter = new CustomerSiteAuditSiteOrderItemsSearchResultListAdapter(new Activity(), new List<SiteOrderItemAuditEntity> { new SiteOrderItemAuditEntity(), new SiteOrderItemAuditEntity() });
-            var row = (CheckableLinearLayout)adapter.GetView(0, null, null);
-            row.Checked = true;
-            Assert.True(((CheckableLinearLayout)adapter.GetView(0, row, null)).Checked);
-            Assert.False(((CheckableLinearLayout)adapter.GetView(1, row, null)).Checked);
-            Assert.True(((CheckableLinearLayout)adapter.GetView(0, row, null)).Checked);
         }
 
         [Fact]
