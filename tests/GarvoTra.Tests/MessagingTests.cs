@@ -90,6 +90,17 @@ namespace GarvoTra.Tests
 
         static MessageCentre Centre() => new(new DefaultMessageTransactionFactory(Timeout));
 
+        // A hardware-services box on a free loopback port, with the device's user and password.
+        static HardwareServicesServer Box(MessageCentre centre, out int port)
+        {
+            var free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            port = ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            return new HardwareServicesServer(port, "user@hws.local", "pass", centre, new HardwareServicesEnvelopeFactory(
+                s => new JsonSerializerSettings { Binder = s.Binder, ContractResolver = s.ContractResolver, TypeNameHandling = s.TypeNameHandling }, new Dictionary<Type, Type>()));
+        }
+
         [Fact]
         public async Task EnvelopeIsReadBackAndEndOfTransmissionClosesTheChannel()
         {
@@ -166,12 +177,7 @@ namespace GarvoTra.Tests
         [Fact]
         public async Task HardwareHeartbeatSubscriptionGoesToTheHeartbeatTopic()
         {
-            var free = new TcpListener(IPAddress.Loopback, 0);
-            free.Start();
-            var port = ((IPEndPoint)free.LocalEndpoint).Port;
-            free.Stop();
-            var box = new HardwareServicesServer(port, "user@hws.local", "pass", Centre(), new HardwareServicesEnvelopeFactory(
-                s => new JsonSerializerSettings { Binder = s.Binder, ContractResolver = s.ContractResolver, TypeNameHandling = s.TypeNameHandling }, new Dictionary<Type, Type>()));
+            var box = Box(Centre(), out var port);
             var topic = new TaskCompletionSource<string>();
             box.Subscribed += (s, e) => topic.TrySetResult(e.SubscriptionTopic);
             box.Start();
@@ -191,16 +197,11 @@ namespace GarvoTra.Tests
         [Fact]
         public async Task LiftPublishedWhileARequestIsPendingReachesSubscribersOnce()
         {
-            var free = new TcpListener(IPAddress.Loopback, 0);
-            free.Start();
-            var port = ((IPEndPoint)free.LocalEndpoint).Port;
-            free.Stop();
             HardwareServicesServer box = null;
             var centre = Centre();
             // The box publishes a lift while it is still working on the request.
             centre.Receipt += (s, e) => { if (e.Receipt.Message is BasicAuthMessage { Message: GetLiftsRequestMessage }) { Task.Run(() => box.PublishLift("TAG1", 10, null, null)); Thread.Sleep(1000); } };
-            box = new HardwareServicesServer(port, "user@hws.local", "pass", centre, new HardwareServicesEnvelopeFactory(
-                s => new JsonSerializerSettings { Binder = s.Binder, ContractResolver = s.ContractResolver, TypeNameHandling = s.TypeNameHandling }, new Dictionary<Type, Type>()));
+            box = Box(centre, out var port);
             box.Start();
             var client = new DroidTcpHardwareServicesClient(new Dictionary<Type, Type> { { typeof(ILiftRecord), typeof(IncomingLiftRecord) } }, "127.0.0.1", "user@hws.local", "pass", port);
             var published = 0;
